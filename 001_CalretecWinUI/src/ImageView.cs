@@ -1,0 +1,303 @@
+using CommunityToolkit.WinUI.Animations;
+using GraphicProcessor;
+using Microsoft.Graphics.Canvas;
+using Microsoft.Graphics.Canvas.UI.Xaml;
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
+using Microsoft.UI.Xaml.Controls.Primitives;
+using Microsoft.UI.Xaml.Markup;
+using Calretec.BusinessLogic;
+using Calretec.WinUI.ViewModels;
+using System;
+using System.CodeDom.Compiler;
+using System.Linq;
+using System.Numerics;
+using System.Threading;
+using uPhoto;
+using Windows.UI;
+
+namespace Calretec.WinUI
+{
+	public partial class ImageView : ImageViewProxy, IComponentConnector
+	{
+		protected CanvasDevice _device;
+		protected CanvasSwapChainPanel _swapChainPanel;
+		protected CanvasSwapChain _swapChain;
+		private bool _isDeviceBusy;
+		private bool _isLoaded;
+		private ImplicitAnimationSet _showAnimations;
+		private ImplicitAnimationSet _hideAnimations;
+		private string _noFile = ResourceStrings.ImageView.No_File;
+		private string _fileIsCorrupted = ResourceStrings.ImageView.File_is_corrupted;
+		private string _videoDurationLabel = ResourceStrings.ImageView.Video_duration;
+		private readonly ManualResetEventSlim _slim = new(false);
+		public ImageView(ImageViewModel m) : base(m)
+		{
+			InitializeComponent();
+			foreach (var item in MenuFlyoutItem2.Items.OfType<RadioMenuFlyoutItem>())
+			{
+				// Each Tag holds a number of milliseconds, and int.Parse throws if a Tag is not
+				// numeric.
+				item.Text = ImageViewModel.FormatSlideshowInterval(int.Parse((string)item.Tag));
+			}
+			Loaded += ImageView_Loaded;
+			SwapChainHost.SizeChanged += ImageView_SizeChanged;
+			ImageView_SizeChanged();
+			var mtc = new MyTransportControls
+			{
+				IsNextTrackButtonVisible = false,
+				IsPreviousTrackButtonVisible = false,
+				IsStopButtonVisible = false,
+				IsStopEnabled = true
+			};
+			MediaPlayer.TransportControls = mtc;
+			MediaPlayer.AreTransportControlsEnabled = true;
+		}
+		public virtual void OnLoad(RoutedEventArgs e) { }
+
+		/// <summary>
+		/// This overload runs only from the constructor. The slide-in distance uses ActualHeight at
+		/// that moment and is not rebuilt when the view is resized.
+		/// </summary>
+		private void ImageView_SizeChanged()
+		{
+			_showAnimations = new ImplicitAnimationSet
+			{
+				new OpacityAnimation
+				{
+					Duration = TimeSpan.FromSeconds(0.35),
+					From = 0F,
+					To = 1F
+				},
+				new TranslationAnimation
+				{
+					Duration = TimeSpan.FromSeconds(0.4),
+					From = $"0,0,{-this.ActualHeight}",
+					To = "0,0,0"
+				}
+			};
+			_hideAnimations = new ImplicitAnimationSet
+			{
+				new OpacityAnimation
+				{
+					Duration = TimeSpan.FromSeconds(0.4),
+					To = 0
+				},
+				new ScalarAnimation
+				{
+					Target = nameof(SlideshowPanel.Height),
+					Duration = TimeSpan.FromSeconds(0.35),
+					To = 30
+				}
+			};
+			Implicit.SetShowAnimations(this.SlideshowPanel, _showAnimations);
+			Implicit.SetHideAnimations(this.SlideshowPanel, _hideAnimations);
+		}
+		private void ImageView_SizeChanged(object sender, SizeChangedEventArgs e)
+		{
+			// Resizing during a device rebuild would target a swap chain that is being disposed.
+			if (_isDeviceBusy) return;
+			var size = new Windows.Foundation.Size(ActualWidth, ActualHeight);
+
+			if (size.Width > 0 && size.Height > 0 && _swapChainPanel is not null)
+			{
+				_swapChainPanel.SwapChain.ResizeBuffers(size);
+				Refresh();
+			}
+		}
+
+		private void ImageView_Loaded(object sender, RoutedEventArgs e)
+		{
+			// Loaded can fire more than once, for example after re-parenting. The panel is created
+			// only once per load cycle.
+			if (_isLoaded) return;
+			_isLoaded = true;
+
+			_device = CanvasDevice.GetSharedDevice();
+			var rasterizationScale = this.XamlRoot.RasterizationScale;
+			var size = new Windows.Foundation.Size(
+				Convert.ToInt32(this.ActualWidth * rasterizationScale),
+				Convert.ToInt32(ActualHeight * rasterizationScale));
+
+			_swapChainPanel = new()
+			{
+				VerticalAlignment = VerticalAlignment.Stretch,
+				HorizontalAlignment = HorizontalAlignment.Stretch,
+				SwapChain = new(_device,
+					Convert.ToSingle(200),
+					Convert.ToSingle(200),
+					Convert.ToSingle(96.0d * rasterizationScale),
+					Windows.Graphics.DirectX.DirectXPixelFormat.B8G8R8A8UIntNormalized,
+					2,
+					CanvasAlphaMode.Premultiplied)
+			};
+			SwapChainHost.Children.Add(_swapChainPanel);
+
+			OnLoad(e);
+			// The handler ignores its arguments, so nulls are allowed here.
+			ImageView_SizeChanged(null, null);
+		}
+		public override void NavigatedFrom()
+		{
+			// The swap chain is released last, after the owners that may still draw into it are
+			// disposed.
+			ViewModel.Dispose();
+			FilmStripGL.Dispose();
+			ReleaseSwapChain();
+		}
+		private void ReleaseSwapChain()
+		{
+			var swapChainPanel = _swapChainPanel;
+			_swapChainPanel = null;
+			CanvasSwapChain swapChain = null;
+			if (swapChainPanel != null)
+			{
+				swapChain = swapChainPanel.SwapChain;
+				swapChainPanel.SwapChain = null;
+				SwapChainHost.Children.Remove(swapChainPanel);
+			}
+			swapChain?.Dispose();
+			// The panel's chain and _swapChain can be the same object. This check stops it from
+			// being disposed twice.
+			if (!ReferenceEquals(_swapChain, swapChain))
+			{
+				_swapChain?.Dispose();
+			}
+			_swapChain = null;
+			// Clearing this lets the next Loaded event build a new panel and swap chain.
+			_isLoaded = false;
+		}
+		public virtual void OnDrawContent(CanvasDrawingSession ds) { }
+		private volatile bool _refreshNeeded;
+		public void RefreshIfSkipped()
+		{
+			if (_refreshNeeded)
+			{
+				Refresh();
+			}
+		}
+		public void Refresh()
+		{
+			if (_swapChainPanel == null) return;
+			if (_isDeviceBusy) return;
+			// The event works as a reentrancy guard: a Refresh that arrives while another is
+			// drawing returns without drawing and without setting _refreshNeeded.
+			if (!_slim.IsSet)
+			{
+				try
+				{
+					_slim.Set();
+					if (ViewModel.CurrentFrame.OrthoPhase != OrthoView.OrthoPhase.Idle)
+					{
+						_refreshNeeded = false;
+						using (var ds = _swapChainPanel.SwapChain
+							.CreateDrawingSession(Color.FromArgb(255, 0, 0, 255)))
+						{
+							ds.Units = CanvasUnits.Pixels;
+							OnDrawContent(ds);
+						}
+						_swapChainPanel.SwapChain.Present(0);
+					}
+					else
+					{
+						// Nothing is drawn while the frame is Idle, so the flag lets
+						// RefreshIfSkipped draw the frame later.
+						_refreshNeeded = true;
+					}
+				}
+				catch (Exception ex)
+				{
+					// Only device loss is reported, so the device can be rebuilt. Any other
+					// drawing error is swallowed and the frame is left as it was.
+					if (_device.IsDeviceLost(ex.HResult))
+					{
+						Messages.Instance.Publish(new DeviceLost());
+					}
+					return;
+				}
+				finally
+				{
+					_slim.Reset();
+				}
+			}
+		}
+		protected void _device_DeviceLost()
+		{
+			// While this is true, SizeChanged and Refresh return early, so nothing touches a swap
+			// chain that is being replaced.
+			if (_isDeviceBusy) return;
+			_isDeviceBusy = true;
+
+			try
+			{
+				if (_swapChain != null)
+				{
+					_swapChain.Dispose();
+					_swapChain = null;
+				}
+
+				_device = CanvasDevice.GetSharedDevice();
+
+				var w = (float)SwapChainHost.ActualWidth;
+				var h = (float)SwapChainHost.ActualHeight;
+				// The size can be zero before layout. A 200x200 swap chain stands in until the
+				// next resize.
+				if (w <= 0.0f || h <= 0.0f)
+				{
+					w = 200.0f;
+					h = 200.0f;
+				}
+
+				_swapChain = new(_device,
+					w,
+					h,
+					Convert.ToSingle(96.0d * this.XamlRoot.RasterizationScale),
+					Windows.Graphics.DirectX.DirectXPixelFormat.B8G8R8A8UIntNormalized,
+					2,
+					CanvasAlphaMode.Premultiplied);
+				this._swapChainPanel.SwapChain = _swapChain;
+			}
+			catch (Exception)
+			{
+				return;
+			}
+			finally
+			{
+				_isDeviceBusy = false;
+			}
+		}
+
+		private void Slideshow_Interval(object sender, RoutedEventArgs e)
+		{
+			if (sender is RadioMenuFlyoutItem menuItem)
+			{
+				// Click fires on any item. Only the item that ends up checked applies its
+				// interval.
+				if (menuItem.IsChecked)
+				{
+					ViewModel.SlideshowInterval(int.Parse(menuItem.Tag?.ToString()), menuItem.Text);
+				}
+			}
+		}
+		private void SlideshowBegin(object sender, RoutedEventArgs e)
+		{
+			ViewModel.SlideshowBegin();
+		}
+		private void SlideshowBackward(object sender, RoutedEventArgs e)
+		{
+			ViewModel.SlideshowBackward();
+		}
+		private void SlideshowStartPause(object sender, RoutedEventArgs e)
+		{
+			ViewModel.SlideshowStartPause();
+		}
+		private void SlideshowForward(object sender, RoutedEventArgs e)
+		{
+			ViewModel.SlideshowForward();
+		}
+		private void SlideshowExit(object sender, RoutedEventArgs e)
+		{
+			ViewModel.SlideshowExit();
+		}
+	}
+}

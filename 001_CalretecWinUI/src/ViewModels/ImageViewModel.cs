@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+using System.Drawing;
+using System.Linq;
+using System.Reactive.Disposables;
+using System.Reactive.Linq;
+using System.Windows.Media.Imaging;
+using Windows.UI;
+using CommunityToolkit.Mvvm.ComponentModel;
+using GraphicProcessor;
+using Microsoft.UI.Xaml;
+using Calretec.BusinessLogic;
+using Calretec.WinUI;
+using uCoreServices;
+using uPhoto;
+using uPhoto.Controls;
+using uStorage.Data;
+using uStorage.ViewModel;
+using WinRT;
+using Color = Windows.UI.Color;
+using Point = System.Drawing.Point;
+using Size = System.Drawing.Size;
+
+namespace Calretec.WinUI.ViewModels;
+
+[GeneratedBindableCustomProperty]
+public partial class ImageViewModel : BaseViewModel<Calretec.WinUI.ImageView, ImageViewModel>
+{
+    public Color                             BackgroundColor     = Theme.Current.SolidBackgroundFillColorTertiaryBrush;
+    public OrthoView.OrthoHitInfo HitTest             = new OrthoView.OrthoHitInfo();
+    public int                    BlockSize           = BasicConstant.OrthoQuadSize;
+    public OrthoState        CurrentFrame        = new OrthoState();
+    public Dictionary<int, Bitmap> _helper             = new Dictionary<int, Bitmap>();
+    public ImageViewMode            OrthoMainMode;
+    public OrthoViewMode                OrthoSubMode;
+    public FaceViewModel                 HighlightFace;
+    public GLRect                       RenamingFace;
+    public PersonsDropdown              _personsDropdown;
+    public OrthoView.OrthoHitInfo _ortoHitTest;
+    public              bool           _traverseKeyPressed = false;
+    public Calretec.ViewModels.DrawFlags DrawFlags = new Calretec.ViewModels.DrawFlags()
+        {
+            Faces_ShowFullPhotos = true
+        };
+
+    [ObservableProperty] private string       slideshowIntervalText    = FormatSlideshowInterval(5);
+    [ObservableProperty] private string       slideshowButtonGlyph     = "\uF5B0";
+    [ObservableProperty] private Visibility slideshowPanelVisibility = Visibility.Collapsed;
+    [ObservableProperty] private Visibility mediaPlayerGridVisibility = Visibility.Collapsed;
+    [ObservableProperty] private Thickness  slideshowPanelMargin     = new Thickness(0, 0, 0, 20);
+
+    public bool                              mbMouseDown;
+    public Point                             moMouseDownPoint;
+    public Point                             moMouseCurrentPoint;
+    public Point                             moMouseDown;
+    private Point                             shift = new Point(0, 0);
+    public double                            Scale;
+    public Size                              NormalizedSize;
+    public Size                              CurrentImageSize;
+
+    public bool                        Locked;
+    public List<GLRect>           Faces;
+    public List<OrthoView.PersonItem> Persons;
+    public bool                        ResizingFace;
+    public bool                        MovingFace;
+    public GLRect                ResizingFaceObj;
+    public Point                 MovingFacePoint;
+    protected readonly         CompositeDisposable    Subscriptions = new CompositeDisposable();
+    public Action? OnSlideshowForward;
+    public Action? OnSlideshowBackward;
+    public Action? OnSlideshowBegin;
+    public Action? OnSlideshowStartPause;
+    public Action? OnSlideshowExit;
+    public Action<int>? OnSlideshowInterval;
+
+
+    public ImageViewModel(Type viewType, uState state) : base(viewType, state)
+    {
+        View.FilmRow.Height = Settings.ProjectSettings.ThumbViewer.Stripe_Visibility
+            ? GridLength.Auto
+            : new GridLength(0, GridUnitType.Pixel);
+        // Scroll requests are sampled every 200 ms, so a burst of them scrolls the filmstrip only
+        // to the latest target in each window.
+        Subscriptions.Add(
+            Messages.Instance.Observe<FilmstripScrollTo>()
+                    .Sample(TimeSpan.FromMilliseconds(200.0))
+                    .ObserveOnUI()
+                    .Subscribe(e => this.View.FilmStripGL.ScrollToItem(e.target, e.animate)));
+    }
+
+    /// <summary>
+    /// Sixty seconds or more are shown in whole minutes, with the remainder dropped: 90 shows as "1
+    /// min" and 45 as "45 sec".
+    /// </summary>
+    public static string FormatSlideshowInterval(int seconds)
+    {
+        return seconds >= 60 ? $"{seconds / 60} {ResourceStrings.Thumbview.min}" : $"{seconds} {ResourceStrings.Thumbview.sec}";
+    }
+
+    public Dictionary<int, Bitmap> FaceChipsHelper => _helper;
+    public Point                   Shift           => shift;
+    public void SetShift(int x, int y)
+    {
+        // Point is a struct, so the backing field is changed in place; Shift hands out a copy.
+        shift.X = x; shift.Y = y;
+    }
+
+    public void FillFaces(List<FaceViewModel> faces)
+    {
+        Faces = FacesToRectangles(faces, this);
+    }
+
+    public static List<GLRect> FacesToRectangles(List<FaceViewModel> faces, ImageViewModel ortho)
+    {
+        return faces.Select(e => ToGLRect(e, ortho))
+                     .ToList();
+    }
+
+    internal static GLRect ToGLRect(FaceViewModel e, ImageViewModel ortho)
+    {
+        // Faces from the UI store a top-left corner, while other origins store a centre, so their
+        // rectangle is shifted back by half its width and height.
+        RectangleF rectangle =
+            e.Face.Origin == FaceOrigin.UI
+                ? new RectangleF(e.Face.X, e.Face.Y, e.Face.W, e.Face.H)
+                : new RectangleF(e.Face.X - e.Face.W/2f, e.Face.Y - e.Face.H/2f, e.Face.W, e.Face.H);
+        var rotation = new Rotation();
+        // Face coordinates are normalized to the unit square and are rotated here to match how the
+        // photo is shown for its EXIF orientation.
+        int exifRotation = ortho.CurrentFrame.PictureFile.MetaDataArray.EXIF_Orientation;
+
+
+        // EXIF orientation 3 maps to a 180-degree rotation, 6 to 270 and 8 to 90; every other
+        // value, mirrored ones included, leaves the rectangle unrotated.
+        if (exifRotation is 8 or 6 or 3)
+        {
+            var extraRotation =
+                exifRotation == 8
+                    ? 270
+                    : exifRotation == 6
+                        ? 90
+                        : 180;
+            rotation = extraRotation switch
+            {
+                180 => Rotation.Rotate180,
+                90  => Rotation.Rotate270,
+                _   => Rotation.Rotate90
+            };
+        }
+        // The rotation runs inside the unit square, so the rectangle stays in normalized 0 to 1
+        // coordinates.
+        rectangle = GraphicProcessor.Geometry.RotateRectangle(rectangle,
+                                      new RectangleF(0f, 0, 1, 1),
+                                      rotation);
+
+        var faceItem = new GLRect
+                                   {
+                                       ViewModel = e,
+                                       Text      = e.Person.Name,
+                                       Rectangle = rectangle,
+                                       Visible   = true
+                                   };
+        return faceItem;
+    }
+
+
+    public new void Dispose()
+    {
+        Subscriptions.Clear();
+        Subscriptions.Dispose();
+    }
+   
+    public void SlideshowInterval(int seconds, string name)
+    {
+
+        SlideshowIntervalText = name;
+        // Unlike the other slideshow actions, this one is invoked without a null check, so a
+        // handler has to be assigned before it is called.
+        OnSlideshowInterval(seconds);
+    }
+
+
+    public void SlideshowForward()
+    {
+        OnSlideshowForward?.Invoke();
+    }
+    public void SlideshowBackward()
+    {
+        OnSlideshowBackward?.Invoke();
+    }
+
+    public void SlideshowBegin()
+    {
+        OnSlideshowBegin?.Invoke();
+    }
+
+    public void SlideshowStartPause()
+    {
+        OnSlideshowStartPause?.Invoke();
+    }
+
+    public void SlideshowExit()
+    {
+        OnSlideshowExit?.Invoke();
+    }
+}

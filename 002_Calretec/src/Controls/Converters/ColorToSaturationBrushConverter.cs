@@ -1,0 +1,58 @@
+using System;
+using System.Text;
+using System.Windows;
+using System.Windows.Data;
+using System.Windows.Media;
+
+namespace Calretec.Controls.Converters
+{
+    /// <summary>
+    /// Builds a horizontal brush from grey to the fully saturated hue of the bound colour, at
+    /// luminance one half.
+    /// </summary>
+    public class ColorToSaturationBrushConverter: IValueConverter
+    {
+        public ColorToSaturationBrushConverter()
+        {
+        }
+
+        private Color _hslColor(double hue, double lum, double sat)
+        {
+            var hslColor = new HSLColor((float)((hue + 360.0) % 360.0 / 360.0), (float)sat, (float)lum);
+            RGBColor rGB = default(RGBColor);
+            ColorSpaceConverter.Convert(hslColor, ref rGB);
+            // Adding 0.5 before the byte cast rounds each channel to nearest instead of
+            // truncating.
+            return Color.FromRgb((Byte)(rGB.R * 255.0 + 0.5), (Byte)(rGB.G * 255.0 + 0.5), (Byte)(rGB.B * 255.0 + 0.5));
+        }
+
+        public Object Convert(Object value, Type targetType, Object parameter, System.Globalization.CultureInfo culture)
+        {
+            // Null and UnsetValue give no brush, and any other non-Color value throws on the cast.
+            if (value == null || value == DependencyProperty.UnsetValue)
+                return null;
+            var color = (Color)value;
+            var RGB = new RGBColor((float)color.R / 255.0f, (float)color.G / 255.0f, (float)color.B / 255.0f);
+            HSL hSLColor = default(HSL);
+            ColorSpaceConverter.Convert(RGB, ref hSLColor);
+
+            var hue = hSLColor.H * 360.0;
+
+            var gradientStops = new GradientStopCollection();
+
+            // Two stops only: saturation 0 at the left edge and 1 at the right, both at luminance
+            // 0.5.
+            gradientStops.Add(new GradientStop(_hslColor(hue, 0.0, 0.5), 0.0));
+            gradientStops.Add(new GradientStop(_hslColor(hue, 1.0, 0.5), 1.0));
+
+            var result = new LinearGradientBrush(gradientStops, new Point(0, 0.5), new Point(1, 0.5));
+
+            return result;
+        }
+
+        public Object ConvertBack(Object value, Type targetType, Object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

@@ -1,0 +1,564 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Calretec.Controls
+{
+
+    /// <summary>
+    /// Range control with outer bounds Minimum..Maximum and a chosen sub-range MinValue..MaxValue.
+    /// Coercion keeps Minimum &lt;= Maximum and MinValue between the bounds and at or below
+    /// MaxValue. Each requested value is kept as pending, so it can take effect later once the
+    /// bounds allow it. The defaults (0, 1, 0, 1) start with the whole range selected.
+    /// </summary>
+    public abstract class DoubleRangeBase : Control
+    {
+        public double LargeChange
+        {
+            get
+            {
+                return (double)base.GetValue(DoubleRangeBase.LargeChangeProperty);
+            }
+            set
+            {
+                base.SetValue(DoubleRangeBase.LargeChangeProperty, value);
+            }
+        }
+
+        public event RoutedPropertyChangedEventHandler<double> MinValueChanged
+        {
+            add
+            {
+                // Lock-free subscribe: the combined delegate is published only if no other thread
+                // replaced the field since it was read. Otherwise the loop retries with the newer
+                // list, so concurrent subscriptions are not lost.
+                RoutedPropertyChangedEventHandler<double> routedPropertyChangedEventHandler = this.minValueChanged;
+                RoutedPropertyChangedEventHandler<double> routedPropertyChangedEventHandler2;
+                do
+                {
+                    routedPropertyChangedEventHandler2 = routedPropertyChangedEventHandler;
+                    RoutedPropertyChangedEventHandler<double> value2 = (RoutedPropertyChangedEventHandler<double>)Delegate.Combine(routedPropertyChangedEventHandler2, value);
+                    routedPropertyChangedEventHandler = System.Threading.Interlocked.CompareExchange(ref this.minValueChanged, value2, routedPropertyChangedEventHandler2);
+                }
+                while (routedPropertyChangedEventHandler != routedPropertyChangedEventHandler2);
+            }
+            remove
+            {
+                // Same retry loop as add, so a concurrent add or remove is not overwritten.
+                RoutedPropertyChangedEventHandler<double> routedPropertyChangedEventHandler = this.minValueChanged;
+                RoutedPropertyChangedEventHandler<double> routedPropertyChangedEventHandler2;
+                do
+                {
+                    routedPropertyChangedEventHandler2 = routedPropertyChangedEventHandler;
+                    RoutedPropertyChangedEventHandler<double> value2 = (RoutedPropertyChangedEventHandler<double>)Delegate.Remove(routedPropertyChangedEventHandler2, value);
+                    routedPropertyChangedEventHandler = System.Threading.Interlocked.CompareExchange(ref this.minValueChanged, value2, routedPropertyChangedEventHandler2);
+                }
+                while (routedPropertyChangedEventHandler != routedPropertyChangedEventHandler2);
+            }
+        }
+
+        public event RoutedPropertyChangedEventHandler<double> MaxValueChanged
+        {
+            add
+            {
+                RoutedPropertyChangedEventHandler<double> routedPropertyChangedEventHandler = this.maxValueChanged;
+                RoutedPropertyChangedEventHandler<double> routedPropertyChangedEventHandler2;
+                do
+                {
+                    routedPropertyChangedEventHandler2 = routedPropertyChangedEventHandler;
+                    RoutedPropertyChangedEventHandler<double> value2 = (RoutedPropertyChangedEventHandler<double>)Delegate.Combine(routedPropertyChangedEventHandler2, value);
+                    routedPropertyChangedEventHandler = System.Threading.Interlocked.CompareExchange(ref this.maxValueChanged, value2, routedPropertyChangedEventHandler2);
+                }
+                while (routedPropertyChangedEventHandler != routedPropertyChangedEventHandler2);
+            }
+            remove
+            {
+                RoutedPropertyChangedEventHandler<double> routedPropertyChangedEventHandler = this.maxValueChanged;
+                RoutedPropertyChangedEventHandler<double> routedPropertyChangedEventHandler2;
+                do
+                {
+                    routedPropertyChangedEventHandler2 = routedPropertyChangedEventHandler;
+                    RoutedPropertyChangedEventHandler<double> value2 = (RoutedPropertyChangedEventHandler<double>)Delegate.Remove(routedPropertyChangedEventHandler2, value);
+                    routedPropertyChangedEventHandler = System.Threading.Interlocked.CompareExchange(ref this.maxValueChanged, value2, routedPropertyChangedEventHandler2);
+                }
+                while (routedPropertyChangedEventHandler != routedPropertyChangedEventHandler2);
+            }
+        }
+
+        private void CoerceMaximum()
+        {
+            double minimum = this.Minimum;
+            double maximum = this.Maximum;
+            // A pending maximum that differs from the current one is re-applied once it fits. For
+            // example, Maximum set to 5 while Minimum is 10 is stored as 10, but PendingMaximum
+            // stays 5. Lowering Minimum to 2 later restores Maximum to 5 instead of leaving it at
+            // 10.
+            bool flag = !DoubleUtil.AreClose(this.PendingMaximum, maximum) && this.PendingMaximum >= minimum;
+            if (flag)
+            {
+                base.SetValue(DoubleRangeBase.MaximumProperty, this.PendingMaximum);
+            }
+            else
+            {
+                bool flag2 = maximum >= minimum;
+                if (!flag2)
+                {
+                    base.SetValue(DoubleRangeBase.MaximumProperty, minimum);
+                }
+            }
+        }
+
+        private void CoerceMinValue()
+        {
+            double minimum = this.Minimum;
+            double maximum = this.Maximum;
+            double maxValue = this.MaxValue;
+            double minValue = this.MinValue;
+            bool flag = !DoubleUtil.AreClose(this.PendingMinValue, minValue) && this.PendingMinValue >= minimum && this.PendingMinValue <= maximum && this.PendingMinValue <= maxValue;
+            if (flag)
+            {
+                double num = this.PendingMinValue;
+                bool flag2 = this.FrameRate != 0.0;
+                if (flag2)
+                {
+                    // Snaps to the nearest multiple of FrameRate. For example, with FrameRate 0.04
+                    // and 1.23 requested, 1.23 / 0.04 = 30.75, which rounds to 31, giving 1.24. A
+                    // FrameRate of 0, the default, leaves the value unsnapped.
+                    num = Math.Round(num / this.FrameRate) * this.FrameRate;
+                }
+                base.SetValue(DoubleRangeBase.MinValueProperty, num);
+            }
+            else
+            {
+                // Each test reads the value captured before any of these writes, so more than one
+                // branch can fire. The last write wins: with MinValue above both Maximum and
+                // MaxValue, it ends at MaxValue. Reordering these checks changes the result.
+                bool flag3 = minValue < minimum;
+                if (flag3)
+                {
+                    base.SetValue(DoubleRangeBase.MinValueProperty, minimum);
+                }
+                bool flag4 = minValue > maximum;
+                if (flag4)
+                {
+                    base.SetValue(DoubleRangeBase.MinValueProperty, maximum);
+                }
+                bool flag5 = minValue > maxValue;
+                if (flag5)
+                {
+                    base.SetValue(DoubleRangeBase.MinValueProperty, maxValue);
+                }
+            }
+        }
+
+        private void CoerceMaxValue()
+        {
+            double minimum = this.Minimum;
+            double maximum = this.Maximum;
+            double minValue = this.MinValue;
+            double maxValue = this.MaxValue;
+            bool flag = !DoubleUtil.AreClose(this.PendingMaxValue, maxValue) && this.PendingMaxValue >= minimum && this.PendingMaxValue <= maximum && this.PendingMaxValue >= minValue;
+            if (flag)
+            {
+                double num = this.PendingMaxValue;
+                bool flag2 = this.FrameRate != 0.0;
+                if (flag2)
+                {
+                    num = Math.Round(num / this.FrameRate) * this.FrameRate;
+                }
+                base.SetValue(DoubleRangeBase.MaxValueProperty, num);
+            }
+            else
+            {
+                bool flag3 = maxValue < minimum;
+                if (flag3)
+                {
+                    base.SetValue(DoubleRangeBase.MaxValueProperty, minimum);
+                }
+                bool flag4 = maxValue < minValue;
+                if (flag4)
+                {
+                    base.SetValue(DoubleRangeBase.MaxValueProperty, minValue);
+                }
+                bool flag5 = maxValue > maximum;
+                if (flag5)
+                {
+                    base.SetValue(DoubleRangeBase.MaxValueProperty, maximum);
+                }
+            }
+        }
+
+        private static bool IsValidChange(object a)
+        {
+            // Step sizes must be finite and non-negative. Zero is accepted.
+            return DoubleRangeBase.IsValidDoubleValue(a) && (double)a >= 0.0;
+        }
+
+        private static bool IsValidDoubleValue(object a)
+        {
+            // The cast holds because every property validated here is registered with type double.
+            double num = (double)a;
+            return !double.IsNaN(num) && !double.IsInfinity(num);
+        }
+
+        private static void OnLargeChangePropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
+        {
+            bool flag = !DoubleRangeBase.IsValidChange(b.NewValue);
+            if (flag)
+            {
+                // This check runs in the changed callback, after the property system has already
+                // stored the new value.
+                throw new ArgumentException("", DoubleRangeBase.LargeChangeProperty.ToString());
+            }
+        }
+
+        /// <summary>
+        /// Called only once the outermost update finishes, and only when the coerced Maximum
+        /// differs from the value before the update.
+        /// </summary>
+        protected virtual void OnMaximumChanged(double oldMaximum, double newMaximum)
+        {
+        }
+
+        private static void OnMaximumPropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
+        {
+            bool flag = !DoubleRangeBase.IsValidDoubleValue(b.NewValue);
+            if (flag)
+            {
+                throw new ArgumentException("", DoubleRangeBase.MaximumProperty.ToString());
+            }
+            DoubleRangeBase doubleRangeBase = a as DoubleRangeBase;
+            // updateDepth is zero only for the outermost change. Coercion below calls SetValue,
+            // which re-enters these callbacks synchronously. The depth check keeps nested calls
+            // from overwriting the pending request and the old-value snapshots. It also holds back
+            // notifications until the outermost call unwinds, so a burst of nested changes raises
+            // at most one event per property, reporting the net old and new values.
+            bool flag2 = doubleRangeBase.updateDepth == 0;
+            if (flag2)
+            {
+                // The request and both snapshots are taken only here at depth zero, before
+                // coercion can change Maximum or MinValue. The notifications below compare against
+                // these snapshots.
+                doubleRangeBase.PendingMaximum = (double)b.NewValue;
+                doubleRangeBase.OldMaximum = (double)b.OldValue;
+                doubleRangeBase.OldMinValue = doubleRangeBase.MinValue;
+            }
+            DoubleRangeBase doubleRangeBase2 = doubleRangeBase;
+            int num = doubleRangeBase2.updateDepth;
+            doubleRangeBase2.updateDepth = num + 1;
+            // Maximum is coerced before MinValue because MinValue's upper clamp reads Maximum.
+            // Swapping the calls could clamp MinValue against a Maximum that is still below
+            // Minimum.
+            doubleRangeBase.CoerceMaximum();
+            doubleRangeBase.CoerceMinValue();
+            DoubleRangeBase doubleRangeBase3 = doubleRangeBase;
+            num = doubleRangeBase3.updateDepth;
+            doubleRangeBase3.updateDepth = num - 1;
+            bool flag3 = doubleRangeBase.updateDepth != 0;
+            if (!flag3)
+            {
+                double maximum = doubleRangeBase.Maximum;
+                // The event is raised only if coercion left Maximum different from the snapshot. A
+                // request that was clamped back to the old value produces no notification.
+                bool flag4 = !DoubleUtil.AreClose(doubleRangeBase.OldMaximum, maximum);
+                if (flag4)
+                {
+                    doubleRangeBase.OnMaximumChanged(doubleRangeBase.OldMaximum, maximum);
+                }
+                double minValue = doubleRangeBase.MinValue;
+                bool flag5 = DoubleUtil.AreClose(doubleRangeBase.OldMinValue, minValue);
+                if (!flag5)
+                {
+                    doubleRangeBase.OnMinValueChanged(doubleRangeBase.OldMinValue, minValue);
+                }
+            }
+        }
+
+        protected virtual void OnMinimumChanged(double oldMinimum, double newMinimum)
+        {
+        }
+
+        private static void OnMinimumPropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
+        {
+            bool flag = !DoubleRangeBase.IsValidDoubleValue(b.NewValue);
+            if (flag)
+            {
+                throw new ArgumentException("", DoubleRangeBase.MinimumProperty.ToString());
+            }
+            DoubleRangeBase doubleRangeBase = a as DoubleRangeBase;
+            bool flag2 = doubleRangeBase.updateDepth == 0;
+            if (flag2)
+            {
+                doubleRangeBase.OldMaximum = doubleRangeBase.Maximum;
+                doubleRangeBase.OldMinValue = doubleRangeBase.MinValue;
+            }
+            DoubleRangeBase doubleRangeBase2 = doubleRangeBase;
+            int num = doubleRangeBase2.updateDepth;
+            doubleRangeBase2.updateDepth = num + 1;
+            doubleRangeBase.CoerceMaximum();
+            doubleRangeBase.CoerceMinValue();
+            DoubleRangeBase doubleRangeBase3 = doubleRangeBase;
+            num = doubleRangeBase3.updateDepth;
+            doubleRangeBase3.updateDepth = num - 1;
+            bool flag3 = doubleRangeBase.updateDepth != 0;
+            if (!flag3)
+            {
+                // Minimum is never written during coercion, so its old and new values come
+                // straight from the event args and it is always reported.
+                doubleRangeBase.OnMinimumChanged((double)b.OldValue, (double)b.NewValue);
+                double maximum = doubleRangeBase.Maximum;
+                bool flag4 = !DoubleUtil.AreClose(doubleRangeBase.OldMaximum, maximum);
+                if (flag4)
+                {
+                    doubleRangeBase.OnMaximumChanged(doubleRangeBase.OldMaximum, maximum);
+                }
+                double minValue = doubleRangeBase.MinValue;
+                bool flag5 = DoubleUtil.AreClose(doubleRangeBase.OldMinValue, minValue);
+                if (!flag5)
+                {
+                    doubleRangeBase.OnMinValueChanged(doubleRangeBase.OldMinValue, minValue);
+                }
+            }
+        }
+
+        private static void OnSmallChangePropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
+        {
+            bool flag = !DoubleRangeBase.IsValidChange(b.NewValue);
+            if (flag)
+            {
+                throw new ArgumentException("", DoubleRangeBase.SmallChangeProperty.ToString());
+            }
+        }
+
+        protected virtual void OnMinValueChanged(double oldValue, double newValue)
+        {
+            // The handler is copied to a local first, so a removal on another thread between the
+            // null check and the call cannot leave a null to invoke. Handlers are called directly
+            // on this instance rather than routed through the element tree.
+            RoutedPropertyChangedEventHandler<double> routedPropertyChangedEventHandler = this.minValueChanged;
+            bool flag = routedPropertyChangedEventHandler != null;
+            if (flag)
+            {
+                routedPropertyChangedEventHandler(this, new RoutedPropertyChangedEventArgs<double>(oldValue, newValue));
+            }
+        }
+
+        private static void OnMinValuePropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
+        {
+            bool flag = !DoubleRangeBase.IsValidDoubleValue(b.NewValue);
+            if (flag)
+            {
+                throw new ArgumentException("", DoubleRangeBase.MinValueProperty.ToString());
+            }
+            DoubleRangeBase doubleRangeBase = a as DoubleRangeBase;
+            bool flag2 = doubleRangeBase.updateDepth == 0;
+            if (flag2)
+            {
+                doubleRangeBase.PendingMinValue = (double)b.NewValue;
+                doubleRangeBase.OldMinValue = (double)b.OldValue;
+            }
+            DoubleRangeBase doubleRangeBase2 = doubleRangeBase;
+            int num = doubleRangeBase2.updateDepth;
+            doubleRangeBase2.updateDepth = num + 1;
+            // Only MinValue is coerced here. The bounds and MaxValue are read, never written.
+            doubleRangeBase.CoerceMinValue();
+            DoubleRangeBase doubleRangeBase3 = doubleRangeBase;
+            num = doubleRangeBase3.updateDepth;
+            doubleRangeBase3.updateDepth = num - 1;
+            bool flag3 = doubleRangeBase.updateDepth != 0;
+            if (!flag3)
+            {
+                double minValue = doubleRangeBase.MinValue;
+                bool flag4 = DoubleUtil.AreClose(doubleRangeBase.OldMinValue, minValue);
+                if (!flag4)
+                {
+                    doubleRangeBase.OnMinValueChanged(doubleRangeBase.OldMinValue, minValue);
+                }
+            }
+        }
+
+        protected virtual void OnMaxValueChanged(double oldValue, double newValue)
+        {
+            RoutedPropertyChangedEventHandler<double> routedPropertyChangedEventHandler = this.maxValueChanged;
+            bool flag = routedPropertyChangedEventHandler != null;
+            if (flag)
+            {
+                routedPropertyChangedEventHandler(this, new RoutedPropertyChangedEventArgs<double>(oldValue, newValue));
+            }
+        }
+
+        private static void OnMaxValuePropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
+        {
+            bool flag = !DoubleRangeBase.IsValidDoubleValue(b.NewValue);
+            if (flag)
+            {
+                throw new ArgumentException("", DoubleRangeBase.MaxValueProperty.ToString());
+            }
+            DoubleRangeBase doubleRangeBase = a as DoubleRangeBase;
+            bool flag2 = doubleRangeBase.updateDepth == 0;
+            if (flag2)
+            {
+                doubleRangeBase.PendingMaxValue = (double)b.NewValue;
+                doubleRangeBase.OldMinValue = (double)b.OldValue;
+            }
+            DoubleRangeBase doubleRangeBase2 = doubleRangeBase;
+            int num = doubleRangeBase2.updateDepth;
+            doubleRangeBase2.updateDepth = num + 1;
+            doubleRangeBase.CoerceMaxValue();
+            DoubleRangeBase doubleRangeBase3 = doubleRangeBase;
+            num = doubleRangeBase3.updateDepth;
+            doubleRangeBase3.updateDepth = num - 1;
+            bool flag3 = doubleRangeBase.updateDepth != 0;
+            if (!flag3)
+            {
+                double maxValue = doubleRangeBase.MaxValue;
+                bool flag4 = DoubleUtil.AreClose(doubleRangeBase.OldMinValue, maxValue);
+                if (!flag4)
+                {
+                    doubleRangeBase.OnMaxValueChanged(doubleRangeBase.OldMinValue, maxValue);
+                }
+            }
+        }
+
+        public double Maximum
+        {
+            get
+            {
+                return (double)base.GetValue(DoubleRangeBase.MaximumProperty);
+            }
+            set
+            {
+                bool flag = this.updateDepth == 0;
+                if (flag)
+                {
+                    // The setter records the request even when it equals the current value. In
+                    // that case the property system raises no change callback, and without this
+                    // line an older pending value could be restored later. For example, if Maximum
+                    // was clamped to 10 from a request of 5, setting it to 10 here makes 10 the
+                    // value kept when Minimum drops.
+                    this.PendingMaximum = value;
+                }
+                base.SetValue(DoubleRangeBase.MaximumProperty, value);
+            }
+        }
+
+        public double FrameRate
+        {
+            get
+            {
+                return (double)base.GetValue(DoubleRangeBase.FrameRateProperty);
+            }
+            set
+            {
+                base.SetValue(DoubleRangeBase.FrameRateProperty, value);
+            }
+        }
+
+        public double Minimum
+        {
+            get
+            {
+                return (double)base.GetValue(DoubleRangeBase.MinimumProperty);
+            }
+            set
+            {
+                bool flag = this.updateDepth == 0;
+                if (flag)
+                {
+                    this.PendingMinimum = value;
+                }
+                base.SetValue(DoubleRangeBase.MinimumProperty, value);
+            }
+        }
+
+        public double SmallChange
+        {
+            get
+            {
+                return (double)base.GetValue(DoubleRangeBase.SmallChangeProperty);
+            }
+            set
+            {
+                base.SetValue(DoubleRangeBase.SmallChangeProperty, value);
+            }
+        }
+
+        public double MinValue
+        {
+            get
+            {
+                return (double)base.GetValue(DoubleRangeBase.MinValueProperty);
+            }
+            set
+            {
+                bool flag = this.updateDepth == 0;
+                if (flag)
+                {
+                    this.PendingMinValue = value;
+                }
+                base.SetValue(DoubleRangeBase.MinValueProperty, value);
+            }
+        }
+
+        public double MaxValue
+        {
+            get
+            {
+                return (double)base.GetValue(DoubleRangeBase.MaxValueProperty);
+            }
+            set
+            {
+                bool flag = this.updateDepth == 0;
+                if (flag)
+                {
+                    this.PendingMaxValue = value;
+                }
+                base.SetValue(DoubleRangeBase.MaxValueProperty, value);
+            }
+        }
+
+        public static readonly DependencyProperty LargeChangeProperty = DependencyProperty.Register("LargeChange", typeof(double), typeof(DoubleRangeBase), new PropertyMetadata(1.0, OnLargeChangePropertyChanged));
+
+        public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register("Maximum", typeof(double), typeof(DoubleRangeBase), new PropertyMetadata(1.0, OnMaximumPropertyChanged));
+
+        public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register("Minimum", typeof(double), typeof(DoubleRangeBase), new PropertyMetadata(0.0, OnMinimumPropertyChanged));
+
+        public static readonly DependencyProperty SmallChangeProperty = DependencyProperty.Register("SmallChange", typeof(double), typeof(DoubleRangeBase), new PropertyMetadata(0.1, OnSmallChangePropertyChanged));
+
+        public static readonly DependencyProperty MinValueProperty = DependencyProperty.Register("MinValue", typeof(double), typeof(DoubleRangeBase), new PropertyMetadata(0.0, OnMinValuePropertyChanged));
+
+        public static readonly DependencyProperty MaxValueProperty = DependencyProperty.Register("MaxValue", typeof(double), typeof(DoubleRangeBase), new PropertyMetadata(1.0, OnMaxValuePropertyChanged));
+
+        /// <summary>
+        /// No changed callback, so changing FrameRate does not re-snap the current MinValue or
+        /// MaxValue. Only later requests are snapped.
+        /// </summary>
+        public static readonly DependencyProperty FrameRateProperty = DependencyProperty.Register("FrameRate", typeof(double), typeof(DoubleRangeBase), new PropertyMetadata(0.0));
+
+        internal double OldMaximum;
+
+        internal double OldMinValue;
+
+        /// <summary>
+        /// Nesting depth of property-changed callbacks currently running on this instance; zero
+        /// when idle.
+        /// </summary>
+        internal int updateDepth;
+
+        /// <summary>
+        /// Last values asked for by callers, kept apart from the coerced effective values so that a
+        /// clamped request can be re-applied when the bounds widen.
+        /// </summary>
+        internal double PendingMaximum;
+
+        internal double PendingMinValue;
+
+        internal double PendingMaxValue;
+
+        internal double PendingMinimum;
+
+        private RoutedPropertyChangedEventHandler<double> minValueChanged;
+
+        private RoutedPropertyChangedEventHandler<double> maxValueChanged;
+    }
+}

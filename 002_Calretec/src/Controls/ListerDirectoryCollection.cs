@@ -1,0 +1,9 @@
+namespace Calretec.Controls
+{
+    /// <summary>
+    /// ListerDirectoryで使用されるコレクション。
+    /// </summary>
+    public class ListerDirectoryCollection : System.Collections.ObjectModel.ObservableCollection<IListerDirectory>
+    {
+    }
+}

@@ -1,0 +1,340 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Input;
+
+namespace Calretec.Controls;
+
+/// <summary>
+/// A ListBox whose items are thumbs positioned by value. Clicking an empty spot raises Click with a
+/// value so the owner can add an item. Dragging the selected thumb moves it, and dragging it far
+/// below the control raises DragOff so the owner can remove it.
+/// </summary>
+public class MultiSlider : ListBox
+{
+    public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register(nameof (Minimum), typeof (double), typeof (MultiSlider), new PropertyMetadata((object) 0.0));
+    public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register(nameof (Maximum), typeof (double), typeof (MultiSlider), new PropertyMetadata((object) 1.0));
+    public static readonly DependencyProperty MinimumItemCountProperty = DependencyProperty.Register(nameof (MinimumItemCount), typeof (int), typeof (MultiSlider), new PropertyMetadata((object) 2));
+    public static readonly DependencyProperty ValueMemberPathProperty = DependencyProperty.Register(nameof (ValueMemberPath), typeof (string), typeof (MultiSlider), new PropertyMetadata((object) null));
+    private bool isInternalMouseCapture;
+    private bool dragOffEventRaised;
+    private Point previousPoint;
+    private EventHandler dragOffEventHandler;
+    private EventHandler dragOnEventHandler;
+    private ClickEventHandler clickEventHandler;
+    private EventHandler valueChangedHandler;
+
+    static MultiSlider()
+    {
+        FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof (MultiSlider), (PropertyMetadata) new FrameworkPropertyMetadata((object) typeof (MultiSlider)));
+    }
+
+    public MultiSlider()
+    {
+    }
+
+    /// <summary>
+    /// All four events use lock-free compare-and-exchange add and remove so subscriptions from
+    /// different threads are not lost.
+    /// </summary>
+    public event EventHandler DragOff
+    {
+        add
+        {
+            EventHandler comparand = this.dragOffEventHandler;
+            EventHandler eventHandler;
+            do
+            {
+                eventHandler = comparand;
+                EventHandler location1 = (EventHandler) System.Delegate.Combine((System.Delegate) eventHandler, (System.Delegate) value);
+                comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.dragOffEventHandler, location1, eventHandler);
+            }
+            while (comparand != eventHandler);
+        }
+        remove
+        {
+            EventHandler comparand = this.dragOffEventHandler;
+            EventHandler eventHandler;
+            do
+            {
+                eventHandler = comparand;
+                EventHandler location1 = (EventHandler) System.Delegate.Remove((System.Delegate) eventHandler, (System.Delegate) value);
+                comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.dragOffEventHandler, location1, eventHandler);
+            }
+            while (comparand != eventHandler);
+        }
+    }
+
+    public event EventHandler DragOn
+    {
+        add
+        {
+            EventHandler comparand = this.dragOnEventHandler;
+            EventHandler eventHandler;
+            do
+            {
+                eventHandler = comparand;
+                EventHandler location1 = (EventHandler) System.Delegate.Combine((System.Delegate) eventHandler, (System.Delegate) value);
+                comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.dragOnEventHandler, location1, eventHandler);
+            }
+            while (comparand != eventHandler);
+        }
+        remove
+        {
+            EventHandler comparand = this.dragOnEventHandler;
+            EventHandler eventHandler;
+            do
+            {
+                eventHandler = comparand;
+                EventHandler location1 = (EventHandler) System.Delegate.Remove((System.Delegate) eventHandler, (System.Delegate) value);
+                comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.dragOnEventHandler, location1, eventHandler);
+            }
+            while (comparand != eventHandler);
+        }
+    }
+
+    public event ClickEventHandler Click
+    {
+        add
+        {
+            ClickEventHandler comparand = this.clickEventHandler;
+            ClickEventHandler clickEventHandler;
+            do
+            {
+                clickEventHandler = comparand;
+                ClickEventHandler location1 = (ClickEventHandler) System.Delegate.Combine((System.Delegate) clickEventHandler, (System.Delegate) value);
+                comparand = System.Threading.Interlocked.CompareExchange<ClickEventHandler>(ref this.clickEventHandler, location1, clickEventHandler);
+            }
+            while (comparand != clickEventHandler);
+        }
+        remove
+        {
+            ClickEventHandler comparand = this.clickEventHandler;
+            ClickEventHandler clickEventHandler;
+            do
+            {
+                clickEventHandler = comparand;
+                ClickEventHandler location1 = (ClickEventHandler) System.Delegate.Remove((System.Delegate) clickEventHandler, (System.Delegate) value);
+                comparand = System.Threading.Interlocked.CompareExchange<ClickEventHandler>(ref this.clickEventHandler, location1, clickEventHandler);
+            }
+            while (comparand != clickEventHandler);
+        }
+    }
+
+    public event EventHandler ValueChanged
+    {
+        add
+        {
+            EventHandler comparand = this.valueChangedHandler;
+            EventHandler eventHandler;
+            do
+            {
+                eventHandler = comparand;
+                EventHandler location1 = (EventHandler) System.Delegate.Combine((System.Delegate) eventHandler, (System.Delegate) value);
+                comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.valueChangedHandler, location1, eventHandler);
+            }
+            while (comparand != eventHandler);
+        }
+        remove
+        {
+            EventHandler comparand = this.valueChangedHandler;
+            EventHandler eventHandler;
+            do
+            {
+                eventHandler = comparand;
+                EventHandler location1 = (EventHandler) System.Delegate.Remove((System.Delegate) eventHandler, (System.Delegate) value);
+                comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.valueChangedHandler, location1, eventHandler);
+            }
+            while (comparand != eventHandler);
+        }
+    }
+
+    protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+    {
+        base.OnSelectionChanged(e);
+    }
+
+    /// <summary>
+    /// Items that are already thumbs are used directly; any other item gets a new MultiSliderThumb.
+    /// </summary>
+    protected override bool IsItemItsOwnContainerOverride(object item) => item is MultiSliderThumb;
+
+    protected override DependencyObject GetContainerForItemOverride()
+    {
+        return (DependencyObject) new MultiSliderThumb();
+    }
+
+    protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
+    {
+        base.PrepareContainerForItemOverride(element, item);
+        if (!(element is MultiSliderThumb element1))
+            return;
+        if (string.IsNullOrEmpty(nameof (ValueMemberPath)))
+            throw new InvalidOperationException("MultiSliderは初期化時にValueMemberPathが必ず設定されていなければなりません。");
+        // The binding is two-way so a value set during a drag flows back to the bound item's
+        // ValueMemberPath property.
+        element1.SetBinding(MultiSliderThumb.ValueProperty, (BindingBase) new Binding(this.ValueMemberPath)
+        {
+            Source = item,
+            Mode = BindingMode.TwoWay
+        });
+        element1.MouseLeftButtonDown += new MouseButtonEventHandler(this.OnThumbMouseLeftButtonDown);
+    }
+
+    /// <summary>
+    /// Pressing a thumb selects it and captures the mouse on the slider, so later moves are handled
+    /// by OnMouseMove here rather than by the thumb. Handled stops the press from reaching the
+    /// slider's own click logic.
+    /// </summary>
+    private void OnThumbMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+    {
+        MultiSliderThumb multiSliderThumb = (MultiSliderThumb) sender;
+        multiSliderThumb.Focus();
+        this.previousPoint = e.GetPosition((IInputElement) this);
+        this.dragOffEventRaised = false;
+        this.SelectedIndex = this.ItemContainerGenerator.IndexFromContainer((DependencyObject) multiSliderThumb);
+        this.isInternalMouseCapture = true;
+        this.CaptureMouse();
+        e.Handled = true;
+    }
+
+    /// <summary>
+    /// A press inside the control, with a 2-pixel tolerance, raises Click and starts capture. A
+    /// press outside falls through to the base ListBox.
+    /// </summary>
+    protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
+    {
+        this.previousPoint = e.GetPosition((IInputElement) this);
+        if (this.CheckPosition(this.previousPoint, true))
+        {
+            this.isInternalMouseCapture = true;
+            this.dragOffEventRaised = false;
+            this.CaptureMouse();
+            e.Handled = true;
+        }
+        base.OnMouseLeftButtonDown(e);
+    }
+
+    protected override void OnMouseMove(MouseEventArgs e)
+    {
+        if (this.isInternalMouseCapture)
+        {
+            Point position = e.GetPosition((IInputElement) this);
+            if (position != this.previousPoint)
+            {
+                this.previousPoint = position;
+                this.CheckPosition(position, false);
+            }
+        }
+        base.OnMouseMove(e);
+    }
+
+    protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
+    {
+        if (this.isInternalMouseCapture)
+        {
+            this.isInternalMouseCapture = false;
+            this.ReleaseMouseCapture();
+            e.Handled = true;
+        }
+        base.OnMouseLeftButtonUp(e);
+    }
+
+    /// <summary>
+    /// Converts a position to a value in Minimum..Maximum and raises Click, DragOff or DragOn.
+    /// Returns false only for a click outside the bounds.
+    /// </summary>
+    private bool CheckPosition(Point point, bool raiseClick)
+    {
+        if (raiseClick)
+        {
+            if (point.X < -2.0 || point.X > this.ActualWidth + 2.0 || point.Y < -2.0 || point.Y > this.ActualHeight + 2.0)
+                return false;
+        }
+        else if (point.Y > this.ActualHeight + 16.0)
+        {
+            // Moving more than 16 pixels below the control raises DragOff once per drag, and only
+            // while more than MinimumItemCount items remain. While DragOff is in effect, no value
+            // is applied.
+            if (!this.dragOffEventRaised && this.Items.Count > this.MinimumItemCount)
+            {
+                this.OnDragOffEvent();
+                this.dragOffEventRaised = true;
+            }
+            if (this.dragOffEventRaised)
+                return true;
+        }
+        double minimum = this.Minimum;
+        double maximum = this.Maximum;
+        double a = point.X / this.ActualWidth;
+        // Linear map from X to the range, clamped; for example, X=150 on a 300-wide control with
+        // range 0..10 gives 5.0. It is then rounded to 3 decimals so small moves do not raise
+        // ValueChanged.
+        double num1 = Math.Min(maximum, Math.Max(minimum, minimum + a * (maximum - minimum)));
+        double num2 = Math.Round(num1, 3);
+        if (raiseClick)
+            this.OnClickEvent(num2);
+        else if (this.dragOffEventRaised)
+        {
+            this.OnDragOnEvent();
+            this.dragOffEventRaised = false;
+        }
+        // Only a drag moves the selected thumb, and ValueChanged fires only when the rounded value
+        // actually changes.
+        if (!raiseClick && this.ItemContainerGenerator.ContainerFromItem(this.SelectedItem) is MultiSliderThumb multiSliderThumb && multiSliderThumb.Value != num2)
+        {
+            multiSliderThumb.Value = num2;
+            if (this.valueChangedHandler != null)
+                this.valueChangedHandler((object) this, EventArgs.Empty);
+        }
+        return true;
+    }
+
+    private void OnDragOffEvent()
+    {
+        if (this.dragOffEventHandler == null)
+            return;
+        this.dragOffEventHandler((object) this, EventArgs.Empty);
+    }
+
+    private void OnDragOnEvent()
+    {
+        if (this.dragOnEventHandler == null)
+            return;
+        this.dragOnEventHandler((object) this, EventArgs.Empty);
+    }
+
+    private void OnClickEvent(double value)
+    {
+        if (this.clickEventHandler == null)
+            return;
+        this.clickEventHandler((object) this, new ClickEventArgs(value));
+    }
+
+    public double Minimum
+    {
+        get => (double) this.GetValue(MultiSlider.MinimumProperty);
+        set => this.SetValue(MultiSlider.MinimumProperty, (object) value);
+    }
+
+    public double Maximum
+    {
+        get => (double) this.GetValue(MultiSlider.MaximumProperty);
+        set => this.SetValue(MultiSlider.MaximumProperty, (object) value);
+    }
+
+    public int MinimumItemCount
+    {
+        get => (int) this.GetValue(MultiSlider.MinimumItemCountProperty);
+        set => this.SetValue(MultiSlider.MinimumItemCountProperty, (object) value);
+    }
+
+    public string ValueMemberPath
+    {
+        get => (string) this.GetValue(MultiSlider.ValueMemberPathProperty);
+        set => this.SetValue(MultiSlider.ValueMemberPathProperty, (object) value);
+    }
+}

@@ -1,0 +1,123 @@
+using System.Windows;
+using System.Windows.Media;
+
+namespace Calretec.Controls
+{
+    /// <summary>
+    /// Keeps an expander's expanded state in step with the state stored by the enclosing
+    /// GroupedListView, keyed by GroupName.
+    /// </summary>
+    public class PersistGroupExpandedStateBehavior : Microsoft.Xaml.Behaviors.Behavior<ClickableExpander>
+    {
+        private GroupedListView glvControl = null;
+        /// <summary>
+        /// Reentrancy guard. It is set while this behavior changes state, so the resulting
+        /// Expanded, Collapsed or change events do not echo back.
+        /// </summary>
+        private bool flag = false;
+
+        public PersistGroupExpandedStateBehavior() { }
+
+        public static readonly DependencyProperty GroupNameProperty =
+            DependencyProperty.Register("GroupName", typeof(object), typeof(PersistGroupExpandedStateBehavior), new PropertyMetadata(null));
+        public object GroupName
+        {
+            get { return GetValue(GroupNameProperty); }
+            set { SetValue(GroupNameProperty, value); }
+        }
+
+
+        protected override void OnAttached()
+        {
+            base.OnAttached();
+
+            // The stored state is restored before the handlers are attached, so the restore itself
+            // is not written back to the list view.
+            bool? isExpanded = GetIsExpanded();
+
+            if (isExpanded != null)
+            {
+                AssociatedObject.IsExpanded = isExpanded.Value;
+            }
+
+            AssociatedObject.Expanded  += Expanded;
+            AssociatedObject.Collapsed += Collapsed;
+            AssociatedObject.Click     += AssociatedObject_Click;
+        }
+
+        protected override void OnDetaching()
+        {
+
+            AssociatedObject.Expanded  -= Expanded;
+            AssociatedObject.Collapsed -= Collapsed;
+            AssociatedObject.Click     -= AssociatedObject_Click;
+            base.OnDetaching();
+        }
+
+        /// <summary>
+        /// Walks the visual tree upward from the expander, so the expander must already be inside a
+        /// GroupedListView when attached.
+        /// </summary>
+        private GroupedListView FindGroupedListView()
+        {
+            DependencyObject ucp = AssociatedObject;
+            while ((ucp != null) && !(ucp is GroupedListView))
+            {
+                ucp = VisualTreeHelper.GetParent(ucp);
+            }
+            if (ucp == null) return null;
+            return ucp as GroupedListView;
+        }
+        /// <summary>
+        /// Finds and caches the list view on the first call and subscribes to its changes once.
+        /// Null means no stored state for this group.
+        /// </summary>
+        private bool? GetIsExpanded()
+        {
+            if (glvControl==null)
+            {
+                glvControl = FindGroupedListView();
+
+                if(glvControl ==null)
+                {
+                    throw new System.Exception("EEEERRRROORRRRRRRRR");
+                }
+
+                // This subscription is never removed in OnDetaching, so the list view keeps this
+                // behavior alive.
+                glvControl.CollapsedGroupsChanged += new RoutedPropertyChangedEventHandler<string>(this.OnCollapsedGroupsChanged);
+            }
+            return glvControl.IsGroupExpanded(this.GroupName as string);
+        }
+
+        private void OnCollapsedGroupsChanged(object sender, RoutedPropertyChangedEventArgs<string> e)
+        {
+            bool? flag = GetIsExpanded();
+            // Skips changes caused by this behavior's own UpdateGroupState, which would otherwise
+            // set IsExpanded back while it is being changed.
+            if (!flag.HasValue || this.flag)
+            {
+                return;
+            }
+            this.flag = true;
+            this.AssociatedObject.IsExpanded = flag.Value;
+            this.flag = false;
+        }
+
+        private void Collapsed(object sender, RoutedEventArgs e) { UpdateGroupState(false); }
+        private void Expanded(object sender, RoutedEventArgs e) {  UpdateGroupState(true);}
+        private void AssociatedObject_Click(object sender, System.EventArgs e) { glvControl.ClickGroup(GroupName as string); }
+        /// <summary>
+        /// The parameter is true for expand and false for collapse.
+        /// </summary>
+        private void UpdateGroupState(bool click)
+        {
+            if (flag)return;
+            flag = true;
+            if (click) glvControl.ExpandGroup(GroupName as string);
+            else       glvControl.CollapseGroup(GroupName as string);
+            flag = false;
+        }
+    }
+
+}

@@ -1,0 +1,146 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Calretec.Controls
+{
+    public class UniformGridEx : Panel
+    {
+        public static readonly DependencyProperty FirstColumnProperty =
+            DependencyProperty.Register("FirstColumn", typeof(int),
+                typeof(UniformGridEx), new PropertyMetadata(0, OnInvalidateMeasureChanged));
+        public static readonly DependencyProperty ColumnsProperty =
+            DependencyProperty.Register("Columns", typeof(int),
+                typeof(UniformGridEx), new PropertyMetadata(0, OnInvalidateMeasureChanged));
+        public static readonly DependencyProperty RowsProperty =
+            DependencyProperty.Register("Rows", typeof(int),
+                typeof(UniformGridEx), new PropertyMetadata(0, OnInvalidateMeasureChanged));
+
+        private static void OnInvalidateMeasureChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((UIElement)d).InvalidateMeasure();
+        }
+        public int FirstColumn
+        {
+            get { return (int)GetValue(FirstColumnProperty); }
+            set { SetValue(FirstColumnProperty, value); }
+        }
+        public int Columns
+        {
+            get { return (int)GetValue(ColumnsProperty); }
+            set { SetValue(ColumnsProperty, value); }
+        }
+        public int Rows
+        {
+            get { return (int)GetValue(RowsProperty); }
+            set { SetValue(RowsProperty, value); }
+        }
+
+        private int rows;
+        private int columns;
+        protected override Size MeasureOverride(Size constraint)
+        {
+            UpdateComputedValues();
+
+            var childConstraint = new Size(constraint.Width / columns, constraint.Height / rows);
+            double num = 0.0;
+            double num2 = 0.0;
+            for (int i = 0, count = Children.Count; i < count; i++)
+            {
+                var uiElement = Children[i];
+                uiElement.Measure(childConstraint);
+                var desiredSize = uiElement.DesiredSize;
+                if (num < desiredSize.Width)
+                {
+                    num = desiredSize.Width;
+                }
+                if (num2 < desiredSize.Height)
+                {
+                    num2 = desiredSize.Height;
+                }
+            }
+            return new Size(num * columns, num2 * rows);
+        }
+        protected override Size ArrangeOverride(Size arrangeSize)
+        {
+            var rect = new Rect(0.0, 0.0, arrangeSize.Width / columns, arrangeSize.Height / rows);
+            var width = rect.Width;
+            var width2 = arrangeSize.Width - 1.0;
+            rect.X += rect.Width * FirstColumn;
+            foreach (UIElement uiElement in Children)
+            {
+                uiElement.Arrange(rect);
+                if (uiElement.Visibility == Visibility.Collapsed)
+                    continue;
+                var desiredSize = uiElement.DesiredSize;
+                if (desiredSize.Width <= 0.001)
+                    continue;
+                desiredSize = uiElement.DesiredSize;
+                if (desiredSize.Height <= 0.001)
+                    continue;
+
+                rect.X += width;
+                if (rect.X >= width2)
+                {
+                    rect.Y += rect.Height;
+                    rect.X = 0.0;
+                }
+            }
+            return arrangeSize;
+        }
+
+        private void UpdateComputedValues()
+        {
+            columns = Columns;
+            rows = Rows;
+            if (FirstColumn >= columns)
+            {
+                FirstColumn = 0;
+            }
+            if (rows != 0 && columns != 0)
+            {
+                return;
+            }
+            int num = 0;
+            int count = Children.Count;
+            for (int i = 0; i < count; i++)
+            {
+                var uiElement = Children[i];
+                if (uiElement.Visibility == Visibility.Collapsed)
+                    continue;
+
+                uiElement.Measure(new Size(1.0, 1.0));
+                if (uiElement.DesiredSize.Width <= 0.001)
+                    continue;
+                if (uiElement.DesiredSize.Height <= 0.001)
+                    continue;
+
+                num++;
+            }
+            if (num == 0)
+            {
+                num = 1;
+            }
+            if (rows == 0)
+            {
+                if (columns <= 0)
+                {
+                    rows = (int)System.Math.Sqrt(num);
+                    if (rows * rows < num)
+                    {
+                        rows++;
+                    }
+                    columns = rows;
+                }
+                else
+                {
+                    rows = (num + FirstColumn + (columns - 1)) / columns;
+                }
+                return;
+            }
+            if (columns == 0)
+            {
+                columns = (num + (rows - 1)) / rows;
+            }
+        }
+    }
+}

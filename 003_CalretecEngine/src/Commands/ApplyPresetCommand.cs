@@ -1,0 +1,20 @@
+using Calretec.Engine.ViewModels;
+
+namespace Calretec.Engine.Commands;
+
+/// <summary>
+/// Disabled while the crop tool is active; Execute performs no action.
+/// </summary>
+public class ApplyPresetCommand : EngineBaseCommand
+{
+    public ApplyPresetCommand(EngineViewModel vm) : base(vm)
+    {
+    }
+
+    public override bool CanExecute(object? parameter)
+        => !this.IsInCropTool;
+
+    public override void Execute(object? parameter)
+    {
+    }
+}

@@ -1,0 +1,32 @@
+using System.Windows;
+
+using Calretec.Engine.ViewModels;
+
+namespace Calretec.Engine.Commands;
+
+/// <summary>
+/// Forwards to the swap command of the crop behavior. It is enabled only when the active tool is
+/// the crop tool and its DataContext is a CropBehavior.
+/// </summary>
+public class CropSwapCommand : EngineBaseCommand
+{
+    public CropSwapCommand(EngineViewModel vm) : base(vm)
+    {
+    }
+
+    public override bool CanExecute(object? parameter)
+    {
+        if (!base.CanExecute(parameter)) return false;
+        if (this.ViewModel!.DesignerContext.ToolManager.ActiveTool is Tools.CropTool tool
+            && ((FrameworkElement)tool).DataContext is Tools.Behaviors.CropBehavior t)
+            return t.SwapCommand.CanExecute(parameter);
+        return false;
+    }
+
+    public override void Execute(object? parameter)
+    {
+        if (this.ViewModel!.DesignerContext.ToolManager.ActiveTool is not Tools.CropTool tool) return;
+        if (((FrameworkElement)tool).DataContext is not Tools.Behaviors.CropBehavior t) return;
+        t.SwapCommand.Execute(parameter);
+    }
+}

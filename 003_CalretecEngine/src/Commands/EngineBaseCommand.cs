@@ -1,0 +1,34 @@
+using Calretec.DesignSurface.Models;
+
+using Calretec.Engine.ViewModels;
+using Calretec.Engine.Tools;
+using Calretec.Engine.Properties;
+using Calretec.Engine.Views;
+
+namespace Calretec.Engine.Commands;
+
+/// <summary>
+/// Base class for engine commands. Its helpers use the null-forgiving operator, so they throw when
+/// the view model is not an EngineViewModel.
+/// </summary>
+public class EngineBaseCommand : SceneCommand
+{
+    public EngineBaseCommand(EngineViewModel vm) : base(vm)
+    {
+    }
+
+    protected new EngineViewModel? ViewModel => base.ViewModel as EngineViewModel;
+
+    protected EngineView View { get => (this.ViewModel!.DefaultView as EngineView)!; }
+
+    protected bool IsInCropTool => this.ViewModel!.DesignerContext.ToolManager.ActiveTool is CropTool;
+
+    protected bool IsInPhotoMontageTool => this.ViewModel!.DesignerContext.ToolManager.ActiveTool is PhotoMontageTool;
+
+    /// <summary>
+    /// The undo label strips "Command" from the type name and looks up ORDINAL_ plus the rest, e.g.
+    /// FlipXCommand looks up ORDINAL_FlipX, falling back to "FlipX".
+    /// </summary>
+    protected string UndoString => StringTable.ResourceManager.GetString($"ORDINAL_{ this.GetType().Name.Replace("Command", string.Empty)}")
+        ?? this.GetType().Name.Replace("Command", string.Empty);
+}

@@ -1,0 +1,24 @@
+using System.Linq;
+using Editor.DesignSurface.Tools;
+using Calretec.Engine.Tools;
+using Calretec.Engine.ViewModels;
+
+namespace Calretec.Engine.Commands
+{
+    /// <summary>
+    /// Makes the keystone tool the active tool on the design surface.
+    /// </summary>
+    public class KeystoneToolCommand : EngineBaseCommand
+    {
+        public KeystoneToolCommand(EngineViewModel vm)
+            : base(vm)
+        {
+        }
+
+        public override void Execute(object parameter)
+        {
+            // First() throws when no KeystoneTool is registered with the tool manager.
+            ViewModel.DesignerContext.ToolManager.ActiveTool = ViewModel.DesignerContext.ToolManager.Tools.OfType<KeystoneTool>().First();
+        }
+    }
+}

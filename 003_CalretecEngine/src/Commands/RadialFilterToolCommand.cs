@@ -1,0 +1,24 @@
+using System.Linq;
+using Editor.DesignSurface.Tools;
+using Calretec.Engine.Tools;
+using Calretec.Engine.ViewModels;
+
+namespace Calretec.Engine.Commands
+{
+    /// <summary>
+    /// Makes the radial filter tool the active tool on the design surface.
+    /// </summary>
+    public class RadialFilterToolCommand : EngineBaseCommand
+    {
+        public RadialFilterToolCommand(EngineViewModel vm)
+            : base(vm)
+        {
+        }
+
+        public override void Execute(object parameter)
+        {
+            // First() throws when no RadialFilterTool is registered with the tool manager.
+            ViewModel.DesignerContext.ToolManager.ActiveTool = ViewModel.DesignerContext.ToolManager.Tools.OfType<RadialFilterTool>().First();
+        }
+    }
+}

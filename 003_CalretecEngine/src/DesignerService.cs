@@ -1,0 +1,102 @@
+using Editor.DesignSurface.Tools;
+using Editor.Imaging;
+using Calretec.Engine.Models;
+using Calretec.Engine.Tools;
+using Calretec.Core;
+using Calretec.DesignSurface;
+using Calretec.Documents;
+using System;
+using System.IO;
+
+namespace Calretec.Engine
+{
+    /// <summary>
+    /// Sets up one editing session: a designer context, a single tool context over it, and the full
+    /// tool set.
+    /// </summary>
+    public class DesignerService : IDesignerService
+    {
+        public DesignerService(IServiceProvider serviceProvider)
+        {
+            this.designerContext = new DesignerContext(serviceProvider);
+            // Must come after the designer context, which it wraps and whose tool manager receives
+            // the tools below.
+            this.toolContext = new ToolContext(this.designerContext);
+
+            // All tools share the same ToolContext. They are added in this fixed order, starting
+            // with DummyTool.
+            this.ToolManager.Add(new DummyTool(this.toolContext));
+            this.ToolManager.Add(new CropTool(this.toolContext));
+
+            this.ToolManager.Add(new GraduatedFilterTool(this.toolContext));
+            this.ToolManager.Add(new RadialFilterTool(this.toolContext));
+            
+
+            this.ToolManager.Add(new PaintFilterTool(this.toolContext));
+            this.ToolManager.Add(new TiltShiftTool(this.toolContext));
+
+            this.ToolManager.Add(new WatermarkTool(this.toolContext));
+        }
+
+        public IDocument CreateDocument()
+        {
+            var n = new EngineDocument(this.designerContext);
+            return n;
+        }
+
+        public IDocument CreateDocumentWithFileName(string fileName, bool copy)
+        {
+            var n = new EngineDocument(this.designerContext, fileName);
+            // Path is assigned after construction, so the document's constructor does not see it.
+            n.Path = fileName;
+            return n;
+        }
+
+        public IDocument CreateDocumentWithStream(Stream stream, string fileName = null)
+        {
+            var n = new EngineDocument(this.designerContext, stream);
+            // Path stays null when no file name is passed, as for documents read only from a
+            // stream.
+            n.Path = fileName;
+            return n;
+        }
+
+        public IServiceProvider ServiceProvider
+        {
+            get
+            {
+                return this.designerContext.ServiceProvider;
+            }
+        }
+
+        public ToolManager ToolManager
+        {
+            get
+            {
+                return this.designerContext.ToolManager;
+            }
+        }
+
+        public IDesignerContext DesignerContext
+        {
+            get
+            {
+                return this.designerContext;
+            }
+        }
+
+        public PresetManager PresetManager
+        {
+            get
+            {
+                // The field is always a DesignerContext set in the constructor, so this cast does
+                // not yield null here.
+                return (this.designerContext as DesignerContext).PresetManager;
+            }
+        }
+
+        private IDesignerContext designerContext;
+
+        private ToolContext toolContext;
+    }
+}

@@ -1,0 +1,20 @@
+using Escher;
+using Calretec.Engine.Models;
+using Calretec.Resources;
+using System.Windows;
+using System.Windows.Media;
+
+namespace Calretec.Engine.Tools.Behaviors
+{
+    /// <summary>
+    /// Compare gives an ordering between path elements.
+    /// </summary>
+    public interface IPathElement
+    {
+        int Compare(IPathElement other);
+
+        Matrix GetEffectiveRenderTransform();
+
+        PathGeometry PathGeometry { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+using Escher;
+using Newtonsoft.Json;
+using Calretec.Engine.ViewModels;
+using Calretec.Resources;
+using System.Windows.Media.Imaging;
+
+namespace Calretec.Engine.Tools.Behaviors
+{
+    /// <summary>
+    /// Provides a preview bitmap for a montage item.
+    /// </summary>
+    public interface IPhotoMontageMedia
+    {
+        BitmapSource Thumbnail { get; }
+    }
+}

@@ -1,0 +1,6 @@
+using Calretec.Engine.Models;
+using System.Windows;
+
+namespace Calretec.Engine.Tools.Behaviors
+{
+}

@@ -1,0 +1,18 @@
+using Escher;
+using Newtonsoft.Json;
+using Calretec.Engine.Services;
+
+namespace Calretec.Engine.Tools.Behaviors
+{
+    /// <summary>
+    /// Kinds of mask a layer can carry.
+    /// </summary>
+    public enum MaskType
+    {
+        Graduated,
+        Radial,
+        Brush,
+        Path,
+        Luminosity
+    }
+}

@@ -1,0 +1,16 @@
+using Editor.Imaging;
+using Editor.ViewModels;
+using Calretec.Engine.Models;
+
+namespace Calretec.Engine.Tools.Behaviors
+{
+    /// <summary>
+    /// Adds nothing to TaskBase.
+    /// </summary>
+    public class RadialTask : TaskBase
+    {
+        public RadialTask() : base()
+        {
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Media.Effects;
+
+
+namespace Calretec.Engine.Tools
+{
+    public class MagentaChannelMaskEffect: MaskEffect
+    {
+        public MagentaChannelMaskEffect()
+        {
+        }
+
+        protected override PixelShader GetPixelShader()
+        {
+            // Called from the MaskEffect constructor before this constructor's body runs, so it
+            // must not use instance state.
+            return new PixelShader { UriSource = UriHelper.MakePackUri("/Calretec.Filters;component/Shaders/ChannelMask/MagentaChannelMask.ps", typeof(MaskEffect).Assembly) };
+        }
+    }
+}

@@ -1,0 +1,70 @@
+using System.Windows;
+using Calretec.Controls;
+
+namespace Calretec.Imaging.BitmapSources;
+
+public partial class GrabCutCache
+{
+    /// <summary>
+    /// Tile grid positions overlapping the given pixel bounds, centre tile first and spreading
+    /// outward, clipped to this level's column and row counts.
+    /// </summary>
+    public IEnumerable<Tile> VisibleTilesAtLevel(int level, Int32Rect bounds) {
+        ImageSizeAtLevel(level);
+        int row = bounds.Y / TileHeight;
+        int col = bounds.X / TileWidth;
+        double width = Math.Ceiling((double)bounds.Right() / TileWidth);
+        double height = Math.Ceiling((double)bounds.Bottom() / TileHeight);
+        width = Math.Min(width, ColumnsAtLevel(level));
+        height = Math.Min(height, RowsAtLevel(level));
+        // Width and height become tile counts from the start column/row, never negative; e.g.
+        // X=300, Right=900, TileWidth=256 gives col 1 and width 4-1=3.
+        width = Math.Max(0, width - col);
+        height = Math.Max(0, height - row);
+
+        // A view covering only the single top-left tile skips the spiral and yields tile (0,0)
+        // directly.
+        if (row == 0 && col == 0 && width == 1 && height == 1) {
+            yield return new Tile(level, 0, 0);
+            yield break;
+        }
+
+        foreach (Point p in SpiralIndicies(new Rect(col, row, width, height))) {
+            yield return new Tile(level, (int)p.X, (int)p.Y);
+        }
+    }
+
+    /// <summary>
+    /// Yields every integer cell in bounds once: the floored centre first, then the four corner
+    /// quadrants taken one point at a time in turn, each recursing the same way.
+    /// </summary>
+    private static IEnumerable<Point> SpiralIndicies(Rect bounds)
+    {
+        if (bounds.Width <= 0 || bounds.Height <= 0) yield break;
+
+        Point center = new(bounds.X + bounds.Width * 0.5, bounds.Y + bounds.Height * 0.5);
+        double x = Math.Floor(center.X);
+        double y = Math.Floor(center.Y);
+        yield return new Point(x, y);
+
+        Rect[] quads = [
+            new Rect(bounds.TopLeft, new Point(x, y + 1)),
+            new Rect(bounds.TopRight, new Point(x, y)),
+            new Rect(bounds.BottomLeft, new Point(x + 1, y + 1)),
+            new Rect(bounds.BottomRight, new Point(x + 1, y))
+        ];
+
+        Queue<IEnumerator<Point>> _iterators = new();
+        foreach (Rect quad in quads) _iterators.Enqueue(SpiralIndicies(quad).GetEnumerator());
+
+        // Round-robin over quadrant enumerators so points alternate between quadrants, keeping the
+        // order roughly by distance from the centre.
+        while (_iterators.Count > 0) {
+            IEnumerator<Point> iter = _iterators.Dequeue();
+            if (iter.MoveNext()) {
+                yield return iter.Current;
+                _iterators.Enqueue(iter);
+            }
+        }
+    }
+}

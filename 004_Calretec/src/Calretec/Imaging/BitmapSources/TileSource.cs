@@ -1,0 +1,9 @@
+namespace Calretec.Imaging.BitmapSources;
+
+/// <summary>
+/// Holds no members.
+/// </summary>
+public class TileSource
+{
+    
+}

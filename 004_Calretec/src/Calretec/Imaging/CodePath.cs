@@ -1,0 +1,37 @@
+namespace Calretec.Imaging;
+
+/// <summary>
+/// The list of possible code paths that can be used to access pixel data.
+/// </summary>
+public enum CodePath
+{
+    /// <summary>
+    /// Standard C# managed code path.
+    /// </summary>
+    CSharp,
+
+    /// <summary>
+    /// C++ native code path.
+    /// </summary>
+    Cpp,
+
+    /// <summary>
+    /// Native SSE extension code path.
+    /// </summary>
+    SSE,
+
+    /// <summary>
+    /// Native AVX extension code path.
+    /// </summary>
+    AVX,
+
+    /// <summary>
+    /// C++ accelerated massive parallelism code path.
+    /// </summary>
+    CppAMP,
+
+    /// <summary>
+    /// OpenCL code path.
+    /// </summary>
+    OpenCL
+}

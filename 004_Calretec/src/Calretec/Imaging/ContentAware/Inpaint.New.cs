@@ -1,0 +1,198 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
+using System.Windows;
+
+namespace Calretec.Imaging.ContentAware
+{
+	public class InpaintNew
+	{
+		private int patchSize;
+
+		private List<MaskedImageNew> pyramid;
+
+		public MaskedImageNew Target;
+
+		private EventHandler progressHandler;
+
+		private int progressPercentage;
+
+		public event EventHandler Progress
+		{
+			// Lock-free subscription: a retry loop with compare-exchange, so a handler added from
+			// another thread at the same moment is not lost.
+			add
+			{
+				EventHandler eventHandler = this.progressHandler;
+
+				EventHandler eventHandler2;
+				do
+				{
+					eventHandler2 = eventHandler;
+					EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<EventHandler>(ref this.progressHandler, value2, eventHandler2);
+				}
+				while ((object)eventHandler != eventHandler2);
+			}
+			remove
+			{
+				EventHandler eventHandler = this.progressHandler;
+
+				EventHandler eventHandler2;
+				do
+				{
+					eventHandler2 = eventHandler;
+					EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler2, value);
+					eventHandler = Interlocked.CompareExchange<EventHandler>(ref this.progressHandler, value2, eventHandler2);
+				}
+				while ((object)eventHandler != eventHandler2);
+			}
+		}
+
+		public int ProgressPercentage
+		{
+			get
+			{
+				return this.progressPercentage;
+			}
+			set
+			{
+				this.progressPercentage = value;
+			}
+		}
+
+		public InpaintNew()
+		{
+		}
+
+		/// <summary>
+		/// Builds a pyramid of images, each half the size of the one before, then fills from the
+		/// coarsest level back up to the source size. Target holds the latest result after each
+		/// level.
+		/// </summary>
+		public void DoInpaint(MaskedImageNew source, int size)
+		{
+			this.patchSize = size;
+			this.pyramid = new List<MaskedImageNew> { source };
+			int i;
+			int levels = 1;
+			int minSize = size / 2;
+			// Stops halving once a side is no longer larger than half the patch size, or once no
+			// masked pixel is left. With size 7, minSize is 3.
+			while (source.PixelWidth > minSize && source.PixelHeight > minSize && source.IsMasked())
+			{
+				this.pyramid.Add(source = source.Downscale());
+				levels++;
+			}
+			double validationSeconds = 0.0;
+			double upscaleSeconds = 0.0;
+			// The coarsest level starts as an unmasked copy, so every pixel can serve as a
+			// starting match.
+			MaskedImageNew current = source.CopyUnmasked();
+			ab validation = null;
+			int done = 0;
+			for (i = this.pyramid.Count - 1; i > 0; i--)
+			{
+				Stopwatch stopwatch2 = new Stopwatch();
+				stopwatch2.Start();
+				ab levelValidation = new ab(current, this.pyramid[i], size);
+				// The first level is set up from scratch; each later level is built from the
+				// previous level's result.
+				validation = ((validation == null) ? levelValidation.esh() : levelValidation.ig(validation));
+				stopwatch2.Stop();
+				validationSeconds += stopwatch2.Elapsed.TotalSeconds;
+				Stopwatch stopwatch3 = new Stopwatch();
+				stopwatch3.Start();
+				current = this.Upscale(i, validation);
+				stopwatch3.Stop();
+				upscaleSeconds += stopwatch3.Elapsed.TotalSeconds;
+				this.Target = current;
+				done++;
+				// The loop runs Count - 1 times, so the value stays below 100. With 4 levels it
+				// reports 25, 50 and 75.
+				this.ProgressPercentage = done * 100 / this.pyramid.Count;
+				if (this.progressHandler != null)
+					this.progressHandler(this, EventArgs.Empty);
+			}
+			this.Target = current;
+		}
+
+		private static void ShowData(InpaintNew.Data b)
+		{
+			Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+			{
+			}));
+		}
+
+		/// <summary>
+		/// Runs min(2i, 4) passes at level i with a strength of min(5, i). Only the last pass
+		/// resizes the result to the next finer level's size; the earlier passes refine a copy at
+		/// the same size.
+		/// </summary>
+		private MaskedImageNew Upscale(int i, ab validation)
+		{
+			int size = Math.Min(2 * i, 4);
+			int level = Math.Min(5, i);
+			MaskedImageNew current = validation.hx;
+			MaskedImageNew next = null;
+			for (int j = 1; j <= size; j++)
+			{
+				if (next != null)
+				{
+					// From the second pass on, the previous pass's output becomes the working
+					// image.
+					validation.hx = (current = next);
+				}
+				validation.ig(level);
+				MaskedImageNew temp;
+				bool scale;
+				if (i >= 1 && j == size)
+				{
+					temp = this.pyramid[i - 1];
+					next = current.Resize(temp.PixelWidth, temp.PixelHeight);
+					scale = true;
+				}
+				else
+				{
+					temp = this.pyramid[i];
+					next = current.Copy();
+					scale = false;
+				}
+				validation.ig(temp, next, scale);
+			}
+			return next;
+		}
+
+		public class Data
+		{
+			private object image;
+
+			private string text;
+
+			public object Image
+			{
+				get
+				{
+					return this.image;
+				}
+				set
+				{
+					this.image = value;
+				}
+			}
+
+			public string Text
+			{
+				get
+				{
+					return this.text;
+				}
+				set
+				{
+					this.text = value;
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace Calretec.Imaging;
+
+/// <summary>
+/// Selects graduated-filter shape; carried into the native descriptor's int Type field.
+/// </summary>
+public enum GraduatedFilterType
+{
+    Classic,
+    Reversed,
+    Dual
+}

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.Windows;
+
+namespace Calretec.Imaging.Helpers
+{
+    /// <summary>
+    /// A traced outline kept as its corner points: consecutive steps in the same direction collapse
+    /// into one point.
+    /// </summary>
+    public class Contour
+    {
+    	private System.Collections.Generic.List<System.Windows.Point> Temp_ = new System.Collections.Generic.List<System.Windows.Point>();
+		private System.Windows.Point m_contourStartPoint;
+		
+		private System.Windows.Int32Point[] directions_ = new System.Windows.Int32Point[]{
+			new System.Windows.Int32Point(1, 0),
+			new System.Windows.Int32Point(1, 1),
+			new System.Windows.Int32Point(0, 1),
+			new System.Windows.Int32Point(-1, 1),
+			new System.Windows.Int32Point(-1, 0),
+			new System.Windows.Int32Point(-1, -1),
+			new System.Windows.Int32Point(0, -1),
+			new System.Windows.Int32Point(1, -1)
+		};
+    	private Int32Point m_startPoint;
+    	private int m_initDirection;
+
+		public Contour(Int32Point startPoint, int direction)
+		{
+			this.m_startPoint = startPoint;
+			this.m_contourStartPoint = new System.Windows.Point((double)startPoint.X, (double)startPoint.Y);
+			this.m_initDirection = direction;
+		}
+
+		public void Add(Int32Point point, int direction)
+		{
+			// On a direction change a new point is added; otherwise the last point moves forward
+			// along the same run.
+			if (this.Temp_.Count == 0 || direction != this.m_initDirection)
+			{
+				this.Temp_.Add(new System.Windows.Point((double)point.X, (double)point.Y));
+				this.m_initDirection = direction;
+			}
+			else this.Temp_[this.Temp_.Count - 1] = (new System.Windows.Point((double)point.X, (double)point.Y));
+		}
+
+		public System.Windows.Point StartPoint
+		{
+			get { return this.m_contourStartPoint; }
+		}
+
+		public System.Collections.Generic.IList<System.Windows.Point> Points
+		{
+			get { return this.Temp_; }
+		}
+	}
+}

@@ -1,0 +1,466 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+
+namespace Calretec.Imaging.Helpers;
+
+public class ToneCurveHelper
+{
+	private static readonly object cacheLock = new object();
+
+	private static Dictionary<string, Array> cache = new Dictionary<string, Array>();
+
+	/// <summary>
+	/// Reads without taking cacheLock, unlike the add, remove and clear methods. Returns null when
+	/// the ID has no entry.
+	/// </summary>
+	public static Array GetFromCache(string cacheID)
+	{
+		if (cache.TryGetValue(cacheID, out var value2))
+		{
+			return value2;
+		}
+		return null;
+	}
+
+	public static void ClearCache()
+	{
+		lock (cacheLock)
+		{
+			cache.Clear();
+		}
+	}
+
+	public static void AddToCache(string cacheID, Array array)
+	{
+		lock (cacheLock)
+		{
+			cache[cacheID] = array;
+		}
+	}
+
+	public static void RemoveFromCache(string cacheID)
+	{
+		lock (cacheLock)
+		{
+			cache.Remove(cacheID);
+		}
+	}
+
+	/// <summary>
+	/// UShort sources always get 65536 entries and Byte sources 256, so a table can be indexed
+	/// directly by a source value; other source types use the requested count.
+	/// </summary>
+	private static int GetSampleCount(TableType sourceType, int sampleCountForFloat)
+	{
+		int result;
+		if (sourceType == TableType.UShort)
+		{
+			result = 65536;
+		}
+		else if (sourceType == TableType.Byte)
+		{
+			result = 256;
+		}
+		else
+		{
+			result = sampleCountForFloat;
+		}
+		return result;
+	}
+
+	public static Array GetGammaTable(TableType sourceType, TableType destinationType, double gamma, int sampleCountForFloat = 65536)
+	{
+		int num = GetSampleCount(sourceType, sampleCountForFloat);
+		// Step that maps index 0 to 0.0 and the last index to 1.0; a count of 256 gives a step of
+		// 1/255.
+		double num2 = 1.0 / (double)(num - 1);
+		switch (destinationType)
+		{
+		case TableType.Byte:
+		{
+			byte[] array2 = new byte[num];
+			for (int i = 0; i < num; i++)
+			{
+				// Adding 0.5 before the cast rounds to nearest, so gamma 2.2 at index 128 gives
+				// 0.502^2.2 * 255 = 56.2, stored as 56.
+				array2[i] = (byte)(Math.Pow(i * num2, gamma) * 255.0 + 0.5);
+			}
+			return array2;
+		}
+		case TableType.UShort:
+		{
+			ushort[] array = new ushort[num];
+			for (int j = 0; j < num; j++)
+			{
+				array[j] = (ushort)(Math.Pow(j * num2, gamma) * 65535.0 + 0.5);
+			}
+			return array;
+		}
+		default:
+		{
+			float[] array3 = new float[num];
+			for (int k = 0; k < num; k++)
+			{
+				array3[k] = (float)Math.Pow(k * num2, gamma);
+			}
+			return array3;
+		}
+		}
+	}
+
+	/// <summary>
+	/// Only a UShort destination is filled; Byte and float destinations come back as zero-filled
+	/// arrays of the right length.
+	/// </summary>
+	public static Array GetContrastTable(TableType sourceType, TableType destinationType, double contrast, double midPoint, int sampleCountForFloat = 65536)
+	{
+		int num = GetSampleCount(sourceType, sampleCountForFloat);
+		float num2 = 1f / (float)(num - 1);
+		switch (destinationType)
+		{
+		case TableType.Byte:
+		{
+			byte[] array3 = new byte[num];
+			return array3;
+		}
+		case TableType.UShort:
+		{
+			ushort[] array = new ushort[num];
+			for (int i = 0; i < num; i++)
+			{
+				float t = (float)i * num2;
+				// Blends each input between itself and its smoothstep around midPoint, with
+				// contrast as the blend weight.
+				float a = t.Smoothstep((float)midPoint);
+				float f = t.Lerp(a, (float)contrast);
+				array[i] = (ushort)((double)f * 65535.0 + 0.5);
+			}
+			return array;
+		}
+		default:
+		{
+			float[] array2 = new float[num];
+			return array2;
+		}
+		}
+	}
+
+	public Array GetExposureTable(double exposure, int count, Type destinationType)
+	{
+		List<Point> list = new List<Point>();
+		Point point = new Point(0.0, 0.0);
+		Point point2 = new Point(1.0, 1.0);
+		// Zero exposure leaves a two-point identity line, so the table maps every input to itself.
+		if (exposure == 0.0)
+		{
+			list.Add(point);
+			list.Add(point2);
+		}
+		else
+		{
+			// Exposure is in stops: +1 doubles the slope of the line from the origin and -1 halves
+			// it.
+			double num = Math.Pow(2.0, exposure);
+			double dy = 0.95;
+			if (exposure < 0.0)
+			{
+				// For darkening, the single control point sits on x = 0.95 at the height where the
+				// slope line crosses it. With exposure -1 the point is (0.95, 0.475).
+				IntersectLines(point, new Point(1.0, num), new Point(dy, 0.0), new Point(dy, 1.0), out var _, out var newValue);
+				Point h = new Point(dy, newValue);
+				for (int i = 0; i <= 256; i++)
+				{
+					// The loop runs to i = 256, so the last t is 256/255 and samples just past the
+					// curve end before (1,1) is appended.
+					Point item = CubicBezier((double)i / 255.0, point, point2, h, h);
+					list.Add(item);
+				}
+				list.Add(new Point(1.0, 1.0));
+			}
+			else
+			{
+				// For brightening, the control point sits on y = 0.95 where the slope line crosses
+				// it. With exposure +1 the point is (0.475, 0.95).
+				IntersectLines(point, new Point(1.0, num), new Point(0.0, dy), new Point(1.0, dy), out var _, out var newValue2);
+				Point h2 = new Point(newValue2, dy);
+				for (int j = 0; j <= 256; j++)
+				{
+					Point item2 = CubicBezier((double)j / 255.0, point, point2, h2, h2);
+					list.Add(item2);
+				}
+				list.Add(new Point(1.0, 1.0));
+			}
+		}
+		return GetTable(list, count, destinationType);
+	}
+
+	public Array GetShadowTable3(double shadow, int count, Type destinationType)
+	{
+		List<Point> list = new List<Point>();
+		// Shadow is doubled before the power, so shadow 0.5 gives a slope of 2.
+		float num = (float)Math.Pow(2.0, shadow * 2.0);
+		Point point = new Point(0.0, 0.0);
+		Point point2 = new Point(1.0, 1.0);
+		// No crossing is found when the slope is 1 or below, and newValue then stays 0.
+		IntersectLines(point, new Point(1.0, num), new Point(0.0, 1.0), new Point(1.0, 1.0), out var _, out var newValue);
+		Point point3 = new Point(newValue, 1.0);
+		for (int i = 0; i < 255; i++)
+		{
+			Point item = CubicBezier((double)i / 255.0, point, point2, point + (point3 - point) * 0.5, point);
+			list.Add(item);
+		}
+		list.Add(new Point(1.0, 1.0));
+		return GetTable(list, count, destinationType);
+	}
+
+	public Array GetShadowTable(double intensity, int count, Type destinationType, double gamma = 2.4)
+	{
+		List<Point> list = new List<Point>();
+		double num = Math.Pow(2.0, intensity);
+		// Width of the blend region near black; with gamma 2.4 it is 0.5^2.4, about 0.19.
+		double num2 = Math.Pow(0.5, gamma);
+		for (int i = 0; i < 255; i++)
+		{
+			double num3 = (double)i / 255.0;
+			double num4 = num3 * num;
+			Point item = new Point(num3, num4);
+			item.X = item.X.Lerp(num3, num3.Smoothstep(0.0, num2));
+			item.Y = item.Y.Lerp(num3, num3.Smoothstep(0.0, num2));
+			list.Add(item);
+		}
+		list.Add(new Point(1.0, 1.0));
+		return GetTable(list, count, destinationType);
+	}
+
+	public Array GetHighlightTable(double intensity, int count, Type destinationType, double gamma = 2.4)
+	{
+		List<Point> list = new List<Point>();
+		// Negated intensity, so positive values lower the slope applied toward the bright end.
+		double num = Math.Pow(2.0, 0.0 - intensity);
+		double num2 = 1.0 - Math.Pow(0.5, gamma);
+		for (int i = 0; i < 255; i++)
+		{
+			double num3 = (double)i / 255.0;
+			double num4 = num3 * num;
+			Point item = new Point(num3, num4);
+			item.X = 1.0 - item.X.Lerp(num3, num3.Smoothstep(0.0, num2));
+			item.Y = 1.0 - item.Y.Lerp(num3, num3.Smoothstep(0.0, num2));
+			list.Add(item);
+		}
+		list.Add(new Point(0.0, 0.0));
+		// Points are built from white down to black, and this reversal restores the ascending X
+		// order that GetTable walks through.
+		list.Reverse();
+		return GetTable(list, count, destinationType);
+	}
+
+	public Array GetShadowTable2(double intensity, int count)
+	{
+		List<Point> list = new List<Point>();
+		Point a = new Point(0.0, 0.0);
+		Point point = new Point(1.0, 1.0);
+		Point h = new Point(0.0, 0.0);
+		// Positive intensity lifts the control point up the Y axis and negative intensity moves it
+		// along X, by a quarter per unit.
+		Point b = ((!(intensity < 0.0)) ? (h + new Vector(0.0, 0.25) * intensity) : (h + new Vector(0.25, 0.0) * (0.0 - intensity)));
+		for (int i = 0; i < 255; i++)
+		{
+			double num = (double)i / 255.0;
+			Point point2 = QuadraticBezier(num, a, point, b);
+			double t = num.Smoothstep(0.0, 0.2);
+			point2.X = point2.X.Lerp(num, t);
+			point2.Y = point2.Y.Lerp(num, t);
+			list.Add(point2);
+		}
+		list.Add(new Point(1.0, 1.0));
+		return GetTable(list, count);
+	}
+
+	public Array GetHighlightTable(double intensity, int count)
+	{
+		List<Point> list = new List<Point>();
+		Point p = new Point(0.5, 0.5);
+		Point point = new Point(1.0, 1.0);
+		// The control point moves across the diagonal; at intensity 0 it is (0.75,0.75) and the
+		// upper half stays straight.
+		Point h = new Point(0.75, 0.75) + new Vector(-0.25, 0.25) * intensity;
+		list.Add(new Point(0.0, 0.0));
+		for (int i = 0; i < 256; i++)
+		{
+			Point item = QuadraticBezier((double)i / 255.0, p, point, h);
+			list.Add(item);
+		}
+		return GetTable(list, count);
+	}
+
+	public Array GetShadowTableQuadraticBezier(double intensity, int count)
+	{
+		List<Point> list = new List<Point>();
+		Point p = new Point(0.0, 0.0);
+		Point p2 = new Point(0.5, 0.5);
+		Point h = new Point(0.25, 0.25) + new Vector(-0.25, 0.25) * intensity;
+		for (int i = 0; i < 256; i++)
+		{
+			Point item = QuadraticBezier((double)i / 255.0, p, p2, h);
+			list.Add(item);
+		}
+		list.Add(new Point(1.0, 1.0));
+		return GetTable(list, count);
+	}
+
+	public Array GetHighlightTableQuadraticBezier(double intensity, int count)
+	{
+		List<Point> list = new List<Point>();
+		Point p = new Point(0.5, 0.5);
+		Point point = new Point(1.0, 1.0);
+		Point h = new Point(0.75, 0.75) + new Vector(-0.25, 0.25) * intensity;
+		list.Add(new Point(0.0, 0.0));
+		for (int i = 0; i < 256; i++)
+		{
+			Point item = QuadraticBezier((double)i / 255.0, p, point, h);
+			list.Add(item);
+		}
+		return GetTable(list, count);
+	}
+
+	/// <summary>
+	/// Points must be sorted by X and cover 0 to 1. Each output value comes from linear
+	/// interpolation on the segment under x = i/(count-1). Segments are searched forward only,
+	/// because x only grows. A count below 2 divides by zero.
+	/// </summary>
+	public static Array GetTable(IList<Point> points, int count, Type destinationType = null)
+	{
+		int num = 0;
+		if (destinationType == null)
+		{
+			destinationType = typeof(float);
+		}
+		if (destinationType == typeof(float))
+		{
+			float[] array2 = new float[count];
+			for (int i = 0; i < count; i++)
+			{
+				double num2 = (double)i / (double)(count - 1);
+				// Steps to the next segment until x lies within it; an x beyond the last point
+				// runs past the list.
+				while (num2 < points[num].X || num2 > points[num + 1].X)
+				{
+					num++;
+				}
+				// A vertical line at x is crossed with the current segment, and beta gives the
+				// fraction along it. Vertical or zero-length segments make no crossing and leave
+				// the entry 0.
+				if (IntersectLines(new Point(num2, 0.0), new Point(num2, 1.0), points[num], points[num + 1], out var _, out var newValue))
+				{
+					Point point3 = points[num] + (points[num + 1] - points[num]) * newValue;
+					array2[i] = (float)point3.Y;
+				}
+			}
+			return array2;
+		}
+		if (destinationType == typeof(ushort))
+		{
+			ushort[] array = new ushort[count];
+			for (int j = 0; j < count; j++)
+			{
+				double num3 = (double)j / (double)(count - 1);
+				while (num3 < points[num].X || num3 > points[num + 1].X)
+				{
+					num++;
+				}
+				if (IntersectLines(new Point(num3, 0.0), new Point(num3, 1.0), points[num], points[num + 1], out var _, out var newValue2))
+				{
+					Point point = points[num] + (points[num + 1] - points[num]) * newValue2;
+					array[j] = (ushort)(point.Y * 65535.0 + 0.5);
+				}
+			}
+			return array;
+		}
+		if (destinationType == typeof(byte))
+		{
+			byte[] array3 = new byte[count];
+			for (int k = 0; k < count; k++)
+			{
+				double num4 = (double)k / (double)(count - 1);
+				while (num4 < points[num].X || num4 > points[num + 1].X)
+				{
+					num++;
+				}
+				if (IntersectLines(new Point(num4, 0.0), new Point(num4, 1.0), points[num], points[num + 1], out var _, out var newValue3))
+				{
+					Point point2 = points[num] + (points[num + 1] - points[num]) * newValue3;
+					array3[k] = (byte)(point2.Y * 255.0 + 0.5);
+				}
+			}
+			return array3;
+		}
+		throw new NotSupportedException();
+	}
+
+	private Point QuadraticBezier(double t, Point start, Point end, Point control)
+	{
+		double num = 1.0 - t;
+		double num2 = num * num;
+		return new Point(num2 * start.X + 2.0 * t * num * control.X + Math.Pow(t, 2.0) * end.X, num2 * start.Y + 2.0 * t * num * control.Y + Math.Pow(t, 2.0) * end.Y);
+	}
+
+	private Point CubicBezier(double t, Point start, Point end, Point control1, Point control2)
+	{
+		double num = 1.0 - t;
+		double num2 = num * num;
+		double num3 = num2 * num;
+		return new Point(start.X * num3 + control1.X * 3.0 * t * num2 + control2.X * 3.0 * Math.Pow(t, 2.0) * num + end.X * Math.Pow(t, 3.0), start.Y * num3 + control1.Y * 3.0 * t * num2 + control2.Y * 3.0 * Math.Pow(t, 2.0) * num + end.Y * Math.Pow(t, 3.0));
+	}
+
+	/// <summary>
+	/// Checks for a crossing between two segments. alpha is the fraction along the first and beta
+	/// the fraction along the second, both from 0 to 1. Returns false for parallel segments or a
+	/// crossing outside either one.
+	/// </summary>
+	private static bool IntersectLines(Point s1p0, Point s1p1, Point s2p0, Point s2p1, out double alpha, out double beta)
+	{
+		double num = s1p1.Y - s1p0.Y;
+		double num2 = s2p1.Y - s2p0.Y;
+		double num3 = s1p0.X - s1p1.X;
+		double num4 = s2p0.X - s2p1.X;
+		double num5 = num * num4 - num2 * num3;
+		alpha = 0.0;
+		beta = 0.0;
+		if (Math.Abs(num5) < 1E-06)
+		{
+			return false;
+		}
+		Vector vector = s2p1 - s2p0;
+		Vector vector2 = s1p1 - s1p0;
+		Vector vector3 = s1p0 - s2p0;
+		double num6 = vector3.PerpDot(vector);
+		double num7 = vector.PerpDot(vector2);
+		if (num7 > 0.0)
+		{
+			if (num6 < 0.0 || num6 > num7)
+			{
+				return false;
+			}
+		}
+		else if (num6 > 0.0 || num6 < num7)
+		{
+			return false;
+		}
+		double num8 = vector3.PerpDot(vector2);
+		if (num7 > 0.0)
+		{
+			if (num8 < 0.0 || num8 > num7)
+			{
+				return false;
+			}
+		}
+		else if (num8 > 0.0 || num8 < num7)
+		{
+			return false;
+		}
+		alpha = num6 / num7;
+		beta = num8 / num7;
+		return true;
+	}
+}

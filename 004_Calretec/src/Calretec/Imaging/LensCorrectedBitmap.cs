@@ -1,0 +1,484 @@
+using System;
+using System.Linq;
+using System.Numerics;
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using Calretec.Imaging.BitmapSources;
+
+namespace Calretec.Imaging
+{
+    public class LensCorrectedBitmap : ChainedBitmap
+    {
+        public LensCorrectedBitmap(BitmapSource source, float cropFactor, float focal, float aperture, float distance, Lensfun.Lens lens, float distortionScale = 1.0f, float vignettingScale = 1.0f)
+            : base(source)
+        {
+            this.distortionScale = distortionScale;
+            this.vignettingScale = vignettingScale;
+
+            float x;
+
+            float[] p;
+
+            // Width and height are floored at 2, so the coordinate scale below never divides by
+            // zero on a 1-pixel image.
+            float w = Math.Max(this.PixelWidth, 2);
+            float h = Math.Max(this.PixelHeight, 2);
+
+            // The shorter side is the unit length. Corrections are expressed in units of half of
+            // it, so calibration terms do not depend on resolution.
+            x = Math.Min(w, h);
+            if (lens != null && lens.CropFactor != null)
+            {
+                // When the lens was calibrated on a different crop factor, the unit length is
+                // rescaled. For example, a 1.5 camera crop on a 1.0 calibration makes a 4000 px
+                // short side count as 6000.
+                x *= cropFactor / lens.CropFactor.Value;
+            }
+
+            // This maps a pixel index to normalised coordinates. For x = 1001, the scale is 2/1000
+            // = 0.002, so the full short side spans about 2 units.
+            this.originalScale = (float)(2.0 / (x - 1.0));
+            // This is half the short side in pixels. The per-pixel path multiplies normalised
+            // coordinates by it to return to pixels.
+            this.originalShift = (float)((x - 1.0) * 0.5);
+            // The centre is the image aspect offset (w/x) plus the calibrated optical-centre
+            // shift, in normalised units. lens is dereferenced here without the null check used
+            // above.
+            this.originalCenterX = w / x + lens.CenterX;
+            this.originalCenterY = h / x + lens.CenterY;
+
+            Lensfun.DistortionModel model;
+            // If the focal length yields no recognised model, no case matches and no distortion
+            // corrector is created. Rendering then takes the non-distortion branches.
+            lens.TryGetDistortionCorrection(focal, out model, out p);
+
+            switch (model)
+            {
+                case Lensfun.DistortionModel.Poly3:
+                    this.originalPolyDistortionCorrector = new Lensfun.Poly3DistortionCorrector(p[0]);
+                    break;
+
+                case Lensfun.DistortionModel.Poly5:
+                    this.originalPolyDistortionCorrector = new Lensfun.Poly5DistortionCorrector(p[0], p[1]);
+                    break;
+
+                case Lensfun.DistortionModel.Fov1:
+                    this.originalPolyDistortionCorrector = new Lensfun.Fov1DistortionCorrector(p[0]);
+                    break;
+
+                case Lensfun.DistortionModel.PtLens:
+                    this.originalPolyDistortionCorrector = new Lensfun.PtLensDistortionCorrector(p[0], p[1], p[2]);
+                    break;
+            }
+
+            // This is the inverse of half the image diagonal, so 1.0 lands on the corner.
+            this.normalizer = 2.0F / (float)Math.Sqrt((double)w * w + (double)h * h);
+            // Dividing by the coordinate scale lets vignetting radii be measured against the
+            // half-diagonal rather than the short side.
+            this.vignettingNormalizer = this.normalizer / this.originalScale;
+
+            Lensfun.VignettingCalibration vignetting;
+            // Only the PA vignetting model is supported. Other models leave vignettingCorrector
+            // null, and no vignetting is applied.
+            if (lens.TryGetVignettingCorrection(focal, aperture, distance, out vignetting) == true && vignetting.Model == Lensfun.VignettingModel.PA)
+            {
+                this.vignettingCorrector = new Lensfun.PAVignettingCorrector(vignetting.Terms[0], vignetting.Terms[1], vignetting.Terms[2]);
+            }
+        }
+
+        /// <summary>
+        /// This is the manual correction path. Its strengths come from the editor's sliders, not
+        /// from lens data.
+        /// </summary>
+        public LensCorrectedBitmap(BitmapSource source, double distortion, double horizontal, double vertical, double rotate, double scale)
+            : base(source)
+        {
+            this.distortion = distortion;
+            this.horizontal = horizontal;
+            this.vertical = vertical;
+            this.rotate = rotate;
+            this.scale = scale;
+
+            this.center = new Point(source.PixelWidth * 0.5, source.PixelHeight * 0.5);
+            // Scaling and rotating about the centre keep the centre fixed. A scale of 1.0 gives a
+            // 1.5x zoom, and rotate is multiplied by 10 to get degrees.
+            this.matrix.ScaleAt(1.0 + scale * 0.5, 1.0 + scale * 0.5, this.center.X, this.center.Y);
+            this.matrix.RotateAt(rotate * 10, this.center.X, this.center.Y);
+            // Radii are normalised so that the corner, the farthest point from the centre, is at
+            // 1.0.
+            this.invRadius = 1.0 / this.center.Distance(new Point(0, 0));
+
+            // With zero distortion no corrector is created, so distortionCorrector stays null.
+            if (distortion.IsClose(0.0) == true)
+            {
+                return;
+            }
+
+            this.distortionCorrector = new Poly3Distortion(new Size(PixelWidth, PixelHeight), distortion);
+        }
+
+        public CodePath CodePath
+        {
+            get { return this.codepath; }
+            set { this.codepath = value; }
+        }
+
+        protected override unsafe void CopyPixelsCore(Int32Rect sourceRect, IntPtr buffer, int bufferSize, int stride)
+        {
+            // The SSE path is used only when the CPU supports it and both the buffer address and
+            // the stride meet its alignment. Otherwise the per-pixel loop below runs.
+            if (this.CodePath == CodePath.SSE && SSE.CheckSupportAndAlignments(buffer.ToInt64(), stride) == true)
+            {
+                // The SSE kernels handle only 128-bit (4 x float) pixels. Other formats fall
+                // through to the ushort loop.
+                if (this.Format.BitsPerPixel == 128)
+                {
+                    if (this.vignettingCorrector != null && this.originalPolyDistortionCorrector != null)
+                    {
+                        #region
+
+                        // Distortion samples from outside the requested rect, so the source is
+                        // read with a margin. Too small a margin leaves unsampled, broken areas
+                        // near the edges.
+                        var expansion = 100; // calculation order is largerly distortions. need to reduce commenting out.
+                                             // lesser this value is, faster this method works.
+                                             // however, if too lesser this value is, render broken some area.
+
+                        // copy source's pixels to buffer.
+
+                        var inflated = sourceRect.Inflate(expansion);
+
+                        // Each pixel is 16 bytes (four floats), so this stride covers the inflated
+                        // width.
+                        var inflatedStride = inflated.Width * 16;
+                        var inflatedBufferSize = inflatedStride * inflated.Height;
+                        var inflatedBufferHandle = new AlignedMemory((int)inflatedBufferSize, 16, false).DangerousGetHandle();
+
+                        // The inflated rect can extend past the image. Only the overlap is copied,
+                        // at its offset within the inflated buffer, and margin areas outside the
+                        // image keep whatever the allocation holds.
+                        var intersected = inflated.Intersect(new Int32Rect(0, 0, this.PixelWidth, this.PixelHeight), out var offsetX, out var offsetY, out var intersectedWidth, out var intersectedHeight);
+                        var offset = offsetX * 16 + offsetY * inflatedStride;
+
+                        base.CopyPixelsCore(intersected, inflatedBufferHandle + offset, inflatedBufferSize, inflatedStride);
+
+                        // applying corrections.
+
+                        var offsetIntBufferHandle = inflatedBufferHandle + expansion * (16 + inflatedStride);
+
+                        IPFI_IMAGE_DESC inflatedBitmap = new IPFI_IMAGE_DESC
+                        {
+                            Buffer = offsetIntBufferHandle,
+                            X = sourceRect.X,
+                            Y = sourceRect.Y,
+                            Width = sourceRect.Width,
+                            Height = sourceRect.Height,
+                            Stride = inflatedStride,
+                            BytesPerPixel = 16
+                        };
+
+                        IPFI_IMAGE_DESC destination = new IPFI_IMAGE_DESC
+                        {
+                            Buffer = buffer,
+                            X = sourceRect.X,
+                            Y = sourceRect.Y,
+                            Width = sourceRect.Width,
+                            Height = sourceRect.Height,
+                            Stride = stride,
+                            BytesPerPixel = 16
+                        };
+
+                        IP_VIGNETTING_DESC vignetting = new IP_VIGNETTING_DESC();
+
+                        if (this.vignettingCorrector is Lensfun.PAVignettingCorrector pa)
+                        {
+                            vignetting.K1 = pa.K1;
+                            vignetting.K2 = pa.K2;
+                            vignetting.K3 = pa.K3;
+                        }
+
+                        IP_DISTORTION_DESC distortion = new IP_DISTORTION_DESC();
+
+                        if (this.originalPolyDistortionCorrector != null)
+                        {
+                            var poly = this.originalPolyDistortionCorrector;
+
+                            distortion.Model = (int)poly.Model;
+
+                            var k = poly.Params;
+
+                            distortion.K1 = k[0];
+                            // Models with fewer terms pad the rest with zero, so every model fits
+                            // the three-term descriptor.
+                            distortion.K2 = k.Length >= 2 ? k[1] : 0.0F;
+                            distortion.K3 = k.Length >= 3 ? k[2] : 0.0F;
+                        }
+
+                        SSE.LensCorrection_Rgba128F_SSE2(ref inflatedBitmap, ref destination, this.originalScale, this.vignettingNormalizer, this.originalCenterX, this.originalCenterY, ref distortion, ref vignetting);
+                        #endregion
+                        return;
+                    }
+                    else if (this.vignettingCorrector != null)
+                    {
+                        // Vignetting alone does not move pixels, so the source is copied straight
+                        // into the output and corrected in place.
+                        base.CopyPixelsCore(sourceRect, buffer, bufferSize, stride);
+
+                        #region
+                        IPFI_IMAGE_DESC destination = new IPFI_IMAGE_DESC
+                        {
+                            Buffer = buffer,
+                            X = sourceRect.X,
+                            Y = sourceRect.Y,
+                            Width = sourceRect.Width,
+                            Height = sourceRect.Height,
+                            Stride = stride,
+                            BytesPerPixel = 16
+                        };
+
+                        IP_VIGNETTING_DESC vignetting = new IP_VIGNETTING_DESC();
+                        {
+                            // This cast holds only because the constructor creates
+                            // vignettingCorrector solely as a PAVignettingCorrector.
+                            var pa = (Lensfun.PAVignettingCorrector)this.vignettingCorrector;
+
+                            vignetting.K1 = pa.K1;
+                            vignetting.K2 = pa.K2;
+                            vignetting.K3 = pa.K3;
+                        }
+
+                        SSE.DeVignetting_Rgba128F_SSE2(ref destination, this.originalScale * this.vignettingNormalizer, this.originalScale * this.vignettingNormalizer, this.originalCenterX * this.vignettingNormalizer, this.originalCenterY * this.vignettingNormalizer, vignetting.K1, vignetting.K2, vignetting.K3);
+                        #endregion
+                        return;
+                    }
+                    else
+                    {
+                        // With no vignetting data, no SSE distortion-only kernel is used, and the
+                        // pixels pass through unchanged.
+                        base.CopyPixelsCore(sourceRect, buffer, bufferSize, stride);
+
+                        return;
+                    }
+                }
+            }
+
+            var width = this.PixelWidth;
+            var height = this.PixelHeight;
+
+            // The per-pixel path reads the source memory directly, so it runs only for a
+            // BufferedBitmap source.
+            if (this.Source is BufferedBitmap rsource)
+            {
+                var source = rsource.Buffer;
+                var sourceStride = rsource.Stride;
+                var bytesPerPixel = rsource.BytesPerPixel;
+
+                if (this.originalPolyDistortionCorrector != null)
+                {
+                    #region
+
+                    // These are normalised coordinates of the rect's top-left corner relative to
+                    // the optical centre. Each step below adds originalScale per pixel.
+                    var dx = sourceRect.X * this.originalScale - this.originalCenterX;
+                    var dy = sourceRect.Y * this.originalScale - this.originalCenterY;
+
+                    for (var y = 0; y < sourceRect.Height; y++)
+                    {
+                        var ptr = (ushort*)(buffer + y * stride);
+
+                        var x = dx;
+
+                        for (var k = 0; k < sourceRect.Width; k++)
+                        {
+                            float r1 = x;
+                            float r2 = dy;
+
+                            this.originalPolyDistortionCorrector.Undistort(ref r1, ref r2);
+
+                            var scale = 1.0F;
+
+                            if (this.vignettingCorrector != null)
+                            {
+                                // Dividing by the predicted brightness undoes the darkening. A
+                                // brightness of 0.8 gives a gain of 1.25 times vignettingScale.
+                                scale = this.vignettingScale * (1.0F / this.vignettingCorrector.GetBrightness(r1 * this.vignettingNormalizer, r2 * this.vignettingNormalizer));
+                            }
+
+                            var nx = (r1 + this.originalCenterX) * this.originalShift;
+                            var ny = (r2 + this.originalCenterY) * this.originalShift;
+
+                            // Samples that fall outside the source are filled with opaque white.
+                            // Inside, nearest-neighbour sampling is used, and the gain is clamped
+                            // to the 16-bit range.
+                            if (nx >= 0 && nx < width && ny >= 0 && ny < height)
+                            {
+                                var ix = (int)nx;
+                                var iy = (int)(ny);
+
+                                var src = (ushort*)(source + ix * bytesPerPixel + iy * sourceStride);
+
+                                *ptr++ = (ushort)(((*src++) * scale).Clamp(0, ushort.MaxValue));
+                                *ptr++ = (ushort)(((*src++) * scale).Clamp(0, ushort.MaxValue));
+                                *ptr++ = (ushort)(((*src++) * scale).Clamp(0, ushort.MaxValue));
+                                *ptr++ = *src;
+                            }
+                            else
+                            {
+                                *ptr++ = 0xffff;
+                                *ptr++ = 0xffff;
+                                *ptr++ = 0xffff;
+                                *ptr++ = 0xffff;
+                            }
+
+                            x += this.originalScale;
+                        }
+
+                        dy += this.originalScale;
+                    }
+                    #endregion
+                }
+                else
+                {
+                    #region
+
+                    // Invert changes the stored matrix itself, so each call flips it between
+                    // forward and inverse.
+                    this.matrix.Invert();
+                    {
+                        for (var y = 0; y < sourceRect.Height; y++)
+                        {
+                            var ptr = (ushort*)(buffer + y * stride);
+
+                            for (var k = 0; k < sourceRect.Width; k++)
+                            {
+                                var uv = new Point(sourceRect.X + k, sourceRect.Y + y);
+                                var vec = uv - this.center;
+                                var rad = vec.Length * this.invRadius;
+
+                                var f1 = rad * rad;
+                                var f2 = f1 * f1;
+                                // This is a one-term radial polynomial; the f2 term is multiplied
+                                // by zero. At the corner (rad 1) with distortion 0.1, the sample
+                                // is taken at radius 1.1.
+                                var rs = rad * (1.0 + this.distortion * f1 + 0.0 * f2);
+
+                                // At the exact centre rad is 0, and rs/rad becomes NaN.
+                                uv = this.center + vec * (rs / rad);
+
+                                var nx = (float)uv.X;
+                                var ny = (float)uv.Y;
+
+                                // The bilinear reads below use pixel ix+1 and row iy+1. These lie
+                                // past the edge on the last column or row, which this check still
+                                // admits.
+                                if (nx >= 0 && nx < width && ny >= 0 && ny < height)
+                                {
+                                    var ix = (int)nx;
+                                    var iy = (int)(ny);
+
+                                    var fx = nx - ix;
+                                    var fy = ny - iy;
+
+                                    var src = (ushort*)(source + iy * sourceStride + ix * bytesPerPixel);
+                                    // Four ushort channels make up one pixel, so +4 is the
+                                    // right-hand neighbour.
+                                    var src1 = src + 4;
+                                    var src2 = (ushort*)(source + (iy + 1) * sourceStride + ix * bytesPerPixel);
+                                    var src3 = src2 + 4;
+
+                                    // Each channel is interpolated horizontally on both rows and
+                                    // then vertically by fy.
+                                    var dst0 = MathHelper.Lerp((*src++), (*src1++), fx);
+                                    var dst2 = MathHelper.Lerp((*src2++), (*src3++), fx);
+                                    *ptr++ = MathHelper.Lerp(dst0, dst2, fy);
+
+                                    var dst00 = MathHelper.Lerp((*src++), (*src1++), fx);
+                                    var dst22 = MathHelper.Lerp((*src2++), (*src3++), fx);
+                                    *ptr++ = MathHelper.Lerp(dst00, dst22, fy);
+
+                                    var dst000 = MathHelper.Lerp((*src++), (*src1++), fx);
+                                    var dst222 = MathHelper.Lerp((*src2++), (*src3++), fx);
+                                    *ptr++ = MathHelper.Lerp(dst000, dst222, fy);
+
+                                    var dst0000 = MathHelper.Lerp((*src), (*src1), fx);
+                                    var dst2222 = MathHelper.Lerp((*src2), (*src3), fx);
+                                    *ptr++ = MathHelper.Lerp(dst0000, dst2222, fy);
+                                }
+                                else
+                                {
+                                    *ptr++ = 0x0000;
+                                    *ptr++ = 0x0000;
+                                    *ptr++ = 0x0000;
+                                    *ptr++ = 0x0000;
+                                }
+                            }
+                        }
+                    }
+                    #endregion
+                }
+            }
+        }
+
+#region Features
+        public new LensCorrectedBitmap Clone()
+        {
+            return (LensCorrectedBitmap)base.Clone();
+        }
+
+        public new LensCorrectedBitmap CloneCurrentValue()
+        {
+            return (LensCorrectedBitmap)base.CloneCurrentValue();
+        }
+#endregion
+
+#region implements Changable
+
+        /// <summary>
+        /// Only the manual-correction settings are copied. The derived matrix, centre and lens
+        /// correctors are not copied here.
+        /// </summary>
+        protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
+        {
+            base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
+
+            var anyother = (LensCorrectedBitmap)sourceBitmap;
+
+            this.distortion = anyother.distortion;
+            this.horizontal = anyother.horizontal;
+            this.vertical = anyother.vertical;
+            this.rotate = anyother.rotate;
+            this.scale = anyother.scale;
+        }
+#endregion
+
+#region implementations
+
+        private double distortion;
+        private double horizontal;
+        private double vertical;
+        private double rotate;
+        private double scale;
+
+        private Matrix matrix;
+        private Point center;
+        private double invRadius;
+        private Imaging.Lensfun.DistortionCalibration originalDistortion;
+        private Distortion distortionCorrector;
+
+        private float distortionScale;
+        private Imaging.Lensfun.DistortionCorrector originalPolyDistortionCorrector;
+        private float originalScale;
+        private float originalShift;
+        private float originalCenterX;
+        private float originalCenterY;
+        private float normalizer;
+
+        private Lensfun.VignettingCorrector vignettingCorrector;
+        private float vignettingScale;
+        private float vignettingNormalizer;
+
+        private CodePath codepath;
+    }
+#endregion
+}

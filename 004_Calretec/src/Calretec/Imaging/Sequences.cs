@@ -1,0 +1,8 @@
+namespace Calretec.Imaging;
+
+/// <summary>
+/// Declares no members.
+/// </summary>
+internal static class Sequences
+{
+}

@@ -1,0 +1,397 @@
+using System;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Interop;
+using System.Windows.Media;
+using Microsoft.UI;
+using Microsoft.UI.Content;
+using Microsoft.UI.Dispatching;
+using Microsoft.UI.Windowing;
+using Microsoft.UI.Xaml.Automation.Peers;
+using Microsoft.UI.Xaml.Controls;
+using Microsoft.UI.Xaml.Data;
+using Microsoft.UI.Xaml.Hosting;
+using Calretec.BusinessLogic;
+using Calretec.Models;
+using Settings = uPhoto.Settings;
+using Windows.Foundation;
+using Windows.Graphics;
+using WinRT;
+using Calretec.WinUI;
+using Calretec.UI;
+using Photolife;
+using uCoreServices;
+using uStorage;
+using uStorage.DB;
+using uPhoto.Controls;
+using System.Windows.Forms.Integration;
+
+namespace Shell;
+
+/// <summary>
+/// Interaction logic for MainWindow.xaml
+/// </summary>
+public sealed class MainWindow : System.Windows.Window, IMainWindow, System.Windows.Markup.IComponentConnector
+{
+    private readonly PhotolifeViewModel viewModel;
+
+    public System.Windows.Controls.Grid RootGrid;
+    internal System.Windows.Controls.Grid PanelGrid;
+    internal System.Windows.Controls.Grid TopbarGrid;
+    internal XamlIslandHost TopbarHost;
+    internal System.Windows.Controls.Grid MainGrid;
+    internal System.Windows.Controls.Grid TreeViewGrid;
+    internal System.Windows.Forms.Integration.WindowsFormsHost TreeViewHost;
+    public System.Windows.Controls.GridSplitter TreeSplitter;
+    internal System.Windows.Controls.Grid WpfAreaGrid;
+    internal System.Windows.Controls.Frame WpfAreaFrame;
+    internal System.Windows.Controls.Grid WinUIAreaGrid;
+    internal XamlIslandHost WinUIAreaHost;
+    internal System.Windows.Controls.Grid WinformsGrid;
+    internal System.Windows.Forms.Integration.WindowsFormsHost WinformsHost;
+    internal System.Windows.Controls.Grid KeywordsGrid;
+    internal System.Windows.Forms.Integration.WindowsFormsHost KeywordsHost;
+    public System.Windows.Controls.GridSplitter KeywordsSplitter;
+    internal System.Windows.Controls.Grid ToolbarGrid;
+    internal XamlIslandHost ToolbarHost;
+    private bool _contentLoaded;
+
+    public MainWindow()
+    {
+        uPhoto.Controls.FontManager.Init();
+        this.InitializeComponent();
+        this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+        this.WindowState = WindowState.Maximized;
+        this.Loaded += this.MainWindow_Loaded;
+        this.viewModel = new PhotolifeViewModel()
+        {
+            Window = this
+        };
+        this.DataContext = this.viewModel;
+        ApplicationModel.CurrentModel.MainViewModel = this.viewModel;
+        ApplicationModel.CurrentModel.WpfWindow = this;
+        this.Closing += this.MainWindow_Closing;
+        Background = new SolidColorBrush(Theme.Current.SolidBackgroundFillColorBaseBrush.WpfColor());
+        XamlIslandHost.HighlightColor = (Theme.IsDark ? new System.Windows.Media.Color() { A = 255, R = 32, G = 32, B = 32 } : new System.Windows.Media.Color() { A = 255, R = 250, G = 250, B = 250 }).ColorToWin32Uint();
+    }
+
+    private void MainWindow_Loaded(object sender, RoutedEventArgs e)
+    {
+        this.viewModel.WindowLoaded();
+        this.RootGrid.Background = new SolidColorBrush(Theme.Current.SolidBackgroundFillColorBaseBrush.WpfColor());
+        this.TreeSplitter.Background = new SolidColorBrush(Theme.Current.DividerStrokeColorDefaultBrush.WpfColor());
+        this.KeywordsSplitter.Background = new SolidColorBrush(Theme.Current.DividerStrokeColorDefaultBrush.WpfColor());
+        this.KeywordsGrid.Background = new SolidColorBrush(Theme.Current.SolidBackgroundFillColorBaseBrush.WpfColor());
+        this.MainGrid.Background = new SolidColorBrush(Theme.Current.SolidBackgroundFillColorBaseBrush.WpfColor());
+        Messages.Instance.Observe<WindowFocus>().ObserveOnDispatcher().Subscribe(this.Messages_WindowFocus);
+    }
+
+    private void ResizeIsland(XamlIslandHost container, FrameworkElement host)
+    {
+        if (container?.GetXamlSource()?.SiteBridge == null)
+        {
+            return;
+        }
+
+        double width = host.ActualWidth;
+        double height = host.ActualHeight;
+        if (double.IsNaN(width) || double.IsNaN(height))
+        {
+            return;
+        }
+
+        var dpiScale = PresentationSource.FromVisual(this).CompositionTarget.TransformToDevice;
+        container.GetXamlSource().SiteBridge.MoveAndResize(
+            new RectInt32(0, 0, (int)Math.Ceiling(width * dpiScale.M11), (int)Math.Ceiling(height * dpiScale.M22)));
+    }
+
+    private void TopbarGrid_SizeChanged(object param, SizeChangedEventArgs _)
+    {
+        ResizeIsland(this.TopbarHost, this.TopbarGrid);
+    }
+
+    private void ToolbarGrid_SizeChanged(object param, SizeChangedEventArgs _)
+    {
+        ResizeIsland(this.ToolbarHost, this.ToolbarGrid);
+    }
+
+    private void WinUIAreaGrid_SizeChanged(object param, SizeChangedEventArgs e)
+    {
+        ResizeIsland(this.WinUIAreaHost, this.WinUIAreaGrid);
+    }
+
+    public void SetTopbar(object content)
+    {
+        this.TopbarHost.GetXamlSource().Content = (Microsoft.UI.Xaml.UIElement)content;
+    }
+
+    public void SetToolbar(object content)
+    {
+        this.ToolbarHost.GetXamlSource().Content = (Microsoft.UI.Xaml.UIElement)content;
+    }
+
+    public void SetWinUIArea(object content)
+    {
+        this.WinUIAreaHost.GetXamlSource().Content = (Microsoft.UI.Xaml.UIElement)content;
+    }
+
+    public void SetWpfsArea(System.Windows.FrameworkElement content)
+    {
+        this.WpfAreaFrame.Content = content;
+    }
+
+    public void SetWinformsArea(System.Windows.Forms.Control control)
+    {
+        this.WinformsHost.Child = control;
+    }
+
+    private void OutlookBar1_SizeChanged(object sender, SizeChangedEventArgs e)
+    {
+    }
+
+    public void SetTreeView(System.Windows.Forms.Control control)
+    {
+        this.TreeViewHost.Child = control;
+    }
+
+    private void TreeViewGrid_SizeChanged(object sender, SizeChangedEventArgs e)
+    {
+    }
+
+    public void SetKeywords(System.Windows.Forms.Control control)
+    {
+        this.KeywordsHost.Child = control;
+    }
+
+    private void KeywordsGrid_SizeChanged(object sender, SizeChangedEventArgs e)
+    {
+    }
+
+    public System.Windows.FrameworkElement WpfsArea()
+    {
+        return this.WpfAreaFrame.Content as System.Windows.FrameworkElement;
+    }
+
+    internal void ScheduleFocus()
+    {
+        base.Dispatcher.BeginInvoke((Delegate)new System.Action(this.FocusContent), System.Windows.Threading.DispatcherPriority.Loaded, Array.Empty<object>());
+    }
+
+    protected override void OnSourceInitialized(EventArgs e)
+    {
+        base.OnSourceInitialized(e);
+        System.Windows.Interop.HwndSource.FromHwnd(new System.Windows.Interop.WindowInteropHelper(this).Handle).AddHook(new System.Windows.Interop.HwndSourceHook(this.viewModel.WndProc));
+    }
+
+    [DebuggerNonUserCode()]
+    [CompilerGenerated()]
+    [GeneratedCode("PresentationBuildTasks", "10.0.1.0")]
+    public void InitializeComponent()
+    {
+        if (this._contentLoaded)
+        {
+            return;
+        }
+        this._contentLoaded = true;
+        var resourceLocater = new Uri("/Photolife;component/views/mainwindow.xaml", System.UriKind.Relative);
+        System.Windows.Application.LoadComponent(this, resourceLocater);
+    }
+
+    [DebuggerNonUserCode()]
+    [CompilerGenerated()]
+    [GeneratedCode("PresentationBuildTasks", "10.0.1.0")]
+    [EditorBrowsable(EditorBrowsableState.Never)]
+    void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
+    {
+        switch (connectionId)
+        {
+            case 1:
+                this.RootGrid = (System.Windows.Controls.Grid)target;
+                break;
+            case 2:
+                this.PanelGrid = (System.Windows.Controls.Grid)target;
+                break;
+            case 3:
+                this.TopbarGrid = (System.Windows.Controls.Grid)target;
+                this.TopbarGrid.SizeChanged += new System.Windows.SizeChangedEventHandler(this.TopbarGrid_SizeChanged);
+                break;
+            case 4:
+                this.TopbarHost = (XamlIslandHost)target;
+                break;
+            case 5:
+                this.MainGrid = (System.Windows.Controls.Grid)target;
+                break;
+            case 6:
+                this.TreeViewGrid = (System.Windows.Controls.Grid)target;
+                this.TreeViewGrid.SizeChanged += new System.Windows.SizeChangedEventHandler(this.TreeViewGrid_SizeChanged);
+                break;
+            case 7:
+                this.TreeViewHost = (System.Windows.Forms.Integration.WindowsFormsHost)target;
+                break;
+            case 8:
+                this.TreeSplitter = (System.Windows.Controls.GridSplitter)target;
+                break;
+            case 9:
+                this.WpfAreaGrid = (System.Windows.Controls.Grid)target;
+                break;
+            case 10:
+                this.WpfAreaFrame = (System.Windows.Controls.Frame)target;
+                break;
+            case 11:
+                this.WinUIAreaGrid = (System.Windows.Controls.Grid)target;
+                this.WinUIAreaGrid.SizeChanged += new System.Windows.SizeChangedEventHandler(this.WinUIAreaGrid_SizeChanged);
+                break;
+            case 12:
+                this.WinUIAreaHost = (XamlIslandHost)target;
+                break;
+            case 13:
+                this.WinformsGrid = (System.Windows.Controls.Grid)target;
+                this.WinformsGrid.SizeChanged += new System.Windows.SizeChangedEventHandler(this.OutlookBar1_SizeChanged);
+                break;
+            case 14:
+                this.WinformsHost = (System.Windows.Forms.Integration.WindowsFormsHost)target;
+                break;
+            case 15:
+                this.KeywordsGrid = (System.Windows.Controls.Grid)target;
+                this.KeywordsGrid.SizeChanged += new System.Windows.SizeChangedEventHandler(this.KeywordsGrid_SizeChanged);
+                break;
+            case 16:
+                this.KeywordsHost = (System.Windows.Forms.Integration.WindowsFormsHost)target;
+                break;
+            case 17:
+                this.KeywordsSplitter = (System.Windows.Controls.GridSplitter)target;
+                break;
+            case 18:
+                this.ToolbarGrid = (System.Windows.Controls.Grid)target;
+                this.ToolbarGrid.SizeChanged += new System.Windows.SizeChangedEventHandler(this.ToolbarGrid_SizeChanged);
+                break;
+            case 19:
+                this.ToolbarHost = (XamlIslandHost)target;
+                break;
+            default:
+                this._contentLoaded = true;
+                break;
+        }
+    }
+
+    private void MainWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+    {
+        this.viewModel.WindowClosing();
+    }
+
+    private void Messages_WindowFocus(Calretec.BusinessLogic.WindowFocus _)
+    {
+        ScheduleFocus();
+    }
+
+    private void FocusContent()
+    {
+        this.WinUIAreaHost?.Focus();
+        WinUIAreaHost.GetXamlSource().NavigateFocus(new Microsoft.UI.Xaml.Hosting.XamlSourceFocusNavigationRequest(Microsoft.UI.Xaml.Hosting.XamlSourceFocusNavigationReason.Last));
+        Messages.Instance.Publish(new ThumbnailsViewRefresh());
+        WinUIAreaHost.GetXamlSource().Content.Focus(Microsoft.UI.Xaml.FocusState.Programmatic);
+        var view = uCoreServices.DataContext.Instance.CurrentState?.View;
+        view?.Focus(Microsoft.UI.Xaml.FocusState.Pointer);
+    }
+}
+
+public sealed class XamlIslandHost : System.Windows.Interop.HwndHost
+{
+    private Microsoft.UI.Xaml.Hosting.DesktopWindowXamlSource xamlSource;
+
+    [DllImport("user32.dll", EntryPoint = "FillRect")]
+    private static extern int FillRect(nint deviceContext, ref Point rect, nint brush);
+
+    [DllImport("gdi32.dll", EntryPoint = "DeleteObject")]
+    private static extern bool DeleteObject(nint gdiObject);
+
+    private nint windowHandle = System.IntPtr.Zero;
+
+    public XamlIslandHost()
+    {
+    }
+
+    /// <summary>
+    /// 窗口背景色，用于 WM_ERASEBKGND 绘制。通过 <see cref="uPhoto.Controls.DrawConvertorsExtension.ColorToWin32Uint"/> 设置。
+    /// </summary>
+    internal static uint HighlightColor = 0xFFFF00u; // 本机颜色格式：0x00BBGGRR（COLORREF）
+
+    public Microsoft.UI.Xaml.Hosting.DesktopWindowXamlSource GetXamlSource()
+    {
+        return xamlSource;
+    }
+
+    protected override unsafe HandleRef BuildWindowCore(HandleRef hwndParent)
+    {
+        this.windowHandle = (nint)NativeMethods.CreateWindowEx(default(NativeWindowExStyle), "static", string.Empty, NativeWindowStyle.WS_CHILD | NativeWindowStyle.WS_VISIBLE, 0, 0, 100, 100, new WindowHandle(hwndParent.Handle), (SafeHandle)null, NativeMethods.GetModuleHandle((string)null), null);
+        this.xamlSource = new Microsoft.UI.Xaml.Hosting.DesktopWindowXamlSource();
+        this.xamlSource.Initialize(Microsoft.UI.Win32Interop.GetWindowIdFromWindow(windowHandle));
+        PaintBackground(windowHandle, null);
+        return new HandleRef(this, windowHandle);
+    }
+
+    protected override void DestroyWindowCore(HandleRef hwnd)
+    {
+        xamlSource?.Dispose();
+        xamlSource = null!;
+        if (windowHandle != System.IntPtr.Zero)
+        {
+            NativeMethods.DestroyWindow(new WindowHandle(windowHandle));
+            windowHandle = System.IntPtr.Zero;
+        }
+    }
+
+    protected override System.IntPtr WndProc(System.IntPtr hwnd, int msg, System.IntPtr wParam, System.IntPtr lParam, ref bool handled)
+    {
+        const int WM_ERASEBKGND = 0x0014;
+        const int WM_PAINT = 0x000F;
+
+        if (msg == WM_ERASEBKGND)
+        {
+            PaintBackground(hwnd, new Region(wParam));
+            handled = true;
+            return new System.IntPtr(1);
+        }
+
+        if (msg == WM_PAINT)
+        {
+            Region hdc = NativeMethods.BeginPaint(new WindowHandle(hwnd), out Layout ps);
+            if (hdc != Region.Empty())
+            {
+                Point rect = ps.Origin;
+                var brush = NativeMethods.CreateSolidBrush(new ColorRef(HighlightColor));
+                FillRect((nint)hdc, ref rect, (nint)brush);
+                NativeMethods.DeleteObject((GdiObjectHandle)brush);
+            }
+            NativeMethods.EndPaint(new WindowHandle(hwnd), in ps);
+        }
+
+        return base.WndProc(hwnd, msg, wParam, lParam, ref handled);
+    }
+
+    /// <summary>
+    /// 设置窗口背景色并绘制：COLORREF 格式 0x00BBGGRR，与 HTML #RRGGBB 对应 BBGGRR．
+    /// </summary>
+    private static unsafe void PaintBackground(nint hwnd, Region? deviceContext)
+    {
+        var uColor = HighlightColor;
+
+        Region hdc = deviceContext ?? NativeMethods.GetDC(new WindowHandle(hwnd));
+
+        NativeMethods.GetWindowRect(new WindowHandle(hwnd), out Point rcPos);
+
+        var brush = NativeMethods.CreateSolidBrush(new ColorRef(uColor));
+        Point _rcPos = rcPos;
+        FillRect((nint)hdc.Value, ref _rcPos, (nint)brush.Value);
+        DeleteObject((nint)brush.Value);
+        if (deviceContext == null)
+            NativeMethods.ReleaseDC(new WindowHandle(hwnd), hdc);
+    }
+}

@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using uStorage.Data;
+
+namespace uStorage.Command
+{
+    /// <summary>
+    /// Removes the event from the executor's default EventsSet.
+    /// </summary>
+    public class DeleteEventCommand : BaseCommand
+    {
+        public DeleteEventCommand(Event e) : base(null)
+        {
+            args = new List<object>() { e.ObjID };
+        }
+
+        internal override void ExecuteCore()
+        {
+            var o1 = executor.Obj((int)args[0]) as Event;
+            executor.ys.lq(o1, executor.EventsSet);
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using uStorage.Data;
+
+namespace uStorage.Command
+{
+    public class Event_CheckAllCovers : BaseCommand
+    {
+        public Event_CheckAllCovers() : base(null){}
+        internal override void ExecuteCore()
+        {
+            // Recomputes the cover and dates for every event in the default set.
+            foreach (var event1 in executor.EventSet_Events(executor.EventsSet))
+            {
+                executor.Thumbnails_EventCoverAndDates(event1);
+            }
+        }
+    }
+}

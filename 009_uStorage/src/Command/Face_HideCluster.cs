@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using uStorage.ViewModel;
+
+namespace uStorage.Command
+{
+    public class Face_HideCluster : BaseCommand
+    {
+        public Face_HideCluster(FaceViewModel model) : base(null)
+        {
+            args = new List<object>() { model };
+        }
+
+        internal override void ExecuteCore()
+        {
+            FaceViewModel model1 = (FaceViewModel)args[0];
+            // Hides the person shown by the view model.
+            executor.Faces_HidePerson(model1);
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using System.Linq;
+using uStorage.Data;
+
+namespace uStorage.Command
+{
+    public class Faces_PersonMerge : BaseCommand
+    {
+        public Faces_PersonMerge(Person person, List<Person> other) : base(null)
+        {
+            args = new List<object>() { person.ObjID, other.Select(p => p.ObjID).ToList() };
+        }
+
+        internal override void ExecuteCore()
+        {
+            var person1 = executor.Obj((int)args[0]) as Person;
+            // A non-Person ID becomes null in the list instead of throwing.
+            var others = (args[1] as List<int>).Select(IDToPerson).ToList();
+            executor.yv(person1, others);
+        }
+
+        Person IDToPerson(int id)
+        {
+            var s = executor.Obj(id);
+            return s as Person;
+        }
+    }
+}

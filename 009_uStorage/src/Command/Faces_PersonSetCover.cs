@@ -1,0 +1,20 @@
+using uStorage.Data;
+
+namespace uStorage.Command
+{
+    public class Faces_PersonSetCover : BaseCommand
+    {
+        public Faces_PersonSetCover(Person person, Face cover) : base(null)
+        {
+            args = new System.Collections.Generic.List<object>() { person.ObjID, cover.ObjID };
+        }
+
+        internal override void ExecuteCore()
+        {
+            var a = executor.Obj((int)args[0]) as Person;
+            var cover = executor.Obj((int)args[1]) as Face;
+            // Passes the face's sh as the chosen cover.
+            executor.Faces_PersonEnsureCover(a, (int)cover.sh);
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using uStorage.Data;
+
+namespace uStorage.Command
+{
+    public class Faces_RenamePerson : CommandWithReturnValue<Tuple<bool, bool>>
+    {
+        public Faces_RenamePerson(Person person, string newName, bool allowMerge) : base(null)
+        {
+            args = new System.Collections.Generic.List<object>() { person.ObjID, newName, allowMerge };
+        }
+
+        internal override void ExecuteCore()
+        {
+            var t0 = (Person)executor.Obj((int)args[0]);
+            string t1 = args[1].ToString();
+            // Returns two flags from the rename; allowMerge lets the rename merge into a person
+            // with the same name.
+            returnValue = executor.Faces_RenamePerson(t0, t1, (bool)args[2]);
+        }
+    }
+}

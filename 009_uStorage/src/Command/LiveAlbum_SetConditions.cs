@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using uStorage.Data;
+
+namespace uStorage.Command
+{
+    public class LiveAlbum_SetConditions : BaseCommand
+    {
+        public LiveAlbum_SetConditions(LiveAlbum smartAlbum, List<LiveAlbumCondition> conditions) : base(null)
+        {
+            args = new List<object>() { smartAlbum.ObjID, conditions };
+        }
+
+        internal override void ExecuteCore()
+        {
+            // Replaces the album's conditions with the given list.
+            GetLiveAlbum(args[0]).tk((List<LiveAlbumCondition>)args[1]);
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using uStorage.Data;
+namespace uStorage.Command
+{
+	
+	public class PictureFile_RefreshLastWriteTime : BaseCommand
+	{
+		public PictureFile_RefreshLastWriteTime(PictureFile file):base(null)
+		{
+			p=new List<object>{file.ObjID};
+		}
+		
+		internal override void __proc()
+		{
+			var file=get<PictureFile>(0);
+			// Reads the file times again from the file path on disk.
+			file.SetFileTimeAttributes(file.FullFilePath);
+		}
+	}
+}

@@ -1,0 +1,25 @@
+using uStorage.Data;
+namespace uStorage.Command
+{
+	public class RebuildFoldersTree : BaseCommand
+	{
+		bool fullRefresh;
+		bool nested;
+		public RebuildFoldersTree(bool fullRefresh, bool nested):base(null)
+		{
+			this.fullRefresh=fullRefresh;
+			this.nested=nested;
+		}
+
+		internal override void __proc()
+		{
+			// Nested mode rebuilds from the paths; either branch is followed by saving the first
+			// paths.
+			if (nested)
+				storage.FirstPathObject_RebuildByPaths(fullRefresh);
+			else
+				storage.RebuildFolders(fullRefresh);
+			storage.FirstPath_Save();
+		}
+	}
+}

@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using uStorage.Data;
+
+namespace uStorage.Command
+{
+    public class SmartAlbum_CreateDefault : CommandWithReturnValue<SmartAlbum>
+    {
+        public SmartAlbum_CreateDefault(string name) : base()
+        {
+            _params = new List<object>() { name };
+        }
+        internal override void Execute()
+        {
+
+            // A new smart album is named, has matching set to true, and is then written to the
+            // database.
+            SmartAlbum smartAlbum = Fabric.ConstructSmartAlbum().WithName(_params[0] as string) as SmartAlbum;
+            smartAlbum.SetMaching(true);
+            smartAlbum.CreateInDatabase();
+
+            // The returned album is the one just stored.
+            returnValue = smartAlbum;
+        }
+    }
+}

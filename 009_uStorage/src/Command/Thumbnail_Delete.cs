@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using uStorage.Data;
+
+namespace uStorage.Command
+{
+    public class Thumbnail_Delete: BaseCommand
+    {
+        /// <summary>
+        /// The id argument is not stored; Execute clears the single waiting image.
+        /// </summary>
+        public Thumbnail_Delete(int id) : base()
+        {
+            _params = new List<object>() {  };
+        }
+        internal override void Execute()
+        {
+            Library.WaitImage = null;
+        }
+    }
+}

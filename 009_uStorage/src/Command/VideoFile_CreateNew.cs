@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using uCoreServices;
+using uCoreServices.FAL;
+using uStorage.Data;
+
+namespace uStorage.Command
+{
+    public class VideoFile_CreateNew : CommandWithReturnValue<VideoFile>
+    {
+        public VideoFile_CreateNew(FileInfoExt fileInfo) : base()
+        {
+            _params = new List<object>() { fileInfo };
+        }
+        internal override void Execute()
+        {
+            // Builds the video object from the file info; the result is returned.
+            VideoFile file = (VideoFile)Fabric.ConstructVideoFile().Init(_params[0] as FileInfoExt);
+            returnValue = file;
+        }
+    }
+}

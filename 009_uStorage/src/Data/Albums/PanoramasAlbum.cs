@@ -1,0 +1,18 @@
+using ProtoBuf;
+using uCoreServices.TreeView;
+
+namespace uStorage.Data.Albums
+{
+    [ProtoContract(SkipConstructor = true)]
+    public sealed class PanoramasAlbum : QueryAlbum, ITreeNodeItemsCount
+    {
+        [ProtoMember(1)]
+        public AlbumType Type;
+
+        public PanoramasAlbum()
+        {
+            // Sets only this class's own Type field, which hides the inherited one.
+            Type = AlbumType.Camera;
+        }
+    }
+}

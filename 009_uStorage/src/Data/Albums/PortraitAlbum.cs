@@ -1,0 +1,18 @@
+using ProtoBuf;
+using uCoreServices.TreeView;
+
+namespace uStorage.Data.Albums
+{
+    [ProtoContract(SkipConstructor = true)]
+    public sealed class PortraitAlbum : QueryAlbum, ITreeNodeItemsCount
+    {
+        [ProtoMember(1)]
+        public AlbumType Type;
+
+        public PortraitAlbum()
+        {
+            // This hides the base Type field, so the base AlbumBase.Type stays unset here.
+            Type = AlbumType.Camera;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+
+using ProtoBuf;
+
+using uCoreServices;
+using uPhoto.Controllers.FilterSortGroupExecutor;
+
+namespace uStorage.Data.SmartAlbumValues
+{
+    /// <summary>
+    /// Holds no fields of its own, so it serializes with an empty body.
+    /// </summary>
+    [Serializable()]
+    [ProtoContract(SkipConstructor = true)]
+    public class LensValue : BaseValue
+    {
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+
+using ProtoBuf;
+
+using uPhoto.Controllers.FilterSortGroupExecutor;
+
+namespace uStorage.Data.SmartAlbumValues
+{
+    /// <summary>
+    /// Marker value with no payload. Equality depends only on the runtime type.
+    /// </summary>
+    [Serializable()]
+    [ProtoContract(SkipConstructor = true)]
+    public class PhotoGPSTaggedValue : BaseValue
+    {
+        public override string ToString()
+        {
+            return uPhoto.TR.SmartAlbums.GPS_tagged;
+        }
+        public override bool IsEqual(BaseValue x)
+        {
+            return (x is PhotoGPSTaggedValue);
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using uCoreServices.TreeView;
+using uStorage.Data.Albums;
+using ProtoBuf;
+
+using System;
+
+using uPhoto;
+using uPhoto.Controllers.FilterSortGroupExecutor;
+
+using QueryExecutor = uPhoto.Controllers.FilterSortGroupExecutor.SimpleQueryExecutor;
+using uCoreServices;
+using static uStorage.Data.SmithsonianQuery;
+namespace uStorage.Data
+{
+    /// <summary>
+    /// Query album that groups SmugMug albums. The constructor sets the album type.
+    /// </summary>
+    [ProtoContract]
+    public sealed class SmugMugAlbumsSet : QueryAlbum, ITreeNodeItemsCount
+    {
+        public SmugMugAlbumsSet()
+        {
+            this.Type = AlbumType.SmugMugAlbumsSet;
+        }
+    }
+}

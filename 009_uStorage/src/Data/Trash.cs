@@ -1,0 +1,16 @@
+using System.Collections.Concurrent;
+using ProtoBuf;
+using uCoreServices;
+using uCoreServices.Collections;
+using uCoreServices.TreeView;
+
+namespace uStorage.Data
+{
+    /// <summary>
+    /// Trash node. Declares no serialized fields of its own.
+    /// </summary>
+    [ProtoContract(SkipConstructor = true)]
+    public sealed class Trash : DbBase, ITreeNodeItemsCount
+    {
+    }
+}

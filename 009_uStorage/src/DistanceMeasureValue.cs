@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using GraphicProcessor;
+using uPhoto;namespace uStorage.Data.SmartAlbumValues
+{
+    [System.Serializable]
+    [ProtoBuf.ProtoContract(SkipConstructor = true)]
+    public class DistanceMeasureValue : BaseValue
+    {
+        /// <summary>
+        /// This field hides BaseValue.Value, so the inherited equality compares the base string and
+        /// not this number.
+        /// </summary>
+        [ProtoBuf.ProtoMember(1)] public decimal Value;
+        [ProtoBuf.ProtoMember(2)] public DistanceMeasure Measure;
+        [ProtoBuf.ProtoMember(3)] public GPSDecimal Point;
+
+        public DistanceMeasureValue()
+        {
+        }
+
+        private static Dictionary<DistanceMeasure, string> dict = DictEXCEPTION();
+
+        private static Dictionary<DistanceMeasure, string> DictEXCEPTION()
+        {
+            return new Dictionary<DistanceMeasure, string>()
+            {
+                {DistanceMeasure.Miles, TR.SmartAlbums.Miles},
+                {DistanceMeasure.Kilometers, TR.SmartAlbums.Kilometers},
+            };
+        }
+
+
+        /// <summary>
+        /// Only the unit label is shown. A measure missing from the dictionary throws.
+        /// </summary>
+        public override string ToString()
+        {
+            return dict[Measure];
+        }
+    }
+}

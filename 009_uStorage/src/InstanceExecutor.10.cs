@@ -1,0 +1,6 @@
+namespace uStorage
+{
+    public partial class InstanceExecutor
+    {
+    }
+}

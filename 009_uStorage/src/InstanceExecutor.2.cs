@@ -1,0 +1,570 @@
+using ExifProcessWrapperExtensions;
+using global::System.Collections.Concurrent;
+using System.Drawing;
+
+using global::System.Linq;
+using uCoreServices;
+using uCoreServices.BusinessLogic;
+using uCoreServices.CacheEngine;
+using uCoreServices.LoggingManagment;
+using uCoreServices.TreeView;
+using uDatabases.Collections;
+using uDatabases.DatabaseEngine.Outsourceable;
+using uDatabases.DevicesEngine;
+using uPhoto;
+using uProcessAsync;
+
+using uStandartDialog.BussinesLogic.uStorageDialogs;
+using uStorage.Data;
+using uStorage.Data.Albums;
+using uStorage.Data.Interfaces;
+using static uProcessAsync.Processing;
+namespace uStorage;
+
+public partial class InstanceExecutor
+{
+    #region task_methods
+
+    public DBTask Tasks_GetCurrent()
+    {
+        return Library.CurrentTask;
+    }
+
+    #endregion
+
+    #region website_methods
+
+    public IEnumerable<WebAccount> WebAccounts_Get()
+    {
+        return Library.WebAccounts;
+    }
+    public WebAccountGoogle WebAccounts_GetGmail()
+    {
+        return Library.GmailAccount;
+    }
+    public void WebAccounts_SetGmail(WebAccountGoogle acc)
+    {
+        Library.GmailAccount = acc;
+    }
+    public void WebAccounts_Add(WebAccount account)
+    {
+        Library.WebAccounts.Add(account);
+    }
+    public void WebAccounts_Remove(WebAccount account)
+    {
+        Library.WebAccounts.Remove(account);
+    }
+    #endregion
+
+    internal void Integrity_Report()
+    {
+        // Works on a snapshot list because the loop removes entries from AlbumsTable.
+        foreach (var del in Trash_GetAllTrashObjects().ToList())
+        {
+            // A trash record whose object is neither an album nor a picture any more is removed by
+            // its ParamInfo.
+            if (!Library.AlbumsTable.ContainsKey(del.DeletedObjectID) &&
+                !Library.PicturesContext.ContainerPictures.ContainsKey(del.DeletedObjectID))
+            {
+                Library.AlbumsTable.Remove(del.ParamInfo);
+            }
+        }
+        foreach (var tag in Library.PicturesContext.ContainerTagsDictionary.Keys)
+        {
+            // Each index maps a key to a set of picture ids. Ids that no longer exist in
+            // ContainerPictures are pruned, but keys left empty are kept.
+            Library.PicturesContext.ContainerTagsDictionary[tag].Keys.ForEach(id =>
+            {
+                if (!Library.PicturesContext.ContainerPictures.ContainsKey(id))
+                {
+                    Library.PicturesContext.ContainerTagsDictionary[tag].TryRemove(id, out _);
+                }
+            });
+        }
+        foreach (var path in Library.PicturesContext.PathsDictionary.Keys)
+        {
+            Library.PicturesContext.PathsDictionary[path].Keys.ForEach(id =>
+            {
+                if (!Library.PicturesContext.ContainerPictures.ContainsKey(id))
+                {
+                    Library.PicturesContext.PathsDictionary[path].TryRemove(id, out _);
+                }
+            });
+        }
+        foreach (var color in Library.PicturesContext.ColorDictionary.Keys)
+        {
+            Library.PicturesContext.ColorDictionary[color].Keys.ForEach(id =>
+            {
+                if (!Library.PicturesContext.ContainerPictures.ContainsKey(id))
+                {
+                    Library.PicturesContext.ColorDictionary[color].TryRemove(id, out _);
+                }
+            });
+        }
+        foreach (var date in Library.PicturesContext.CalendarDictionary.Keys)
+        {
+            Library.PicturesContext.CalendarDictionary[date].Keys.ForEach(id =>
+            {
+                if (!Library.PicturesContext.ContainerPictures.ContainsKey(id))
+                {
+                    Library.PicturesContext.CalendarDictionary[date].TryRemove(id, out _);
+                }
+            });
+        }
+        // A container entry survives if its id is a picture, an album or a smart album.
+        Library.PicturesContext.ContainerAlbums.RemoveWhere(id => !(Library.PicturesContext.ContainerPictures.ContainsKey(id) || Library.AlbumsContext.Albums.ContainsKey(id) || Library.AlbumsContext.SmartAlbums.ContainsKey(id)));
+        Library.PicturesContext.ContainerFaces.RemoveWhere(id => !Library.PicturesContext.ContainerPictures.ContainsKey(id));
+        foreach (var p in Faces_GetPersons())
+        {
+            // Runs after the face pruning so that person covers are re-chosen from the remaining
+            // pictures.
+            Faces_PersonEnsureCover(p, 0);
+        }
+
+    }
+
+    /// <summary>
+    /// Clears all four indexes and refills them from every picture that is not in the trash.
+    /// </summary>
+    internal void Integrity_Rebuild()
+    {
+        Library.PicturesContext.PathsDictionary.Clear();
+        Library.PicturesContext.CalendarDictionary.Clear();
+        Library.PicturesContext.ColorDictionary.Clear();
+        Library.PicturesContext.ContainerTagsDictionary.Clear();
+        var trash = new Dictionary<int, object>();
+        foreach (var del in Trash_GetAllTrashObjects())
+        {
+            // The same object may appear in the trash more than once, so only the first record is
+            // kept.
+            if (!trash.ContainsKey(del.DeletedObjectID))
+            {
+                trash.Add(del.DeletedObjectID, del);
+            }
+        }
+        foreach (var el in Library.PicturesContext.ContainerPictures.Values)
+        {
+            if (!trash.ContainsKey(el.ObjID))
+            {
+                Update_IndexAssociations(el);
+                Update_PhysicalAssociations(el, el.GroupAlbumID);
+            }
+        }
+    }
+
+
+    public FirstPath EnsureFirstPath(string path)
+    {
+        return Library.PicturesContext.GetFirstPath(path);
+    }
+
+    public void UpdateFirstPath(FirstPath obj, string value)
+    {
+        Library.PicturesContext.GetFirstPath(obj, value);
+    }
+
+    public byte[] GetTumbnailArray(int id)
+    {
+        return Library.ThumbnailsTable;
+    }
+
+    public (uint files, uint photo, uint videos, uint removed, ulong totalsize) Stat()
+    {
+        // The photo count includes every PictureFile, while videos and removed items come from
+        // their own containers. The total size is summed over ContainerPictures only.
+        return ((uint)Library.PicturesContext.ContainerPictures.Count,
+            (uint)Library.PicturesContext.ContainerPictures.Values.Where(x => x is PictureFile).Count(),
+        (uint)Library.PicturesContext.ContainerVideos.Count,
+        (uint)Library.PicturesContext.ContainerRemoved.Count,
+        (ulong)Library.PicturesContext.ContainerPictures.Values.Sum(x => x.Size));
+    }
+
+    public Dictionary<string, int> StatFormats()
+    {
+        // Groups by the exact extension string, so extensions that differ only in letter case are
+        // counted apart.
+        return Library.PicturesContext.ContainerPictures.Values.AsParallel().Select(x => x.Extension).GroupBy(x => x).ToDictionary(x => x.Key, x => x.Count());
+    }
+
+
+    public int Cached_FilesCount { get { return MediaTypesCache[CollectionType.OwnPictures]; } }
+
+
+    public IEnumerable<Album> AlbumsSet_AlbumsWithoutProtected()
+    {
+        var closedAlbums = Safe_GetAllClosedAlbums();
+        return Albums.Where(x => !closedAlbums.Contains(x));
+    }
+
+
+    #region cache_methods
+
+    internal void RebuildCachedPictureFilesInfo()
+    {
+        HashSet<PictureFile> closedPictures = new HashSet<PictureFile>();
+        foreach (var el in Safe_GetAllClosedPictureFiles())
+        {
+            closedPictures.Add(el);
+        }
+        // Pictures inside safes are excluded before the trash filter, so the counts below cover
+        // only visible, untrashed files.
+        var dbWithoutTrash = Filter_RemovedTrashedFiles(Library.PicturesContext.ContainerPictures.Values.Where(x => !closedPictures.Contains(x)));
+        {
+            // The cast throws if an element is not a PictureFile.
+            var onlyPictures = dbWithoutTrash.Where(x => !((PictureFile)x).IsVideo).ToList();
+            MediaTypesCache[CollectionType.OwnPictures] = dbWithoutTrash.Count(x => !closedPictures.Contains(x));
+            MediaTypesCache[CollectionType.Movies] = dbWithoutTrash.Count(x => closedPictures.Contains(x));
+            MediaTypesCache[CollectionType.OwnPicturesFlash] = dbWithoutTrash.Count(x => !closedPictures.Contains(x));
+            MediaTypesCache[CollectionType.Pictures] = dbWithoutTrash.Count(x => !closedPictures.Contains(x));
+            MediaTypesCache[CollectionType.Videos] = dbWithoutTrash.Count(x => !closedPictures.Contains(x));
+            MediaTypesCache[CollectionType.Audio] = dbWithoutTrash.Count(x => !closedPictures.Contains(x));
+            MediaTypesCache[CollectionType.VectorImages] = dbWithoutTrash.Count(x => !closedPictures.Contains(x));
+            MediaTypesCache[CollectionType.Jpegs] = onlyPictures.Count(x => !closedPictures.Contains(x));
+            MediaTypesCache[CollectionType.Pngs] = onlyPictures.Count(x => !closedPictures.Contains(x));
+        }
+
+    }
+    internal void RebuildCachedInfo()
+    {
+        // Only counts are cached here; each call recomputes them from the current album contents.
+        MediaTypesCache[CollectionType.PhysicalGroups] = GetContentOfTaggedAlbum().Count;
+        MediaTypesCache[CollectionType.Favourites] = GetContentOfFavouritesAlbum().Count;
+        MediaTypesCache[CollectionType.Trash] = Trash_Count();
+        MediaTypesCache[CollectionType.Secured] = DB.DBInstance.Executor.Safes.Count();
+
+
+
+    }
+
+
+    #endregion
+
+    #region calendar
+
+    public List<CalendarYearQueryAlbum> Calendar_GetYears()
+    {
+        return Library.GetAllAlbums().OfType<CalendarYearQueryAlbum>().ToList();
+    }
+    public List<CalendarMonthQueryAlbum> Calendar_GetMonths()
+    {
+        return Library.GetAllAlbums().OfType<CalendarMonthQueryAlbum>().ToList();
+    }
+    public List<PictureFile> CalendarMonth_FilesWithOutProtected(CalendarMonthQueryAlbum obj)
+    {
+        // Covers the whole month up to one second before the next month starts, e.g. March 2024
+        // runs from 2024-03-01 00:00:00 to 2024-03-31 23:59:59.
+        DateTime start = new DateTime(obj.Year, obj.Month, 1);
+        // AddMonths handles the year rollover, so December 2023 ends at 2023-12-31 23:59:59.
+        DateTime end = start.AddMonths(1).AddSeconds(-1);
+        return OnlyPictures(FilterOutSafed(DB.DBInstance.Executor.GetPicturesByDates(start, end).Cast<PictureFile>())).ToList();
+    }
+    public void Calendar_BuildAlbums()
+    {
+        BuildCalendar_WriteTable();
+    }
+    /// REMOVE NOT UTILIZED/ 
+    /// CREATE NOT EXSTING/
+    /// ABORT THE IDENTICAL
+    internal void BuildCalendar_WriteTable()
+    {
+        // Years come from the keys of CalendarDictionary, so a year with no indexed date loses its
+        // album on the next line.
+        HashSet<Int32> yearsInYearAlbumsTable = Library.PicturesContext.CalendarDictionary.Select(x => x.Key.Year).Distinct().ToHashSet();
+
+        // Year albums are dropped first so that the existing list fetched next holds only years
+        // still backed by indexed dates.
+        Library.AlbumsTable.RemoveAll(x => x is CalendarYearQueryAlbum yearAlbum && yearsInYearAlbumsTable.Contains(yearAlbum.Year) == false);
+
+
+
+        var existingYearAlbums = this.Calendar_GetYears();
+
+        var existingYears = existingYearAlbums.Select(x => x.Year).ToHashSet();
+        // A year album is created only for years that have none yet. Reading the thumbnail writes
+        // the cover image, and the stream is disposed at once because only that side effect is
+        // wanted.
+        foreach (var year in yearsInYearAlbumsTable.Where(y => existingYears.Contains(y) == false))
+        {
+            var alb = Fabric.ConstructCalendarYearQueryAlbum();
+            alb.Year = year;
+            alb.SimpleCover = this.Calendar_YearGetCoverID(year);
+            using var bmp = this.Thumbnails_CalendarGet(alb);
+
+        }
+
+        foreach (var year in existingYearAlbums)
+        {
+
+            var coverID = this.Calendar_YearGetCoverID(year.Year);
+            // The thumbnail is re-rendered only when the chosen cover changed. UpdateCoverBitmap
+            // forces Thumbnails_CalendarGet to overwrite the stored image.
+            if (year.SimpleCover != coverID)
+            {
+                year.UpdateCoverBitmap = true;
+                year.SimpleCover = coverID;
+                using var bmp = this.Thumbnails_CalendarGet(year);
+            }
+
+        }
+        // Months are matched as (year, month) pairs so that the same month in different years
+        // stays distinct.
+        HashSet<(int, int)> monthAlbumsInTable = Library.PicturesContext.CalendarDictionary.Select(x => (x.Key.Year, x.Key.Month)).Distinct().ToHashSet();
+
+        Library.AlbumsTable.RemoveAll(x => x is CalendarMonthQueryAlbum monthAlbum && monthAlbumsInTable.Contains((monthAlbum.Year, monthAlbum.Month)) == false);
+
+        var existingMonthAlbums = Library.GetAllAlbums().OfType<CalendarMonthQueryAlbum>().ToList();
+        var existingMonths = existingMonthAlbums.Select(x => (x.Year, x.Month)).ToHashSet();
+
+        foreach (var month in monthAlbumsInTable.Where(y => existingMonths.Contains(y) == false))
+        {
+            var alb = Fabric.ConstructCalendarMonthQueryAlbum();
+            alb.Year = month.Item1;
+            alb.Month = month.Item2;
+            alb.SimpleCover = this.Calendar_MonthGetCoverID(month.Item1, month.Item2);
+            using var bmp = this.Thumbnails_CalendarGet(alb);
+
+        }
+
+        foreach (var month in existingMonthAlbums)
+        {
+            var coverID = this.Calendar_MonthGetCoverID(month.Year, month.Month);
+            if (month.SimpleCover != coverID)
+            {
+                month.UpdateCoverBitmap = true;
+                month.SimpleCover = coverID;
+                using var bmp = this.Thumbnails_CalendarGet(month);
+            }
+
+        }
+    }
+    int Calendar_YearGetCoverID(int year)
+    {
+        // The year window runs from January 1 to one second before the next January 1, e.g.
+        // 2024-01-01 00:00:00 through 2024-12-31 23:59:59.
+        DateTime start = new DateTime(year, 1, 1);
+        DateTime end = start.AddYears(1).AddSeconds(-1);
+        // Before the cover is picked, every picture in the year is re-registered in
+        // CalendarDictionary under its EXIF creation date. The value packs month and day as
+        // month*100+day, so March 7 is stored as 307.
+        System.Threading.Tasks.Parallel.ForEach(DB.DBInstance.Executor.GetPicturesByDates(start, end).Cast<PictureFile>(),
+         x =>
+        {
+            var creationDate = x.GetAccurateExifCreationDateProperty(Library);
+            if (creationDate.HasValue)
+            {
+                // TryAdd leaves an id that is already present unchanged, so repeated builds do not
+                // overwrite the stored value.
+                Library.PicturesContext.CalendarDictionary[creationDate.Value].TryAdd(x.ObjID, (uint)(creationDate.Value.Month * 100 + creationDate.Value.Day));
+            }
+
+        });
+
+
+        // The cover is the highest rated picture; among equal ratings the earliest file creation
+        // date wins. When the year has no pictures the result is 0.
+        var list = DB.DBInstance.Executor.GetPicturesByDates(start, end).Cast<PictureFile>().OrderByDescending(x => x.Raiting).ThenBy(x => x.FileCreatedDate).ToList();
+        if (!list.Any())
+        {
+            return 0;
+        }
+        else
+        {
+            return list[0].ParamInfo;
+        }
+    }
+    int Calendar_MonthGetCoverID(int year, int month)
+    {
+        DateTime start = new DateTime(year, month, 1);
+        // The month end is built from DaysInMonth plus one day minus one second, e.g. February
+        // 2024 ends at 2024-02-29 23:59:59.
+        DateTime end = new DateTime(year, month, DateTime.DaysInMonth(year, month));
+        end = end.AddDays(1);
+        end = end.AddSeconds(-1);
+
+        System.Threading.Tasks.Parallel.ForEach(DB.DBInstance.Executor.GetPicturesByDates(start, end).Cast<PictureFile>(), x =>
+        {
+            var creationDate = x.GetAccurateExifCreationDateProperty(Library);
+            if (creationDate.HasValue)
+            {
+                // Unlike the year index, only the day of the month is stored here, e.g. 7 for the
+                // 7th.
+                Library.PicturesContext.CalendarDictionary[creationDate.Value].TryAdd(x.ObjID, (uint)(creationDate.Value.Day));
+            }
+        });
+
+
+        // Equal ratings are not ordered by date here, so any one of them may become the cover.
+        var list = DB.DBInstance.Executor.GetPicturesByDates(start, end).Cast<PictureFile>().OrderByDescending(x => x.Raiting).ToList();
+        if (!list.Any())
+        {
+            return 0;
+        }
+        else
+        {
+            return list[0].ParamInfo;
+        }
+    }
+
+
+
+
+    #endregion
+
+    /// <summary>
+    /// Returns the stored album thumbnail, rendering it from the cover picture when none exists or
+    /// a refresh is flagged. Returns null when there is no cover picture (SimpleCover of 0 or not a
+    /// PictureFile) or rendering fails.
+    /// </summary>
+    public Stream? Thumbnails_CalendarGet(QueryAlbum album)
+    {
+
+        bool exists = ThumbnailsEngine.ThumbnailExists(album.ObjID);
+        PictureFile? pic = album.SimpleCover > 0 ? ObjectNullable(album.SimpleCover) as PictureFile : null;
+        // A missing cover picture also enters this branch, so a stored thumbnail is not served for
+        // an album whose cover no longer resolves.
+        if (exists == false || album.UpdateCoverBitmap || pic == null)
+        {
+            if (pic == null)
+            {
+                return null;
+            }
+            DBToBusinessLogic.SquareThumbSized(pic, BasicConstant.ThumbnailSize, true, out bool wasSuccess, out MemoryStream thumb_stream);
+
+            if (wasSuccess)
+            {
+                ThumbnailsEngine.WriteThumbnail(thumb_stream, album.ParamInfo);
+                album.ThumbnailLength = thumb_stream.Length;
+                album.UpdateCoverBitmap = false;
+                // The flag is cleared only after a successful write, so a failed render is retried
+                // on the next call.
+                thumb_stream.Close();
+                return ThumbnailsEngine.GetThumbnail(album.ParamInfo);
+            }
+            else
+            {
+                return null;
+            }
+        }
+        else
+        {
+            return ThumbnailsEngine.GetThumbnail(album.ParamInfo);
+        }
+    }
+    #region cloning
+
+
+    public DbBase Clone(DbBase obj)
+    {
+        // Only types marked IDBObjectClonable are accepted.
+        if (obj is not IDBObjectClonable)
+        {
+            throw new ArgumentException();
+        }
+
+        DbBase result;
+        switch (obj)
+        {
+            // LiveAlbum is matched before Album. If LiveAlbum derives from Album, swapping the two
+            // cases would clone live albums as plain albums.
+            case LiveAlbum d:
+                result = Clone_LiveAlbum(d);
+                break;
+
+            case Album d:
+                result = Clone_Album(d);
+                break;
+
+            case SmartAlbum d:
+                result = Clone_SmartAlbum(d);
+                break;
+
+            case Folder d:
+                result = Clone_Folder(d);
+                break;
+
+            default:
+                throw new NotImplementedException("Unknown type: " + obj.GetType().Name);
+        }
+        return result;
+    }
+    public Album Clone_Album(Album source)
+    {
+        var newalbum = Fabric.ConstructAlbum().Named(source.Name);
+        newalbum.SimpleCover = source.SimpleCover;
+        newalbum.GroupAlbumID = source.GroupAlbumID;
+        PictureFileParent_Files(source).ForEach(x => AlbumsContext.Add(x, newalbum));
+        // The source thumbnail bytes are copied under the new album's id, so the clone does not
+        // share the stored image.
+        MemoryStream stream = new MemoryStream(ThumbnailsEngine.GetThumbnailBytes(source.ParamInfo));
+        try
+        {
+            ThumbnailsEngine.WriteThumbnail(stream, newalbum.ParamInfo);
+            newalbum.ThumbnailLength = stream.Length;
+
+            return newalbum;
+        }
+        finally
+        {
+            stream.Dispose();
+        }
+    }
+
+    public LiveAlbum Clone_LiveAlbum(LiveAlbum source)
+    {
+        var newalbum = (LiveAlbum)Fabric.ConstructLiveAlbum().Named(source.Name);
+        newalbum.SimpleCover = source.SimpleCover;
+        newalbum.GroupAlbumID = source.GroupAlbumID;
+        PictureFileParent_Files(source).ForEach(x => AlbumsContext.Add(x, newalbum));
+        MemoryStream stream = new MemoryStream(ThumbnailsEngine.GetThumbnailBytes(source.ParamInfo));
+        try
+        {
+            ThumbnailsEngine.WriteThumbnail(stream, newalbum.ParamInfo);
+            newalbum.ThumbnailLength = stream.Length;
+
+            return newalbum;
+
+        }
+        finally
+        {
+            stream.Dispose();
+        }
+    }
+
+    public Folder Clone_Folder(Folder source)
+    {
+        Folder newFolder = Fabric.ConstructFolder(source.Desc);
+        // Subfolders are cloned recursively. Protected folders and albums are skipped, so they do
+        // not appear in the copy.
+        foreach (var subfolder in Folder_FoldersWithOutProtected(source))
+        {
+            var albOfFold = Clone_Folder(subfolder);
+            ys.Add(albOfFold, newFolder);
+        }
+        foreach (var album in Folder_AlbumsWithOutProtected(source))
+        {
+            if (album is IDBObjectClonable)
+            {
+                var alb2 = (AlbumBase)Clone(album);
+                ys.Add(alb2, newFolder);
+            }
+
+        }
+        return newFolder;
+    }
+
+    public SmartAlbum Clone_SmartAlbum(SmartAlbum source)
+    {
+        var newSmartAlbum = Fabric.ConstructSmartAlbum().IdentifiedAs(source.Desc);
+        newSmartAlbum.GroupAlbumID = source.GroupAlbumID;
+        newSmartAlbum.Condition = source.Condition;
+        // Conditions are cloned one by one into a new list, so editing the copy leaves the
+        // source's conditions unchanged.
+        newSmartAlbum.ConditionList = new List<SmartAlbumCondition>();
+        foreach (var cond in source.Conditions)
+        {
+            newSmartAlbum.ConditionList.Add(cond.Clone());
+        }
+        return newSmartAlbum;
+    }
+    #endregion
+}
