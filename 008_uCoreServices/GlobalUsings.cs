@@ -1,0 +1,5 @@
+// The usings this part's files rely on (ImplicitUsings is off, see README.md).
+global using System;
+global using System.Collections.Generic;
+global using System.Linq;
+global using System.Threading.Tasks;
