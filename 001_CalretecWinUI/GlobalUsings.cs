@@ -3,3 +3,7 @@ global using System;
 global using System.Collections.Generic;
 global using System.Linq;
 global using System.Threading.Tasks;
+global using System.IO;
+global using System.Threading;
+// ResourceStrings and ObservableCollectionEx (008, namespace uPhoto) are used unqualified in many files.
+global using uPhoto;

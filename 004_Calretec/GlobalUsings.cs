@@ -3,3 +3,7 @@ global using System;
 global using System.Collections.Generic;
 global using System.Linq;
 global using System.Threading.Tasks;
+global using System.IO;
+global using System.Windows;
+global using System.Windows.Media;
+global using System.Windows.Media.Imaging;

@@ -3,3 +3,5 @@ global using System;
 global using System.Collections.Generic;
 global using System.Linq;
 global using System.Threading.Tasks;
+global using System.IO;
+global using System.Threading;

@@ -154,7 +154,7 @@ public sealed class AnimatedFrame : ContentControl, IMainFrame
 			SharedShellArgs instance = SharedShellArgs.Instance;
 			instance.FromPage = (previousElement == null) ? null : previousElement.GetType().ToString();
 			instance.ToPage = ((newElement == null) ? null : newElement.GetType().ToString());
-			instance.State = navigationAction.State;
+			instance.State = navigationAction.toState;
 			CentralCollectSink.Instance.Dispatch(
 				I: 1391,
 				t: navigationAction);

@@ -4,7 +4,7 @@ using Calretec.WinUI.Infrastructure;
 using Microsoft.UI.Xaml.Input;
 using Calretec.WinUI.Keywords;
 using uCoreServices;
-using uStorage.AppSettings;
+using AppSettings;
 using uPhoto;
 
 namespace Calretec.WinUI;

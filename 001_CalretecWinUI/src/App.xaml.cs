@@ -24,15 +24,16 @@ public static class AppResources
         // Merge stops, leaving any later dictionaries unmerged.
         resources.MergedDictionaries.Add( Xaml( "ms-appx:///Calretec/Resources/Styles/StyleButtons.xaml" ) );
         resources.MergedDictionaries.Add( Xaml( "ms-appx:///Calretec/Resources/Styles/StyleTextBoxes.xaml" ) );
-        resources.MergedDictionaries.Add( LoadFromResource( """
-                                                           <ResourceDictionary xmlns="http://schemas.microsoft.com/winfx/2006/xaml/presentation">
+        // The theme colours are inline XAML text, parsed as such (not a manifest resource name).
+        resources.MergedDictionaries.Add( (ResourceDictionary)XamlReader.Load( """
+                                                           <ResourceDictionary xmlns="http://schemas.microsoft.com/winfx/2006/xaml/presentation" xmlns:x="http://schemas.microsoft.com/winfx/2006/xaml">
                                                                <SolidColorBrush x:Key="ThemeColor_ChromeMediumLow" Color="#FF13679F"/>
                                                                <SolidColorBrush x:Key="ThemeColor_Background" Color="#FF0078D7"/>
                                                            </ResourceDictionary>
                                                            """ ) );
 
-        resources.MergedDictionaries.Add( LoadFromResource( """
-                                                           <ResourceDictionary xmlns="http://schemas.microsoft.com/winfx/2006/xaml/presentation">
+        resources.MergedDictionaries.Add( (ResourceDictionary)XamlReader.Load( """
+                                                           <ResourceDictionary xmlns="http://schemas.microsoft.com/winfx/2006/xaml/presentation" xmlns:x="http://schemas.microsoft.com/winfx/2006/xaml">
                                                            	<SolidColorBrush x:Key="ThemeColor_ChromeMediumLow" Color="#FFD1ECFF"/>
                                                            	<SolidColorBrush x:Key="ThemeColor_Background" Color="#4CFFD1C3"/>
                                                            </ResourceDictionary>

@@ -1,7 +1,9 @@
 using Microsoft.UI;
 using Microsoft.UI.Xaml.Media.Animation;
 using Calretec.BusinessLogic;
-using Calretec.ViewModel;
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
+using Microsoft.UI.Xaml.Media;
 using uCoreServices.Logger;
 using uPhoto;
 using Visibility = Microsoft.UI.Xaml.Visibility;

@@ -13,6 +13,9 @@ public partial class JobViewModel : ObservableObject
 
 	public Job Job;
 
+	/// <summary>The message a job left when it ended with one; such entries take no room in the list.</summary>
+	public string? OutputInfo { get; set; }
+
 	public JobViewModel(Job job)
 	{
 		title    = job.Name;

@@ -8,7 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Windows.Storage.Streams;
-using static uStorage.Database;
+using static uStorage.DB;
 
 namespace Calretec.WinUI;
 

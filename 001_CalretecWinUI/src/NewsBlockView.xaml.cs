@@ -31,8 +31,8 @@ public sealed partial class NewsBlockView : Page
                     break;
                 case "belarusian":
                     title = "Увага!";
-                    text = "Текст паведамлення.";
-                    btn_txt = "Тэкст кнопкі";
+                    text = "Неўзабаве будзе пераведзена на платную аснову.";
+                    btn_txt = "Падрабязней";
                     break;
                 case "spanish":
                     title = "Atención!";
@@ -50,7 +50,7 @@ public sealed partial class NewsBlockView : Page
                     btn_txt = "Détails";
                     break;
                 case "italian":
-                    title = "Отгенція!";
+                    title = "Attenzione!";
                     text = "Ben presto verrà trasferito su base a pagamento.";
                     btn_txt = "Maggiori informazioni";
                     break;

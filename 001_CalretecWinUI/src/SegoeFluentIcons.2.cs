@@ -12,7 +12,7 @@ namespace Calretec.WinUI;
 /// member reads or writes instance state. Properties run in alphabetical order by name, so a new
 /// icon goes at its sorted position.
 /// </summary>
-public class SegoeFluentIcons
+public partial class SegoeFluentIcons
 {
     /// <summary>
     /// The expression body (=&gt;) runs on every read, so each read constructs a new FontIcon and

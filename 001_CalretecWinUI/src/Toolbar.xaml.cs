@@ -149,11 +149,11 @@ public sealed partial class Toolbar : UserControl
 
     private void OnPartClicked_Rotate(object e, RoutedEventArgs m)
     {
-        Messages.Instance.Publish(new ToolbarClickHandler(ContextItem.Google));
+        Messages.Instance.Publish(new ToolbarClickHandler(ContextItem.RotateClockwise));
     }
 
     private void OnPartClicked_Flip(object e, RoutedEventArgs m)
     {
-        Messages.Instance.Publish(new ToolbarClickHandler(ContextItem.Flickr));
+        Messages.Instance.Publish(new ToolbarClickHandler(ContextItem.FlipHorizontal));
     }
 }

@@ -343,7 +343,7 @@ internal sealed partial class UndoGroup : UndoUnit, IUndoUnitContainer, IUndoUni
             for (int i = 0; i < this.units.Count; i++)
             {
                 IUndoUnit result;
-                UndoUnitMergeResult mergeResult = other.units[i].Merge(this.units[i], out result);
+                UndoUnitMergeResult mergeResult = this.units[i].Merge(other.units[i], out result);
                 if (mergeResult == UndoUnitMergeResult.MergedIntoOneUnit)
                 {
                     mergedUnits.Add(result);

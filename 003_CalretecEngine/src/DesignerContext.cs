@@ -1,6 +1,6 @@
 using Editor.DesignSurface.Tools;
-using Editor.Imaging;
 using Calretec.Core;
+using Calretec.Engine.Models;
 using Calretec.DesignSurface;
 using Calretec.Documents;
 using System;

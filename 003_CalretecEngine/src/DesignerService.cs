@@ -1,5 +1,4 @@
 using Editor.DesignSurface.Tools;
-using Editor.Imaging;
 using Calretec.Engine.Models;
 using Calretec.Engine.Tools;
 using Calretec.Core;
@@ -36,6 +35,16 @@ namespace Calretec.Engine
             this.ToolManager.Add(new TiltShiftTool(this.toolContext));
 
             this.ToolManager.Add(new WatermarkTool(this.toolContext));
+
+            // The tools the tool commands and the editor's palettes switch to.
+            this.ToolManager.Add(new DustTool(this.toolContext));
+            this.ToolManager.Add(new KeystoneTool(this.toolContext));
+            this.ToolManager.Add(new MaskTool(this.toolContext));
+            this.ToolManager.Add(new RedEyeCorrectionTool(this.toolContext));
+            this.ToolManager.Add(new DeblurTool(this.toolContext));
+            this.ToolManager.Add(new LuminosityMaskTool(this.toolContext));
+            this.ToolManager.Add(new InfoTool(this.toolContext));
+            this.ToolManager.Add(new DesaturateTool(this.toolContext));
         }
 
         public IDocument CreateDocument()

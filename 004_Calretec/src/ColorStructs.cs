@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 /// <summary>
 /// Value-type layouts for colour data exchanged with the Windows Color System.
 /// </summary>
-internal static class ColorStructs
+internal static partial class ColorStructs
 {
     /// <summary>
     /// Every member sits at offset 0, so this is a union: writing one view overwrites the others,

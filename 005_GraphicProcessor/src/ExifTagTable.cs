@@ -1,6 +1,6 @@
 using System.Collections;
 using GraphicProcessor.Exif;
-using uPhoto.TR;
+using Tags = uPhoto.TR.Tags;
 
 /// <summary>
 ///     List of ExifTags

@@ -17,6 +17,12 @@ internal sealed class WinUIApplication : Microsoft.UI.Xaml.Application, IXamlMet
 
 	protected override void OnLaunched(LaunchActivatedEventArgs args)
 	{
+		InitializeResources();
+	}
+
+	// OnLaunched does not run when WinUI is hosted in islands: Main calls this instead.
+	internal void InitializeResources()
+	{
 		// The static Initialize call runs before the provider instance is created.
 		XamlControlsXamlMetaDataProvider.Initialize();
 		metadataProvider = new XamlControlsXamlMetaDataProvider();
@@ -27,8 +33,7 @@ internal sealed class WinUIApplication : Microsoft.UI.Xaml.Application, IXamlMet
 
 	public IXamlType GetXamlType(Type type)
 	{
-		// metadataProvider is assigned only in OnLaunched, so any type lookup before launch throws
-		// NullReferenceException.
+		// metadataProvider is assigned in InitializeResources, which runs first (Main, or OnLaunched).
 		return metadataProvider.GetXamlType(type);
 	}
 

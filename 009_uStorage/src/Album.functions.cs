@@ -2,7 +2,6 @@ using uStorage;
 using uStorage.Data;
 using uStorage.Data.Albums;
 using uStorage.ViewModel;
-using protoCore;
 using uCoreServices;
 using uCoreServices.BusinessLogic;
 using uPhoto;
@@ -81,7 +80,7 @@ namespace uStorage
       {
         // The cover is rebuilt only when pictures exist and the stored cover is unset, no longer
         // in the base, or no longer among the album's unprotected pictures.
-        should_rebuild_thumbnail = ((album.CoverPhotoID == 0 || !yr.Objects.PictureFiles.ContainsKey(album.CoverPhotoID) || !photos.Contains(yr.Objects.PictureFiles[album.CoverPhotoID])) && photos.Any());
+        should_rebuild_thumbnail = ((album.CoverFileId == 0 || !yr.Index.PictureFiles.ContainsKey(album.CoverFileId) || !photos.Contains(yr.Index.PictureFiles[album.CoverFileId])) && photos.Any());
       }
       if (should_rebuild_thumbnail)
       {
@@ -93,7 +92,7 @@ namespace uStorage
         {
           ThumbnailsEngine.WriteThumbnail(MS, album.ObjID);
           album.ThumbnailLength = MS.Length;
-          album.CoverPhotoID = first_nonprotected_file.ObjID;
+          album.CoverFileId = first_nonprotected_file.ObjID;
           MS.Close();
         }
       }
@@ -116,7 +115,7 @@ namespace uStorage
       {
         // Returns false when the current cover is still valid and visible, so no thumbnail is
         // written; true means a rebuild was attempted.
-        if (obj.CoverPhotoID != 0 && DB.Instance.Objects.PictureFiles.ContainsKey(obj.CoverPhotoID) && Files.Contains(DB.Instance.Objects.PictureFiles[obj.CoverPhotoID]))
+        if (obj.CoverFileId != 0 && DB.Instance.Index.PictureFiles.ContainsKey(obj.CoverFileId) && Files.Contains(DB.Instance.Index.PictureFiles[obj.CoverFileId]))
           return false;
       }
 
@@ -155,7 +154,7 @@ namespace uStorage
         if (ThumbnailExisting)
         {
           ThumbnailsEngine.WriteThumbnail(MS, obj.ObjID);
-          obj.CoverPhotoID = FrontFile.ObjID;
+          obj.CoverFileId = FrontFile.ObjID;
           obj.ThumbnailLength = MS.Length;
           MS.Close();
         }
@@ -181,7 +180,7 @@ namespace uStorage
         if (ThumbnailExisting)
         {
           ThumbnailsEngine.WriteThumbnail(MS, obj.ObjID);
-          obj.CoverPhotoID = FrontFile.ObjID;
+          obj.CoverFileId = FrontFile.ObjID;
           obj.ThumbnailLength = MS.Length;
           MS.Close();
           return;
@@ -190,7 +189,7 @@ namespace uStorage
 
       // Reached when the event has no usable file or no thumbnail could be made, so the event is
       // left without a cover.
-      obj.CoverPhotoID = 0;
+      obj.CoverFileId = 0;
     }
 
     public System.IO.Stream Thumbnails_FileGet(int objID)
@@ -211,16 +210,11 @@ namespace uStorage
     {
       return Task.Run(() =>
       {
-        var change_ids = changes
-          .Where(i => i.Change == ValueChange.Added)
-          .Select(i => i.MetaFace.ExternalId.GetObjID())
-          .ToArray();
-
         // Only faces added in this change that also have a chip supplied are written; the
-        // dictionary is keyed by thumbnail ID, so thumbnail IDs must be unique.
-        var thumbnails = Faces_GetByObjIdWithProtected(change_ids)
-          .Where(i => chips.ContainsKey(i.ToMeta()))
-          .ToDictionary(i => i.ThumbnailId, i => chips[i.ToMeta()]);
+        // dictionary is keyed by face ID, so each face's chip is stored under its own id.
+        var thumbnails = changes
+          .Where(i => i.Face != null && i.Metadata != null && chips != null && chips.ContainsKey(i.Metadata))
+          .ToDictionary(i => i.Face.ObjID, i => chips[i.Metadata]);
 
         ThumbnailsEngine.WriteFaceChips(thumbnails);
 
@@ -288,7 +282,7 @@ namespace uStorage
 
     private void Executer_RemoveHolidayEntity(Folder folder)
     {
-      Folder_AlbumsAll(folder).Where(a => a.CollectionType == AlbumType.Holiday).ForEach((CalendarHoliday) => Executer_RemoveHolidayEventThumbAlbum(CalendarHoliday));
+      Folder_AlbumsAll(folder).Where(a => a.Type == AlbumType.Holiday).ForEach((CalendarHoliday) => Executer_RemoveHolidayEventThumbAlbum((PictureFileParent)CalendarHoliday));
       Folder_FoldersAll(folder).ForEach(Executer_RemoveHolidayEntitySubfolder);
     }
 
@@ -296,7 +290,7 @@ namespace uStorage
     {
       foreach (var file in PictureFileParent_GetPictures(owner))
       {
-        var owners = yr.Objects.Links_PictureFile_To_Parent.Where(value => value.Key.A == file.ObjID).ToList();
+        var owners = yr.Index.PictureFileLinks.Where(value => value.Key.A == file.ObjID).ToList();
         // Same ownership rule as above, but here sole-owned pictures go to the trash instead of
         // being deleted for good.
         if (owners.Count == 1)
@@ -304,12 +298,12 @@ namespace uStorage
             InstanceExecutor_PictureFile_MarkDeleted(file);
       }
 
-      Executor_RemoveHolidayEventThumbAlbum((DbPhysical)owner, owner.AlbumType);
+      Executor_RemoveHolidayEventThumbAlbum((DbPhysical)owner, owner.Type);
     }
 
     private void Executer_RemoveHolidayFolderThumbAlbum(Folder folder)
     {
-      Folder_AlbumsAll(folder).Where(a => a.CollectionType == AlbumType.Holiday).ForEach((CalendarHoliday) => InstanceExecutor_MarkDeletedParentBasedObject(CalendarHoliday));
+      Folder_AlbumsAll(folder).Where(a => a.Type == AlbumType.Holiday).ForEach((CalendarHoliday) => InstanceExecutor_MarkDeletedParentBasedObject((PictureFileParent)CalendarHoliday));
       Folder_FoldersAll(folder).ForEach(Executer_RemoveHolidayFolderThumbAlbumSubfolder);
     }
 
@@ -341,7 +335,7 @@ namespace uStorage
         InstanceExecutor_PictureFile_MarkDeletedList(files, null);
         // Parents are collected before the links are cut, because the lookup after unlinking would
         // no longer find them.
-        parents.ForEach(_id => { var link = DB.Instance.Links_GetOneToOne_B[_id]; if (link != null) touched_parents.Add(link.GetParent()); });
+        parents.ForEach(_id => { if (ObjectNullable(_id) is PictureFileParent p) touched_parents.Add(p); });
       }
 
       // Distinct keeps a parent that held several of the files from having its cover rebuilt more
@@ -351,7 +345,7 @@ namespace uStorage
         // Events also get their dates recalculated, since removing files can change their range.
         if (touched_parent is Event)
           Thumbnails_EventCoverAndDates((Event)touched_parent);
-        if (parent is Album)
+        if (touched_parent is Album)
           Thumbnails_AlbumGet((Album)touched_parent);
       }
 
@@ -360,8 +354,8 @@ namespace uStorage
 
     private void InstanceExecutor_PictureFile_MarkDeletedEvent(Event @event)
     {
-      // A deleted event is added back under the events set and the last import; its trash entry
-      // points to the events set as parent.
+      // A deleted event leaves the events set and the last import; its trash entry points to the
+      // events set as parent.
       ys.EntityVessel_Add(@event, EventsSet);
       ys.EntityVessel_Add(@event, LastImport);
 
@@ -377,7 +371,7 @@ namespace uStorage
       {
         // Only the link from the album's parent folder is removed; the trash entry keeps that
         // folder ID so the album can be restored there, or 0 when there is no parent folder.
-        yr.Vessel_Links.RemoveAll(l => l.DestinationParentID == link.ObjID && l.DestinationID == album.ObjID);
+        yr.Links.RemoveAll(l => l.Type == LinkType.Album_To_Folder && l.B == link.ObjID && l.A == album.ObjID);
       }
       var trash = Fabric.ConstructTrashObject();
       trash.DeletedObjectID = album.ObjID;
@@ -388,11 +382,12 @@ namespace uStorage
     {
       var link = Folder_GetParentFolderOfAlbum(album);
 
-      yr.Vessel_Links.RemoveAll(l => l.DestinationParentID == link.ObjID && l.DestinationID == album.ObjID);
+      if (link != null)
+        yr.Links.RemoveAll(l => l.Type == LinkType.Album_To_Folder && l.B == link.ObjID && l.A == album.ObjID);
 
       var trash = Fabric.ConstructTrashObject();
       trash.DeletedObjectID = album.ObjID;
-      trash.Parent = link.ObjID;
+      trash.Parent = link != null ? link.ObjID : 0;
     }
 
     private void InstanceExecutor_MarkDeletedFolder(Folder folder)
@@ -450,30 +445,30 @@ namespace uStorage
       {
         // Only files that still exist in the base are purged; an ID whose file is already gone is
         // skipped even if it was in the trash.
-        var base_objects_ids = new HashSet<int>(Safe_GetAllObjectsByType<PictureFile>().Select(f => f.ObjID));
-        var trash_counters = yr.Vessel_GetAll().OfType<TrashObject>().GroupBy(t => t.DeletedObjectID).Select(g => new KeyValuePair<int, int>(g.Key, g.Count())).ToDictionary(k => k.Key, v => v.Value);
+        var base_objects_ids = new HashSet<int>(yr.Index.PictureFiles.Keys);
+        var trash_counters = yr.Records.Values.OfType<TrashObject>().GroupBy(t => t.DeletedObjectID).Select(g => new KeyValuePair<int, int>(g.Key, g.Count())).ToDictionary(k => k.Key, v => v.Value);
 
-        foreach (var pair in yr.Objects.Links_PictureFile_To_Parent.Where(kvp => files_counters.Keys.Contains(kvp.Key.A)).ToList())
+        foreach (var pair in yr.Index.PictureFileLinks.Where(kvp => files_counters.Keys.Contains(kvp.Key.A)).ToList())
         {
           // Each link from a selected file to any parent adds one to that file's count; files with
           // no links stay at 0 and always pass the comparison below.
-          files_counters[pair.Key.GetFileID()] += 1;
+          files_counters[pair.Key.A] += 1;
         }
 
         // A file is purged only when its remaining parent links do not outnumber its trash
         // entries. Example: 2 links and 2 trash objects means every owner trashed it, so it goes;
         // 3 links and 2 trash objects keeps it.
-        var files_to_trash = files_counters.Keys.Where(id => base_objects_ids.Contains(id) && trash_counters.ContainsKey(id) && files_counters[id] <= trash_counters[id]).Select(id => { PictureFile file; DB.Instance.Objects.PictureFiles.TryGetValue(id, out file); return file; }).ToList();
+        var files_to_trash = files_counters.Keys.Where(id => base_objects_ids.Contains(id) && trash_counters.ContainsKey(id) && files_counters[id] <= trash_counters[id]).Select(id => { PictureFile file; DB.Instance.Index.PictureFiles.TryGetValue(id, out file); return file; }).ToList();
 
-        Executer_PictureFile_MarkDeletedPermanently_List(files_to_trash, false, true);
+        yv(files_to_trash, false, true);
       }
 
       // Drops every vessel entry whose ParentID is one of the purged deleted objects, so children
       // of a purged parent do not stay behind.
-      yr.Vessel.RemoveAll(
+      yr.Records.RemoveAll(
           f =>
           {
-            return objs.ToList().Exists(o => o.DeletedObjectID == f.ParentID);
+            return f is TrashObject t && objs.ToList().Exists(o => o.DeletedObjectID == t.Parent);
           }
           );
     }
@@ -482,17 +477,17 @@ namespace uStorage
     {
       // Links are removed before the orphan sweep so that the sweep sees the files as unowned; the
       // parent itself is removed last.
-      yr.Objects.Links_PictureFile_To_Parent.Where(link => link.Key.B == parent.ObjID).ToList().ForEach(link => yr.Objects.Links_PictureFile_To_Parent.TryRemove(link.Key, out _));
+      yr.Index.PictureFileLinks.Where(link => link.Key.B == parent.ObjID).ToList().ForEach(link => yr.Index.PictureFileLinks.TryRemove(link.Key, out _));
       Executer_DeleteOrphanedFiles();
-      yr.Vessel.Remove(parent.ObjID);
+      yr.Records.Remove(parent.ObjID);
     }
 
     internal void InstanceExecutor_TrashObjects_MarkDeletedPermanently(TrashObject trash)
     {
-      yr.Vessel.Remove(trash.ObjID);
+      yr.Records.Remove(trash.ObjID);
       // The trash entry is removed first; if the object it pointed at is already gone from both
       // stores, nothing else is left to clean.
-      if (!yr.Vessel.ContainsKey(trash.DeletedObjectID) && !yr.Objects.PictureFiles.ContainsKey(trash.DeletedObjectID))
+      if (!yr.Records.ContainsKey(trash.DeletedObjectID) && !yr.Index.PictureFiles.ContainsKey(trash.DeletedObjectID))
         return;
 
       var obj = Obj(trash.DeletedObjectID);
@@ -500,14 +495,14 @@ namespace uStorage
       {
         // A trashed file is deleted for good only when no parent still links to it; otherwise it
         // stays for the owners that keep it.
-        if (yr.Objects.Links_PictureFile_To_Parent.Where(link => link.Key.A == obj.ObjID).Select(link => link.GetParent() as PictureFileParent).ToList().Count == 0)
-          Executer_PictureFile_MarkDeletedPermanently_List(new SingleItemList<PictureFile>(obj as PictureFile), false, false);
+        if (yr.Index.PictureFileLinks.Where(link => link.Key.A == obj.ObjID).Select(link => ObjectNullable(link.Key.B) as PictureFileParent).ToList().Count == 0)
+          yv(new List<PictureFile> { obj as PictureFile }, false, false);
       }
       else if (obj is PictureFileParent)
       {
         // Unlinking every file from the parent first means the orphan sweep below can pick up
         // files that belonged only to this parent.
-        yr.Objects.Links_PictureFile_To_Parent.Where(link => link.Key.B == obj.ObjID).ToList().ForEach(link => yr.Objects.Links_PictureFile_To_Parent.TryRemove(link.Key, out _));
+        yr.Index.PictureFileLinks.Where(link => link.Key.B == obj.ObjID).ToList().ForEach(link => yr.Index.PictureFileLinks.TryRemove(link.Key, out _));
         Executer_DeleteOrphanedFiles();
       }
       else if (obj is Folder)
@@ -519,17 +514,17 @@ namespace uStorage
 
     private void Executer_DeleteOrphanedFiles()
     {
-      var linked_files = yr.Objects.Links_PictureFile_To_Parent.Select(link => Obj(link.Key.A) as PictureFile).Distinct().ToList();
-      var trashed_files = yr.Vessel_GetAll().Where(o => o is TrashObject trash && Obj(trash.DeletedObjectID) is PictureFile).Select(o => Obj(((TrashObject)o).DeletedObjectID)).Cast<PictureFile>().ToList();
+      var linked_files = yr.Index.PictureFileLinks.Select(link => Obj(link.Key.A) as PictureFile).Distinct().ToList();
+      var trashed_files = yr.Records.Values.Where(o => o is TrashObject trash && Obj(trash.DeletedObjectID) is PictureFile).Select(o => Obj(((TrashObject)o).DeletedObjectID)).Cast<PictureFile>().ToList();
       IEnumerable<PictureFile> protected_files = Safe_GetAllProtected().Where(p => p is PictureFile).Select(p => (PictureFile)p).ToList();
 
       // An orphan is a picture with no parent link, no trash entry and no protected status; all
       // three sets are removed before the permanent delete.
-      IEnumerable<PictureFile> orphans = yr.PictureFiles_GetAll().Except(linked_files).ToList();
+      IEnumerable<PictureFile> orphans = yr.Index.PictureFiles.Values.Except(linked_files).ToList();
       orphans = orphans.Except(trashed_files).ToList();
       orphans = orphans.Except(protected_files).ToList();
 
-      Executer_PictureFile_MarkDeletedPermanently_List(orphans, false, false);
+      yv(orphans, false, false);
       ResetCache();
     }
 
@@ -539,10 +534,10 @@ namespace uStorage
       {
         // Only PictureFileParent albums own file links; other albums are just removed from the
         // vessel and from folder links.
-        yr.Objects.Links_PictureFile_To_Parent.Where(link => link.Key.B == album.ObjID).ToList().ForEach(link => yr.Objects.Links_PictureFile_To_Parent.TryRemove(link.Key, out _));
+        yr.Index.PictureFileLinks.Where(link => link.Key.B == album.ObjID).ToList().ForEach(link => yr.Index.PictureFileLinks.TryRemove(link.Key, out _));
       }
-      yr.Vessel.Remove(album.ObjID);
-      yr.Vessel_Links.RemoveAll(l => l.DestinationID == album.ObjID);
+      yr.Records.Remove(album.ObjID);
+      yr.Links.RemoveAll(l => l.A == album.ObjID);
     }
   }
 }

@@ -12,20 +12,17 @@ using Cloud.Unum.USearch;
 using System.Buffers;
 using System.Text.Json;
 using uCoreServices.Logger;
-using uCoreServices.MemoryOperations;
 using uCoreServices.uException;
 
 
 namespace uStorage
 {
-    using BackupSettings;
     using Command;
-    using Calretec.BusinessLogic.Holidays;
     using uCoreServices;
     using uCoreServices.Interfaces;
 
 
-    public class DB
+    public partial class DB
     {
         /// <summary>
         ///     Do not use on establishing Instance, must have use lost _instance
@@ -37,6 +34,7 @@ namespace uStorage
         public static string SymmetricKey;
         private static readonly object _syncRoot = new object();
         private static DB _instance;
+        private static volatile bool _ready;
         static RuntimeTypeModel _model;
 
         #endregion
@@ -57,15 +55,26 @@ namespace uStorage
             {
                 #region PREPARE INSTANCE
 
-                // This check is made without the lock, so two threads arriving at once could each
-                // build and load a separate DB.
-                if (_instance == null)
-                {
-                    _instance = new DB();
-                    // Loads from the main file, then from the backup. If both are missing, a new
-                    // empty Instance is created.
-                    _instance.performStartInitialization();
-                }
+                // Checked again under the lock, so two threads arriving at once build and load one
+                // DB; the loading thread itself sees the DB being loaded.
+                if (_instance == null || !_ready)
+                    lock (_syncRoot)
+                        if (_instance == null)
+                        {
+                            _instance = new DB();
+                            try
+                            {
+                                // Loads from the main file, then from the backup. If both are
+                                // missing, a new empty Instance is created.
+                                _instance.performStartInitialization();
+                                _ready = true;
+                            }
+                            catch
+                            {
+                                _instance = null;
+                                throw;
+                            }
+                        }
 
                 return _instance;
                 #endregion
@@ -110,7 +119,7 @@ namespace uStorage
         /// Reads _instance directly, so it throws if DBInstance has not been touched yet or after
         /// DropInstances.
         /// </summary>
-        public static ProjectSettings2 ProjectSettings2 => _instance.ThisInstance.ProjectSettings;
+        public static ProjectSettings2 ProjectSettings2 => _instance.ThisInstance.Settings2;
 
 
         #endregion
@@ -120,7 +129,11 @@ namespace uStorage
         /// <summary>
         /// Remove DB from memory and cache. Database will be serialized from db file on next request
         /// </summary>
-        public static void DropInstances() => _instance = null;
+        public static void DropInstances()
+        {
+            _ready = false;
+            _instance = null;
+        }
 
         /// <summary>
         /// Save database in a thread-safe manner
@@ -145,7 +158,7 @@ namespace uStorage
 
                 catch (Exception ex)
                 {
-                    Logger.Append(message: "Exception when try to save db via Saver " + ex.ToString());
+                    Logger.Append(Message: "Exception when try to save db via Saver " + ex.ToString());
                     throw;
                 }
 
@@ -162,7 +175,7 @@ namespace uStorage
 
                 catch (Exception ex)
                 {
-                    Logger.Append(message: "Exception when try to save db via Saver, copy in tmp " + ex.ToString());
+                    Logger.Append(Message: "Exception when try to save db via Saver, copy in tmp " + ex.ToString());
                     throw;
                 }
 
@@ -174,7 +187,7 @@ namespace uStorage
                 }
                 catch (Exception ex)
                 {
-                    Logger.Append(message: "Exception when try to save db via Saver, copy in db " + ex.ToString());
+                    Logger.Append(Message: "Exception when try to save db via Saver, copy in db " + ex.ToString());
                     throw;
                 }
 
@@ -187,7 +200,7 @@ namespace uStorage
                 }
                 catch (Exception ex)
                 {
-                    Logger.Append(message: "Delete temp " + ex.ToString());
+                    Logger.Append(Message: "Delete temp " + ex.ToString());
                 }
 
                 try
@@ -199,7 +212,7 @@ namespace uStorage
                 }
                 catch (Exception ex)
                 {
-                    Logger.Append(message: "Save usearch " + ex.ToString());
+                    Logger.Append(Message: "Save usearch " + ex.ToString());
                 }
             }
 
@@ -228,7 +241,7 @@ namespace uStorage
 
                 }
 
-                DbLog.DoCleanUp();
+                DbLog.Clear();
                 GCSettings.LargeObjectHeapCompactionMode = GCLargeObjectHeapCompactionMode.CompactOnce;
                 GC.Collect(2, GCCollectionMode.Forced, blocking: true, compacting: true);
             }
@@ -269,7 +282,7 @@ namespace uStorage
             }
 
             // Runs on every path, so global settings always point at the loaded or new Instance.
-            Settings.ProjectSettings = ThisInstance.PSettings;
+            Settings.ProjectSettings = ThisInstance.Settings;
         }
 
         private void InitilaizeDatabase_StandartMode()
@@ -280,7 +293,7 @@ namespace uStorage
             // try to load database from main files
             using (DBSessionWrite _lock = new DBSessionWrite())
             {
-                Logger.Append(message: "[INIT]: Try to load database from file " + AppSetting.DbFile);
+                Logger.Append(Message: "[INIT]: Try to load database from file " + AppSetting.DbFile);
 
                 try
                 {
@@ -291,7 +304,7 @@ namespace uStorage
                         Instance oInstance = ProtoBuf.Serializer.Deserialize<Instance>(fs);
 
                         fs.Close();
-                        Logger.Append(message: "[INIT]: Database deserialized - DONE!");
+                        Logger.Append(Message: "[INIT]: Database deserialized - DONE!");
 
                         uInstance = oInstance;
                         isLoadedFromFile = true;
@@ -299,13 +312,24 @@ namespace uStorage
                 }
                 catch (Exception ex)
                 {
-                    Logger.Append(message: string.Format("[INIT]: Database deserializer has thrown an EXCEPTION! ({0})" +
+                    Logger.Append(Message: string.Format("[INIT]: Database deserializer has thrown an EXCEPTION! ({0})" +
                                       "Loading was interrupted to make savings", ex.ToString()));
                 }
 
                 // The index is opened from its own file whether or not the database loaded. A
-                // missing or bad index file throws here.
-                _searchIndex = new USearchIndex(AppSetting.DbUsearchIndexFile, false);
+                // missing or bad index file gives a new empty index, so the library still opens.
+                try
+                {
+                    _searchIndex = File.Exists(AppSetting.DbUsearchIndexFile)
+                        ? new USearchIndex(AppSetting.DbUsearchIndexFile, false)
+                        : null;
+                }
+                catch (Exception ex)
+                {
+                    Logger.Append(Message: "[INIT]: face index could not be opened " + ex);
+                    _searchIndex = null;
+                }
+                _searchIndex ??= new USearchIndex(MetricKind.Cos, ScalarKind.Float32, 128, 16, 128, 64, false);
 
                 // The backup is tried only when the main file failed. A failure on the backup is
                 // rethrown, so startup stops.
@@ -315,33 +339,36 @@ namespace uStorage
                     {
                         using (FileStream fs = new FileStream(AppSetting.DbFileBackUp, FileMode.Open, FileAccess.Read))
                         {
-                            Logger.Append(message: "[INIT]: Trying to load instance from backups ");
+                            Logger.Append(Message: "[INIT]: Trying to load instance from backups ");
 
                             uInstance = ProtoBuf.Serializer.Deserialize<Instance>(fs);
 
-                            Logger.Append(message: "[INIT]: Instance deserialized - DONE!");
+                            Logger.Append(Message: "[INIT]: Instance deserialized - DONE!");
                         }
 
                         isNeedSaveToFile = true;
                     }
                     catch (Exception ex)
                     {
-                        Logger.Append(message: string.Format("[INIT]: Instance deserializer has thrown an EXCEPTION! ({0}) " +
+                        Logger.Append(Message: string.Format("[INIT]: Instance deserializer has thrown an EXCEPTION! ({0}) " +
                                           "Loading was interrupted to make savings", ex.ToString()));
                         throw;
                     }
                 }
                 else if (!File.Exists(AppSetting.DbFileBackUp))
                 {
-                    Logger.Append(message: string.Format("[INIT]: backup file {0} was not found!", AppSetting.DbFileBackUp));
+                    Logger.Append(Message: string.Format("[INIT]: backup file {0} was not found!", AppSetting.DbFileBackUp));
                 }
 
-                // If the main file failed and there is no backup, ThisInstance is still null here.
+                // If the main file failed and there is no backup, ThisInstance is still null here:
+                // the caller then builds a new library.
+                if (ThisInstance == null)
+                    return;
                 _instanceExecutor = new InstanceExecutor(ThisInstance);
                 _instanceExecutor.Build();
                 _instanceExecutor.ResetCache();
 
-                if (ThisInstance.PSettings.TreePanel.LayoutNested)
+                if (ThisInstance.Settings.TreePanel.LayoutNested)
                 {
                     Executor.SetNestedLayout(true);
                 }
@@ -356,7 +383,7 @@ namespace uStorage
             if (isNeedSaveToFile)
             {
                 sSaveDB();
-                Logger.Append(message: "[INIT]: Database was saved, must be stable now! :)");
+                Logger.Append(Message: "[INIT]: Database was saved, must be stable now! :)");
             }
         }
 
@@ -400,29 +427,29 @@ namespace uStorage
         /// </summary>
         public void ExecCommand(Command.BaseCommand cmd)
         {
-            cmd.uInstance = ThisInstance;
+            cmd.instance = ThisInstance;
             cmd.executor = _instanceExecutor;
             using (DBSessionWrite _sessionWrite = new DBSessionWrite())
             {
                 try
                 {
-                    cmd.performCommand();
+                    cmd.ExecuteCore();
                 }
                 catch (Exception ex)
                 {
-                    Logger.Append(message: ex.ToString());
+                    Logger.Append(Message: ex.ToString());
                 }
                 finally
                 {
                     // Signalled in finally so the WaitOne below can never block forever, even when
                     // the command throws.
-                    cmd.mre.Set();
+                    cmd.doneEvent.Set();
                 }
             }
 
-            DbLog.DoLog(cmd);
+            DbLog.Put(cmd);
 
-            cmd.mre.WaitOne();
+            cmd.doneEvent.WaitOne();
 
             // Double-checked lock on DbLog, so only one thread saves when the log asks for a save.
             if (DbLog.IsNeedSaveLog())
@@ -436,7 +463,7 @@ namespace uStorage
                         }
                         catch (Exception ex)
                         {
-                            Logger.Append(message: ex.ToString());
+                            Logger.Append(Message: ex.ToString());
                         }
                     }
                 }
@@ -444,10 +471,11 @@ namespace uStorage
 
         public T ExecCommand<T>(CommandWithReturnValue<T> cmd)
         {
-            ExecCommand(cmd);
+            // Cast so that the plain overload runs the command (the generic one would call itself).
+            ExecCommand((BaseCommand)cmd);
             // The return value is read even when the command failed, because failures are
             // swallowed above.
-            return cmd.ToReturn();
+            return cmd.GetReturnValue();
         }
 
         #endregion

@@ -1,13 +1,10 @@
 using uStorage;
 using System.Linq;
 using System.Collections.Generic;
-using uStorage.Exif;
 using System;
 using uCoreServices;
 using uStorage.Data.Albums;
-using uStorage.Views;
 using GraphicProcessor;
-using QueryExecutor = uPhoto.Controllers.FilterSortGroupExecutor.SimpleQueryExecutor;
 using uStorage.Data;
 using uCoreServices.Logger;
 using System.Security.Policy;

@@ -22,12 +22,12 @@ namespace uStorage
         /// </summary>
         public static DbBase Init(DbBase obj)
         {
-            obj._id = Executor.GetNextID();
-            obj._created = DateTime.Now;
+            obj.ID = Executor.yv();
+            obj.ObjectDate = DateTime.Now;
             // if the object is a photo its registered during import no need here to re-register
             if (!(obj is PictureFile))
             {
-                Executor.Library.objects.Add(obj.ObjID, obj);
+                Executor.Library.Records.Add(obj.ObjID, obj);
             }
 
             // Removes any thumbnail already stored under the new ID so it does not appear for this
@@ -58,7 +58,7 @@ namespace uStorage
         /// </summary>
         public static DbBase InitNoAdd(DbBase obj)
         {
-            obj._id = Executor.GetNextID();
+            obj.ID = Executor.yv();
             DeleteStaleThumbnail(obj.ObjID);
             return obj;
         }
@@ -120,7 +120,7 @@ namespace uStorage
         /// </summary>
         public static Folder ConstructFolder(string name)
         {
-            return (Init(new Folder()) as Folder).SetName(name);
+            return (Folder)(Init(new Folder()) as Folder).SetName(name);
         }
         public static TaggedQueryAlbum ConstructTaggedQueryAlbum()
         {
@@ -172,7 +172,7 @@ namespace uStorage
         internal static Face ConstructFace()
         {
             var face = InitNoAdd(new Face()) as Face;
-            DB.DBInstance.uInstance.Faces.faces.TryAdd(face.ObjID, face);
+            DB.DBInstance.uInstance.Index.Faces.TryAdd(face.ObjID, face);
             return face;
         }
 
@@ -182,10 +182,10 @@ namespace uStorage
         /// </summary>
         internal static Person ConstructPerson(int initialFaceId, string name)
         {
-            var person = (Person)InitNoAdd(new Person(DB.DBInstance.uInstance.Faces.faces[initialFaceId].ObjID));
+            var person = (Person)InitNoAdd(new Person(DB.DBInstance.uInstance.Index.Faces[initialFaceId].ObjID));
             person.Name = name;
-            DB.DBInstance.uInstance.Faces.faces[initialFaceId].PersonId = person.ObjID;
-            DB.DBInstance.uInstance.Faces.persons.Add(person.ObjID, person);
+            DB.DBInstance.uInstance.Index.Faces[initialFaceId].PersonId = person.ObjID;
+            DB.DBInstance.uInstance.Index.Persons.Add(person.ObjID, person);
             return person;
         }
         /// <summary>
@@ -195,8 +195,8 @@ namespace uStorage
         public static Location ConstructLocation()
         {
             var location = (Location)InitNoAdd(new Location());
-            DB.DBInstance.uInstance.Faces.locations.Add(location.ObjID, location);
-            DB.DBInstance.uInstance.Faces.photos.Add(location.ObjID, new HashSet<int>());
+            DB.DBInstance.uInstance.Index.Locations.Add(location.ObjID, location);
+            DB.DBInstance.uInstance.Index.IdGroups.Add(location.ObjID, new HashSet<int>());
             return location;
         }
     }

@@ -118,15 +118,14 @@ namespace uStorage
             }
 
             // Applied after all combining so no term can bring back an item from a closed safe.
-            var closedIds = executor.Safe_GetAllAllClosed().Select(n => n.Id);
+            var closedIds = executor.Safe_GetAllAllClosed().Select(n => n.ID);
             collection = collection.Where(n => !closedIds.Contains(n.Id));
 
-            // The second OrderBy re-sorts the whole sequence and replaces the ko ordering rather
-            // than acting as a tie-breaker.
+            // Hits matched by more alternatives come first; the hit order breaks ties.
             if (isUnion)
                 collection = collection
                     .OrderByDescending(n => n.ko)
-                    .OrderBy(n => n, new ai());
+                    .ThenBy(n => n, new ai());
             else
                 collection = collection.OrderBy(n => n, new ai());
 
@@ -166,7 +165,7 @@ namespace uStorage
                 else
                 {
                     ts.AddRange(executor.Library.GetPictures()
-                        .Where(n => n.Tags.Count >= count)
+                        .Where(n => n.MetaDataArray.IPTC_Keywords.Count >= count)
                         .Select(n => new ag(n)));
                 }
             }
@@ -196,23 +195,23 @@ namespace uStorage
             // Index ids are kept only if the picture still exists in the library, since First
             // below would throw otherwise.
             ts.AddRange(executor.Library.Index.bct(str, true)
-                .Where(n => executor.Library.GetPictures().FirstOrDefault(m => m.Id == n) != null)
-                .Select(n => new ag(executor.Library.GetPictures().First(m => m.Id == n), 50)));
+                .Where(n => executor.Library.GetPictures().FirstOrDefault(m => m.ID == n) != null)
+                .Select(n => new ag(executor.Library.GetPictures().First(m => m.ID == n), 50)));
 
 
-            var dates = executor.Library.Index.iw.Where(ps => ps.Key.ToLower().IndexOf(str) != -1)
+            var dates = executor.Library.Index.NameIndex.Where(ps => ps.Key.ToLower().IndexOf(str) != -1)
                 .SelectMany(n => n.Value)
-                .Where(n => executor.Library.GetPictures().FirstOrDefault(m => m.Id == n.Key) != null)
+                .Where(n => executor.Library.GetPictures().FirstOrDefault(m => m.ID == n.Key) != null)
                 .ToList();
             ts.AddRange(dates
-                .Select(n => new ag(executor.Library.GetPictures().First(m => m.Id == n.Key), (int)n.Value)));
+                .Select(n => new ag(executor.Library.GetPictures().First(m => m.ID == n.Key), (int)n.Value)));
 
             // Camera model matching is guarded separately so a failure here logs and lets the
             // remaining sources still contribute.
             try
             {
                 ts.AddRange(executor.Library.GetPictures()
-                    .Where(n => n.CameraModel == str)
+                    .Where(n => n.MetaDataArray.EXIF_CameraModel == str)
                     .Select(n => new ag(n)));
             }
             catch (Exception ex)
@@ -224,8 +223,8 @@ namespace uStorage
             try
             {
                 ts.AddRange(executor.Library.GetPictures()
-                    .Where(n => n.CameraModel != null &&
-                        n.CameraModel
+                    .Where(n => n.MetaDataArray.EXIF_CameraModel != null &&
+                        n.MetaDataArray.EXIF_CameraModel
                         .ToLower().IndexOf(str) != -1)
                     .Select(n => new ag(n)));
             }
@@ -257,13 +256,13 @@ namespace uStorage
             if (weekDayNames.IndexOf(str) >= 0)
             {
                 var dayOfWeek = (DayOfWeek)weekDayNames.IndexOf(str);
-                var ids = executor.Library.Index.iv.Keys
+                var ids = executor.Library.Index.DateIndex.Keys
                     .Where(n => n.DayOfWeek == dayOfWeek)
-                    .SelectMany(n => executor.Library.Index.iv[n])
-                    .Where(n => executor.Library.GetPictures().FirstOrDefault(m => m.Id == n) != null)
+                    .SelectMany(n => executor.Library.Index.DateIndex[n].Keys)
+                    .Where(n => executor.Library.GetPictures().FirstOrDefault(m => m.ID == n) != null)
                     .ToList();
                 ts.AddRange(ids
-                    .Select(n => new ag(executor.Library.GetPictures().First(m => m.Id == n))));
+                    .Select(n => new ag(executor.Library.GetPictures().First(m => m.ID == n))));
             }
 
             // Persons with a null name are skipped; each matching person adds every picture that
@@ -274,7 +273,7 @@ namespace uStorage
                     && n.Name.ToLower().IndexOf(str) >=0)
                     .ForEach(n =>
                     ts.AddRange(executor.Library.GetPictures()
-                    .Where(m => m.SinglePersons != null && m.SinglePersons.Contains(n.Id))
+                    .Where(m => m.SinglePersons != null && m.SinglePersons.Contains(n.ID))
                     .Select(m => new ag(m)))
                     );
             }
@@ -361,7 +360,7 @@ namespace uStorage
                 };
 
                 // тут поиск по дочерним
-                collection.AddRange(oneAlbum.Cast<AlbumBase>()
+                collection.AddRange(executor.Folder_AlbumsWithOutProtected(oneAlbum)
                     .Where(condition)
                     .Select(n => new ag(n)));
             });

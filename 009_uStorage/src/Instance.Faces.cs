@@ -2,7 +2,6 @@ using uStorage.ViewModel;
 using uStorage.Data;
 using uStorage.Data.Albums;
 using System.Linq;
-using uStorage.Extensions;
 using GraphicProcessor;
 using System;
 using System.Collections.Generic;
@@ -35,7 +34,7 @@ namespace uStorage
 
             //ищем кому будем прицеплять
 
-            var person = yr.yp.jc.Values.FirstOrDefault(p => p.Faces.Contains(face.ObjID));
+            var person = yr.Index.Persons.Values.FirstOrDefault(p => p.Faces.Contains(face.ObjID));
 
             if (person == null)
             {
@@ -53,7 +52,7 @@ namespace uStorage
             
             // Runs after the move, so the file's metadata entry already exists and can be renamed.
             var fileStorage = (PictureFile)Obj(face.FileId);
-            var toEdit = fileStorage.MetaDataArray.Faces.FirstOrDefault(o => o.FaceObjectId == face.sh);
+            var toEdit = fileStorage.MetaDataArray.Faces.FirstOrDefault(o => o.FaceObjectId == face.ID);
             if (toEdit != null)
             {
                 toEdit.Name = newName;
@@ -83,7 +82,7 @@ namespace uStorage
 
         public Tuple<bool, bool> Faces_RenamePerson(Person person, string newName, bool allowMerge = true)
         {
-            var targetPerson = yr.yp.jc.Values.FirstOrDefault(o => o.Name == newName);
+            var targetPerson = yr.Index.Persons.Values.FirstOrDefault(o => o.Name == newName);
             // No other person has this name, so this is a plain rename. Returns (merged=false,
             // typeMismatch=false).
             if (targetPerson == null || targetPerson == person)
@@ -119,13 +118,13 @@ namespace uStorage
 
         internal void GroupPeopleByTheirHues()
         {
-            yr.yp.jc.Values.Where(p => p.Faces.Count == 0).ForEach(yw);
-            yr.yp.jc.Values.Where(p => p.Faces.Count > 0).ForEach(yx);
+            yr.Index.Persons.Values.Where(p => p.Faces.Count == 0).ForEach(yw);
+            yr.Index.Persons.Values.Where(p => p.Faces.Count > 0).ForEach(yx);
         }
 
         public List<Person> GetPeople(string query)
         {
-            return yr.yp.jc.Values.Where(p => p.Name.Contains(query))
+            return yr.Index.Persons.Values.Where(p => p.Name.Contains(query))
                                 .OrderBy(p => p.Name).ToList();
 
         }
@@ -133,7 +132,7 @@ namespace uStorage
 
         private Face CreateFaceInternalMetadataManipulation(MetaData_Face f, PictureFile file)
         {
-            Face face = Fabric.vr();
+            Face face = Fabric.ConstructFace();
             face.H = f.H;
             face.W = f.W;
             face.X = f.X;
@@ -141,12 +140,12 @@ namespace uStorage
             face.Origin = f.Origin;
             // Links the metadata entry back to the new face object, which the later lookups by
             // FaceObjectId rely on.
-            f.FaceObjectId = face.sh;
+            f.FaceObjectId = face.ID;
             face.FaceType = f.FaceType;
             
 
             face.iOSFaceId = f.iOSFaceId;
-            face.FileId = file.sh;
+            face.FileId = file.ID;
             if (file.MetaDataArray.Faces == null)
                 file.MetaDataArray.Faces = new List<MetaData_Face>();
 
@@ -156,7 +155,7 @@ namespace uStorage
             {
                 file.MetaDataArray.Faces.Add(f);
             }
-            file.Faces.Add(face.sh);
+            file.Faces.Add(face.ID);
 
             return face;
         }
@@ -168,7 +167,7 @@ namespace uStorage
             face.DnnRecognized = true;
             // f is used on the line above, so the null check here never applies. An unnamed face
             // gives an empty name.
-            person = Fabric.vr(f.FaceObjectId, f?.Name ?? string.Empty);
+            person = Fabric.ConstructPerson(f.FaceObjectId, f?.Name ?? string.Empty);
         }
 
 
@@ -176,7 +175,7 @@ namespace uStorage
         {
             // Cleared before the move. Face_MoveFaceToPerson then sets it to the new person.
             face.PersonId = 0;
-            person = Fabric.vr(face.sh, name);
+            person = Fabric.ConstructPerson(face.ID, name);
             Face_MoveFaceToPerson(person, face, (PictureFile)Obj(face.FileId));
         }
 
@@ -206,13 +205,13 @@ namespace uStorage
         {
             Face face = CreateFaceInternalMetadataManipulation(f, file);
             face.DnnRecognized = true;
-            person.Faces.Add(face.sh);
+            person.Faces.Add(face.ID);
             face.PersonId = person.ObjID;
 
             // Sets the cover to the face with the highest recognition confidence, which includes
             // the face just added.
             var mostConfidenceFace = person.Faces.Select(id => (Face)Obj(id)).OrderByDescending(f => f.RecognitionConfidence).FirstOrDefault();
-            person.SetCoverFace(mostConfidenceFace.sh);
+            person.SetCoverFace(mostConfidenceFace.ID);
             return face;
         }
 
@@ -223,10 +222,10 @@ namespace uStorage
 
             // SingleOrDefault throws if a face id is listed under two people, so a face must
             // belong to at most one person.
-            currentPerson = yr.yp.jc.Values.SingleOrDefault(p => p.Faces.Contains(face.ObjID));
+            currentPerson = yr.Index.Persons.Values.SingleOrDefault(p => p.Faces.Contains(face.ObjID));
             if (currentPerson != null)
             {
-                currentPerson.Faces.Remove(face.sh);
+                currentPerson.Faces.Remove(face.ID);
                 // A person left with no faces is handled by the regrouping pass instead of getting
                 // a new cover.
                 if (currentPerson.Faces.Count == 0)
@@ -240,17 +239,17 @@ namespace uStorage
             }
             // The face is added without a duplicate check, so moving a face to the person that
             // already holds it removes it and then adds it back.
-            destPerson.Faces.Add(face.sh);
+            destPerson.Faces.Add(face.ID);
             
             // вычищаем схождения в MetaDataArray
-            int persFaceFilesContains = file.MetaDataArray.Faces.Count(f => f.FaceObjectId == face.sh);
-            face.PersonId = destPerson.sh;
+            int persFaceFilesContains = file.MetaDataArray.Faces.Count(f => f.FaceObjectId == face.ID);
+            face.PersonId = destPerson.ID;
 
             if (persFaceFilesContains == 0)
             {
                 MetaData_Face f = new MetaData_Face()
                 {
-                    FaceObjectId = face.sh,
+                    FaceObjectId = face.ID,
                     FaceType = FaceType.Person,
                     Origin = FaceOrigin.Unknown,
                     State = GraphicProcessor.FaceState.Unrecognized,
@@ -264,7 +263,7 @@ namespace uStorage
             }
             else if (persFaceFilesContains == 1) // найден только один
             {
-                var restrictedFile = file.MetaDataArray.Faces.Single(fc => fc.FaceObjectId == face.sh);
+                var restrictedFile = file.MetaDataArray.Faces.Single(fc => fc.FaceObjectId == face.ID);
 
                 restrictedFile.Name = destPerson.Name;
             }
@@ -383,17 +382,17 @@ namespace uStorage
         {
             // Clears the face metadata and the compare queue before the face and person maps are
             // replaced below.
-            yr.bes().ForEach(f => f.MetaDataArray.Faces = new List<MetaData_Face>());
-            var allPictureFiles = new List<Face>(yr.yf.Values.OfType<Face>());
-            var allPersons = new List<Person>(yr.yf.Values.OfType<Person>());
+            yr.GetPictures().ForEach(f => f.MetaDataArray.Faces = new List<MetaData_Face>());
+            var allPictureFiles = new List<Face>(yr.Records.Values.OfType<Face>());
+            var allPersons = new List<Person>(yr.Records.Values.OfType<Person>());
             allPictureFiles.ForEach(p => _faceCompareTask.RemoveFromCompareQueue(p.ObjID));
             allPersons.ForEach(yy);
 
-            yr.yp.jb = new ConcurrentDictionary<int, Face>();
-            yr.yp.jc = new Dictionary<int, Person>();
+            yr.Index.Faces = new ConcurrentDictionary<int, Face>();
+            yr.Index.Persons = new Dictionary<int, Person>();
 
             DB.DBInstance.ResetSearchIndex();
-            yr.bes().ForEach(f =>
+            yr.GetPictures().ForEach(f =>
             {
                 f.DomImage = null;
                 f.ThumbnailAvailable = false;
@@ -405,7 +404,7 @@ namespace uStorage
         {
             var changedPictureFiles = new List<int>();
 
-            foreach (var file in yr.yp.ir.Values)
+            foreach (var file in yr.Index.PictureFiles.Values)
             {
                 var nestedFaces = new List<MetaData_Face>();
                 
@@ -424,16 +423,16 @@ namespace uStorage
                 foreach (var nestedFace in nestedFaces)
                 {
                     Face dbFace;
-                    if (yr.yp.jb.TryGetValue(nestedFace.FaceObjectId, out dbFace))
+                    if (yr.Index.Faces.TryGetValue(nestedFace.FaceObjectId, out dbFace))
                     {
                         Person person;
                         Face_GetClusterAndPerson(dbFace, out person);
                         // Removes the face from its file, its person, the face map and the search
                         // index so that no dangling id is left behind.
-                        yr.yp.ir[dbFace.FileId].Faces.Remove(dbFace.sh);
+                        yr.Index.PictureFiles[dbFace.FileId].Faces.Remove(dbFace.ID);
                         if (person != null)
-                            person.Faces.Remove(dbFace.sh);
-                        yr.yp.jb.TryRemove(dbFace.ObjID, out Face _);
+                            person.Faces.Remove(dbFace.ID);
+                        yr.Index.Faces.TryRemove(dbFace.ObjID, out Face _);
                         DB.DBInstance.SearchIndex.Remove((ulong)dbFace.ObjID);
                     }
                     file.MetaDataArray.Faces.Remove(nestedFace);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using uStorage.Data;
-using uStorage.Extensions;
 using uStorage.Data.Albums;
 
 namespace uStorage
@@ -48,9 +47,8 @@ namespace uStorage
         }
         public IEnumerable<Folder> Folder_FoldersAll(Folder obj)
         {
-            // Child links have the parent in GetB and the child in GetA. The Cast throws if a
-            // child is not a Folder.
-            return yr.yh.Where(l => l.GetB == obj)
+            // Folder-in-folder links have the parent in B and the child in A.
+            return yr.Links.Where(l => l.Type == LinkType.FolderA_Inside_FolderB && l.B == obj.ID)
                 .Select(l => l.GetA).Cast<Folder>().ToList();
         }
 
@@ -62,7 +60,8 @@ namespace uStorage
 
         public IEnumerable<AlbumBase> Folder_AlbumsAll(Folder obj)
         {
-            return yr.yh.Where(l => l.GetB == obj)
+            // Album-to-folder links have the folder in B and the album in A.
+            return yr.Links.Where(l => l.Type == LinkType.Album_To_Folder && l.B == obj.ID)
                 .Select(l => l.GetA).Cast<AlbumBase>().ToList();
         }
 
@@ -74,12 +73,12 @@ namespace uStorage
         public Folder Folder_GetParent(Folder folder)
         {
             // First throws when the folder has no parent link.
-            return (Folder)yr.yh.First(l => l.GetA == folder).GetB;
+            return (Folder)yr.Links.First(l => l.Type == LinkType.FolderA_Inside_FolderB && l.A == folder.ID).GetB;
         }
 
         public Folder Folder_GetParentFolderOfAlbum(AlbumBase a)
         {
-            var link = yr.yh.FirstOrDefault(l => l.GetA == a);
+            var link = yr.Links.FirstOrDefault(l => l.Type == LinkType.Album_To_Folder && l.A == a.ID);
             return link?.GetB as Folder;
         }
 
@@ -102,13 +101,13 @@ namespace uStorage
             var filesContained = Folder_GetAlbumsAllNested(f)
                                     .Where(i => i is Album)
                                     .SelectMany(b => PictureFiles_OnlyByID((b as Album).Files))
-                                    .Select(d => d.sh);
+                                    .Select(d => d.ID);
 
             // The cover is replaced only when the current one is no longer in the folder's visible
             // albums. With no files it becomes 0.
-            if (!filesContained.Contains(f.tf))
+            if (!filesContained.Contains(f._CoverFileId))
             {
-                f.tf = filesContained.Count() > 0 ? filesContained.First() : 0;
+                f._CoverFileId = filesContained.Count() > 0 ? filesContained.First() : 0;
             }
         }
     }

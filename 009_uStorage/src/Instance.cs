@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using uCoreServices;
-using uPhoto.TR;
+using static uPhoto.ResourceStrings;
 using uStorage.Data;
 
 namespace uStorage
@@ -12,7 +12,7 @@ namespace uStorage
     /// and 6 are unused.
     /// </summary>
     [ProtoBuf.ProtoContract]
-    public class Instance
+    public partial class Instance
     {
         [ProtoBuf.ProtoMember(1)]
         internal Dictionary<int, DbBase> Records = new Dictionary<int, DbBase>();
@@ -47,7 +47,7 @@ namespace uStorage
         [ProtoBuf.ProtoMember(14)]
         public Dictionary<string, SortFilter> FilterSettings = new Dictionary<string, SortFilter>();
         [ProtoBuf.ProtoMember(15)]
-        internal q Index;
+        internal LibraryData Index;
 
         #region //
 
@@ -74,7 +74,7 @@ namespace uStorage
         {
             // Pictures come from the index, not from Records, so Index must be set before this is
             // called.
-            return Index.ir.Values;
+            return Index.PictureFiles.Values;
         }
 
         #endregion
@@ -93,7 +93,7 @@ namespace uStorage
         {
             Links = new List<Link>();
 
-            this.Index = new q();
+            this.Index = new LibraryData();
 
             Fabric.ConstructLast12MonthsQueryAlbum();
             Fabric.ConstructTaggedQueryAlbum();
@@ -109,11 +109,11 @@ namespace uStorage
 
             Fabric.ConstructFlickrAlbumsSet(Tree.Flickr);
             Fabric.ConstructGoogleAlbumsSet(Tree.Google);
-            Fabric.vr(Tree.SmugMug);
+            Fabric.ConstructSmugMugAlbumsSet(Tree.SmugMug);
             var oFolder = Fabric.ConstructFolder(Tree.My_albums);
             Links.Add(new Link_FolderA_Inside_FolderB(oFolder, null));
             // Records the current schema age for a freshly created library.
-            SchemaAge = InstanceExecutor.beu();
+            SchemaAge = InstanceExecutor.SchemaVersion();
             this.Settings = new ProjectSettings();
             this.Settings2 = new ProjectSettings2();
             this.FilterSettings = new Dictionary<string, SortFilter>();

@@ -1,24 +1,15 @@
-using ExifProcessWrapperExtensions;
 using global::System.Collections.Concurrent;
 using System.Drawing;
 
 using global::System.Linq;
 using uCoreServices;
 using uCoreServices.BusinessLogic;
-using uCoreServices.CacheEngine;
-using uCoreServices.LoggingManagment;
 using uCoreServices.TreeView;
-using uDatabases.Collections;
-using uDatabases.DatabaseEngine.Outsourceable;
-using uDatabases.DevicesEngine;
 using uPhoto;
-using uProcessAsync;
 
-using uStandartDialog.BussinesLogic.uStorageDialogs;
 using uStorage.Data;
 using uStorage.Data.Albums;
 using uStorage.Data.Interfaces;
-using static uProcessAsync.Processing;
 namespace uStorage;
 
 public partial class InstanceExecutor
@@ -40,11 +31,11 @@ public partial class InstanceExecutor
     }
     public WebAccountGoogle WebAccounts_GetGmail()
     {
-        return Library.GmailAccount;
+        return Library.GoogleAccount;
     }
     public void WebAccounts_SetGmail(WebAccountGoogle acc)
     {
-        Library.GmailAccount = acc;
+        Library.GoogleAccount = acc;
     }
     public void WebAccounts_Add(WebAccount account)
     {
@@ -63,57 +54,57 @@ public partial class InstanceExecutor
         {
             // A trash record whose object is neither an album nor a picture any more is removed by
             // its ParamInfo.
-            if (!Library.AlbumsTable.ContainsKey(del.DeletedObjectID) &&
-                !Library.PicturesContext.ContainerPictures.ContainsKey(del.DeletedObjectID))
+            if (!Library.Records.ContainsKey(del.DeletedObjectID) &&
+                !Library.Index.PictureFiles.ContainsKey(del.DeletedObjectID))
             {
-                Library.AlbumsTable.Remove(del.ParamInfo);
+                Library.Records.Remove(del.ObjID);
             }
         }
-        foreach (var tag in Library.PicturesContext.ContainerTagsDictionary.Keys)
+        foreach (var tag in Library.Index.KeywordIndex.Keys)
         {
             // Each index maps a key to a set of picture ids. Ids that no longer exist in
             // ContainerPictures are pruned, but keys left empty are kept.
-            Library.PicturesContext.ContainerTagsDictionary[tag].Keys.ForEach(id =>
+            Library.Index.KeywordIndex[tag].Keys.ForEach(id =>
             {
-                if (!Library.PicturesContext.ContainerPictures.ContainsKey(id))
+                if (!Library.Index.PictureFiles.ContainsKey(id))
                 {
-                    Library.PicturesContext.ContainerTagsDictionary[tag].TryRemove(id, out _);
+                    Library.Index.KeywordIndex[tag].TryRemove(id, out _);
                 }
             });
         }
-        foreach (var path in Library.PicturesContext.PathsDictionary.Keys)
+        foreach (var path in Library.Index.NameIndex.Keys)
         {
-            Library.PicturesContext.PathsDictionary[path].Keys.ForEach(id =>
+            Library.Index.NameIndex[path].Keys.ForEach(id =>
             {
-                if (!Library.PicturesContext.ContainerPictures.ContainsKey(id))
+                if (!Library.Index.PictureFiles.ContainsKey(id))
                 {
-                    Library.PicturesContext.PathsDictionary[path].TryRemove(id, out _);
+                    Library.Index.NameIndex[path].TryRemove(id, out _);
                 }
             });
         }
-        foreach (var color in Library.PicturesContext.ColorDictionary.Keys)
+        foreach (var color in Library.Index.ColorIndex.Keys)
         {
-            Library.PicturesContext.ColorDictionary[color].Keys.ForEach(id =>
+            Library.Index.ColorIndex[color].Keys.ForEach(id =>
             {
-                if (!Library.PicturesContext.ContainerPictures.ContainsKey(id))
+                if (!Library.Index.PictureFiles.ContainsKey(id))
                 {
-                    Library.PicturesContext.ColorDictionary[color].TryRemove(id, out _);
+                    Library.Index.ColorIndex[color].TryRemove(id, out _);
                 }
             });
         }
-        foreach (var date in Library.PicturesContext.CalendarDictionary.Keys)
+        foreach (var date in Library.Index.DateIndex.Keys)
         {
-            Library.PicturesContext.CalendarDictionary[date].Keys.ForEach(id =>
+            Library.Index.DateIndex[date].Keys.ForEach(id =>
             {
-                if (!Library.PicturesContext.ContainerPictures.ContainsKey(id))
+                if (!Library.Index.PictureFiles.ContainsKey(id))
                 {
-                    Library.PicturesContext.CalendarDictionary[date].TryRemove(id, out _);
+                    Library.Index.DateIndex[date].TryRemove(id, out _);
                 }
             });
         }
         // A container entry survives if its id is a picture, an album or a smart album.
-        Library.PicturesContext.ContainerAlbums.RemoveWhere(id => !(Library.PicturesContext.ContainerPictures.ContainsKey(id) || Library.AlbumsContext.Albums.ContainsKey(id) || Library.AlbumsContext.SmartAlbums.ContainsKey(id)));
-        Library.PicturesContext.ContainerFaces.RemoveWhere(id => !Library.PicturesContext.ContainerPictures.ContainsKey(id));
+        Library.Index.AlbumPictureIds.RemoveWhere(id => !(Library.Index.PictureFiles.ContainsKey(id) || Library.Records.ContainsKey(id)));
+        Library.Index.FacePictureIds.RemoveWhere(id => !Library.Index.PictureFiles.ContainsKey(id));
         foreach (var p in Faces_GetPersons())
         {
             // Runs after the face pruning so that person covers are re-chosen from the remaining
@@ -128,10 +119,10 @@ public partial class InstanceExecutor
     /// </summary>
     internal void Integrity_Rebuild()
     {
-        Library.PicturesContext.PathsDictionary.Clear();
-        Library.PicturesContext.CalendarDictionary.Clear();
-        Library.PicturesContext.ColorDictionary.Clear();
-        Library.PicturesContext.ContainerTagsDictionary.Clear();
+        Library.Index.NameIndex.Clear();
+        Library.Index.DateIndex.Clear();
+        Library.Index.ColorIndex.Clear();
+        Library.Index.KeywordIndex.Clear();
         var trash = new Dictionary<int, object>();
         foreach (var del in Trash_GetAllTrashObjects())
         {
@@ -142,7 +133,7 @@ public partial class InstanceExecutor
                 trash.Add(del.DeletedObjectID, del);
             }
         }
-        foreach (var el in Library.PicturesContext.ContainerPictures.Values)
+        foreach (var el in Library.Index.PictureFiles.Values)
         {
             if (!trash.ContainsKey(el.ObjID))
             {
@@ -155,35 +146,35 @@ public partial class InstanceExecutor
 
     public FirstPath EnsureFirstPath(string path)
     {
-        return Library.PicturesContext.GetFirstPath(path);
+        return Library.Index.ji(path);
     }
 
     public void UpdateFirstPath(FirstPath obj, string value)
     {
-        Library.PicturesContext.GetFirstPath(obj, value);
+        obj.RenameTo(value);
     }
 
     public byte[] GetTumbnailArray(int id)
     {
-        return Library.ThumbnailsTable;
+        return ThumbnailsEngine.GetThumbnailBytes(id);
     }
 
     public (uint files, uint photo, uint videos, uint removed, ulong totalsize) Stat()
     {
         // The photo count includes every PictureFile, while videos and removed items come from
         // their own containers. The total size is summed over ContainerPictures only.
-        return ((uint)Library.PicturesContext.ContainerPictures.Count,
-            (uint)Library.PicturesContext.ContainerPictures.Values.Where(x => x is PictureFile).Count(),
-        (uint)Library.PicturesContext.ContainerVideos.Count,
-        (uint)Library.PicturesContext.ContainerRemoved.Count,
-        (ulong)Library.PicturesContext.ContainerPictures.Values.Sum(x => x.Size));
+        return ((uint)Library.Index.PictureFiles.Count,
+            (uint)Library.Index.PictureFiles.Values.Where(x => x is PictureFile).Count(),
+        (uint)Library.Index.PictureFiles.Values.OfType<VideoFile>().Count(),
+        (uint)TrashedIds().Count,
+        (ulong)Library.Index.PictureFiles.Values.Sum(x => x.Size));
     }
 
     public Dictionary<string, int> StatFormats()
     {
         // Groups by the exact extension string, so extensions that differ only in letter case are
         // counted apart.
-        return Library.PicturesContext.ContainerPictures.Values.AsParallel().Select(x => x.Extension).GroupBy(x => x).ToDictionary(x => x.Key, x => x.Count());
+        return Library.Index.PictureFiles.Values.AsParallel().Select(x => x.Extension).GroupBy(x => x).ToDictionary(x => x.Key, x => x.Count());
     }
 
 
@@ -208,7 +199,7 @@ public partial class InstanceExecutor
         }
         // Pictures inside safes are excluded before the trash filter, so the counts below cover
         // only visible, untrashed files.
-        var dbWithoutTrash = Filter_RemovedTrashedFiles(Library.PicturesContext.ContainerPictures.Values.Where(x => !closedPictures.Contains(x)));
+        var dbWithoutTrash = Filter_RemovedTrashedFiles(Library.Index.PictureFiles.Values.Where(x => !closedPictures.Contains(x)));
         {
             // The cast throws if an element is not a PictureFile.
             var onlyPictures = dbWithoutTrash.Where(x => !((PictureFile)x).IsVideo).ToList();
@@ -243,11 +234,11 @@ public partial class InstanceExecutor
 
     public List<CalendarYearQueryAlbum> Calendar_GetYears()
     {
-        return Library.GetAllAlbums().OfType<CalendarYearQueryAlbum>().ToList();
+        return Library.Records.Values.OfType<AlbumBase>().OfType<CalendarYearQueryAlbum>().ToList();
     }
     public List<CalendarMonthQueryAlbum> Calendar_GetMonths()
     {
-        return Library.GetAllAlbums().OfType<CalendarMonthQueryAlbum>().ToList();
+        return Library.Records.Values.OfType<AlbumBase>().OfType<CalendarMonthQueryAlbum>().ToList();
     }
     public List<PictureFile> CalendarMonth_FilesWithOutProtected(CalendarMonthQueryAlbum obj)
     {
@@ -269,11 +260,11 @@ public partial class InstanceExecutor
     {
         // Years come from the keys of CalendarDictionary, so a year with no indexed date loses its
         // album on the next line.
-        HashSet<Int32> yearsInYearAlbumsTable = Library.PicturesContext.CalendarDictionary.Select(x => x.Key.Year).Distinct().ToHashSet();
+        HashSet<Int32> yearsInYearAlbumsTable = Library.Index.DateIndex.Select(x => x.Key.Year).Distinct().ToHashSet();
 
         // Year albums are dropped first so that the existing list fetched next holds only years
         // still backed by indexed dates.
-        Library.AlbumsTable.RemoveAll(x => x is CalendarYearQueryAlbum yearAlbum && yearsInYearAlbumsTable.Contains(yearAlbum.Year) == false);
+        Library.Records.RemoveAll(x => x is CalendarYearQueryAlbum yearAlbum && yearsInYearAlbumsTable.Contains(yearAlbum.Year) == false);
 
 
 
@@ -287,7 +278,7 @@ public partial class InstanceExecutor
         {
             var alb = Fabric.ConstructCalendarYearQueryAlbum();
             alb.Year = year;
-            alb.SimpleCover = this.Calendar_YearGetCoverID(year);
+            alb.CoverFileId = this.Calendar_YearGetCoverID(year);
             using var bmp = this.Thumbnails_CalendarGet(alb);
 
         }
@@ -298,21 +289,21 @@ public partial class InstanceExecutor
             var coverID = this.Calendar_YearGetCoverID(year.Year);
             // The thumbnail is re-rendered only when the chosen cover changed. UpdateCoverBitmap
             // forces Thumbnails_CalendarGet to overwrite the stored image.
-            if (year.SimpleCover != coverID)
+            if (year.CoverFileId != coverID)
             {
                 year.UpdateCoverBitmap = true;
-                year.SimpleCover = coverID;
+                year.CoverFileId = coverID;
                 using var bmp = this.Thumbnails_CalendarGet(year);
             }
 
         }
         // Months are matched as (year, month) pairs so that the same month in different years
         // stays distinct.
-        HashSet<(int, int)> monthAlbumsInTable = Library.PicturesContext.CalendarDictionary.Select(x => (x.Key.Year, x.Key.Month)).Distinct().ToHashSet();
+        HashSet<(int, int)> monthAlbumsInTable = Library.Index.DateIndex.Select(x => (x.Key.Year, x.Key.Month)).Distinct().ToHashSet();
 
-        Library.AlbumsTable.RemoveAll(x => x is CalendarMonthQueryAlbum monthAlbum && monthAlbumsInTable.Contains((monthAlbum.Year, monthAlbum.Month)) == false);
+        Library.Records.RemoveAll(x => x is CalendarMonthQueryAlbum monthAlbum && monthAlbumsInTable.Contains((monthAlbum.Year, monthAlbum.Month)) == false);
 
-        var existingMonthAlbums = Library.GetAllAlbums().OfType<CalendarMonthQueryAlbum>().ToList();
+        var existingMonthAlbums = Library.Records.Values.OfType<AlbumBase>().OfType<CalendarMonthQueryAlbum>().ToList();
         var existingMonths = existingMonthAlbums.Select(x => (x.Year, x.Month)).ToHashSet();
 
         foreach (var month in monthAlbumsInTable.Where(y => existingMonths.Contains(y) == false))
@@ -320,7 +311,7 @@ public partial class InstanceExecutor
             var alb = Fabric.ConstructCalendarMonthQueryAlbum();
             alb.Year = month.Item1;
             alb.Month = month.Item2;
-            alb.SimpleCover = this.Calendar_MonthGetCoverID(month.Item1, month.Item2);
+            alb.CoverFileId = this.Calendar_MonthGetCoverID(month.Item1, month.Item2);
             using var bmp = this.Thumbnails_CalendarGet(alb);
 
         }
@@ -328,10 +319,10 @@ public partial class InstanceExecutor
         foreach (var month in existingMonthAlbums)
         {
             var coverID = this.Calendar_MonthGetCoverID(month.Year, month.Month);
-            if (month.SimpleCover != coverID)
+            if (month.CoverFileId != coverID)
             {
                 month.UpdateCoverBitmap = true;
-                month.SimpleCover = coverID;
+                month.CoverFileId = coverID;
                 using var bmp = this.Thumbnails_CalendarGet(month);
             }
 
@@ -354,7 +345,7 @@ public partial class InstanceExecutor
             {
                 // TryAdd leaves an id that is already present unchanged, so repeated builds do not
                 // overwrite the stored value.
-                Library.PicturesContext.CalendarDictionary[creationDate.Value].TryAdd(x.ObjID, (uint)(creationDate.Value.Month * 100 + creationDate.Value.Day));
+                Library.Index.DateIndex[creationDate.Value].TryAdd(x.ObjID, (uint)(creationDate.Value.Month * 100 + creationDate.Value.Day));
             }
 
         });
@@ -362,14 +353,14 @@ public partial class InstanceExecutor
 
         // The cover is the highest rated picture; among equal ratings the earliest file creation
         // date wins. When the year has no pictures the result is 0.
-        var list = DB.DBInstance.Executor.GetPicturesByDates(start, end).Cast<PictureFile>().OrderByDescending(x => x.Raiting).ThenBy(x => x.FileCreatedDate).ToList();
+        var list = DB.DBInstance.Executor.GetPicturesByDates(start, end).Cast<PictureFile>().OrderByDescending(x => x.MetaDataArray.Rating).ThenBy(x => x.CreationTimeFile).ToList();
         if (!list.Any())
         {
             return 0;
         }
         else
         {
-            return list[0].ParamInfo;
+            return list[0].ObjID;
         }
     }
     int Calendar_MonthGetCoverID(int year, int month)
@@ -388,20 +379,20 @@ public partial class InstanceExecutor
             {
                 // Unlike the year index, only the day of the month is stored here, e.g. 7 for the
                 // 7th.
-                Library.PicturesContext.CalendarDictionary[creationDate.Value].TryAdd(x.ObjID, (uint)(creationDate.Value.Day));
+                Library.Index.DateIndex[creationDate.Value].TryAdd(x.ObjID, (uint)(creationDate.Value.Day));
             }
         });
 
 
         // Equal ratings are not ordered by date here, so any one of them may become the cover.
-        var list = DB.DBInstance.Executor.GetPicturesByDates(start, end).Cast<PictureFile>().OrderByDescending(x => x.Raiting).ToList();
+        var list = DB.DBInstance.Executor.GetPicturesByDates(start, end).Cast<PictureFile>().OrderByDescending(x => x.MetaDataArray.Rating).ToList();
         if (!list.Any())
         {
             return 0;
         }
         else
         {
-            return list[0].ParamInfo;
+            return list[0].ObjID;
         }
     }
 
@@ -419,7 +410,7 @@ public partial class InstanceExecutor
     {
 
         bool exists = ThumbnailsEngine.ThumbnailExists(album.ObjID);
-        PictureFile? pic = album.SimpleCover > 0 ? ObjectNullable(album.SimpleCover) as PictureFile : null;
+        PictureFile? pic = album.CoverFileId > 0 ? ObjectNullable(album.CoverFileId) as PictureFile : null;
         // A missing cover picture also enters this branch, so a stored thumbnail is not served for
         // an album whose cover no longer resolves.
         if (exists == false || album.UpdateCoverBitmap || pic == null)
@@ -432,13 +423,13 @@ public partial class InstanceExecutor
 
             if (wasSuccess)
             {
-                ThumbnailsEngine.WriteThumbnail(thumb_stream, album.ParamInfo);
+                ThumbnailsEngine.WriteThumbnail(thumb_stream, album.ObjID);
                 album.ThumbnailLength = thumb_stream.Length;
                 album.UpdateCoverBitmap = false;
                 // The flag is cleared only after a successful write, so a failed render is retried
                 // on the next call.
                 thumb_stream.Close();
-                return ThumbnailsEngine.GetThumbnail(album.ParamInfo);
+                return ThumbnailsEngine.GetThumbnail(album.ObjID);
             }
             else
             {
@@ -447,7 +438,7 @@ public partial class InstanceExecutor
         }
         else
         {
-            return ThumbnailsEngine.GetThumbnail(album.ParamInfo);
+            return ThumbnailsEngine.GetThumbnail(album.ObjID);
         }
     }
     #region cloning
@@ -489,16 +480,16 @@ public partial class InstanceExecutor
     }
     public Album Clone_Album(Album source)
     {
-        var newalbum = Fabric.ConstructAlbum().Named(source.Name);
-        newalbum.SimpleCover = source.SimpleCover;
+        var newalbum = (Album)Fabric.ConstructAlbum().SetName(source.Name);
+        newalbum.CoverFileId = source.CoverFileId;
         newalbum.GroupAlbumID = source.GroupAlbumID;
-        PictureFileParent_Files(source).ForEach(x => AlbumsContext.Add(x, newalbum));
+        PictureFileParent_Files(source).ForEach(x => ys.lq(x, newalbum));
         // The source thumbnail bytes are copied under the new album's id, so the clone does not
         // share the stored image.
-        MemoryStream stream = new MemoryStream(ThumbnailsEngine.GetThumbnailBytes(source.ParamInfo));
+        MemoryStream stream = new MemoryStream(ThumbnailsEngine.GetThumbnailBytes(source.ObjID));
         try
         {
-            ThumbnailsEngine.WriteThumbnail(stream, newalbum.ParamInfo);
+            ThumbnailsEngine.WriteThumbnail(stream, newalbum.ObjID);
             newalbum.ThumbnailLength = stream.Length;
 
             return newalbum;
@@ -511,14 +502,14 @@ public partial class InstanceExecutor
 
     public LiveAlbum Clone_LiveAlbum(LiveAlbum source)
     {
-        var newalbum = (LiveAlbum)Fabric.ConstructLiveAlbum().Named(source.Name);
-        newalbum.SimpleCover = source.SimpleCover;
+        var newalbum = (LiveAlbum)Fabric.ConstructLiveAlbum().SetName(source.Name);
+        newalbum.CoverFileId = source.CoverFileId;
         newalbum.GroupAlbumID = source.GroupAlbumID;
-        PictureFileParent_Files(source).ForEach(x => AlbumsContext.Add(x, newalbum));
-        MemoryStream stream = new MemoryStream(ThumbnailsEngine.GetThumbnailBytes(source.ParamInfo));
+        PictureFileParent_Files(source).ForEach(x => ys.lq(x, newalbum));
+        MemoryStream stream = new MemoryStream(ThumbnailsEngine.GetThumbnailBytes(source.ObjID));
         try
         {
-            ThumbnailsEngine.WriteThumbnail(stream, newalbum.ParamInfo);
+            ThumbnailsEngine.WriteThumbnail(stream, newalbum.ObjID);
             newalbum.ThumbnailLength = stream.Length;
 
             return newalbum;
@@ -532,7 +523,7 @@ public partial class InstanceExecutor
 
     public Folder Clone_Folder(Folder source)
     {
-        Folder newFolder = Fabric.ConstructFolder(source.Desc);
+        Folder newFolder = Fabric.ConstructFolder(source.Description);
         // Subfolders are cloned recursively. Protected folders and albums are skipped, so they do
         // not appear in the copy.
         foreach (var subfolder in Folder_FoldersWithOutProtected(source))
@@ -554,15 +545,15 @@ public partial class InstanceExecutor
 
     public SmartAlbum Clone_SmartAlbum(SmartAlbum source)
     {
-        var newSmartAlbum = Fabric.ConstructSmartAlbum().IdentifiedAs(source.Desc);
+        var newSmartAlbum = (SmartAlbum)Fabric.ConstructSmartAlbum().SetName(source.Name);
         newSmartAlbum.GroupAlbumID = source.GroupAlbumID;
-        newSmartAlbum.Condition = source.Condition;
+        newSmartAlbum.conditions = source.conditions;
         // Conditions are cloned one by one into a new list, so editing the copy leaves the
         // source's conditions unchanged.
-        newSmartAlbum.ConditionList = new List<SmartAlbumCondition>();
+        newSmartAlbum.conditions = new List<SmartAlbumCondition>();
         foreach (var cond in source.Conditions)
         {
-            newSmartAlbum.ConditionList.Add(cond.Clone());
+            newSmartAlbum.conditions.Add(cond.Clone());
         }
         return newSmartAlbum;
     }

@@ -1,4 +1,4 @@
-using Extensions;
+using uCoreServices.Enumerations;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -15,7 +15,6 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using uCoreServices;
-using uCoreServices.Extensions;
 using uCoreServices.FAL;
 using uCoreServices.Interfaces;
 using uCoreServices.IO;
@@ -43,10 +42,10 @@ namespace uStorage
             var presentFiles = GetDelObjects().ToList();
 
 
-            var result = new List<Duplicate>(FilesWithOutProtected().Where(p => p.HashValue > 0)
-                .GroupBy(p => p.HashValue, p => p)
+            var result = new List<Duplicate>(FilesWithOutProtected().Where(p => p.Hash > 0)
+                .GroupBy(p => p.Hash, p => p)
                 .Where(p => p.Count() > 1)
-                .Select(p => new Duplicate() { Hash = p.Key, Files = p.ToList() }));
+                .Select(p => new Duplicate(p.ToList())));
 
             MediaTypesCache[CollectionType.Duplicates] = result.Count;
             return result;
@@ -66,10 +65,10 @@ namespace uStorage
             // across the parallel iterations.
             System.Threading.Tasks.Parallel.For(0, source.Count, (i) =>
             {
-                if (source[i].HashValue > 0 && dict.ContainsKey(source[i].HashValue))
+                if (source[i].Hash > 0 && dict.ContainsKey(source[i].Hash))
                     Interlocked.Increment(ref count);
                 else
-                    dict[source[i].HashValue] = source[i].FullFilePath;
+                    dict[source[i].Hash] = source[i].FullFilePath;
 
             });
             MediaTypesCache[CollectionType.Duplicates] = count;
@@ -88,7 +87,7 @@ namespace uStorage
             // When no list is passed, the event's own unprotected files are loaded. Callers that
             // already hold the list can pass it to avoid reloading.
             if (files == null) files = PictureFileParent_FilesWithOutProtected(obj);
-            PictureFile.Calculate_Dates(files, out obj.so, out obj.sp);
+            PictureFile.Calculate_Dates(files, out obj.DateStart, out obj.DateEnd);
             PictureFileParent_Get_FilesSizeAndCount(obj, out obj.FilesSize, out obj.FilesCount, files);
         }
 
@@ -108,7 +107,7 @@ namespace uStorage
             //  переменная евента, т.к. поиск уже будет идти в открытых объектах 
             Event actualEvetn = Fabric.ConstructEvent();
 
-            actualEvetn.Name = newEventname;
+            actualEvetn.SetNameInternal(newEventname);
 
             //  события (keys) кандидаты на удаление из-за полного раскидывания файлов по новым событиям 
             HashSet<Event> eventsForRemove = new HashSet<Event>();
@@ -117,7 +116,7 @@ namespace uStorage
             {
                 // Only a link whose file is among the unprotected files is moved. Files without
                 // such a link stay where they are.
-                var pictureFileLink = dict[files[i].ObjId].Where(p => FilesWithOutProtected().Any(t => t.ObjID == p.A)).FirstOrDefault();
+                var pictureFileLink = dict[files[i].ID].Where(p => FilesWithOutProtected().Any(t => t.ObjID == p.A)).FirstOrDefault();
                 if (pictureFileLink != null)
                 {
                     // Each previous event is remembered once, so its dates and size can be
@@ -130,8 +129,8 @@ namespace uStorage
 
                     // The old link is removed before the new one is added, so the file does not
                     // stay linked to both events.
-                    yr.yp.it.TryRemove(pictureFileLink, out _);
-                    yr.yp.it.TryAdd(new Link_PictureFile_To_Parent(pictureFileLink.A, actualEvetn.ObjId), 0);
+                    yr.Index.PictureFileLinks.TryRemove(pictureFileLink, out _);
+                    yr.Index.PictureFileLinks.TryAdd(new Link_PictureFile_To_Parent(pictureFileLink.A, actualEvetn.ID), 0);
                 }
             }
 
@@ -156,16 +155,16 @@ namespace uStorage
         /// <param name="events"></param>
         internal void EndBlockForAutomorfic(Event newEvent, List<Event> events)
         {
-            var eventsIds = events.Select(p => p.ObjId).ToHashSet();
+            var eventsIds = events.Select(p => p.ID).ToHashSet();
 
             // A snapshot with ToList is needed because the loop below removes and adds entries in
             // the same dictionary.
-            var links = yr.yp.it.Where(p => eventsIds.Contains(p.Key.B)).ToList();
+            var links = yr.Index.PictureFileLinks.Where(p => eventsIds.Contains(p.Key.B)).ToList();
 
             foreach (var link in links)
             {
-                yr.yp.it.TryRemove(link);
-                yr.yp.it.TryAdd(new Link_PictureFile_To_Parent(link.Key.A, newEvent.ObjId), 0);
+                yr.Index.PictureFileLinks.TryRemove(link);
+                yr.Index.PictureFileLinks.TryAdd(new Link_PictureFile_To_Parent(link.Key.A, newEvent.ID), 0);
             }
 
             // Merged events are taken out of both EventsSet and LastImport, so no list keeps
@@ -190,12 +189,12 @@ namespace uStorage
         {
             // Collects every link whose parent is newEvent. The links are then re-parented to the
             // album, and the event is dropped from both sets.
-            var links = yr.yp.it.Where(p =>( (Obj(p.Key.B) as Event)==newEvent)).ToList();            
+            var links = yr.Index.PictureFileLinks.Where(p =>( (Obj(p.Key.B) as Event)==newEvent)).ToList();            
 
             foreach (var link in links)
             {
-                yr.yp.it.TryRemove(link);
-                yr.yp.it.TryAdd(new Link_PictureFile_To_Parent(link.Key.A, album.ObjId), 0);
+                yr.Index.PictureFileLinks.TryRemove(link);
+                yr.Index.PictureFileLinks.TryAdd(new Link_PictureFile_To_Parent(link.Key.A, album.ID), 0);
             }            
 
             ys.Game_Remove(newEvent, EventsSet);
@@ -206,7 +205,7 @@ namespace uStorage
         /// </summary>
         /// <param name="obj"></param>
         /// <returns></returns>
-        public IEnumerable<Event> EventSet_Events(EventSet obj) => Library.yh.Where(p => p.wx == obj.ObjId).Select(p => (Event)Obj(p.ObjB));
+        public IEnumerable<Event> EventSet_Events(EventSet obj) => Library.Links.Where(p => p.Type == LinkType.Event_To_EventSet && p.B == obj.ID).Select(p => (Event)Obj(p.A));
 
         /// <summary>
         /// возвращает словарь список событий С КЛЮЧОМ - тэг
@@ -214,7 +213,7 @@ namespace uStorage
         /// <returns></returns>
         public Dictionary<string, List<Event>> EventSet_EventTags()
 
-            => Library.ber().OfType<Event>().Where(p => !string.IsNullOrEmpty(p.Tag)).GroupBy(p => p.Tag).ToDictionary(p => p.Key, p => p.ToList());
+            => Library.GetRecords().OfType<Event>().Where(p => !string.IsNullOrEmpty(p.Tag)).GroupBy(p => p.Tag).ToDictionary(p => p.Key, p => p.ToList());
         /// <summary>
         /// возвращает события из множеств EventSet
         /// </summary>
@@ -225,14 +224,14 @@ namespace uStorage
             // Events that cannot currently be opened are subtracted from the set's events.
             var alien = Safe_GetClosedObjectByType<Event>().Cast<DbBase>();
 
-            return Library.yh.Where(p => p.wx == obj.ObjId).Select(p => (Event)Obj(p.ObjB)).Cast<DbBase>().Except(alien).Cast<Event>().ToList();
+            return Library.Links.Where(p => p.Type == LinkType.Event_To_EventSet && p.B == obj.ID).Select(p => (Event)Obj(p.A)).Cast<DbBase>().Except(alien).Cast<Event>().ToList();
         }
 
         /// <summary>
         /// Возвращает Events к которому принадлежит файл файл
         /// </summary>
         public Event EventSet_GetEventOfFile(PictureFile file)
-             => Library.yp.it.Where(p => p.Key.A == file.ObjId)
+             => Library.Index.PictureFileLinks.Where(p => p.Key.A == file.ID)
                     .Select(p => (DbBase)Obj(p.Key.B))
                     .Where(p => p is Event)
                     .FirstOrDefault() as Event;
@@ -291,13 +290,13 @@ namespace uStorage
         void UpgradeSchemaStep(int i)
         {
             if (i == 3)
-                yr.yi = new uCoreServices.ProjectSettings();
+                yr.Settings = new uCoreServices.ProjectSettings();
 
             if (i == 4)
-                yr.yi = new uCoreServices.ProjectSettings();
+                yr.Settings = new uCoreServices.ProjectSettings();
 
             if (i == 9)
-                yr.yf = new();
+                yr.Records = new();
 
             //удаляет объекты из удаленных файлов
             if (i == 14)
@@ -305,17 +304,17 @@ namespace uStorage
 
             if (i == 18)
             {
-                yr.yp.iz = new();
-                yr.yj = new ProjectSettings2();
-                yr.yj.TrackingFolders = null; //  перенесен для Tracking
+                yr.Index.RemovableFiles = new();
+                yr.Settings2 = new ProjectSettings2();
+                yr.Settings2.TrackingFolders = null; //  перенесен для Tracking
 
                 //сохраняет схему локальных файлов для дальнейшего перемещения на диск                
-                if (DB.DBInstance.uInstance.yi.DB.LocalPhotoStorePath != null)
+                if (DB.DBInstance.uInstance.Settings.DB.LocalPhotoStorePath != null)
                 {
-                    var path = DB.DBInstance.uInstance.yi.DB.LocalPhotoStorePath;
-                    foreach (var file in yr.yp.ir.Values)
+                    var path = DB.DBInstance.uInstance.Settings.DB.LocalPhotoStorePath;
+                    foreach (var file in yr.Index.PictureFiles.Values)
                     {
-                        if (file.uf().Path.StartsWith(path) || file.uf().Path.Contains(BasicConstant.Path_LocalStoreDefault))
+                        if (file.GetFirstPath().Path.StartsWith(path) || file.GetFirstPath().Path.Contains(BasicConstant.Path_LocalStoreDefault))
                             if (System.IO.File.Exists(file.FullFilePath))
                             {
                                 var sysfile = new FileInfo(file.FullFilePath);
@@ -330,37 +329,37 @@ namespace uStorage
                 }
 
                 //чистит мертвые ссылки 
-                yr.yp.ja = new ConcurrentDictionary<string, int>();
+                yr.Index.IdsByKey = new ConcurrentDictionary<string, int>();
                 // The map has just been replaced by an empty one, so this loop has no entries to
                 // visit.
-                foreach (var file in yr.yp.ja.Keys)
-                    yr.yp.ja.TryAdd(file, yr.yp.ja[file]);
-                yr.yp.ja.Clear();
+                foreach (var file in yr.Index.IdsByKey.Keys)
+                    yr.Index.IdsByKey.TryAdd(file, yr.Index.IdsByKey[file]);
+                yr.Index.IdsByKey.Clear();
 
             }
 
             if (i == 19)
             {
-                foreach (var file in yr.yp.ir.Values)
+                foreach (var file in yr.Index.PictureFiles.Values)
                 {
                     // Only files still present on disk get their times and length refreshed.
                     // Missing files keep their stored values.
                     if (uCoreServices.IO.FileSystem.IsFileExists(file.FullFilePath))
                     {
                         var info = new FileInfoExt(file.FullFilePath);
-                        file.LastWriteTime = info.LastWriteTime;
-                        file.CreationTime = info.CreationTime;
+                        file.lastWriteTimeFile = info.LastWriteTime;
+                        file.creationTimeFile = info.CreationTime;
                         file.MetaDataArray.Length = info.Length;
                     }
                 }
             }
             if (i == 20)
-                yr.yi.Keywords = new Settings_Keywords();
+                yr.Settings.Keywords = new Settings_Keywords();
             if (i == 21)
             {
-                yr.yi.ApplicationsToEdit = new Settings_ApplicationsToEdit();
-                yr.yi.ApplicationsToEdit.ApplicationPaths = new List<string>();
-                yr.yj.LibraryBackup = new Settings_LibraryBackup();
+                yr.Settings.ApplicationsToEdit = new Settings_ApplicationsToEdit();
+                yr.Settings.ApplicationsToEdit.ApplicationPaths = new List<string>();
+                yr.Settings2.LibraryBackup = new Settings_LibraryBackup();
             }
             //Чистит файлы без ссылок в dictonary
             if (i == 23)
@@ -368,34 +367,34 @@ namespace uStorage
                 var delFiles = new List<string>();
 
                 // Drops path entries that point to a file id no longer held in ir.
-                foreach (var filepath in yr.yp.ja.Keys)
+                foreach (var filepath in yr.Index.IdsByKey.Keys)
                 {
-                    if (!yr.yp.ir.ContainsKey(yr.yp.ja[filepath]))
+                    if (!yr.Index.PictureFiles.ContainsKey(yr.Index.IdsByKey[filepath]))
                         delFiles.Add(filepath);
                 }
-                delFiles.ForEach(p => yr.yp.ja.TryRemove(p, out _));
+                delFiles.ForEach(p => yr.Index.IdsByKey.TryRemove(p, out _));
             }
 
             if (i == 25)
             {
-                foreach (var dbObject in yr.ber().Where(p => p is Album))
+                foreach (var dbObject in yr.GetRecords().Where(p => p is Album))
                 {
                     var album = (Album)dbObject;
-                    if (yr.yp.ir.ContainsKey(album.Link_to_File))
+                    if (yr.Index.PictureFiles.ContainsKey(album.CoverFileId))
                     {
-                        var file = yr.yp.ir[album.Link_to_File];
+                        var file = yr.Index.PictureFiles[album.CoverFileId];
                     }
                 }
-                yr.yi.ViewAndSorting.HideRemovedFiles = false;
+                yr.Settings.ViewAndSorting.HideRemovedFiles = false;
             }
 
             if (i == 26)
-                yr.yi.ImageProcessing = new uCoreServices.Settings_ImageProcessing();
+                yr.Settings.ImageProcessing = new uCoreServices.Settings_ImageProcessing();
 
             if (i == 27)
             {
-                yr.yl = new Queue<DBTask>();
-                yr.yn = new List<WebAccount>();
+                yr.TaskQueue = new Queue<DBTask>();
+                yr.WebAccounts = new List<WebAccount>();
                 Fabric.ConstructFlickrAlbumsSet(uPhoto.TR.Tree.Flickr);
             }
 
@@ -403,90 +402,90 @@ namespace uStorage
                 Fabric.ConstructGoogleAlbumsSet(uPhoto.TR.Tree.Google);
 
             if (i == 30)
-                yr.yi.TreePanel.ShowNode_WEB = true;
+                yr.Settings.TreePanel.ShowNode_WEB = true;
 
             if (i == 33)
             {
-                yr.yf.RemoveAll(p => p is DBProjectSettingsTreeView);
+                yr.Records.RemoveAll(p => p is DBProjectSettingsTreeView);
 
                 // Keeps set membership entries only when their target object still exists in
                 // either store.
-                yr.yh.RemoveAll(p => Library.yf.ContainsKey(p.ObjB) == false && yr.yp.ir.ContainsKey(p.ObjB) == false);
+                yr.Links.RemoveAll(p => Library.Records.ContainsKey(p.B) == false && yr.Index.PictureFiles.ContainsKey(p.B) == false);
             }
 
             if (i == 34)
             {
                 // Null entries are removed first, so the UserName check below never dereferences
                 // null.
-                yr.yn.RemoveAll(p => p == null);
-                yr.yn.RemoveAll(p => string.IsNullOrEmpty(p.UserName));
+                yr.WebAccounts.RemoveAll(p => p == null);
+                yr.WebAccounts.RemoveAll(p => string.IsNullOrEmpty(p.UserName));
             }
 
             if (i == 37)
-                yr.yi.ApplicationsToEdit.DefaultEditProgram = new Dictionary<string, string>();
+                yr.Settings.ApplicationsToEdit.DefaultEditProgram = new Dictionary<string, string>();
 
             if (i == 38)
-                yr.ber().Where(p => p is LiveAlbum || p is Album).ForEach(p => yr.bfx(p)); //пересчет рейтинга
+                yr.GetRecords().Where(p => p is LiveAlbum || p is Album).ForEach(p => yr.bfx(p)); //пересчет рейтинга
 
             if (i == 39)
-                foreach (var album in yr.ber().Where(p => p is SmartAlbum).Select(p => (SmartAlbum)p).ToList())
-                    album.uu.RemoveAll(p => p == null || string.IsNullOrEmpty(p.FullConditionText));
+                foreach (var album in yr.GetRecords().Where(p => p is SmartAlbum).Select(p => (SmartAlbum)p).ToList())
+                    album.conditions.RemoveAll(p => p == null || string.IsNullOrEmpty(p.FullConditionText));
 
             if (i == 40)
             {
-                yr.yi.ThumbViewer.Thumbnails_ShowBadges = true;
+                yr.Settings.ThumbViewer.Thumbnails_ShowBadges = true;
                 // Only web accounts tagged Google are kept.
-                yr.yn.RemoveAll(p => p.BeTag != Enum.GetName(typeof(Enum_BeTag), Enum_BeTag.Google));
+                yr.WebAccounts.RemoveAll(p => p.BeTag != Enum.GetName(typeof(Enum_BeTag), Enum_BeTag.Google));
                 yw();
             }
 
             if (i == 41)
-                foreach (var file in yr.bes().Where(p => p.MetaDataArray.Description.Contains("<Smart_Cimkoztso=\\")))
+                foreach (var file in yr.GetPictures().Where(p => p.MetaDataArray.Description.Contains("<Smart_Cimkoztso=\\")))
                     file.MetaDataArray.Description = string.Empty;
 
             if (i == 42)
-                yr.yi.Hints = new uCoreServices.Settings_Hints();
+                yr.Settings.Hints = new uCoreServices.Settings_Hints();
 
             if (i == 43)
             {
                 ze();
-                foreach (var file in yr.bes().Where(p => !p.MetaDataArray.BelongExif.EXIF.SoftwareShotOn.IsEmpty()))
+                foreach (var file in yr.GetPictures().Where(p => !string.IsNullOrEmpty(p.MetaDataArray.BelongExif.EXIF.SoftwareShotOn)))
                     file.MetaDataArray.EXIF.SoftwareUsed = string.Empty;
             }
 
             if (i == 47)
             {
-                yr.yp.jb = new();
-                yr.yp.jc = new();
+                yr.Index.Faces = new();
+                yr.Index.Persons = new();
             }
 
 
 
             if (i == 49)
             {
-                yr.yi.InfoPanel.Basic = Library.yi.InfoPanel.Metadata = Library.yi.InfoPanel.Faces = Library.yi.InfoPanel.Keywords = Library.yi.InfoPanel.LCD = true;
-                yr.yi.TreePanel.ShowMediaTypes = yr.yi.TreePanel.ShowTimeline = yr.yi.TreePanel.ShowRecent = true;
-                yr.yi.ViewAndSorting.Description = yr.yi.ViewAndSorting.Ratings = yr.yi.ViewAndSorting.Timestamp = true;
+                yr.Settings.InfoPanel.Basic = Library.Settings.InfoPanel.Metadata = Library.Settings.InfoPanel.Faces = Library.Settings.InfoPanel.Keywords = Library.Settings.InfoPanel.LCD = true;
+                yr.Settings.TreePanel.ShowMediaTypes = yr.Settings.TreePanel.ShowTimeline = yr.Settings.TreePanel.ShowRecent = true;
+                yr.Settings.ViewAndSorting.Description = yr.Settings.ViewAndSorting.Ratings = yr.Settings.ViewAndSorting.Timestamp = true;
             }
 
             if (i == 51)
             {
-                Library.yi.ImageProcessing.AddPersonNameToKeywords = true;
-                Library.yi.InfoPanel.AppearsIn = true;
+                Library.Settings.ImageProcessing.AddPersonNameToKeywords = true;
+                Library.Settings.InfoPanel.AppearsIn = true;
             }
 
             if (i == 71)
-                Fabric.vr("Y");
+                Fabric.ConstructSmugMugAlbumsSet("Y");
 
             if (i == 80)
             {
                 // Incremented once per album, in a single pass.
-                yr.ber().OfType<AlbumBase>().ForEach(p => p.tz++);
-                Library.yi.ThumbViewer.TitleTextSize = TitleTextSize.Normal;
+                yr.GetRecords().OfType<AlbumBase>().ForEach(p => p.tz++);
+                Library.Settings.ThumbViewer.TitleTextSize = uCoreServices.Enumerations.TitleTextSize.Normal;
             }
 
             if (i == 90)
-                yr.yp.ir.Values.Where(p => p.OcveIssues != file_OCVEIssues.None).ForEach(p => p.OcveIssues = file_OCVEIssues.None);
+                yr.Index.PictureFiles.Values.Where(p => p.OcveIssues != file_OCVEIssues.None).ForEach(p => p.OcveIssues = file_OCVEIssues.None);
         }
 
         void Trash_RemoveOrphans()
@@ -496,32 +495,32 @@ namespace uStorage
             {
                 // A trash entry is dropped when its deleted object exists in neither the object
                 // store nor the file store.
-                if (!yr.yf.ContainsKey(trashCan.DeletedObjectID) && !yr.yp.ir.ContainsKey(trashCan.DeletedObjectID))
-                    yr.yf.Remove(trashCan.ObjId);
+                if (!yr.Records.ContainsKey(trashCan.DeletedObjectID) && !yr.Index.PictureFiles.ContainsKey(trashCan.DeletedObjectID))
+                    yr.Records.Remove(trashCan.ID);
             }
         }
 
         void Cleanup_Indexes()
         {
-            if (yr.yp.iy == null)
-                yr.yp.iy = new HashSet<int>();
+            if (yr.Index.FlaggedIds == null)
+                yr.Index.FlaggedIds = new HashSet<int>();
 
             // Drops the DateTime.MinValue key, the default for a date that was never set.
-            yr.yp.iv.Keys.Where(p => p == new DateTime(1, 1, 1)).ToList().ForEach(p => yr.yp.iv.Remove(p));
-            // Index keys with no entry in ja are removed. Each list is copied before removal so
-            // the dictionary is not changed while it is being enumerated.
-            yr.yp.iu.Keys.Where(p => Library.yp.ja.ContainsKey(p) == false).ToList().ForEach(p =>Library.yp.iu.TryRemove(p, out _));
-            yr.yp.iw.Keys.Where(p => Library.yp.ja.ContainsKey(p) == false).ToList().ForEach(p => Library.yp.iw.Remove(p));
-            yr.yp.ix.Keys.Where(p => Library.yp.ja.ContainsKey(p) == false).ToList().ForEach(p => Library.yp.ix.Remove(p));
+            yr.Index.DateIndex.Keys.Where(p => p == new DateTime(1, 1, 1)).ToList().ForEach(p => yr.Index.DateIndex.TryRemove(p, out _));
+            // Index keys none of whose pictures is in the library any more are removed. Each list
+            // is copied before removal so the dictionary is not changed while it is being enumerated.
+            yr.Index.KeywordIndex.Keys.Where(p => !yr.Index.KeywordIndex[p].Keys.Any(Library.Index.PictureFiles.ContainsKey)).ToList().ForEach(p =>Library.Index.KeywordIndex.TryRemove(p, out _));
+            yr.Index.NameIndex.Keys.Where(p => !yr.Index.NameIndex[p].Keys.Any(Library.Index.PictureFiles.ContainsKey)).ToList().ForEach(p => Library.Index.NameIndex.TryRemove(p, out _));
+            yr.Index.TextIndex.Keys.Where(p => !yr.Index.TextIndex[p].Keys.Any(Library.Index.PictureFiles.ContainsKey)).ToList().ForEach(p => Library.Index.TextIndex.TryRemove(p, out _));
 
-            if (yr.yp.jf == null)
-                yr.yp.jf = new HashSet<int>();
+            if (yr.Index.ExcludedIds == null)
+                yr.Index.ExcludedIds = new HashSet<int>();
 
             // Keywords with fewer than two entries are reset to an empty set rather than removed,
             // so the key stays present.
-            foreach (var keyword in yr.yp.jh.Where(p => p.Value.Count < 2).ToList())
+            foreach (var keyword in yr.Index.IdGroups.Where(p => p.Value.Count < 2).ToList())
             {
-                yr.yp.jh[keyword.Key] = new HashSet<int>();
+                yr.Index.IdGroups[keyword.Key] = new HashSet<int>();
             }
         }
         /// <summary>
@@ -560,28 +559,28 @@ namespace uStorage
             if (Library.FilterSettings == null)
                 Library.FilterSettings = new Dictionary<string, SortFilter>();
 
-            if (Library.yj.ShareEvents == null)
-                Library.yj.ShareEvents = new Settings_ShareEvents();
+            if (Library.Settings2.ShareEvents == null)
+                Library.Settings2.ShareEvents = new Settings_ShareEvents();
 
 
 
             //для динамики показа тегов                        
-            Library.ber().OfType<LiveAlbum>().ForEach(p => { p.Columns = 4; });
+            Library.GetRecords().OfType<LiveAlbum>().ForEach(p => { p.Columns = 4; });
 
             //удалить дубликаты с Hashvalue = 0 с focus=true            
-            foreach (var filter in Library.bes().Where(p => p.yb == true && p.MediaType == CollectionType.Duplicates))
+            foreach (var filter in Library.FilterSettings.Values.Where(p => p.yb == true && p.MediaType == CollectionType.Duplicates))
             {
                 filter.MediaType = CollectionType.Photos;
                 Library.bfx(filter);
             }
 
-            foreach (var filter in Library.yp.iu.Keys.Where(p => Library.yp.ja.ContainsKey(p) == false).ToList())
+            foreach (var filter in Library.Index.KeywordIndex.Keys.Where(p => !Library.Index.KeywordIndex[p].Keys.Any(Library.Index.PictureFiles.ContainsKey)).ToList())
             {
-                Library.yp.iu.TryRemove(filter, out _);
+                Library.Index.KeywordIndex.TryRemove(filter, out _);
             }
 
             // Guarantees exactly one favourites album exists when none of type Default is found.
-            if (Library.ber().FirstOrDefault(p => p.TypeObject == (uint)CollectionType.Default) == null)
+            if (Library.FilterSettings.Values.FirstOrDefault(p => p.TypeObject == (uint)CollectionType.Default) == null)
                 Fabric.ConstructFavoritesAlbum();
 
             //папки на диске, тег может измениться, для работы с защищенными паоками
@@ -589,31 +588,31 @@ namespace uStorage
             RootFolder.Customizable = true;
 
             //производные достаются при каждом расчете
-            if (Library.yp.jg == null)
-                Library.yp.jg = new Dictionary<int, Location>();
-            if (Library.yp.jh == null)
-                Library.yp.jh = new();
-            if (Library.yj.GpxTracks == null)
-                Library.yj.GpxTracks = new Settings_GpxTracks();
-            if (this.yr.yi.Family == null)
-                this.yr.yi.Family = new Settings_Family();
-            if (this.yr.yi.Family.HolidayFilter == null)
-                this.yr.yi.Family.HolidayFilter = new HolidayFilter();
+            if (Library.Index.Locations == null)
+                Library.Index.Locations = new Dictionary<int, Location>();
+            if (Library.Index.IdGroups == null)
+                Library.Index.IdGroups = new();
+            if (Library.Settings2.GpxTracks == null)
+                Library.Settings2.GpxTracks = new Settings_GpxTracks();
+            if (this.yr.Settings.Family == null)
+                this.yr.Settings.Family = new Settings_Family();
+            if (this.yr.Settings.Family.HolidayFilter == null)
+                this.yr.Settings.Family.HolidayFilter = new HolidayFilter();
 
 
             zg();
 
 
-            new PictureFile_ScoreRebuild(yr.yp.ir.Values.ToList()).__n97aceb03f8f51841993943cb();
+            new PictureFile_ScoreRebuild(yr.Index.PictureFiles.Values.ToList()).Redo();
 
 
             // Zero means the size was never set, so it gets the default of 210.
-            if (this.yr.yi.ThumbViewer.PeopleSize == 0)
-                this.yr.yi.ThumbViewer.PeopleSize = 210;
+            if (this.yr.Settings.ThumbViewer.PeopleSize == 0)
+                this.yr.Settings.ThumbViewer.PeopleSize = 210;
 
             // An empty format, or one not in the known list, falls back to the second template.
-            if (string.IsNullOrEmpty(this.yr.yi.InfoPanel.DateFormat) || !TemplateVariables.Dates.Contains(this.yr.yi.InfoPanel.DateFormat))
-                this.yr.yi.InfoPanel.DateFormat = TemplateVariables.Dates[1];//{d:dddd, dd MMMM yyyy}
+            if (string.IsNullOrEmpty(this.yr.Settings.InfoPanel.DateFormat) || !TemplateVariables.Dates.Contains(this.yr.Settings.InfoPanel.DateFormat))
+                this.yr.Settings.InfoPanel.DateFormat = TemplateVariables.Dates[1];//{d:dddd, dd MMMM yyyy}
         }
     }
 }

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using uCoreServices;
-using uCoreServices.Entity;
-using uCoreServices.Entity.info;
 using uCoreServices.Interfaces;
 using uCoreServices.Text;
 using uPhoto;
@@ -16,7 +14,6 @@ using uStorage.Data.Albums;
 namespace uStorage
 {
 	using uCoreServices.Enumerations;
-	using uStorage.Tools;
 
 	public partial class InstanceExecutor
 	{
@@ -31,16 +28,16 @@ namespace uStorage
 				// Words with no index entries are skipped, so an unknown include word never
 				// empties the result. It also means the result is empty when no include word
 				// matched at all.
-				if (this.yr.Indexes.AllEqual(word).Count > 0)
+				if (this.yr.Index.AllEqual(word).Count > 0)
 
 					if (!firstcall)
 					{
-						ints = this.yr.Indexes.GetAllEquals(word);
+						ints = this.yr.Index.GetAllEquals(word);
 						firstcall = true;
 					}
 					else
 					{
-						ints = ints.Intersect(this.yr.Indexes.GetAllEquals(word));
+						ints = ints.Intersect(this.yr.Index.GetAllEquals(word));
 
 						// Once the intersection is empty, no later word can add to it, so the loop
 						// stops early.
@@ -52,13 +49,13 @@ namespace uStorage
 			// the result is empty.
 			if (include.Count == 0 && exclude.Count > 0)
 			{
-				ints = yr.Indexes.Pictures.Select(x => x.Key);
+				ints = yr.Index.PictureFiles.Select(x => x.Key);
 			}
 
 			foreach (var item in exclude)
-				ints = ints.Except(this.yr.Indexes.GetAllEquals(item));
+				ints = ints.Except(this.yr.Index.GetAllEquals(item));
 
-			var result = ints.Select(x => this.yr.Indexes.Pictures[x]);
+			var result = ints.Select(x => this.yr.Index.PictureFiles[x]);
 			return  Strip_Protected(Strip_DeletedContent(result)).ToList();
 
 
@@ -88,7 +85,7 @@ namespace uStorage
 				if (obj is Folder)
 					return new LabelsDescriptor()
 					{
-						Left = string.Format(g.il(-868613164), Folder_FoldersWithOutProtected(obj as Folder).Count() + Folder_AlbumsWithOutProtected(obj as Folder).Count(), uPhoto.TR.Count.items),
+						Left = string.Format(StringStore.il(-868613164), Folder_FoldersWithOutProtected(obj as Folder).Count() + Folder_AlbumsWithOutProtected(obj as Folder).Count(), uPhoto.TR.Count.items),
 
 						Right = TextFormatter.Format_FileSize(this.Folder_GetFilesSize(obj as Folder)),
 						Trashed=false
@@ -98,7 +95,7 @@ namespace uStorage
 					return new LabelsDescriptor()
 					{
 						Left = string.Empty,
-						Right = string.Format(g.il(-868613178), this.PictureFileParent_FilesWithOutProtected(obj as Album).Count)
+						Right = string.Format(StringStore.il(-868613178), this.PictureFileParent_FilesWithOutProtected(obj as Album).Count)
 
 					};
 
@@ -110,22 +107,22 @@ namespace uStorage
 					// Dates are worked out only when both are unset, and are stored back on the
 					// event, so later calls reuse them. The first out receives the last-modified
 					// time and the second the created time.
-					if (obj2.TimeCreated == DateTime.MinValue && obj2.TimeLastModified == DateTime.MinValue)
-						PictureFile.Calculate_Dates(this.PictureFileParent_FilesWithOutProtected(obj2), out obj2.TimeLastModified, out obj2.TimeCreated);
+					if (obj2.DateStart == DateTime.MinValue && obj2.DateEnd == DateTime.MinValue)
+						PictureFile.Calculate_Dates(this.PictureFileParent_FilesWithOutProtected(obj2), out obj2.DateEnd, out obj2.DateStart);
 
-					if (obj2.TimeCreated != DateTime.MinValue && obj2.TimeLastModified != DateTime.MinValue)
+					if (obj2.DateStart != DateTime.MinValue && obj2.DateEnd != DateTime.MinValue)
 					{
 						// A range is shown only when the two dates fall on different days.
 						// Otherwise a single date is shown.
-						if (obj2.TimeLastModified.Date != obj2.TimeCreated.Date)
-							result.Left = string.Format(g.il(-868613172), obj2.TimeLastModified.ToString(g.il(-868613124)), obj2.TimeCreated.ToString(g.il(-868613124)));
+						if (obj2.DateEnd.Date != obj2.DateStart.Date)
+							result.Left = string.Format(StringStore.il(-868613172), obj2.DateEnd.ToString(StringStore.il(-868613124)), obj2.DateStart.ToString(StringStore.il(-868613124)));
 						else
-							result.Left = obj2.TimeLastModified.ToString(g.il(-868613124));
+							result.Left = obj2.DateEnd.ToString(StringStore.il(-868613124));
 					}
 					else
 						result.Left = string.Empty;
 
-					result.Right = string.Format(g.il(-868613178), this.PictureFileParent_FilesWithOutProtected(obj2).Count);
+					result.Right = string.Format(StringStore.il(-868613178), this.PictureFileParent_FilesWithOutProtected(obj2).Count);
 					return result;
 				};
 
@@ -177,16 +174,18 @@ namespace uStorage
 				return (obj as PictureFile).MetaDataArray.Caption;
 
 			if (obj is DbPhysical)
-				return (obj as DbPhysical).LastKnownName;
+				return (obj as DbPhysical).Name;
 
 			return null;
 		}
 
 		public void PictureFile_SetDescription(PictureFile obj, string value)
 		{
-			// Index entries tied to the new value are removed before the description is replaced.
-			Remove_Ndx_KeyWordsToPictureFile(obj, value);
+			// Index entries of the old value are removed, the description replaced, and entries of
+			// the new value added.
+			Del_Ndx_KeyWordsToPictureFile(obj, obj.MetaDataArray.Description);
 			obj.MetaDataArray.Description = value;
+			Add_Ndx_KeyWordsToPictureFile(obj, value);
 		}
 
 		public void PictureFile_SetCaptionDescription(List<PictureFile> files, string caption, string description)
@@ -197,8 +196,9 @@ namespace uStorage
 				// set independently.
 				if (description != null)
 				{
-					Remove_Ndx_KeyWordsToPictureFile(item, description);
+					Del_Ndx_KeyWordsToPictureFile(item, item.MetaDataArray.Description);
 					item.MetaDataArray.Description = description;
+					Add_Ndx_KeyWordsToPictureFile(item, description);
 				}
 
 				if (caption != null)
@@ -221,8 +221,8 @@ namespace uStorage
 
 			// The old date is removed before the new one is added, so the index holds only the
 			// current date.
-			Remove_Ndx_PictureFileToTakenDate(obj, b);
-			Add_Ndx_PictureFileToTakenDate(obj, a);
+			Del_Ndx_PictureFileDate(obj, b);
+			Add_Ndx_PictureFileDate(obj, a);
 		}
 
 		public void PictureFile_SetRating(PictureFile obj, int rating)
@@ -246,10 +246,10 @@ namespace uStorage
 		public void PictureFile_SetTag(PictureFile obj, bool value)
 		{
 			// An unchanged tag does not mark the object dirty.
-			if (obj.Tag == value) return;
+			if (obj.Tagged == value) return;
 
-			obj.Tag = value;
-			SetDirty(obj);
+			obj.tagged = value;
+			Upd_Ndx_TaggedObject(obj);
 		}
 
 		public void AddKeyword(PictureFile obj, string word, out bool doWrite, List<string> multiple = null)
@@ -320,7 +320,7 @@ namespace uStorage
 		public List<IThumbObject> PictureFile_GetParents(PictureFile obj)
 		{
 			return (
-					from i in yr.Indexes.link_PictureFile_To_Parents
+					from i in yr.Index.PictureFileLinks
 					 where i.Key.A.Equals(obj.ObjID)
 					 select ObjectNullable(i.Key.B)
 
@@ -330,7 +330,7 @@ namespace uStorage
 		public List<IThumbObject> PictureFile_GetParents_NoDeleted(PictureFile obj)
 		{
 			return (
-					from i in yr.Indexes.link_PictureFile_To_Parents
+					from i in yr.Index.PictureFileLinks
 					where i.Key.A.Equals(obj.ObjID)
 					select ObjectNullable(i.Key.B)
 
@@ -345,7 +345,7 @@ namespace uStorage
 		public List<PictureFile> PictureFileParent_Files(PictureFileParent obj)
 		{
 			return (
-				from i in yr.Indexes.link_PictureFile_To_Parents
+				from i in yr.Index.PictureFileLinks
 				where i.Key.B.Equals(obj.ObjID)
 				select ObjectNullable(i.Key.A)
 
@@ -379,8 +379,8 @@ namespace uStorage
 			count = list.Count;
 
 			// Count and size are cached on the parent for later reads.
-			obj.eval_PictureFileCount = count;
-			obj.eval_FileSizeTotal = size;
+			obj.CachedFileCount = count;
+			obj.FileSize = size;
 
 			return list;
 		}
@@ -391,15 +391,15 @@ namespace uStorage
 		{
 			// Zero is taken as "not computed", so a parent with an empty total recomputes on every
 			// call.
-			if (obj.eval_FileSizeTotal == 0)								
-				obj.eval_FileSizeTotal = PictureFile.GetFilesSize((files!=null) ? files : PictureFileParent_FilesWithOutProtected(obj));
+			if (obj.FileSize == 0)								
+				obj.FileSize = PictureFile.GetFilesSize((files!=null) ? files : PictureFileParent_FilesWithOutProtected(obj));
 			
-			return obj.eval_FileSizeTotal;
+			return obj.FileSize;
 		}
 
 		public bool PictureFileParent_Contains(PictureFileParent obj, PictureFile pic)
 		{
-			return yr.Indexes.link_PictureFile_To_Parents.ContainsKey(new Link_PictureFile_To_Parent(pic.ObjID, obj.ObjID));
+			return yr.Index.PictureFileLinks.ContainsKey(new Link_PictureFile_To_Parent(pic.ObjID, obj.ObjID));
 		}
 
 		public List<int> PictureFileParent_BulkGetParents(IEnumerable<DbPhysical> pics)
@@ -407,7 +407,7 @@ namespace uStorage
 			var pidx = pics.Select(p => p.ObjID).ToHashSet();
 			var parents = new HashSet<int>();
 			// The matching links are copied to a list before the loop runs.
-			foreach (var i in yr.Indexes.link_PictureFile_To_Parents.Where(it => pidx.Contains(it.Key.A)).ToList())
+			foreach (var i in yr.Index.PictureFileLinks.Where(it => pidx.Contains(it.Key.A)).ToList())
 			{
 				if (!parents.Contains(i.Key.B))
 					parents.Add(i.Key.B);
@@ -426,7 +426,7 @@ namespace uStorage
 			// link.
 			var leftovers = new HashSet<int>(pics.Select(p => p.ObjID));
 
-			foreach (var i in yr.Indexes.link_PictureFile_To_Parents.Where(it => pidx.Contains(it.Key.A)).ToList())
+			foreach (var i in yr.Index.PictureFileLinks.Where(it => pidx.Contains(it.Key.A)).ToList())
 			{
 				if (!ret.ContainsKey(i.Key.B)) ret.Add(i.Key.B, new List<PictureFile>());
 
@@ -460,11 +460,11 @@ namespace uStorage
 
 			// The set of given ids is matched against the parent side of each link. The map is
 			// keyed by picture id.
-			foreach (var i in yr.Indexes.link_PictureFile_To_Parents.Where(it => pidx.Contains(it.Key.ParentId())).ToList())
+			foreach (var i in yr.Index.PictureFileLinks.Where(it => pidx.Contains(it.Key.B)).ToList())
 			{
-				if (!ret.ContainsKey(i.Key.PictureId())) ret.Add(i.Key.PictureId(), new HashSet<int>());
+				if (!ret.ContainsKey(i.Key.A)) ret.Add(i.Key.A, new HashSet<int>());
 
-				if (!ret[i.Key.PictureId()].Contains(i.Key.ParentId())) ret[i.Key.PictureId()].Add(i.Key.ParentId());
+				if (!ret[i.Key.A].Contains(i.Key.B)) ret[i.Key.A].Add(i.Key.B);
 			}
 
 			return ret;
@@ -480,9 +480,9 @@ namespace uStorage
 			// Every requested parent gets an entry, even with no pictures.
 			foreach (var p in parentIds) result.Add(p, new List<IThumbObject>());
 
-			foreach (var i in yr.Indexes.link_PictureFile_To_Parents.Where(i => !trash.ContainsKey(i.Key.A)).ToList())
+			foreach (var i in yr.Index.PictureFileLinks.Where(i => !trash.ContainsKey(i.Key.A) && result.ContainsKey(i.Key.B)).ToList())
 			{
-				IThumbObject obj = yr.Indexes.Pictures[i.Key.PictureId()];
+				IThumbObject obj = yr.Index.PictureFiles[i.Key.A];
 
 				result[i.Key.B].Add(obj);
 			}
@@ -499,7 +499,7 @@ namespace uStorage
 
 		}
 
-		public ConcurrentDictionary<string, ConcurrentDictionary<int, uint>> Index_KeywordsToPictureFile { get => yr.Indexes.KeywordsToPictures; }
+		public ConcurrentDictionary<string, ConcurrentDictionary<int, uint>> Index_KeywordsToPictureFile { get => yr.Index.KeywordIndex; }
 
 		internal static IEnumerable<PictureFile> Strip_Protected(IEnumerable<PictureFile> a)
 		{
@@ -519,13 +519,13 @@ namespace uStorage
 
 			a.ForEach(x =>
 			{
-				if (x.IsProtected())
+				if (x.IsProtected)
 					dict.TryAdd(x.ObjID, "");
 			});
 
 			// Links are evaluated in parallel and materialised here, so the caller gets a finished
 			// list.
-			return yr.Indexes.link_PictureFile_To_Parents.AsParallel().Where(i => i.Key.PictureId() == 0 || !dict.ContainsKey(i.Key.ParentId())).Select(i => (Data.PictureFile)Obj(i.Key.A)).ToList();
+			return yr.Index.PictureFileLinks.AsParallel().Where(i => i.Key.A == 0 || !dict.ContainsKey(i.Key.B)).Select(i => (Data.PictureFile)Obj(i.Key.A)).ToList();
 		}
 
 		internal List<PictureFile> Strip_DeletedContent(IEnumerable<PictureFile> a)
@@ -559,22 +559,21 @@ namespace uStorage
 
 		public int Get_CompatibleFiles()
 		{
-			return GetPictureFiles().Count(f => f.FileType != ExtensionSet.RAW);
+			return GetPictureFiles().Count(f => f.FileFormat != BinaryFormat.RAW);
 		}
 
 		public List<FirstPath> GetActualFirstPaths()
 		{
-			// Only the top 8 bits of each id are kept, and duplicates are merged. For example,
-			// 0x05123456 gives 5, which becomes the path value 0x05000000.
-			return Library.Indexes.Pictures.AsParallel().Select(i => i.Key >> 24).ToHashSet().Select(i => FirstPath.FromInt(i << 24)).ToList();
+			// The first paths the pictures point at, each once.
+			return Library.Index.PictureFiles.Values.Select(p => p.FirstpathId).Distinct().Select(Library.Index.ji).Where(p => p != null).ToList();
 		}
 
 		public List<PictureFile> GetPictureFiles_NotDeleted()
 		{
 			// Trash entries are reduced to a set of uids, which makes each membership test cheap.
-			var picsInTrash = new HashSet<int>((DB.Instance.Trash().OfType<TrashObject>().Select(x => x.uid)).Distinct());
+			var picsInTrash = new HashSet<int>((yr.Records.Values.OfType<TrashObject>().Select(x => x.DeletedObjectID)).Distinct());
 
-			var tt = yr.Indexes.Pictures.Values.Where(it => !picsInTrash.Contains(it.ObjID));
+			var tt = yr.Index.PictureFiles.Values.Where(it => !picsInTrash.Contains(it.ObjID));
 
 			// Pictures that are not in the trash still pass through the closed-file filter.
 			return Strip_DeletedContent(tt);

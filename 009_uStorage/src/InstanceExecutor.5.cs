@@ -1,3 +1,4 @@
+using uCoreServices.Enumerations;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -12,17 +13,17 @@ namespace uStorage {
     public partial class InstanceExecutor {
         public List<PictureFile> Filter_RemovedTrashedFiles(IEnumerable<PictureFile> files) {
             // Distinct has no effect once the ids go into the HashSet. Files are dropped when
-            // their Id is the ParentId of any trash object.
-            var ids = new HashSet<int>(DB.Instance.ber().OfType<TrashObject>().Select(x => x.ParentId).Distinct());
-            return files.Where(f => !ids.Contains(f.Id)).ToList();
+            // a trash object names them as its deleted object.
+            var ids = new HashSet<int>(DB.Instance.GetRecords().OfType<TrashObject>().Select(x => x.DeletedObjectID).Distinct());
+            return files.Where(f => !ids.Contains(f.ID)).ToList();
         }
 
         internal List<PictureFile> LoadAllFiles() {
-            return DB.Instance.bes().ToList();
+            return DB.Instance.GetPictures().ToList();
         }
 
         internal List<PictureFile> LoadNotDeletedFiles() {
-            return LoadAllFiles().Where(x => !x.IsDeleted).ToList();
+            return LoadAllFiles().Where(x => !x.IsRemoved).ToList();
         }
 
         public List<PictureFile> GetAllFiles() {
@@ -37,30 +38,30 @@ namespace uStorage {
             // The window is the configured month count back from midnight today. With a count of
             // 12 on a day in mid-March, it starts at the same day one year earlier.
             DateTime dtimeFilter = DateTime.Today.AddMonths(-1 * uCoreServices.Settings.ProjectSettings.TreePanel.GetMonthsCount());            
-            // Keys of yr.yp.iv are compared as dates, and every picture id under each matching key
+            // Keys of yr.Index.DateIndex are compared as dates, and every picture id under each matching key
             // is collected.
-            var picturesIds = yr.yp.iv.Where(x => x.Key >= dtimeFilter).SelectMany(x => x.Value.Keys).ToList();
+            var picturesIds = yr.Index.DateIndex.Where(x => x.Key >= dtimeFilter).SelectMany(x => x.Value.Keys).ToList();
             // Each id is cast with "as", so an object that is not a PictureFile becomes null
             // before the filters run.
-            return getList_WithoutClosedFocused(getList_Filtered(picturesIds.Select(x => DB.Instance.bet(x) as PictureFile).ToList()))
+            return getList_WithoutClosedFocused(getList_Filtered(picturesIds.Select(x => DB.DBInstance.Executor.ObjectNullable(x) as PictureFile).ToList()))
                 .ToList();
         }
 
         public List<PictureFile> GetContentOfTaggedAlbum() {
-            return getList_WithoutClosedFocused(getList_Filtered(yr.yp.iy.Select(x => DB.Instance.bet(x)).Where(y => y is PictureFile p && !p.IsDeleted).Cast<PictureFile>()))
+            return getList_WithoutClosedFocused(getList_Filtered(yr.Index.FlaggedIds.Select(x => DB.DBInstance.Executor.ObjectNullable(x)).Where(y => y is PictureFile p && !p.IsRemoved).Cast<PictureFile>()))
                 .ToList();
         }
 
         public List<PictureFile> GetContentOfFavouritesAlbum() {
-            return getList_WithoutClosedFocused(getList_Filtered(yr.yp.jf.Select(x => DB.Instance.bet(x)).
-                Where(x => x is PictureFile p && !p.IsDeleted).Cast<PictureFile>()))
+            return getList_WithoutClosedFocused(getList_Filtered(yr.Index.ExcludedIds.Select(x => DB.DBInstance.Executor.ObjectNullable(x)).
+                Where(x => x is PictureFile p && !p.IsRemoved).Cast<PictureFile>()))
                 .ToList();
         }
 
         public List<PictureFile> GetContentOfGPSTaggedAlbum() {
             // Both coordinates must be strictly greater than 0. A picture at latitude 0 or
             // longitude 0, or with negative values, is excluded.
-            return getList_WithoutClosedFocused(getList_Filtered(yr.yp.ir.Values.Where(x => x.Latitude > 0 && x.Longitude > 0 && !x.IsDeleted)))
+            return getList_WithoutClosedFocused(getList_Filtered(yr.Index.PictureFiles.Values.Where(x => x.Latitude > 0 && x.Longitude > 0 && !x.IsRemoved)))
                 .ToList();
         }
 
@@ -84,17 +85,17 @@ namespace uStorage {
         }
 
         public List<WebAlbum> Flickr_GetAlbums() {
-            return yr.ber().OfType<FlickrAlbum>().Cast<WebAlbum>().ToList();
+            return yr.GetRecords().OfType<FlickrAlbum>().Cast<WebAlbum>().ToList();
         }
 
         public void WebAlbum_AddToSet(WebAlbum album) {}
 
         public List<WebAlbum> Smugmug_GetAlbums() {
-            return yr.ber().OfType<SmugMugAlbum>().Cast<WebAlbum>().ToList();
+            return yr.GetRecords().OfType<SmugMugAlbum>().Cast<WebAlbum>().ToList();
         }
 
         public List<WebAlbum> Google_GetAlbums() {
-            return yr.ber().OfType<GoogleAlbum>().Cast<WebAlbum>().ToList();
+            return yr.GetRecords().OfType<GoogleAlbum>().Cast<WebAlbum>().ToList();
         }
 
         public List<PictureFile> Builtin_HDR() {
@@ -104,7 +105,7 @@ namespace uStorage {
             HashSet<PictureFile> notProtected = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
             // A picture counts as HDR when its timestamp group has more than 3 members, so a burst
             // of exactly 3 shots is left out.
-            return Filter_RemovedTrashedFiles(yr.yp.ir.Values.Where(x => x.GetSizeOfTimestampGroup() > 3 && notProtected.Contains(x) && !x.IsDeleted)).
+            return Filter_RemovedTrashedFiles(yr.Index.PictureFiles.Values.Where(x => x.GetSizeOfTimestampGroup() > 3 && notProtected.Contains(x) && !x.IsRemoved)).
                 ToList();
         }
 
@@ -112,7 +113,7 @@ namespace uStorage {
             HashSet<PictureFile> notProtected = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
             // Both dimensions must be positive so the ratio never divides by zero. The ratio must
             // be at most 0.3, so 3000x900 qualifies and 3000x1000 (0.33) does not.
-            return Filter_RemovedTrashedFiles(yr.yp.ir.Values.Where(x => x.Height > 0 && x.Width > 0 && (double)x.Height / (double)x.Width <= 0.3 && notProtected.Contains(x) && !x.IsDeleted)).
+            return Filter_RemovedTrashedFiles(yr.Index.PictureFiles.Values.Where(x => x.MetaDataArray.Height > 0 && x.MetaDataArray.Width > 0 && (double)x.MetaDataArray.Height / (double)x.MetaDataArray.Width <= 0.3 && notProtected.Contains(x) && !x.IsRemoved)).
                 ToList();
         }
 
@@ -120,8 +121,8 @@ namespace uStorage {
             HashSet<PictureFile> notProtected = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
             // Both sides must be at most 1080 and positive, so 1080x720 qualifies and 1920x1080
             // does not. Ids listed in is_Videos are excluded afterwards.
-            return Filter_RemovedTrashedFiles(yr.yp.ir.Values.Where(x => x.Height > 0 && x.Width > 0 && x.Height <= 1080 && x.Width <= 1080 && notProtected.Contains(x) && !x.IsDeleted)).
-                Where(x => !yr.yp.is_Videos.Contains(x.Id)).
+            return Filter_RemovedTrashedFiles(yr.Index.PictureFiles.Values.Where(x => x.MetaDataArray.Height > 0 && x.MetaDataArray.Width > 0 && x.MetaDataArray.Height <= 1080 && x.MetaDataArray.Width <= 1080 && notProtected.Contains(x) && !x.IsRemoved)).
+                Where(x => !yr.Index.is_Videos.Contains(x.ID)).
                 ToList();
         }
 
@@ -130,14 +131,14 @@ namespace uStorage {
             // An item needs both a listed extension and an id in is_Videos to be returned. The
             // comparison lowercases the extension. Contains does exact string matching, so ".m?v"
             // only matches that literal text.
-            return Filter_RemovedTrashedFiles(yr.yp.ir.Values.Where(x => new[] {
+            return Filter_RemovedTrashedFiles(yr.Index.PictureFiles.Values.Where(x => new[] {
                     ".webm", ".mkv", ".flv", ".f4v", ".f4p", ".f4a", ".f4b",
                     ".vob", ".gif", ".gifv", ".mng", ".avi", ".mov", ".qt", ".wmv", ".yuv", ".rm", ".rmvb", ".asf", ".amv", ".mp4",
                     ".m4v", ".mp", ".m?v", ".mpg", ".mpeg", ".m2v", ".svi", ".3gp", ".3g2", ".mxf", ".roq", ".nsv", ".flv", ".f4v",
                     ".f4p", ".f4a", ".f4b"
                 }.Contains(x.ExtensionWithDot.ToLower())
-                && !x.IsDeleted && notProtected.Contains(x))).
-                Where(x => !x.IsDeleted && yr.yp.is_Videos.Contains(x.Id)).
+                && !x.IsRemoved && notProtected.Contains(x))).
+                Where(x => !x.IsRemoved && yr.Index.is_Videos.Contains(x.ID)).
                 ToList();
         }
         
@@ -145,7 +146,7 @@ namespace uStorage {
             HashSet<PictureFile> notProtected = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
             // SelfieResult is compared as a string. Null or empty values are skipped before the
             // comparison with SelfieResult.Yes.
-            IEnumerable<PictureFile> temp =  yr.yp.ir.Values.Where(x => !string.IsNullOrEmpty(x.SelfieResult) && notProtected.Contains(x));
+            IEnumerable<PictureFile> temp =  yr.Index.PictureFiles.Values.Where(x => !string.IsNullOrEmpty(x.SelfieResult) && notProtected.Contains(x));
             temp = temp.Where(x => x.SelfieResult == SelfieResult.Yes);
             temp = Filter_RemovedTrashedFiles(temp);
             return temp.ToList();
@@ -153,31 +154,31 @@ namespace uStorage {
 
         public List<PictureFile> Builtin_LongExposure() {
             HashSet<PictureFile> notProtected = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
-            IEnumerable<PictureFile> temp =  yr.yp.ir.Values.Where(x => x.IsLongExposure && notProtected.Contains(x));
-            temp = Filter_RemovedTrashedFiles(temp.Where(x => !x.IsDeleted));
+            IEnumerable<PictureFile> temp =  yr.Index.PictureFiles.Values.Where(x => x.IsLongExposure && notProtected.Contains(x));
+            temp = Filter_RemovedTrashedFiles(temp.Where(x => !x.IsRemoved));
             return temp.ToList();
         }
 
         public List<PictureFile> Builtin_Screenshots() {
             HashSet<PictureFile> notProtected = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
-            IEnumerable<PictureFile> temp =  yr.yp.ir.Values.Where(x => x.IsScreenshot && notProtected.Contains(x));
-            temp = temp.Where(x => !x.IsDeleted);
+            IEnumerable<PictureFile> temp =  yr.Index.PictureFiles.Values.Where(x => x.IsScreenshot && notProtected.Contains(x));
+            temp = temp.Where(x => !x.IsRemoved);
             temp = Filter_RemovedTrashedFiles(temp);
             return temp.ToList();
         }
 
         public List<PictureFile> Builtin_Instagram() {
             HashSet<PictureFile> notProtected = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
-            IEnumerable<PictureFile> temp =  yr.yp.ir.Values.Where(x => (x.IsInstagramCropped || x.IsInstagramSquared) && notProtected.Contains(x));
-            temp = temp.Where(x => !x.IsDeleted);
+            IEnumerable<PictureFile> temp =  yr.Index.PictureFiles.Values.Where(x => (x.IsInstagramCropped || x.IsInstagramSquared) && notProtected.Contains(x));
+            temp = temp.Where(x => !x.IsRemoved);
             temp = Filter_RemovedTrashedFiles(temp);
             return temp.ToList();
         }
 
         public List<PictureFile> Builtin_RAW() {
             HashSet<PictureFile> notProtected = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
-            var temp1 = yr.yp.ir.Values.Where(x => x.IsRaw && notProtected.Contains(x));
-            IEnumerable<PictureFile> temp = temp1.Where(x => !x.IsDeleted);
+            var temp1 = yr.Index.PictureFiles.Values.Where(x => x.IsRaw && notProtected.Contains(x));
+            IEnumerable<PictureFile> temp = temp1.Where(x => !x.IsRemoved);
             temp = Filter_RemovedTrashedFiles(temp);
             return temp.ToList();
         }
@@ -209,23 +210,23 @@ namespace uStorage {
         public IEnumerable<DbPhysical> Safe_GetSafedObjects(uStorage.Data.Safe safe) {
             // The filter and projection run in parallel, so the order of the results is not
             // guaranteed.
-            return DB.Instance.yh.AsParallel().Where(x => x.Value_SafeId == safe.Id).Select(x => DB.Instance.ykn(x));
+            return DB.Instance.Links.AsParallel().Where(x => x.Type == LinkType.Safe_To_DbBase && x.A == safe.ID).Select(x => (DbPhysical)x.GetB);
         }
 
         public IEnumerable<Data.Safe> Safes => GetSafes().AsEnumerable();
 
         internal IEnumerable<Data.Safe> GetSafes() {
-            return yr.ber().Where(x => x is Data.Safe).Cast<Data.Safe>();
+            return yr.GetRecords().Where(x => x is Data.Safe).Cast<Data.Safe>();
         }
         
         internal Data.Safe CreateSafe(string path, string tag) {
             var created = Fabric.ConstructSafe();
-            created.uq(path, tag);
+            created.SetNameAndPass(path, tag);
             return created;
         }
 
         internal void Safe_Unregister(Data.Safe safe) {
-            yr.yf.Remove(safe.AbsolutePath);
+            yr.Records.Remove(safe.ID);
         }
 
         internal void Safes_ProcessTag(string tag) {
@@ -245,13 +246,13 @@ namespace uStorage {
         }
 
         public IEnumerable<Data.Safe> Safe_GetAllOpen() {
-            return GetSafes().Where(x => x.IsOpen);
+            return GetSafes().Where(x => x.IsOpened());
         }
         public IEnumerable<T> Safe_GetClosedObjectByType<T>() {
             List<DbPhysical> result = new List<DbPhysical>();
             // Only vaults that are currently closed contribute objects. Results are copies made
             // through the DB.Instance.bex filter.
-            GetSafes().Where(x => !x.IsOpen).ToList().ForEach(x => { result.AddRange(x.GetObjectCopyByFilter(DB.Instance.bex)); });
+            GetSafes().Where(x => !x.IsOpened()).ToList().ForEach(x => { result.AddRange(x.GetObjectCopyByFilter(DB.Instance.bex)); });
             return result.OfType<T>();
         }
 
@@ -269,34 +270,34 @@ namespace uStorage {
         public IEnumerable<Data.Albums.AlbumBase> Safe_GetAllClosedAlbums() {
             // This combines albums found inside closed folder trees with albums stored directly in
             // closed vaults. Union removes duplicates between the two.
-            return Safe_GetAllClosedFoldersTree().SelectMany(x => x.Content.Select(y => DB.Instance.bet(y))).OfType<Data.Albums.AlbumBase>().Union(Safe_GetClosedObjectByType<Data.Albums.AlbumBase>());
+            return Safe_GetAllClosedFoldersTree().SelectMany(x => x.Content.Select(y => DB.DBInstance.Executor.ObjectNullable(y))).OfType<Data.Albums.AlbumBase>().Union(Safe_GetClosedObjectByType<Data.Albums.AlbumBase>());
         }
 
         public IEnumerable<PictureFile> Safe_GetAllClosedPictureFiles() {
             ConcurrentDictionary<int, string> result = new ConcurrentDictionary<int, string>();
             // Only the keys matter. ConcurrentDictionary acts as a set here, so a picture found in
             // two closed vaults is stored once.
-            Safe_GetClosedObjectByType<PictureFile>().Select(x => x.Id).ForEach(x => result[x] = null);
+            Safe_GetClosedObjectByType<PictureFile>().Select(x => x.ID).ForEach(x => result[x] = null);
 
-            IEnumerable<int> groups = Safe_GetClosedObjectByType<Event>().Select(x => x.Id);
-            IEnumerable<int> albums = Safe_GetAllClosedAlbums().Select(x => x.Id);
+            IEnumerable<int> groups = Safe_GetClosedObjectByType<Event>().Select(x => x.ID);
+            IEnumerable<int> albums = Safe_GetAllClosedAlbums().Select(x => x.ID);
             ConcurrentDictionary<int, string> parents = new ConcurrentDictionary<int, string>();
             groups.Union(albums).ForEach(x => parents[x] = null);
             // Both sets stay empty when no closed vault holds a picture, event or album, so the
-            // pass over yr.yp.it is skipped.
+            // pass over yr.Index.PictureFileLinks is skipped.
             if (result.Count > 0 || parents.Count > 0) {
                 // The body only reads the parents set and removes from result, so
                 // ConcurrentDictionary is what lets parallel workers remove entries at the same
-                // time. A picture is removed when an entry in yr.yp.it pairs its id with an id in
+                // time. A picture is removed when an entry in yr.Index.PictureFileLinks pairs its id with an id in
                 // parents.
-                Parallel.ForEach(yr.yp.it, x => {
-                    if (result.ContainsKey(x.Key.Value_PictureFileId) && parents.ContainsKey(x.Value))
-                        result.TryRemove(x.Key.Value_PictureFileId, out _);
+                Parallel.ForEach(yr.Index.PictureFileLinks, x => {
+                    if (result.ContainsKey(x.Key.A) && parents.ContainsKey(x.Value))
+                        result.TryRemove(x.Key.A, out _);
                 });
 
                 // Each remaining id is resolved through DB.Instance.bet, and only PictureFile
                 // results are kept, so an id that no longer resolves to a picture is dropped.
-                return result.Keys.Select(x => DB.Instance.bet(x)).Where(x => x is PictureFile).Cast<PictureFile>().ToList();
+                return result.Keys.Select(x => DB.DBInstance.Executor.ObjectNullable(x)).Where(x => x is PictureFile).Cast<PictureFile>().ToList();
             }
             else {
                 return new List<PictureFile>();

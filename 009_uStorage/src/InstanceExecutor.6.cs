@@ -10,13 +10,13 @@ public partial class InstanceExecutor
 	/// Returns list of all Protected database objects of app
 	/// </summary>
 	/// <returns>List of protected database objects</returns>
-	public List<DbPhysical> Safe_GetAllProtected() => yr.yh
-	   .Where(a => a.IsProtected)
-	   .Select(a => a.Payload)
+	public List<DbPhysical> Safe_GetAllProtected() => yr.Links
+	   .Where(a => a.Type == LinkType.Safe_To_DbBase)
+	   .Select(a => a.GetB)
 	   .Cast<DbPhysical>()
 	   .ToList();
 
-	internal void yv(Safe safe, string value) => safe.uq(value);
+	internal void yv(Safe safe, string value) => safe.SetPass(value);
 
 	/// <summary>
 	/// Hides any thumb whose Id is in the trash, so trashed pictures never show up in text search
@@ -29,16 +29,16 @@ public partial class InstanceExecutor
 
 		foreach (int trashId in DB
 		   .Instance
-		   .ber()
+		   .GetRecords()
 		   .OfType<TrashObject>()
-		   .Select(a => a.Id)
+		   .Select(a => a.ID)
 		   .Distinct())
 		{
 			trash.Add(trashId);
 		}
 
 		return thumbs
-		   .Where(thumb => !trash.Contains(thumb.Id))
+		   .Where(thumb => !trash.Contains(thumb.ObjID))
 		   .ToList();
 	}
 
@@ -54,7 +54,7 @@ public partial class InstanceExecutor
 							List<SearchObject> pictures;
 
 							pictures = yr
-							   .yf
+							   .Records
 							   .Values
 							   .OfType<PictureFileParent>()
 							   .Where(a => a.Descriptions
@@ -79,7 +79,7 @@ public partial class InstanceExecutor
 		List<SearchObject> objs = new();
 
 		objs.AddRange(yr
-					  .yf
+					  .Records
 					  .Values
 					  .OfType<PictureFileParent>()
 					  .Where(a => a.Descriptions.Description?.Contains(str, StringComparison.InvariantCultureIgnoreCase)
@@ -93,10 +93,10 @@ public partial class InstanceExecutor
 		// "deep sea" but not "Chelsea". The query is escaped so regex characters in it are taken
 		// literally.
 		objs.AddRange(Library
-					 .yp
-					 .je
+					 .Index
+					 .IdsByName
 					 .Where(a => Regex.IsMatch(a.Key, @$"\b{Regex.Escape(str)}", RegexOptions.IgnoreCase))
-					 .Select(a => DbBaseToSearchObject(null, yr.yf[a.Value])!)
+					 .Select(a => DbBaseToSearchObject(null, yr.Records[a.Value])!)
 					 .Take(5));
 
 		objs.AddRange(Faces_GetPersons()
@@ -146,18 +146,18 @@ public partial class InstanceExecutor
 	{
 		// Both date bounds are inclusive.
 		return yv(new List<PictureFile>(yr
-						  .yp
-						  .iv
+						  .Index
+						  .DateIndex
 						  .Where(c => c.Key >= from
 								   && c.Key <= to)
 						  .SelectMany(a => a.Value)
-						  .Select(c => (yr.yf[c.Key] as PictureFile)!))).ToList();
+						  .Select(c => yr.Index.PictureFiles[c.Key]))).ToList();
 	}
 
 	/// <summary>
 	/// Returns list of years which has photos
 	/// </summary>
-	public List<int> SearchDate_GetYearsWithPhotos() => new(yr.yp.iv
+	public List<int> SearchDate_GetYearsWithPhotos() => new(yr.Index.DateIndex
 															  .Select(a => a.Key.Year)
 															  .Distinct());
 
@@ -165,7 +165,7 @@ public partial class InstanceExecutor
 	{
 		IEnumerable<PictureFile> pictures = yv(bfl(obj));
 		// The count is stored on the album before the list is returned.
-		obj.us = pictures.Count();
+		obj.cashedFileCount = pictures.Count();
 
 		return pictures.ToList();
 	}

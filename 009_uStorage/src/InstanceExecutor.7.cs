@@ -1,3 +1,5 @@
+using uCoreServices;
+using uCoreServices.Enumerations;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -6,11 +8,10 @@ using System.Globalization;
 using System.Linq;
 using uCoreServices.Interfaces;
 using uStorage.Data;
-using uStorage.Data.Abilities;
 using uStorage.Data.Albums;
 using uStorage.Query;
 using uStorage.ViewModel;
-using static uStorage.Data.SmartAlbumValues;
+using uStorage.Data.SmartAlbumValues;
 
 namespace uStorage
 {
@@ -44,7 +45,7 @@ namespace uStorage
                         // Only albums flagged issystem from the whole folder tree are searched by
                         // name. The query is lazy, so the tree is walked again each time it is
                         // enumerated.
-                        var sourceList = Folder_GetFolderTree(RootFolder).SelectMany(a => a.OwnAlbums.Cast<AlbumBase>()).Where(x => x.issystem).Cast<PictureFileParent>();
+                        var sourceList = Folder_GetFolderTree(RootFolder).SelectMany(a => a.OwnAlbums.Cast<AlbumBase>()).Where(x => x.BuiltIn).Cast<PictureFileParent>();
                         IEnumerable<PictureFileParent> result = null;
 
 
@@ -105,12 +106,12 @@ namespace uStorage
                             // case-sensitively. Tags are matched only as a whole entry against the
                             // lower-cased text, and person names by a case-insensitive substring.
                             // A picture qualifies if any one of these fields matches.
-                            content = FilesWithOutProtected().Where(b => (b.title != null && ((string)b.title).Contains(value) ||
+                            content = FilesWithOutProtected().Where(b => (b.Name != null && ((string)b.Name).Contains(value) ||
                                                         b.Description != null && ((string)b.Description).Contains(value) ||
-                                                        b.filename != null && ((string)b.filename).Contains(value) ||
-                                                        (b.absolutefilepath?.ToString() != null && b.absolutefilepath.ToString().Contains(value))||
-                                                        b.Tags.Contains(value.ToLower())||
-                                                        b.PersonTags.Any(c=>c!=null && c.name.ToLower().Contains(value.ToLower()))
+                                                        b.StringFileSecondPath != null && ((string)b.StringFileSecondPath).Contains(value) ||
+                                                        (b.FullFilePath?.ToString() != null && b.FullFilePath.ToString().Contains(value))||
+                                                        b.MetaDataArray.IPTC_Keywords.Contains(value.ToLower())||
+                                                        b.PersonTags.Any(c=>c!=null && c.Name.ToLower().Contains(value.ToLower()))
                                                         )).ToList();
                         }
 
@@ -119,12 +120,12 @@ namespace uStorage
                             // This is not the exact negation of the Contains branch. Tags and
                             // person names are tested the same way, but a null absolutefilepath
                             // would throw here, whereas the Contains branch guards it with ?.
-                            content = FilesWithOutProtected().Where(b => (b.title is null || ((string)b.title).Contains(value) == false) &&
+                            content = FilesWithOutProtected().Where(b => (b.Name is null || ((string)b.Name).Contains(value) == false) &&
                                                         (b.Description is null || ((string)b.Description).Contains(value) == false )&&
-                                                        (b.filename is null || ((string)b.filename).Contains(value) == false) &&
-                                                        (b.absolutefilepath.ToString() is null || b.absolutefilepath.ToString().Contains(value) == false)&&
-                                                        ! b.Tags.Contains(value.ToLower())&&
-                                                        b.PersonTags.All(c=>c is null || c.name.ToLower().Contains(value.ToLower()) == false)
+                                                        (b.StringFileSecondPath is null || ((string)b.StringFileSecondPath).Contains(value) == false) &&
+                                                        (b.FullFilePath.ToString() is null || b.FullFilePath.ToString().Contains(value) == false)&&
+                                                        ! b.MetaDataArray.IPTC_Keywords.Contains(value.ToLower())&&
+                                                        b.PersonTags.All(c=>c is null || c.Name.ToLower().Contains(value.ToLower()) == false)
                                                         ).ToList();
                         }
                     }
@@ -142,11 +143,11 @@ namespace uStorage
                         if (condition.attribute == SAAttribute.Description)
                             sourceList = DB.Instance.GetPictures().Select(b => new KeyValuePair<PictureFile, string>(b, b.Description is not null ? b.Description.ToLower() : string.Empty));
                         if (condition.attribute == SAAttribute.Filename)
-                            sourceList = DB.Instance.GetPictures().Select(a => new KeyValuePair<PictureFile, string>(a, a.filename.ToLower()));
+                            sourceList = DB.Instance.GetPictures().Select(a => new KeyValuePair<PictureFile, string>(a, a.StringFileSecondPath.ToLower()));
                         if (condition.attribute == SAAttribute.FilePath)
-                            sourceList = DB.Instance.GetPictures().Select(a => new KeyValuePair<PictureFile, string>(a, a.absolutefilepath.ToString() is not null ? a.absolutefilepath.ToString().ToLower() : string.Empty));
+                            sourceList = DB.Instance.GetPictures().Select(a => new KeyValuePair<PictureFile, string>(a, a.FullFilePath.ToString() is not null ? a.FullFilePath.ToString().ToLower() : string.Empty));
                         if (condition.attribute == SAAttribute.Title)
-                            sourceList = DB.Instance.GetPictures().Select(a => new KeyValuePair<PictureFile, string>(a, a.title is null ? string.Empty : ((string)a.title).ToLower()));
+                            sourceList = DB.Instance.GetPictures().Select(a => new KeyValuePair<PictureFile, string>(a, a.Name is null ? string.Empty : ((string)a.Name).ToLower()));
 
                         if (condition.operation == SAOperation.Contains)
                         {
@@ -252,7 +253,7 @@ namespace uStorage
 
                             if (condition.argument1 is DateIsInTheLastValue)
                             {
-                                var datePeriod = condition.argument1 as SmartAlbumValues.DateIsInTheLastValue;
+                                var datePeriod = condition.argument1 as DateIsInTheLastValue;
 
                                 if (datePeriod.period == DateIsInTheLast.Day)
                                 {
@@ -286,7 +287,7 @@ namespace uStorage
                         {
                             // Pictures whose fsdatetaken falls before Interval.MINDATETIME are
                             // treated as having no date taken.
-                            content = FilesWithOutProtected().Where(a => a.fsdatetaken < Interval.MINDATETIME).ToList();
+                            content = FilesWithOutProtected().Where(a => a.CreationTime < Interval.MINDATETIME).ToList();
                         }
                     }
                     else if (condition.attribute == SAAttribute.DateAdded)
@@ -304,22 +305,22 @@ namespace uStorage
                             // sides, so no millisecond adjustment is needed here as it is for
                             // Date. A missing DateValue leaves the date at MinValue, which Is and
                             // IsNot then compare against.
-                            content = FilesWithOutProtected().Where(aa => aa.outputdatetime.Date.Equals(date.Date)).ToList();
+                            content = FilesWithOutProtected().Where(aa => aa.CreationTime.Date.Equals(date.Date)).ToList();
                         }
 
                         if (condition.operation == SAOperation.IsNot)
                         {
-                            content = FilesWithOutProtected().Where(aa => !aa.outputdatetime.Date.Equals(date.Date)).ToList();
+                            content = FilesWithOutProtected().Where(aa => !aa.CreationTime.Date.Equals(date.Date)).ToList();
                         }
 
                         if (condition.operation == SAOperation.IsAfter)
                         {
-                            content = FilesWithOutProtected().Where(aa => aa.outputdatetime.Date > date.Date).ToList();
+                            content = FilesWithOutProtected().Where(aa => aa.CreationTime.Date > date.Date).ToList();
                         }
 
                         if (condition.operation == SAOperation.IsBefore)
                         {
-                            content = FilesWithOutProtected().Where(aa => aa.outputdatetime.Date < date.Date).ToList();
+                            content = FilesWithOutProtected().Where(aa => aa.CreationTime.Date < date.Date).ToList();
                         }
 
                         if (condition.operation == SAOperation.IsInTheRange)
@@ -331,7 +332,7 @@ namespace uStorage
                                 // Both range ends are inclusive on whole days. date_from and
                                 // date_to are compared without .Date, so a time part on date_to
                                 // would leave that day out.
-                                content = FilesWithOutProtected().Where(aa => aa.outputdatetime.Date >= dates.date_from && aa.outputdatetime.Date <= dates.date_to).ToList();
+                                content = FilesWithOutProtected().Where(aa => aa.CreationTime.Date >= dates.date_from && aa.CreationTime.Date <= dates.date_to).ToList();
                             }
                         }
 
@@ -366,7 +367,7 @@ namespace uStorage
                                 }
                             }
 
-                            content = FilesWithOutProtected().Where(aa => aa.outputdatetime.Date >= startDate && aa.outputdatetime.Date <= endDate).ToList();
+                            content = FilesWithOutProtected().Where(aa => aa.CreationTime.Date >= startDate && aa.CreationTime.Date <= endDate).ToList();
                         }
                     }
                     else if (condition.attribute == SAAttribute.CameraModel)
@@ -375,7 +376,7 @@ namespace uStorage
                         // camera model, because every string contains the empty string.
                         var value = condition.argument1 is not null ? condition.argument1.Value.ToString() : string.Empty;
 
-                        var sets = DB.Instance.Index.CameraModels;
+                        var sets = DB.Instance.Index.TextIndex;
                         // This gathers the ids of every picture that has any camera model
                         // recorded. IsEmpty uses it as a lookup, and it is built even for the
                         // other operations.
@@ -387,7 +388,7 @@ namespace uStorage
                             // ignored rather than giving an empty set.
                             if (sets.Keys.Contains(value))
                             {
-                                content = sets[value].Select(pict => DB.Instance.GetPicture(pict.Key));
+                                content = sets[value].Select(pict => DB.DBInstance.Executor.GetPictureFileByID(pict.Key));
                             }
                         }
 
@@ -396,22 +397,22 @@ namespace uStorage
                             // A picture listed under several models can show up more than once.
                             // IsNot and DoesNotContain only look at pictures that have a model at
                             // all, so pictures without one are never included.
-                            content = sets.Where(set => set.Key != value).SelectMany(a => a.Value).Select(a => DB.Instance.GetPicture(a.Key));
+                            content = sets.Where(set => set.Key != value).SelectMany(a => a.Value).Select(a => DB.DBInstance.Executor.GetPictureFileByID(a.Key));
                         }
 
                         if (condition.operation == SAOperation.Contains)
                         {
-                            content = sets.Where(set => set.Key.Contains(value)).SelectMany(a => a.Value).Select(a => DB.Instance.GetPicture(a.Key));
+                            content = sets.Where(set => set.Key.Contains(value)).SelectMany(a => a.Value).Select(a => DB.DBInstance.Executor.GetPictureFileByID(a.Key));
                         }
 
                         if (condition.operation == SAOperation.DoesNotContain)
                         {
-                            content = sets.Where(set => set.Key.Contains(value) == false).SelectMany(a => a.Value).Select(a => DB.Instance.GetPicture(a.Key));
+                            content = sets.Where(set => set.Key.Contains(value) == false).SelectMany(a => a.Value).Select(a => DB.DBInstance.Executor.GetPictureFileByID(a.Key));
                         }
 
                         if (condition.operation == SAOperation.IsEmpty)
                         {
-                            content = DB.Instance.GetPictures().Where(a => picturesWithCamera.ContainsKey(a.id) == false);
+                            content = DB.Instance.GetPictures().Where(a => picturesWithCamera.ContainsKey(a.ID) == false);
                         }
                     }
                     else if (condition.attribute == SAAttribute.Lens)
@@ -578,12 +579,12 @@ namespace uStorage
 
                         if (condition.operation == SAOperation.Is)
                         {
-                            content = DB.Instance.GetPictures().Where(picFile => picFile.exifflash == value);
+                            content = DB.Instance.GetPictures().Where(picFile => value.Match(picFile.exifflash));
                         }
 
                         if (condition.operation == SAOperation.IsNot)
                         {
-                            content = DB.Instance.GetPictures().Where(picFile => picFile.exifflash != value);
+                            content = DB.Instance.GetPictures().Where(picFile => !value.Match(picFile.exifflash));
                         }
                     }
                     else if (condition.attribute == SAAttribute.Event)
@@ -627,7 +628,7 @@ namespace uStorage
                     else if (condition.attribute == SAAttribute.Keyword)
                     {
                         IEnumerable<int> targetList = null;
-                        var sets = DB.Instance.Index.Keywords;
+                        var sets = DB.Instance.Index.KeywordIndex;
 
                         if (condition.operation == SAOperation.Is)
                         {
@@ -636,7 +637,7 @@ namespace uStorage
                                 // With no keyword given, Is selects index entries whose keyword
                                 // list is null or empty. It reads DB.Instance.Index.Pictures, not
                                 // the keyword index.
-                                targetList = DB.Instance.Index.Pictures.Values.Where(a => a.Keywords == null || ((List<string>)a.Keywords).Count == 0).Select(c => c.id);
+                                targetList = DB.Instance.Index.PictureFiles.Values.Where(a => a.MetaDataArray.IPTC_Keywords == null || ((List<string>)a.MetaDataArray.IPTC_Keywords).Count == 0).Select(c => c.ID);
                             }
                             else
                             {
@@ -675,7 +676,7 @@ namespace uStorage
                                 }
                                 // The complement is taken over all indexed picture ids, so
                                 // pictures without any keyword are included.
-                                targetList = DB.Instance.Index.Pictures.Keys.Except(targetList);
+                                targetList = DB.Instance.Index.PictureFiles.Keys.Except(targetList);
                             }
                         }
 
@@ -707,7 +708,7 @@ namespace uStorage
                         }
                         // GetPicture is called per id. Whatever it returns for an id it cannot
                         // find passes straight into the result.
-                        content = targetList is not null ? targetList.Select(tg => DB.Instance.GetPicture(tg)) : null;
+                        content = targetList is not null ? targetList.Select(tg => DB.DBInstance.Executor.GetPictureFileByID(tg)) : null;
                     }
                     else if (condition.attribute == SAAttribute.Face)
                     {
@@ -721,13 +722,13 @@ namespace uStorage
                             {
                                 // The Is-unnamed filter keeps null persons, which are then passed
                                 // to Faces_PersonGetAllFaces.
-                                picFilesId = PersonTags.Where(a => a is null || a.name is null || a.name == string.Empty);
+                                picFilesId = PersonTags.Where(a => a is null || a.Name is null || a.Name == string.Empty);
                             }
                             else
                             {
                                 // Person names are compared case-sensitively for Is and IsNot, but
                                 // lower-cased for Contains, StartsWith and EndsWith.
-                                picFilesId = PersonTags.Where(a => a is not null && a.name == (string)condition.argument1.Value);
+                                picFilesId = PersonTags.Where(a => a is not null && a.Name == (string)condition.argument1.Value);
                             }
                         }
 
@@ -735,18 +736,18 @@ namespace uStorage
                         {
                             if (condition.argument1 is FaceUnnamedValue)
                             {
-                                picFilesId = PersonTags.Where(a => a is not null && a.name is not null && !(a.name == string.Empty));
+                                picFilesId = PersonTags.Where(a => a is not null && a.Name is not null && !(a.Name == string.Empty));
                             }
                             else
                             {
-                                picFilesId = PersonTags.Where(a => a is not null && a.name != (string)condition.argument1.Value);
+                                picFilesId = PersonTags.Where(a => a is not null && a.Name != (string)condition.argument1.Value);
                             }
                         }
 
                         if (condition.operation == SAOperation.Contains)
                         {
                             var strVal = ((string)condition.argument1.Value).ToLower();
-                            picFilesId = PersonTags.Where(a => a.name is not null && a.name.ToLower().Contains(strVal));
+                            picFilesId = PersonTags.Where(a => a.Name is not null && a.Name.ToLower().Contains(strVal));
                         }
 
                         if (condition.operation == SAOperation.DoesNotContain)
@@ -761,13 +762,13 @@ namespace uStorage
                         if (condition.operation == SAOperation.EndsWith)
                         {
                             var strVal = ((string)condition.argument1.Value).ToLower();
-                            picFilesId = PersonTags.Where(a => a.name is not null && a.name.ToLower().EndsWith(strVal));
+                            picFilesId = PersonTags.Where(a => a.Name is not null && a.Name.ToLower().EndsWith(strVal));
                         }
 
                         if (condition.operation == SAOperation.StartsWith)
                         {
                             var strVal = ((string)condition.argument1.Value).ToLower();
-                            picFilesId = PersonTags.Where(a => a.name is not null && a.name.ToLower().StartsWith(strVal));
+                            picFilesId = PersonTags.Where(a => a.Name is not null && a.Name.ToLower().StartsWith(strVal));
                         }
 
                         var ids = new List<PictureFile>();
@@ -775,13 +776,13 @@ namespace uStorage
                         {
                             // Each face found for a person contributes its picture, so a picture
                             // with several faces of the chosen people appears more than once.
-                            ids.AddRange(Faces_PersonGetAllFaces(p, false).Select(a => a.descriptor.picture));
+                            ids.AddRange(Faces_PersonGetAllFaces(p, false).Select(a => a.File));
                         }
 
                         if (condition.operation == SAOperation.IsNot)
                         {
                             if(condition.argument1 is not FaceUnnamedValue)
-                                ids.RemoveAll(picture => picture.PersonTags.Any(c => c is not null && c.name == (string)condition.argument1.Value)
+                                ids.RemoveAll(picture => picture.PersonTags.Any(c => c is not null && c.Name == (string)condition.argument1.Value)
                                 );
                         }
 
@@ -789,8 +790,8 @@ namespace uStorage
                         {
                             var strVal = ((string)condition.argument1.Value).ToLower();
                             ids.RemoveAll(a =>
-                                a.PersonTags.Any(c => c is not null && c.name is not null
-                                && c.name.ToLower().Contains(strVal))
+                                a.PersonTags.Any(c => c is not null && c.Name is not null
+                                && c.Name.ToLower().Contains(strVal))
                             );
                         }
 
@@ -856,7 +857,7 @@ namespace uStorage
                             {
                                 // Every picture in each duplicate group is added, including the
                                 // first copy, so Is returns all members of each group.
-                                files.AddRange(GetPictureInfo(a.IDs));
+                                files.AddRange(a.PictureFiles);
                             });
 
                             if (condition.operation == SAOperation.Is)
@@ -902,22 +903,22 @@ namespace uStorage
                         {
                             // Convert.ToInt32 is called again for each picture. A non-numeric
                             // argument throws FormatException.
-                            content = DB.Instance.GetPictures().Where(picFile => picFile.ratingValue == Convert.ToInt32(condition.argument1.Value));
+                            content = DB.Instance.GetPictures().Where(picFile => picFile.MetaDataArray.Rating == Convert.ToInt32(condition.argument1.Value));
                         }
 
                         if (condition.operation == SAOperation.IsNot)
                         {
-                            content = DB.Instance.GetPictures().Where(picFile => picFile.ratingValue != Convert.ToInt32(condition.argument1.Value));
+                            content = DB.Instance.GetPictures().Where(picFile => picFile.MetaDataArray.Rating != Convert.ToInt32(condition.argument1.Value));
                         }
 
                         if (condition.operation == SAOperation.GreaterThan)
                         {
-                            content = DB.Instance.GetPictures().Where(picFile => picFile.ratingValue > Convert.ToInt32(condition.argument1.Value));
+                            content = DB.Instance.GetPictures().Where(picFile => picFile.MetaDataArray.Rating > Convert.ToInt32(condition.argument1.Value));
                         }
 
                         if (condition.operation == SAOperation.LessThan)
                         {
-                            content = DB.Instance.GetPictures().Where(picFile => picFile.ratingValue < Convert.ToInt32(condition.argument1.Value));
+                            content = DB.Instance.GetPictures().Where(picFile => picFile.MetaDataArray.Rating < Convert.ToInt32(condition.argument1.Value));
                         }
                     }
                     else if (condition.attribute == SAAttribute.FileFormat)
@@ -928,12 +929,12 @@ namespace uStorage
 
                         if (condition.operation == SAOperation.Is)
                         {
-                            content = DB.Instance.GetPictures().Where(picFile => picFile.filetype == value);
+                            content = DB.Instance.GetPictures().Where(picFile => value.Match(picFile.FileFormat));
                         }
 
                         if (condition.operation == SAOperation.IsNot)
                         {
-                            content = DB.Instance.GetPictures().Where(picFile => picFile.filetype != value);
+                            content = DB.Instance.GetPictures().Where(picFile => !value.Match(picFile.FileFormat));
                         }
                     }
                     else if (condition.attribute == SAAttribute.MediaType)
@@ -942,12 +943,12 @@ namespace uStorage
 
                         if (condition.operation == SAOperation.Is)
                         {
-                            content = DB.Instance.GetPictures().Where(picFile => picFile.media == value);
+                            content = DB.Instance.GetPictures().Where(picFile => value.Match(picFile));
                         }
 
                         if (condition.operation == SAOperation.IsNot)
                         {
-                            content = DB.Instance.GetPictures().Where(picFile => picFile.media != value);
+                            content = DB.Instance.GetPictures().Where(picFile => !value.Match(picFile));
                         }
                     }
                     else if (condition.attribute == SAAttribute.SharedIn)
@@ -1008,7 +1009,7 @@ namespace uStorage
                             // LocationPictures. An id with no entry there throws
                             // KeyNotFoundException. The HashSet removes duplicate location ids,
                             // but not pictures that are shared between locations.
-                            content = new HashSet<int>(DB.Instance.Index.Locations.Values.Where(a => a is not null).Where(p => p.InCircleRadius(point, units)).Select(l => l.id).Distinct()).SelectMany(k => DB.Instance.Index.LocationPictures[k]).Select(l => DB.Instance.GetPicture(l)).ToList();
+                            content = new HashSet<int>(DB.Instance.Index.Locations.Values.Where(a => a is not null).Where(p => p.InCircleRadius(point, units)).Select(l => l.ID).Distinct()).SelectMany(k => DB.Instance.Index.IdGroups[k]).Select(l => DB.DBInstance.Executor.GetPictureFileByID(l)).ToList();
 
 
                         }
@@ -1043,15 +1044,15 @@ namespace uStorage
 
                             if (condition.operation == SAOperation.Is)
                             {
-                                choosedLocations = locations.Where(a => a == value).ToList();
+                                choosedLocations = locations.Where(a => a.Is(value)).ToList();
                             }
 
                             if (condition.operation == SAOperation.IsNot)
                             {
-                                choosedLocations = locations.Where(a => a != value).ToList();
+                                choosedLocations = locations.Where(a => !a.Is(value)).ToList();
                             }
 
-                            content = new HashSet<int>(choosedLocations.Select(a => a.id).Distinct()).SelectMany(a => DB.Instance.Index.LocationPictures[a]).Select(a => DB.Instance.GetPicture(a)).ToList();
+                            content = new HashSet<int>(choosedLocations.Select(a => a.ID).Distinct()).SelectMany(a => DB.Instance.Index.IdGroups[a]).Select(a => DB.DBInstance.Executor.GetPictureFileByID(a)).ToList();
                         }
 
                     }
@@ -1089,10 +1090,9 @@ namespace uStorage
             }
             else
             {
-                // Deleted items are matched by thumbid, not by id, so every picture that shares a
-                // thumbid with a deleted object is removed.
-                var delFiles = GetDelObjects().Select(a => a.thumbid).Distinct().ToDictionary(a => a, a => a);
-                retval = retval.Where(a => delFiles.ContainsKey(a.thumbid) == false).ToList();
+                // Pictures in the trash are removed by their id.
+                var delFiles = TrashedIds();
+                retval = retval.Where(a => delFiles.Contains(a.ObjID) == false).ToList();
                 // The filter runs after the combine, so deleted items drop out even where an IsNot
                 // branch took the complement over all pictures.
                 return ConvertedFile(retval);

@@ -2,14 +2,11 @@ using System.Collections.Concurrent;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using uCoreServices;
-using uCoreServices.Exts;
 using uCoreServices.Interfaces;
 using uCoreServices.Logger;
-using uCoreServices.Settings;
 using uCoreServices.TreeView;
 using uStorage.Data;
 using uStorage.Data.Albums;
-using uStorage.DataProviders;
 using static uStorage.Data.DbBase;
 
 
@@ -25,23 +22,25 @@ namespace uStorage
         {
             // Albums and subfolders are collected with ToList before removal, because removing
             // them changes yr.Links while it is being enumerated.
+            // The folder is the B side of both link kinds; its albums and subfolders are the A
+            // side.
             foreach (uStorage.Data.Albums.AlbumBase a in
                 yr.Links.OfType<Link_Album_To_Folder>().
-                Where(a => a.obj_A == folder.ObjID).
-                Select(a => (uStorage.Data.Albums.AlbumBase)Obj(a.obj_B)).ToList())
+                Where(a => a.B == folder.ObjID).
+                Select(a => (uStorage.Data.Albums.AlbumBase)Obj(a.A)).ToList())
             {
                 RemoveAlbumFromDB(a);
             }
             foreach (uStorage.Data.Folder a in
                 yr.Links.OfType<Link_FolderA_Inside_FolderB>().
-                Where(a => a.obj_A == folder.ObjID).
-                Select(a => (uStorage.Data.Folder)Obj(a.obj_B)).ToList())
+                Where(a => a.B == folder.ObjID).
+                Select(a => (uStorage.Data.Folder)Obj(a.A)).ToList())
             {
                 RemoveFolderFromDB(a);
             }
             // The folder itself is removed only after its albums and subfolders are removed, so
             // removal works bottom-up.
-            yr.Objects.Remove(folder.sh);
+            yr.Records.Remove(folder.ID);
         }
         internal void RemoveTrashObjectFromDB(TrashObject trashObject)
         {
@@ -87,7 +86,7 @@ namespace uStorage
 
             // The trash record is removed and the cache reset on every branch, including when the
             // object matches no type.
-            yr.Objects.Remove(trashObject.sh);
+            yr.Records.Remove(trashObject.ID);
             ResetCache();
         }
         private void RestoreProcessByEvent(List<TrashObject> OfDeletedItem)
@@ -112,7 +111,7 @@ namespace uStorage
             {
                 // Entries whose parent still exists are restored into it directly. Entries whose
                 // parent is gone are grouped, and that parent is rebuilt below.
-                if (yr.Objects.ContainsKey(t.Parent))
+                if (yr.Records.ContainsKey(t.Parent))
                     restoreByEvent.Add(t);
                 else
                     restoreByEventParentNotExists.Add(t);
@@ -126,8 +125,8 @@ namespace uStorage
                 if (t.Parent == 0)
                 {
                     t.Parent = Fabric.ConstructEvent().ObjID;
-                    ((Event)Obj(t.Parent)).EventName = uPhoto.TR.General.untitled_event;
-                    ((Event)Obj(t.Parent)).ObjDescription = string.Empty;
+                    ((Event)Obj(t.Parent)).SetNameInternal(uPhoto.TR.General.untitled_event);
+                    ((Event)Obj(t.Parent)).Description = string.Empty;
                     Logger.Append("-----NO OBJ PARENT-----:::");
                 }
                 if (!dr.ContainsKey((PictureFileParent)Obj(t.Parent)))
@@ -144,7 +143,7 @@ namespace uStorage
                     // Only Event and Album parents are rebuilt; for any other type, parent stays
                     // null and the pictures are passed to ys.lq with a null parent.
                     var @event = Fabric.ConstructEvent();
-                    @event.ObjName(e.Name);
+                    @event.SetNameInternal(e.Name);
                     this.ObjExtendTo_(@event, e.getObjExtendTo());
                     ys.lr(@event, EventsSet);
                     parent = @event;
@@ -202,16 +201,16 @@ namespace uStorage
 
         public IEnumerable<TrashObject> Trash_GetAllTrashObjects()
         {
-            var res = yr.GetValues_Trash().OfType<TrashObject>().ToList();
+            var res = yr.Records.Values.OfType<TrashObject>().ToList();
             res.ForEach(a => RemoveNotExistedObjectsLinkToTrash(a));
             foreach (var a in res.ToList())
             {
                 // Trash records whose item is neither a library object nor a known picture are
                 // removed from the database, not just filtered out.
-                if (!Library.Objects.ContainsKey(a.DeletedObjectID) && 
-                    !Library.EventsPicturesFiles.pics.ContainsKey(a.DeletedObjectID))
+                if (!Library.Records.ContainsKey(a.DeletedObjectID) && 
+                    !Library.Index.PictureFiles.ContainsKey(a.DeletedObjectID))
                 {
-                    yr.Objects.Remove(a.sh);
+                    yr.Records.Remove(a.ID);
                     res.Remove(a);
                 }
             }
@@ -221,7 +220,7 @@ namespace uStorage
         {
             // This counts the raw trash records without the cleanup done in
             // Trash_GetAllTrashObjects, so it can be higher than the number of items listed.
-            return yr.GetValues_Trash().OfType<TrashObject>().Count();
+            return yr.Records.Values.OfType<TrashObject>().Count();
         }
         public TreeNodeDB GetTreeNode(ITreeNode obj)
         {
@@ -327,11 +326,11 @@ namespace uStorage
             List<DbBase> albumsList = new List<DbBase>();
             // Albums are sorted by the tree setting, with name breaking ties on date; folders use
             // their own sort order. Folders come first unless albumsFirst is set.
-            if (ProjectSettings.TreePanel.AlbumsSort == Tree_SortAlbums.NewToOld)
-                albumsList = alist.OrderByDescending(a => a.DateCreated).ThenBy(a => a.Name)
+            if (uCoreServices.Settings.ProjectSettings.TreePanel.AlbumsSort == Tree_SortAlbums.NewToOld)
+                albumsList = alist.OrderByDescending(a => a.ObjectDate).ThenBy(a => a.Name)
                     .Cast<DbBase>().ToList();
-            else if (ProjectSettings.TreePanel.AlbumsSort == Tree_SortAlbums.OldToNew)
-                albumsList = alist.OrderBy(a => a.DateCreated).ThenBy(a => a.Name).Cast<DbBase>().ToList();
+            else if (uCoreServices.Settings.ProjectSettings.TreePanel.AlbumsSort == Tree_SortAlbums.OldToNew)
+                albumsList = alist.OrderBy(a => a.ObjectDate).ThenBy(a => a.Name).Cast<DbBase>().ToList();
             else
                 albumsList = alist.OrderBy(a => a.Name).Cast<DbBase>().ToList();
 
@@ -447,7 +446,7 @@ namespace uStorage
         {
             node.Nodes.Sort((s1, s2) =>
             {
-                return string.Compare(s1.Name, s2.Name, StringComparison.CurrentCulture);
+                return string.Compare(((VirtualFolderNode)s1).Name, ((VirtualFolderNode)s2).Name, StringComparison.CurrentCulture);
             });
             node.Nodes.ForEach(a => Folders_SortVirtualFolders((VirtualFolderNode)a));
         }
@@ -535,7 +534,7 @@ namespace uStorage
                 // one.
                 pp = f.Path.ToLowerInvariant() + @"\";
                 firstp = null;
-                if (Library.EventsPicturesFiles.Paths_PictureFile.TryGetValue(pp, out int fpid))
+                if (Library.Index.IdsByKey.TryGetValue(pp, out int fpid))
                     firstp = Obj(fpid) as uStorage.Data.FirstPath;
                 if (firstp != null && !pics_paths.ContainsKey(firstp))
                     pics_paths.Add(firstp, new List<uStorage.Data.PictureFile>());
@@ -544,7 +543,7 @@ namespace uStorage
                 // that form. If this lookup misses, firstp still holds the result of the first
                 // lookup.
                 pp = f.Path.ToLowerInvariant() + @"\..";
-                if (Library.EventsPicturesFiles.Paths_PictureFile.TryGetValue(pp, out int fpid_))
+                if (Library.Index.IdsByKey.TryGetValue(pp, out int fpid_))
                     firstp = Obj(fpid_) as uStorage.Data.FirstPath;
                 if (firstp != null && !pics_paths.ContainsKey(firstp))
                     pics_paths.Add(firstp, new List<uStorage.Data.PictureFile>());
@@ -552,14 +551,14 @@ namespace uStorage
 
             // Pictures inside closed safes are left out of every bucket.
             var closedFilesIDs = Safe_GetAllClosedPictureFiles()
-                .ToDictionary(a => a.sh, a => a.Path);
+                .ToDictionary(a => a.ID, a => a.FullFilePath);
 
-            foreach (var p in yr.GetValues_PictureFile())
+            foreach (var p in yr.Index.PictureFiles.Values)
             {
                 // A picture is placed only under the FirstPath returned by uf(); pictures whose
                 // FirstPath is not a key are dropped.
-                if (!closedFilesIDs.ContainsKey(p.sh) && pics_paths.ContainsKey(p.uf()))
-                    pics_paths[p.uf()].Add(p);
+                if (!closedFilesIDs.ContainsKey(p.ID) && pics_paths.ContainsKey(p.GetFirstPath()))
+                    pics_paths[p.GetFirstPath()].Add(p);
             }
             return pics_paths;
         }

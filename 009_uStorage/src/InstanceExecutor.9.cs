@@ -26,8 +26,8 @@ namespace uStorage
             yt.Nodes.Clear();
             // Collects the distinct FirstPath objects referenced by existing folders once, so the
             // membership test in the loop below is a set lookup.
-            var first_paths = Library.FolderExist_IDs_FirstPathIDs.ir.AsParallel().Select(x => x.Value.FirstPathID).ToHashSet().Select(FirstPath_ID_In_FirstPathDict).ToHashSet();
-            foreach (var first_path in Library.FolderExist_IDs_FirstPathIDs.ji())
+            var first_paths = Library.Index.PictureFiles.AsParallel().Select(x => x.Value.FirstpathId).ToHashSet().Select(FirstPath_ID_In_FirstPathDict).ToHashSet();
+            foreach (var first_path in Library.Index.ji())
             {
                 if (first_paths.Contains(first_path))
                 {
@@ -62,26 +62,26 @@ namespace uStorage
             if (DB.Instance.Settings.TreePanel.FoldersSort == Tree_SortAlbums.Date)
             {
                 // Newest change first.
-                yt.Nodes.Sort((a, b) => b.DateChanged.CompareTo(a.DateChanged));
+                yt.Nodes.Sort((a, b) => ((VirtualFolderNode)b).DateChanged.CompareTo(((VirtualFolderNode)a).DateChanged));
             }
             else if (DB.Instance.Settings.TreePanel.FoldersSort == Tree_SortAlbums.DateInv)
             {
                 // Oldest change first.
-                yt.Nodes.Sort((a, b) => a.DateChanged.CompareTo(b.DateChanged));
+                yt.Nodes.Sort((a, b) => ((VirtualFolderNode)a).DateChanged.CompareTo(((VirtualFolderNode)b).DateChanged));
             }
             else if (DB.Instance.Settings.TreePanel.FoldersSort == Tree_SortAlbums.ByName)
             {
-                yt.Nodes.Sort((a, b) => string.Compare(a.Text, b.Text, StringComparison.CurrentCultureIgnoreCase));
+                yt.Nodes.Sort((a, b) => string.Compare(((VirtualFolderNode)a).Name, ((VirtualFolderNode)b).Name, StringComparison.CurrentCultureIgnoreCase));
             }
             else
             {
                 // Any other setting sorts by creation date, newest first.
-                yt.Nodes.Sort((a, b) => b.DateCreated.CompareTo(a.DateCreated));
+                yt.Nodes.Sort((a, b) => ((VirtualFolderNode)b).DateCreated.CompareTo(((VirtualFolderNode)a).DateCreated));
             }
 
             // RemoveAll keeps the relative order, so the sort above still holds after filtering.
-            yt.Nodes.RemoveAll(x => x.NodeKind == uTreeNodeKind.Data);
-            yt.Nodes.RemoveAll(x => x.DateCreated == uCoreServices.Data.DefaultDateTime);
+            yt.Nodes.RemoveAll(x => ((VirtualFolderNode)x).NodeKind == uTreeNodeKind.Data);
+            yt.Nodes.RemoveAll(x => ((VirtualFolderNode)x).DateCreated == uCoreServices.Data.DefaultDateTime);
         }
 
 
@@ -99,7 +99,7 @@ namespace uStorage
                 // The key is lowercased and stripped of surrounding backslashes to match the form
                 // of the keys in je.
                 string searchText = node.Object.ToString().ToLowerInvariant().Trim('\\');
-                IEnumerable<FirstPath> temp = Library.FolderExist_IDs_FirstPathIDs.je.Where(x =>
+                IEnumerable<FirstPath> temp = Library.Index.IdsByName.Where(x =>
                 {
                     // A prefix match takes in the folder itself and every folder nested under it.
                     return x.Key.StartsWith(searchText);
@@ -113,7 +113,7 @@ namespace uStorage
                 string searchText = node.Object.ToString().ToLowerInvariant().Trim('\\');
                 // Photos are added only when the folder is present in the lookup; otherwise only
                 // subfolders are returned.
-                if (Library.FolderExist_IDs_FirstPathIDs.je.TryGetValue(searchText, out int id))
+                if (Library.Index.IdsByName.TryGetValue(searchText, out int id))
                 {
                     var first_path_folder = Obj(id);
                     nodes = nodes.Concat(Folders_GetPicturesByFirstPath(new List<FirstPath> { first_path_folder as FirstPath }).Values.SelectMany(x => x).Cast<IThumbObject>());

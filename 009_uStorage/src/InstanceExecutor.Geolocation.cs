@@ -45,7 +45,7 @@ public partial class InstanceExecutor
         }
     }
 
-    public Location Geo_FindLocation(GPSDecimal gps) => yr.Store.Locations.Values.FirstOrDefault(@as => @as.GPS == gps);
+    public Location Geo_FindLocation(GPSDecimal gps) => yr.Index.Locations.Values.FirstOrDefault(@as => @as.GPS == gps);
 
     /// <summary>
     /// Precondition: PicturesLocations must already hold a set for loc.UniqueID, and for any
@@ -55,11 +55,11 @@ public partial class InstanceExecutor
     /// </summary>
     public void Geo_BindLocationFile(Location loc, PictureFile pic)
     {
-        if (pic.LocationId > 0 && pic.LocationId != loc.UniqueID)
-            yr.Store.PicturesLocations[pic.LocationId].Remove(pic.UniqueID);
+        if (pic.LocationId > 0 && pic.LocationId != loc.ID)
+            yr.Index.IdGroups[pic.LocationId].Remove(pic.ID);
 
-        yr.Store.PicturesLocations[loc.UniqueID].Add(pic.UniqueID);
-        pic.LocationId = loc.UniqueID;
+        yr.Index.IdGroups[loc.ID].Add(pic.ID);
+        pic.LocationId = loc.ID;
 
         // The location's place fields overwrite the file's. When the location has none, the file's
         // IPTC is replaced by an empty object rather than kept.
@@ -80,7 +80,7 @@ public partial class InstanceExecutor
         }
     }
 
-    public List<Location> Geo_GetLocations() => yr.Store.Locations.Values.ToList();
+    public List<Location> Geo_GetLocations() => yr.Index.Locations.Values.ToList();
 
     /// <summary>
     /// Each location is filed under the calendar day of the newest CreationTime among its
@@ -90,12 +90,12 @@ public partial class InstanceExecutor
     public Dictionary<DateTime, List<Location>> Geo_GetLocationsByDays()
     {
         var dict = new Dictionary<DateTime, List<Location>>();
-        var locations = yr.Store.Locations.Values.Where(a => IObj_IsDeleted(a) == false).ToList();
+        var locations = yr.Index.Locations.Values.Where(a => IObj_IsDeleted(a) == false).ToList();
         foreach (var l in locations)
         {
             // Every id in the set must resolve to a PictureFile; a null from the cast would throw
             // at the Delete check.
-            var files = yr.Store.PicturesLocations[l.UniqueID].Select(a => GetDbPhysicalByIDP(a) as PictureFile).Where(a => !a.Delete);
+            var files = yr.Index.IdGroups[l.ID].Select(a => GetDbPhysicalByIDP(a) as PictureFile).Where(a => !a.IsRemoved);
             if (files.Any())
             {
                 var maxDate = files.Max(a => a.CreationTime);
@@ -116,7 +116,7 @@ public partial class InstanceExecutor
     public List<Location> Geo_GetLocations(string filter)
     {
         filter = filter.ToLower();
-        return yr.Store.Locations.Values.Where(a =>
+        return yr.Index.Locations.Values.Where(a =>
         {
             if (a.IPTC.City != null && a.IPTC.City.ToLower().Contains(filter)) return true;
             if (a.IPTC.Country != null && a.IPTC.Country.ToLower().Contains(filter)) return true;
@@ -129,7 +129,7 @@ public partial class InstanceExecutor
     /// <summary>
     /// Unlike the filtered search, this compares whole strings with exact, case-sensitive equality.
     /// </summary>
-    public List<Location> Geo_GetLocationsExact(string filter) => yr.Store.Locations.Values.Where(a =>
+    public List<Location> Geo_GetLocationsExact(string filter) => yr.Index.Locations.Values.Where(a =>
                                                                   {
                                                                       if(a.IPTC.City == filter)
                                                                           return true;
@@ -145,12 +145,12 @@ public partial class InstanceExecutor
 
     public List<PictureFile> Geo_GetFilesByLocations(List<Location> places)
     {
-        var uniqueLocationIds = new HashSet<int>(places.Select(u => u.UniqueID));
-        return yr.Store.PicturesLocations.Where(a => uniqueLocationIds.Contains(a.Key))
+        var uniqueLocationIds = new HashSet<int>(places.Select(u => u.ID));
+        return yr.Index.IdGroups.Where(a => uniqueLocationIds.Contains(a.Key))
                  .SelectMany(a => a.Value)
                  .Distinct()
                  .Select(a => GetDbPhysicalByIDP(a) as PictureFile)
-                 .Where(a => !a.Delete)
+                 .Where(a => !a.IsRemoved)
                  .ToList();
     }
 
@@ -160,9 +160,9 @@ public partial class InstanceExecutor
     /// </summary>
     public void Geo_Drop()
     {
-        yr.Store.Locations.Clear();
-        yr.Store.PicturesLocations.Clear();
-        yr.Store.Pictures.ForEach(a => a.Value.LocationId = 0);
+        yr.Index.Locations.Clear();
+        yr.Index.IdGroups.Clear();
+        yr.Index.PictureFiles.ForEach(a => a.Value.LocationId = 0);
     }
 
     public List<Location> Geo_Get(PictureFile file) => Geo_Get(new List<PictureFile> { file });
@@ -172,17 +172,17 @@ public partial class InstanceExecutor
         var obj = new HashSet<int>();
         // On a missing key TryGetValue sets obj to null, so the empty HashSet created above is
         // never returned.
-        yr.Store.PicturesLocations.TryGetValue(loc.UniqueID, out obj);
+        yr.Index.IdGroups.TryGetValue(loc.ID, out obj);
         if(obj == null)
             return new List<PictureFile>();
-        return obj.Select(a => GetDbPhysicalByIDP(a) as PictureFile).Where(a=>a.Delete == false).ToList();
+        return obj.Select(a => GetDbPhysicalByIDP(a) as PictureFile).Where(a=>a.IsRemoved == false).ToList();
     }
 
     /// <summary>
     /// Runs in parallel, so the result order does not follow the input order. Distinct collapses
     /// files that share a location into one entry.
     /// </summary>
-    public List<Location> Geo_Get(List<PictureFile> files) => files.AsParallel().Where(a => { return a != null && a.Delete == false; })
+    public List<Location> Geo_Get(List<PictureFile> files) => files.AsParallel().Where(a => { return a != null && a.IsRemoved == false; })
                                                                    .Select(a =>
                                                                    {
                                                                        if(a != null)
@@ -190,7 +190,7 @@ public partial class InstanceExecutor
                                                                            // A LocationId above zero must exist in Locations,
                                                                            // or the indexer throws.
                                                                            if(a.LocationId > 0)
-                                                                               return yr.Store.Locations[a.LocationId] as DbBase;
+                                                                               return yr.Index.Locations[a.LocationId] as DbBase;
                                                                        }
 
                                                                        return null;
@@ -209,9 +209,9 @@ public partial class InstanceExecutor
         foreach(var p in files)
             if(p.LocationId > 0)
             {
-                if(yr.Store.PicturesLocations.ContainsKey(p.LocationId))
-                    if(yr.Store.PicturesLocations[p.LocationId] != null)
-                        yr.Store.PicturesLocations[p.LocationId].Remove(p.UniqueID);
+                if(yr.Index.IdGroups.ContainsKey(p.LocationId))
+                    if(yr.Index.IdGroups[p.LocationId] != null)
+                        yr.Index.IdGroups[p.LocationId].Remove(p.ID);
                 p.LocationId = 0; 
             }
     }
@@ -226,7 +226,7 @@ public partial class InstanceExecutor
         if (str == null)
             return;
 
-        yr.Store.Locations_Keywords.Values.ForEach(a => a.TryRemove(loc.ObjID, out _));
+        yr.Index.LocationKeywords.Values.ForEach(a => a.TryRemove(loc.ObjID, out _));
     }
 
     /// <summary>
@@ -252,10 +252,10 @@ public partial class InstanceExecutor
             // The key check outside the lock is only a fast path. TryAdd inside the lock means a
             // racing second creator leaves the first bucket in place. The uint value is always 0;
             // the inner dictionary serves as a concurrent set of ids.
-            if(!yr.Store.Locations_Keywords.ContainsKey(s))
-                lock(yr.Store.Locations_Keywords)
-                    yr.Store.Locations_Keywords.TryAdd(s, new ConcurrentDictionary<int, uint>());
-            yr.Store.Locations_Keywords[s].TryAdd(loc.ObjID, 0);
+            if(!yr.Index.LocationKeywords.ContainsKey(s))
+                lock(yr.Index.LocationKeywords)
+                    yr.Index.LocationKeywords.TryAdd(s, new ConcurrentDictionary<int, uint>());
+            yr.Index.LocationKeywords[s].TryAdd(loc.ObjID, 0);
         }
     }
 
@@ -267,12 +267,12 @@ public partial class InstanceExecutor
 
         // The id is removed first; the bucket is then dropped under the lock only if it is empty,
         // so a concurrent add under the same key is not lost between the check and the removal.
-        if (yr.Store.Pictures_CamerasString.ContainsKey(key))
+        if (yr.Index.TextIndex.ContainsKey(key))
         {
-            yr.Store.Pictures_CamerasString[key].TryRemove(file.ObjID, out var val);
-            lock (yr.Store.Pictures_CamerasString)
-                if (yr.Store.Pictures_CamerasString[key].Count == 0)
-                    yr.Store.Pictures_CamerasString.TryRemove(key, out var keyval);
+            yr.Index.TextIndex[key].TryRemove(file.ObjID, out var val);
+            lock (yr.Index.TextIndex)
+                if (yr.Index.TextIndex[key].Count == 0)
+                    yr.Index.TextIndex.TryRemove(key, out var keyval);
         }
     }
 
@@ -282,10 +282,10 @@ public partial class InstanceExecutor
         if (string.IsNullOrEmpty(key))
             return;
 
-        if (!yr.Store.Pictures_CamerasString.ContainsKey(key))
-            lock (yr.Store.Pictures_CamerasString)
-                yr.Store.Pictures_CamerasString.TryAdd(key, new ConcurrentDictionary<int, uint>());
-        yr.Store.Pictures_CamerasString[key].TryAdd(file.ObjID, 0);
+        if (!yr.Index.TextIndex.ContainsKey(key))
+            lock (yr.Index.TextIndex)
+                yr.Index.TextIndex.TryAdd(key, new ConcurrentDictionary<int, uint>());
+        yr.Index.TextIndex[key].TryAdd(file.ObjID, 0);
     }
 
     /// <summary>
@@ -298,12 +298,12 @@ public partial class InstanceExecutor
 
         oldStr = oldStr.Trim();
 
-        if (yr.Store.Pictures_KeyWords.ContainsKey(oldStr))
+        if (yr.Index.KeywordIndex.ContainsKey(oldStr))
         {
-            yr.Store.Pictures_KeyWords[oldStr].TryRemove(file.ObjID, out var val);
-            lock (yr.Store.Pictures_KeyWords)
-                if (yr.Store.Pictures_KeyWords[oldStr].Count == 0)
-                    yr.Store.Pictures_KeyWords.Remove(oldStr, out var keyval);
+            yr.Index.KeywordIndex[oldStr].TryRemove(file.ObjID, out var val);
+            lock (yr.Index.KeywordIndex)
+                if (yr.Index.KeywordIndex[oldStr].Count == 0)
+                    yr.Index.KeywordIndex.Remove(oldStr, out var keyval);
         }
     }
 
@@ -319,10 +319,10 @@ public partial class InstanceExecutor
         if (string.IsNullOrEmpty(newStr)) return;
 
         newStr = newStr.Trim();
-        if (!yr.Store.Pictures_KeyWords.ContainsKey(newStr))
-            lock (yr.Store.Pictures_KeyWords) yr.Store.Pictures_KeyWords.TryAdd(newStr, new ConcurrentDictionary<int, uint>());
+        if (!yr.Index.KeywordIndex.ContainsKey(newStr))
+            lock (yr.Index.KeywordIndex) yr.Index.KeywordIndex.TryAdd(newStr, new ConcurrentDictionary<int, uint>());
 
-        yr.Store.Pictures_KeyWords[newStr].TryAdd(file.ObjID, 0);
+        yr.Index.KeywordIndex[newStr].TryAdd(file.ObjID, 0);
     }
 
     public void Add_Ndx_KeyWordsToPictureFile(PictureFile file)
@@ -337,22 +337,22 @@ public partial class InstanceExecutor
     internal void Del_Ndx_PictureFileDate(PictureFile file, DateTime date)
     {
         date = date.Date;
-        if (yr.Store.Pictures_ByDate.ContainsKey(date))
+        if (yr.Index.DateIndex.ContainsKey(date))
         {
-            yr.Store.Pictures_ByDate[date].TryRemove(file.ObjID, out var val);
-            lock (yr.Store.Pictures_ByDate)
-                if (yr.Store.Pictures_ByDate[date].Count == 0)
-                    yr.Store.Pictures_ByDate.TryRemove(date, out var keyval);
+            yr.Index.DateIndex[date].TryRemove(file.ObjID, out var val);
+            lock (yr.Index.DateIndex)
+                if (yr.Index.DateIndex[date].Count == 0)
+                    yr.Index.DateIndex.TryRemove(date, out var keyval);
         }
     }
 
     internal void Add_Ndx_PictureFileDate(PictureFile file, DateTime date)
     {
         date = date.Date;
-        if (!yr.Store.Pictures_ByDate.ContainsKey(date))
-            lock (yr.Store.Pictures_ByDate) yr.Store.Pictures_ByDate.TryAdd(date, new ConcurrentDictionary<int, uint>());
+        if (!yr.Index.DateIndex.ContainsKey(date))
+            lock (yr.Index.DateIndex) yr.Index.DateIndex.TryAdd(date, new ConcurrentDictionary<int, uint>());
 
-        yr.Store.Pictures_ByDate[date].TryAdd(file.ObjID, 0);
+        yr.Index.DateIndex[date].TryAdd(file.ObjID, 0);
     }
 
     /// <summary>
@@ -372,16 +372,16 @@ public partial class InstanceExecutor
         Del_Ndx_PictureFileDate(file, file.CreationTime);
         Del_Ndx_KeyWordsToPictureFile(file);
         Del_Ndx_CameraModelToPictureFile(file);
-        yr.Store.Pictures_Tagged.Remove(file.ObjID);
-        yr.Store.Pictures_Check.Remove(file.ObjID);
+        yr.Index.FlaggedIds.Remove(file.ObjID);
+        yr.Index.RenderChecked.Remove(file.ObjID);
     }
 
     internal void Upd_Ndx_TaggedObject(PictureFile file)
     {
         if(file.Tagged)
-            yr.Store.Pictures_Tagged.Add(file.ObjID);
+            yr.Index.FlaggedIds.Add(file.ObjID);
         else
-            yr.Store.Pictures_Tagged.Remove(file.ObjID);
+            yr.Index.FlaggedIds.Remove(file.ObjID);
     }
 
     /// <summary>
@@ -391,12 +391,12 @@ public partial class InstanceExecutor
     {
         if (value)
         {
-            if(!yr.Store.Pictures_Check.Contains(file.ObjID))
-                yr.Store.Pictures_Check.Add(file.ObjID);
+            if(!yr.Index.RenderChecked.Contains(file.ObjID))
+                yr.Index.RenderChecked.Add(file.ObjID);
         }
         else
         {
-            yr.Store.Pictures_Check.Remove(file.ObjID);
+            yr.Index.RenderChecked.Remove(file.ObjID);
         }
         file.IsRendererChecked = value;
     }
@@ -446,7 +446,7 @@ public partial class InstanceExecutor
         var diffs = CreateCheckFileFaces(file);
         foreach (var add in diffs.Added)
         {
-            var found = yr.Store.Persons.Values.Where(a => a.UniqueID == add.PersonId).FirstOrDefault();
+            var found = yr.Index.Persons.Values.Where(a => a.ID == add.PersonId).FirstOrDefault();
             if (found == null)
             {
                 Face_CreatePerson(add, file, out var person, out var face);
@@ -475,10 +475,10 @@ public partial class InstanceExecutor
         List<Location> locationsGPS = null;
         List<Location> locationsIPTC = null;
         if (hasGPS)
-            locationsGPS = yr.Store.Locations.Values.Where(a => a.GPS == file.MetaDataArray.GPS)
+            locationsGPS = yr.Index.Locations.Values.Where(a => a.GPS == file.MetaDataArray.GPS)
                              .ToList();
         if (hasIPTC)
-            locationsIPTC = yr.Store.Locations.Values.Where(a => a.IPTC == file.MetaDataArray.IPTC).ToList();
+            locationsIPTC = yr.Index.Locations.Values.Where(a => a.IPTC == file.MetaDataArray.IPTC).ToList();
 
         // Each branch reuses the matching location with the highest UniqueID, or builds a new one
         // from the file's data. For example, matches with ids 3, 8 and 5 bind to 8.
@@ -486,7 +486,7 @@ public partial class InstanceExecutor
         {
             if (locationsGPS.Count > 0)
             {
-                var loc = locationsGPS.OrderBy(a => a.UniqueID).Last();
+                var loc = locationsGPS.OrderBy(a => a.ID).Last();
                 DB.DBInstance.Executor.Geo_BindLocationFile(loc, file);
             }
             else
@@ -506,7 +506,7 @@ public partial class InstanceExecutor
         {
             if(locationsIPTC.Count > 0)
             {
-                var loc = locationsIPTC.OrderBy(a => a.UniqueID).Last();
+                var loc = locationsIPTC.OrderBy(a => a.ID).Last();
                 DB.DBInstance.Executor.Geo_BindLocationFile(loc, file);
             }
             else
@@ -533,7 +533,7 @@ public partial class InstanceExecutor
             // Both lists are non-null here because both flags are true. Only a location matching
             // on GPS and on IPTC is reused; a match on one alone leads to a new location.
             var found = locationsIPTC.Intersect(locationsGPS)
-                                     .OrderBy(a => a.UniqueID)
+                                     .OrderBy(a => a.ID)
                                      .LastOrDefault();
 
             if(found != null)

@@ -64,29 +64,31 @@ public partial class InstanceExecutor
             lp = this
         };
         Fabric.Executor = this;
+        // Covers come from the stored thumbnails until the program registers its own renderer.
+        DBToBusinessLogic ??= new StoredThumbnails();
     }
 
     public Instance Library => yr;
 
-    public Folder RootFolder => (Folder)Library.yh.First(link => link.dM == LinkType.Root).GetA;
+    public Folder RootFolder => (Folder)Library.Links.First(link => link.Type == LinkType.FolderA_Inside_FolderB && link.B == 0).GetA;
 
     public Last12MonthsQueryAlbum Last12MonthsQueryAlbum =>
-        (Last12MonthsQueryAlbum)yr.ber().FirstOrDefault(obj => obj is Last12MonthsQueryAlbum);
+        (Last12MonthsQueryAlbum)yr.GetRecords().FirstOrDefault(obj => obj is Last12MonthsQueryAlbum);
 
     public TaggedQueryAlbum TaggedQueryAlbum =>
-        (TaggedQueryAlbum)yr.ber().FirstOrDefault(obj => obj is TaggedQueryAlbum);
+        (TaggedQueryAlbum)yr.GetRecords().FirstOrDefault(obj => obj is TaggedQueryAlbum);
 
     public FavoritesQueryAlbum FavoritesQueryAlbum =>
-        (FavoritesQueryAlbum)yr.ber().FirstOrDefault(obj => obj is FavoritesQueryAlbum);
+        (FavoritesQueryAlbum)yr.GetRecords().FirstOrDefault(obj => obj is FavoritesQueryAlbum);
 
     public FlickrAlbumsSet FlickrAlbumsSet =>
-        (FlickrAlbumsSet)yr.ber().FirstOrDefault(obj => obj is FlickrAlbumsSet);
+        (FlickrAlbumsSet)yr.GetRecords().FirstOrDefault(obj => obj is FlickrAlbumsSet);
 
     public GoogleAlbumsSet GoogleAlbumsSet =>
-        (GoogleAlbumsSet)yr.ber().FirstOrDefault(obj => obj is GoogleAlbumsSet);
+        (GoogleAlbumsSet)yr.GetRecords().FirstOrDefault(obj => obj is GoogleAlbumsSet);
 
     public SmugMugAlbumsSet SmugMugAlbumsSet =>
-        (SmugMugAlbumsSet)yr.ber().FirstOrDefault(obj => obj is SmugMugAlbumsSet);
+        (SmugMugAlbumsSet)yr.GetRecords().FirstOrDefault(obj => obj is SmugMugAlbumsSet);
 
     public IEnumerable<PictureFileParent> AllSharedAlbums
     {
@@ -99,25 +101,25 @@ public partial class InstanceExecutor
         }
     }
 
-    public Trash Trash => (Trash)yr.ber().FirstOrDefault(obj => obj is Trash);
+    public Trash Trash => (Trash)yr.GetRecords().FirstOrDefault(obj => obj is Trash);
 
-    public EventSet EventsSet => (EventSet)yr.ber().FirstOrDefault(obj => obj is EventSet);
+    public EventSet EventsSet => (EventSet)yr.GetRecords().FirstOrDefault(obj => obj is EventSet);
 
-    public SafeSet SafeSet => (SafeSet)yr.ber().FirstOrDefault(obj => obj is SafeSet);
+    public SafeSet SafeSet => (SafeSet)yr.GetRecords().FirstOrDefault(obj => obj is SafeSet);
 
     public EventSet_LastImport LastImport =>
-        (EventSet_LastImport)yr.ber().FirstOrDefault(obj => obj is EventSet_LastImport);
+        (EventSet_LastImport)yr.GetRecords().FirstOrDefault(obj => obj is EventSet_LastImport);
 
-    public List<Album> Albums => yr.ber().OfType<Album>().ToList();
+    public List<Album> Albums => yr.GetRecords().OfType<Album>().ToList();
 
-    public List<LiveAlbum> LiveAlbums => yr.ber().OfType<LiveAlbum>().ToList();
+    public List<LiveAlbum> LiveAlbums => yr.GetRecords().OfType<LiveAlbum>().ToList();
 
-    public IEnumerable<RemovableFile> PhotosFromMemoryCards => yr.yp.iz;
+    public IEnumerable<RemovableFile> PhotosFromMemoryCards => yr.Index.RemovableFiles;
 
     /// <summary>
     /// Atomic increment, so concurrent callers each get a distinct value.
     /// </summary>
-    internal int yv() => Interlocked.Increment(ref yr.yk);
+    internal int yv() => Interlocked.Increment(ref yr.Counter);
 
     /// <summary>
     /// A null path is stored as an empty string; an unchanged path returns early so the two
@@ -127,15 +129,15 @@ public partial class InstanceExecutor
     {
         newPath ??= string.Empty;
 
-        if (newPath.Equals(physic.sj)) return;
+        if (newPath.Equals(physic.Description)) return;
 
-        physic.sj = newPath;
-        yv(physic);
-        yw(physic, newPath);
+        physic.Description = newPath;
+        Del_Ndx_LocationKeyWords(physic);
+        Add_Ndx_StringToLocation(physic, newPath);
     }
 
 
-    public IEnumerable<PictureFile> FilesWithOutProtected() => bfi(yr.yp.ir.Values);
+    public IEnumerable<PictureFile> FilesWithOutProtected() => bfi(yr.Index.PictureFiles.Values);
 
     /// <summary>
     /// Path keys are kept lowercase; the new path is added only if no other file already holds it,
@@ -143,26 +145,26 @@ public partial class InstanceExecutor
     /// </summary>
     public void ChangeConstraint(string oldConstraint, PictureFile pf)
     {
-        yr.yp.ja.Remove(oldConstraint.ToLower(), out _);
-        if (!yr.yp.ja.ContainsKey(pf.FullFilePath.ToLower()))
+        yr.Index.IdsByKey.Remove(oldConstraint.ToLower(), out _);
+        if (!yr.Index.IdsByKey.ContainsKey(pf.FullFilePath.ToLower()))
         {
-            yr.yp.ja.TryAdd(pf.FullFilePath.ToLower(), pf.ObjID);
+            yr.Index.IdsByKey.TryAdd(pf.FullFilePath.ToLower(), pf.ObjID);
         }
     }
 
-    public bool IsPictureFileExists(int id) => yr.yp.ir.ContainsKey(id);
+    public bool IsPictureFileExists(int id) => yr.Index.PictureFiles.ContainsKey(id);
 
-    public PictureFile GetPictureFileByID(int id) => yr.yp.ir[id];
+    public PictureFile GetPictureFileByID(int id) => yr.Index.PictureFiles[id];
 
     /// <summary>
     /// Lowercases the path for lookup and returns null for an unknown path; a path key whose id is
     /// missing from ir throws.
     /// </summary>
-    public PictureFile GetPictureFileByPath(string path) => !yr.yp.ja.ContainsKey(path.ToLower())
+    public PictureFile GetPictureFileByPath(string path) => !yr.Index.IdsByKey.ContainsKey(path.ToLower())
         ? null
-        : yr.yp.ir[yr.yp.ja[path.ToLower()]];
+        : yr.Index.PictureFiles[yr.Index.IdsByKey[path.ToLower()]];
 
-    public List<string> GetAllCameraModels() => yr.yp.ix.Keys.ToList();
+    public List<string> GetAllCameraModels() => yr.Index.TextIndex.Keys.ToList();
 
     /// <summary>
     /// With no dated entries both outputs stay DateTime.MinValue, which callers must treat as no
@@ -173,15 +175,15 @@ public partial class InstanceExecutor
         min = DateTime.MinValue;
         max = DateTime.MinValue;
 
-        if (yr.yp.iv.Keys.Count <= 0) return;
+        if (yr.Index.DateIndex.Keys.Count <= 0) return;
         
-        min = yr.yp.iv.Keys.Min();
-        max = yr.yp.iv.Keys.Max();
+        min = yr.Index.DateIndex.Keys.Min();
+        max = yr.Index.DateIndex.Keys.Max();
     }
 
     public PictureFile sCheckFileBeforeAdd(FileInfoExt fileInfo)
     {
-        return yr.yp.ja.TryGetValue(fileInfo.FullName.ToLower(), out int FID) ? yr.yp.ir[FID] : null;
+        return yr.Index.IdsByKey.TryGetValue(fileInfo.FullName.ToLower(), out int FID) ? yr.Index.PictureFiles[FID] : null;
     }
 
     public static PictureFile ExtractOneFile(FileInfoExt fi)
@@ -191,13 +193,13 @@ public partial class InstanceExecutor
         {
             var OC = new VideoFile_CreateNew(fi);
             OC.Redo();
-            file = OC.of();
+            file = OC.GetReturnValue();
         }
         else
         {
             var OC = new PictureFile_CreateNew(fi);
             OC.Redo();
-            file = OC.of();
+            file = OC.GetReturnValue();
         }
 
         return file;
@@ -213,10 +215,10 @@ public partial class InstanceExecutor
         if (cmd == null)
             return null;
 
-        if (yr.yp.ja.TryGetValue(fileInfo.FullName.ToLowerInvariant(), out var FID))
+        if (yr.Index.IdsByKey.TryGetValue(fileInfo.FullName.ToLowerInvariant(), out var FID))
         {
             existing = true;
-            return yr.yp.ir[FID];
+            return yr.Index.PictureFiles[FID];
         }
 
         var file = ExtractOneFile(fileInfo);
@@ -224,11 +226,11 @@ public partial class InstanceExecutor
         {
             // The file is registered by id inside the write session, but its path key is added
             // after the session, so for a short time the id exists without a path entry.
-            yr.yp.ir.Add(file.ObjID, file);
-            file.ud = yr.yp.ji(fileInfo.DirectoryName).sh;
+            yr.Index.PictureFiles.Add(file.ObjID, file);
+            file.FirstpathId = yr.Index.ji(fileInfo.DirectoryName).ID;
         }
 
-        yr.yp.ja.TryAdd(fileInfo.FullName.ToLowerInvariant(), file.ObjID);
+        yr.Index.IdsByKey.TryAdd(fileInfo.FullName.ToLowerInvariant(), file.ObjID);
 
         yv(file, fileInfo, true, cmd.Metadata, cmd.VideoMetadata, cmd.MemoryStream, cmd.FaceChips);
         return file;
@@ -236,8 +238,8 @@ public partial class InstanceExecutor
 
     public void sDeleteFileConstraint(PictureFile file)
     {
-        yr.yp.ja.Remove(file.FullFilePath.ToLower(), out _);
-        yr.yp.ir.Remove(file.ObjID);
+        yr.Index.IdsByKey.Remove(file.FullFilePath.ToLower(), out _);
+        yr.Index.PictureFiles.Remove(file.ObjID);
     }
 
     public void DeleteFiles(IEnumerable<PictureFile> files) => yv(files, false, true);
@@ -251,23 +253,29 @@ public partial class InstanceExecutor
     {
         if (needDrop)
         {
-            aProcessed.ForEach(this.yv);
+            aProcessed.ForEach(Del_Ndx_PictureFileObject);
         }
 
         // A set of ids keeps the three RemoveAll passes to one lookup per link or object instead
         // of a scan of the whole input.
         var HashedID = new HashSet<int>(aProcessed.Select(obj => obj.ObjID).Distinct());
 
-        List<Face> Faces = aProcessed.SelectMany(file => file.Faces).ToList();
+        List<Face> Faces = aProcessed.SelectMany(file => file.Faces ?? new HashSet<int>())
+            .Where(yr.Index.Faces.ContainsKey).Select(id => yr.Index.Faces[id]).ToList();
         Faces_Delete(Faces, aProcessed);
 
-        aProcessed.ForEach(obj => obj.uf = false);
+        aProcessed.ForEach(obj => obj.tagged = false);
 
-        yr.yh.RemoveAll(link => HashedID.Contains(link.A));
-        yr.yf.RemoveAll(obj => HashedID.Contains(obj.sh));
-        yr.yp.iz.RemoveWhere(obj => HashedID.Contains(obj.sh));
+        yr.Links.RemoveAll(link => HashedID.Contains(link.A));
+        yr.Records.RemoveAll(obj => HashedID.Contains(obj.ID));
+        // Pictures are kept in the index, not among the records: their album and event links and
+        // the pictures themselves are dropped there.
+        foreach (var link in yr.Index.PictureFileLinks.Keys.Where(l => HashedID.Contains(l.A)).ToList())
+            yr.Index.PictureFileLinks.TryRemove(link, out _);
+        aProcessed.ToList().ForEach(sDeleteFileConstraint);
+        yr.Index.RemovableFiles.RemoveWhere(obj => HashedID.Contains(obj.ID));
 
-        aProcessed.ForEach(obj => obj.vq.Clear());
+        aProcessed.ForEach(obj => obj.Faces?.Clear());
 
         if (softMode)
             ResetCache();
@@ -279,11 +287,11 @@ public partial class InstanceExecutor
 
         // Both ends of the range are inclusive, and null date buckets are skipped. Files flagged
         // as removed are filtered out.
-        foreach (var key in yr.yp.iv.Keys)
+        foreach (var key in yr.Index.DateIndex.Keys)
         {
-            if (key >= start && key <= end && yr.yp.iv[key] != null)
+            if (key >= start && key <= end && yr.Index.DateIndex[key] != null)
             {
-                PreparedForViewModel.AddRange(yr.yp.iv[key]
+                PreparedForViewModel.AddRange(yr.Index.DateIndex[key]
                     .Select(it => yv(it))
                     .Where(obj => obj is not PictureFile { IsRemoved: true })
                     .Cast<IThumbObject>());
@@ -297,11 +305,11 @@ public partial class InstanceExecutor
     {
         List<IThumbObject> PreparedForViewModel = new();
 
-        foreach (var key in yr.yp.iv.Keys)
+        foreach (var key in yr.Index.DateIndex.Keys)
         {
-            if (key >= start && key <= end && yr.yp.iv[key] != null)
+            if (key >= start && key <= end && yr.Index.DateIndex[key] != null)
             {
-                PreparedForViewModel.AddRange(yr.yp.iv[key]
+                PreparedForViewModel.AddRange(yr.Index.DateIndex[key]
                     .Select(it => yw(it))
                     .Where(obj => obj is not PictureFile { IsRemoved: true })
                     .Cast<IThumbObject>());
@@ -317,36 +325,35 @@ public partial class InstanceExecutor
     /// </summary>
     internal void yv(Album myAlbum, List<Album> plural)
     {
-        var aID = plural.Select(obj => obj.sh).ToHashSet();
-        foreach (var k in yr.yp.it.Where(kp => aID.Contains(kp.Key.B)).ToList())
+        var aID = plural.Select(obj => obj.ID).ToHashSet();
+        foreach (var k in yr.Index.PictureFileLinks.Where(kp => aID.Contains(kp.Key.B)).ToList())
         {
-            yr.yp.it.TryRemove(k);
-            yr.yp.it.TryAdd(new Link_PictureFile_To_Parent(k.Key.A, myAlbum.sh), 0);
+            yr.Index.PictureFileLinks.TryRemove(k);
+            yr.Index.PictureFileLinks.TryAdd(new Link_PictureFile_To_Parent(k.Key.A, myAlbum.ID), 0);
         }
 
 
         foreach (var ax in plural)
         {
-            Library.yf.Remove(ax.sh);
+            Library.Records.Remove(ax.ID);
 
-            // Only links where the album is the A side and whose A object is flagged removed are
-            // dropped here.
-            Library.yh.RemoveAll(link => link.A == ax.sh && link.GetA.isRemoved);
+            // The merged album is gone, so every link where it is the A side (its folder link) is
+            // dropped.
+            Library.Links.RemoveAll(link => link.A == ax.ID);
         }
     }
 
-    public List<string> GetKeywords() => DB.Instance.yp.iu.Keys.ToList();
+    public List<string> GetKeywords() => DB.Instance.Index.KeywordIndex.Keys.ToList();
 
-    public int GetFilesCount() => yr.yp.ir.Count;
+    public int GetFilesCount() => yr.Index.PictureFiles.Count;
 
     public List<BaseValue> SmartAlbum_GetCameraModels()
     {
-        return yr.yp.ix.Keys
+        return yr.Index.TextIndex.Keys
             .OrderBy(obj => obj)
             .Select(obj => (BaseValue)new CameraValue
             {
-                Value = obj,
-                Name = obj
+                Value = obj
             })
             .ToList();
     }
@@ -354,13 +361,12 @@ public partial class InstanceExecutor
     /// <summary>
     /// Runs in parallel over all files; Distinct keeps a null lens once if some files have none.
     /// </summary>
-    public List<BaseValue> SmartAlbum_GetLens() => yr.yp.ir.Values.AsParallel()
+    public List<BaseValue> SmartAlbum_GetLens() => yr.Index.PictureFiles.Values.AsParallel()
         .Select(obj => obj.LensModel)
         .Distinct()
         .Select(obj => (BaseValue)new LensValue
         {
-            Value = obj,
-            Name = obj
+            Value = obj
         })
         .OrderBy(obj => obj.Value).ToList();
 
@@ -372,13 +378,12 @@ public partial class InstanceExecutor
         if (obj is GoogleAlbum) return GoogleAlbumsSet;
         if (obj is SmugMugAlbum) return SmugMugAlbumsSet;
 
-        // For an album, the parent is the first link pointing to it that is either a root link or
-        // comes from a Folder; First throws if none exists.
+        // For an album, the parent is the folder of its album-to-folder link (the album is the A
+        // side); First throws if none exists.
         if (obj is AlbumBase)
         {
-            var l = Library.yh.Where(link => link.B == obj.sh
-                                             && (link.dM == LinkType.Root || Library.yf[link.A] is Folder));
-            return (Folder)l.Select(link => link.GetA).First();
+            var l = Library.Links.Where(link => link.A == obj.ID && link.Type == LinkType.Album_To_Folder);
+            return (Folder)l.Select(link => link.GetB).First();
         }
 
         if (obj is Folder) return Folder_GetParent(obj as Folder);
@@ -393,17 +398,18 @@ public partial class InstanceExecutor
     /// </summary>
     public DbBase Obj(int id)
     {
-        if (yr.yf.TryGetValue(id, out var obj))
+        FirstPath fp;
+        if (yr.Records.TryGetValue(id, out var obj))
             return obj;
-        if (yr.yp.ir.TryGetValue(id, out PictureFile pf))
+        if (yr.Index.PictureFiles.TryGetValue(id, out PictureFile pf))
             return pf;
-        if (yr.yp.ji(id, out FirstPath fp))
+        if ((fp = yr.Index.ji(id)) != null)
             return fp;
-        if (yr.yp.jg.TryGetValue(id, out Location gl))
+        if (yr.Index.Locations.TryGetValue(id, out Location gl))
             return gl;
-        if (yr.yp.jc.TryGetValue(id, out Person an))
+        if (yr.Index.Persons.TryGetValue(id, out Person an))
             return an;
-        if (Library.yp.jb.TryGetValue(id, out Face an2))
+        if (Library.Index.Faces.TryGetValue(id, out Face an2))
             return an2;
 
         throw new ArgumentException("");
@@ -411,7 +417,7 @@ public partial class InstanceExecutor
 
     public DbBase ObjFace(int id)
     {
-        if (Library.yp.jb.TryGetValue(id, out Face an2))
+        if (Library.Index.Faces.TryGetValue(id, out Face an2))
             return an2;
 
         throw new ArgumentException("");
@@ -419,17 +425,18 @@ public partial class InstanceExecutor
 
     public DbBase ObjectNullable(int id)
     {
-        if (yr.yf.TryGetValue(id, out var obj))
+        FirstPath fp;
+        if (yr.Records.TryGetValue(id, out var obj))
             return obj;
-        if (yr.yp.ir.TryGetValue(id, out PictureFile pf))
+        if (yr.Index.PictureFiles.TryGetValue(id, out PictureFile pf))
             return pf;
-        if (yr.yp.ji(id, out FirstPath fp))
+        if ((fp = yr.Index.ji(id)) != null)
             return fp;
-        if (yr.yp.jg.TryGetValue(id, out Location gl))
+        if (yr.Index.Locations.TryGetValue(id, out Location gl))
             return gl;
-        if (yr.yp.jc.TryGetValue(id, out Person an))
+        if (yr.Index.Persons.TryGetValue(id, out Person an))
             return an;
-        if (Library.yp.jb.TryGetValue(id, out Face an2))
+        if (Library.Index.Faces.TryGetValue(id, out Face an2))
             return an2;
 
         return null;
@@ -473,12 +480,12 @@ public partial class InstanceExecutor
             {
                 if (file.MetaDataArray != null)
                 {
-                    yv(file, file.CreationTime);
-                    yw(file);
-                    yv(file);
+                    Del_Ndx_PictureFileDate(file, file.CreationTime);
+                    Del_Ndx_KeyWordsToPictureFile(file);
+                    Del_Ndx_CameraModelToPictureFile(file);
 
                     file.MetaDataArray = metadataItem;
-                    yw(file, file.CreationTime);
+                    Add_Ndx_PictureFileDate(file, file.CreationTime);
                     Add_Ndx_KeyWordsToPictureFile(file);
                     Add_Ndx_CameraModelToPictureFile(file);
                     PictureFile_SetDescription(file, file.MetaDataArray.Description);
@@ -501,8 +508,8 @@ public partial class InstanceExecutor
             List<FileFaceChange> Delta;
             using (new DBSessionWrite())
             {
-                Delta = bfg(file);
-                za(file);
+                Delta = Add_Ndx_FileFaceChanges(file);
+                Add_Ndx_FileLocationChanges(file);
             }
 
             Thumbnails_WriteFaceChips(file, Delta, faceChips, null);
@@ -518,7 +525,7 @@ public partial class InstanceExecutor
         if (XMP != null)
         {
             file.SidecarXMPPresent = XMP.Exists;
-            file.uc                = XMP.LastWriteTime;
+            file.logoDate          = XMP.LastWriteTime;
         }
 
         return true;
@@ -535,8 +542,8 @@ public partial class InstanceExecutor
         if (XMP != null)
         {
             file.SidecarXMPPresent = XMP.Exists;
-            file.uc                = XMP.LastWriteTime;
-            using (new DBSessionWrite()) yw(file);
+            file.logoDate          = XMP.LastWriteTime;
+            using (new DBSessionWrite()) Del_Ndx_KeyWordsToPictureFile(file);
 
             file.MetaDataArray.Caption        = metadataItem.Caption;
             file.MetaDataArray.Description    = metadataItem.Description;
@@ -551,8 +558,8 @@ public partial class InstanceExecutor
         }
     }
 
-    public List<PictureFile> GetPictureFiles() => yr.yp.ir.Values.ToList();
-    public Dictionary<string,int> GetPictureFilesConstraints() => yr.yp.ja.ToDictionary(obj=>obj.Key,obj=>obj.Value);
+    public List<PictureFile> GetPictureFiles() => yr.Index.PictureFiles.Values.ToList();
+    public Dictionary<string,int> GetPictureFilesConstraints() => yr.Index.IdsByKey.ToDictionary(obj=>obj.Key,obj=>obj.Value);
 
     /// <summary>
     /// Returns null when the queue is missing or empty; the queue is locked during the count check
@@ -560,12 +567,12 @@ public partial class InstanceExecutor
     /// </summary>
     public DBTask Tasks_Deque()
     {
-        if (yr.yl != null)
+        if (yr.TaskQueue != null)
         {
-            lock (yr.yl)
+            lock (yr.TaskQueue)
             {
-                if (yr.yl.Count > 0)
-                    return yr.yl.Dequeue();
+                if (yr.TaskQueue.Count > 0)
+                    return yr.TaskQueue.Dequeue();
             }
         }
 
@@ -574,28 +581,28 @@ public partial class InstanceExecutor
 
     public void Tasks_Enqueue(DBTask task)
     {
-        if (yr.yl != null)
+        if (yr.TaskQueue != null)
         {
-            lock (yr.yl)
+            lock (yr.TaskQueue)
             {
-                yr.yl.Enqueue(task);
+                yr.TaskQueue.Enqueue(task);
             }
         }
     }
 
     /// <summary>
     /// Removes every queued task sharing the given task's yX value by building a new queue, which
-    /// replaces yr.yl.
+    /// replaces yr.TaskQueue.
     /// </summary>
     public void Tasks_Discard(DBTask task)
     {
-        if (yr.yl != null)
+        if (yr.TaskQueue != null)
         {
-            var IQ = yr.yl.ToList().Where(tx => tx.yX != task.yX);
-            yr.yl = new Queue<DBTask>(IQ);
+            var IQ = yr.TaskQueue.ToList().Where(tx => ((WebAlbumUploadTask)tx).WebAlbumId != ((WebAlbumUploadTask)task).WebAlbumId);
+            yr.TaskQueue = new Queue<DBTask>(IQ);
         }
     }
 
-    public void Tasks_SetCurrent(DBTask task) => yr.ym = task;
-    public void Tasks_Clear() => yr.yl.Clear();
+    public void Tasks_SetCurrent(DBTask task) => yr.CurrentTask = task;
+    public void Tasks_Clear() => yr.TaskQueue.Clear();
 }

@@ -16,7 +16,7 @@ public partial class InstanceExecutor
         var pFile = Library.Links
             .Where(l => l.Type == LinksEnum.FaceFile)
             .Cast<Link_FolderA_Inside_FolderB>()
-            .FirstOrDefault(l => l.FolderA_objID == StaticRes.FaceFolder);
+            .FirstOrDefault(l => l.A == StaticRes.FaceFolder);
 
         if (pFile == null)
             return;
@@ -30,7 +30,7 @@ public partial class InstanceExecutor
         // Children of the face albums go first, then links into the albums, while the album list
         // still identifies them.
         DB.Instance.DictT<DbBase>().RemoveAll(db => faceAlbums.Any(album => db.ParentID == album.ObjID));
-        Library.Links.RemoveAll(l => faceAlbums.Any(album => l.FileB.ObjID == album.ObjID));
+        Library.Links.RemoveAll(l => faceAlbums.Any(album => l.GetB.ObjID == album.ObjID));
 
         DB.Instance.DictT<DbBase>().RemoveAll(db => db.ParentID == StaticRes.FaceFolder);
         // The face-folder link is removed last; without it this method returns early on the next
@@ -41,65 +41,65 @@ public partial class InstanceExecutor
     internal void UNPersonTreatment()
     {
         // Delete inaccessible pictures
-        Library.Faces.it
-            .Where(kvp => kvp.Key.Parent.ObjID == StaticRes.FaceFolder)
+        Library.Index.PictureFileLinks
+            .Where(kvp => kvp.Key.B == StaticRes.FaceFolder)
             .ToList()
             .ForEach(kvp => DeleteLink(kvp.Key));
 
         // The person-scoped face links go before the person records, which removes every FaceFile
         // link whose source is the Person root.
-        Library.Links.RemoveAll(l => l.Type == LinksEnum.FaceFile && l.FileA.sh == StaticRes.Person);
+        Library.Links.RemoveAll(l => l.Type == LinksEnum.FaceFile && l.GetA.ID == StaticRes.Person);
 
         DB.Instance.DictT<DbBase>().Where(db => db is Person).Cast<Person>()
             .Where(p => p.ParentID == StaticRes.Person)
             .ForEach(p => DB.Instance.DictT<Person>().RemoveFromDict(p));
 
-        Library.Faces.ir
-            .Where(kvp => kvp.Value.ParentID == StaticRes.Person)
+        Library.Index.PictureFiles
+            .Where(kvp => kvp.Value.FirstpathId == StaticRes.Person)
             .ForEach(kvp => DB.Instance.DictT<PictureFile>().RemoveFromDict(kvp.Value));
 
-        var invalidLinks = Library.Faces.it.Where(kvp => kvp.Key.Parent.ObjID == StaticRes.Person).ToList();
+        var invalidLinks = Library.Index.PictureFileLinks.Where(kvp => kvp.Key.B == StaticRes.Person).ToList();
 
         if (invalidLinks.Any())
-            Logger.Logger.Append($"Deleting {invalidLinks.Count} Person links id but could have access to folder");
+            uCoreServices.Logger.Logger.Append($"Deleting {invalidLinks.Count} Person links id but could have access to folder");
 
         invalidLinks.ForEach(kvp => DeleteDependence(kvp.Value));
 
         // Strips face ids that no longer exist in the face store, so persons never refer to
         // missing faces.
-        foreach (var person in Library.Faces.jc.Values)
-            person.Faces.RemoveWhere(i => !Library.Faces.jb.ContainsKey(i));
+        foreach (var person in Library.Index.Persons.Values)
+            person.Faces.RemoveWhere(i => !Library.Index.Faces.ContainsKey(i));
 
         // Drops entries of ja whose value is a known picture that is still unprocessed.
         // Faces_GetAllNotProcessedFiles is called again for each entry, so the cost grows with
         // both counts.
-        Library.Faces.ja
-            .Where(kvp => Library.Faces.ir.ContainsKey(kvp.Value) &&
+        Library.Index.IdsByKey
+            .Where(kvp => Library.Index.PictureFiles.ContainsKey(kvp.Value) &&
                           Faces_GetAllNotProcessedFiles().Any(f => f.ObjID == kvp.Value))
             .ToList()
-            .ForEach(kvp => Library.Faces.ja.Remove(kvp.Key));
+            .ForEach(kvp => Library.Index.IdsByKey.TryRemove(kvp.Key, out _));
     }
 
     public List<Person> Faces_GetPersons()
     {
-        return Library.Faces.jc
+        return Library.Index.Persons
             .Values.Where(p => !string.IsNullOrWhiteSpace(p.Name)).ToList();
     }
 
     public List<Person> Faces_GetPersonsWithUnnamed()
     {
-        return Library.Faces.jc
+        return Library.Index.Persons
             .Values.Where(p => p.Faces.Count > 0).ToList();
     }
 
     public List<Person> Faces_GetClusters(bool skipHidden, bool skipNamed)
     {
         if (skipNamed)
-            return Library.Faces.jc
+            return Library.Index.Persons
                 .Values.Where(p => !skipHidden || !p.HideCluster)
                 .Where(p => string.IsNullOrWhiteSpace(p.Name)).ToList();
         else
-            return Library.Faces.jc
+            return Library.Index.Persons
                 .Values.Where(p => !skipHidden || !p.HideCluster).ToList();
     }
 
@@ -107,14 +107,14 @@ public partial class InstanceExecutor
     {
         var fileIdInTrash = new HashSet<int>();
 
-        foreach (var trashObject in DB.Instance.DictT<DbBase>().OfType<TrashObject>().Select(n => n.id))
+        foreach (var trashObject in DB.Instance.DictT<DbBase>().OfType<TrashObject>().Select(n => n.DeletedObjectID))
             fileIdInTrash.Add(trashObject);
 
         // Builds a face-to-picture map first, then filters it: a face is kept only if neither the
         // face nor its picture is marked Deleted, the face has UnknownConfidence set, and the
         // picture's ObjID is not the id of any TrashObject.
         return cluster.Faces.ToDictionary(f => DB.Get<Face>(f), f => DB.Get<PictureFile>(DB.Get<Face>(f).FileId)).
-            Where(kvp => !kvp.Key.Deleted && !kvp.Value.Deleted).
+            Where(kvp => !kvp.Key.Deleted && !kvp.Value.IsRemoved).
             Where(kvp => kvp.Key.UnknownConfidence).
             Where(kvp => !fileIdInTrash.Contains(kvp.Value.ObjID)).ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
     }
@@ -123,12 +123,12 @@ public partial class InstanceExecutor
     {
         var models = new List<FaceViewModel>();
         foreach (var faceId in person.Faces)
-            if (Library.Faces.jb.ContainsKey(faceId))
+            if (Library.Index.Faces.ContainsKey(faceId))
             {
                 var face = (Face)Obj(faceId);
 
-                if (Library.Faces.ir.ContainsKey(face.FileId))
-                    models.Add(new FaceViewModel(Library.Faces.ir[face.FileId], (Face)Obj(faceId)) { Person = person, ConfirmState = ThumbConfirmation.ConfirmFaceQuestion });
+                if (Library.Index.PictureFiles.ContainsKey(face.FileId))
+                    models.Add(new FaceViewModel(Library.Index.PictureFiles[face.FileId], (Face)Obj(faceId)) { Person = person, ConfirmState = ThumbConfirmation.ConfirmFaceQuestion });
             }
 
         // MergePerson passes noFilter so it also moves protected faces; every other caller filters
@@ -146,7 +146,7 @@ public partial class InstanceExecutor
         var facesOfPerson = new HashSet<Face>(models.Select(fm => fm.Face));
         // The ids are taken now because the link filter below runs after the faces have changed
         // cluster.
-        var facesIdOfPerson = new HashSet<int>(facesOfPerson.Select(f => f.sh));
+        var facesIdOfPerson = new HashSet<int>(facesOfPerson.Select(f => f.ID));
         // save files that the faces of the person are on
         var filesOfPerson = models.Select(fm => fm.File).Distinct().ToList();
 
@@ -154,21 +154,21 @@ public partial class InstanceExecutor
         // pointing at a person that no longer exists.
         facesOfPerson.ForEach(ChangeFaceCluster);
 
-        filesOfPerson.ForEach(file => Library.Faces_AddChangeWorkload(file.sh));
+        filesOfPerson.ForEach(file => Library.Faces_AddChangeWorkload(file.ID));
 
         // Only FaceFile links from this person to a file that still holds one of the person's
         // faces are removed, so links to other files stay.
         filesOfPerson.ForEach(file => Library.Links.RemoveAll(l => l.Type == LinksEnum.FaceFile &&
-                                                                   l.FileA.sh == person.ObjID &&
-                                                                   l.FileB.sh == file.sh &&
+                                                                   l.GetA.ID == person.ObjID &&
+                                                                   l.GetB.ID == file.ID &&
                                                                    file.Faces.Any(facesIdOfPerson.Contains)));
 
-        Library.Faces.jc.Remove(person.ObjID);
+        Library.Index.Persons.Remove(person.ObjID);
     }
 
     public Dictionary<Person, int> Faces_Persons_CountFaces()
     {
-        return Library.Faces.jc.ToDictionary(kvp => kvp.Value,
+        return Library.Index.Persons.ToDictionary(kvp => kvp.Value,
             kvp => kvp.Value.Faces.Count);
     }
 
@@ -189,13 +189,13 @@ public partial class InstanceExecutor
     public List<FaceViewModel> Faces_GetAllUnknown()
     {
         var lf = new List<FaceViewModel>();
-        foreach (var person in Library.Faces.jc.Values.Where(p => string.IsNullOrWhiteSpace(p.Name)))
+        foreach (var person in Library.Index.Persons.Values.Where(p => string.IsNullOrWhiteSpace(p.Name)))
             foreach (var face in person.Faces.Select(id => (Face)Obj(id)).Where(f => f.Deleted == false).ToList())
-                if (Library.Faces.jb.ContainsKey(face.sh))
+                if (Library.Index.Faces.ContainsKey(face.ID))
                 {
-                    var face1 = (Face)Obj(face.sh);
+                    var face1 = (Face)Obj(face.ID);
 
-                    if (Library.Faces.ir.ContainsKey(face1.FileId))
+                    if (Library.Index.PictureFiles.ContainsKey(face1.FileId))
                     {
                         var pict = (PictureFile)Obj(face1.FileId);
                         lf.Add(new FaceViewModel(pict, face) { Person = person, ConfirmState = ThumbConfirmation.ConfirmFaceQuestion });
@@ -213,10 +213,10 @@ public partial class InstanceExecutor
     {
         var fileIdInTrash = new HashSet<int>();
 
-        foreach (var trashObject in DB.Instance.DictT<DbBase>().OfType<TrashObject>().Select(n => n.id).Distinct())
+        foreach (var trashObject in DB.Instance.DictT<DbBase>().OfType<TrashObject>().Select(n => n.DeletedObjectID).Distinct())
             fileIdInTrash.Add(trashObject);
 
-        return Library.Faces.ir.Values
+        return Library.Index.PictureFiles.Values
             .Where(f => !fileIdInTrash.Contains(f.ObjID) && f.FaceIdxAssignment != DB.FaceIdxAssign.Ok).ToList();
     }
 
@@ -224,15 +224,15 @@ public partial class InstanceExecutor
     {
         var fileIdInTrash = new HashSet<int>();
 
-        foreach (var trashObject in DB.Instance.DictT<DbBase>().OfType<TrashObject>().Select(n => n.id).Distinct())
+        foreach (var trashObject in DB.Instance.DictT<DbBase>().OfType<TrashObject>().Select(n => n.DeletedObjectID).Distinct())
             fileIdInTrash.Add(trashObject);
 
         // Counts pictures that are neither Deleted nor in the trash; the not-processed count also
         // excludes trashed files but does not check Deleted.
-        totalCount = Library.Faces.ir
-            .Count(kvp => !kvp.Value.Deleted && !fileIdInTrash.Contains(kvp.Value.ObjID));
+        totalCount = Library.Index.PictureFiles
+            .Count(kvp => !kvp.Value.IsRemoved && !fileIdInTrash.Contains(kvp.Value.ObjID));
 
-        personsCount = Library.Faces.jc.Count;
+        personsCount = Library.Index.Persons.Count;
         notProcessed = Faces_GetAllNotProcessedFiles().Count();
     }
 
@@ -243,10 +243,10 @@ public partial class InstanceExecutor
     public (int pictures, int thumb, int people, int faces) Faces_Count()
     {
         return (
-            Library.Faces.ir.Values.Count(f => f.FaceIdxAssignment == DB.FaceIdxAssign.Ok),
-            Library.Faces.ir.Values.Count(f => f.FaceIdxAssignment == DB.FaceIdxAssign.VersionRequest),
-            Library.Faces.ir.Values.Count(f => f.FaceIdxAssignment == DB.FaceIdxAssign.Failure),
-            Library.Faces.jb.Count);
+            Library.Index.PictureFiles.Values.Count(f => f.FaceIdxAssignment == DB.FaceIdxAssign.Ok),
+            Library.Index.PictureFiles.Values.Count(f => f.FaceIdxAssignment == DB.FaceIdxAssign.VersionRequest),
+            Library.Index.PictureFiles.Values.Count(f => f.FaceIdxAssignment == DB.FaceIdxAssign.Failure),
+            Library.Index.Faces.Count);
     }
 
     public List<FaceViewModel> Faces_Get(PictureFile file) => Faces_Get(new List<PictureFile> { file });
@@ -295,7 +295,7 @@ public partial class InstanceExecutor
     public void Face_GetClusterAndPerson(Face face, out Person person)
     {
         // Yields null when no person holds the face, despite the non-null annotation.
-        person = Library.Faces.jc.Values.FirstOrDefault(p => p.Faces.Contains(face.ObjID))!;
+        person = Library.Index.Persons.Values.FirstOrDefault(p => p.Faces.Contains(face.ObjID))!;
     }
 
     public void Faces_Delete(IEnumerable<Face> faces, IEnumerable<PictureFile> files)
@@ -304,19 +304,19 @@ public partial class InstanceExecutor
         var facesIds = new HashSet<int>(facesList.Select(f => f.ObjID));
 
         // Removes the faces from the face store
-        facesList.ForEach(f => Library.Faces.jb.Remove(f.ObjID));
+        facesList.ForEach(f => Library.Index.Faces.TryRemove(f.ObjID, out _));
 
         // Marks the pictures of the faces as changed
         facesList.ForEach(f => Library.Faces_AddChangeWorkload(f.FileId));
 
         // Iterates a copy because persons are removed from the dictionary inside the loop.
-        foreach (var person in Library.Faces.jc.Values.ToList())
+        foreach (var person in Library.Index.Persons.Values.ToList())
         {
             person.Faces.RemoveWhere(fid => facesIds.Contains(fid));
             // Only unnamed clusters are dropped once empty; a named person stays even with no
             // faces.
             if (person.Faces.Count == 0 && string.IsNullOrEmpty(person.Name))
-                Library.Faces.jc.Remove(person.ObjID);
+                Library.Index.Persons.Remove(person.ObjID);
         }
     }
 
@@ -326,26 +326,26 @@ public partial class InstanceExecutor
 
         // userCoverId 0 means no cover was requested; an id that is not among the filtered faces
         // also falls through to the automatic choice.
-        var coverViewModel = userCoverId != 0 ? models.FirstOrDefault(m => m.Face.objIDStatic == userCoverId) : null;
+        var coverViewModel = userCoverId != 0 ? models.FirstOrDefault(m => m.Face.ObjID == userCoverId) : null;
 
         if (coverViewModel != null)
         {
-            person.SetCoverFace(coverViewModel.Face.sh);
-            person.LargeCoverFileId = coverViewModel.File.sh;
+            person.SetCoverFace(coverViewModel.Face.ID);
+            person.LargeCoverFileId = coverViewModel.File.ID;
             person.UserCover = true;
-            DBToBusinessLogic.PersonThumb(coverViewModel);
+            DBToBusinessLogic?.PersonThumb(coverViewModel);
         }
         else
         {
             var smallest = BestCoverCandidate(person);
-            var user = models.FirstOrDefault(m => m.Face.objIDStatic == person.CoverFaceId);
+            var user = models.FirstOrDefault(m => m.Face.ObjID == person.CoverFaceId);
 
             // Pick the next if one exists and either it's not marked as user cover, or it's the same as the user cover or there's not a user cover picked
-            if (smallest != null && (person.LargeCoverFileId != smallest.File.sh && !person.UserCover || user == null))
+            if (smallest != null && (person.LargeCoverFileId != smallest.File.ID && !person.UserCover || user == null))
             {
-                person.SetCoverFace(smallest.Face.sh);
-                person.LargeCoverFileId = smallest.File.sh;
-                DBToBusinessLogic.PersonThumb(smallest);
+                person.SetCoverFace(smallest.Face.ID);
+                person.LargeCoverFileId = smallest.File.ID;
+                DBToBusinessLogic?.PersonThumb(smallest);
             }
         }
     }

@@ -1,4 +1,3 @@
-using ExifLibrary;
 using ProtoBuf;
 using System.Text.Unicode;
 using System.Numerics;

@@ -3,8 +3,6 @@ using uStorage.Data;
 using uStorage.Data.Albums;
 using ProtoBuf;
 using uCoreServices.Interfaces;
-using uStorage.Data.Albums.Criterions;
-using uStorage.Data.Albums.Smart;
 
 namespace uStorage
 {

@@ -5,7 +5,7 @@ namespace uStorage
     /// <summary>
     /// Plain search result that pairs an object id with its matched type, name and path.
     /// </summary>
-    public class SearchObject
+    public partial class SearchObject
     {
         public int Id;
         public MatchedObject Type;

@@ -88,7 +88,7 @@ public sealed partial class ImportBrowserView : UserControl
     }
 
     /// <summary>
-    /// Folder items have a null Info, so a selected folder adds a null entry to the list.
+    /// A selected folder is passed as the folder (its files are imported), a file as the file.
     /// </summary>
     private ImportRequest BuildArgs()
     {
@@ -97,7 +97,7 @@ public sealed partial class ImportBrowserView : UserControl
             StoreEventInDB = true,
             HasNoUI = true,
             ElementsInDirectory = Browser.Selection
-                .Select<LocalBrowserItem, FileSystemInfoExt>(x => x.Info)
+                .Select<LocalBrowserItem, FileSystemInfoExt>(x => x.IsFolder ? x.Directory : x.Info)
                 .ToList(),
         };
     }

@@ -5,7 +5,6 @@ using Microsoft.UI.Xaml.Input;
 using Microsoft.UI.Xaml.Media;
 using Calretec.WinUI.ViewModels;
 using uPhoto;
-using uPhoto.Database;
 
 namespace Calretec.WinUI.InfoPanel;
 
@@ -107,7 +106,7 @@ public sealed partial class KeywordsPad : UserControl
                 {
                     Text  = string.Format(ResourceStrings.Keyword.ContextMenu_ChangeKeyword, kw),
                     Tag   = kw,
-                    Icon  = new FontIcon() { Glyph = "\uE104", FontFamily = new Microsoft.UI.Xaml.Media.FontFamily("Windows.UI.Xaml.Controls.Symbols")  },
+                    Icon  = new FontIcon() { Glyph = "\uE104", FontFamily = Theme.IconFont(Theme.SegoeFluentIconsName)  },
                 };
                 change_item.Click += ChangeKeywordItem_Click;
                 flyout.Items.Add(change_item);
@@ -116,7 +115,7 @@ public sealed partial class KeywordsPad : UserControl
                 {
                     Text = string.Format(ResourceStrings.Keyword.ContextMenu_DeleteKeyword, kw),
                     Tag = kw,
-                    Icon = new FontIcon() { Glyph = "\uE107", FontFamily=new Microsoft.UI.Xaml.Media.FontFamily("Windows.UI.Xaml.Controls.Symbols") }
+                    Icon = new FontIcon() { Glyph = "\uE107", FontFamily = Theme.IconFont(Theme.SegoeFluentIconsName) }
                 };
                 delete_item.Click += DeleteKeywordItem_Click;
                 flyout.Items.Add(delete_item);

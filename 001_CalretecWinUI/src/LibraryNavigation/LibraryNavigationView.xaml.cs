@@ -869,7 +869,7 @@ public sealed partial class LibraryNavigationView : UserControl, ITreeView
             };
             // The payload loads its thumbnails inside a read session. The returned list is
             // whatever LoadThumbs left in the payload, and it can still be null.
-            DBSessionRead.Run(Database.DBInstance, payload.LoadThumbs);
+            DBSessionRead.Run(uStorage.DB.DBInstance, payload.LoadThumbs);
             return payload.thumbs;
         }
 

@@ -381,13 +381,13 @@ namespace Calretec.WinUI.LibraryNavigation
                 return null;
             }
 
-            // With no RenameHandler the result is (false, null): editing ends and no error is
-            // shown.
+            // With no RenameHandler the result is (false, null): the editor stays open and no
+            // error is shown.
             var (success, error) = RenameHandler?.Invoke(node, node.EditText) ?? (false, null);
 
-            // IsEditing is set to the handler's first value, so the handler decides whether the
-            // editor stays open. The error is stored and also returned to the caller.
-            node.IsEditing = success;
+            // A successful rename closes the editor; a failed one keeps it open. The error is
+            // stored and also returned to the caller.
+            node.IsEditing = !success;
             RenameError = error;
             return error;
         }
@@ -452,7 +452,7 @@ namespace Calretec.WinUI.LibraryNavigation
                 // Reading the virtual folder tree runs off the UI thread. Everything after the
                 // await runs on the captured context, so the view-model updates stay on the UI
                 // thread.
-                var tree = await System.Threading.Tasks.Task.Run(() => uStorage.Database.DBInstance.Executor.VirtualFolders);
+                var tree = await System.Threading.Tasks.Task.Run(() => uStorage.DB.DBInstance.Executor.VirtualFolders);
 
                 // A newer rebuild, or NotifyExternalFoldersRebuild, has bumped the generation, so
                 // this result is stale. Returning here also skips applying it to the database.
@@ -463,9 +463,9 @@ namespace Calretec.WinUI.LibraryNavigation
 
                 // The rebuilt tree is applied inside a write session, and only by the rebuild that
                 // is still current.
-                using (var session = new uStorage.DBSessionWrite(uStorage.Database.DBInstance))
+                using (var session = new uStorage.DBSessionWrite(uStorage.DB.DBInstance))
                 {
-                    uStorage.Database.DBInstance.Executor.Folders_ApplyRebuiltTree(tree);
+                    uStorage.DB.DBInstance.Executor.Folders_ApplyRebuiltTree(tree);
                 }
 
                 var root = project(tree);
@@ -514,7 +514,7 @@ namespace Calretec.WinUI.LibraryNavigation
 
             // The in-memory tree is already rebuilt; project it fresh and carry the
             // tree state (expansion + selection) over onto the new nodes.
-            var root = project(uStorage.Database.DBInstance.Executor.VirtualFolders);
+            var root = project(uStorage.DB.DBInstance.Executor.VirtualFolders);
             SetFoldersRoot(root);
             restoreExpanded(root, expanded);
 

@@ -16,7 +16,7 @@ namespace SampleApplication
 	/// <summary>
 	/// Zagotavlja aplikacijsko specifično vedenje, ki dopolnjuje privzeti razred aplikacije
 	/// </summary>
-	public class App : Application
+	public class App : Microsoft.UI.Xaml.Application
 	{
 		/// <summary>
 		/// Keeps Application's default behavior; the constructor adds nothing.

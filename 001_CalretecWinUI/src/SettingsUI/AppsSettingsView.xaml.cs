@@ -2,6 +2,8 @@ using Calretec.Platform.FileExtentions;
 using Calretec.Platform.Win;
 using static Calretec.Platform.Win.FileAssociations;
 using System.Linq;
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
 using uCoreServices;
 using uCoreServices.IO;
 using uPhoto;

@@ -1,4 +1,5 @@
 using System.Linq;
+using Microsoft.UI.Xaml.Controls;
 using uCoreServices;
 using uPhoto;
 using Calretec.UI.Keywords;

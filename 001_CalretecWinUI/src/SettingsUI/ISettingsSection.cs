@@ -1,4 +1,3 @@
-using uCoreServices.UI.WinUI.Extensions;
 
 namespace Calretec.WinUI.SettingsUI;
 

@@ -397,7 +397,7 @@ namespace Calretec.WinUI.ViewModels
                 // counted whether or not they are visible.
                 int total  = thumbs.Count(z => z.Thumb is Folder or FirstPath);
                 int filesV = thumbs.Count(z => z.Thumb is PictureFile && z.IsVisible);
-                return uCoreServices.Text.TextFormatter.FormatThumbs(0, 0, filesV, total);
+                return uCoreServices.Text.TextFormatter.FormatThumbs(filesV, 0, total, 0);
             }
 
             // Album → count of contained files.
@@ -525,7 +525,7 @@ namespace Calretec.WinUI.ViewModels
             List<ThumbInfo> subselection = DataContext.Instance.Selection.Where(x => x.IsVisible).ToList();
             List<ThumbInfo> visible      = ThumbsView.ViewModel.VisibleThumbs.ToList();
             // Folders are left out of this list, and so are hidden thumbnails.
-            List<ThumbInfo> thumbs       = DataContext.Instance.Thumbnails.Where(t => !(t is Folder) && t.IsVisible).ToList();
+            List<ThumbInfo> thumbs       = DataContext.Instance.Thumbnails.Where(t => !(t.Thumb is Folder) && t.IsVisible).ToList();
 
             return new ViewPortState(selected, nb, selectedGroup, subselection, visible, thumbs);
         }

@@ -44,7 +44,7 @@ public partial class ImageViewModel : BaseViewModel<Calretec.WinUI.ImageView, Im
             Faces_ShowFullPhotos = true
         };
 
-    [ObservableProperty] private string       slideshowIntervalText    = FormatSlideshowInterval(5);
+    [ObservableProperty] private string       slideshowIntervalText    = FormatSlideshowInterval(10000);
     [ObservableProperty] private string       slideshowButtonGlyph     = "\uF5B0";
     [ObservableProperty] private Visibility slideshowPanelVisibility = Visibility.Collapsed;
     [ObservableProperty] private Visibility mediaPlayerGridVisibility = Visibility.Collapsed;
@@ -90,12 +90,14 @@ public partial class ImageViewModel : BaseViewModel<Calretec.WinUI.ImageView, Im
     }
 
     /// <summary>
-    /// Sixty seconds or more are shown in whole minutes, with the remainder dropped: 90 shows as "1
-    /// min" and 45 as "45 sec".
+    /// The interval is in milliseconds (the Tags of the interval menu). Sixty seconds or more are
+    /// shown in whole minutes, with the remainder dropped: 90000 shows as "1 min", 45000 as
+    /// "45 sec" and 500 as "0.5 sec".
     /// </summary>
-    public static string FormatSlideshowInterval(int seconds)
+    public static string FormatSlideshowInterval(int milliseconds)
     {
-        return seconds >= 60 ? $"{seconds / 60} {ResourceStrings.Thumbview.min}" : $"{seconds} {ResourceStrings.Thumbview.sec}";
+        double seconds = milliseconds / 1000.0;
+        return seconds >= 60 ? $"{(int)seconds / 60} {ResourceStrings.Thumbview.min}" : $"{seconds.ToString("0.#", System.Globalization.CultureInfo.CurrentCulture)} {ResourceStrings.Thumbview.sec}";
     }
 
     public Dictionary<int, Bitmap> FaceChipsHelper => _helper;
@@ -171,13 +173,11 @@ public partial class ImageViewModel : BaseViewModel<Calretec.WinUI.ImageView, Im
         Subscriptions.Dispose();
     }
    
-    public void SlideshowInterval(int seconds, string name)
+    public void SlideshowInterval(int milliseconds, string name)
     {
 
         SlideshowIntervalText = name;
-        // Unlike the other slideshow actions, this one is invoked without a null check, so a
-        // handler has to be assigned before it is called.
-        OnSlideshowInterval(seconds);
+        OnSlideshowInterval?.Invoke(milliseconds);
     }
 
 

@@ -156,14 +156,14 @@ namespace Calretec.WinUI.ViewModels
                 {
                     // The thumbnail is fetched here on the calling thread, not in the dispatcher
                     // lambda.
-                    stream = Database.DBInstance.Executor.Thumbnails_FileGet((e.State as PictureFile).ObjID);
+                    stream = uStorage.DB.DBInstance.Executor.Thumbnails_FileGet((e.State as PictureFile).ObjID);
                 }
                 else if (e.State is byte[])
                 {
                     stream = new MemoryStream(e.State as byte[]);
                 }
 
-                View.DispatcherQueue.TryEnqueue(() =>
+                View.DispatcherQueue.TryEnqueue(async () =>
                 {
                     ImportProgressCardVisibility = Visibility.Visible;
                     ImportPendingStartCardVisibility = Visibility.Collapsed;
@@ -172,8 +172,8 @@ namespace Calretec.WinUI.ViewModels
                     Caption = percent + "%";
 
                     CaptionCopyDestination = Import_Details_NumPictures.Value(e.JobProgress, e.JobSize);
-                    // The load is started without awaiting; the discard makes that explicit.
-                    _ = WinBitmap.LoadWriteableBitmapFromStreamAsync(stream, WinBitmap.ItemGridWidth);
+                    // The thumbnail of the file just imported replaces the one shown.
+                    View.ImportThumbnail.Source = await WinBitmap.LoadWriteableBitmapFromStreamAsync(stream, WinBitmap.ItemGridWidth);
                 });
             }
         }

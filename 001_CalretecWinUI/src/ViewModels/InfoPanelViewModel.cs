@@ -152,14 +152,14 @@ public partial class InfoPanelViewModel : ContextViewModel
         // Sample keeps only the latest description message in each 100 ms window, so rapid bursts
         // of edits apply just once per window and intermediate text is dropped; applying happens
         // on the UI thread because it touches bound properties and visual states.
-        Calretec.BusinessLogic.Messages.Instance
+        Subscriptions.Add(Calretec.BusinessLogic.Messages.Instance
             .Observe<InfoPanelSetLines>()
             .Sample(TimeSpan.FromMilliseconds(100))
             .ObserveOnUI()
             .Subscribe(e =>
             {
                 ApplyDescription(e.model);
-            });
+            }));
 
     }
 
@@ -170,9 +170,9 @@ public partial class InfoPanelViewModel : ContextViewModel
     internal void ApplyDescription(string e)
     {
         DescriptionText = e;
-        // The section switches to the "Empty" state for both null and empty text; whitespace-only
-        // text counts as "Full".
-        VisualStateManager.GoToState(InfoPanel.descriptionSection, string.IsNullOrEmpty(DescriptionText) ? "Empty" : "Full", false);
+        // The section switches to its "NoField" state for both null and empty text; whitespace-only
+        // text counts as "FullView".
+        VisualStateManager.GoToState(InfoPanel.descriptionSection, string.IsNullOrEmpty(DescriptionText) ? "NoField" : "FullView", false);
         Model.Description = e;
 
         // With nothing selected, local fields and the visual state still update, but no edit is
@@ -188,12 +188,12 @@ public partial class InfoPanelViewModel : ContextViewModel
     /// </summary>
     internal void ApplyCaption(string e)
     {
-        // Trimming first means a caption of only spaces becomes empty and shows the "Empty" state.
+        // Trimming first means a caption of only spaces becomes empty and hides the caption.
         var TT = e.Trim();
         Model.Caption = TT;
         CaptionText = TT;
 
-        VisualStateManager.GoToState(InfoPanel.filePadSection, string.IsNullOrEmpty(CaptionText) ? "Empty" : "Full", false);
+        VisualStateManager.GoToState(InfoPanel.filePadSection, string.IsNullOrEmpty(CaptionText) ? "CaptionHideState" : "CaptionDisplayState", false);
         if (Model.Model != null)
         {
             Calretec.BusinessLogic.Messages.Instance.Publish(new InfoPanelSetCaption(Model.Model, TT));
@@ -249,7 +249,7 @@ public partial class InfoPanelViewModel : ContextViewModel
         // unchanged rather than cleared.
         if (Model.Model is PictureFile pic)
         {
-            var items = Database.DBInstance.Executor.Faces_Get(pic).Select(a => (PersonViewModel)a);
+            var items = uStorage.DB.DBInstance.Executor.Faces_Get(pic).Select(a => (PersonViewModel)a);
             // A null placeholder person is appended only for a single still image, giving the list
             // an entry for adding a face; videos and multi-selections get none.
             if (Model.IsSingle && Model.Model is IPictureFile && Model.Model is not IVideoFile)
@@ -271,7 +271,7 @@ public partial class InfoPanelViewModel : ContextViewModel
     {
         // The cast throws if Model.Model is not a DbBase, and the stream is disposed after
         // decoding finishes because the using scope spans the await.
-        using var stream = Database.DBInstance.Executor.Thumbnails_GetThumbnail((DbBase)Model.Model);
+        using var stream = uStorage.DB.DBInstance.Executor.Thumbnails_GetThumbnail((DbBase)Model.Model);
         // A missing or zero-length thumbnail clears the cover rather than leaving the previous
         // collection's image.
         if (stream != null && stream.Length > 0)

@@ -31,9 +31,9 @@ namespace Calretec.WinUI.ViewModels
             // The memory-card photo list is read while a read session is open. Whether the
             // returned sequence is materialised before the session is disposed depends on
             // Executor.
-            using (var sess = new DBSessionRead(Database.DBInstance))
+            using (var sess = new DBSessionRead(uStorage.DB.DBInstance))
             {
-                inMc = Database.DBInstance.Executor.PhotosFromMemoryCards;
+                inMc = uStorage.DB.DBInstance.Executor.PhotosFromMemoryCards;
             }
             View.Browser.Init(curDN.Drive, inMc);
         }

@@ -58,28 +58,31 @@ public partial class NavigationBarViewModel : ContextViewModel
 	// Constructor
 	public NavigationBarViewModel()
 	{
-		// Only this subscription is added to Subscriptions; the four below are not, so disposing
-		// Subscriptions stops back-button updates but leaves headline and tab handlers attached.
+		// All five subscriptions are kept in Subscriptions, so disposing it detaches every handler.
 		Subscriptions.Add(
 			 Messages.Instance.Observe<NavigationCompleted>()
 						.ObserveOnUI()
 						.Subscribe(o => OnNavigationBarToggle(o)));
 
-		Messages.Instance.Observe<NavigationBarToggleHeadlines>()
+		Subscriptions.Add(
+			 Messages.Instance.Observe<NavigationBarToggleHeadlines>()
 					.ObserveOnUI()
-					.Subscribe(o => OnNavigationBarToggle(o));
+					.Subscribe(o => OnNavigationBarToggle(o)));
 
-		Messages.Instance.Observe<NavigationBarButtons>()
+		Subscriptions.Add(
+			 Messages.Instance.Observe<NavigationBarButtons>()
 					.ObserveOnUI()
-					.Subscribe(o => OnNavigationBarToggle(o));
+					.Subscribe(o => OnNavigationBarToggle(o)));
 
-		Messages.Instance.Observe<NavigationBarButtonTextChanged>()
+		Subscriptions.Add(
+			 Messages.Instance.Observe<NavigationBarButtonTextChanged>()
 					.ObserveOnUI()
-					.Subscribe(o => OnNavigationBarToggle(o));
+					.Subscribe(o => OnNavigationBarToggle(o)));
 
-		Messages.Instance.Observe<NavigationBarButtonsFocus>()
+		Subscriptions.Add(
+			 Messages.Instance.Observe<NavigationBarButtonsFocus>()
 					.ObserveOnUI()
-					.Subscribe(o => OnNavigationBarToggle(o));
+					.Subscribe(o => OnNavigationBarToggle(o)));
 	}
 
 	Calretec.WinUI.NavigationBar? NavigationBar => View as Calretec.WinUI.NavigationBar;

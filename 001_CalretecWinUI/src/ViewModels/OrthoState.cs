@@ -189,7 +189,7 @@ public class OrthoState : IDisposable
 		// Set state
 		state.OrthoPhase = OrthoPhase.OrthoProcessing;
 
-		var vFilePath = uStorage.Database.DBInstance.Executor.Pic_GetFullFilePath((uStorage.Data.PictureFile)state.PictureFile);
+		var vFilePath = uStorage.DB.DBInstance.Executor.Pic_GetFullFilePath((uStorage.Data.PictureFile)state.PictureFile);
 
 		// Proper file paths
 		var vFull = new uCoreServices.FAL.FileInfoExt(vFilePath);

@@ -11,7 +11,6 @@ using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Windows.Input;
 using uCoreServices;
-using WicNet;
 
 namespace Calretec.WinUI.ViewModels
 {

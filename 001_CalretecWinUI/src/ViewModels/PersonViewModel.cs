@@ -6,9 +6,7 @@ using System.IO;
 using System.Linq;
 using uStorage.Data;
 using uStorage.ViewModel;
-using Changed.Windows.UI.Helpers;
 using Windows.Storage;
-using Windows.Win32;
 using Microsoft.UI.Xaml;
 using System.Threading.Tasks;
 

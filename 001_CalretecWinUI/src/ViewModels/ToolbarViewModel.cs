@@ -1,8 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using Calretec.BusinessLogic;
-using Calretec.WinUI.UserControls;
 using uCoreServices;
-using uCoreServices.Settings;
 using uPhoto;
 using uPhoto.Controls;
 
@@ -122,10 +120,10 @@ public partial class ToolbarViewModel : ObservableObject
         // settings. This must happen before the first RefreshButtonsState call below so the icon
         // colours match the restored state.
         TreeView = true;
-        InfoPanel = ProjectSettings.MainWindow.InfoPanel;
-        Keywords = ProjectSettings.MainWindow.KeywordsPanel;
-        SelectedThumbnailLayout = ProjectSettings.ThumbViewer.LayoutMode;
-        Filmstrip = ProjectSettings.ThumbViewer.Stripe_Visibility;
+        InfoPanel = Settings.ProjectSettings.MainWindow.InfoPanel;
+        Keywords = Settings.ProjectSettings.MainWindow.KeywordsPanel;
+        SelectedThumbnailLayout = Settings.ProjectSettings.ThumbViewer.LayoutMode;
+        Filmstrip = Settings.ProjectSettings.ThumbViewer.Stripe_Visibility;
         _view.BtnTreeview.Tapped += (_, _) =>
         {
             // In each toggle the state flips first, then the new value is published, then the
@@ -360,7 +358,7 @@ public partial class ToolbarViewModel : ObservableObject
                 Tag = h
             };
 
-            item.Click += (_, _) => { };
+            item.Click += (_, _) => h.Open();
 
             menu.Items.Add(item);
         }

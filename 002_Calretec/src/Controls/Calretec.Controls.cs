@@ -344,8 +344,8 @@ namespace Calretec.Controls
 					else if (item.Type == '[')
 					{
 						FontFamily iconTextFontFamily = StyleService.IsSegoeMDL2AssetsAvailable
-															? new FontFamily(new Uri(@"pack://application:,,,/Calretec.Controls;component/Assets/Fonts/"), "./#Icons")
-															: new FontFamily(new Uri(@"pack://application:,,,/Calretec.Controls;component/Assets/Fonts/"), "./#Photo Serif");
+															? new FontFamily(new Uri(@"pack://application:,,,/Editor.Controls;component/Assets/Fonts/"), "./#Icons")
+															: new FontFamily(new Uri(@"pack://application:,,,/Editor.Controls;component/Assets/Fonts/"), "./#Photo Serif");
 						formatted.SetFontFamily(iconTextFontFamily, iii - iBegin, temp4 - iii);
 					}
 				}

@@ -9,7 +9,7 @@ namespace Calretec.Controls;
 /// Drop-down color picker; choosing a color in the list part closes the drop-down, whichever of the
 /// toggle button or picker part the template supplies.
 /// </summary>
-public class ColorPicker : Control
+public partial class ColorPicker : Control
 {
     /// <summary>
     /// Nullable so the picker can hold no color at all; the default is null.

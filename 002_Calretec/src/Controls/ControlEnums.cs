@@ -9,7 +9,8 @@ namespace Calretec.Controls
         One = 0,
         OneOrMore = 1,
         ZeroOrOne = 2,
-        ZeroOrMore = 3
+        ZeroOrMore = 3,
+        Single = One
     }
 
     public enum AdjustmentItemLayout
@@ -31,7 +32,12 @@ namespace Calretec.Controls
         BeforeAfterLeftRight = 2,
         BeforeAfterLeftRightSplit = 3,
         BeforeAfterTopBottom = 4,
-        BeforeAfterTopBottomSplit = 5
+        BeforeAfterTopBottomSplit = 5,
+        Off = 6,
+        Single = Off,
+        BeforeAfterLeftRightDock = BeforeAfterLeftRightSplit,
+        BeforeAfterTopBottomDock = BeforeAfterTopBottomSplit,
+        Side = BeforeAfterLeftRightDock
     }
 
     /// <summary>
@@ -40,7 +46,8 @@ namespace Calretec.Controls
     public enum ButtonsOrder
     {
         YesNoCancel = 0,
-        CancelNoYes = 1
+        CancelNoYes = 1,
+        Normal = YesNoCancel
     }
 
     public enum ColorPickerMode
@@ -92,7 +99,9 @@ namespace Calretec.Controls
         ParagraphControl = 10,
         MonthComboBox = 11,
         HorizontalAlignmentControl = 12,
-        VerticalAlignmentControl = 13
+        VerticalAlignmentControl = 13,
+        Font = FontControl,
+        Alignment = ParagraphControl
     }
 
     /// <summary>

@@ -97,7 +97,7 @@ namespace Calretec.Controls
     /// Supplies the tiles of a multi-level zoomable image; each level has its own size, scale and
     /// grid of columns and rows.
     /// </summary>
-    public interface IMultiScaleTileSource
+    public interface IMultiScaleTileSource : ImageTiler.ITileSourceManualImaging
     {
         Size ImageSize { get; }
 

@@ -658,7 +658,7 @@ namespace Calretec.Controls
                 ListBoxItem lbi = s_dragSource as ListBoxItem;
                 if (lbi != null)
                 {
-                    ListBox lb = Ctrl.FindParent(s_dragSource, typeof(ListBox)) as ListBox;
+                    ListBox lb = FindParent<ListBox>(s_dragSource);
                     if (lb != null)
                         lb.SelectedItem = lbi.Content;
                 }

@@ -7,6 +7,8 @@ namespace Calretec.Controls
         Busy = 0,
         Completing = 1,
         Idle = 2,
+        Blocked = 3,
+        Default = Busy,
     }
 
     /// <summary>
@@ -61,6 +63,10 @@ namespace Calretec.Controls
         No = 1,
         Cancel = 2,
         Maybe = 3,
+        OK = Yes,
+        Ok = Yes,
+        Button1 = Yes,
+        Primary = Yes,
     }
 
     public enum PivotHeaderFocusVisualPlacement
@@ -232,6 +238,9 @@ namespace Calretec.Controls
         Log8 = 27,
         Log8_4 = 28,
         Log4 = 29,
+        Centimeters = LengthCm,
+        Inches = LengthInch,
+        Rate = Percent,
     }
 
     public enum StyleColor
@@ -313,6 +322,7 @@ namespace Calretec.Controls
         List = 8,
         NonEmptyEmail = 5,
         NonEmptyEmailList = 13,
+        Number = Numeric,
     }
 
     public enum WizardPageButtonVisibility

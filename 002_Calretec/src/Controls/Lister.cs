@@ -249,7 +249,7 @@ public class Lister: Control, INotifyPropertyChanged
    private void PopulateFiles()
    {
       Files.Clear();
-      CurrentDirectory.Files.Iterate(AddFile);
+      CurrentDirectory.Files.ForEach(AddFile);
    }
 
    public ListerEntryCollection Files
@@ -1125,7 +1125,7 @@ public class Lister: Control, INotifyPropertyChanged
 #endregion
 
    /// <summary>
-   /// Takes object so it can be passed to Iterate. Each item must be an IListerEntry, or the cast
+   /// Takes object so it can be passed to ForEach. Each item must be an IListerEntry, or the cast
    /// throws.
    /// </summary>
    private void AddFile(object value)

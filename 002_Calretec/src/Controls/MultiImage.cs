@@ -74,7 +74,7 @@ public partial class MultiImage : Control
         {
             // A new collection is built for every non-null Source, even when the same source
             // object is set again.
-            this.SourceCollection = new TileCollection(newValue);
+            this.SourceCollection = new ImageTiler.TileLoader(newValue);
             if (this.itemsControl != null)
                 this.itemsControl.ItemsSource = (System.Collections.IEnumerable) this.SourceCollection;
             if (this.itemsLayoutWrapper == null)

@@ -26,7 +26,7 @@ public class MultiScaleImage : Control
     private Rect viewRect;
     private ItemsControl itemsControl;
     private VirtualizingCanvas itemsLayoutWrapper;
-    private MultiScaleTileCollection itemsCollection;
+    private TileCollection itemsCollection;
     private double itemsScale;
     private int loadCount;
     private readonly DispatcherTimer isBusyDelayTimer;
@@ -186,7 +186,7 @@ public class MultiScaleImage : Control
             {
                 // A source with a different size needs a new tile layout, so a new collection is
                 // created and its change notifications are forwarded as IsBusyChanged.
-                this.itemsCollection = new MultiScaleTileCollection(newValue, this.scheduler);
+                this.itemsCollection = new TileCollection(newValue, this.scheduler);
                 this.itemsCollection.CollectionChanged += new EventHandler(this.OnItemsCollectionChanged);
                 if (this.itemsControl != null)
                     this.itemsControl.ItemsSource = (System.Collections.IEnumerable) this.itemsCollection;

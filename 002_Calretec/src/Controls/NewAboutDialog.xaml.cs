@@ -74,8 +74,8 @@ namespace Calretec.Controls
             }
             var pos = BitConverter.ToInt32(buffer, PeHeaderOffset);
             var secondsSince1970 = BitConverter.ToInt32(buffer, pos + LinkerTimestampOffset);
-            // The kind is left unspecified, although the stamp counts seconds from 1970 in UTC.
-            var dt = new DateTime(1970, 1, 1, 0, 0, 0);
+            // The stamp counts seconds from 1970 in UTC, so the result is a UTC time.
+            var dt = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             dt = dt.AddSeconds(secondsSince1970);
             return dt;
         }

@@ -14,7 +14,7 @@ namespace Calretec.Controls
     /// An Expander used as a tool palette. Expanded and Collapsed events coming up from nested
     /// expanders are handled here, so they do not pass beyond this palette.
     /// </summary>
-    public class Palette : Expander
+    public partial class Palette : Expander
     {
         public static readonly DependencyProperty IsNotAvailableProperty = DependencyProperty.Register(
             nameof(IsNotAvailable), typeof(bool), typeof(Palette),

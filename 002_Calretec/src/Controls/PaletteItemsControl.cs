@@ -9,7 +9,7 @@ namespace Calretec.Controls
     /// Items control that hosts Palette panels, exposes whether any panel is visible, and can close
     /// other panels when one is selected.
     /// </summary>
-    public class PaletteItemsControl : ItemsControl
+    public partial class PaletteItemsControl : ItemsControl
     {
         static PaletteItemsControl()
         {

@@ -13,7 +13,7 @@ namespace Calretec.Controls;
 /// IPanAndZoomInfo only when the content does not provide one, and it keeps scroll state only in
 /// that case.
 /// </summary>
-public sealed class PanAndZoomContentPresenter : ContentPresenter, IPanAndZoomInfo
+public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanAndZoomInfo
 {
     public static readonly DependencyProperty CanContentScrollProperty = PanAndZoomViewer.CanContentScrollProperty.AddOwner(
         typeof(PanAndZoomContentPresenter), new FrameworkPropertyMetadata(OnInvalidateMeasure));

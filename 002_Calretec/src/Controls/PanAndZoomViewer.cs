@@ -614,8 +614,8 @@ namespace Calretec.Controls
 		}
 		public void ScrollToTop() => EnqueueChanged(HandledCoreDelegateQueueItemCodes.VerticalScrollTo, double.NegativeInfinity);
 		public void ScrollToBottom() => EnqueueChanged(HandledCoreDelegateQueueItemCodes.VerticalScrollTo, double.PositiveInfinity);
-		public void ScrollToHorizontalOffset(double offset) => EnqueueChanged(HandledCoreDelegateQueueItemCodes.HorizontalScrollTo, PanAndZoomContentPresenter.ValidateHorizontalOffset(offset, "offset"));
-		public void ScrollToVerticalOffset(double offset) => EnqueueChanged(HandledCoreDelegateQueueItemCodes.VerticalScrollTo, PanAndZoomContentPresenter.ValidateHorizontalOffset(offset, "offset"));
+		public void ScrollToHorizontalOffset(double offset) => EnqueueChanged(HandledCoreDelegateQueueItemCodes.HorizontalScrollTo, PanAndZoomContentPresenter.ValidateOffset(offset, "offset"));
+		public void ScrollToVerticalOffset(double offset) => EnqueueChanged(HandledCoreDelegateQueueItemCodes.VerticalScrollTo, PanAndZoomContentPresenter.ValidateOffset(offset, "offset"));
 
 		/// <summary>
 		/// The zoom centre is the middle of the viewport in viewport coordinates; the NaN factor
@@ -637,18 +637,18 @@ namespace Calretec.Controls
 			var point = new Point((HorizontalOffset + ViewportWidth * 0.5) / ZoomFactor, (VerticalOffset + ViewportHeight * 0.5) / ZoomFactor);
 			EnqueueChanged(
 				HandledCoreDelegateQueueItemCodes.ZoomAroundFixedPoint,
-				new ZoomToCenterQueueItem(PanAndZoomContentPresenter.ValidateZoomFactor(factor, "factor"), point, true));
+				new ZoomToCenterQueueItem(PanAndZoomContentPresenter.ValidateZoom(factor, "factor"), point, true));
 		}
 		public void ZoomToRect(Rect targetRect, bool isInContentSpace) => EnqueueChanged(HandledCoreDelegateQueueItemCodes.ZoomToRect, new ZoomToRectQueueItem(targetRect, isInContentSpace));
 		public void ScrollToPointOfInterest(Point poi, bool isInContentSpace) => EnqueueChanged(
 			HandledCoreDelegateQueueItemCodes.ZoomAroundFixedPoint,
 			new ZoomToCenterQueueItem(ZoomFactor, new Point(
-				PanAndZoomContentPresenter.ValidateHorizontalOffset(poi.X, "offset"),
-				PanAndZoomContentPresenter.ValidateHorizontalOffset(poi.Y, "offset")), isInContentSpace));
+				PanAndZoomContentPresenter.ValidateOffset(poi.X, "offset"),
+				PanAndZoomContentPresenter.ValidateOffset(poi.Y, "offset")), isInContentSpace));
 
 		public void ZoomAroundFixedPoint(double factor, Point fixedPoint, bool isInContentSpace) => EnqueueChanged(
 			HandledCoreDelegateQueueItemCodes.ZoomAroundFixedPoint,
-			new ZoomToCenterQueueItem(PanAndZoomContentPresenter.ValidateZoomFactor(factor, "factor"), fixedPoint, isInContentSpace)
+			new ZoomToCenterQueueItem(PanAndZoomContentPresenter.ValidateZoom(factor, "factor"), fixedPoint, isInContentSpace)
 		);
 
 		internal void BringIntoView(Visual targetVisual, Rect targetRect) => EnqueueChanged(HandledCoreDelegateQueueItemCodes.BringIntoView, new BringIntoViewQueueItem(targetVisual, targetRect));
@@ -1585,17 +1585,17 @@ namespace Calretec.Controls
 
 		private void SetDeferredHorizontalOffset(double offset)
 		{
-			HorizontalOffset = PanAndZoomContentPresenter.ValidateHorizontalOffset(offset, "offset");
+			HorizontalOffset = PanAndZoomContentPresenter.ValidateOffset(offset, "offset");
 		}
 
 		private void SetDeferredVerticalOffset(double offset)
 		{
-			VerticalOffset = PanAndZoomContentPresenter.ValidateHorizontalOffset(offset, "offset");
+			VerticalOffset = PanAndZoomContentPresenter.ValidateOffset(offset, "offset");
 		}
 
 		private void SetDeferredZoomFactor(double factor)
 		{
-			ZoomFactor = PanAndZoomContentPresenter.ValidateZoomFactor(factor, "factor");
+			ZoomFactor = PanAndZoomContentPresenter.ValidateZoom(factor, "factor");
 		}
 
 		/// <summary>
@@ -2001,7 +2001,7 @@ namespace Calretec.Controls
 						// PanAndZoomContentPresenter; subclasses go through the interface call.
 						var visibleRect = scrollInfo.GetType() != typeof(PanAndZoomContentPresenter)
 							? scrollInfo.MakeVisible(targetVisual, targetRect)
-							: ((PanAndZoomContentPresenter)scrollInfo).MakeVisible(targetVisual, targetRect, false);
+							: ((PanAndZoomContentPresenter)scrollInfo).ComputeVisibleRect(targetVisual, targetRect, false);
 
 						if (!visibleRect.IsEmpty)
 							visibleRect = scrollVisual.TransformToAncestor(this).TransformBounds(visibleRect);

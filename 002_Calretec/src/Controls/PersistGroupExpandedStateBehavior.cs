@@ -51,6 +51,8 @@ namespace Calretec.Controls
             AssociatedObject.Expanded  -= Expanded;
             AssociatedObject.Collapsed -= Collapsed;
             AssociatedObject.Click     -= AssociatedObject_Click;
+            if (glvControl != null)
+                glvControl.CollapsedGroupsChanged -= new RoutedPropertyChangedEventHandler<string>(this.OnCollapsedGroupsChanged);
             base.OnDetaching();
         }
 
@@ -83,11 +85,10 @@ namespace Calretec.Controls
                     throw new System.Exception("EEEERRRROORRRRRRRRR");
                 }
 
-                // This subscription is never removed in OnDetaching, so the list view keeps this
-                // behavior alive.
+                // OnDetaching removes this subscription again.
                 glvControl.CollapsedGroupsChanged += new RoutedPropertyChangedEventHandler<string>(this.OnCollapsedGroupsChanged);
             }
-            return glvControl.IsGroupExpanded(this.GroupName as string);
+            return glvControl.InCollapsedGroups(this.GroupName as string);
         }
 
         private void OnCollapsedGroupsChanged(object sender, RoutedPropertyChangedEventArgs<string> e)

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Threading;
-
+using System.Windows.Media;
 namespace Calretec.Controls
 {
     /// <summary>

@@ -19,7 +19,7 @@ namespace Calretec.Controls
     /// help tooltips, commands and icons. The callbacks below turn raw icon values (geometry, URI,
     /// glyph or path strings) into visual elements and keep their size and colour in step.
     /// </summary>
-    public static class StyleService
+    public static partial class StyleService
     {
         /// <summary>
         /// Cache for IsSegoeMDL2AssetsAvailable. Null means not yet checked. It is filled on first

@@ -92,7 +92,7 @@ namespace Calretec.Controls
                             SendMessage(_saveOwner.Handle, WM_DOREGSUCCESS, IntPtr.Zero, IntPtr.Zero);
                             CalretecCopyData.UpdateLicense(true);
                             if (!string.IsNullOrEmpty(eMessage))
-                                MessageDialog.Show((Application.Current != null) ? Application.Current.MainWindow : null, eMessage, WSRegister.AppName, Controls.Properties.StringTable.Close);
+                                SimpleMessageDialog.Show((Application.Current != null) ? Application.Current.MainWindow : null, eMessage, WSRegister.AppName, Controls.Properties.StringTable.Close);
                         }
                     }
                     break;
@@ -103,7 +103,7 @@ namespace Calretec.Controls
                             SendMessage(_saveOwner.Handle, WM_DOREGSUCCESS, IntPtr.Zero, IntPtr.Zero);
                             CalretecCopyData.UpdateLicense(true);
                             if (!string.IsNullOrEmpty(eMessage))
-                                MessageDialog.Show((Application.Current != null) ? Application.Current.MainWindow : null, eMessage, WSRegister.AppName, Controls.Properties.StringTable.Close);
+                                SimpleMessageDialog.Show((Application.Current != null) ? Application.Current.MainWindow : null, eMessage, WSRegister.AppName, Controls.Properties.StringTable.Close);
                         }
                     }
                     break;
@@ -111,7 +111,7 @@ namespace Calretec.Controls
                 case RegCheckResult.Refund:
                     {
                         WSRegister.DoUnregistered();
-                        MessageDialog.Show((Application.Current != null) ? Application.Current.MainWindow : null, eMessage, WSRegister.AppName,Controls.Properties.StringTable.Close);
+                        SimpleMessageDialog.Show((Application.Current != null) ? Application.Current.MainWindow : null, eMessage, WSRegister.AppName,Controls.Properties.StringTable.Close);
                         CalretecCopyData.ActivationFailed(true);
                     }
                     break;

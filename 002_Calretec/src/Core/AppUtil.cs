@@ -176,9 +176,9 @@ namespace Calretec.Core
                     string userPath = GetUserDirectory("Temp");
                     if (userPath != null)
                     {
-                        // Points the CL variable at the user Temp folder in place of the
-                        // unwritable system temp path.
-                        Environment.SetEnvironmentVariable("CL", userPath);
+                        // Points the TMP variable, which Path.GetTempPath and so TempPath read
+                        // first, at the user Temp folder in place of the unwritable one.
+                        Environment.SetEnvironmentVariable("TMP", userPath);
                         result = true;
                     }
                 }
@@ -195,7 +195,7 @@ namespace Calretec.Core
         {
             try
             {
-                Process.Start(url);
+                Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
                 return OpenUrlResult.Success;
             }
             catch (Win32Exception e)

@@ -75,5 +75,11 @@ namespace Calretec.Core
         AutoCommitting = 1,
         AutoCancelling = 2,
         NestedInAutoClosing = 3,
+        AssetAdd = 4,
+        DesignSurfaceUndoUnit = 5,
+        Full = 6,
+        PhotomontageUndoTransaction = 7,
+        Promoted = 8,
+        UserDocumentChange = 9,
     }
 }

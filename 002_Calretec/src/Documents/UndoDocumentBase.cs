@@ -38,8 +38,10 @@ namespace Calretec.Documents
         /// <param name="disposing"><b>true</b> to release both managed and unmanaged resources; <b>false</b> to release only unmanaged resources.</param>
         protected override void Dispose(bool disposing)
         {
-            // Only the field is cleared; the UndoStackChanged handler stays attached. A later read
-            // of UndoService creates a fresh service with no handler attached.
+            // The UndoStackChanged handler is detached and the field cleared. A later read of
+            // UndoService creates a fresh service with no handler attached.
+            if (_undoService != null)
+                _undoService.UndoStackChanged -= new UndoStackChangedEventHandler(_undoService_UndoStackChanged);
             _undoService = null;
 
             base.Dispose(disposing);

@@ -31,9 +31,9 @@ namespace Calretec.Helpers
             string[] sizes = new string[] { Resources.Bytes, Resources.KB, Resources.MB, Resources.GB, Resources.TB };
 
             int order = 0;
-            // The value is divided only while it is above 1024, and the division rounds down. For
-            // example, 1024 shows "1024 Bytes", and 1536000 becomes 1500 and shows "1500 KB".
-            while (size > 1024 && order < sizes.Length - 1) {
+            // The value is divided while it is 1024 or more, and the division rounds down. For
+            // example, 1024 shows "1 KB", and 1536000 becomes 1500, then 1, and shows "1 MB".
+            while (size >= 1024 && order < sizes.Length - 1) {
                 order++;
                 size /= 1024;
             }

@@ -110,8 +110,8 @@ namespace ImageTiler
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            // Yields a single null item even though Count reports zero.
-            yield return null;
+            // Yields nothing, as Count reports zero.
+            yield break;
         }
 
         #endregion

@@ -16,8 +16,7 @@ namespace ImageTiler
     internal sealed partial class TileLoader : IList
     {
         /// <summary>
-        /// Declared but never taken; the cache and the eviction queue are guarded by no lock in the
-        /// code shown.
+        /// Guards the cache and the eviction queue, which the loads change from worker threads.
         /// </summary>
         private static readonly object SyncLock = new object();
 
@@ -64,11 +63,14 @@ namespace ImageTiler
                 string tileId = tile.ToString();
 
                 // If the tile exists in the cache return the tile
-                if (_imageCache.ContainsKey(tileId))
+                lock (SyncLock)
                 {
-                    // A cache hit gets a fresh VisualTile2 with the image already set, and no load
-                    // is started.
-                    return new VisualTile2(tile, _tileSource, _imageCache[tileId]);
+                    if (_imageCache.ContainsKey(tileId))
+                    {
+                        // A cache hit gets a fresh VisualTile2 with the image already set, and no
+                        // load is started.
+                        return new VisualTile2(tile, _tileSource, _imageCache[tileId]);
+                    }
                 }
 
                 // otherwise create a new visual tile and load the image asynchronously
@@ -82,7 +84,7 @@ namespace ImageTiler
                     // At 300 entries or more, eviction runs first on the limited scheduler, and
                     // the image is applied only after it completes, back on the caller's
                     // synchronization context.
-                    if (_imageCache.Count >= 300)
+                    if (Count300())
                     {
                         // FromCurrentSynchronizationContext is evaluated inside this continuation,
                         // so it captures the context of whatever thread runs the continuation, not
@@ -95,8 +97,8 @@ namespace ImageTiler
                     }
                     else
                     {
-                        // Below the limit the image is stored from the continuation's thread; no
-                        // marshalling to the UI thread happens on this path.
+                        // Below the limit the image is stored from the continuation's thread; the
+                        // image is frozen there, so the UI thread can use it.
                         ExecuteReplaceImageCommand(visualTile, tl.Result, tileId);
                     }
                 }, TaskContinuationOptions.OnlyOnRanToCompletion);
@@ -114,16 +116,21 @@ namespace ImageTiler
         /// </summary>
         private void ExecuteReplaceImageCommand(VisualTile2 tile, BitmapSource image, string key)
         {
-            // Only new keys are queued, so replacing an existing image does not make it appear
-            // twice in the eviction order.
-            if (!_imageCache.ContainsKey(key))
-                _garbageQueue.Enqueue(key);
+            if (image != null && image.CanFreeze && !image.IsFrozen)
+                image.Freeze();
+            lock (SyncLock)
+            {
+                // Only new keys are queued, so replacing an existing image does not make it
+                // appear twice in the eviction order.
+                if (!_imageCache.ContainsKey(key))
+                    _garbageQueue.Enqueue(key);
 
-            // store the image in the cache
-            _imageCache[key] = image;
+                // store the image in the cache
+                _imageCache[key] = image;
+            }
 
             // update the visual tile image
-            tile.Image = image;
+            tile.Source = image;
         }
 
         /// <summary>
@@ -133,9 +140,12 @@ namespace ImageTiler
         {
             // Removes oldest keys until the count drops below 300; with 300 entries exactly one is
             // removed, leaving 299. Stops early if the queue is empty.
-            while (_imageCache.Count >= 300 && _garbageQueue.Count > 0)
+            lock (SyncLock)
             {
-                _imageCache.Remove(_garbageQueue.Dequeue());
+                while (_imageCache.Count >= 300 && _garbageQueue.Count > 0)
+                {
+                    _imageCache.Remove(_garbageQueue.Dequeue());
+                }
             }
         }
 

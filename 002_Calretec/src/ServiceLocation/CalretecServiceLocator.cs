@@ -21,8 +21,8 @@ namespace Calretec.ServiceLocation
 
         public void Dispose()
         {
-            // Disposes every registered instance that implements IDisposable. The dictionary is
-            // not cleared, so calling Dispose again disposes them again.
+            // Disposes every registered instance that implements IDisposable, then forgets them,
+            // so calling Dispose again disposes nothing twice.
             foreach (var item in _singletons)
             {
                 if (item.Value is IDisposable)
@@ -30,6 +30,7 @@ namespace Calretec.ServiceLocation
                     (item.Value as IDisposable).Dispose();
                 }
             }
+            _singletons.Clear();
         }
 
         /// <summary>

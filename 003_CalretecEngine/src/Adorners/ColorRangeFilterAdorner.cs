@@ -6,8 +6,6 @@ namespace Calretec.Engine.Adorners
     using System.Collections.ObjectModel;
     using System.Windows.Media;
     using System.ComponentModel;
-    using Calretec.Engine.Base;
-    using Calretec.Views;
     using Calretec.Engine.Views;
     using Calretec.Engine.Tools.Behaviors;
     using Calretec.Core.MVVM;

@@ -13,8 +13,6 @@ using System.Text;
 using System.Globalization;
 using System.Collections.Generic;
 using System.Windows.Markup;
-using Calretec.Engine.Helpers;
-using Calretec.Engine.Dialogs;
 
 namespace Calretec.Engine.Adorners
 {

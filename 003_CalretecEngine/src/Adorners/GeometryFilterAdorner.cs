@@ -1,5 +1,4 @@
 using Calretec.Engine.Views;
-using Calretec.Engine.Helpers;
 using System.Collections.ObjectModel;
 using Calretec.Engine.Tools.Behaviors;
 using System;

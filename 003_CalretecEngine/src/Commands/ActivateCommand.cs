@@ -1,4 +1,3 @@
-using Calretec.Core.Extensions;
 using Calretec.DesignSurface.ViewModels;
 using Calretec.Engine.ViewModels;
 

@@ -18,6 +18,6 @@ public class AfterCommand : EngineBaseCommand
     {
         if (!this.View.CanDualView) return;
 
-        this.View.ViewMode = Controls.BeforeAfterMode.After;
+        this.View.ViewMode = Calretec.Controls.BeforeAfterMode.After;
     }
 }

@@ -3,7 +3,7 @@ using Calretec.Engine.ViewModels;
 namespace Calretec.Engine.Commands;
 
 /// <summary>
-/// Disabled while the crop tool is active; Execute performs no action.
+/// Disabled while the crop tool is active; Execute applies the preset passed as parameter.
 /// </summary>
 public class ApplyPresetCommand : EngineBaseCommand
 {
@@ -16,5 +16,7 @@ public class ApplyPresetCommand : EngineBaseCommand
 
     public override void Execute(object? parameter)
     {
+        if (parameter is Calretec.Engine.Models.Preset preset)
+            this.ViewModel!.SetPreset(preset);
     }
 }

@@ -1,4 +1,3 @@
-using Calretec.Core.Extensions;
 using Calretec.Core.MVVM;
 using Calretec.DesignSurface.ViewModels;
 using Calretec.DesignSurface.Models;

@@ -18,6 +18,6 @@ public class BeforeCommand : EngineBaseCommand
     {
         if (!this.View.CanDualView) return;
 
-        this.View.ViewMode = Controls.BeforeAfterMode.Before;
+        this.View.ViewMode = Calretec.Controls.BeforeAfterMode.Before;
     }
 }

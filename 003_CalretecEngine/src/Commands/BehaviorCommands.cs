@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using System.ComponentModel;
 
-using Calretec.Engine.Extensions;
 using Calretec.Engine.Properties;
 
 namespace Calretec.Engine.Commands;

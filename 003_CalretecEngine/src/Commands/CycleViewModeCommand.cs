@@ -21,23 +21,23 @@ public class CycleViewModeCommand : EngineBaseCommand
         // After is not listed in the switch, so cycling leaves the mode unchanged while it is set.
         switch (this.View.ViewMode)
         {
-            case Controls.BeforeAfterMode.Off:
+            case Calretec.Controls.BeforeAfterMode.Off:
                 this.View.ViewMode = this.View.LastBeforeAfterViewMode;
                 break;
-            case Controls.BeforeAfterMode.Before:
-                this.View.ViewMode = Controls.BeforeAfterMode.BeforeAfterLeftRightDock;
+            case Calretec.Controls.BeforeAfterMode.Before:
+                this.View.ViewMode = Calretec.Controls.BeforeAfterMode.BeforeAfterLeftRightDock;
                 break;
-            case Controls.BeforeAfterMode.BeforeAfterLeftRightDock:
-                this.View.ViewMode = Controls.BeforeAfterMode.BeforeAfterLeftRight;
+            case Calretec.Controls.BeforeAfterMode.BeforeAfterLeftRightDock:
+                this.View.ViewMode = Calretec.Controls.BeforeAfterMode.BeforeAfterLeftRight;
                 break;
-            case Controls.BeforeAfterMode.BeforeAfterLeftRight:
-                this.View.ViewMode = Controls.BeforeAfterMode.BeforeAfterTopBottomDock;
+            case Calretec.Controls.BeforeAfterMode.BeforeAfterLeftRight:
+                this.View.ViewMode = Calretec.Controls.BeforeAfterMode.BeforeAfterTopBottomDock;
                 break;
-            case Controls.BeforeAfterMode.BeforeAfterTopBottomDock:
-                this.View.ViewMode = Controls.BeforeAfterMode.BeforeAfterTopBottom;
+            case Calretec.Controls.BeforeAfterMode.BeforeAfterTopBottomDock:
+                this.View.ViewMode = Calretec.Controls.BeforeAfterMode.BeforeAfterTopBottom;
                 break;
-            case Controls.BeforeAfterMode.BeforeAfterTopBottom:
-                this.View.ViewMode = Controls.BeforeAfterMode.BeforeAfterLeftRightDock;
+            case Calretec.Controls.BeforeAfterMode.BeforeAfterTopBottom:
+                this.View.ViewMode = Calretec.Controls.BeforeAfterMode.BeforeAfterLeftRightDock;
                 break;
         }
     }

@@ -29,6 +29,14 @@ public class EngineBaseCommand : SceneCommand
     /// The undo label strips "Command" from the type name and looks up ORDINAL_ plus the rest, e.g.
     /// FlipXCommand looks up ORDINAL_FlipX, falling back to "FlipX".
     /// </summary>
+    /// <summary>
+    /// The command class for a routed command name: the class is named after the routed command
+    /// with "Command" appended, e.g. "ZoomIn" gives Calretec.Engine.Commands.ZoomInCommand; null
+    /// when there is no such class.
+    /// </summary>
+    public static Type GetCommandType(string commandName) =>
+        Type.GetType(typeof(EngineBaseCommand).FullName!.Replace(nameof(EngineBaseCommand), commandName + "Command"));
+
     protected string UndoString => StringTable.ResourceManager.GetString($"ORDINAL_{ this.GetType().Name.Replace("Command", string.Empty)}")
         ?? this.GetType().Name.Replace("Command", string.Empty);
 }

@@ -2,7 +2,6 @@ using System.Linq;
 
 using Editor.DesignSurface.Tools;
 
-using Calretec.Engine.Extensions;
 using Calretec.Engine.ViewModels;
 
 namespace Calretec.Engine.Commands;

@@ -26,7 +26,7 @@ namespace Calretec.Engine.Commands
             // step.
             ViewModel.BeginSettingsChanges("Paste Adjustments");
             ViewModel.ApplyPresets(CopyAdjustmentsCommand.CopiedAdustments, ViewModel.Settings);
-            ViewModel.EndSettingsChanges(applyPostEffect: true, syncSettings: true);
+            ViewModel.EndSettingsChanges(commit: true, callThrottleChangeProperty: true);
         }
     }
 }

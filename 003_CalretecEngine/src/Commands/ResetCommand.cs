@@ -25,7 +25,7 @@ namespace Calretec.Engine.Commands
             ViewModel.Settings.Orientation.FlipX = false;
             ViewModel.Settings.Orientation.FlipY = false;
             ViewModel.Settings.Orientation.ResetCommand.Execute(null);
-            ViewModel.EndSettingsChanges(applyPostEffect: true, syncSettings: true);
+            ViewModel.EndSettingsChanges(commit: true, callThrottleChangeProperty: true);
         }
     }
 }

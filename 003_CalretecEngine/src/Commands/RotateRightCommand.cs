@@ -259,7 +259,7 @@ namespace Calretec.Engine.Commands
             }
 
             // All edits made above become one undo step named by UndoDescription.
-            ViewModel.EndSettingsChanges(applyPostEffect: true, syncSettings: true);
+            ViewModel.EndSettingsChanges(commit: true, callThrottleChangeProperty: true);
 
             // Restores the tool that was active before the dummy tool was selected.
             if (ViewModel.DesignerContext.ToolManager.ActiveTool != currentActiveTool)

@@ -139,12 +139,12 @@ namespace Calretec.Engine.Controls {
 		void OnOk(object parameter) {
 			foreach(var c in Path.GetInvalidFileNameChars()) {
 				if(PresetName.Contains(c)) {
-					MessageDialog.Show(this, StringTable.InvalidFileNameChars, null, "OK");
+					SimpleMessageDialog.Show(this, StringTable.InvalidFileNameChars, null, "OK");
 					return;
 				}
 			}
 			if(File.Exists(Path.Combine(presetsDirectory, Path.Combine(SelectedFolder, PresetName + Preset.Extension))))
-				if(MessageDialog.Show(this, StringTable.ReplacePreset_Message, StringTable.ReplacePreset_Title, StringTable.ReplacePreset_Replace, StringTable.Cancel) != MessageDialogResult.Button1)
+				if(SimpleMessageDialog.Show(this, StringTable.ReplacePreset_Message, StringTable.ReplacePreset_Title, StringTable.ReplacePreset_Replace, StringTable.Cancel) != MessageDialogResult.Button1)
 					return;
 			DialogResult = true;
 		}

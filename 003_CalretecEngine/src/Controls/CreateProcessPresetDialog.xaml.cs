@@ -354,13 +354,13 @@ namespace Calretec.Engine.Controls
             {
                 if (PresetName.AsSpan().Contains(c))
                 {
-                    MessageDialog.Show(this, StringTable.InvalidFileNameChars, null, StringTable.MessageDialog_OkDefaultButton, null, null, null, null, null, ButtonsOrder.Normal, null, false);
+                    SimpleMessageDialog.Show(this, StringTable.InvalidFileNameChars, null, StringTable.MessageDialog_OkDefaultButton, null, null, null, null, null, ButtonsOrder.Normal, null, false);
                     return;
                 }
             }
 
             string path = System.IO.Path.Combine(SelectedFolder.FileName, PresetName + Preset.Extension);
-            if (!isUpdate && System.IO.File.Exists(path) && MessageDialog.Show(this, StringTable.ReplacePreset_Message, StringTable.ReplacePreset_Title, StringTable.ReplacePreset_Replace, StringTable.Cancel, null, null, null, null, ButtonsOrder.Normal, null, false) != MessageDialogResult.Primary)
+            if (!isUpdate && System.IO.File.Exists(path) && SimpleMessageDialog.Show(this, StringTable.ReplacePreset_Message, StringTable.ReplacePreset_Title, StringTable.ReplacePreset_Replace, StringTable.Cancel, null, null, null, null, ButtonsOrder.Normal, null, false) != MessageDialogResult.Primary)
             {
                 return;
             }

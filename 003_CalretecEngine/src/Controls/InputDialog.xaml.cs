@@ -46,7 +46,7 @@ namespace Calretec.Engine.Controls
             {
                 if (FolderName.AsSpan().Contains(c))
                 {
-                    MessageDialog.Show(this, StringTable.InvalidPathChars, null, StringTable.MessageDialog_OkDefaultButton, null, null, null, null, null, ButtonsOrder.Normal, null, false);
+                    SimpleMessageDialog.Show(this, StringTable.InvalidPathChars, null, StringTable.MessageDialog_OkDefaultButton, null, null, null, null, null, ButtonsOrder.Normal, null, false);
                     return;
                 }
             }

@@ -4,7 +4,7 @@ using Calretec.Engine.Properties;
 
 namespace Calretec.Engine.Controls;
 
-public class PropertyToSerialize : NotificationObject
+public partial class PropertyToSerialize : NotificationObject
 {
     private PropertyToSerialize? _parent;
     private ObservableCollection<PropertyToSerialize> _subProperties;

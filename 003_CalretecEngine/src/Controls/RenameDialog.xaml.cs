@@ -45,7 +45,7 @@ public partial class RenameDialog : Window
             foreach (var c in Path.GetInvalidFileNameChars())
                 if (FolderName.AsSpan().Contains(c))
                 {
-                    MessageDialog.Show(this, StringTable.InvalidFileNameChars, null, "[unreadable]", null, null, null, null, null, default, null, false);
+                    SimpleMessageDialog.Show(this, StringTable.InvalidFileNameChars, null, "[unreadable]", null, null, null, null, null, default, null, false);
                     return;
                 }
         }
@@ -56,7 +56,7 @@ public partial class RenameDialog : Window
             foreach (var c in Path.GetInvalidPathChars())
                 if (FolderName.AsSpan().Contains(c))
                 {
-                    MessageDialog.Show(this, StringTable.InvalidPathChars, null, "[unreadable]", null, null, null, null, null, default, null, false);
+                    SimpleMessageDialog.Show(this, StringTable.InvalidPathChars, null, "[unreadable]", null, null, null, null, null, default, null, false);
                     return;
                 }
         }

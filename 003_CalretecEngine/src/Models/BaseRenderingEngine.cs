@@ -6,7 +6,7 @@ namespace Calretec.Engine.Models
     using Imaging.Xmp;
     using Calretec.Core;
     using Calretec.Core.MVVM;
-    using Controls.Threading;
+    using Calretec.Controls.Threading;
     using System;
     using System.Collections.Generic;
     using System.Colorimetry;
@@ -27,7 +27,7 @@ namespace Calretec.Engine.Models
 		protected			Stream					_stream;
 							internal XMP			_xmp;
 							internal TIFF			_tiff;
-							internal EXIF			_exif;
+							internal Calretec.Imaging.Xmp.EXIF			_exif;
 		private				BitmapMetadata			_metadata;
 		private				double?					_focalLength;
 		private				double?					_fNumber;
@@ -417,7 +417,7 @@ namespace Calretec.Engine.Models
 				}
 				_xmp = new XMP();
 				_tiff = new TIFF();
-				_exif = new EXIF();
+				_exif = new Calretec.Imaging.Xmp.EXIF();
 				try
 				{
 					_xmp.Read(Metadata);

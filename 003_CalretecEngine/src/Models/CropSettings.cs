@@ -8,6 +8,13 @@ public class CropSettings : SettingsBase
 {
     internal int originWidth, originHeight;
 
+    /// <summary>Pixel size of the source image, set by the view model when the image loads.</summary>
+    [JsonIgnore]
+    public int OriginalWidth { get => originWidth; set => originWidth = value; }
+
+    [JsonIgnore]
+    public int OriginalHeight { get => originHeight; set => originHeight = value; }
+
     public CropSettings() { }
 
     bool constrained = true;

@@ -76,5 +76,12 @@ public static class CryptHelper
         return CryptionType.Unknown;
     }
 
+    /// <summary>True when the key text is a Base64 DES key (8 bytes), as CreateDES needs.</summary>
+    public static bool IsUsableKey(string key)
+    {
+        var buffer = new byte[key.Length];
+        return Convert.TryFromBase64String(key, buffer, out int length) && length == 8;
+    }
+
     public static DES CreateDES(string key) => new DESCryptoServiceProvider() { Key = Convert.FromBase64String(key), Mode = CipherMode.ECB };
 }

@@ -1,7 +1,5 @@
 using Newtonsoft.Json;
 using Calretec.Core.MVVM;
-using Calretec.Diagnostics;
-using Calretec.Diagnostics.ComponentModel;
 using Calretec.Imaging.BitmapSources;
 using System;
 using System.Collections.Generic;
@@ -15,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
-using gc = Calretec.Engine.Resources.Cultures.StringResources;
 
 namespace Calretec.Engine.Models
 {

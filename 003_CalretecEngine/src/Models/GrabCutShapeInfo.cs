@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
-using gc = Calretec.Engine.Resources.Cultures.StringResources;
 
 namespace Calretec.Engine.Models
 {

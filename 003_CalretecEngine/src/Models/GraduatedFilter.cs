@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Windows;
 using Calretec.Core.MVVM;
 using Calretec.Imaging;
-using gc = Calretec.Engine.Resources.Cultures.StringResources;
 
 namespace Calretec.Engine.Models
 {

@@ -40,7 +40,7 @@ namespace Calretec.Engine.Models
                 }
 
                 text = value;
-                progressIndicatorsHelper.Update();
+                progressIndicatorsHelper.UpdateIndicator();
             }
         }
 
@@ -55,9 +55,12 @@ namespace Calretec.Engine.Models
                 }
 
                 progressPercentage = value;
-                progressIndicatorsHelper.Update();
+                progressIndicatorsHelper.UpdateIndicator();
             }
         }
+
+        /// <summary>A blocking task marks the editor busy while it runs.</summary>
+        public Calretec.Controls.TaskPriority Priority { get; set; }
 
         public bool IsIndeterminate =>
             progressPercentage == -1;
@@ -78,7 +81,7 @@ namespace Calretec.Engine.Models
             }
             else
             {
-                progressIndicatorsHelper.RemoveTask(this);
+                progressIndicatorsHelper.EndTask(this);
             }
         }
 
@@ -89,7 +92,7 @@ namespace Calretec.Engine.Models
             timer.Stop();
             timer = null;
 
-            progressIndicatorsHelper.RemoveTask(this);
+            progressIndicatorsHelper.EndTask(this);
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.IO;
+
 namespace Calretec.Engine.Models;
 
 /// <summary>

@@ -244,7 +244,7 @@ namespace Calretec.Engine.Models
             }
             catch (Exception ex)
             {
-                MessageDialog.Show(System.Windows.Application.Current.MainWindow, ex.Message, null, StringTable.Retry);
+                SimpleMessageDialog.Show(System.Windows.Application.Current.MainWindow, ex.Message, null, StringTable.Retry);
             }
         }
 
@@ -266,7 +266,7 @@ namespace Calretec.Engine.Models
 
         private void OnDelete(object parameter)
         {
-            if (MessageDialog.Show(System.Windows.Application.Current.MainWindow, StringTable.DeletePreset_Message, StringTable.DeletePreset_Title, StringTable.DeletePreset_Delete, StringTable.Cancel) != MessageDialogResult.OK)
+            if (SimpleMessageDialog.Show(System.Windows.Application.Current.MainWindow, StringTable.DeletePreset_Message, StringTable.DeletePreset_Title, StringTable.DeletePreset_Delete, StringTable.Cancel) != MessageDialogResult.OK)
                 return;
 
             // The file is deleted before the cache entry and list item are dropped, so if deletion
@@ -309,7 +309,7 @@ namespace Calretec.Engine.Models
             }
             catch (Exception ex)
             {
-                MessageDialog.Show(System.Windows.Application.Current.MainWindow, ex.Message, null, StringTable.OK);
+                SimpleMessageDialog.Show(System.Windows.Application.Current.MainWindow, ex.Message, null, StringTable.OK);
             }
 
         }
@@ -328,7 +328,7 @@ namespace Calretec.Engine.Models
             // name, counts as free.
             if (!string.IsNullOrEmpty(FileName) && Path.GetExtension(FileName) == ".plnpst")
             {
-                var bounding = CryptionType.Premium;
+                var bounding = CryptHelper.TryDecryptString(File.ReadAllBytes(FileName), out _);
                 if (bounding != CryptionType.Unknown)
                 {
                     // Free maps to none, Home to plus and any other known type to pro.

@@ -148,7 +148,7 @@ namespace Calretec.Engine.Models
                 }
                 catch (System.Exception ex)
                 {
-                    MessageDialog.Show(System.Windows.Application.Current.MainWindow, ex.Message, null, StringTable.OK);
+                    SimpleMessageDialog.Show(System.Windows.Application.Current.MainWindow, ex.Message, null, StringTable.OK);
                 }
             }
 
@@ -311,13 +311,13 @@ namespace Calretec.Engine.Models
             }
             catch (Exception ex)
             {
-                MessageDialog.Show(System.Windows.Application.Current.MainWindow, ex.Message, null, StringTable.OK);
+                SimpleMessageDialog.Show(System.Windows.Application.Current.MainWindow, ex.Message, null, StringTable.OK);
             }
         }
 
         private void OnDelete(object parameter)
         {
-            if (MessageDialog.Show(System.Windows.Application.Current.MainWindow, StringTable.DeletePreset_Message, StringTable.DeletePreset_Title, StringTable.DeletePreset_Delete, StringTable.Cancel) != MessageDialogResult.OK)
+            if (SimpleMessageDialog.Show(System.Windows.Application.Current.MainWindow, StringTable.DeletePreset_Message, StringTable.DeletePreset_Title, StringTable.DeletePreset_Delete, StringTable.Cancel) != MessageDialogResult.OK)
                 return;
 
             // Walks backwards so RemoveAt does not shift the items still to visit.

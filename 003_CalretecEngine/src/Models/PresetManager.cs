@@ -11,6 +11,9 @@ using System.Windows.Data;
 
 namespace Calretec.Engine.Models
 {
+    // The built-in preset data is in Calretec.Resources; Calretec.Engine.Resources holds other strings.
+    using Resources = global::Calretec.Resources;
+
     /// <summary>
     /// Keeps the built-in and user preset groups in one flat list of presets and shows them through
     /// a sorted, grouped and filtered view. Group and preset collections are watched so the flat

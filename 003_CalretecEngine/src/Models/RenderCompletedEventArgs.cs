@@ -12,6 +12,15 @@ namespace Calretec.Engine.Models
 			Settings = settings;
 		}
 
+		/// <summary>
+		/// The form the rendering engine raises: the rendered image and whether it is the final
+		/// result come along, but listeners only read the settings.
+		/// </summary>
+		public RenderCompletedEventArgs(System.Windows.Media.Imaging.BitmapSource image, bool isFinal, Settings settings)
+			: this(settings)
+		{
+		}
+
 		private Settings settings;
 		public Settings Settings
 		{
@@ -19,4 +28,6 @@ namespace Calretec.Engine.Models
 			private set { this.settings = value; }
 		}
 	}
+
+	public delegate void RenderCompletedEventHandler(object sender, RenderCompletedEventArgs e);
 }

@@ -24,6 +24,9 @@ namespace Calretec.Engine.Models
 		public const int TileSize = 512;
 		public const double WorkingInvGamma = 1.8d;
 		internal AnalizeData analizeData;
+
+		/// <summary>Channel and luminance ranges of the source, measured when the pyramid is built.</summary>
+		public AnalizeData Model => analizeData;
 		protected double _surfaceBlurRadius;
 		BitmapSource sources = new MemoryBitmap(1, 1, 96, 96, PixelFormats.Rgb128Float, null);
 
@@ -114,6 +117,16 @@ namespace Calretec.Engine.Models
 			{
 				return new ColorMatrixBitmap(source, transform, codePath, saturate);
 			}
+		}
+
+		/// <summary>
+		/// The render chain for one pyramid level. This engine only orients, crops and converts the
+		/// source (as for the before image); the editor engines override it with the full chain
+		/// of adjustments.
+		/// </summary>
+		public virtual BitmapSource CreateRenderChain(BitmapSource source, Settings settings, double scale, ColorContext destinationColorContext, PixelFormat destinationFormat, bool renderTexts, bool applyWatermark = false)
+		{
+			return RenderOriginalImage(source, settings, scale, destinationColorContext, destinationFormat);
 		}
 
 		public override BitmapSource CreateThumbnailChain(BitmapSource source, Settings settings, double scale, ColorContext destinationColorContext, PixelFormat destinationFormat, bool renderTexts, bool applyWatermark = false)

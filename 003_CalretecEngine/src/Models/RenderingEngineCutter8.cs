@@ -483,7 +483,7 @@ public sealed class RenderingEngineCutter8 : RenderingEngine
             // Keeps the previous mask when no new one is produced, whether because nothing changed
             // or because generation failed or was cancelled.
             _currentBitmap = GenerateMask(settings, token) ?? _currentBitmap;
-            var bitmap = CreateMultiScaleBitmap(settings, destinationFormat: PixelFormats.Bgra32, applyWatermark: false);
+            var bitmap = CreateMultiScaleBitmap(settings, null, destinationFormat: PixelFormats.Bgra32, before: false);
             bitmap.CurrentLevelOnly = true;
 
             

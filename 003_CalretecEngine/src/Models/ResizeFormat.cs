@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Calretec.Controls;
 using Calretec.Controls.Commands;
-using Calretec.Resources;
 using Calretec.Core;
 using System.IO;
 

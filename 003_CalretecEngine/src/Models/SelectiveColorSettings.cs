@@ -1,4 +1,3 @@
-using Calretec.Editor.Resources;
 using Newtonsoft.Json;
 
 namespace Calretec.Engine.Models

@@ -1,5 +1,3 @@
-using Calretec.Editor.Resources;
-using Calretec.Editor.Controls;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 

@@ -86,17 +86,20 @@ namespace Calretec.Engine.Models
                 // an undefined enum value, uses the premium key.
                 var key = cryptionType switch
                 {
-                    CryptionType.Free => CryptHelper.PASSWORD_FREE,
-                    CryptionType.Home => CryptHelper.PASSWORD_HOME,
-                    _ => CryptHelper.PASSWORD_PREMIUM,
+                    CryptionType.Free => CryptHelper.DiscountText,
+                    CryptionType.Home => CryptHelper.HomeText,
+                    _ => CryptHelper.PremiumText,
                 };
-                var bytes = CryptHelper.Encryption(output, key);
+                // A tier key that is not a Base64 DES key (this build ships placeholders, no key)
+                // cannot encrypt; the text is then written as plain UTF-8, which
+                // CryptHelper.TryDecryptString reads back as CryptionType.None.
+                var bytes = CryptHelper.IsUsableKey(key) ? CryptHelper.Encryption(output, key) : System.Text.Encoding.UTF8.GetBytes(output);
                 File.WriteAllBytes(fileName, bytes);
             }
             catch (Exception)
             {
-                // An encryption or write failure is shown to the user and then swallowed, so the
-                // caller gets no exception and cannot tell the save failed.
+                // A write failure is shown to the user and then swallowed, so the caller gets no
+                // exception and cannot tell the save failed.
                 _ = MessageBox.Show(Engine.Resources.Format_CorruptedFile + Path.GetFileNameWithoutExtension(fileName) + Imaging.Resources.MsgBox_ReEditPreset);
             }
 

@@ -11,7 +11,7 @@ namespace Calretec.Engine.Models
     /// <summary>
     /// Base class for settings models that support reset and defaults.
     /// </summary>
-    public class SettingsBase : NotificationObject
+    public partial class SettingsBase : NotificationObject
     {
         /// <summary>
         /// Owning settings collection; the reset and new-preset commands dereference it, so it must
@@ -70,9 +70,9 @@ namespace Calretec.Engine.Models
             ResetCommand = new RelayCommandOld(
                 _ =>
                 {
-                    // Must be paired with ResumeUpdate below; an exception from OnResetCore would
-                    // skip the resume.
-                    Parent.SuppressUpdate();
+                    // Must be paired with OnReseted below; an exception from OnResetCore would
+                    // skip it.
+                    Parent.OnReseting();
 
                     OnResetCore();
 
@@ -87,14 +87,14 @@ namespace Calretec.Engine.Models
                     RaisePropertyChanged(nameof(IsDefault));
                     RaisePropertyChanged(nameof(AffectsRender));
 
-                    Parent.ResumeUpdate();
+                    Parent.OnReseted();
                 },
                 _ => !IsActive || !IsDefault);
 
             // Like reset, a preset can only be made when the settings are inactive or differ from
             // defaults.
             NewPresetCommand = new RelayCommandOld(
-                _ => Parent.AddNewPreset(this),
+                _ => Parent.OnNewPreset(this),
                 _ => !IsActive || !IsDefault);
         }
 

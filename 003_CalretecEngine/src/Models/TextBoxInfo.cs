@@ -140,7 +140,7 @@ namespace Calretec.Engine.Models {
 				return this.angle;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.angle, value, () => this.Angle);
+				this.SetAndRaisePropertyChanged(ref this.angle, value, nameof(Angle));
 			}
 		}
 		/// <summary>
@@ -151,7 +151,7 @@ namespace Calretec.Engine.Models {
 				return this.scaleX;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.scaleX, value, () => this.ScaleX);
+				this.SetAndRaisePropertyChanged(ref this.scaleX, value, nameof(ScaleX));
 			}
 		}
 		/// <summary>
@@ -162,7 +162,7 @@ namespace Calretec.Engine.Models {
 				return this.scaleY;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.scaleY, value, () => this.ScaleY);
+				this.SetAndRaisePropertyChanged(ref this.scaleY, value, nameof(ScaleY));
 			}
 		}
 		/// <summary>
@@ -173,7 +173,7 @@ namespace Calretec.Engine.Models {
 				return this.translateX;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.translateX, value, () => this.TranslateX);
+				this.SetAndRaisePropertyChanged(ref this.translateX, value, nameof(TranslateX));
 			}
 		}
 		/// <summary>
@@ -184,7 +184,7 @@ namespace Calretec.Engine.Models {
 				return this.translateY;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.translateY, value, () => this.TranslateY);
+				this.SetAndRaisePropertyChanged(ref this.translateY, value, nameof(TranslateY));
 			}
 		}
 		/// <summary>
@@ -195,7 +195,7 @@ namespace Calretec.Engine.Models {
 				return this.width;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.width, value, () => this.Width);
+				this.SetAndRaisePropertyChanged(ref this.width, value, nameof(Width));
 			}
 		}
 		/// <summary>
@@ -206,7 +206,7 @@ namespace Calretec.Engine.Models {
 				return this.height;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.height, value, () => this.Height);
+				this.SetAndRaisePropertyChanged(ref this.height, value, nameof(Height));
 			}
 		}
 		/// <summary>

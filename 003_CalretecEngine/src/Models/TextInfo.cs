@@ -78,7 +78,7 @@ namespace Calretec.Engine.Models {
 				return this.xamlText;
 			}
 			set {
-				if(!this.SetAndRaisePropertyChanged(ref this.xamlText, value, () => this.XamlText))
+				if(!this.SetAndRaisePropertyChanged(ref this.xamlText, value, nameof(XamlText)))
 					return;
 				// IsEmpty derives from the text, so it is raised only when the text actually
 				// changed.
@@ -105,7 +105,7 @@ namespace Calretec.Engine.Models {
 				return this.verticalAlignment;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.verticalAlignment, value, () => this.VerticalAlignment);
+				this.SetAndRaisePropertyChanged(ref this.verticalAlignment, value, nameof(VerticalAlignment));
 			}
 		}
 		/// <summary>
@@ -116,7 +116,7 @@ namespace Calretec.Engine.Models {
 				return this.borderThickness;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.borderThickness, value, () => this.BorderThickness);
+				this.SetAndRaisePropertyChanged(ref this.borderThickness, value, nameof(BorderThickness));
 			}
 		}
 		/// <summary>
@@ -127,7 +127,7 @@ namespace Calretec.Engine.Models {
 				return this.padding;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.padding, value, () => this.Padding);
+				this.SetAndRaisePropertyChanged(ref this.padding, value, nameof(Padding));
 			}
 		}
 		/// <summary>
@@ -138,7 +138,7 @@ namespace Calretec.Engine.Models {
 				return this.opacity;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.opacity, value, () => this.Opacity);
+				this.SetAndRaisePropertyChanged(ref this.opacity, value, nameof(Opacity));
 			}
 		}
 		/// <summary>
@@ -149,7 +149,7 @@ namespace Calretec.Engine.Models {
 				return this.backgroundXaml;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.backgroundXaml, value, () => this.BackgroundXaml);
+				this.SetAndRaisePropertyChanged(ref this.backgroundXaml, value, nameof(BackgroundXaml));
 			}
 		}
 		/// <summary>
@@ -160,7 +160,7 @@ namespace Calretec.Engine.Models {
 				return this.borderXaml;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.borderXaml, value, () => this.BorderXaml);
+				this.SetAndRaisePropertyChanged(ref this.borderXaml, value, nameof(BorderXaml));
 			}
 		}
 	}

@@ -38,7 +38,7 @@ namespace Calretec.Engine.Models
 				return this.isRelative;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.isRelative, value, () => this.IsRelative);
+				this.SetAndRaisePropertyChanged(ref this.isRelative, value, nameof(IsRelative));
 			}
 		} private bool isRelative = true;
         void TextBoxes_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e) {
@@ -94,7 +94,7 @@ namespace Calretec.Engine.Models
 				return this.isEditing;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.isEditing, value, () => this.IsEditing);
+				this.SetAndRaisePropertyChanged(ref this.isEditing, value, nameof(IsEditing));
 			}
 		}
 		/// <summary>
@@ -106,7 +106,7 @@ namespace Calretec.Engine.Models
 				return this.couldnotmerge;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.couldnotmerge, value, () => this.CouldNotMerge);
+				this.SetAndRaisePropertyChanged(ref this.couldnotmerge, value, nameof(CouldNotMerge));
 			}
 		}
     }

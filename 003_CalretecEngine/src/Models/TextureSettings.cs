@@ -32,7 +32,7 @@ namespace Calretec.Engine.Models {
             set {
                 // Setting the id and the blend mode it implies are grouped into one merged change.
                 this.BeginMergedChanges();
-                if(this.SetAndRaisePropertyChanged(ref this.textureId, value, () => this.TextureId)) {
+                if(this.SetAndRaisePropertyChanged(ref this.textureId, value, nameof(TextureId))) {
                     // Unknown ids keep the current blend mode.
                     var texture = TextureIdToTextureConverter.Textures.FirstOrDefault(a => a.Id == this.textureId);
                     if(texture != null)
@@ -56,7 +56,7 @@ namespace Calretec.Engine.Models {
         public double Intensity {
             get { return this.intensity; }
             set {
-                this.SetAndRaisePropertyChanged(ref this.intensity, value, () => this.Intensity);
+                this.SetAndRaisePropertyChanged(ref this.intensity, value, nameof(Intensity));
             }
         }
         /// <summary>
@@ -66,7 +66,7 @@ namespace Calretec.Engine.Models {
         public double OffsetX {
             get { return this.offsetX; }
             set {
-                this.SetAndRaisePropertyChanged(ref this.offsetX, value, () => this.OffsetX);
+                this.SetAndRaisePropertyChanged(ref this.offsetX, value, nameof(OffsetX));
             }
         }
         /// <summary>
@@ -76,7 +76,7 @@ namespace Calretec.Engine.Models {
         public double OffsetY {
             get { return this.offsetY; }
             set {
-                this.SetAndRaisePropertyChanged(ref this.offsetY, value, () => this.OffsetY);
+                this.SetAndRaisePropertyChanged(ref this.offsetY, value, nameof(OffsetY));
             }
         }
         /// <summary>
@@ -84,7 +84,7 @@ namespace Calretec.Engine.Models {
         /// </summary>
         public TextureBlendMode BlendMode {
             get { return this.blendMode; }
-            set { this.SetAndRaisePropertyChanged(ref this.blendMode, value, () => this.BlendMode); }
+            set { this.SetAndRaisePropertyChanged(ref this.blendMode, value, nameof(BlendMode)); }
         }
 		/// <summary>
 		/// Gets or sets whether the texture should be filled or just covered.
@@ -94,7 +94,7 @@ namespace Calretec.Engine.Models {
 				return this.fill; 
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.fill, value, () => this.Fill);
+				this.SetAndRaisePropertyChanged(ref this.fill, value, nameof(Fill));
 			}
 		}
 		/// <summary>
@@ -106,7 +106,7 @@ namespace Calretec.Engine.Models {
 				return this.linear;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.linear, value, () => this.Linear);
+				this.SetAndRaisePropertyChanged(ref this.linear, value, nameof(Linear));
 			}
 		}
     }

@@ -121,7 +121,7 @@ namespace Calretec.Engine.Models {
 				return this.style;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.style, value, () => this.Style);
+				this.SetAndRaisePropertyChanged(ref this.style, value, nameof(Style));
 			}
 		} private TiltShiftStyle style;
 		/// <summary>
@@ -132,7 +132,7 @@ namespace Calretec.Engine.Models {
 				return this.startPoint;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.startPoint, value, () => this.StartPoint);
+				this.SetAndRaisePropertyChanged(ref this.startPoint, value, nameof(StartPoint));
 			}
 		} private Point startPoint = new Point(.5, .75);
 		/// <summary>
@@ -143,7 +143,7 @@ namespace Calretec.Engine.Models {
 				return this.endPoint;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.endPoint, value, () => this.EndPoint);
+				this.SetAndRaisePropertyChanged(ref this.endPoint, value, nameof(EndPoint));
 			}
 		} private Point endPoint = new Point(.5, .25);
 		/// <summary>
@@ -154,7 +154,7 @@ namespace Calretec.Engine.Models {
 				return this.midPoint;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.midPoint, value, () => this.MidPoint);
+				this.SetAndRaisePropertyChanged(ref this.midPoint, value, nameof(MidPoint));
 			}
 		} private double midPoint = .5;
 		/// <summary>
@@ -165,7 +165,7 @@ namespace Calretec.Engine.Models {
 				return this.center;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.center, value, () => this.Center);
+				this.SetAndRaisePropertyChanged(ref this.center, value, nameof(Center));
 			}
 		} private Point center = new Point(.5, .5);
 		/// <summary>
@@ -176,7 +176,7 @@ namespace Calretec.Engine.Models {
 				return this.radius;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.radius, value, () => this.Radius);
+				this.SetAndRaisePropertyChanged(ref this.radius, value, nameof(Radius));
 			}
 		} private double radius = .25;
 		/// <summary>
@@ -187,7 +187,7 @@ namespace Calretec.Engine.Models {
 				return this.radiusX;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.radiusX, value, () => this.RadiusX);
+				this.SetAndRaisePropertyChanged(ref this.radiusX, value, nameof(RadiusX));
 			}
 		} private double radiusX = .25;
 		/// <summary>
@@ -198,7 +198,7 @@ namespace Calretec.Engine.Models {
 				return this.radiusY;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.radiusY, value, () => this.RadiusY);
+				this.SetAndRaisePropertyChanged(ref this.radiusY, value, nameof(RadiusY));
 			}
 		} private double radiusY = .25;
 		/// <summary>
@@ -209,7 +209,7 @@ namespace Calretec.Engine.Models {
 				return this.angle;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.angle, value, () => this.Angle);
+				this.SetAndRaisePropertyChanged(ref this.angle, value, nameof(Angle));
 			}
 		} private double angle = 0;
 		/// <summary>
@@ -220,7 +220,7 @@ namespace Calretec.Engine.Models {
 				return this.feather;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.feather, value, () => this.Feather);
+				this.SetAndRaisePropertyChanged(ref this.feather, value, nameof(Feather));
 			}
 		} private double feather = .5;
 		/// <summary>
@@ -239,7 +239,7 @@ namespace Calretec.Engine.Models {
 				return this.blurRadius;
 			}
 			set {
-				this.SetAndRaisePropertyChanged(ref this.blurRadius, value, () => this.BlurRadius);
+				this.SetAndRaisePropertyChanged(ref this.blurRadius, value, nameof(BlurRadius));
 			}
 		} private double blurRadius = 1;
 	}

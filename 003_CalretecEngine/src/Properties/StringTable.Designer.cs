@@ -5313,5 +5313,113 @@ namespace Calretec.Engine.Properties {
                 return ResourceManager.GetString("YourTextHere", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Create Element.
+        /// </summary>
+        public static string Action_CreatePhotoMontageElement {
+            get {
+                return ResourceManager.GetString("Action.CreatePhotoMontageElement", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Duplicate Element.
+        /// </summary>
+        public static string Action_DuplicatePhotoMontageElement {
+            get {
+                return ResourceManager.GetString("Action.DuplicatePhotoMontageElement", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Move Element.
+        /// </summary>
+        public static string Action_MovePhotoMontageElement {
+            get {
+                return ResourceManager.GetString("Action.MovePhotoMontageElement", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to New Photo Montage.
+        /// </summary>
+        public static string Action_NewPhotoMontage {
+            get {
+                return ResourceManager.GetString("Action.NewPhotoMontage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Rotate Element.
+        /// </summary>
+        public static string Action_RotatePhotoMontageElement {
+            get {
+                return ResourceManager.GetString("Action.RotatePhotoMontageElement", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0} {1}.
+        /// </summary>
+        public static string CreatePresetDialog_UntitledPreset_WithNumbering {
+            get {
+                return ResourceManager.GetString("CreatePresetDialog.UntitledPreset.WithNumbering", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Elements[{0}].{1}.
+        /// </summary>
+        public static string Index_Name_Format {
+            get {
+                return ResourceManager.GetString("Index.Name.Format", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to OK.
+        /// </summary>
+        public static string MessageDialog_OkDefaultButton {
+            get {
+                return ResourceManager.GetString("MessageDialog.OkDefaultButton", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Font.
+        /// </summary>
+        public static string Property_Font {
+            get {
+                return ResourceManager.GetString("Property.Font", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Opacity.
+        /// </summary>
+        public static string Property_Opacity {
+            get {
+                return ResourceManager.GetString("Property.Opacity", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Paragraph.
+        /// </summary>
+        public static string Property_Paragraph {
+            get {
+                return ResourceManager.GetString("Property.Paragraph", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Retry.
+        /// </summary>
+        public static string Retry {
+            get {
+                return ResourceManager.GetString("Retry", resourceCulture);
+            }
+        }
     }
 }

@@ -6,7 +6,7 @@ using Calretec.Core;
 using Calretec.Imaging.Crop;
 using Calretec.Imaging.Properties;
 using Calretec.Controls.Commands;
-using Calretec.Controls.Extensions;
+using Calretec.Engine.Tools.Behaviors;
 
 namespace Calretec.Engine.Tools
 {
@@ -56,6 +56,9 @@ namespace Calretec.Engine.Tools
 		{
 			return IsUser;
 		}
+		/// <summary>The name of the ratio itself, without the suffix Title adds.</summary>
+		public string CropRatioName => cropRatio?.Name;
+
 		public string Title
 		{
 			get

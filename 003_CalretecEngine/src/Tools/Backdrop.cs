@@ -4,6 +4,7 @@ using Calretec.Core;
 using Newtonsoft.Json;
 using System.Windows.Media.Imaging;
 using Calretec.Imaging;
+using Calretec.Engine.Tools.Behaviors;
 using System.Collections.Specialized;
 
 namespace Calretec.Engine.Tools

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using Calretec.Controls.Settings;
 
 namespace Calretec.Engine.Tools
 {

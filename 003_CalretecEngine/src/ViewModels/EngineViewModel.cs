@@ -41,7 +41,7 @@ using Calretec.Threading;
 
 namespace Calretec.Engine.ViewModels
 {
-    public class EngineViewModel : SceneViewModel, IWeakEventListener
+    public partial class EngineViewModel : SceneViewModel, IWeakEventListener
     {
 		public const int TileOverlap = 1;
 		public const int TileSize = 512;
@@ -379,11 +379,11 @@ namespace Calretec.Engine.ViewModels
             // and perspective correction are excluded here. Orientation is then copied back below
             // because the crop view must still show rotation and flips.
             List<PropertyToSerialize> propertiesToSerialize = this.GetSettingsProperties(CreatePresetMode.Partial);
-            var pts1 = propertiesToSerialize.FirstOrDefault(e => e.Name == "Resize");
-            var pts2 = propertiesToSerialize.FirstOrDefault(e => e.Name == "Normalization");
-            var pts3 = propertiesToSerialize.FirstOrDefault(e => e.Name == "Orientation");
-            var pts4 = propertiesToSerialize.FirstOrDefault(e => e.Name == "LensCorrection");
-            var pts5 = propertiesToSerialize.FirstOrDefault(e => e.Name == "PerspectiveCorrection");
+            var pts1 = propertiesToSerialize.FirstOrDefault(e => e.PropertyName == "Resize");
+            var pts2 = propertiesToSerialize.FirstOrDefault(e => e.PropertyName == "Normalization");
+            var pts3 = propertiesToSerialize.FirstOrDefault(e => e.PropertyName == "Orientation");
+            var pts4 = propertiesToSerialize.FirstOrDefault(e => e.PropertyName == "LensCorrection");
+            var pts5 = propertiesToSerialize.FirstOrDefault(e => e.PropertyName == "PerspectiveCorrection");
 
             if (pts1 != null)
                 pts1.IsSerialized = false;
@@ -705,9 +705,9 @@ namespace Calretec.Engine.ViewModels
         private void RegisterCommand(string name)
         {
             // Resolves a class in the EngineBaseCommand namespace named after the routed command,
-            // e.g. "Rotate" maps to "...Commands.Rotate". Names without a class, or whose class is
-            // not a SceneCommand, are skipped silently.
-            Type resolvedType = Type.GetType(typeof(Calretec.Engine.Commands.EngineBaseCommand).FullName.Replace(typeof(Calretec.Engine.Commands.EngineBaseCommand).Name, name));
+            // e.g. "RotateRight" maps to "...Commands.RotateRightCommand". Names without a class, or
+            // whose class is not a SceneCommand, are skipped silently.
+            Type resolvedType = Calretec.Engine.Commands.EngineBaseCommand.GetCommandType(name);
             if (resolvedType == null)
                 return;
             SceneCommand instance = Activator.CreateInstance(resolvedType, this) as SceneCommand;
@@ -960,8 +960,22 @@ namespace Calretec.Engine.ViewModels
             this.SetModifiedSinceLastExport(true);
         }
 
+        /// <summary>
+        /// Writes the current settings as JSON to the sidecar file (".PhotoFix\<name>.PhotoFix.xml"
+        /// beside the image), then clears the selected preset, since the edit no longer matches it.
+        /// A folder that cannot be written leaves the sidecar out; the edit itself goes on.
+        /// </summary>
         private void SerializeSettingsToFile(string filename, JsonSerializerSettings serializerSettings)
         {
+            try
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(filename));
+                File.WriteAllText(filename, JsonConvert.SerializeObject(this.Settings, Formatting.Indented, serializerSettings));
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+            }
+
             // Applying a preset raises many setting changes; without this guard each would clear
             // the preset being selected.
             if (this._isSettingPreset)
@@ -974,7 +988,17 @@ namespace Calretec.Engine.ViewModels
             Application.Current.Dispatcher.BeginInvoke(new Action(() => this.SelectedPreset = null));
         }
 
-        public BitmapMetadata CreateMetadata(string containerFormat) => (BitmapMetadata)null;
+        /// <summary>
+        /// A copy of the source image's metadata for the export, when it is of the same container
+        /// format (WIC cannot carry metadata across formats); null otherwise.
+        /// </summary>
+        public BitmapMetadata CreateMetadata(string containerFormat)
+        {
+            var metadata = this.RenderingEngine?.Metadata;
+            if (metadata == null || !string.Equals(metadata.Format, containerFormat, StringComparison.OrdinalIgnoreCase))
+                return null;
+            return metadata.Clone();
+        }
 
         public bool IsExporting
         {
@@ -1022,12 +1046,82 @@ namespace Calretec.Engine.ViewModels
         private void RenderingEngine_ProgressPercentageChanged(RenderingEngine sender, int value) => this.LoadProgressPercentage = value;
 
         private void TopDownCachedBitmap_ProgressPercentageChanged(TopDownCachedBitmap sender, int value) => this.ExportProgressPercentage = value;
+        /// <summary>
+        /// Exports with a preset file applied to a copy of the current settings, so the edit on
+        /// screen stays as it is; exportOriginal writes the unedited image (orientation and crop
+        /// only).
+        /// </summary>
         public void ExportWithFileNameAndPreset(string fileName, string presetFileName, bool exportOriginal = false)
         {
+            var settings = new Settings();
+            this.ApplyPresets(JsonConvert.SerializeObject(this.Settings), settings);
+            if (!string.IsNullOrEmpty(presetFileName))
+                this.ApplyPresetFile(presetFileName, settings);
+            this.ExportToFile(fileName, settings, exportOriginal);
         }
 
+        /// <summary>
+        /// Exports the image with the current settings to fileName.
+        /// </summary>
         public void ExportWithPreset(string fileName)
         {
+            this.ExportToFile(fileName, this.Settings, false);
+        }
+
+        /// <summary>
+        /// Renders the full-size image with the given settings (with the watermark where the
+        /// licence asks for it) and writes it in the format the file extension names. The file is
+        /// written beside the target first and then moved over it. A failure is kept in
+        /// ExportLightException.
+        /// </summary>
+        private void ExportToFile(string fileName, Settings settings, bool exportOriginal)
+        {
+            var engine = this.RenderingEngine;
+            this.ExportLightException = null;
+            this.IsExporting = true;
+            try
+            {
+                BitmapSource source = engine.ImagePyramid.Last();
+                BitmapSource rendered = exportOriginal
+                    ? engine.RenderOriginalImage(source, settings, 1.0, null, PixelFormats.Bgr32)
+                    : engine.CreateRenderChain(source, settings, 1.0, null, PixelFormats.Bgr32, true, this.ShouldExportWithWatermark);
+                var cached = new TopDownCachedBitmap(rendered, 64);
+                cached.ProgressPercentageChanged += this.TopDownCachedBitmap_ProgressPercentageChanged;
+
+                // The encoder and the metadata format name (BitmapMetadata.Format) follow the
+                // extension; anything unknown is written as JPEG.
+                BitmapEncoder encoder;
+                string format;
+                switch (Path.GetExtension(fileName).ToLowerInvariant())
+                {
+                    case ".png": encoder = new PngBitmapEncoder(); format = "png"; break;
+                    case ".tif":
+                    case ".tiff": encoder = new TiffBitmapEncoder(); format = "tiff"; break;
+                    case ".bmp": encoder = new BmpBitmapEncoder(); format = "bmp"; break;
+                    case ".wdp":
+                    case ".jxr": encoder = new WmpBitmapEncoder(); format = "wmphoto"; break;
+                    default: encoder = new JpegBitmapEncoder { QualityLevel = 95 }; format = "jpg"; break;
+                }
+                encoder.Frames.Add(BitmapFrame.Create(cached, null, this.CreateMetadata(format), null));
+
+                string temp = fileName + ".temp";
+                using (var stream = File.Create(temp))
+                    encoder.Save(stream);
+                cached.ProgressPercentageChanged -= this.TopDownCachedBitmap_ProgressPercentageChanged;
+                File.Copy(temp, fileName, true);
+                File.Delete(temp);
+
+                this.ModifiedSinceLastExport = false;
+                this.Exported?.Invoke(this, EventArgs.Empty);
+            }
+            catch (Exception ex)
+            {
+                this.ExportLightException = ex;
+            }
+            finally
+            {
+                this.IsExporting = false;
+            }
         }
         public Exception ExportLightException { get; set; }
 
@@ -1047,12 +1141,23 @@ namespace Calretec.Engine.ViewModels
             }
         }
 
+        /// <summary>
+        /// Saves the edited image; without a file name it is written over the document's file.
+        /// </summary>
         public void Export(string fileName)
         {
+            this.ExportToFile(fileName ?? ((DocumentBase)this.Document).Path, this.Settings, false);
         }
 
+        /// <summary>
+        /// Asks for the file to export to, starting from the document's file.
+        /// </summary>
         public void ExportWithDialog()
         {
+            var picker = Calretec.Controls.FilePicker.GetSaveFilePicker(Application.Current.MainWindow, Calretec.Engine.Properties.StringTable.Export,
+                "JPEG|*.jpg;*.jpeg|PNG|*.png|TIFF|*.tif;*.tiff|BMP|*.bmp", ((DocumentBase)this.Document).Path);
+            if (picker.ShowDialog())
+                this.ExportToFile(picker.FileName, this.Settings, false);
         }
 
         public string ImageInfo
@@ -1280,6 +1385,7 @@ namespace Calretec.Engine.ViewModels
                     return;
                 this._pixelWidthInternal = value;
                 this.RaisePropertyChanged("PixelWidth");
+                this.RaisePropertyChanged(nameof(ImageRenderWidth));
                 this.RaisePropertyChanged(nameof(OriginalPixelWidthWithOrientation));
             }
         }
@@ -1293,6 +1399,7 @@ namespace Calretec.Engine.ViewModels
                     return;
                 this._pixelHeightInternal = value;
                 this.RaisePropertyChanged("PixelHeight");
+                this.RaisePropertyChanged(nameof(ImageRenderHeight));
                 this.RaisePropertyChanged(nameof(OriginalPixelWidthWithOrientation));
             }
         }
@@ -1559,8 +1666,13 @@ namespace Calretec.Engine.ViewModels
         {
         }
 
+        /// <summary>
+        /// A group's New Preset button opens the dialog that saves the current settings as a
+        /// preset.
+        /// </summary>
         private void Settings_ApplyNewPreset(object sender, SettingsBaseEventArgs e)
         {
+            this.CreateNewPreset();
         }
 
         public void ResetSettings()
@@ -1765,6 +1877,8 @@ namespace Calretec.Engine.ViewModels
                 }
 
                 this.RaisePropertyChanged(nameof(MultiScaleBitmap));
+                this.RaisePropertyChanged(nameof(CropPadding));
+                this.RaisePropertyChanged(nameof(IsShowing));
             }
         }
 
@@ -1785,16 +1899,18 @@ namespace Calretec.Engine.ViewModels
 
                 if (settingBase is not null)
                 {
+                    // Geolocalization, Compare, Thumbnail, TransformEffect, Temp and Resizing
+                    // name sections this Settings does not have, so they never match.
                     if (prop.Name == nameof(Settings.BasicAdjustments) ||
-                        prop.Name == nameof(Settings.Geolocalization) ||
-                        prop.Name == nameof(Settings.Compare) ||
-                        prop.Name == nameof(Settings.Thumbnail) ||
-                        prop.Name == nameof(Settings.TransformEffect) ||
+                        prop.Name == "Geolocalization" ||
+                        prop.Name == "Compare" ||
+                        prop.Name == "Thumbnail" ||
+                        prop.Name == "TransformEffect" ||
                         prop.Name == nameof(Settings.Internal) ||
-                        prop.Name == nameof(Settings.Temp) ||
-                        prop.Name == nameof(Settings.Details) ||
+                        prop.Name == "Temp" ||
+                        prop.Name == nameof(Settings.Detail) ||
                         prop.Name == nameof(Settings.PhotoMontage) ||
-                        prop.Name == nameof(Settings.Resizing))
+                        prop.Name == "Resizing")
                     {
                         var pts = new PropertyToSerialize(prop.Name, !settingBase.IsDefault, !settingBase.IsDefault);
 
@@ -1817,17 +1933,19 @@ namespace Calretec.Engine.ViewModels
                                     .GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly)
                                     .Where(e => e.GetCustomAttributes(typeof(DataMemberAttribute), false).Length > 0))
                             {
+                                // These names are matched as text: BasicSettings of this engine has none
+                                // of them (and no DataMember property), so no case is taken.
                                 switch (adjustmentInfo.Name)
                                 {
-                                    case nameof(BasicSettings.UserBlackPoint):
-                                    case nameof(BasicSettings.UserBlackPoint3):
-                                    case nameof(BasicSettings.UserBlackPoint4):
-                                    case nameof(BasicSettings.UserBlackPoint6):
-                                    case nameof(BasicSettings.UserExposure):
-                                    case nameof(BasicSettings.UserBlackPoint8):
-                                    case nameof(BasicSettings.ExportColorSpace):
-                                    case nameof(BasicSettings.PhotoMetricDehaze):
-                                    case nameof(BasicSettings.Dehaze):
+                                    case "UserBlackPoint":
+                                    case "UserBlackPoint3":
+                                    case "UserBlackPoint4":
+                                    case "UserBlackPoint6":
+                                    case "UserExposure":
+                                    case "UserBlackPoint8":
+                                    case "ExportColorSpace":
+                                    case "PhotoMetricDehaze":
+                                    case "Dehaze":
                                         {
                                             bool isNotDefaultValue = !settingBase.IsDefaultValue(target as SettingsBase, adjustmentInfo);
                                             // A listed adjustment is always written outside
@@ -1836,7 +1954,7 @@ namespace Calretec.Engine.ViewModels
                                             PropertyToSerialize ptsDefault = new PropertyToSerialize(adjustmentInfo.Name,
                                                 (createMode != CreatePresetMode.Partial) | isNotDefaultValue, isNotDefaultValue)
                                             {
-                                                IsHidden = adjustmentInfo.Name == nameof(BasicSettings.PhotoMetricDehaze)
+                                                IsHidden = adjustmentInfo.Name == "PhotoMetricDehaze"
                                             };
                                             pts.AddSubProperty(ptsDefault);
                                             break;
@@ -1997,22 +2115,36 @@ namespace Calretec.Engine.ViewModels
                     return;
                 }
 
+                // Settings.Save writes line breaks and double quotes as <Ln> and <Qt>; they are
+                // turned back here before the JSON is parsed.
+                text = text.Replace("<Ln>", "\r\n").Replace("<Qt>", "\"");
+
                 PresetCache.AddToImageCache(presetPath, text);
 
                 byte[] array = Encoding.UTF8.GetBytes(text);
                 for (int j = 0; j < array.Length; j++)
                     array[j] ^= 170;
 
-                // The decrypted preset text is also written beside the source file with each byte
-                // XORed, under the same name with ".gr" replaced by ".grx"; a path without ".gr"
-                // is overwritten in place.
-                File.WriteAllBytes(presetPath.Replace(".gr", ".grx"), array);
+                // The decrypted preset text is also written beside a ".gr" source file with each
+                // byte XORed, under the same name with ".gr" replaced by ".grx". Other preset files
+                // (".plnpst") get no side file, so they are never overwritten.
+                if (presetPath.Contains(".gr"))
+                    File.WriteAllBytes(presetPath.Replace(".gr", ".grx"), array);
             }
 
             this.ApplyPresets(text, settings);
         }
 
-        internal void OnNewPresetApply(Preset preset, Settings settings) => this.ApplyPresets(preset.Tag, settings);
+        /// <summary>
+        /// Built-in presets carry their text in Tag; user and app presets are read from their file.
+        /// </summary>
+        internal void OnNewPresetApply(Preset preset, Settings settings)
+        {
+            if (preset.Tag != null)
+                this.ApplyPresets(preset.Tag, settings);
+            else
+                this.ApplyPresetFile(preset.FileName, settings);
+        }
 
         public class DynamicContractResolver : DefaultContractResolver
         {
@@ -2030,7 +2162,7 @@ namespace Calretec.Engine.ViewModels
                 if (type == typeof(Settings))
                 {
                     return base.CreateProperties(type, memberSerialization)
-                        .Where(property => _propertiesToSerialize.Any(pts => pts.Name == property.PropertyName && pts.IsSerialized == true))
+                        .Where(property => _propertiesToSerialize.Any(pts => pts.PropertyName == property.PropertyName && pts.IsSerialized == true))
                         .ToList();
                 }
 
@@ -2045,13 +2177,13 @@ namespace Calretec.Engine.ViewModels
                 // Every SettingsBase property reached during serialization needs a matching entry
                 // from GetSettingsProperties, or First throws; only the listed sections produce
                 // entries.
-                PropertyToSerialize settingsProperty = _propertiesToSerialize.First(p => p.Name == settingsName);
+                PropertyToSerialize settingsProperty = _propertiesToSerialize.First(p => p.PropertyName == settingsName);
                 // When sub-properties exist, only those flagged IsSerialized are written, so a
                 // BasicAdjustments section carries at most the nine listed adjustment values.
                 if (settingsProperty.SubProperties.Count > 0)
                 {
                     return properties
-                        .Where(property => settingsProperty.SubProperties.Any(sub => sub.Name == property.PropertyName && sub.IsSerialized == true))
+                        .Where(property => settingsProperty.SubProperties.Any(sub => sub.PropertyName == property.PropertyName && sub.IsSerialized == true))
                         .ToList();
                 }
 

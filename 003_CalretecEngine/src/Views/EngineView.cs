@@ -17,46 +17,23 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using Calretec.Annotations;
-using Calretec.CodeBlocks;
 using Calretec.Collections;
-using Calretec.Constants;
 using Calretec.Controls;
 using Calretec.Core;
 using Calretec.DesignSurface;
-using Calretec.DesignSurface.Controls;
-using Calretec.DesignSurface.Controls.ScenePresenterView;
 using Calretec.DesignSurface.Models;
 using Calretec.DesignSurface.ViewModels;
 using Calretec.DesignSurface.Views;
 using Calretec.Documents;
 using Calretec.Documents.Commands;
-using Calretec.Editor.DesignSurface;
-using Calretec.Editor.DesignSurface.Services;
-using Calretec.Editor.Services.Printing;
-using Calretec.Editor.Services.Util;
-using Calretec.Editor.Tools;
 using Calretec.Engine.Adorners;
 using Calretec.Engine.Commands;
 using Calretec.Engine.Converters;
 using Calretec.Engine.Models;
-using Calretec.Engine.RenderingEngine;
-using Calretec.Engine.Services.Advertising;
-using Calretec.Engine.Services.Advertising.Converters;
-using Calretec.Engine.Services.Focus;
-using Calretec.Engine.Services.License;
-using Calretec.Engine.Services.Macros;
-using Calretec.Engine.Services.Macros.ViewModels;
 using Calretec.Engine.Tools;
 using Calretec.Engine.Tools.Behaviors;
 using Calretec.Engine.Tools.Behaviors.ModifierKeyBehaviors;
-using Calretec.Engine.Tools.Sliders;
-using Calretec.Engine.Util.Printing;
 using Calretec.Engine.ViewModels;
-using Calretec.Interfaces;
-using Calretec.ObservableObject.Util;
-using Calretec.Propeditors;
-using Calretec.Propeditors.Typeeditors;
 using EventRouter = Editor.DesignSurface.Tools.EventRouter;
 
 namespace Calretec.Engine.Views
@@ -500,14 +477,14 @@ namespace Calretec.Engine.Views
 
         /// <summary>
         /// The command type is looked up by name in the same namespace as EngineBaseCommand. For
-        /// example, "Calretec.Engine.Commands.EngineBaseCommand" with "ZoomIn" becomes
-        /// "Calretec.Engine.Commands.ZoomIn". The type must have a constructor that takes the view
+        /// example, "ZoomIn" becomes "Calretec.Engine.Commands.ZoomInCommand". The type must have
+        /// a constructor that takes the view
         /// model. Names with no matching type, or types that are not SceneCommand, are skipped
         /// without error.
         /// </summary>
         void AddCommand(string commandName)
         {
-            var commandType = Type.GetType(typeof(EngineBaseCommand).FullName.Replace(nameof(EngineBaseCommand), commandName));
+            var commandType = EngineBaseCommand.GetCommandType(commandName);
             if (commandType == null)
             {
                 return;
@@ -633,7 +610,7 @@ namespace Calretec.Engine.Views
         /// </summary>
         void OnBackgroundPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName != nameof(BackgroundSettings.CompositionId))
+            if (e.PropertyName != nameof(PhotoMontageSettings.Background))
             {
                 return;
             }
@@ -1249,6 +1226,33 @@ namespace Calretec.Engine.Views
             FormattedTextAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsFormattedTextAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
             this.GetAdornerLayer().Add(FormattedTextAdorner);
 
+            // The overlays of the other registered tools; each behaviour switches its adorner's
+            // Is…Visible flag on while it is active.
+            GraduatedFilterAdorner = new GraduatedFilterAdorner(this, ((Artboard as ContentControl).Content as UIElement));
+            GraduatedFilterAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsGraduatedFilterAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
+            this.GetAdornerLayer().Add(GraduatedFilterAdorner);
+            RadialFilterAdorner = new RadialFilterAdorner(this, ((Artboard as ContentControl).Content as UIElement));
+            RadialFilterAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsRadialFilterAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
+            this.GetAdornerLayer().Add(RadialFilterAdorner);
+            PaintFilterAdorner = new PaintFilterAdorner(this, ((Artboard as ContentControl).Content as UIElement));
+            PaintFilterAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsPaintFilterAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
+            this.GetAdornerLayer().Add(PaintFilterAdorner);
+            MaskAdorner = new MaskAdorner(this, ((Artboard as ContentControl).Content as UIElement));
+            MaskAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsMaskAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
+            this.GetAdornerLayer().Add(MaskAdorner);
+            DustAdorner = new DustAdorner(this, ((Artboard as ContentControl).Content as UIElement));
+            DustAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsDustAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
+            this.GetAdornerLayer().Add(DustAdorner);
+            RedEyeCorrectionAdorner = new RedEyeCorrectionAdorner(this, ((Artboard as ContentControl).Content as UIElement));
+            RedEyeCorrectionAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsRedEyeCorrectionAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
+            this.GetAdornerLayer().Add(RedEyeCorrectionAdorner);
+            KeystoneAdorner = new KeystoneAdorner(this, ((Artboard as ContentControl).Content as UIElement));
+            KeystoneAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsKeystoneAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
+            this.GetAdornerLayer().Add(KeystoneAdorner);
+            DesaturateAdorner = new DesaturateAdorner(this, ((Artboard as ContentControl).Content as UIElement));
+            DesaturateAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsDesaturateAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
+            this.GetAdornerLayer().Add(DesaturateAdorner);
+
             // The tutorial adorner exists only when its HTML file was found. Its visibility is not
             // bound.
             if (TutorialAdorner != null)
@@ -1268,17 +1272,73 @@ namespace Calretec.Engine.Views
                 return;
             }
 
+            if (GraduatedFilterAdorner != null)
+            {
+                this.GetAdornerLayer().Remove(GraduatedFilterAdorner);
+                GraduatedFilterAdorner.ClearValue(UIElement.VisibilityProperty);
+                GraduatedFilterAdorner.Dispose();
+                GraduatedFilterAdorner = null;
+            }
+            if (RadialFilterAdorner != null)
+            {
+                this.GetAdornerLayer().Remove(RadialFilterAdorner);
+                RadialFilterAdorner.ClearValue(UIElement.VisibilityProperty);
+                RadialFilterAdorner.Dispose();
+                RadialFilterAdorner = null;
+            }
+            if (PaintFilterAdorner != null)
+            {
+                this.GetAdornerLayer().Remove(PaintFilterAdorner);
+                PaintFilterAdorner.ClearValue(UIElement.VisibilityProperty);
+                PaintFilterAdorner.Dispose();
+                PaintFilterAdorner = null;
+            }
+            if (MaskAdorner != null)
+            {
+                this.GetAdornerLayer().Remove(MaskAdorner);
+                MaskAdorner.ClearValue(UIElement.VisibilityProperty);
+                MaskAdorner.Dispose();
+                MaskAdorner = null;
+            }
+            if (DustAdorner != null)
+            {
+                this.GetAdornerLayer().Remove(DustAdorner);
+                DustAdorner.ClearValue(UIElement.VisibilityProperty);
+                DustAdorner.Dispose();
+                DustAdorner = null;
+            }
+            if (RedEyeCorrectionAdorner != null)
+            {
+                this.GetAdornerLayer().Remove(RedEyeCorrectionAdorner);
+                RedEyeCorrectionAdorner.ClearValue(UIElement.VisibilityProperty);
+                RedEyeCorrectionAdorner.Dispose();
+                RedEyeCorrectionAdorner = null;
+            }
+            if (KeystoneAdorner != null)
+            {
+                this.GetAdornerLayer().Remove(KeystoneAdorner);
+                KeystoneAdorner.ClearValue(UIElement.VisibilityProperty);
+                KeystoneAdorner.Dispose();
+                KeystoneAdorner = null;
+            }
+            if (DesaturateAdorner != null)
+            {
+                this.GetAdornerLayer().Remove(DesaturateAdorner);
+                DesaturateAdorner.ClearValue(UIElement.VisibilityProperty);
+                DesaturateAdorner.Dispose();
+                DesaturateAdorner = null;
+            }
             if (FormattedTextAdorner != null)
             {
                 this.GetAdornerLayer().Remove(FormattedTextAdorner);
-                WatermarkAdorner.ClearValue(UIElement.VisibilityProperty);
+                FormattedTextAdorner.ClearValue(UIElement.VisibilityProperty);
                 FormattedTextAdorner.Dispose();
                 FormattedTextAdorner = null;
             }
             if (WatermarkTextAdorner != null)
             {
                 this.GetAdornerLayer().Remove(WatermarkTextAdorner);
-                WatermarkAdorner.ClearValue(UIElement.VisibilityProperty);
+                WatermarkTextAdorner.ClearValue(UIElement.VisibilityProperty);
                 WatermarkTextAdorner.Dispose();
                 WatermarkTextAdorner = null;
             }

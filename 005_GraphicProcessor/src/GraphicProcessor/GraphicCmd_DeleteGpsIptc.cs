@@ -30,9 +30,9 @@ public class GraphicCmd_DeleteGpsIptc : CommandBase
 			Result = ResultCode.FailedToRead;
 			return;
 		}
-		// Only Mp3 and Mp4 reach the removal call, and other supported formats return with Result
-		// unchanged.
-		bool flag = fileFormat == BinaryFormat.Mp3 || fileFormat == BinaryFormat.Mp4;
+		// JPEG and TIFF (where the place and GPS tags live) and Mp3 and Mp4 reach the removal call;
+		// other supported formats return with Result unchanged.
+		bool flag = fileFormat == BinaryFormat.JPG || fileFormat == BinaryFormat.TIFF || fileFormat == BinaryFormat.Mp3 || fileFormat == BinaryFormat.Mp4;
 		if (flag)
 		{
 			try

@@ -44,6 +44,26 @@ namespace GraphicProcessor {
             this.Result = ExcludedNames.dt(this);
         }
         
+        /// <summary>
+        /// A decode of the whole picture for viewing: the picture's own size, Bgra32.
+        /// </summary>
+        public static GraphicCmd_PyramidDecode ForViewing(FileInfoExt file, System.Drawing.Size size, bool rawFullDecode) {
+            GraphicCmd_PyramidDecode cmd = new GraphicCmd_PyramidDecode();
+            cmd.Input = new GraphicCmd_PyramidDecode.InputParams() {
+                FilePath = file,
+                ThumbnailSize = Math.Max(size.Width, size.Height),
+                RawFullDecode = rawFullDecode
+            };
+            return cmd;
+        }
+        
+        /// <summary>
+        /// Asks a running decode to stop at its next step.
+        /// </summary>
+        public void Abort() {
+            this.Input.Abort = true;
+        }
+        
         public class InputParams {
             
             public FileInfoExt FilePath;
@@ -64,6 +84,12 @@ namespace GraphicProcessor {
             public bool Abort;
             
             public MetaData_GeneralItem Metadata;
+            
+            /// <summary>Keeps the decoded colours; the caller colour-manages with Output.IccProfile.</summary>
+            public bool SkipColorConversion;
+            
+            /// <summary>For RAW files: decode the sensor data instead of the embedded preview.</summary>
+            public bool RawFullDecode;
         }
         
         public class OutputObject {
@@ -71,6 +97,9 @@ namespace GraphicProcessor {
             public Stream ThumbnailStream;
             
             public BitmapSource Bitmap;
+            
+            /// <summary>The colour profile embedded in the picture, if any.</summary>
+            public byte[] IccProfile;
         }
     }
 }

@@ -19,17 +19,14 @@ using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Data;
 using Microsoft.UI.Xaml.Hosting;
 using Calretec.BusinessLogic;
-using Calretec.Models;
-using Settings = uPhoto.Settings;
 using Windows.Foundation;
 using Windows.Graphics;
 using WinRT;
 using Calretec.WinUI;
-using Calretec.UI;
 using Photolife;
 using uCoreServices;
 using uStorage;
-using uStorage.DB;
+using static uStorage.DB;
 using uPhoto.Controls;
 using System.Windows.Forms.Integration;
 
@@ -38,30 +35,9 @@ namespace Shell;
 /// <summary>
 /// Interaction logic for MainWindow.xaml
 /// </summary>
-public sealed class MainWindow : System.Windows.Window, IMainWindow, System.Windows.Markup.IComponentConnector
+public sealed partial class MainWindow : System.Windows.Window, IMainWindow
 {
     private readonly PhotolifeViewModel viewModel;
-
-    public System.Windows.Controls.Grid RootGrid;
-    internal System.Windows.Controls.Grid PanelGrid;
-    internal System.Windows.Controls.Grid TopbarGrid;
-    internal XamlIslandHost TopbarHost;
-    internal System.Windows.Controls.Grid MainGrid;
-    internal System.Windows.Controls.Grid TreeViewGrid;
-    internal System.Windows.Forms.Integration.WindowsFormsHost TreeViewHost;
-    public System.Windows.Controls.GridSplitter TreeSplitter;
-    internal System.Windows.Controls.Grid WpfAreaGrid;
-    internal System.Windows.Controls.Frame WpfAreaFrame;
-    internal System.Windows.Controls.Grid WinUIAreaGrid;
-    internal XamlIslandHost WinUIAreaHost;
-    internal System.Windows.Controls.Grid WinformsGrid;
-    internal System.Windows.Forms.Integration.WindowsFormsHost WinformsHost;
-    internal System.Windows.Controls.Grid KeywordsGrid;
-    internal System.Windows.Forms.Integration.WindowsFormsHost KeywordsHost;
-    public System.Windows.Controls.GridSplitter KeywordsSplitter;
-    internal System.Windows.Controls.Grid ToolbarGrid;
-    internal XamlIslandHost ToolbarHost;
-    private bool _contentLoaded;
 
     public MainWindow()
     {
@@ -190,97 +166,6 @@ public sealed class MainWindow : System.Windows.Window, IMainWindow, System.Wind
         System.Windows.Interop.HwndSource.FromHwnd(new System.Windows.Interop.WindowInteropHelper(this).Handle).AddHook(new System.Windows.Interop.HwndSourceHook(this.viewModel.WndProc));
     }
 
-    [DebuggerNonUserCode()]
-    [CompilerGenerated()]
-    [GeneratedCode("PresentationBuildTasks", "10.0.1.0")]
-    public void InitializeComponent()
-    {
-        if (this._contentLoaded)
-        {
-            return;
-        }
-        this._contentLoaded = true;
-        var resourceLocater = new Uri("/Photolife;component/views/mainwindow.xaml", System.UriKind.Relative);
-        System.Windows.Application.LoadComponent(this, resourceLocater);
-    }
-
-    [DebuggerNonUserCode()]
-    [CompilerGenerated()]
-    [GeneratedCode("PresentationBuildTasks", "10.0.1.0")]
-    [EditorBrowsable(EditorBrowsableState.Never)]
-    void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-    {
-        switch (connectionId)
-        {
-            case 1:
-                this.RootGrid = (System.Windows.Controls.Grid)target;
-                break;
-            case 2:
-                this.PanelGrid = (System.Windows.Controls.Grid)target;
-                break;
-            case 3:
-                this.TopbarGrid = (System.Windows.Controls.Grid)target;
-                this.TopbarGrid.SizeChanged += new System.Windows.SizeChangedEventHandler(this.TopbarGrid_SizeChanged);
-                break;
-            case 4:
-                this.TopbarHost = (XamlIslandHost)target;
-                break;
-            case 5:
-                this.MainGrid = (System.Windows.Controls.Grid)target;
-                break;
-            case 6:
-                this.TreeViewGrid = (System.Windows.Controls.Grid)target;
-                this.TreeViewGrid.SizeChanged += new System.Windows.SizeChangedEventHandler(this.TreeViewGrid_SizeChanged);
-                break;
-            case 7:
-                this.TreeViewHost = (System.Windows.Forms.Integration.WindowsFormsHost)target;
-                break;
-            case 8:
-                this.TreeSplitter = (System.Windows.Controls.GridSplitter)target;
-                break;
-            case 9:
-                this.WpfAreaGrid = (System.Windows.Controls.Grid)target;
-                break;
-            case 10:
-                this.WpfAreaFrame = (System.Windows.Controls.Frame)target;
-                break;
-            case 11:
-                this.WinUIAreaGrid = (System.Windows.Controls.Grid)target;
-                this.WinUIAreaGrid.SizeChanged += new System.Windows.SizeChangedEventHandler(this.WinUIAreaGrid_SizeChanged);
-                break;
-            case 12:
-                this.WinUIAreaHost = (XamlIslandHost)target;
-                break;
-            case 13:
-                this.WinformsGrid = (System.Windows.Controls.Grid)target;
-                this.WinformsGrid.SizeChanged += new System.Windows.SizeChangedEventHandler(this.OutlookBar1_SizeChanged);
-                break;
-            case 14:
-                this.WinformsHost = (System.Windows.Forms.Integration.WindowsFormsHost)target;
-                break;
-            case 15:
-                this.KeywordsGrid = (System.Windows.Controls.Grid)target;
-                this.KeywordsGrid.SizeChanged += new System.Windows.SizeChangedEventHandler(this.KeywordsGrid_SizeChanged);
-                break;
-            case 16:
-                this.KeywordsHost = (System.Windows.Forms.Integration.WindowsFormsHost)target;
-                break;
-            case 17:
-                this.KeywordsSplitter = (System.Windows.Controls.GridSplitter)target;
-                break;
-            case 18:
-                this.ToolbarGrid = (System.Windows.Controls.Grid)target;
-                this.ToolbarGrid.SizeChanged += new System.Windows.SizeChangedEventHandler(this.ToolbarGrid_SizeChanged);
-                break;
-            case 19:
-                this.ToolbarHost = (XamlIslandHost)target;
-                break;
-            default:
-                this._contentLoaded = true;
-                break;
-        }
-    }
-
     private void MainWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
     {
         this.viewModel.WindowClosing();
@@ -294,6 +179,11 @@ public sealed class MainWindow : System.Windows.Window, IMainWindow, System.Wind
     private void FocusContent()
     {
         this.WinUIAreaHost?.Focus();
+        // The island's source is gone once its window is destroyed (DestroyWindowCore): nothing to focus then.
+        if (this.WinUIAreaHost?.GetXamlSource() == null)
+        {
+            return;
+        }
         WinUIAreaHost.GetXamlSource().NavigateFocus(new Microsoft.UI.Xaml.Hosting.XamlSourceFocusNavigationRequest(Microsoft.UI.Xaml.Hosting.XamlSourceFocusNavigationReason.Last));
         Messages.Instance.Publish(new ThumbnailsViewRefresh());
         WinUIAreaHost.GetXamlSource().Content.Focus(Microsoft.UI.Xaml.FocusState.Programmatic);
@@ -385,7 +275,8 @@ public sealed class XamlIslandHost : System.Windows.Interop.HwndHost
 
         Region hdc = deviceContext ?? NativeMethods.GetDC(new WindowHandle(hwnd));
 
-        NativeMethods.GetWindowRect(new WindowHandle(hwnd), out Point rcPos);
+        // The DC is the window's own, so the rectangle to fill is in client coordinates (not screen ones).
+        NativeMethods.GetClientRect(new WindowHandle(hwnd), out Point rcPos);
 
         var brush = NativeMethods.CreateSolidBrush(new ColorRef(uColor));
         Point _rcPos = rcPos;

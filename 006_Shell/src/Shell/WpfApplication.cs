@@ -11,7 +11,7 @@ using Microsoft.Extensions.Logging;
 using Calretec.BusinessLogic;
 using uCoreServices;
 using uCoreServices.Logger;
-using uStorage.DB;
+using static uStorage.DB;
 using WinRT;
 
 namespace Shell;
@@ -19,13 +19,11 @@ namespace Shell;
 /// <summary>
 /// Interaction logic for App.xaml
 /// </summary>
-public sealed class WpfApplication : System.Windows.Application, System.Windows.Markup.IComponentConnector
+public sealed partial class WpfApplication : System.Windows.Application
 {
 
     // Field to hold the service provider
     private static IServiceProvider serviceProvider;
-
-    private bool _contentLoaded;
 
     // Public static method to access the service provider
     public static IServiceProvider GetServiceProvider()
@@ -170,29 +168,5 @@ public sealed class WpfApplication : System.Windows.Application, System.Windows.
         // Resolve and show the main window
         var mainWindow = GetServiceProvider().GetRequiredService<MainWindow>();
         mainWindow.Show();
-    }
-
-    [DebuggerNonUserCode()]
-    [CompilerGenerated()]
-    [GeneratedCode("PresentationBuildTasks", "10.0.1.0")]
-    public void InitializeComponent()
-    {
-        this.StartupUri = new Uri("Views/MainWindow.xaml", UriKind.Relative);
-        if (this._contentLoaded)
-        {
-            return;
-        }
-        this._contentLoaded = true;
-        var resourceLocater = new Uri("/Photolife;component/app.xaml", System.UriKind.Relative);
-        System.Windows.Application.LoadComponent(this, resourceLocater);
-    }
-
-    [DebuggerNonUserCode()]
-    [CompilerGenerated()]
-    [GeneratedCode("PresentationBuildTasks", "10.0.1.0")]
-    [EditorBrowsable(EditorBrowsableState.Never)]
-    void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-    {
-        this._contentLoaded = true;
     }
 }

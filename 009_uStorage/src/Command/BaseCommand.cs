@@ -13,7 +13,7 @@ namespace uStorage.Command
     /// object IDs in args, and ExecuteCore later runs on the worker, which resolves the IDs through
     /// executor.
     /// </summary>
-    public abstract class BaseCommand
+    public abstract partial class BaseCommand
     {
         /// <summary>
         /// Set only by commands that pass an object to the base constructor; most pass null and use

@@ -1,3 +1,4 @@
+using uStorage.Data;
 namespace uStorage.Command
 {
     /// <summary>

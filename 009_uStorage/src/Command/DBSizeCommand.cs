@@ -14,10 +14,10 @@ namespace uStorage.Command
         {
             // Each Sum is computed in the source numeric type and only then cast to ulong, so a
             // negative or overflowing sum is not caught by the cast.
-            var filesize = (ulong)executor.Library.yp.ir.Sum(f => f.Value.ok); // Реальные данные
-            var cachesize = (ulong)executor.Library.yp.jb.Sum(f => f.Value.ok);
-            var peoplesize = (ulong)executor.Library.yp.jc.Sum(f => f.Value.ok);
-            var otherSize = (ulong)executor.Library.yf.Sum(c => c.Value.ok);
+            var filesize = (ulong)executor.Library.Index.PictureFiles.Sum(f => f.Value.ThumbnailLength); // Реальные данные
+            var cachesize = (ulong)executor.Library.Index.Faces.Sum(f => f.Value.ThumbnailLength);
+            var peoplesize = (ulong)executor.Library.Index.Persons.Sum(f => f.Value.ThumbnailLength);
+            var otherSize = (ulong)executor.Library.Records.Sum(c => c.Value.ThumbnailLength);
             returnValue = filesize + cachesize + peoplesize + otherSize;
         }
     }

@@ -16,7 +16,7 @@ namespace uStorage.Command
 
         internal override void ExecuteCore()
         {
-            (args[0] as DbPhysical).sn((string)this.args[1]);
+            (args[0] as DbPhysical).SetNameInternal((string)this.args[1]);
         }
 
         /// <summary>

@@ -10,9 +10,9 @@ namespace uStorage.Command
     {
         public Event_Convert(Event source, Album targetAlbum) : base(null)
         {
-            // Stores targetAlbum.sh rather than ObjID, and that value is then resolved as an
+            // Stores targetAlbum.ID rather than ObjID, and that value is then resolved as an
             // object ID.
-            args = new List<object>() { source.ObjID, targetAlbum.sh };
+            args = new List<object>() { source.ObjID, targetAlbum.ID };
         }
 
         internal override void ExecuteCore() // Real execution

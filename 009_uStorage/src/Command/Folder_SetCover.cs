@@ -16,7 +16,7 @@ namespace uStorage.Command
         internal override void ExecuteCore()
         {
             // Stores the picture's sh as the cover; it runs directly on the held references.
-            targetFolder.tf = coverImage.sh;
+            targetFolder._CoverFileId = coverImage.ID;
         }
 
         public void Execute()

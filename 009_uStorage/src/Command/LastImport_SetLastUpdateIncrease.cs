@@ -14,7 +14,7 @@ namespace uStorage.Command
         internal override void ExecuteCore()
         {
             // Applies the increase value to LastImport.
-            executor.LastImport.st((int)args[0]);
+            executor.LastImport.SetLastUpdeteIncrease((int)args[0]);
         }
 
         public void Execute()

@@ -11,9 +11,9 @@ namespace uStorage.Command
 
         internal override void ExecuteCore()
         {
-            // A new live album is named, then its tk is called before it is returned.
-            var target = (LiveAlbum)Fabric.ConstructLiveAlbum().sf(args[0] as string);
-            target.tk();
+            // A new live album is named, then its conditions are reset before it is returned.
+            var target = (LiveAlbum)Fabric.ConstructLiveAlbum().SetName(args[0] as string);
+            target.SetConditions();
             returnValue = target;
         }
     }

@@ -13,7 +13,7 @@ namespace uStorage.Command
         internal override void ExecuteCore()
         {
             // Replaces the album's conditions with the given list.
-            GetLiveAlbum(args[0]).tk((List<LiveAlbumCondition>)args[1]);
+            GetLiveAlbum(args[0]).SetConditions((List<LiveAlbumCondition>)args[1]);
         }
     }
 }

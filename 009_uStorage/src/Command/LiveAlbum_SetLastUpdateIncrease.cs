@@ -13,7 +13,7 @@ namespace uStorage.Command
         internal override void ExecuteCore()
         {
             // The int overload of tk takes the increase value.
-            GetLiveAlbum(args[0]).tk((int)args[1]);
+            GetLiveAlbum(args[0]).SetLastUpdateIncrease((int)args[1]);
         }
     }
 }

@@ -9,18 +9,17 @@ namespace uStorage.Command
 		{
 			// Keeps the list and flag as given, not as object IDs, and sets Favorite directly on
 			// each Person.
-			p=new List<object>{files, tagged};
+			args=new List<object>{files, tagged};
 		}
 		
 		/// <summary>
-		/// Passes the parent ID first and the file ID second; the storage call takes them the other
-		/// way round.
+		/// Sets the favourite mark of each person to the given value.
 		/// </summary>
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
-			foreach(var file in p[0] as List<Person>)
+			foreach(var file in args[0] as List<Person>)
 			{
-				file.Favorite=(bool)p[1];
+				file.Favorite=(bool)args[1];
 			}
 		}
 	}

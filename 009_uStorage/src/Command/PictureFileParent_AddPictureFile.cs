@@ -8,14 +8,14 @@ namespace uStorage.Command
 	{
 		public PictureFileParent_AddPictureFile(Data.PictureFileParent parent, Data.PictureFile file):base(null)
 		{
-			p =new List<object>{
+			args=new List<object>{
 				parent.ObjID,file.ObjID
 			};
 		}
 		
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
-			storage.PictureFileParent_AddPictureFile(get<PictureFile>(1),get<PictureFileParent>(0));
+			executor.PictureFileParent_AddPictureFile(GetPictureFile(args[1]),GetPictureFileParent(args[0]));
 		}
 	}
 }

@@ -10,12 +10,12 @@ namespace uStorage.Command
 		{
 			// The files are stored as an ID list and turned back into PictureFile objects by get
 			// when the command runs.
-			p=new List<object>{parent.ObjID, getObjIds(files)};
+			args=new List<object>{parent.ObjID, ToIDs(files)};
 		}
 		
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
-			storage.PictureFileParent_AddPictureFiles(get<List<PictureFile>>(1),get<PictureFileParent>(0));
+			executor.PictureFileParent_AddPictureFiles(ToPictureFiles((List<int>)args[1]),GetPictureFileParent(args[0]));
 		}
 	}
 }

@@ -8,16 +8,16 @@ namespace uStorage.Command
 	{
 		public PictureFileParent_AttachPictureFile(PictureFileParent parent, PictureFile file):base(null)
 		{
-			p =new List<object>{
+			args=new List<object>{
 				parent.ObjID,file.ObjID
 			};
 		}
 		
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
 			// Takes the parent ID from index 0 and the file ID from index 1, the same as
 			// AddPictureFile.
-			storage.PictureFileParent_AttachPictureFile(get<PictureFile>(1),get<PictureFileParent>(0));
+			executor.PictureFileParent_AttachPictureFile(GetPictureFile(args[1]),GetPictureFileParent(args[0]));
 		}
 	}
 }

@@ -7,14 +7,14 @@ namespace uStorage.Command
 	{
 		public PictureFileParent_ChangeParent(Data.PictureFileParent destination, Data.PictureFile file, Data.PictureFileParent source):base(null)
 		{
-			p = new List<object>{ destination.ObjID, file.ObjID, source.ObjID };
+			args=new List<object>{ destination.ObjID, file.ObjID, source.ObjID };
 		}
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
 			// Detaches the file from the source first, then adds it to the destination; the source
 			// ID sits at index 2.
-			storage.PictureFileParent_AttachPictureFile(new List<PictureFile>{get<PictureFile>(1)},get<PictureFileParent>(2));
-			storage.PictureFileParent_AddPictureFile(get<PictureFile>(1),get<PictureFileParent>(0));
+			executor.PictureFileParent_DeletePictureFiles(new List<PictureFile>{GetPictureFile(args[1])},GetPictureFileParent(args[2]));
+			executor.PictureFileParent_AddPictureFile(GetPictureFile(args[1]),GetPictureFileParent(args[0]));
 		}
 	}
 }

@@ -7,13 +7,13 @@ namespace uStorage.Command
 	{
 		public PictureFileParent_DelAllPictureFiles(Data.PictureFileParent parent):base(null)
 		{
-			p = new List<object>{parent.ObjID};
+			args=new List<object>{parent.ObjID};
 		}
 		
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
 			// Passes only the parent, so every picture in it is removed.
-			storage.PictureFileParent_DeletePictureFile(get<PictureFileParent>(0));
+			executor.PictureFileParent_DeletePictureFile(GetPictureFileParent(args[0]));
 		}
 	}
 }

@@ -7,15 +7,15 @@ namespace uStorage.Command
 	{
 		public PictureFileParent_DelPictureFile(Data.PictureFileParent parent, PictureFile file ):base(null)
 		{
-			p =new List<object>{
+			args=new List<object>{
 				parent.ObjID,file.ObjID
 			};
 		}
 		
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
-			// Removing one file uses the attach call with a one-item list for this parent.
-			storage.PictureFileParent_AttachPictureFile(new List<PictureFile>{get<PictureFile>(1)}, get<PictureFileParent>(0));
+			// Removing one file uses the delete call with a one-item list for this parent.
+			executor.PictureFileParent_DeletePictureFiles(new List<PictureFile>{GetPictureFile(args[1])}, GetPictureFileParent(args[0]));
 		}
 	}
 }

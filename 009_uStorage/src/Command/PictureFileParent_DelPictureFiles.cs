@@ -7,16 +7,16 @@ namespace uStorage.Command
 	{
 		public PictureFileParent_DelPictureFiles(List<PictureFile> list, Data.PictureFileParent parent):base(null)
 		{
-			p=new List<object>{
-				getObjIds(list),parent.ObjID
+			args=new List<object>{
+				ToIDs(list),parent.ObjID
 			};
 		}
 		
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
 			// The ID list sits at index 0 and the parent at index 1, the reverse of most other
 			// commands.
-			storage.PictureFileParent_AttachPictureFile(get<List<PictureFile>>(0),get<PictureFileParent>(1));
+			executor.PictureFileParent_DeletePictureFiles(ToPictureFiles((List<int>)args[0]),GetPictureFileParent(args[1]));
 		}
 	}
 }

@@ -8,13 +8,13 @@ namespace uStorage.Command
 	{
 		public PictureFileParent_MovePictureFile(Data.PictureFileParent destination, PictureFile file, Data.PictureFileParent source):base(null)
 		{
-			p = new List<object>{ destination.ObjID, file.ObjID, source.ObjID };
+			args=new List<object>{ destination.ObjID, file.ObjID, source.ObjID };
 		}
 
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
 			// The file goes from source (index 2) to destination (index 0).
-			storage.PictureFileParent_MovePictureFile(get<PictureFile>(1),get<PictureFileParent>(2),get<PictureFileParent>(0));
+			executor.PictureFileParent_MovePictureFile(GetPictureFile(args[1]),GetPictureFileParent(args[2]),GetPictureFileParent(args[0]));
 		}
 	}
 }

@@ -8,20 +8,20 @@ namespace uStorage.Command
 	{
 		public PictureFileParent_MovePictureFiles(Data.PictureFileParent destination, List<PictureFile> files, Data.PictureFileParent source):base(null)
 		{
-			p =new List<object>{
-				destination.ObjID,getObjIds(files),source.ObjID
+			args=new List<object>{
+				destination.ObjID,ToIDs(files),source.ObjID
 			};
 		}
 		
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
 			// Resolves the ID list once; the source and destination are looked up again for each
 			// file.
-			var files=get<List<PictureFile>>(1);
+			var files=ToPictureFiles((List<int>)args[1]);
 			foreach(var file in files)
 			{
 				 // Each file moves on its own, so an empty list does nothing.
-				 storage.PictureFileParent_MovePictureFile(file,get<PictureFileParent>(2),get<PictureFileParent>(0));
+				 executor.PictureFileParent_MovePictureFile(file,GetPictureFileParent(args[2]),GetPictureFileParent(args[0]));
 			}
 		}
 	}

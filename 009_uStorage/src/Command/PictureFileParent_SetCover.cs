@@ -8,16 +8,16 @@ namespace uStorage.Command
 	{
 		public PictureFileParent_SetCover(AlbumBase target, PictureFile cover):base(null)
 		{
-			p = new List<object>{ target.ObjID, cover.ObjID };
+			args=new List<object>{ target.ObjID, cover.ObjID };
 		}
 		
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
 			// Looks up the target without a type; any object that is not a PictureFileParent
 			// leaves the cover unchanged.
-			var target=storage.Obj((int)p[0]);
+			var target=executor.Obj((int)args[0]);
 			if(target is PictureFileParent)
-				storage.Thumbnails_PictureFileParentUpdateWithFile(target as PictureFileParent,get<PictureFile>(1));
+				executor.Thumbnails_PictureFileParentUpdateWithFile(target as PictureFileParent,GetPictureFile(args[1]));
 		}
 	}
 }

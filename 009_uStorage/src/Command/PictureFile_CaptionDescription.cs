@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using uStorage;
 using uStorage.Data;
-using uStorage.Data.Filters;
 
 namespace uStorage.Command
 {
@@ -10,14 +9,14 @@ namespace uStorage.Command
 		public PictureFile_CaptionDescription(List<PictureFile> files, string caption, string description):base(null)
 		{
 			// Keeps the file objects themselves, not their IDs.
-			p=new List<object>{files, caption, description};
+			args=new List<object>{files, caption, description};
 		}
 		
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
 			
 			// A null or non-string caption or description reaches the storage call as null.
-			storage.PictureFile_SetCaptionDescription(p[0] as List<PictureFile>, p[1] as string, p[2] as string);
+			executor.PictureFile_SetCaptionDescription(args[0] as List<PictureFile>, args[1] as string, args[2] as string);
 		}
 	}
 }

@@ -9,13 +9,13 @@ namespace uStorage.Command
 	{
 		public PictureFile_CreateNew(FileInfoExt fileInfo):base(null)
 		{
-			p=new List<object>{fileInfo};
+			args=new List<object>{fileInfo};
 		}
 		
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
 			// Builds a new file from the file info and returns it.
-			var t=Fabric.ConstructPictureFile().Init(p[0] as FileInfoExt);
+			var t=Fabric.ConstructPictureFile().Init(args[0] as FileInfoExt);
 			returnValue=t;
 		}
 	}

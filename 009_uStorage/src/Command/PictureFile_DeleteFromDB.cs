@@ -8,35 +8,35 @@ namespace uStorage.Command
 	{
 		public PictureFile_DeleteFromDB(List<PictureFile> list):base(null)
 		{
-			p = new List<object>{ getObjIds(list) };
+			args=new List<object>{ ToIDs(list) };
 		}
 
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
-			var files=get<List<PictureFile>>(0);
+			var files=ToPictureFiles((List<int>)args[0]);
 			// Collects face IDs once each; the set is never read later in this method.
 			var list=new HashSet<int>();//for persons//Cluster id
-			var faces=storage.Faces_GetClusters(false,false);//for persons//Cluster id
+			var faces=executor.Faces_GetClusters(false,false);//for persons//Cluster id
 			// The parents are read before the files are unlinked, or they could no longer be
 			// found.
-			var parents=storage.PictureFileParent_BulkGetParents(files);
-			storage.PictureFileParent_BulkDeletePictureFile(files);
-			storage.Image_DeleteCacheForFiles(files, false, true);
+			var parents=executor.PictureFileParent_BulkGetParents(files);
+			executor.PictureFileParent_BulkDeletePictureFile(files);
+			executor.Image_DeleteCacheForFiles(files, false, true);
 			foreach(var file in files)
 			{
 				foreach(var ojebct in file.MetaDataArray.Faces)
 				{
 					// Adds each deleted face position to every cluster that matches it, before the
 					// faces are refreshed.
-					faces.Where(p=>p.testID(file.ObjID,ojebct.FaceObjectId)).ForEach(a=>a.FacePositionsReference.Add(ojebct.FaceObjectPosition.File));
+					faces.Where(p=>p.testID(file.ObjID,ojebct.FaceObjectId)).ForEach(a=>a.FacePositionsReference.Add(file.ObjID));
 					if(!list.Contains(ojebct.FaceObjectId))//for persons//Cluster id
 						list.Add(ojebct.FaceObjectId);//for persons//Cluster id
 				}
 			}
-			storage.Faces_Refresh();//refresh faces//For persons
-			storage.ResetCache();
+			executor.Faces_Refresh();//refresh faces//For persons
+			executor.ResetCache();
 			// Only Event parents get their cover and dates recomputed, once per distinct parent.
-			parents.Distinct().Select(a=>storage.Obj(a)).Where(a=>a.ObjType==uCore.ObjTypes.Event).ForEach(a => storage.Thumbnails_EventCoverAndDates((Event)a));
+			parents.Distinct().Select(a=>executor.Obj(a)).Where(a=>a is Event).ForEach(a => executor.Thumbnails_EventCoverAndDates((Event)a));
 		}
 	}
 }

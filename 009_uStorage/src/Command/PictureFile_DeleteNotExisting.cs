@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using uStorage;
 using uStorage.Data;
-using uStorage.Asynch;
 using System.Linq;
 namespace uStorage.Command
 {
@@ -12,42 +11,42 @@ namespace uStorage.Command
 		{
 		}
 		
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
 			// Takes all files before the delete, so the parent lookup below also reaches the
 			// events of the removed files.
-			var lib=storage.Library.GetAllFiles().ToList();
+			var lib=executor.GetAllFiles().ToList();
 			var list=new HashSet<int>();//for persons//Cluster id
-			var faces=storage.Faces_GetClusters(false,false);//for persons//Cluster id
+			var faces=executor.Faces_GetClusters(false,false);//for persons//Cluster id
 			returnValue=0;
 			// Only files whose Exists is false get purged; their number is returned.
-			var files=lib.Where(file=>!file.Exists).ToList();
+			var files=lib.Where(file=>!File.Exists(file.FullFilePath)).ToList();
 			returnValue=files.Count;
-			storage.PictureFileParent_BulkDeletePictureFile(files);
-			storage.Image_DeleteCacheForFiles(files, false, true);
+			executor.PictureFileParent_BulkDeletePictureFile(files);
+			executor.Image_DeleteCacheForFiles(files, false, true);
 			foreach(var file in files)
 			{
 				foreach(var ojebct in file.MetaDataArray.Faces)
 				{
 					// Adds each removed face position to its matching clusters before the refresh.
-					faces.Where(p=>p.testID(file.ObjID,ojebct.FaceObjectId)).ForEach(a=>a.FacePositionsReference.Add(ojebct.FaceObjectPosition.File));
+					faces.Where(p=>p.testID(file.ObjID,ojebct.FaceObjectId)).ForEach(a=>a.FacePositionsReference.Add(file.ObjID));
 					if(!list.Contains(ojebct.FaceObjectId))//for persons//Cluster id
 						list.Add(ojebct.FaceObjectId);//for persons//Cluster id
 				}
 			}
-			storage.Faces_Refresh();//refresh faces//For persons
-			storage.ResetCache();
+			executor.Faces_Refresh();//refresh faces//For persons
+			executor.ResetCache();
 
 			// Recomputes cover and dates for every Event in the whole library, not just the
 			// affected ones.
-			storage.PictureFileParent_BulkGetParents(lib)
-				.Distinct().Select(storage.Obj)
-				.Where(a=>a.ObjType==uCore.ObjTypes.Event).ForEach(a => storage.Thumbnails_EventCoverAndDates((Event)a));
+			executor.PictureFileParent_BulkGetParents(lib)
+				.Distinct().Select(executor.Obj)
+				.Where(a=>a is Event).ForEach(a => executor.Thumbnails_EventCoverAndDates((Event)a));
 
 			// Keys of the files left after the purge; first paths whose file is no longer present
 			// are dropped.
-			var existing=storage.Library.PictureFiles.AsParallel().Select(a=>a.Key).ToHashSet();
-			storage.Library.GetFirstPaths().ForEach(a=>storage.FirstPath_DeleteIfAffected(a, existing));
+			var existing=executor.Library.Index.PictureFiles.AsParallel().Select(a=>a.Key).ToHashSet();
+			executor.Library.Index.ji().ForEach(a=>executor.FirstPath_DeleteIfAffected(a, existing));
 		}
 	}
 }

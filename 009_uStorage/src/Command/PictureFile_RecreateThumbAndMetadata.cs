@@ -11,17 +11,17 @@ namespace uStorage.Command
 	{
 		public PictureFile_RecreateThumbAndMetadata(Data.PictureFile file, FileInfoExt fileInfo, FileImportResult import) : base(null)
 		{
-			p = new List<object>{ file.ObjID, fileInfo, import };
+			args=new List<object>{ file.ObjID, fileInfo, import };
 		}
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
 			PictureFile file = null;
 			// Casts with no null check; a null import result would throw when it is used.
-			FileImportResult import = (FileImportResult)p[2];
+			FileImportResult import = (FileImportResult)args[2];
 			// If the file cannot be resolved, the exception is swallowed and nothing is updated.
-			try { file = get<Data.PictureFile>(0); } catch { }
+			try { file = GetPictureFile(args[0]); } catch { }
 			if (file != null)
-				storage.PictureFile_UpdataIndexes(file, (FileInfoExt)p[1], true, import.Metadata, import.VideoMetadata, import.MemoryStream,import.FaceChips);
+				executor.yv(file, (FileInfoExt)args[1], true, import.Metadata, import.VideoMetadata, import.MemoryStream,import.FaceChips);
 		}
 	}
 }

@@ -7,12 +7,12 @@ namespace uStorage.Command
 	{
 		public PictureFile_RefreshLastWriteTime(PictureFile file):base(null)
 		{
-			p=new List<object>{file.ObjID};
+			args=new List<object>{file.ObjID};
 		}
 		
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
-			var file=get<PictureFile>(0);
+			var file=GetPictureFile(args[0]);
 			// Reads the file times again from the file path on disk.
 			file.SetFileTimeAttributes(file.FullFilePath);
 		}

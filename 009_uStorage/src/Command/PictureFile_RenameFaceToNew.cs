@@ -8,14 +8,14 @@ namespace uStorage.Command
 	{
 		public PictureFile_RenameFaceToNew(Face face, string newName):base(null)
 		{
-			p = new List<object>{ face.ObjID, newName };
+			args=new List<object>{ face.ObjID, newName };
 		}
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
-			Face face = this.get<Face>(0);
+			Face face = this.GetFace(args[0]);
 			// Calls ToString on the name, so a null name throws.
-			string newName=p[1].ToString();
-			returnValue = storage.Faces_RenameFaceToNew(face, newName);
+			string newName=args[1].ToString();
+			returnValue = executor.Faces_RenameFaceToNew(face, newName);
 		}
 	}
 }

@@ -7,18 +7,18 @@ namespace uStorage.Command
 	{
 		public PictureFile_ScoreRebuild(List<Data.PictureFile> files):base(null)
 		{
-			p=new List<object>{files};
+			args=new List<object>{files};
 		}
 		
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
-			var files=p[0] as List<Data.PictureFile>;
+			var files=args[0] as List<Data.PictureFile>;
 			// Runs at most ten ratings at once, so the storage calls must be safe across threads.
 			Parallel.ForEach(files, new ParallelOptions(){ MaxDegreeOfParallelism=10 }, file=>
 			{
 				// Files with AI_Network equal to 0 are skipped and keep their score.
 				if(file.AI_Network==0) return;
-				storage.PictureFile_SetScoreSilent(file,storage.PictureFile_PerformRating(file));
+				executor.PictureFile_SetScoreSilent(file,executor.PictureFile_PerformRating(file));
 			});
 		}
 	}

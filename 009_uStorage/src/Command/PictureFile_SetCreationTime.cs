@@ -8,12 +8,12 @@ namespace uStorage.Command
 	{
 		public PictureFile_SetCreationTime(Data.PictureFile file, DateTime time):base(null)
 		{
-			p=new List<object>{file.ObjID,time};
+			args=new List<object>{file.ObjID,time};
 		}
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
 			// The time is unboxed with a cast, so it must be stored as a DateTime.
-			storage.PictureFile_SetCreationTime(get<PictureFile>(0),(DateTime)p[1]);
+			executor.PictureFile_SetCreationTime(GetPictureFile(args[0]),(DateTime)args[1]);
 		}
 	}
 }

@@ -7,19 +7,19 @@ namespace uStorage.Command
 	{
 		public PictureFile_SetFavoritedMultiple(List<Data.PictureFile> files, bool tagged):base(null)
 		{
-			p=new List<object>{getObjIds(files), tagged};
+			args=new List<object>{ToIDs(files), tagged};
 		}
 		
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
-			var files=get<List<PictureFile>>(0);
+			var files=ToPictureFiles((List<int>)args[0]);
 			foreach(var file in files)
 			{
 				// Changes each file in memory only; one TagUpdate call afterwards applies them
 				// all.
-				storage.PictureFile_SetTaggedMemoryOnly(file, (bool)p[1]);
+				executor.PictureFile_SetFavoritedMemoryOnly(file, (bool)args[1]);
 			}
-			storage.PictureFile_TagUpdate();
+			executor.PictureFile_TagUpdate();
 		}
 	}
 }

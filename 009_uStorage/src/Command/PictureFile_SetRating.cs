@@ -7,13 +7,13 @@ namespace uStorage.Command
 	{
 		public PictureFile_SetRating(Data.PictureFile file, int rating):base(null)
 		{
-			p=new List<object>{file.ObjID,rating};
+			args=new List<object>{file.ObjID,rating};
 		}
 		
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
 			// The rating is stored boxed and unboxed to int.
-			storage.PictureFile_SetRating(get<PictureFile>(0),(int)p[1]);
+			executor.PictureFile_SetRating(GetPictureFile(args[0]),(int)args[1]);
 		}
 	}
 }

@@ -6,12 +6,12 @@ namespace uStorage.Command
 	{
 		public PictureFile_SetRatingAndWrite(Data.PictureFile file, int rating):base(null)
 		{
-			p=new List<object>{file.ObjID,rating};
+			args=new List<object>{file.ObjID,rating};
 		}
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
 			// Hands the rating to the storage call that also writes it.
-			storage.PictureFile_SetRatingAndWrite(get<PictureFile>(0), (int)p[1]);
+			executor.PictureFile_SetRatingAndWrite(GetPictureFile(args[0]), (int)args[1]);
 		}
 	}
 }

@@ -7,18 +7,18 @@ namespace uStorage.Command
 	{
 		public PictureFile_SetTaggedMultiple(List<Data.PictureFile> files, bool tagged):base(null)
 		{
-			p=new List<object>{getObjIds(files), tagged};
+			args=new List<object>{ToIDs(files), tagged};
 		}
 		
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
-			var files=get<List<PictureFile>>(0);
+			var files=ToPictureFiles((List<int>)args[0]);
 			foreach(var file in files)
 			{
 				// Sets each tag first, then one TagUpdate call covers the whole batch.
-				storage.PictureFile_SetTag(file, (bool)p[1]);
+				executor.PictureFile_SetTag(file, (bool)args[1]);
 			}
-			storage.PictureFile_TagUpdate();
+			executor.PictureFile_TagUpdate();
 		}
 	}
 }

@@ -10,13 +10,13 @@ namespace uStorage.Command
 	{
 		public PictureFile_UpdateIndexes(PictureFile target, MetaData_GeneralItem newMetadata) : base(null)
 		{
-			p=new List<object>{target.ObjID, newMetadata};
+			args=new List<object>{target.ObjID, newMetadata};
 		}
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
 			// Builds fresh file info from the current path so the index uses the file as it is on
 			// disk.
-			storage.PictureFile_UpdataIndexes(get<PictureFile>(0),new FileInfoExt(get<PictureFile>(0).FullFilePath),p[1] as MetaData_GeneralItem);
+			executor.yv(GetPictureFile(args[0]),new FileInfoExt(GetPictureFile(args[0]).FullFilePath),args[1] as MetaData_GeneralItem);
 		}
 	}
 }

@@ -11,15 +11,15 @@ namespace uStorage.Command
 			this.nested=nested;
 		}
 
-		internal override void __proc()
+		internal override void ExecuteCore()
 		{
 			// Nested mode rebuilds from the paths; either branch is followed by saving the first
 			// paths.
 			if (nested)
-				storage.FirstPathObject_RebuildByPaths(fullRefresh);
+				executor.FirstPathObject_RebuildByPaths(fullRefresh);
 			else
-				storage.RebuildFolders(fullRefresh);
-			storage.FirstPath_Save();
+				executor.RebuildFolders(fullRefresh);
+			executor.FirstPath_Save();
 		}
 	}
 }

@@ -8,19 +8,19 @@ namespace uStorage.Command
 {
     public class RemoveFirstPathCommand : BaseCommand
     {
-        public RemoveFirstPathCommand(string path, VirtualFolderNode node) : base()
+        public RemoveFirstPathCommand(string path, VirtualFolderNode node) : base(null)
         {
-            _params = new List<object>() { path, node };
+            args = new List<object>() { path, node };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
             // The path is lowered here, and the prefix match below also ignores case.
-            string path = _params[0].ToString().ToLower();
-            VirtualFolderNode node = _params[1] as VirtualFolderNode;
+            string path = args[0].ToString().ToLower();
+            VirtualFolderNode node = args[1] as VirtualFolderNode;
 
             // Every index path under the prefix matches, so a folder takes all of its subfolders
             // with it.
-            List<int> ids = Library.Index.Paths.Where(a => a.Key.StartsWith(path, StringComparison.OrdinalIgnoreCase)).Select(a => a.Value).ToList();
+            List<int> ids = executor.Library.Index.ji().Where(a => a.Path.StartsWith(path, StringComparison.OrdinalIgnoreCase)).Select(a => a.ID).ToList();
 
             HashSet<int> associateFilesId = new HashSet<int>(ids);
 
@@ -29,9 +29,9 @@ namespace uStorage.Command
             {
                 // Picture files go before the FirstPath entries, while their FirstPathObjId still
                 // resolves.
-                new PictureFile_DeleteFromDB(Library.Index.PictureFiles.Where(a => associateFilesId.Contains(a.Value.FirstPathObjId)).Select(a => a.Value).ToList()) { Library = Library, Stack = Stack }.Execute();
-                ids.Select(a => Obj(a) as FirstPath).ForEach(a => Library.Index.Remove(a));
-                RemoveFromList((VirtualFolders as VirtualFolderNode).Nodes, node);
+                new PictureFile_DeleteFromDB(executor.Library.Index.PictureFiles.Where(a => associateFilesId.Contains(a.Value.FirstpathId)).Select(a => a.Value).ToList()).Redo();
+                ids.Select(a => executor.Obj(a) as FirstPath).ForEach(a => executor.Library.Index.RemoveFirstPath(a));
+                RemoveFromList((executor.VirtualFolders as VirtualFolderNode).Nodes, node);
             }
         }
 

@@ -5,15 +5,15 @@ namespace uStorage.Command
 {
     public class RemoveKeywordsInPictureFile : BaseCommand
     {
-        public RemoveKeywordsInPictureFile(PictureFile target, string keyword) : base()
+        public RemoveKeywordsInPictureFile(PictureFile target, string keyword) : base(null)
         {
             // Stores the object ID instead of the file, so Execute looks it up again in the
             // library.
-            _params = new List<object>() { target.ObjID, keyword };
+            args = new List<object>() { target.ObjID, keyword };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
-            PictureFile_RemoveWord(Obj(_params[0]) as PictureFile, (string)_params[1]);
+            executor.XetKeyword(executor.Obj((int)args[0]) as PictureFile, (string)args[1]);
         }
     }
 }

@@ -7,16 +7,16 @@ namespace uStorage.Command
 {
     public class RemoveMemoryCardFileCommand : BaseCommand
     {
-        public RemoveMemoryCardFileCommand(List<RemovableFile> files) : base()
+        public RemoveMemoryCardFileCommand(List<RemovableFile> files) : base(null)
         {
-            _params = new List<object>() { files };
+            args = new List<object>() { files };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
-            List<RemovableFile> files = (List<RemovableFile>)_params[0];
+            List<RemovableFile> files = (List<RemovableFile>)args[0];
             // Matches by Path alone, so a removable file is dropped if any passed file shares its
             // path.
-            Library.Index.RemovableFiles.RemoveWhere(a => files.Where(c => c.Path == a.Path).Any());
+            executor.Library.Index.RemovableFiles.RemoveWhere(a => files.Where(c => c.Path == a.Path).Any());
         }
     }
 }

@@ -5,14 +5,14 @@ namespace uStorage.Command
 {
     public class ReplaceKeywordsInPictureFile : BaseCommand
     {
-        public ReplaceKeywordsInPictureFile(PictureFile target, string oldWord, string newWord) : base()
+        public ReplaceKeywordsInPictureFile(PictureFile target, string oldWord, string newWord) : base(null)
         {
             // Keeps the ID and both words; Execute resolves the file again by ID.
-            _params = new List<object>() { target.ObjID, oldWord, newWord };
+            args = new List<object>() { target.ObjID, oldWord, newWord };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
-            PictureFile_ReplaceWord(Obj(_params[0]) as PictureFile, (string)_params[1], (string)_params[2]);
+            executor.SetKeyword(executor.Obj((int)args[0]) as PictureFile, (string)args[1], (string)args[2]);
         }
     }
 }

@@ -5,15 +5,15 @@ namespace uStorage.Command
 {
     public class Safe_Add : CommandWithReturnValue<Safe>
     {
-        public Safe_Add(string name, string pass) : base()
+        public Safe_Add(string name, string pass) : base(null)
         {
-            _params = new List<object>() { name, pass };
+            args = new List<object>() { name, pass };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
             // The safe is created first and the required-open step runs after it.
-            returnValue = Safe_Add((string)_params[0], (string)_params[1]);
-            Safe_Open_Requierd();
+            returnValue = executor.Safe_Add((string)args[0], (string)args[1]);
+            executor.Safe_Open_Requierd();
         }
     }
 }

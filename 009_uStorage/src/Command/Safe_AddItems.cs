@@ -6,16 +6,16 @@ namespace uStorage.Command
 {
     public class Safe_AddItems : BaseCommand
     {
-        public Safe_AddItems(Safe safe, List<DbPhysical> items) : base()
+        public Safe_AddItems(Safe safe, List<DbPhysical> items) : base(null)
         {
             // Items are kept as object IDs and turned back into objects when Execute runs.
-            _params = new List<object>() { safe.ObjID, parseFromDbPhysicalToInt(items) };
+            args = new List<object>() { safe.ObjID, ToIDs(items) };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
-            Safes.Add(Obj(_params[0]) as Safe, parseFromIntToDbPhysical(_params[1] as List<int>));
+            executor.Safes.Add(executor.Obj((int)args[0]) as Safe, ToDbPhysicals(args[1] as List<int>));
             // The cache is reset after a safe's contents change.
-            ResetCache();
+            executor.ResetCache();
         }
     }
 }

@@ -5,14 +5,14 @@ namespace uStorage.Command
 {
     public class Safe_ChangePassword : BaseCommand
     {
-        public Safe_ChangePassword(Safe safe, string pass) : base()
+        public Safe_ChangePassword(Safe safe, string pass) : base(null)
         {
             // Stores the safe's ID, not the safe, with the new password.
-            _params = new List<object>() { safe.ObjID,  pass };
+            args = new List<object>() { safe.ObjID,  pass };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
-            Safe_SetPassword(Obj(_params[0]) as Safe, (string)_params[1]);
+            executor.Safe_SetPassword(executor.Obj((int)args[0]) as Safe, (string)args[1]);
         }
     }
 }

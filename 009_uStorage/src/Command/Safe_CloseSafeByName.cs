@@ -5,15 +5,15 @@ namespace uStorage.Command
 {
     public class Safe_CloseSafeByName : BaseCommand
     {
-        public Safe_CloseSafeByName(string name) : base()
+        public Safe_CloseSafeByName(string name) : base(null)
         {
-            _params = new List<object>() { name };
+            args = new List<object>() { name };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
             // The cache is reset after a safe closes.
-            Safe_Close((string)_params[0]);
-            ResetCache();
+            executor.Safe_Close((string)args[0]);
+            executor.ResetCache();
         }
     }
 }

@@ -5,15 +5,15 @@ namespace uStorage.Command
 {
     public class Safe_Delete : BaseCommand
     {
-        public Safe_Delete(Safe s) : base()
+        public Safe_Delete(Safe s) : base(null)
         {
-            _params = new List<object>() { s.ObjID };
+            args = new List<object>() { s.ObjID };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
             // The cache is reset once the safe is gone.
-            Safe_Delete(Obj(_params[0]) as Safe);
-            ResetCache();
+            executor.Safe_Delete(executor.Obj((int)args[0]) as Safe);
+            executor.ResetCache();
         }
     }
 }

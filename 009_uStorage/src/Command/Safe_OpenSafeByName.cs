@@ -5,15 +5,15 @@ namespace uStorage.Command
 {
     public class Safe_OpenSafeByName : BaseCommand
     {
-        public Safe_OpenSafeByName(string name) : base()
+        public Safe_OpenSafeByName(string name) : base(null)
         {
-            _params = new List<object>() { name };
+            args = new List<object>() { name };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
             // The cache is reset after a safe opens.
-            Safe_Open((string)_params[0]);
-            ResetCache();
+            executor.Safe_Open((string)args[0]);
+            executor.ResetCache();
         }
     }
 }

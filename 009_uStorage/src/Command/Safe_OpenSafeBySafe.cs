@@ -5,15 +5,15 @@ namespace uStorage.Command
 {
     public class Safe_OpenSafeBySafe : BaseCommand
     {
-        public Safe_OpenSafeBySafe(Safe safe) : base()
+        public Safe_OpenSafeBySafe(Safe safe) : base(null)
         {
-            _params = new List<object>() { safe.ObjID };
+            args = new List<object>() { safe.ObjID };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
             // The safe is resolved by ID when the command runs.
-            Safe_Open(Obj(_params[0]) as Safe);
-            ResetCache();
+            executor.Safe_Open(executor.Obj((int)args[0]) as Safe);
+            executor.ResetCache();
         }
     }
 }

@@ -6,22 +6,22 @@ namespace uStorage.Command
 {
     public class Safe_RemoveItems : BaseCommand
     {
-        public Safe_RemoveItems(Safe safe, List<DbPhysical> items) : base()
+        public Safe_RemoveItems(Safe safe, List<DbPhysical> items) : base(null)
         {
-            _params = new List<object>() { safe.ObjID, parseFromDbPhysicalToInt(items) };
+            args = new List<object>() { safe.ObjID, ToIDs(items) };
         }
 
-        internal override void Execute()
+        internal override void ExecuteCore()
         {            
             // Only events among the affected IDs get their cover and dates recomputed; Distinct
             // keeps each one to a single pass.
-            var events = Safes.ByID(Obj(_params[0]) as Safe, parseFromIntToDbPhysical((List<int>)_params[1])).Distinct().Select(a=> Obj(a)).Where(a => a is Event);
+            var events = executor.Safes.ByID(executor.Obj((int)args[0]) as Safe, ToDbPhysicals((List<int>)args[1])).Distinct().Select(a=> executor.Obj(a)).Where(a => a is Event);
 
             foreach (Event item in events)
             {
-                this.Thumbnails_EventCoverAndDates(item);
+                executor.Thumbnails_EventCoverAndDates(item);
             }
-            ResetCache();
+            executor.ResetCache();
         }
     }
 }

@@ -5,15 +5,15 @@ namespace uStorage.Command
 {
     public class Safe_SetProperties : BaseCommand
     {
-        public Safe_SetProperties(Safe safe, string name, string password, bool visibility) : base()
+        public Safe_SetProperties(Safe safe, string name, string password, bool visibility) : base(null)
         {
-            _params = new List<object>() { safe.ObjID, name, password, visibility };
+            args = new List<object>() { safe.ObjID, name, password, visibility };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {         
-            (Obj(_params[0]) as Safe).SetName((string)_params[1]);
-            (Obj(_params[0]) as Safe).SetPassword((string)_params[2]);
-            (Obj(_params[0]) as Safe).Visibility = (bool)_params[3];
+            (executor.Obj((int)args[0]) as Safe).SetName((string)args[1]);
+            (executor.Obj((int)args[0]) as Safe).SetPass((string)args[2]);
+            (executor.Obj((int)args[0]) as Safe).visible = (bool)args[3];
         }
     }
 }

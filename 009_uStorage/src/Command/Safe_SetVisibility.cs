@@ -5,13 +5,13 @@ namespace uStorage.Command
 {
     public class Safe_SetVisibility : BaseCommand
     {
-        public Safe_SetVisibility(Safe safe, bool visibility) : base()
+        public Safe_SetVisibility(Safe safe, bool visibility) : base(null)
         {
-            _params = new List<object>() { safe.ObjID, visibility };
+            args = new List<object>() { safe.ObjID, visibility };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
-            (Obj(_params[0])as Safe).Visibility = (bool)_params[1];
+            (executor.Obj((int)args[0])as Safe).visible = (bool)args[1];
         }
     }
 }

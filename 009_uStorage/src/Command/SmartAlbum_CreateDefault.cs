@@ -5,17 +5,17 @@ namespace uStorage.Command
 {
     public class SmartAlbum_CreateDefault : CommandWithReturnValue<SmartAlbum>
     {
-        public SmartAlbum_CreateDefault(string name) : base()
+        public SmartAlbum_CreateDefault(string name) : base(null)
         {
-            _params = new List<object>() { name };
+            args = new List<object>() { name };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
 
             // A new smart album is named, has matching set to true, and is then written to the
             // database.
-            SmartAlbum smartAlbum = Fabric.ConstructSmartAlbum().WithName(_params[0] as string) as SmartAlbum;
-            smartAlbum.SetMaching(true);
+            SmartAlbum smartAlbum = Fabric.ConstructSmartAlbum().SetName(args[0] as string) as SmartAlbum;
+            smartAlbum.SetMatchAll(true);
             smartAlbum.CreateInDatabase();
 
             // The returned album is the one just stored.

@@ -7,14 +7,14 @@ namespace uStorage.Command
     [Serializable]
     public class SmartAlbum_Duplicate : CommandWithReturnValue<SmartAlbum>
     {
-        public SmartAlbum_Duplicate(SmartAlbum smartalbum) : base()
+        public SmartAlbum_Duplicate(SmartAlbum smartalbum) : base(null)
         {
-            _params = new List<object>() { smartalbum.ObjID };
+            args = new List<object>() { smartalbum.ObjID };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
             // The copy comes back as the command's return value.
-            returnValue = SmartAlbum_Duplicate(Obj(_params[0]) as SmartAlbum);
+            returnValue = executor.Clone_SmartAlbum(executor.Obj((int)args[0]) as SmartAlbum);
         }
     }
 }

@@ -5,13 +5,13 @@ namespace uStorage.Command
 {
     public class SmartAlbum_SetConditions : BaseCommand
     {
-        public SmartAlbum_SetConditions(SmartAlbum smartAlbum, List<SmartAlbumCondition> conditions) : base()
+        public SmartAlbum_SetConditions(SmartAlbum smartAlbum, List<SmartAlbumCondition> conditions) : base(null)
         {
-            _params = new List<object>() { smartAlbum.ObjID, conditions };
+            args = new List<object>() { smartAlbum.ObjID, conditions };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
-            (Obj(_params[0]) as SmartAlbum).SetConditions((List<SmartAlbumCondition>)_params[1]);
+            (executor.Obj((int)args[0]) as SmartAlbum).SetConditions((List<SmartAlbumCondition>)args[1]);
         }
     }
 }

@@ -5,13 +5,13 @@ namespace uStorage.Command
 {
     public class SmartAlbum_SetMaching : BaseCommand
     {
-        public SmartAlbum_SetMaching(SmartAlbum smartAlbum , bool maching) : base()
+        public SmartAlbum_SetMaching(SmartAlbum smartAlbum , bool maching) : base(null)
         {
-            _params = new List<object>() { smartAlbum.ObjID, maching };
+            args = new List<object>() { smartAlbum.ObjID, maching };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
-            (Obj(_params[0]) as SmartAlbum).SetMaching((bool)_params[1]);
+            (executor.Obj((int)args[0]) as SmartAlbum).SetMatchAll((bool)args[1]);
         }
     }
 }

@@ -5,14 +5,14 @@ namespace uStorage.Command
 {
     public class Thumbnail_Add : BaseCommand
     {
-        public Thumbnail_Add(byte[] array) : base()
+        public Thumbnail_Add(byte[] array) : base(null)
         {
-            _params = new List<object>() { array };
+            args = new List<object>() { array };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
             // Only one waiting image is held; a new one replaces the old.
-            Library.WaitImage = _params[0] as byte[];           
+            executor.Library.WaitImage = args[0] as byte[];           
         }
     }
 }

@@ -8,13 +8,13 @@ namespace uStorage.Command
         /// <summary>
         /// The id argument is not stored; Execute clears the single waiting image.
         /// </summary>
-        public Thumbnail_Delete(int id) : base()
+        public Thumbnail_Delete(int id) : base(null)
         {
-            _params = new List<object>() {  };
+            args = new List<object>() {  };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
-            Library.WaitImage = null;
+            executor.Library.WaitImage = null;
         }
     }
 }

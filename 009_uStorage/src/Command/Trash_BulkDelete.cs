@@ -5,16 +5,16 @@ namespace uStorage.Command
 {
     public class Trash_BulkDelete : BaseCommand
     {
-        public Trash_BulkDelete(IEnumerable<TrashObject> obj) : base()
+        public Trash_BulkDelete(IEnumerable<TrashObject> obj) : base(null)
         {
-            _params = new List<object>();
+            args = new List<object>();
             // The sequence itself is stored, so it is read when Execute runs.
-            _params.Add(obj);
+            args.Add(obj);
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
-            Trash_Delete(_params[0] as IEnumerable<TrashObject>);
-            ResetCache();
+            executor.Trash_Delete(args[0] as IEnumerable<TrashObject>);
+            executor.ResetCache();
         }
     }
 }

@@ -5,15 +5,15 @@ namespace uStorage.Command
 {
     public class Trash_DeleteObjectForever : BaseCommand
     {
-        public Trash_DeleteObjectForever(TrashObject obj) : base()
+        public Trash_DeleteObjectForever(TrashObject obj) : base(null)
         {
-            _params = new List<object>() { obj.ObjID };
+            args = new List<object>() { obj.ObjID };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
             // The trash entry is resolved by its ID before deletion.
-            Trash_Delete(Obj((int)_params[0]) as TrashObject);
-            ResetCache();
+            executor.Trash_Delete(executor.Obj((int)args[0]) as TrashObject);
+            executor.ResetCache();
         }
     }
 }

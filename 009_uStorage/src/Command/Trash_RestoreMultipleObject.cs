@@ -8,16 +8,16 @@ namespace uStorage.Command
 {
     public class Trash_RestoreMultipleObject : BaseCommand
     {
-        public Trash_RestoreMultipleObject(List<TrashObject> objects) : base()
+        public Trash_RestoreMultipleObject(List<TrashObject> objects) : base(null)
         {
             // Trash objects are stored as IDs and mapped back when the command runs.
-            _params = new List<object>() { parseFromTrashObjectToInt(objects) };;
+            args = new List<object>() { ToIDs(objects) };;
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
             try
             {
-                Trash_Restore(parseFromIntToTrashObject(_params[0] as List<int>));
+                executor.Trash_Restore(ToTrashObjects(args[0] as List<int>));
             }
             catch (Exception ex)
             {
@@ -26,7 +26,7 @@ namespace uStorage.Command
                 Logger.Append("Error 45-87-235  ==>  " + ex.ToString());
                 throw;
             }
-            ResetCache();
+            executor.ResetCache();
         }
     }
 }

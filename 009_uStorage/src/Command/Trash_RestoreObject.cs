@@ -5,15 +5,15 @@ namespace uStorage.Command
 {
     public class Trash_RestoreObject : BaseCommand
     {
-        public Trash_RestoreObject(TrashObject obj) : base()
+        public Trash_RestoreObject(TrashObject obj) : base(null)
         {
-            _params = new List<object>() { obj.ObjID };
+            args = new List<object>() { obj.ObjID };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
             // The cache is reset after the restore.
-            Trash_Restore(Obj((int)_params[0]) as TrashObject);
-            ResetCache();
+            executor.Trash_Restore(executor.Obj((int)args[0]) as TrashObject);
+            executor.ResetCache();
         }
     }
 }

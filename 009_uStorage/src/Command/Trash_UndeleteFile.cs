@@ -6,17 +6,17 @@ namespace uStorage.Command
 {
     public class Trash_UndeleteFile : BaseCommand
     {
-        public Trash_UndeleteFile(PictureFile obj) : base()
+        public Trash_UndeleteFile(PictureFile obj) : base(null)
         {
-            _params = new List<object>() { obj.ObjID };
+            args = new List<object>() { obj.ObjID };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
             List<object> stacks = new List<object>();
-            stacks.RemoveAll(a => a is TrashObject && (a as TrashObject).DeletedObjectID == (int)_params[0]);
+            stacks.RemoveAll(a => a is TrashObject && (a as TrashObject).DeletedObjectID == (int)args[0]);
 
             // Drops every trash entry whose DeletedObjectID is this file's ID.
-            Library.Objects.RemoveAll(a => a is TrashObject && (a as TrashObject).DeletedObjectID == (int)_params[0]);
+            executor.Library.Records.RemoveAll(a => a is TrashObject && (a as TrashObject).DeletedObjectID == (int)args[0]);
         }
     }
 }

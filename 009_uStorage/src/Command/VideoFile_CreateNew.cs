@@ -7,14 +7,14 @@ namespace uStorage.Command
 {
     public class VideoFile_CreateNew : CommandWithReturnValue<VideoFile>
     {
-        public VideoFile_CreateNew(FileInfoExt fileInfo) : base()
+        public VideoFile_CreateNew(FileInfoExt fileInfo) : base(null)
         {
-            _params = new List<object>() { fileInfo };
+            args = new List<object>() { fileInfo };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
             // Builds the video object from the file info; the result is returned.
-            VideoFile file = (VideoFile)Fabric.ConstructVideoFile().Init(_params[0] as FileInfoExt);
+            VideoFile file = (VideoFile)Fabric.ConstructVideoFile().Init(args[0] as FileInfoExt);
             returnValue = file;
         }
     }

@@ -9,19 +9,19 @@ namespace uStorage.Command
 {
     public class VirtualFolderNode_MoveFolder : BaseCommand
     {
-        public VirtualFolderNode_MoveFolder(VirtualFolderNode source, VirtualFolderNode target) : base()
+        public VirtualFolderNode_MoveFolder(VirtualFolderNode source, VirtualFolderNode target) : base(null)
         {
-            _params = new List<object>() { source, target };
+            args = new List<object>() { source, target };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
-            VirtualFolderNode source = _params[0] as VirtualFolderNode;
-            VirtualFolderNode target = _params[1] as VirtualFolderNode;
+            VirtualFolderNode source = args[0] as VirtualFolderNode;
+            VirtualFolderNode target = args[1] as VirtualFolderNode;
             // The new path is the target's full directory plus the source folder's name.
             string targetnewpath = System.IO.Path.Combine(new DirectoryInfoExt((target.Object as FirstPath).Path).FullName, source.Name);
             string oldPath = (source.Object as FirstPath).Path;
 
-            List<FirstPath> firstpaths = Library.Index.GetFirstPaths();
+            List<FirstPath> firstpaths = executor.Library.Index.ji().ToList();
 
             // Each FirstPath under the old prefix keeps its tail. Example: old C:\A, new D:\B\A,
             // so C:\A\x becomes D:\B\A\x.
@@ -30,16 +30,16 @@ namespace uStorage.Command
                 if (item.Path.Length > oldPath.Length)
                 {
                     string x = targetnewpath + item.Path.Substring(oldPath.Length, item.Path.Length - oldPath.Length);
-                    Library.Index.SetPath(item, x);
+                    executor.Library.Index.SetPath(item, x);
                 }
                 else
                 {
-                    Library.Index.SetPath(item, targetnewpath);
+                    executor.Library.Index.SetPath(item, targetnewpath);
                 }
             }
             // Live album condition paths are rewritten with the same prefix swap so they still
             // point at the moved folder.
-            foreach (LiveAlbum j in Library.AllObjects().OfType<LiveAlbum>())
+            foreach (LiveAlbum j in executor.Library.Records.Values.OfType<LiveAlbum>())
             {
                 // The lock on Conditions keeps other users of the list out while paths are
                 // rewritten.
@@ -62,7 +62,7 @@ namespace uStorage.Command
             string lowerTargetnewpath;
             // The lowered index is rekeyed: each key is rebuilt from the new prefix and lowered
             // again.
-            foreach (string item in Library.Index.LowerPaths.Keys.Where(a => a.StartsWith(oldPath)).ToList())
+            foreach (string item in executor.Library.Index.IdsByKey.Keys.Where(a => a.StartsWith(oldPath, StringComparison.OrdinalIgnoreCase)).ToList())
             {
                 lowerTargetnewpath = item;
                 if (lowerTargetnewpath.Length > oldPath.Length)
@@ -74,14 +74,14 @@ namespace uStorage.Command
                     lowerTargetnewpath = targetnewpath.ToLower();
                 }
                 // The ID is read before the key is removed, then stored under the new key.
-                int id = Library.Index.LowerPaths[item];
-                Library.Index.LowerPaths.Remove(item, out _);
-                // If the new key already exists, TryAdd leaves the old entry and this ID is lost.
-                Library.Index.LowerPaths.TryAdd(lowerTargetnewpath, id);
+                int id = executor.Library.Index.IdsByKey[item];
+                executor.Library.Index.IdsByKey.Remove(item, out _);
+                // The moved key takes this ID, replacing any entry already under it.
+                executor.Library.Index.IdsByKey[lowerTargetnewpath] = id;
             }
 
             // The node is taken from its old parent before it is added under the target.
-            VirtualFolderNode preNode = Folders_GetParent(VirtualFolders as VirtualFolderNode, source);
+            VirtualFolderNode preNode = executor.Folders_GetParent(executor.VirtualFolders as VirtualFolderNode, source);
             if (preNode != null)
             {
                 preNode.Nodes.Remove(source);
@@ -90,7 +90,7 @@ namespace uStorage.Command
             // Target children are kept in order of their FirstPath paths.
             target.Nodes.Sort((a, b) =>
             {
-                return (a.Object as FirstPath).Path.CompareTo((b.Object as FirstPath).Path);
+                return (((VirtualFolderNode)a).Object as FirstPath).Path.CompareTo((((VirtualFolderNode)b).Object as FirstPath).Path);
             });
         }
     }

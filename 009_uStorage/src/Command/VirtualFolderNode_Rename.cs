@@ -7,26 +7,26 @@ namespace uStorage.Command
 {
     public class VirtualFolderNode_Rename : BaseCommand
     {
-        public VirtualFolderNode_Rename(String path, String newName) : base()
+        public VirtualFolderNode_Rename(String path, String newName) : base(null)
         {
-            _params = new List<object>() { path, newName };
+            args = new List<object>() { path, newName };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
-            string path = _params[0].ToString();
+            string path = args[0].ToString();
             // Paths shorter than four characters or starting with 0\ are taken as a root and left
             // alone.
             if (path.Length < 4 || path.StartsWith("0\\")) // if root
                 return;
             // Only the last segment is replaced. Example: C:\Pics\Old with name New gives
             // C:\Pics\New.
-            string newName = path.Substring(0, path.LastIndexOf('\\')) + "\\" + _params[1].ToString();
+            string newName = path.Substring(0, path.LastIndexOf('\\')) + "\\" + args[1].ToString();
 
 
             string oldpath;
             // The prefix match ignores case, so a FirstPath whose path differs only in case is
             // renamed as well.
-            foreach (FirstPath item in Library.Index.GetFirstPaths())
+            foreach (FirstPath item in executor.Library.Index.ji())
             {
                 if (item.Path.StartsWith(path, StringComparison.OrdinalIgnoreCase))
                 {
@@ -34,15 +34,15 @@ namespace uStorage.Command
                     {
                         // The tail after the old prefix is kept, so subfolders follow the rename.
                         oldpath = newName + item.Path.Substring(path.Length, item.Path.Length - path.Length);
-                        Library.Index.SetPath(item, oldpath);
+                        executor.Library.Index.SetPath(item, oldpath);
                     }
                     else
                     {
-                        Library.Index.SetPath(item, newName);
+                        executor.Library.Index.SetPath(item, newName);
                     }
                 }
             }
-            foreach (LiveAlbum obj1 in Library.AllObjects().OfType<LiveAlbum>())
+            foreach (LiveAlbum obj1 in executor.Library.Records.Values.OfType<LiveAlbum>())
             {
                 // The lock on Conditions keeps other users of the list out while paths are
                 // rewritten.
@@ -69,7 +69,7 @@ namespace uStorage.Command
             int id;
             // Keys are copied to a list first because entries are removed and added during the
             // loop.
-            foreach (string item in Library.Index.LowerPaths.Keys.ToList())
+            foreach (string item in executor.Library.Index.IdsByKey.Keys.ToList())
             {
                 if (item.StartsWith(path, StringComparison.OrdinalIgnoreCase))
                 {
@@ -82,11 +82,10 @@ namespace uStorage.Command
                     {
                         lowerpath = newName.ToLower();
                     }
-                    id = Library.Index.LowerPaths[item];
-                    Library.Index.LowerPaths.Remove(item, out _);
-                    // If the new key already exists, TryAdd leaves the old entry and this ID is
-                    // lost.
-                    Library.Index.LowerPaths.TryAdd(lowerpath, id);
+                    id = executor.Library.Index.IdsByKey[item];
+                    executor.Library.Index.IdsByKey.Remove(item, out _);
+                    // The renamed key takes this ID, replacing any entry already under it.
+                    executor.Library.Index.IdsByKey[lowerpath] = id;
                 }
             }
         }

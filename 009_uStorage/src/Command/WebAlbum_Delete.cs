@@ -5,16 +5,16 @@ namespace uStorage.Command
 {
     public class WebAlbum_Delete: BaseCommand
     {
-        public WebAlbum_Delete(WebAlbum album) : base()
+        public WebAlbum_Delete(WebAlbum album) : base(null)
         {
-            _params = new List<object>() { album.ObjID };
+            args = new List<object>() { album.ObjID };
         }
-        internal override void Execute()
+        internal override void ExecuteCore()
         {
-            WebAlbum smartAlbum = (WebAlbum)Obj((int)_params[0]);
+            WebAlbum smartAlbum = (WebAlbum)executor.Obj((int)args[0]);
             // The album is removed through the folders path, and then the cache is reset.
-            Folders_Remove(smartAlbum);
-            ResetCache();
+            executor.RemoveAlbumFromDB(smartAlbum);
+            executor.ResetCache();
         }
     }
 }

@@ -1,3 +1,4 @@
+using uCoreServices.Enumerations;
 using System.Collections.Generic;
 using System.Linq;
 using uStorage.Data;
@@ -8,14 +9,14 @@ public class WebAlbum_DeletePendingFlickrAlbums : BaseCommand
 {
     public WebAlbum_DeletePendingFlickrAlbums() : base(null!)
     {
-        Data = new List<object>();
+        args = new List<object>();
     }
 
     /// <summary>
     /// Clears only albums whose task finished with an error. Running tasks and successful tasks are
     /// left alone.
     /// </summary>
-    internal override void performCommand()
+    internal override void ExecuteCore()
     {
         foreach (var webAlbum in DB.DBInstance.Executor.Flickr_GetAlbums().Where(x=>x.Task!=null&& x.Task.Status==WebAlbumTaskStatus.FinishedWithError))
         {

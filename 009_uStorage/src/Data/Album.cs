@@ -9,7 +9,7 @@ namespace uStorage.Data
     /// Subtype tag 100 is LiveAlbum. Changing tags breaks reading of existing database files.
     /// </summary>
     [ProtoContract(SkipConstructor = true),ProtoInclude(tag: 100, typeof(LiveAlbum))]
-    public class Album : PictureFileParent, IDBObjectClonable, ITreeNode
+    public partial class Album : PictureFileParent, IDBObjectClonable, ITreeNode
     {
         public Album() { }
 

@@ -6,7 +6,6 @@ using uCoreServices.Enumerations;
 using uCoreServices.Interfaces;
 using uCoreServices.TreeView;
 using uStorage.Data.Albums;
-using uStorage.Data.Exif;
 
 namespace uStorage.Data;
 
@@ -24,7 +23,7 @@ namespace uStorage.Data;
 [ProtoInclude(tag: 105, typeof(Trash))]
 [ProtoInclude(tag: 106, typeof(FirstPath))]
 [ProtoInclude(tag: 107, typeof(TrashObject))]
-public class DbBase
+public partial class DbBase
 {
     /// <summary>
     /// Field numbers are stored in the file, and renumbering them makes existing databases
@@ -55,7 +54,7 @@ public class DbBase
 [ProtoInclude(tag: 200, typeof(PictureFile))]
 [ProtoInclude(tag: 201, typeof(AlbumBase))]
 [ProtoInclude(tag: 202, typeof(Folder))]
-public abstract class DbPhysical : DbBase, IThumbObject, IComparable
+public abstract partial class DbPhysical : DbBase, IThumbObject, IComparable
 {
     [ProtoMember(1)]
     internal string Description = string.Empty;
@@ -127,7 +126,7 @@ public abstract class DbPhysical : DbBase, IThumbObject, IComparable
 }
 
 [ProtoContract(SkipConstructor = true)]
-public sealed class Event : PictureFileParent, ICalendarObject
+public sealed partial class Event : PictureFileParent, ICalendarObject
 {
     [ProtoMember(1)]
     public DateTime CreationTime;

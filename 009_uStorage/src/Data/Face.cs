@@ -3,24 +3,11 @@ using System.IO;
 using System.Text;
 using System.Xml.Linq;
 using GraphicProcessor;
-using GraphicProcessor.Delegates;
-using GraphicProcessor.Extensions;
 using ProtoBuf;
-using RSG;
-using uCommunication.Models;
-using uCoreServices.Data;
-using uCoreServices.Data.Arguments;
-using uCoreServices.Data.Serialize;
-using uCoreServices.Delegates;
-using uCoreServices.Exceptions;
-using uCoreServices.Helpers;
+using uCoreServices;
 using uCoreServices.Interfaces;
-using uLogger;
 using uStorage.Data;
 using uStorage.Data.Albums;
-using uStorage.Delegates;
-using uStorage.Merging;
-using uWindows;
 using Encoding = System.Text.Encoding;
 
 namespace uStorage.Data
@@ -30,7 +17,7 @@ namespace uStorage.Data
     /// values read from the stream; defaults set in code would not apply.
     /// </summary>
     [ProtoContract(SkipConstructor = true)]
-    public sealed class Face : DbBase, IThumbObject
+    public sealed partial class Face : DbBase, IThumbObject
     {
         private FaceOrigin _Origin;
 

@@ -1,8 +1,5 @@
 using System.IO;
 using ProtoBuf;
-using uCoreServices.Data.Serialize;
-using uStorage.Merging;
-using uWindows;
 
 namespace uStorage.Data
 {

@@ -1,11 +1,7 @@
 using System;
 using ProtoBuf;
-using uCommunication;
-using uCommunication.Api.Flickr.Responses;
-using uCoreServices.Data;
 using uCoreServices.Enumerations;
 using uCoreServices.TreeView;
-using uStorage.Delegates;
 using uPhoto;
 
 namespace uStorage.Data

@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using ProtoBuf;
-using uCommunication.Api.Flickr.Responses;
-using uCommunication.Exceptions;
-using uCommunication.Provider;
-using uCoreServices.Data.Arguments;
-using uLogger;
 
 namespace uStorage.Data
 {

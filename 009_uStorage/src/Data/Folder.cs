@@ -1,10 +1,7 @@
 using ProtoBuf;
 using ProtoBuf.Meta;
-using uCoreServices.Data.Serialize;
-using uCoreServices.Delegates;
 using uCoreServices.TreeView;
 using uStorage.Data.Interfaces;
-using uStorage.Merging;
 
 namespace uStorage.Data
 {
@@ -12,7 +9,7 @@ namespace uStorage.Data
     /// Created without a constructor on load, so only the stored fields hold values.
     /// </summary>
     [ProtoContract(SkipConstructor = true)]
-    public sealed class Folder : DbPhysical, IDBObjectClonable, ITreeNode, ITreeNodeCustomizable
+    public sealed partial class Folder : DbPhysical, IDBObjectClonable, ITreeNode, ITreeNodeCustomizable
     {
         /// <summary>
         /// Zero is passed back unchanged by GetCoverFileId when no cover file was stored.
@@ -37,7 +34,7 @@ namespace uStorage.Data
         /// </summary>
         internal Folder Init(string dir)
         {
-            SetPath(dir);
+            SetNameInternal(dir);
             return this;
         }
 

@@ -1,6 +1,5 @@
 using System;
 using ProtoBuf;
-using uCommunication;
 using uCoreServices.Enumerations;
 using uCoreServices.TreeView;
 using uPhoto;

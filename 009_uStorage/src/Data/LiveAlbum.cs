@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ProtoBuf;
-using uCoreServices.Data.Arguments;
-using uCoreServices.Data.Serialize;
 using uCoreServices.Enumerations;
 using uCoreServices.TreeView;
 using uStorage.Data.Interfaces;
@@ -14,7 +12,7 @@ namespace uStorage.Data
     /// stored it, while _Conditions is filled only from the stream.
     /// </summary>
     [ProtoContract(SkipConstructor = true)]
-    public sealed class LiveAlbum : Album, IDBObjectClonable, ITreeNode
+    public sealed partial class LiveAlbum : Album, IDBObjectClonable, ITreeNode
     {
         [ProtoMember(1)]
         private int _LastUpdateIncrease;

@@ -1,15 +1,6 @@
 using ProtoBuf;
-using uCommunication.Models;
-using uCoreServices.Delegates;
-using uDataBase;
-using uDataBase.Models;
-using uMaps.Web;
 using uStorage;
 using uStorage.Data;
-using uStorage.Merging;
-using uStorage.Services;
-using uStorage.Workers;
-using uWindows.Helpers;
 using GraphicProcessor;
 namespace uStorage.Data
 {
@@ -17,7 +8,7 @@ namespace uStorage.Data
     /// Place data for a photo; each field keeps its tag number in the stored format.
     /// </summary>
     [ProtoContract(SkipConstructor = true)]
-    public sealed class Location : DbBase
+    public sealed partial class Location : DbBase
     {
         [ProtoMember(1)]
         public MetaData_IPTC IPTC;

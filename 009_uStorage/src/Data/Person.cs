@@ -4,18 +4,16 @@ using System.IO;
 using System.Linq;
 using GraphicProcessor;
 using ProtoBuf;
+using uCoreServices;
 using ProtoBuf.Meta;
-using uCollections;
-using uCommunication.Models;
-using uCoreServices.Data.Serialize;
 using uCoreServices.Interfaces;
 using uStorage.Data;
-using uStorage.DB;
+using static uStorage.DB;
 
 namespace uStorage.Data
 {
     [ProtoContract]
-    public sealed class Person : DbBase, IThumbObject, IFavoritedObject
+    public sealed partial class Person : DbBase, IThumbObject, IFavoritedObject
     {
         private string _Name;
         private int _CoverFaceId;
@@ -47,7 +45,7 @@ namespace uStorage.Data
         public Person(int coverFace)
         {
             Face face;
-            if (!DBInstance.uInstance.All.Faces.TryGetValue(coverFace, out face))
+            if (!DBInstance.uInstance.Index.Faces.TryGetValue(coverFace, out face))
                 throw new InvalidOperationException("Person with invalid cover face.");
             if (face.PersonId != 0)
                 throw new InvalidOperationException("Can't create person: face already in another person.");
@@ -125,7 +123,7 @@ namespace uStorage.Data
                 return;
 
             Face face;
-            if (!DBInstance.uInstance.All.Faces.TryGetValue(faceId, out face))
+            if (!DBInstance.uInstance.Index.Faces.TryGetValue(faceId, out face))
                 throw new InvalidOperationException("Person with invalid cover face.");
             if (face.PersonId != this.ObjID)
                 throw new InvalidOperationException("Unable to set cover face. Face from another person.");

@@ -1,17 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using uCoreServices.Attributes;
 using uCoreServices.Enumerations;
 using uCoreServices.FAL;
 using uCoreServices.Interfaces;
 using uCoreServices.IO;
 using uCoreServices.Text;
-using uStorage.DB;
+using static uStorage.DB;
 using uStorage.ViewModel;
 using FileInfo = System.IO.FileInfo;
-using GraphicProcessor;using uCoreServices.Views;
-
+using GraphicProcessor;
 namespace uStorage.Data
 {
     /// <summary>
@@ -21,7 +19,7 @@ namespace uStorage.Data
     /// </summary>
     [ProtoBuf.ProtoContract]
     [ProtoBuf.ProtoInclude(100, typeof(VideoFile))]
-    public class PictureFile : DbPhysical, IPictureFile, ICalendarObject_2, ITaggedObject, IFavoritedObject
+    public partial class PictureFile : DbPhysical, IPictureFile, ICalendarObject_2, ITaggedObject, IFavoritedObject
     {
         /// <summary>
         /// The defaults make a new file point at path id 0, unflagged, with empty face and scene
@@ -80,7 +78,7 @@ namespace uStorage.Data
         /// Every call looks the folder up again in the shared database. Paths are built from this
         /// folder plus StringFileSecondPath, which holds only the file name.
         /// </summary>
-        internal FirstPath GetFirstPath() => DBInstance.uInstance.firstPaths.GetFirstPath(FirstpathId);
+        internal FirstPath GetFirstPath() => DBInstance.uInstance.Index.ji(FirstpathId);
         public string FileFirstPathString => GetFirstPath().Path;
 
         /// <summary>
@@ -110,15 +108,15 @@ namespace uStorage.Data
         [ProtoBuf.ProtoIgnore] public double ScoreCached;
 
         /// <summary>
-        /// The display name is the file name with every occurrence of the extension text removed,
-        /// not only the suffix. For example "a.jpg.jpg" becomes "a". The time attributes are read
+        /// The display name is the file name without its extension (only the suffix: "a.jpg.jpg"
+        /// becomes "a.jpg"). The time attributes are read
         /// last, after the folder id is set, because the sidecar check builds FullFilePath from it.
         /// </summary>
         public void SetFromFile(FileInfoExt fileInfo, FirstPath newFirstPath)
         {
             isolatedDate = DateTime.Now;
             _TypeOfFileStore = TypeOfPath.Full;
-            Name = fileInfo.Name.Replace(fileInfo.Extension, string.Empty);
+            SetNameInternal(TextFormatter.CutFileExtension(fileInfo.Name));
             FirstpathId = newFirstPath.ObjID;
             StringFileSecondPath = fileInfo.Name;
             FileFormat = FAL.GetFileFormat(fileInfo);
@@ -144,7 +142,7 @@ namespace uStorage.Data
         {
             isolatedDate = DateTime.Now;
             _TypeOfFileStore = TypeOfPath.Full;
-            Name = TextFormatter.CutFileExtension(fi.Name);
+            SetNameInternal(TextFormatter.CutFileExtension(fi.Name));
             StringFileSecondPath = fi.Name;
             FileFormat = FAL.GetFileFormat(fi);
             return this;

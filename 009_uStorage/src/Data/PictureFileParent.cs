@@ -15,7 +15,7 @@ namespace uStorage.Data
     [ProtoBuf.ProtoInclude(101, typeof(Event))]
     [ProtoBuf.ProtoInclude(102, typeof(WebAlbum))]
     [ProtoBuf.ProtoInclude(103, typeof(SmartAlbumProxy))]
-    public abstract class PictureFileParent : AlbumBase, ITreeNodeItemsCount, IPictureFileParent
+    public abstract partial class PictureFileParent : AlbumBase, ITreeNodeItemsCount, IPictureFileParent
     {
         /// <summary>
         /// These runtime-only caches are not persisted and start at zero after load.

@@ -11,7 +11,7 @@ namespace uStorage.Data
     /// serialized.
     /// </summary>
     [ProtoBuf.ProtoContract(SkipConstructor = true)]
-    public sealed class Safe : DbBase, IThumbObject, ISafe
+    public sealed partial class Safe : DbBase, IThumbObject, ISafe
     {
         public enum SafeStatus
         {
@@ -64,7 +64,7 @@ namespace uStorage.Data
         /// <summary>
         /// Дата, по которой фотографии сортируются по хронологии на центральной панели
         /// </summary>
-        public DateTime SortDate => datechanged;
+        public DateTime SortDate => ObjectDate;
 
         
         /// <summary>

@@ -1,4 +1,3 @@
-using GraphicProcessor.NeuralNetwork;
 
 namespace uStorage.Data;
 

@@ -11,7 +11,7 @@ namespace uStorage.Data
     /// A list of dynamically generated files, files meatched a specified filter
     /// </summary>
     [ProtoBuf.ProtoContract(SkipConstructor = true)]
-    public sealed class SmartAlbum : QueryAlbum, uStorage.Data.Interfaces.IDBObjectClonable, ITreeNode
+    public sealed partial class SmartAlbum : QueryAlbum, uStorage.Data.Interfaces.IDBObjectClonable, ITreeNode
     {
         /// <summary>
         /// The constructor is skipped on load, so these initializers apply only to new albums. The

@@ -6,7 +6,7 @@ namespace uStorage.Data
     /// Contains a set of parameters for file filtering
     /// </summary>
     [ProtoBuf.ProtoContract(SkipConstructor = true)]
-    public sealed class SmartAlbumCondition
+    public sealed partial class SmartAlbumCondition
     {
         public SmartAlbumCondition()
         {

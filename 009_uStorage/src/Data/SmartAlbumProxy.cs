@@ -1,7 +1,7 @@
 using uCoreServices.Enumerations;
 using uCoreServices.Interfaces;
 using uStorage.Data.Interfaces;
-using uStorage.DB;
+using static uStorage.DB;
 
 namespace uStorage.Data
 {
@@ -17,7 +17,7 @@ namespace uStorage.Data
         public SmartAlbum Album => DBInstance.Executor.Obj(SmartAlbumId) as SmartAlbum;
 
         public string GetName() => Album.GetName();
-        public SpecialEffect GetEffectType() => Album.GetEffectType();
+        public override SpecialEffect GetEffectType() => Album.GetEffectType();
         public string GetDescription() => Album.GetDescription();
         /// <summary>
         /// The proxy reports the target album's id in place of its own.

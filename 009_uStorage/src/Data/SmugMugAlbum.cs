@@ -15,9 +15,9 @@ namespace uStorage.Data
         {
         }
 
-        public override Enumerations.SpecialEffect GetEffectType()
+        public override uCoreServices.Enumerations.SpecialEffect GetEffectType()
         {
-            return Enumerations.SpecialEffect.Orange;
+            return uCoreServices.Enumerations.SpecialEffect.Orange;
         }
         /// <summary>
         /// Until the album is published, PublishedTime stays DateTime.MinValue, so this shows the

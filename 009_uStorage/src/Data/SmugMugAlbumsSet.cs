@@ -5,11 +5,8 @@ using ProtoBuf;
 using System;
 
 using uPhoto;
-using uPhoto.Controllers.FilterSortGroupExecutor;
 
-using QueryExecutor = uPhoto.Controllers.FilterSortGroupExecutor.SimpleQueryExecutor;
 using uCoreServices;
-using static uStorage.Data.SmithsonianQuery;
 namespace uStorage.Data
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using ProtoBuf;
 
 using uPhoto;
-using uPhoto.Facebook;
 namespace uStorage.Data
 {
     /// <summary>

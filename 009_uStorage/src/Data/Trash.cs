@@ -1,7 +1,6 @@
 using System.Collections.Concurrent;
 using ProtoBuf;
 using uCoreServices;
-using uCoreServices.Collections;
 using uCoreServices.TreeView;
 
 namespace uStorage.Data

@@ -10,7 +10,7 @@ namespace uStorage.Data
     /// Record of a deleted object. It points to that object by ID rather than holding it.
     /// </summary>
     [ProtoContract(SkipConstructor = true)]
-    public sealed class TrashObject : DbBase, IThumbObject
+    public sealed partial class TrashObject : DbBase, IThumbObject
     {
         /// <summary>
         /// Not serialized, so it must be set again after loading before the methods below are
@@ -27,7 +27,7 @@ namespace uStorage.Data
         /// </summary>
         public string ThumbnailUrl => Path.Combine(ThumbnailsEngine.PathGeneric, $"{DeletedObjectID}.jpg");
 
-        public DateTime SortDate => _created;
+        public DateTime SortDate => ObjectDate;
         /// <summary>
         /// Returns an empty string when the deleted object no longer exists. The two methods below
         /// have no such check.
@@ -43,7 +43,7 @@ namespace uStorage.Data
         {
             return ((DbPhysical)this.Executor.Obj(DeletedObjectID)).GetDescription();
         }
-        public Enumerations.SpecialEffect GetEffectType()
+        public uCoreServices.Enumerations.SpecialEffect GetEffectType()
         {
             return ((DbPhysical)this.Executor.Obj(DeletedObjectID)).GetEffectType();
         }

@@ -3,7 +3,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 
 using ProtoBuf;
 
-using uPhoto.Controllers.FilterSortGroupExecutor;
 using uCoreServices.Interfaces;
 
 namespace uStorage.Data

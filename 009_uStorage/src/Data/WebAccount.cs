@@ -13,7 +13,7 @@ namespace uStorage.Data
     [ProtoInclude(101, typeof(WebAccountFlickr))]
     [ProtoInclude(102, typeof(WebAccountSmugmug))]
     [ProtoInclude(103, typeof(WebAccountGoogle))]
-    public abstract class WebAccount
+    public abstract partial class WebAccount
     {
         protected WebAccount()
         {

@@ -5,17 +5,12 @@ using System;
 using System.Collections.Generic;
 using System.Dynamic;
 using uCoreServices;
-using uCoreServices.Collections;
 using uCoreServices.Interfaces;
-using uPhoto.Data;
-using uPhoto.Data.Metadata;
 using uStorage.Data.Albums;
 using GraphicProcessor;
-using uCoreServices.Controls.TreeView;
 using uCoreServices.TreeView;
 using uCoreServices.Logger;
 
-using QueryExecutor = uPhoto.Controllers.FilterSortGroupExecutor.SimpleQueryExecutor;
 
 namespace uStorage.Data
 {

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using uStorage.Data.SmartAlbumValues;
 using uStorage.Data;
 
-using uPhoto.Controllers.FilterSortGroupExecutor;
-using uPhoto.Data;
 using uPhoto;
 using uCoreServices;
 
@@ -18,7 +16,7 @@ namespace uStorage.Data
     [ProtoInclude(100, typeof(TaskFlickrShare))]
     [ProtoInclude(101, typeof(TaskGoogleShare))]
     [ProtoInclude(102, typeof(TaskSmugMugShare))]
-    public abstract class WebAlbumUploadTask : DBTask
+    public abstract partial class WebAlbumUploadTask : DBTask
     {
         [ProtoMember(1)]
         public int WebAlbumId;

@@ -1,4 +1,3 @@
-using glib2;
 using GraphicProcessor;
 using ProtoBuf;
 using System;

@@ -9,7 +9,7 @@ namespace uStorage.ViewModel;
 /// Wraps one face found in one picture and forwards file questions to that picture; confirmation
 /// state drives the label shown on the thumbnail.
 /// </summary>
-public class FaceViewModel : IThumbObject, IConfirmedObject, ICalendarObject_2, IPictureFile
+public partial class FaceViewModel : IThumbObject, IConfirmedObject, ICalendarObject_2, IPictureFile
 {
     public ThumbConfirmation ConfirmState = ThumbConfirmation.None;
 
@@ -33,7 +33,7 @@ public class FaceViewModel : IThumbObject, IConfirmedObject, ICalendarObject_2, 
 
     public int ObjID
     {
-        get { return this.this_Face.FaceId; }
+        get { return this.this_Face.ObjID; }
     }
     /// <summary>
     /// Returns false when there is no file, unlike most members here, which dereference File

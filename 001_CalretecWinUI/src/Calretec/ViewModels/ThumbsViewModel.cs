@@ -8,8 +8,6 @@ using uCoreServices;
 using uCoreServices.Interfaces;
 using uPhoto;
 using uPhoto.Controls;
-using uPhoto.IO;
-using uPhoto.Thumbnails;
 using uStorage.Data;
 using Point = System.Drawing.Point;
 using Rectangle = System.Drawing.Rectangle;

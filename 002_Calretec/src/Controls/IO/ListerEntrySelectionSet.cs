@@ -9,7 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
 
-
+using Calretec.Core;
 namespace Calretec.Controls.IO
 {
     /// <summary>

@@ -12,7 +12,7 @@ namespace Calretec.Controls.Properties {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "15.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    public class StringTable {
+    public partial class StringTable {
         
         private static global::System.Resources.ResourceManager resourceMan;
         

@@ -107,5 +107,8 @@ namespace Calretec.Core.Undo
         MergedIntoOneUnit = 0,
         MergedIntoNothing = 1,
         CouldNotMerge = 2,
+        Merged = MergedIntoOneUnit,
+        CanceledOut = MergedIntoNothing,
+        CannotBeMerged = CouldNotMerge,
     }
 }

@@ -254,9 +254,8 @@ namespace Calretec.DesignSurface.Models
 
         public bool Contains(object value)
         {
-            // A value that is not a DocumentNode makes the cast throw InvalidCastException instead
-            // of returning false.
-            return Contains((DocumentNode)value);
+            // A value that is not a DocumentNode is not contained.
+            return value is DocumentNode node && Contains(node);
         }
 
         public int IndexOf(object value)

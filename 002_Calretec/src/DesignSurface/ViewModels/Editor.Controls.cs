@@ -267,7 +267,7 @@ namespace Calretec
         public void Add(string key, string val)
         {
             if (key == null || val == null)
-                throw new ArgumentNullException(key == null ? "Key cannot be null." : "Value cannot be null.");
+                throw new ArgumentNullException(key == null ? "key" : "val");
             // A duplicate key throws here, before any notification is raised.
             this._dictionary.Add(key, val);
             this.OnPropertyChanged();
@@ -310,7 +310,7 @@ namespace Calretec
         public bool TryGetValue(string key, out string value)
         {
             if (key == null)
-                throw new ArgumentNullException("Key cannot be null.");
+                throw new ArgumentNullException("key");
 
             return this._dictionary.TryGetValue(key, out value);
         }
@@ -342,7 +342,7 @@ namespace Calretec
           int arrayIndex)
         {
             if (array == null)
-                throw new ArgumentNullException("Array cannot be null.");
+                throw new ArgumentNullException("array");
             // arrayIndex may equal array.Length, which is only valid when there is nothing to
             // copy.
             if (arrayIndex < 0 || arrayIndex > array.Length)

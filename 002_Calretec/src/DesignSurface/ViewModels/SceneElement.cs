@@ -245,9 +245,8 @@ namespace Calretec.DesignSurface.ViewModels
                 if (siblings != null)
                 {
                     int index = siblings.IndexOf(this);
-                    // An element that is not in the list gives index -1, so this returns the first
-                    // sibling rather than null.
-                    if (index < (siblings.Count - 1))
+                    // An element that is not in the list (index -1) has no next node.
+                    if (index >= 0 && index < (siblings.Count - 1))
                     {
                         return siblings[index + 1];
                     }
@@ -281,10 +280,9 @@ namespace Calretec.DesignSurface.ViewModels
                 ISceneElementChildrenCollection siblings = this.Siblings;
                 if (siblings != null)
                 {
-                    // IndexOf returning -1 makes this start at 0, so an element missing from its
-                    // siblings gets every sibling back.
+                    // An element missing from its siblings (IndexOf -1, so num2 0) gets none back.
                     int num2 = siblings.IndexOf(this) + 1;
-                    while (num2 < siblings.Count)
+                    while (num2 > 0 && num2 < siblings.Count)
                     {
                         list.Add(siblings[num2]);
                         num2++;

@@ -25,6 +25,7 @@ namespace Calretec.DesignSurface.Views
             this.ViewModel.Dispose();
             this.ViewModel = null;
             this.EventRouter = null;
+            base.DisposeManagedResources();
         }
 
         public SceneViewModel ViewModel

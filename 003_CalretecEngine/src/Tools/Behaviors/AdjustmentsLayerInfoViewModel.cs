@@ -1,6 +1,5 @@
 using System.Windows;
 using Calretec.Imaging;
-using Calretec.Imaging.Adjustments;
 using Calretec.Engine.Models;
 using Calretec.Engine.Tools;
 using Calretec.Engine.Tools.Behaviors;

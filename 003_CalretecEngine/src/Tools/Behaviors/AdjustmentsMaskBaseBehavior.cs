@@ -1,6 +1,5 @@
 using System.Windows;
 using Calretec.Imaging;
-using Calretec.Imaging.Adjustments;
 
 using Calretec.Engine.Models;
 using Editor.DesignSurface.Tools;

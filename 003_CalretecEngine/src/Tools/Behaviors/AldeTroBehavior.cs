@@ -1,14 +1,7 @@
 using Editor.DesignSurface.Tools;
-using Editor.DesignSurface.Utilities;
-using Calretec.Engine.Services;
 using Calretec.Engine.ViewModels;
-using Escher;
 using Calretec.Engine.Models;
-using Calretec.Engine.Resources.Commands;
-using Calretec.Engine.ViewContext.ViewModels;
 using Calretec.Engine.Views;
-using Calretec.Resources;
-using Calretec.Texts;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Windows;

@@ -1,4 +1,3 @@
-using Calretec.DataModels;
 using Calretec.Engine.Models;
 using Calretec.Imaging;
 using Calretec.Imaging.BitmapSources;

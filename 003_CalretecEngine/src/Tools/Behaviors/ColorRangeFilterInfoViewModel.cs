@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Media;
-using Calretec.DataModels;
 using Calretec.Engine.Models;
 using Calretec.Imaging;
 

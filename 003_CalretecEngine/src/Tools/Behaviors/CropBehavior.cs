@@ -6,6 +6,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
+using Key = System.Windows.Input.Key;
 using System.Windows.Media;
 using Editor.DesignSurface.Tools;
 using Calretec.Imaging.Properties;

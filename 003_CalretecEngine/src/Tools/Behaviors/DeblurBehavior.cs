@@ -24,7 +24,9 @@ namespace Calretec.Engine.Tools.Behaviors
         {
         }
 
-        private DeblurSettings Settings => CanvasContext.CanvasModel.ToolConfiguration.GetToolSettings<DeblurSettings>();
+        // The deblur values are not a group of the document's Settings, so the behaviour keeps its
+        // own for as long as the tool is active.
+        private DeblurSettings Settings { get; } = new DeblurSettings();
         public double Radius
         {
             get => Settings.Radius;

@@ -11,6 +11,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using Key = System.Windows.Input.Key;
 
 namespace Calretec.Engine.Tools.Behaviors
 {

@@ -1,5 +1,8 @@
 using Calretec.Engine.Models;
 using Calretec.Imaging.BitmapSources;
+using Calretec.Controls;
+using Editor.DesignSurface.Tools;
+using System.Windows.Input;
 
 namespace Calretec.Engine.Tools.Behaviors;
 

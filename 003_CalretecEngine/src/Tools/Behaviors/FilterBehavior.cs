@@ -1,5 +1,5 @@
-using Calretec.Engine.RenderEffects;
-using Calretec.Engine.RenderEffects.Adjustments;
+
+using Editor.DesignSurface.Tools;
 
 namespace Calretec.Engine.Tools.Behaviors;
 

@@ -1,4 +1,3 @@
-using Editor.Controls.CollectionControls;
 using Editor.DesignSurface.Tools;
 using Calretec.Engine.Models;
 using Calretec.Engine.ViewModels;
@@ -8,6 +7,7 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using Key = System.Windows.Input.Key;
 using System.Windows.Media;
 
 namespace Calretec.Engine.Tools.Behaviors;

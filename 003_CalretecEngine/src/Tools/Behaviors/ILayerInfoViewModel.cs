@@ -1,8 +1,5 @@
-using Escher;
 using Newtonsoft.Json;
 using Calretec.Engine.Models;
-using Calretec.Engine.Resources.Commands;
-using Calretec.Engine.Services;
 using System.ComponentModel;
 using System.Windows;
 

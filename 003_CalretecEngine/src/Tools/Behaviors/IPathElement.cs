@@ -1,6 +1,4 @@
-using Escher;
 using Calretec.Engine.Models;
-using Calretec.Resources;
 using System.Windows;
 using System.Windows.Media;
 

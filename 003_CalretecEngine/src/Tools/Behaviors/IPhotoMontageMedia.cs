@@ -1,7 +1,5 @@
-using Escher;
 using Newtonsoft.Json;
 using Calretec.Engine.ViewModels;
-using Calretec.Resources;
 using System.Windows.Media.Imaging;
 
 namespace Calretec.Engine.Tools.Behaviors

@@ -28,7 +28,7 @@ namespace Calretec.Engine.Tools.Behaviors
 
             set
             {
-                SetAndRaisePropertyChanged(ref isHover, value, () => IsHover);
+                SetAndRaisePropertyChanged(ref isHover, value, nameof(IsHover));
             }
         }
 
@@ -47,7 +47,7 @@ namespace Calretec.Engine.Tools.Behaviors
 
             set
             {
-                SetAndRaisePropertyChanged(ref inputPixel, value, () => InputPixel);
+                SetAndRaisePropertyChanged(ref inputPixel, value, nameof(InputPixel));
             }
         }
 
@@ -61,7 +61,7 @@ namespace Calretec.Engine.Tools.Behaviors
             get { return x; }
             set
             {
-                SetAndRaisePropertyChanged(ref x, value, () => this.X);
+                SetAndRaisePropertyChanged(ref x, value, nameof(X));
             }
         }
 
@@ -75,7 +75,7 @@ namespace Calretec.Engine.Tools.Behaviors
             get { return y; }
             set
             {
-                SetAndRaisePropertyChanged(ref y, value, () => this.Y);
+                SetAndRaisePropertyChanged(ref y, value, nameof(Y));
             }
         }
 

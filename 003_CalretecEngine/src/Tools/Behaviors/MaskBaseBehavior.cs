@@ -1,9 +1,6 @@
-using Editor.Controls.Adjustments;
 using Editor.DesignSurface.Tools;
 using Calretec.Core.MVVM;
 using Calretec.Engine.Models;
-using Calretec.Engine.Presentation.Adjustments;
-using Calretec.Engine.UI.Panels.Shared;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -15,8 +12,8 @@ using System.ComponentModel;
 using System.Windows.Data;
 using System.Windows;
 using Calretec.Controls.Commands;
-using Calretec.Imaging.Effects;
 using System.Windows.Input;
+using Key = System.Windows.Input.Key;
 
 namespace Calretec.Engine.Tools.Behaviors
 {
@@ -25,7 +22,7 @@ namespace Calretec.Engine.Tools.Behaviors
     /// settings, in both directions. The selection is the current item of a CollectionViewSource
     /// over that list. Two flags stop each side's change handler from echoing back to the other.
     /// </summary>
-    public class MaskBaseBehavior<TModel, TViewModel, TSettings> : ToolBehavior
+    public partial class MaskBaseBehavior<TModel, TViewModel, TSettings> : ToolBehavior
     where TModel : LayerInfo
     where TViewModel : LayerInfoViewModel<TModel>
     where TSettings : SettingsBase

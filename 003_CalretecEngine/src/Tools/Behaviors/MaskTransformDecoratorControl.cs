@@ -1,6 +1,4 @@
-using Escher;
 using Calretec.Engine.ViewModels;
-using Calretec.Texts;
 using System.Windows;
 using System.Windows.Controls;
 

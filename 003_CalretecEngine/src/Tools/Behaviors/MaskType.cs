@@ -1,6 +1,4 @@
-using Escher;
 using Newtonsoft.Json;
-using Calretec.Engine.Services;
 
 namespace Calretec.Engine.Tools.Behaviors
 {

@@ -1,11 +1,11 @@
 using System.Windows;
 using System.Windows.Input;
+using Key = System.Windows.Input.Key;
 using System.Windows.Media.Animation;
 using Calretec.Controls.Commands;
 using Calretec.Engine.Models;
 using Calretec.Engine.ViewModels;
 using Editor.DesignSurface.Tools;
-using Editor.Imaging;
 
 namespace Calretec.Engine.Tools.Behaviors;
 
@@ -162,7 +162,7 @@ public class NoiseEstimationBehavior : ToolBehavior
         // This closes an open settings-change batch and records it. It is a no-op when no batch is
         // open.
         if (ActiveViewModel.IsInSettingsChanges)
-            ActiveViewModel.EndSettingsChanges(true, recordChanges: true);
+            ActiveViewModel.EndSettingsChanges(true, callThrottleChangeProperty: true);
 
         // The action is reset last. EstimateNoiseCommand stays disabled until CurrentAction is
         // None again.
@@ -176,7 +176,7 @@ public class NoiseEstimationBehavior : ToolBehavior
         PointerPosition = pointerPosition;
 
         if (ActiveViewModel.IsInSettingsChanges)
-            ActiveViewModel.EndSettingsChanges(true, recordChanges: true);
+            ActiveViewModel.EndSettingsChanges(true, callThrottleChangeProperty: true);
 
         CurrentAction = Action.None;
 

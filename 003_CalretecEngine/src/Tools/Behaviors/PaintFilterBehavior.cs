@@ -1,5 +1,4 @@
 using Editor.DesignSurface.Tools;
-using Editor.Imaging;
 using Calretec.Controls;
 using Calretec.Controls.Commands;
 using Calretec.Engine.Models;
@@ -233,7 +232,7 @@ public class PaintFilterBehavior : AdjustmentsMaskBaseBehavior<PaintFilterInfo, 
         PointerPosition = dragEndPosition;
 
         if (CurrentAction == Action.CreateGradient || CurrentAction == Action.Append)
-            ActiveViewModel.EndSettingsChanges(true, recordChanges: true);
+            ActiveViewModel.EndSettingsChanges(true, callThrottleChangeProperty: true);
 
         CurrentAction = Action.None;
         return base.OnDragEnd(dragStartPosition, dragEndPosition);
@@ -244,7 +243,7 @@ public class PaintFilterBehavior : AdjustmentsMaskBaseBehavior<PaintFilterInfo, 
         PointerPosition = pointerPosition;
 
         if (CurrentAction == Action.CreateGradient || CurrentAction == Action.Append)
-            ActiveViewModel.EndSettingsChanges(true, recordChanges: true);
+            ActiveViewModel.EndSettingsChanges(true, callThrottleChangeProperty: true);
 
         CurrentAction = Action.None;
         return base.OnClickEnd(pointerPosition, clickCount);

@@ -6,6 +6,9 @@ namespace Calretec.Engine.Tools.Behaviors
     public enum PaintMode
     {
         Add,
-        Subtract
+        Subtract,
+        // Names the mask and desaturate code use for Add (positive paint, plus-shaped cursor).
+        Positive = Add,
+        PlusCursor = Add
     }
 }

@@ -1,14 +1,10 @@
 using Editor.DesignSurface.Tools;
-using Editor.DesignSurface.Tools.Tasks;
 using Calretec.Controls;
 using Calretec.Controls.Commands;
 using Calretec.Core;
 using Calretec.Core.Undo;
 using Calretec.Engine.Models;
 using Calretec.Engine.Properties;
-using Calretec.Engine.Tools.Snapping;
-using Calretec.Geometry;
-using Calretec.Geometry.Extensions;
 using Calretec.Imaging;
 using Calretec.Imaging.Extensions;
 using Calretec.Imaging.Helpers;
@@ -555,7 +551,7 @@ namespace Calretec.Engine.Tools.Behaviors
                 this.EditingItem = null;
                 TranslateTask translateTask = new TranslateTask(this, this.SelectedItem, this._snappingEngine)
                 {
-                    dragCount = this._dragCount
+                    _nCyclesDown = this._dragCount
                 };
                 this.ActiveViewModel.BeginSettingsChanges(StringTable.Action_MovePhotoMontageElement);
                 this.PushBehavior(translateTask);

@@ -1,11 +1,10 @@
-using Editor.ViewModels;
 using Calretec.Engine.Models;
 using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Editor.DesignSurface.Tools;
-using Editor.Controls;
+using w = Calretec.Core.GibberishString;
 
 namespace Calretec.Engine.Tools.Behaviors
 {

@@ -1,9 +1,9 @@
 using Editor.DesignSurface.Tools;
-using Editor.ViewModels;
 using Newtonsoft.Json;
 using Calretec.Engine.Models;
 using System;
 using System.Windows;
+using w = Calretec.Core.GibberishString;
 
 namespace Calretec.Engine.Tools.Behaviors
 {

@@ -1,5 +1,3 @@
-using Editor.Imaging;
-using Editor.ViewModels;
 using Calretec.Engine.Models;
 
 namespace Calretec.Engine.Tools.Behaviors

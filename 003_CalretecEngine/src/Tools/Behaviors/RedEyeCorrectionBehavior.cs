@@ -1,11 +1,7 @@
-using Calretec.Engine.Imaging;
 using Calretec.Engine.Models;
 using Calretec.Imaging;
-using Galvivan.Core;
 using Calretec.Controls;
-using Calretec.Controls.Mvvm;
 using Calretec.Controls.Commands;
-using Calretec.Engine.History;
 using System;
 using System.Linq;
 using System.Windows;

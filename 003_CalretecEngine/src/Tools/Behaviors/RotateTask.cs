@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using Calretec.Controls;
-using Calretec.Controls.History;
-using Galvivan.Core;
 
 namespace Calretec.Engine.Tools.Behaviors
 {

@@ -18,7 +18,7 @@ using SolidColorBrush = System.Windows.Media.SolidColorBrush;
 
 namespace Calretec.Engine.Tools.Behaviors
 {
-    public class TextBoxInfoViewModel : NotificationObject, IAldeTroElement
+    public partial class TextBoxInfoViewModel : NotificationObject, IAldeTroElement
     {
 
 

@@ -6,11 +6,11 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using Key = System.Windows.Input.Key;
 using Editor.DesignSurface.Tools;
 using Calretec.Controls.Commands;
 using Calretec.Engine.Commands;
 using Calretec.Engine.Models;
-using Calretec.Engine.UI.Docking.Model;
 using Calretec.Imaging;
 
 namespace Calretec.Engine.Tools.Behaviors;
@@ -259,12 +259,12 @@ public class TiltShiftBehavior(ToolBehaviorContext toolContext) : ToolBehavior(t
 			// The new stroke is added to Strokes. Strokes_ExtraCollectionChanged then inserts its
 			// model into the settings at the same index.
 			Strokes.Add(new StrokeInfoViewModel(this, new StrokeInfo(
-				center: pointNormalized,
+				startPoint: pointNormalized,
 				radius: br,
-				feather: 1 - BrushFeather,
-				density: BrushDensity,
-				noise: 1,
-				color: this.IsErase ? 0 : 1,
+				hardness: 1 - BrushFeather,
+				opacity: BrushDensity,
+				flow: 1,
+				value: this.IsErase ? 0 : 1,
 				mask: this.BrushMask ? 1 : 0
 			)));
 		}
@@ -424,7 +424,7 @@ public class TiltShiftBehavior(ToolBehaviorContext toolContext) : ToolBehavior(t
 		// event.
 		if (this.ActiveViewModel.IsInSettingsChanges)
 		{
-			this.ActiveViewModel.EndSettingsChanges(true, isPartial: true);
+			this.ActiveViewModel.EndSettingsChanges(true, callThrottleChangeProperty: true);
 		}
 		this.CurrentAction = Action.None;
 		return base.OnDragEnd(dragStartPosition, dragEndPosition);
@@ -494,7 +494,9 @@ public class TiltShiftBehavior(ToolBehaviorContext toolContext) : ToolBehavior(t
 		case Action.MoveMidLine2:
 			// Snap(8) puts the axis direction into one of eight 45-degree sectors. Opposite
 			// sectors share a double-headed cursor.
-			Cursor = (EndPoint - StartPoint).Snap(8, out int direction) switch
+			// Snap gives the snapped vector; the sector number comes back in direction.
+			(EndPoint - StartPoint).Snap(8, out int direction);
+			Cursor = direction switch
 			{
 				0 or 4 => Cursors.SizeWE,
 				1 or 5 => Cursors.SizeNWSE,
@@ -505,7 +507,8 @@ public class TiltShiftBehavior(ToolBehaviorContext toolContext) : ToolBehavior(t
 			break;
 		case Action.RadialResize:
 		case Action.RadialFeather:
-			Cursor = (pointerPosition - Center).Snap(8, out direction) switch
+			(pointerPosition - Center).Snap(8, out direction);
+			Cursor = direction switch
 			{
 				0 or 4 => Cursors.SizeWE,
 				1 or 5 => Cursors.SizeNWSE,

@@ -1,17 +1,13 @@
-using Galvivan.Core;
 using Calretec.Documents;
 using Editor.DesignSurface.Tools;
 using Calretec.Engine.Models;
 using Calretec.Engine.ViewModels;
 using Calretec.Engine.Views;
-using Editor.DesignSurface.Controls;
 using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Editor.Imaging;
-using Galvivan.Framework.Math;
 using Calretec.Engine;
 
 namespace Calretec.Engine.Tools.Behaviors
@@ -342,6 +338,15 @@ namespace Calretec.Engine.Tools.Behaviors
         /// The conversion helpers below all read ActiveViewModel and throw if it is null, so they
         /// are only usable while a view is active.
         /// </summary>
+        /// <summary>
+        /// The hidden-string decoder some behaviours call for property names. It decodes
+        /// nothing: it returns a token made from its argument alone.
+        /// </summary>
+        protected static string _HB(int id)
+        {
+            return id.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        }
+
         public Point NormalizedPointToPoint(Point point)
         {
             return ActiveViewModel.NormalizedPointToPoint(point);

@@ -1,14 +1,7 @@
-using Escher;
 using Editor.DesignSurface;
 using Editor.DesignSurface.Tools;
-using Calretec.Engine.Decorators;
 using Calretec.Engine.Models;
-using Calretec.Engine.Resources.Commands;
-using Calretec.Engine.Resources.Commands.Interpreters;
-using Calretec.Engine.Resources.Commands.Panels;
-using Calretec.Engine.Services;
 using Calretec.Engine.ViewModels;
-using Calretec.Resources;
 using Newtonsoft.Json;
 using System;
 using System.Windows;

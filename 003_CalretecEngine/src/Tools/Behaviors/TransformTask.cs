@@ -2,8 +2,6 @@ using Calretec.Engine.Tools;
 using System.Windows;
 using System.Windows.Media;
 
-using Galvivan.Core;
-using Galvivan.Contracts.Behavior;
 
 namespace Calretec.Engine.Tools.Behaviors
 {

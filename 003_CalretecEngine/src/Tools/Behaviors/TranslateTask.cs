@@ -5,8 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 
-using Galvivan.Core;
-using Galvivan.Contracts.Behavior;
 
 namespace Calretec.Engine.Tools.Behaviors
 {

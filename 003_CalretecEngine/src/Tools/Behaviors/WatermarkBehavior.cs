@@ -12,6 +12,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
+using Key = System.Windows.Input.Key;
 using System.Windows.Markup;
 using System.Windows.Media;
 using Calretec.Controls.Commands;
@@ -1287,28 +1288,28 @@ namespace Calretec.Engine.Tools.Behaviors
 				switch (this.CurrentAction)
 				{
 				case global::Calretec.Engine.Tools.Behaviors.WatermarkBehavior.Action.MoveTopLeft:
-					behavior.EdgeFlags = global::Editor.DesignSurface.Tools.EdgeFlags.TopLeft;
+					behavior.EdgeFlags = EdgeFlags.TopLeft;
 					break;
 				case global::Calretec.Engine.Tools.Behaviors.WatermarkBehavior.Action.MoveTop:
-					behavior.EdgeFlags = global::Editor.DesignSurface.Tools.EdgeFlags.Top;
+					behavior.EdgeFlags = EdgeFlags.Top;
 					break;
 				case global::Calretec.Engine.Tools.Behaviors.WatermarkBehavior.Action.MoveLeft:
-					behavior.EdgeFlags = global::Editor.DesignSurface.Tools.EdgeFlags.Left;
+					behavior.EdgeFlags = EdgeFlags.Left;
 					break;
 				case global::Calretec.Engine.Tools.Behaviors.WatermarkBehavior.Action.MoveRight:
-					behavior.EdgeFlags = global::Editor.DesignSurface.Tools.EdgeFlags.Right;
+					behavior.EdgeFlags = EdgeFlags.Right;
 					break;
 				case global::Calretec.Engine.Tools.Behaviors.WatermarkBehavior.Action.MoveBottom:
-					behavior.EdgeFlags = global::Editor.DesignSurface.Tools.EdgeFlags.Bottom;
+					behavior.EdgeFlags = EdgeFlags.Bottom;
 					break;
 				case global::Calretec.Engine.Tools.Behaviors.WatermarkBehavior.Action.MoveTopRight:
-					behavior.EdgeFlags = global::Editor.DesignSurface.Tools.EdgeFlags.TopRight;
+					behavior.EdgeFlags = EdgeFlags.TopRight;
 					break;
 				case global::Calretec.Engine.Tools.Behaviors.WatermarkBehavior.Action.MoveBottomLeft:
-					behavior.EdgeFlags = global::Editor.DesignSurface.Tools.EdgeFlags.BottomLeft;
+					behavior.EdgeFlags = EdgeFlags.BottomLeft;
 					break;
 				case global::Calretec.Engine.Tools.Behaviors.WatermarkBehavior.Action.MoveBottomRight:
-					behavior.EdgeFlags = global::Editor.DesignSurface.Tools.EdgeFlags.BottomRight;
+					behavior.EdgeFlags = EdgeFlags.BottomRight;
 					break;
 				}
 				this.ActiveViewModel.BeginSettingsChanges("Change Resize Selected Watermark");
@@ -1318,7 +1319,7 @@ namespace Calretec.Engine.Tools.Behaviors
 			{
 				this.EditingItem = null;
 				TranslateTask translateTask = new TranslateTask(this, this.SelectedItem, this.m_snappingEngine);
-				translateTask.m_mouseDownClickCount = this.m_mouseDownClickCount;
+				translateTask._nCyclesDown = this.m_mouseDownClickCount;
 				this.ActiveViewModel.BeginSettingsChanges("Move Selected Watermark");
 				base.PushBehavior(translateTask);
 			}
@@ -1433,7 +1434,7 @@ namespace Calretec.Engine.Tools.Behaviors
 					Opacity = this.Opacity,
 					BorderXaml = ((this.Border == null) ? null : XamlWriter.Save(this.Border)),
 					BackgroundXaml = ((this.Background == null) ? null : XamlWriter.Save(this.Background)),
-					XamlText = TextBoxInfoViewModel.Get(this.RichTextBox, this)
+					XamlText = TextBoxInfoViewModel.UpdateXamlText(this.RichTextBox, this)
 				};
 				this.m_CreatedTextBoxInfoViewModel = new TextBoxInfoViewModel(this, textBoxInfo);
 				// This flag only matters for the Settings handler, and Add here does not raise an

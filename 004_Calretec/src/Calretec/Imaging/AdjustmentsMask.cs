@@ -1,5 +1,4 @@
 using Calretec.Imaging.BitmapSources;
-using Calretec.Imaging.Forms;
 using Calretec.Imaging.Helpers;
 using Calretec.Imaging.Memory;
 using System;
@@ -12,6 +11,7 @@ using System.Windows.Media;
 using System.Windows.Media.Effects;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
+using Path = System.Windows.Shapes.Path;
 
 namespace Calretec.Imaging
 {

@@ -12,7 +12,7 @@ namespace Calretec.Imaging
     /// to the constructor, which Format reports. Each branch below handles one pair of formats and
     /// returns once that pair is written.
     /// </summary>
-    public class BetterFormatConvertedBitmapTest : ChainedBitmap
+    public partial class BetterFormatConvertedBitmapTest : ChainedBitmap
     {
         private PixelFormat _destinationFormat;
         /// <summary>

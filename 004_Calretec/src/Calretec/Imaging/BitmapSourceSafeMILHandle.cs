@@ -1,10 +1,9 @@
 using System;
+using System.Runtime;
 using System.Runtime.CompilerServices;
 using System.Runtime.ConstrainedExecution;
 using System.Runtime.Versioning;
 using System.Security;
-using Calretec.Imaging.Interop;
-using MS.Internal;
 using System.Windows.Media;
 
 namespace Calretec.Imaging
@@ -93,7 +92,7 @@ namespace Calretec.Imaging
                 if (UnsafeNativeMethods.WICBitmapSource.GetSize(wicSourceHandle, out uint uiWidth, out uint uiHeight) == 0 &&
                     UnsafeNativeMethods.WICBitmapSource.GetPixelFormat(wicSourceHandle, out Guid pixelFormat) == 0)
                 {
-                    PixelFormat format = pixelFormat.CreatePixelFormat();
+                    PixelFormat format = PixelFormatExtensions.CreatePixelFormat(pixelFormat);
                     // Bits per row are divided down to bytes, truncating: width 3 at 1 bit per
                     // pixel gives 0. Rows of 1 GiB or more leave the size at 0. Otherwise, for
                     // example, width 6000 at 64 bits gives 48000 bytes, and a height of 4000 gives

@@ -163,6 +163,7 @@ namespace Calretec.Imaging
          _sourceColorContext = source._sourceColorContext;
          _destinationColorContext = source._destinationColorContext;
          _format = source._format;
+         _transform = source._transform;
       }
    }
 }

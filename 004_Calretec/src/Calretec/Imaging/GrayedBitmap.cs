@@ -34,7 +34,7 @@ namespace Calretec.Imaging
 			int y;
 			int x;
 
-			AlignedBuffer2D sourceBuffer = new AlignedBuffer2D(sourceRect.Width, sourceRect.Height, base.Format.BytesPerPixel(), 16);
+			AlignedBuffer2D sourceBuffer = new AlignedBuffer2D(sourceRect.Width, sourceRect.Height, base.Format.BytesPerPixel(), 16, 1, 1);
 			base.CopyPixelsCore(sourceRect, sourceBuffer.DangerousGetHandle(), sourceBuffer.ByteLength, sourceBuffer.Stride);
 			// Only 128-bit float sources are weighted here.
 			if (base.Format.BitsPerPixel != 128) return;

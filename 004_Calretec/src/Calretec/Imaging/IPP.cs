@@ -542,7 +542,7 @@ public static partial class IPP
 
     public static IppStatus GetCpuFeaturesStatus => s_GetCpuFeaturesStatus;
 
-    public static IppCPUID CPUID => cqc;
+    public static IppCPUID CPUID => s_CpuFeatures;
 
     /// <summary>
     /// Maps a WPF pixel format to a format code. Formats not listed return IppFormat_Invalid, which

@@ -1,4 +1,4 @@
-using Editor.Controls;
+using Calretec.Core;
 using System;
 using System.Runtime.InteropServices;
 using System.Windows;

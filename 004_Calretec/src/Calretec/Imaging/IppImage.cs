@@ -1,5 +1,6 @@
 using Microsoft.Win32.SafeHandles;
 using Calretec.Imaging.Memory;
+using Calretec.Imaging.BitmapSources;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -17,7 +18,7 @@ namespace Calretec.Imaging
     /// 对对齐分配的图像内存的封装
     /// 要求：只要有一个地方引用就不能够释放，内存引用计数避免由于GC的滞后性而造成内存浪费问题
     /// </summary>
-    public class IppImage : SafeHandleZeroOrMinusOneIsInvalid
+    public partial class IppImage : SafeHandleZeroOrMinusOneIsInvalid
     {
         #region 静态成员
         /// <summary>

@@ -153,7 +153,7 @@ namespace Calretec.Imaging
             if (Format.Is16Bit())
             {
                 ushort v16 = (ushort)float.Clamp(value * 65535, 0, 65535);
-                ForEachRow(R =>
+                this.ForEachRow(R =>
                 {
                     ushort* p = (ushort*)R.Data;
                     for (int i = 0; i < R.PixelWidth; i++)
@@ -166,7 +166,7 @@ namespace Calretec.Imaging
             else
             {
                 byte v8 = (byte)float.Clamp(value * 255, 0, 255);
-                ForEachRow(R =>
+                this.ForEachRow(R =>
                 {
                     byte* p = (byte*)R.Data;
                     for (int i = 0; i < R.PixelWidth; i++)

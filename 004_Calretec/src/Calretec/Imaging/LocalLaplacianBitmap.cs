@@ -64,7 +64,7 @@ namespace Calretec.Imaging
 
                 for (int i = 0; i < dwnPyr->level; i++)
                 {
-                    res.Buffer[i] = upPyr->pImage[i];
+                    res.Buffer[i] = (nint)upPyr->pImage[i];
                     res.Size[i] = upPyr->pRoi[i];
                     res.Scale[i] = upPyr->pRate[i];
                     res.Stride[i] = upPyr->pStep[i];
@@ -73,7 +73,7 @@ namespace Calretec.Imaging
                 }
                 
                 int j = dwnPyr->level;
-                res.Buffer[j] = dwnPyr->pImage[j];
+                res.Buffer[j] = (nint)dwnPyr->pImage[j];
                 res.Size[j] = dwnPyr->pRoi[j];
                 res.Scale[j] = dwnPyr->pRate[j];
                 res.Stride[j] = dwnPyr->pStep[j];
@@ -86,7 +86,7 @@ namespace Calretec.Imaging
                     // only the levels between them are freed here.
                     for (int i = 1; i < dwnPyr->level; i++)
                     {
-                        IPP.Free(dwnPyr->pImage[i]);
+                        IPP.Free((nint)dwnPyr->pImage[i]);
                     }
                 }
 
@@ -135,7 +135,7 @@ namespace Calretec.Imaging
 
                 for (int i = 0; i <= dwnPyr->level; i++)
                 {
-                    p.Buffer[i] = dwnPyr->pImage[i];
+                    p.Buffer[i] = (nint)dwnPyr->pImage[i];
                     p.Size[i] = dwnPyr->pRoi[i];
                     p.Scale[i] = dwnPyr->pRate[i];
                     p.Stride[i] = dwnPyr->pStep[i];

@@ -129,7 +129,7 @@ namespace Calretec.Imaging
 			}
 			set
 			{
-				SetAndRaisePropertyChanged(ref this.value, value);
+				SetAndRaisePropertyChanged(ref this.value, value, nameof(Value));
 			}
 		}
 	}

@@ -31,10 +31,10 @@ namespace Calretec.Imaging
             // Tile index range touched by the request. Example: source 100 wide, X = 150, width
             // 100 gives Right - 1 = 249, so tiles 1 through 2.
             int bx = sourceRect.X / sourceWidth;
-            int r = sourceRect.Right - 1;
+            int r = sourceRect.Right() - 1;
             int ex = r / sourceWidth;
             int by = sourceRect.Y / sourceHeight;
-            int b = sourceRect.Bottom - 1;
+            int b = sourceRect.Bottom() - 1;
             int ey = b / sourceHeight;
             int bytesPerPixel = Format.BytesPerPixel();
 

@@ -1,4 +1,3 @@
-using IPPLib;
 using Calretec.Imaging.Primitives;
 using System;
 using System.Windows;

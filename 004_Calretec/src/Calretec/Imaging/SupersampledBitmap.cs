@@ -1,4 +1,3 @@
-using IPPLib;
 using System;
 using System.Windows;
 using System.Windows.Media.Imaging;

@@ -10,7 +10,7 @@ namespace Calretec.Imaging
     /// Entry points into the Windows Imaging Component proxies; every call returns an HRESULT,
     /// where negative means failure.
     /// </summary>
-    public static class UnsafeNativeMethods
+    public static partial class UnsafeNativeMethods
     {
         [System.Security.SuppressUnmanagedCodeSecurity]
         public static class WICBitmap
@@ -66,14 +66,14 @@ namespace Calretec.Imaging
             /// Each QueryInterface that succeeds adds a reference, which must be matched by one
             /// Release.
             /// </summary>
-            [DllImport("wpfgfx_v0400.dll", EntryPoint = "MILRelease")]
+            [DllImport("wpfgfx_cor3.dll", EntryPoint = "MILRelease")]
             internal static extern int Release(nint pIUnknown);
-            [DllImport("wpfgfx_v0400.dll", EntryPoint = "MILQueryInterface")]
+            [DllImport("wpfgfx_cor3.dll", EntryPoint = "MILQueryInterface")]
             internal static extern int QueryInterface(nint pIUnknown, ref Guid guid, out nint ppvObject);
             /// <summary>
             /// Overload for callers that hold a SafeMILHandle rather than a raw pointer.
             /// </summary>
-            [DllImport("wpfgfx_v0400.dll", EntryPoint = "MILQueryInterface")]
+            [DllImport("wpfgfx_cor3.dll", EntryPoint = "MILQueryInterface")]
             internal static extern int QueryInterface(SafeMILHandle pIUnknown, ref Guid guid, out nint ppvObject);
         }
     }

@@ -1,3 +1,4 @@
+using Calretec.Core;
 using System;
 using System.Runtime.InteropServices;
 using System.Windows.Media.Imaging;

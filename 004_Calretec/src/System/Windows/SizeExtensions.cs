@@ -1,6 +1,6 @@
 namespace System.Windows
 {
-    public static class SizeExtensions
+    public static partial class SizeExtensions
     {
         public static bool IsClose (this Size size1, Size size2) =>
             size1.Width.IsClose (size2.Width) && size1.Height.IsClose (size2.Height);

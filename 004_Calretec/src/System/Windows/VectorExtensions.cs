@@ -162,7 +162,7 @@ namespace System.Windows
         /// This equals vector1.Y*vector2.X - vector1.X*vector2.Y, the negative of the usual 2D
         /// cross product.
         /// </summary>
-        public static double PerpDot (Vector vector1, Vector vector2) => 
+        public static double PerpDot (this Vector vector1, Vector vector2) => 
             vector1.X * -vector2.Y + vector1.Y * vector2.X;
 
         /// <summary>

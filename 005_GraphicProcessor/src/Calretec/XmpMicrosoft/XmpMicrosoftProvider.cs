@@ -174,17 +174,20 @@ namespace Calretec.XmpMicrosoft
 
                         // Reconciles the number of stored region entries with the new count before
                         // the values are written.
-                        if (value.Regions.Count != RegionInfo.Regions.Count)
+                        // The stored count is read once: each RegionInfo read parses the metadata
+                        // again and shrinks while entries are removed.
+                        int storedCount = RegionInfo.Regions.Count;
+                        if (value.Regions.Count != storedCount)
                         {
-                            // Удаляем сверх нормы
-                            for (int i = value.Regions.Count; i < RegionInfo.Regions.Count; i++)
+                            // Удаляем сверх нормы, from the last entry down
+                            for (int i = storedCount - 1; i >= value.Regions.Count; i--)
                             {
                                 string q = string.Format(System.Globalization.CultureInfo.InvariantCulture,
                                     XmpMicrosoftQueries.Region.Query, i.ToString());
                                 BitmapMetadata.RemoveQuery(q);
                             }
                             // Создаём недостающие
-                            for (int i = RegionInfo.Regions.Count; i < value.Regions.Count; i++)
+                            for (int i = storedCount; i < value.Regions.Count; i++)
                             {
                                 // Each missing index gets an empty struct for the field writes
                                 // that follow.

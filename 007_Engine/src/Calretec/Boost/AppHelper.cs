@@ -10,7 +10,6 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using Calretec.Controls;
 using System.Runtime.InteropServices;
-using Calretec.Controls.Settings;
 using System.Diagnostics;
 using Calretec.Core;
 using Microsoft.Win32;
@@ -287,7 +286,7 @@ namespace Calretec.Boost
 			var serial = LicenseInformation = new LicenseInformation(_serialId, _regkey);
 			if ((LicenseInformation.Error != null))
 			{
-				MessageDialog.Show(Application.Current != null ? Application.Current.MainWindow : null, serial.Error.Message, ProductName, Properties.StringTable.ButtonText_Close);
+				SimpleMessageDialog.Show(Application.Current != null ? Application.Current.MainWindow : null, serial.Error.Message, ProductName, Properties.StringTable.ButtonText_Close, null, null);
 				this.IsExitingForActivationFailed = true;
 				Exit(true);
 				return;
@@ -404,7 +403,8 @@ namespace Calretec.Boost
 			}
 			else
 			{
-				Application.Current.Dispatcher.BeginInvokeShutdown(DispatcherPriority.Send);
+				// No Application: the current thread's dispatcher is shut down instead.
+				Dispatcher.CurrentDispatcher.BeginInvokeShutdown(DispatcherPriority.Send);
 			}
 		}
 

@@ -351,7 +351,7 @@ namespace Calretec.Boost
                     case 0:
                         var appPath = Path.GetFullPath(Assembly.GetEntryAssembly().Location);
 
-                        if (OLR_IsSpy(appPath, ref olrInfo))
+                        if (OLR_IsSpy(_szKeyName, ref olrInfo))
                         {
                             OLR_EnableSpy(_szKeyName, appPath, userInfo.szNameSoftware, true);
                         }

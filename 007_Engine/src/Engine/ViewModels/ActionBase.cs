@@ -17,10 +17,10 @@ namespace Engine.ViewModels
             string yesLabel, string noLabel, string cancelLabel, string details = null, string header = null, object content = null)
         {
             // The main window is passed both as dialog owner and to PreventDragDrop; the using
-            // block keeps drag and drop blocked until MessageDialog.Show returns the user's
+            // block keeps drag and drop blocked until SimpleMessageDialog.Show returns the user's
             // choice.
             using (new PreventDragDrop(Application.Current.MainWindow))
-                return MessageDialog.Show(Application.Current.MainWindow,
+                return SimpleMessageDialog.Show(Application.Current.MainWindow,
                 message, title, yesLabel, noLabel, cancelLabel, 
                 details, header, content);
         }

@@ -256,10 +256,10 @@ public class ListerDirectory : ListerEntry, IListerDirectory
             for (int index = 0; index < intMax1; ++index)
                 drawingGroup.Children.Add(new ImageDrawing(bitmapSourceList[index], new Rect(index % 2 * 64, index / 2 * 64, 64, 64)));
             obj.m_Thumbnail = new DrawingImage(drawingGroup);
+            // Raised once the preview is set, so a listener reading Thumbnail finds it and does
+            // not start another background load.
+            obj.RaisePropertyChanged(nameof(Thumbnail));
         }), Array.Empty<object>());
-        // Raised from the worker right after queuing the dispatcher call, so a listener reading
-        // Thumbnail can still find m_Thumbnail null and start another background load.
-        this.RaisePropertyChanged(nameof(Thumbnail));
     }
 
     public object Thumbnail

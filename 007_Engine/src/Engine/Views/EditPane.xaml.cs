@@ -164,9 +164,9 @@ namespace Engine.Views
             FeaturedPresetsFilterMenuItem.Command = FilterPresets;
             FeaturedPresetsFilterMenuItem.CommandParameter = "Featured presets";
 
-            // All three palettes share the handler that tracks the click as "Color", whatever the
-            // palette.
-            TiltShiftPalette.NotAvailableClick += ColorBalancePalette_NotAvailableClick;
+            // The tilt-shift palette has its own handler (tracked as "Effect"); the other two share
+            // the one that tracks the click as "Color".
+            TiltShiftPalette.NotAvailableClick += TiltShiftPalette_NotAvailableClick;
             ColorEffectPalette.NotAvailableClick += ColorBalancePalette_NotAvailableClick;
             FilterPalette.NotAvailableClick += ColorBalancePalette_NotAvailableClick;
         }
@@ -187,7 +187,7 @@ namespace Engine.Views
         {
             using (new PreventDragDrop(System.Windows.Application.Current.MainWindow))
             {
-                return MessageDialog.Show(
+                return SimpleMessageDialog.Show(
                   System.Windows.Application.Current.MainWindow,
                   message,
                   string.IsNullOrEmpty(title) ? freeEditorShellViewModel.AppName : title,
@@ -198,13 +198,13 @@ namespace Engine.Views
         }
 
         /// <summary>
-        /// For non-pro users, offers the upgrade. Only an Ok answer opens the localized upgrade
+        /// For non-pro users, offers the upgrade. Only a Yes (purchase) answer opens the localized upgrade
         /// page and records the event; pro users and any other answer do nothing.
         /// </summary>
         private void Current_NotAvailableClick(object sender, EventArgs e)
         {
             if (freeEditorShellViewModel.IsPro
-                || DoAppShowMessage(Calretec.Boost.Properties.StringTable.FeatureAvailableInPremium, null, Properties.StringTable.PremiumRibbon_Purchase, Calretec.Boost.Properties.StringTable.SaveAnyChanges_Cancel, string.Empty, null, null, null) != MessageDialogResult.Ok)
+                || DoAppShowMessage(Calretec.Boost.Properties.StringTable.FeatureAvailableInPremium, null, Properties.StringTable.PremiumRibbon_Purchase, Calretec.Boost.Properties.StringTable.SaveAnyChanges_Cancel, string.Empty, null, null, null) != MessageDialogResult.Yes)
             {
                 return;
             }
@@ -215,7 +215,7 @@ namespace Engine.Views
         private void TiltShiftPalette_NotAvailableClick(object sender, EventArgs e)
         {
             if (freeEditorShellViewModel.IsPro
-                || DoAppShowMessage(Calretec.Boost.Properties.StringTable.FeatureAvailableInPremium, null, Properties.StringTable.PremiumRibbon_Purchase, Calretec.Boost.Properties.StringTable.SaveAnyChanges_Cancel, string.Empty, null, null, null) != MessageDialogResult.Ok)
+                || DoAppShowMessage(Calretec.Boost.Properties.StringTable.FeatureAvailableInPremium, null, Properties.StringTable.PremiumRibbon_Purchase, Calretec.Boost.Properties.StringTable.SaveAnyChanges_Cancel, string.Empty, null, null, null) != MessageDialogResult.Yes)
             {
                 return;
             }
@@ -226,7 +226,7 @@ namespace Engine.Views
         private void ColorBalancePalette_NotAvailableClick(object sender, EventArgs e)
         {
             if (freeEditorShellViewModel.IsPro
-                || DoAppShowMessage(Calretec.Boost.Properties.StringTable.FeatureAvailableInPremium, null, Properties.StringTable.PremiumRibbon_Purchase, Calretec.Boost.Properties.StringTable.SaveAnyChanges_Cancel, string.Empty, null, null, null) != MessageDialogResult.Ok)
+                || DoAppShowMessage(Calretec.Boost.Properties.StringTable.FeatureAvailableInPremium, null, Properties.StringTable.PremiumRibbon_Purchase, Calretec.Boost.Properties.StringTable.SaveAnyChanges_Cancel, string.Empty, null, null, null) != MessageDialogResult.Yes)
             {
                 return;
             }
@@ -872,7 +872,7 @@ namespace Engine.Views
                 "Sample" + Preset.Extension,
                 SearchOption.TopDirectoryOnly)[0];
 
-            freeEditorShellViewModel.ActiveView.ViewMode = BeforeAfterMode.SideBySide;
+            freeEditorShellViewModel.ActiveView.ViewMode = BeforeAfterMode.BeforeAfterLeftRight;
             freeEditorShellViewModel.ActiveView.Artboard.ActualSize();
             freeEditorShellViewModel.ActiveView.Artboard.Center();
             freeEditorShellViewModel.ActiveView.Artboard.ZoomAroundViewCenter(1.25);
@@ -1159,7 +1159,7 @@ namespace Engine.Views
                     Frame frame = FrameIdToFrameConverter.Frames.FirstOrDefault(f => f.Id == frameId);
                     if (isPlus ? frame.IsPro : frame.IsPlusOrPro)
                     {
-                        sb.AppendLine("UpgradeWarning: " + preset.Name + " texture " + frame.Id + suffix);
+                        sb.AppendLine("UpgradeWarning: " + preset.Name + " frame " + frame.Id + suffix);
                     }
                 }
 
@@ -1259,7 +1259,6 @@ namespace Engine.Views
             {
                 FrameListBox.IsAnimated = true;
             }
-            TextureListBox.IsAnimated = true;
         }
 
         private void ResetClickStartedTimerForTextures(object sender, EventArgs e)

@@ -22,9 +22,6 @@ public partial class MainMenu : System.Windows.Controls.UserControl
         this.mainItem2.Visibility = Visibility.Collapsed;
         
         this.moreItem3.Visibility =
-        this.moreItem3.Visibility = Visibility.Collapsed;
-        
-        this.mainItem3.Visibility =
         this.mainItem3.Visibility = Visibility.Collapsed;
         
         this.moreSeparator.Visibility =

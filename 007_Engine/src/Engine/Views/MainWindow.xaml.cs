@@ -17,6 +17,7 @@ using Calretec.Engine.Tools;
 using Engine.Converters;
 using Engine.Properties;
 using Engine.ViewModels;
+using Engine.Models;
 using StringTable = Calretec.Boost.Properties.StringTable;
 using Calretec.Engine.Tools.Behaviors;
 using Window = System.Windows.Window;
@@ -47,7 +48,13 @@ namespace Engine.Views
             DragOver += HandleWindowDragOver;
             Drop += HandleWindowDrop;
             Closing += HandleWindowClosing;
+        }
 
+        /// <summary>
+        /// The class handlers are registered once for the type, not again for each new window.
+        /// </summary>
+        static MainWindow()
+        {
             InitializeCommands();
         }
         
@@ -76,136 +83,13 @@ namespace Engine.Views
                 Application.Current.MainWindow.WindowState = WindowState.Normal;
             }
 
-            // Loader!
-            
-            const String runLoaderOnExitArgument = "-runloader";
+            var commandLine = EditorCommandLine.Parse(args);
 
-            // List.Remove drops only the first occurrence. A repeated switch stays in the list and
-            // could end up as the file to open.
-            if (args.Contains(runLoaderOnExitArgument))
-            {
-                args.Remove(runLoaderOnExitArgument);
+            if (commandLine.RunLoaderOnExit) App.RunLoaderOnExit = true;
+            if (commandLine.ExternalEditorName != null) _vm.ExternalEditorName = commandLine.ExternalEditorName;
+            if (commandLine.HasExitAndReturnTo) App.ExitAndReturnTo = commandLine.ExitAndReturnTo;
 
-                App.RunLoaderOnExit = true;
-            }
-
-            const String editAndReturnArgument = "-editandreturn";
-            const String editAndReturnArgumentPhotoEditor = "-editpe";
-            const String editAndReturnArgumentPhotoClip = "-editpc";
-            const String editAndReturnArgumentPhotoEraser = "-editpr";
-            const String editAndReturnArgumentPhotoFocus = "-editpf";
-            const String editAndReturnArgumentPhotoPrint = "-editpp";
-            const String editAndReturnArgumentPhotoMaximizer = "-editpm";
-
-            // The long form expects the path of the calling executable as the next argument. The
-            // short -editXX switches are only honoured when this long form is absent.
-            if (args.Contains(editAndReturnArgument))
-            {
-                Int32 index = args.IndexOf(editAndReturnArgument);
-
-                // A trailing -editandreturn with nothing after it is still removed. No return
-                // target is set in that case.
-                if (args.Count > index + 1)
-                {
-                    String exitAndReturnTo = args[index + 1];
-
-                    // Builds a display name from the executable path. For example,
-                    // "…\PhotoEditor.vshost.exe" gives "PhotoEditor.vshost", then "Photo
-                    // Editor.vshost", then "Photo Editor". The name is set even when the file does
-                    // not exist.
-                    _vm.ExternalEditorName = Path.GetFileNameWithoutExtension(exitAndReturnTo)
-                            .Replace("PhotoEditor", "Photo Editor")
-                            .Replace(".exe", String.Empty)
-                            .Replace(".vshost", String.Empty);
-
-                    // The return target is only recorded for an existing file. Without it, the
-                    // image is not opened in external-edit mode further down.
-                    if (File.Exists(exitAndReturnTo)) App.ExitAndReturnTo = exitAndReturnTo;
-
-                    // The path after the switch is removed before the switch itself. Removing
-                    // index first would shift the path down to index and leave RemoveAt(index + 1)
-                    // pointing past it.
-                    args.RemoveAt(index + 1);
-                }
-
-                args.RemoveAt(index);
-                // Any short switches passed along with the long form are discarded. Otherwise one
-                // of them could be taken as the file name.
-                args.Remove(editAndReturnArgumentPhotoPrint);
-                args.Remove(editAndReturnArgumentPhotoEditor);
-                args.Remove(editAndReturnArgumentPhotoFocus);
-                args.Remove(editAndReturnArgumentPhotoEraser);
-                args.Remove(editAndReturnArgumentPhotoMaximizer);
-                args.Remove(editAndReturnArgumentPhotoClip);
-            }
-            else
-            {
-                // The short switches are checked one after another and each overwrites the name
-                // and target. If several are given, the last block that matches wins, so Photo
-                // Maximizer beats Print Editor, and so on.
-                if (args.Contains(editAndReturnArgumentPhotoEditor))
-                {
-                    args.Remove(editAndReturnArgumentPhotoEditor);
-
-                    _vm.ExternalEditorName = "Photo Editor";
-                    App.ExitAndReturnTo = AppEnvironment.PhotoEditorPath;
-                }
-
-                if (args.Contains(editAndReturnArgumentPhotoClip))
-                {
-                    args.Remove(editAndReturnArgumentPhotoClip);
-
-                    _vm.ExternalEditorName = "Photo Clips";
-                    App.ExitAndReturnTo = AppEnvironment.PhotoClipPath;
-                }
-
-                if (args.Contains(editAndReturnArgumentPhotoEraser))
-                {
-                    args.Remove(editAndReturnArgumentPhotoEraser);
-
-                    _vm.ExternalEditorName = "Photo Eraser";
-                    App.ExitAndReturnTo = AppEnvironment.PhotoEraserPath;
-                }
-
-                if (args.Contains(editAndReturnArgumentPhotoFocus))
-                {
-                    args.Remove(editAndReturnArgumentPhotoFocus);
-
-                    _vm.ExternalEditorName = "Photo Focus";
-                    App.ExitAndReturnTo = AppEnvironment.PhotoFocusPath;
-                }
-
-                if (args.Contains(editAndReturnArgumentPhotoPrint))
-                {
-                    args.Remove(editAndReturnArgumentPhotoPrint);
-
-                    _vm.ExternalEditorName = "Print Editor";
-                    App.ExitAndReturnTo = AppEnvironment.PhotoPrintPath;
-                }
-
-                if (args.Contains(editAndReturnArgumentPhotoMaximizer))
-                {
-                    args.Remove(editAndReturnArgumentPhotoMaximizer);
-
-                    _vm.ExternalEditorName = "Photo Maximizer";
-                    App.ExitAndReturnTo = AppEnvironment.PhotoMaximizerPath;
-                }
-            }
-            
-            // Load document!
-
-            const String dirtyAfterOpenArgument = "-dirty";
-
-            var dirtyAfterOpen = false;
-
-            // "-dirty" marks the opened image as changed. It also hands the file to the temp-file
-            // manager for deletion, so only pass it for a throwaway copy.
-            if (args.Contains(dirtyAfterOpenArgument))
-            {
-                args.Remove(dirtyAfterOpenArgument);
-
-                dirtyAfterOpen = true;
-            }
+            var dirtyAfterOpen = commandLine.DirtyAfterOpen;
 
             // Only the first remaining argument is used. Further arguments are ignored, and an
             // argument that is not an acceptable image or does not exist is skipped without any
@@ -233,7 +117,12 @@ namespace Engine.Views
                             AppUtil.TempFileManager.AddFileToDelete(projectFileName);
                         }
 
-                        _vm.OpenProject(projectFileName, false, dirtyAfterOpen);
+                        // "-dirty" is not a forced reload: the image opens as usual and is then
+                        // marked as changed.
+                        if (_vm.OpenProject(projectFileName, false, false) && dirtyAfterOpen && _vm.ActiveDocument != null)
+                        {
+                            _vm.ActiveDocument.SourceChanged();
+                        }
 
                         _vm.TryTrackEvent("c", "Open", "Cmdl", -1);
                     }
@@ -695,7 +584,7 @@ namespace Engine.Views
             // runs without an owner or drop blocking. An empty title falls back to the app name.
             using (new AllowDropOnWindowPlace(Application.Current == null ? null : Application.Current.MainWindow))
             {
-                return MessageDialog.Show(
+                return SimpleMessageDialog.Show(
                         Application.Current == null ? null : Application.Current.MainWindow,
                         content,
                         String.IsNullOrEmpty(title) ? _vm.AppName : title,
@@ -754,7 +643,7 @@ namespace Engine.Views
             {
                 vm.RemoveRecentItem(e.Parameter as String);
 
-                vm.TryTrackEvent("c", "RementRecent", null, -1);
+                vm.TryTrackEvent("c", "RemoveRecent", null, -1);
 
                 e.Handled = true;
 
@@ -930,9 +819,9 @@ namespace Engine.Views
                             StringTable.SaveAnyChanges_Cancel,
                             String.Empty);
 
-                    // Only the OK reply opens the buy page. Any other reply, including the cancel
-                    // reply, ends without further action.
-                    if (result == MessageDialogResult.OK)
+                    // Only the Yes (purchase) reply opens the buy page. Any other reply, including
+                    // the cancel reply, ends without further action.
+                    if (result == MessageDialogResult.Yes)
                     {
                         AppUtil.OpenUrl(LocalizedSettingsHelper.GetSetting("BuyPageUrl"));
 
@@ -1225,6 +1114,8 @@ namespace Engine.Views
 
             if (e.Command == ApplicationCommandsEx.Options)
             {
+                mainWindow.ShowWindowAsModalWithOwner(new OptionsDialog(vm));
+
                 e.Handled = true;
 
                 return;

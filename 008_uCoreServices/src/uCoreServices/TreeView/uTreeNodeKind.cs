@@ -7,6 +7,10 @@ namespace uCoreServices.TreeView
     {
         Root=0,
         Section,
-        Element
+        Element,
+        Node,
+        Folder,
+        Folders,
+        Data
     }
 }

@@ -11,7 +11,7 @@ namespace uStorage.Data.Albums
     /// cannot be reused.
     /// </summary>
     [ProtoContract(SkipConstructor = true),ProtoInclude(300, typeof(QueryAlbum)),ProtoInclude(301, typeof(PictureFileParent))]
-    public abstract class AlbumBase : DbPhysical
+    public abstract partial class AlbumBase : DbPhysical
     {
         #region Fields
 

@@ -11,7 +11,7 @@ namespace uStorage.Data.Albums
     /// <summary>
     /// Not a protobuf contract, so it is never stored in the database file. It is built in memory.
     /// </summary>
-    public class HolidayAlbum : ICalendarObject, IThumbObject
+    public partial class HolidayAlbum : ICalendarObject, IThumbObject
     {
         public DateTime Start;
         public DateTime End;

@@ -24,7 +24,7 @@ namespace uStorage.Data.Albums
      ProtoInclude(420, typeof(PanoramasAlbum)),
      ProtoInclude(421, typeof(HDRAlbum)),
      ProtoInclude(422, typeof(CalendarMonthQueryAlbum))]
-    public abstract class QueryAlbum : AlbumBase
+    public abstract partial class QueryAlbum : AlbumBase
     {
         [ProtoMember(1)]
         public bool UserCover;

@@ -5,11 +5,8 @@ using System.Text.RegularExpressions;
 
 using ProtoBuf;
 
-using db;
-using uPhoto.Controllers.FilterSortGroupExecutor;
 using uCoreServices;
 using System.Collections.Generic;
-using static uStorage.Data.SmithsonianQuery;
 namespace uStorage.Data.SmartAlbumValues
 {
     /// <summary>
@@ -51,7 +48,7 @@ namespace uStorage.Data.SmartAlbumValues
         /// Each FileFormats value matches exactly one BinaryFormat. Any other pairing returns
         /// false, so a new format needs a clause here as well as an entry in Codes.
         /// </summary>
-        public bool Match(Enumerations.BinaryFormat binary)
+        public bool Match(uCoreServices.Enumerations.BinaryFormat binary)
         {
             if ((this.format == FileFormats.Bmp && binary == uCoreServices.Enumerations.BinaryFormat.Bitmap)
                 || (this.format == FileFormats.Gif && binary == uCoreServices.Enumerations.BinaryFormat.Gif)

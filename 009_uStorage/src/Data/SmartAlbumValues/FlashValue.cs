@@ -3,7 +3,6 @@ using System.Text.RegularExpressions;
 
 using ProtoBuf;
 
-using uPhoto.Controllers.FilterSortGroupExecutor;
 using System.Linq;
 
 namespace uStorage.Data.SmartAlbumValues

@@ -3,7 +3,6 @@ using System;
 using ProtoBuf;
 
 using uCoreServices;
-using uPhoto.Controllers.FilterSortGroupExecutor;
 
 namespace uStorage.Data.SmartAlbumValues
 {

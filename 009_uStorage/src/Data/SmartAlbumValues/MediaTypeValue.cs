@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 
 using ProtoBuf;
 
-using uPhoto.Controllers.FilterSortGroupExecutor;
 using System.Collections.Generic;
 
 namespace uStorage.Data.SmartAlbumValues
@@ -45,7 +44,7 @@ namespace uStorage.Data.SmartAlbumValues
             if ((this.media == MediaTypes.HDR && file.MetaDataArray.EXIF.CustomRendered == 3)
                 || (this.media == MediaTypes.Panorama && file.MetaDataArray.Panorama == true)
                 || (this.media == MediaTypes.Portrait && file.MetaDataArray.EXIF.CustomRendered == 8)
-                || (this.media == MediaTypes.Video && file.Format == uCoreServices.Enumerations.BinaryFormat.Movie))
+                || (this.media == MediaTypes.Video && file.FileFormat == uCoreServices.Enumerations.BinaryFormat.Movie))
             {
                 return true;
             }

@@ -2,7 +2,6 @@ using System;
 
 using ProtoBuf;
 
-using uPhoto.Controllers.FilterSortGroupExecutor;
 
 namespace uStorage.Data.SmartAlbumValues
 {

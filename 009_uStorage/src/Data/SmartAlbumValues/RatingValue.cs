@@ -2,7 +2,6 @@ using System;
 
 using ProtoBuf;
 
-using uPhoto.Controllers.FilterSortGroupExecutor;
 using System.Collections.Generic;
 
 namespace uStorage.Data.SmartAlbumValues

@@ -5,24 +5,24 @@ using System.IO;
 using uStorage;
 using uStorage.Command;
 using uStorage.Data;
-public class Album_CreateNew:CommandWithReturnValue<Album>{internal override void __n97aceb03f8f51841993943cb(){
-var a=Fabric.ConstructAlbum().sf(nt[0] as string);returnValue=a;
-}public Album_CreateNew(string name):base(null){nt=new System.Collections.Generic.List<object>(){name};}}
-public class Event_CreateNew:CommandWithReturnValue<Event>{internal override void __n97aceb03f8f51841993943cb(){
-var a=Fabric.ConstructEvent();a.sn((string)nt[0]);a.Tag=(string)nt[1];returnValue=a;
-}public Event_CreateNew(string name,string tag=null):base(null){nt=new System.Collections.Generic.List<object>(){name,tag};}}
-public class FlickrAlbum_CreateNew:CommandWithReturnValue<FlickrAlbum>{internal override void __n97aceb03f8f51841993943cb(){
-var a=Fabric.ConstructFlickrAlbum(nt[0] as string);nw.WebAlbum_AddToSet(a);returnValue=a;
-}public FlickrAlbum_CreateNew(string name):base(null){nt=new System.Collections.Generic.List<object>(){name};}}
-public class Folder_CreateNew:CommandWithReturnValue<Folder>{internal override void __n97aceb03f8f51841993943cb(){
-var a=Fabric.ConstructFolder(nt[0] as string);returnValue=a;
-}public Folder_CreateNew(string name):base(null){nt=new System.Collections.Generic.List<object>(){name};}}
-public class GoogleAlbum_CreateNew:CommandWithReturnValue<GoogleAlbum>{internal override void __n97aceb03f8f51841993943cb(){
-var a=Fabric.ConstructGoogleAlbum(nt[0] as string);nw.WebAlbum_AddToSet(a);returnValue=a;
-}public GoogleAlbum_CreateNew(string name):base(null){nt=new System.Collections.Generic.List<object>(){name};}}
-public class SmugMugAlbum_CreateNew:CommandWithReturnValue<SmugMugAlbum>{internal override void __n97aceb03f8f51841993943cb(){
-var a=Fabric.ConstructSmugMugAlbum(nt[0] as string);nw.WebAlbum_AddToSet(a);returnValue=a;
-}public SmugMugAlbum_CreateNew(string name):base(null){nt=new System.Collections.Generic.List<object>(){name};}}
+public class Album_CreateNew:CommandWithReturnValue<Album>{internal override void ExecuteCore(){
+var a=(uStorage.Data.Album)Fabric.ConstructAlbum().SetName(args[0] as string);returnValue=a;
+}public Album_CreateNew(string name):base(null){args=new System.Collections.Generic.List<object>(){name};}}
+public class Event_CreateNew:CommandWithReturnValue<Event>{internal override void ExecuteCore(){
+var a=Fabric.ConstructEvent();a.SetNameInternal((string)args[0]);a.Tag=(string)args[1];returnValue=a;
+}public Event_CreateNew(string name,string tag=null):base(null){args=new System.Collections.Generic.List<object>(){name,tag};}}
+public class FlickrAlbum_CreateNew:CommandWithReturnValue<FlickrAlbum>{internal override void ExecuteCore(){
+var a=Fabric.ConstructFlickrAlbum(args[0] as string);executor.WebAlbum_AddToSet(a);returnValue=a;
+}public FlickrAlbum_CreateNew(string name):base(null){args=new System.Collections.Generic.List<object>(){name};}}
+public class Folder_CreateNew:CommandWithReturnValue<Folder>{internal override void ExecuteCore(){
+var a=Fabric.ConstructFolder(args[0] as string);returnValue=a;
+}public Folder_CreateNew(string name):base(null){args=new System.Collections.Generic.List<object>(){name};}}
+public class GoogleAlbum_CreateNew:CommandWithReturnValue<GoogleAlbum>{internal override void ExecuteCore(){
+var a=Fabric.ConstructGoogleAlbum(args[0] as string);executor.WebAlbum_AddToSet(a);returnValue=a;
+}public GoogleAlbum_CreateNew(string name):base(null){args=new System.Collections.Generic.List<object>(){name};}}
+public class SmugMugAlbum_CreateNew:CommandWithReturnValue<SmugMugAlbum>{internal override void ExecuteCore(){
+var a=Fabric.ConstructSmugMugAlbum(args[0] as string);executor.WebAlbum_AddToSet(a);returnValue=a;
+}public SmugMugAlbum_CreateNew(string name):base(null){args=new System.Collections.Generic.List<object>(){name};}}
 namespace System.Linq{
 public static class EnumerableExtensionMethods{
 public static System.Collections.Generic.IEnumerable<T> ForEach<T>(this System.Collections.Generic.IEnumerable<T> source, Action<T> action) {

@@ -47,6 +47,11 @@ namespace Editor.DesignSurface.Tools
         /// </summary>
         Cut,
         Image,
-        Wizard
+        Wizard,
+        Colors,
+        Tools,
+        Complex,
+        Navigate,
+        Shifting
     }
 }

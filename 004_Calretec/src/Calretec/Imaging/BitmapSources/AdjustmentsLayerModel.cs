@@ -2,7 +2,7 @@ using System.Windows;
 
 namespace Calretec.Imaging.BitmapSources
 {
-	public class AdjustmentsLayerModel
+	public partial class AdjustmentsLayerModel
 	{
 		protected bool _invertMask;
 

@@ -3,7 +3,7 @@ using Calretec.Imaging.Memory;
 
 namespace Calretec.Imaging.BitmapSources;
 
-public class AlignedMemory : Microsoft.Win32.SafeHandles.SafeHandleZeroOrMinusOneIsInvalid
+public partial class AlignedMemory : Microsoft.Win32.SafeHandles.SafeHandleZeroOrMinusOneIsInvalid
 {
 	private bool _addTrace;
 
@@ -21,7 +21,7 @@ public class AlignedMemory : Microsoft.Win32.SafeHandles.SafeHandleZeroOrMinusOn
 	/// The block is zero-filled, and its size is reported to the GC as memory pressure until the
 	/// handle is released.
 	/// </summary>
-	public AlignedMemory(int cb, int alignment, bool addTrace = false) : base(ownsHandle: true)
+	public AlignedMemory(int cb, int alignment = 16, bool addTrace = false) : base(ownsHandle: true)
 	{
 		// Non-positive sizes are rejected before any allocation.
 		if (cb <= 0)

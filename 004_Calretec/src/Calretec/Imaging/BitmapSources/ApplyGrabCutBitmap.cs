@@ -47,7 +47,7 @@ public class ApplyGrabCutBitmap : ChainedBitmap
                     // The 16-bit path uses a 512-entry float curve applied after filtering; the
                     // 8-bit path uses a byte lookup table.
                     edgeContrastCache = new dng_1d_table(512);
-                    edgeContrastCache.Initialize(func, quantized: false);
+                    edgeContrastCache.Initialize(func, subSample: false);
                 }
                 else
                 {

@@ -133,7 +133,7 @@ namespace Calretec.Imaging.BitmapSources
                 IPP.Copy_32f_C4C1R(buffer + 12, stride, buf1Image, buf1Image.Stride, srcRc);
             }
 
-            if (AlphaChannelUsage == AlphaChannelUsage.None ||
+            if (AlphaChannelUsage == AlphaChannelUsage.Unused ||
                 AlphaChannelUsage == AlphaChannelUsage.Alpha)
             {
                 // With a positive radius the guide is an edge-preserving smoothed grey read from

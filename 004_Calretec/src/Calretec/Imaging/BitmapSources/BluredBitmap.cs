@@ -573,9 +573,9 @@ namespace Calretec.Imaging.BitmapSources
                         // elements.
                         fixed (float* k = kernel?.Length == 0 ? null : kernel)
                             if (CodePath != CodePath.CppAMP)
-                                CppAMP.F((byte*)_sourceBuffer, stride2, (byte*)buffer, stride, sourceRect.Width,
+                                CppAMP.ConvolutionSimple((byte*)_sourceBuffer, stride2, (byte*)buffer, stride, sourceRect.Width,
                                     sourceRect.Height, k, kernel.Length);
-                            else CppAMP.R((byte*)_sourceBuffer, stride2, (byte*)buffer, stride, sourceRect.Width, sourceRect.Height, k, kernel.Length);
+                            else CppAMP.ConvolutionTiled((byte*)_sourceBuffer, stride2, (byte*)buffer, stride, sourceRect.Width, sourceRect.Height, k, kernel.Length);
                     }
                 }
                 else
@@ -604,7 +604,7 @@ namespace Calretec.Imaging.BitmapSources
                             if (CodePath != CodePath.CppAMP)
                                 SSE.GaussianBlur_Rgba128F_SSE((byte*)_sourceBuffer, stride2, (byte*)buffer, stride, sourceRect.Width,
                                     sourceRect.Height, k, kernel.Length, info);
-                            else CppAMP.R((byte*)_sourceBuffer, stride2, (byte*)buffer, stride, sourceRect.Width, sourceRect.Height, k, kernel.Length);
+                            else CppAMP.ConvolutionTiled((byte*)_sourceBuffer, stride2, (byte*)buffer, stride, sourceRect.Width, sourceRect.Height, k, kernel.Length);
                     }
                 }
         }

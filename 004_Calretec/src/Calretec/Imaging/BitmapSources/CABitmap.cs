@@ -58,10 +58,10 @@ namespace Calretec.Imaging.BitmapSources
             // The 20-pixel border gives the 3x3 morphology filters real neighbours at the tile
             // edges instead of only replicated edge pixels.
             var src = new IppImage(source: Source,
-                rect: sourceRect,
-                border: 20,
-                format: IppFormat.ippFormat_32f_C4,
-                isrgb: Source.Format.IsRGB());
+                sourceRect: sourceRect,
+                desiredBorder: 20,
+                desiredFormat: IppFormat.ippFormat_32f_C4,
+                isRGB: Source.Format.IsRGB());
             // The grayscale and morphology passes cover the tile plus its border, while the final
             // pass writes only localrect.
             System.Windows.Int32Rect inflatedrect = localrect.Inflate(src.BorderInMem);

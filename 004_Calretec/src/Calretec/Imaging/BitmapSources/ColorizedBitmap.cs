@@ -31,7 +31,7 @@ namespace Calretec.Imaging.BitmapSources
 
             _lutColorize = new Lut3D();
 
-            _lutColorize.InitFromHue(hue, saturation);
+            _lutColorize.InitFromHue(hue, saturation, true);
         }
 
         public CodePath CodePath { get => _CodePath; set => _CodePath = value; }

@@ -56,7 +56,7 @@ namespace Calretec.Imaging.BitmapSources
             // added.
             if (memorySource1 == null)
             {
-                memorySource1 = new MemoryBitmap(_source1, sourceRect);
+                memorySource1 = new MemoryBitmap(_source1, sourceRect, 64);
                 source1Buffer = memorySource1.Buffer;
             }
             else
@@ -66,7 +66,7 @@ namespace Calretec.Imaging.BitmapSources
 
             if (memorySource2 == null)
             {
-                memorySource2 = new MemoryBitmap(_source2, sourceRect);
+                memorySource2 = new MemoryBitmap(_source2, sourceRect, 64);
                 source2Buffer = memorySource2.Buffer;
             }
             else

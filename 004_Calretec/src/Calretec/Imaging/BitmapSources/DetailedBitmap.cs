@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Media.Imaging;
-using Editor.Controls;
 
 namespace Calretec.Imaging.BitmapSources;
 

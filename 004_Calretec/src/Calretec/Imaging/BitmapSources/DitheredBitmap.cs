@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using Editor.Controls;
 
 namespace Calretec.Imaging.BitmapSources;
 

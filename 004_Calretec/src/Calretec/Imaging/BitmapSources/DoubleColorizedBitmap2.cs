@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using Editor.Controls;
 
 namespace Calretec.Imaging.BitmapSources;
 

@@ -17,7 +17,8 @@ namespace Calretec.Imaging.BitmapSources
     {
         Normal,
         Color,
-        Detail
+        Detail,
+        Heal
     }
 
     /// <summary>

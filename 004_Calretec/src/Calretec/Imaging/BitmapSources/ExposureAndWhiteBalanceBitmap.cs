@@ -42,7 +42,7 @@ public class ExposureAndWhiteBalanceBitmap : MaskedBitmapEx
         _minBlackPoint = (float)minBlackPoint;
         _blackPoint = (float)blackPoint;
         _whitePoint = (float)whitePoint;
-        ((float)blackPoint).sRgbToScRgb(ref _blackPoint);
+        ColorHelper.sRgbToScRgb((float)blackPoint, ref _blackPoint);
         _isLinearRGB = isLinearRGB;
 
         // Temperature and tint shift Lab b and a by 50 per unit, and the Bradford adaptation from
@@ -52,7 +52,7 @@ public class ExposureAndWhiteBalanceBitmap : MaskedBitmapEx
             var refWhite = ColorUtility.GetRefWhite(cs.Illuminant);
             var src = refWhite;
             Lab srcLab = default;
-            src.XYZ2Lab(ref srcLab, refWhite);
+            ColorUtility.XYZ2Lab(src, ref srcLab, refWhite);
             srcLab.b -= _temperature * 50;
             srcLab.a -= _tint * 50;
             srcLab.Lab2XYZ(ref src, refWhite);

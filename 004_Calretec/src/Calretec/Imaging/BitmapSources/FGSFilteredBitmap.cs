@@ -64,10 +64,10 @@ namespace Calretec.Imaging.BitmapSources
             // The border grows with lambda, for example lambda 30 gives a 30-pixel border around
             // the requested rectangle.
             int borderSize = (int)Math.Ceiling(_lambda);
-            var img = new IppImage(this.Source, sourceRect, borderSize, IppFormat.ippFormat_8u_C3, createBorder: true);
+            var img = new IppImage(this.Source, sourceRect, borderSize, IppFormat.ippFormat_8u_C3);
             // The second image takes the same border as the first, so both share one layout and
             // the filter can address them with the same inflated rectangle.
-            var img2 = new IppImage(sourceRect.Width, sourceRect.Height, IppFormat.ippFormat_8u_C3, img.BorderInMem, createBorder: true);
+            var img2 = new IppImage(sourceRect.Width, sourceRect.Height, IppFormat.ippFormat_8u_C3, img.BorderInMem);
 
             var realSourceRect = new Int32Rect(0, 0, sourceRect.Width, sourceRect.Height);
             // The filter rectangle is in buffer coordinates and includes the border, so the
@@ -84,7 +84,7 @@ namespace Calretec.Imaging.BitmapSources
             // The source copy is no longer needed once the smoothed result is in img2.
             img.Dispose();
 
-            var outp = new IppImage(sourceRect.Width, sourceRect.Height, IppFormat.ippFormat_8u_C1, default(Int32Thickness), createBorder: true);
+            var outp = new IppImage(sourceRect.Width, sourceRect.Height, IppFormat.ippFormat_8u_C1, default(Int32Thickness));
             if (_coefficients == null)
             {
                 IPP.RGBToGray_8u_C3C1R(img2, img2.Stride, outp, outp.Stride, realSourceRect);

@@ -36,7 +36,7 @@ public class GammaBitmapGPU : ChainedBitmap
 
         for (var i = 0; i < sourceRect.Height; i++)
         {
-            CppAMP.R((float*)(buffer + i * stride), sourceRect.Width * 4, _opacity);
+            CppAMP.PowArray((float*)(buffer + i * stride), sourceRect.Width * 4, _opacity);
         }
     }
 

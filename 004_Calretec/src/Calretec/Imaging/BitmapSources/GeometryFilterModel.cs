@@ -2,7 +2,7 @@ using System.Windows;
 
 namespace Calretec.Imaging.BitmapSources;
 
-public class GeometryFilterModel : AdjustmentsLayerModel
+public partial class GeometryFilterModel : AdjustmentsLayerModel
 {
 	private Point[] _points;
 	private double _radius;

@@ -52,8 +52,8 @@ public class GlowedBitmap : ChainedBitmap
       // tiles read only real pixels.
       var left       = rgbaRadius.Min(sourceRect.X);
       var top        = rgbaRadius.Min(sourceRect.Y);
-      var right      = rgbaRadius.Min(PixelWidth  - sourceRect.Right);
-      var bottom     = rgbaRadius.Min(PixelHeight - sourceRect.Bottom);
+      var right      = rgbaRadius.Min(PixelWidth  - sourceRect.Right());
+      var bottom     = rgbaRadius.Min(PixelHeight - sourceRect.Bottom());
 
       // Source-Kopie incl. Rand erstellen
       var extendedRoi        = sourceRect.Inflate(left, top, right, bottom);

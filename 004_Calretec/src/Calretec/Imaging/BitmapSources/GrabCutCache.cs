@@ -13,7 +13,7 @@ namespace Calretec.Imaging.BitmapSources;
 /// Per-level GrabCut mask cache over a tile pyramid; level 0 is the smallest and the top level is
 /// full size.
 /// </summary>
-public class GrabCutCache
+public partial class GrabCutCache
 {
     private static readonly byte[] GrabMask;
     private static readonly byte[] FirstMask;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using IPPSharp;
 
 namespace Calretec.Imaging.BitmapSources
 {

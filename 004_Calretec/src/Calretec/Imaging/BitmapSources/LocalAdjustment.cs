@@ -1,5 +1,4 @@
 using System.Windows;
-using Calretec.Imaging.DecodePixel;
 
 namespace Calretec.Imaging.BitmapSources;
 

@@ -1,3 +1,4 @@
+using Calretec.Core;
 using System;
 using System.Globalization;
 using System.IO;

@@ -1,4 +1,3 @@
-using Calretec.Imaging.PixelFormats;
 using System.Windows;
 using System.Windows.Media.Imaging;
 

@@ -4,7 +4,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Calretec.Imaging.Memory;
 using System.Windows;
-using Calretec.Collections;
 using System.Windows.Media.Effects;
 using System.Threading.Tasks;
 

@@ -2,9 +2,9 @@ using System.Windows;
 
 namespace Calretec.Imaging.BitmapSources;
 
-public partial class MultiScaleBitmap : ChainedBitmap, Controls.IMultiScaleTileSource
+public partial class MultiScaleBitmap : ChainedBitmap, global::Calretec.Controls.IMultiScaleTileSource
 {
-    public IEnumerable<Controls.Tile> VisibleTilesAtLevel(int level, Rect bounds)
+    public IEnumerable<global::Calretec.Controls.Tile> VisibleTilesAtLevel(int level, Rect bounds)
     {
         Size size = ImageSizeAtLevel(level);
         // Clip the view to the image at this level so tiles past its edges are never requested.
@@ -30,12 +30,12 @@ public partial class MultiScaleBitmap : ChainedBitmap, Controls.IMultiScaleTileS
 
         // A view of just the first tile yields it directly without building the spiral.
         if (row == 0 && col == 0 && width == 1 && height == 1) {
-            yield return new Controls.Tile(level, 0, 0);
+            yield return new global::Calretec.Controls.Tile(level, 0, 0);
             yield break;
         }
 
         foreach (Point p in SpiralIndicies(new Rect(col, row, width, height))) {
-            yield return new Controls.Tile(level, (int)p.X, (int)p.Y);
+            yield return new global::Calretec.Controls.Tile(level, (int)p.X, (int)p.Y);
         }
     }
     /// <summary>

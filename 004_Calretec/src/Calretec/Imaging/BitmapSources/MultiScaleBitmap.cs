@@ -15,7 +15,7 @@ namespace Calretec.Imaging.BitmapSources;
 /// Tile pyramid where level 0 is the smallest image and each level above doubles the scale up to
 /// full size, with tiles numbered across all levels.
 /// </summary>
-public class MultiScaleBitmap : ChainedBitmap, IMultiScaleTileSource
+public partial class MultiScaleBitmap : ChainedBitmap, IMultiScaleTileSource
 {
     const string TileFileNameFormat = "TILE_FILE_NAME_FORMAT";
 
@@ -387,10 +387,10 @@ public class MultiScaleBitmap : ChainedBitmap, IMultiScaleTileSource
             var c0 = (int)(rect.X / TileWidth);
             // Upper column and row are rounded up and clamped, so a partly covered edge tile is
             // included.
-            var c1 = (int)IntHelper.Clamp(Math.Ceiling(rect.Right / TileWidth), 0, columns - 1);
+            var c1 = (int)MathHelper.Clamp(Math.Ceiling(rect.Right / TileWidth), 0, columns - 1);
 
-            var r0 = (int)IntHelper.Clamp(Math.Floor(rect.Top / TileHeight), 0, rows - 1);
-            var r1 = (int)IntHelper.Clamp(Math.Ceiling(rect.Bottom / TileHeight), 0, rows - 1);
+            var r0 = (int)MathHelper.Clamp(Math.Floor(rect.Top / TileHeight), 0, rows - 1);
+            var r1 = (int)MathHelper.Clamp(Math.Ceiling(rect.Bottom / TileHeight), 0, rows - 1);
 
             for (int row = r0; row <= r1; row++)
             {
@@ -402,11 +402,11 @@ public class MultiScaleBitmap : ChainedBitmap, IMultiScaleTileSource
         }
         else
         {
-            var r0 = (int)IntHelper.Clamp(Math.Floor(rect.Top / TileHeight), 0, rows - 1);
-            var r1 = (int)IntHelper.Clamp(Math.Ceiling(rect.Bottom / TileHeight), 0, rows - 1);
+            var r0 = (int)MathHelper.Clamp(Math.Floor(rect.Top / TileHeight), 0, rows - 1);
+            var r1 = (int)MathHelper.Clamp(Math.Ceiling(rect.Bottom / TileHeight), 0, rows - 1);
 
             var c0 = (int)(rect.X / TileWidth);
-            var c1 = (int)IntHelper.Clamp(Math.Ceiling(rect.Right / TileWidth), 0, columns - 1);
+            var c1 = (int)MathHelper.Clamp(Math.Ceiling(rect.Right / TileWidth), 0, columns - 1);
 
             for (int row = r0; row <= r1; row++)
             {

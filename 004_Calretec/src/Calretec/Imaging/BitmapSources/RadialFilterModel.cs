@@ -7,7 +7,7 @@ namespace Calretec.Imaging.BitmapSources
     /// <summary>
     /// Elliptical adjustment mask with a linear feathered edge, rotatable by Angle in degrees.
     /// </summary>
-    public class RadialFilterModel : AdjustmentsLayerModel
+    public partial class RadialFilterModel : AdjustmentsLayerModel
     {
         private Point _center;
         private double _radiusX;

@@ -1,4 +1,3 @@
-using Editor.Imaging;
 
 using System;
 using System.Collections.Generic;

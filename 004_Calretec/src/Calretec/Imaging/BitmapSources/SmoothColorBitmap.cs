@@ -1,6 +1,4 @@
-using Editor.Imaging;
 
-using Calretec.Imaging.Calculation;
 
 using System;
 

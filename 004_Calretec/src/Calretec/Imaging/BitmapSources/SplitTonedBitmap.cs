@@ -1,4 +1,3 @@
-using Editor.Imaging;
 
 using System;
 using System.Windows;
@@ -52,8 +51,8 @@ public class SplitTonedBitmap : ChainedBitmap {
         // The tints are converted to ProPhoto RGB with Bradford adaptation from D65 to D50, which
         // the pixel data is assumed to use.
         cm.ColorConvertion(ColorSpaceEnum.sRGB, Illuminant.D65, ColorSpaceEnum.ProPhotoRGB, Illuminant.D50, AdaptationMethod.Bradford);
-        _ = cm.TransformVector(ref shadowRGB.Red, ref shadowRGB.Green, ref shadowRGB.Blue);
-        _ = cm.TransformVector(ref highlightRGB.Red, ref highlightRGB.Green, ref highlightRGB.Blue);
+        cm.TransformVector(ref shadowRGB.Red, ref shadowRGB.Green, ref shadowRGB.Blue);
+        cm.TransformVector(ref highlightRGB.Red, ref highlightRGB.Green, ref highlightRGB.Blue);
         ColorSpace gamma = ColorSpaces.ProPhotoRGB;
         // Balance becomes an exponent on luminance. Balance 0.5 gives power -0.5 and exponent
         // 1/1.5, which raises y and shifts the blend toward the highlight tint.

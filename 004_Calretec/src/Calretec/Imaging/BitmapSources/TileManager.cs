@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using Editor.Helpers;
-using Calretec.Imaging.IntegratedPerformancePrimitives;
-using Editor.ControlUtils;
 namespace Calretec.Imaging.BitmapSources;
 /// <summary>
 /// Maps tiles of an image pyramid to flat indices; level MaxLevel is full size and each lower level
 /// halves the scale.
 /// </summary>
-public class TileManager
+public partial class TileManager
 {
     /// <summary>
     /// Per-level image sizes; once set, ImageSizeAtLevel always reads from here rather than

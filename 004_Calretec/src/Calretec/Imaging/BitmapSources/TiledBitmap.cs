@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Calretec.Imaging.Helpers;
-using Calretec.Imaging.IntegratedPerformancePrimitives;
-using Editor.ControlUtils;
 
 namespace Calretec.Imaging.BitmapSources;
 
@@ -173,7 +171,7 @@ public class TiledBitmap<Tile, TileFactory> : ChainedBitmap where Tile : IBitmap
                 rect.Y -= tile.SourceRect.Y;
                 if (!tile.IsLoaded)
                 {
-                    tile.Load(fillFromSource: true);
+                    tile.Load(init: true);
                 }
                 tile.WritePixels(new Int32Rect(sourceRect2.X, sourceRect2.Y, sourceRect2.Width, sourceRect2.Height), sourceBuffer, sourceBufferSize, sourceBufferStride, rect.X, rect.Y);
             }

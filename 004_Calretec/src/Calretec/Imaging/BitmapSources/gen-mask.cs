@@ -297,7 +297,7 @@ namespace Calretec.Imaging.BitmapSources
                             XMPointF startPoint = new XMPointF(filter.StartPoint);
                             XMPointF endPoint = new XMPointF(filter.EndPoint);
 
-                            if (filter.FilterType == GraduatedFilterType.Normal)
+                            if (filter.FilterType == GraduatedFilterType.Classic)
                             {
                                 SSE.ImageLinearGradient_Gray32F_SSE2_X4Y1(
                                     srcMask.Buffer,
@@ -370,7 +370,7 @@ namespace Calretec.Imaging.BitmapSources
                                     new Int32Size(srcMask.PixelWidth, srcMask.PixelHeight),
                                     geometry.Points,
                                     geometry.InvertMask ? 0f : 1f, false,
-                                    precision: 4,
+                                    shift: 4,
                                     offset: new Int32Point(-sourceRect.X, -sourceRect.Y));
 
                                 var points = geometry.Points;
@@ -433,8 +433,7 @@ namespace Calretec.Imaging.BitmapSources
                                         brush,
                                         brush.Stride,
                                         brush.Size,
-                                        (Single)stroke.Radius * 2, (Single)modifiedFeather,
-                                        truncate: true
+                                        (Single)stroke.Radius * 2, (Single)modifiedFeather
                                         );
 
                                     prevRadius = stroke.Radius;

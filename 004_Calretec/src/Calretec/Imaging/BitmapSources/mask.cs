@@ -2,8 +2,6 @@ using System;
 using System.Security.Cryptography;
 using System.Windows;
 using Calretec.Imaging;
-using Calretec.Imaging.BitmapDecoders;
-using Calretec.Imaging.BitmapEncoders;
 
 namespace Calretec.Imaging.BitmapSources
 {

@@ -10,7 +10,7 @@ namespace Calretec.Imaging.BitmapSources;
 /// <summary>
 /// Converts 128-bit float linear RGB to 8-bit BGR(A) through a 1024-step gamma table.
 /// </summary>
-public class sRBGBitmap : ChainedBitmap
+public partial class sRBGBitmap : ChainedBitmap
 {
     private static readonly byte[] gammaTable;
     private HGlobal lineBuffer;

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using Calretec.Core.Imaging.Helpers.Optimizer;
 namespace Calretec.Imaging.Controls;
 public class HueSaturationControl : Control
 {

@@ -19,7 +19,7 @@ namespace Calretec.Imaging.Helpers
 		static ColorContextHelper()
 		{
 			// Get the color profile directory
-			ProfileRoot = NativeMethods.GetColorDirectory();
+			ProfileRoot = Calretec.Imaging.ColorProfiles.OS.ColorDirectory;
 			// Fallback folder for profiles that are absent from the system colour directory.
 			EntryAssemblyRoot = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
 			

@@ -1,3 +1,4 @@
+using Calretec.Core;
 using Calretec.Imaging.BitmapSources;
 using System.Windows;
 using System.Windows.Media;

@@ -91,8 +91,8 @@ public static class PaintHelper
 			isLocked = true;
 		}
 		IppImage srcImage = new IppImage(srcBitmap, rect2);
-		IppImage srcImage2 = new IppImage(inflatedRect.Width, inflatedRect.Height, brushBitmap.Format, IntPtr.Add(brushBitmap.Buffer, num7), brushBitmap.Stride, new Int32Thickness(), manualFree: true);
-		IppImage dstImage = new IppImage(int32Rect3.Width, int32Rect3.Height, IppFormat.ippFormat_8u_C1, IntPtr.Add(dstBitmap.BackBuffer, num8), dstBitmap.BackBufferStride, new Int32Thickness(), manualFree: true);
+		IppImage srcImage2 = new IppImage(inflatedRect.Width, inflatedRect.Height, brushBitmap.Format, IntPtr.Add(brushBitmap.Buffer, num7), brushBitmap.Stride, new Int32Thickness());
+		IppImage dstImage = new IppImage(int32Rect3.Width, int32Rect3.Height, IppFormat.ippFormat_8u_C1, IntPtr.Add(dstBitmap.BackBuffer, num8), dstBitmap.BackBufferStride, new Int32Thickness());
 		float val = (float)opacity;
 		float num9 = 1f - val;
 		float num10 = (float)flow;

@@ -11,7 +11,7 @@ namespace Calretec.Imaging.Lensfun
         }
     }
 
-    public class Camera
+    public partial class Camera
     {
         private string maker;
         private string model;

@@ -7,8 +7,7 @@ using System.Xml.Linq;
 namespace Calretec.Imaging.Lensfun
 { 
     /// <summary>
-    /// Process-wide lens store. Init adds to the static lists without clearing them, so calling it
-    /// twice duplicates entries.
+    /// Process-wide lens store. Init replaces the lists with what the directory holds.
     /// </summary>
     public class LensfunDatabase
     { 
@@ -52,6 +51,9 @@ namespace Calretec.Imaging.Lensfun
 
             if (Directory.Exists(lensfunDirectory))
             {
+                _Lenses.Clear();
+                _Cameras.Clear();
+                _Makers.Clear();
                 // XDocument.Load sits outside the try blocks, so one malformed file aborts the
                 // whole load. A per-file lens or camera parse failure only drops that file's
                 // lenses or cameras.

@@ -1,5 +1,4 @@
 namespace Calretec.Imaging.Memory;
-using Calretec.Resources;
 /// <summary>
 /// Base for native pixel buffers. Subclasses call Initialize and release memory in the two dispose
 /// hooks.

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using Calretec.Resources;
 namespace Calretec.Imaging.Memory;
 public class BufferUtil
 {

@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 using Microsoft.Win32.SafeHandles;
 using Calretec.Imaging.SafeHandles;
-using Calretec.Resources;
 namespace Calretec.Imaging.Memory;
 public sealed class MemoryMappedFile : IDisposable
 {

@@ -1,3 +1,4 @@
+using Calretec.Core;
 using System;
 using System.Windows;
 using System.Windows.Media;
@@ -13,7 +14,7 @@ namespace Calretec.Imaging.Primitives
     /// Float colour tile of Width by Height pixels inside a frame of Border pixels on each side; X
     /// and Y keep the tile's position in the source image.
     /// </summary>
-    public class BitmapData : DisposableObject
+    public partial class BitmapData : DisposableObject
     {
         public Float3[] Pixels;
         public int X, Y;

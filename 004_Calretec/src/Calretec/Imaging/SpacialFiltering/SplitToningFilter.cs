@@ -1,9 +1,6 @@
-using Editor.Helpers;
 using Calretec.Imaging.Helpers;
 using Calretec.Imaging.Primitives;
 using System.Windows;
-using static Editor.Helpers.MathHelper;
-using static Calretec.Imaging.OperatorHelper;
 
 namespace Calretec.Imaging.SpacialFiltering;
 

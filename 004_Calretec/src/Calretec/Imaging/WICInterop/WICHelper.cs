@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace Calretec.Imaging.WICInterop;
 
-public static class WicHelper
+public static partial class WicHelper
 {
     public static IEnumerable<IWICComponentInfo> GetComponents(WICComponentType componentTypes) {
         var factory = (IWICImagingFactory)new WICImagingFactory();

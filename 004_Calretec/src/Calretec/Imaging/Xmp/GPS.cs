@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Media.Imaging;
-using Calretec.Common;
 using Calretec.Imaging.Xmp.Schemas;
 
 namespace Calretec.Imaging.Xmp

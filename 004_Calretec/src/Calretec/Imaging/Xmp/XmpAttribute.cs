@@ -6,7 +6,7 @@ namespace Calretec.Imaging.Xmp
     /// Maps a schema property to its XMP query id; the namespace and category are stored here as
     /// well.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Property, AllowMultiple = false)]
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property, AllowMultiple = false)]
     public class XmpAttribute : Attribute
     {
         #region Constructors

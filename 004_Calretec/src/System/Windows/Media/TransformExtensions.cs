@@ -1,6 +1,6 @@
 namespace System.Windows.Media;
 
-public static class TransformExtensions
+public static partial class TransformExtensions
 {
     /// <summary>
     /// Determines whether a transform is identity transformation.

@@ -65,11 +65,12 @@ public static class ApplicationCommandsEx
 	/// <param name="displayString">Optional display text for the gesture</param>
 	private static KeyGesture ParseGesture(string description, string displayString)
 	{
-		// Gesture descriptions and display texts are joined with a dot before conversion. A null
-		// or empty display text leaves the description unchanged.
+		// Gesture descriptions and display texts are joined with the converter's display-text
+		// separator (a comma) before conversion. A null or empty display text leaves the
+		// description unchanged.
 		if (!string.IsNullOrEmpty(displayString))
 		{
-			description = description + "." + displayString;
+			description = description + "," + displayString;
 		}
 		// The "as" cast yields null instead of throwing when the converter returns something other
 		// than a KeyGesture. A malformed description can still throw from the converter itself.

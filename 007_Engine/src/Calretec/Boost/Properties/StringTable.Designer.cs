@@ -1094,5 +1094,35 @@ namespace Calretec.Boost.Properties {
                 return ResourceManager.GetString("VCRedistMissing", resourceCulture);
             }
         }
+        
+        public static string OK {
+            get {
+                return ResourceManager.GetString("OK", resourceCulture);
+            }
+        }
+        
+        public static string ButtonText_Close {
+            get {
+                return ResourceManager.GetString("ButtonText_Close", resourceCulture);
+            }
+        }
+        
+        public static string AppHelper_RunInTempDirectory {
+            get {
+                return ResourceManager.GetString("AppHelper_RunInTempDirectory", resourceCulture);
+            }
+        }
+        
+        public static string AppHelper_RunInTempDirectoryTitle {
+            get {
+                return ResourceManager.GetString("AppHelper_RunInTempDirectoryTitle", resourceCulture);
+            }
+        }
+        
+        public static string AppHelper_InitBeforeLiveUpdate {
+            get {
+                return ResourceManager.GetString("AppHelper_InitBeforeLiveUpdate", resourceCulture);
+            }
+        }
     }
 }

@@ -1,7 +1,7 @@
-using Editor.Controls;
 using Editor.DesignSurface.Tools;
 using Microsoft.Win32;
 using Calretec.Boost.Properties;
+using Calretec.Boost.Models;
 using Calretec.Controls;
 using Calretec.Core.MVVM;
 using Calretec.Core.Undo;
@@ -9,10 +9,8 @@ using Calretec.DesignSurface;
 using Calretec.Documents;
 using Calretec.Engine.Models;
 using Calretec.DesignSurface.Models;
-using Calretec.DesignSurface.Properties;
 using Calretec.DesignSurface.ViewModels;
 using Calretec.DesignSurface.Views;
-using Calretec.Externals;
 using Calretec.ServiceLocation;
 using System;
 using System.Collections.Generic;
@@ -116,7 +114,7 @@ namespace Calretec.Boost.ViewModels
             // Both views are assumed to be SceneView instances. A non-null view of another type
             // makes the cast null and throws here.
             OnActiveViewModelChanged(e.OldView != null ? (e.OldView as SceneView).ViewModel : null, e.NewView != null ? (e.NewView as SceneView).ViewModel : null);
-            RaisePropertyChanged(new string[] { LinqExpressionExtensions.GetPropertyName(() => ActiveViewModel), LinqExpressionExtensions.GetPropertyName(() => ActiveView), LinqExpressionExtensions.GetPropertyName(() => ActiveDocument) });
+            RaisePropertyChanged(new string[] { PropertySupport.ExtractPropertyName(() => ActiveViewModel), PropertySupport.ExtractPropertyName(() => ActiveView), PropertySupport.ExtractPropertyName(() => ActiveDocument) });
         }
 
         protected virtual void OnActiveDocumentChanged(object sender, DocumentChangedEventArgs e)
@@ -151,7 +149,7 @@ namespace Calretec.Boost.ViewModels
             UpdateUndoStack();
 
             OnActiveDocumentChanged(e.OldDocument as SceneDocument, e.NewDocument as SceneDocument);
-            RaisePropertyChanged(new string[] { LinqExpressionExtensions.GetPropertyName(() => ActiveDocument), LinqExpressionExtensions.GetPropertyName(() => IsProjectOpen), LinqExpressionExtensions.GetPropertyName(() => IsProjectDirty), LinqExpressionExtensions.GetPropertyName(() => ProjectFileName) });
+            RaisePropertyChanged(new string[] { PropertySupport.ExtractPropertyName(() => ActiveDocument), PropertySupport.ExtractPropertyName(() => IsProjectOpen), PropertySupport.ExtractPropertyName(() => IsProjectDirty), PropertySupport.ExtractPropertyName(() => ProjectFileName) });
         }
 
         private void UpdateRedoStack()
@@ -412,29 +410,20 @@ namespace Calretec.Boost.ViewModels
         }
 
         #region Recent items
-        private ObservableCollection<string> _recentItems;
+        private RecentItemList _recentItemList;
 
         /// <summary>
-        /// Built lazily on first use from RecentDocuments, keeping only files that still exist and
-        /// dropping duplicates. Later changes to RecentDocuments do not rebuild it.
+        /// The list itself lives in RecentItemList; it is created on first use and reads
+        /// RecentDocuments then.
         /// </summary>
-        private void EnsureRecentItems()
+        private RecentItemList RecentItemList
         {
-            if (_recentItems != null)
-                return;
-            var recentItems = new List<string>();
-            if (RecentDocuments != null)
+            get
             {
-                foreach (var item in RecentDocuments)
-                {
-                    if (File.Exists(item) && !recentItems.Contains(item))
-                        recentItems.Add(item);
-                }
+                if (_recentItemList == null)
+                    _recentItemList = new RecentItemList(() => RecentDocuments, OnRecentItemsCollectionChanged);
+                return _recentItemList;
             }
-
-            _recentItems = new ObservableCollection<string>(recentItems);
-
-            _recentItems.CollectionChanged += OnRecentItemsCollectionChanged;
         }
 
         /// <summary>
@@ -442,13 +431,7 @@ namespace Calretec.Boost.ViewModels
         /// </summary>
         public ReadOnlyObservableCollection<string> RecentItems
         {
-            get
-            {
-                EnsureRecentItems();
-                // A new read-only wrapper is returned on each call, but every wrapper is over the
-                // same list, so all of them see later changes.
-                return new ReadOnlyObservableCollection<string>(_recentItems);
-            }
+            get { return RecentItemList.RecentItems; }
         }
         protected virtual void OnRecentItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
@@ -459,8 +442,7 @@ namespace Calretec.Boost.ViewModels
         /// </summary>
         public void ClearRecentItems()
         {
-            EnsureRecentItems();
-            _recentItems.Clear();
+            RecentItemList.ClearRecentItems();
         }
 
         /// <summary>
@@ -468,15 +450,7 @@ namespace Calretec.Boost.ViewModels
         /// </summary>
         public void CheckRecentItems()
         {
-            EnsureRecentItems();
-            var i = _recentItems.Count;
-            // The loop walks backwards so that RemoveAt does not shift entries that have not been
-            // checked yet.
-            while (i-- > 0)
-            {
-                if (!File.Exists(_recentItems[i]))
-                    _recentItems.RemoveAt(i);
-            }
+            RecentItemList.CheckRecentItems();
         }
 
         /// <summary>
@@ -485,10 +459,7 @@ namespace Calretec.Boost.ViewModels
         /// <param name="path">The path to remove</param>
         public void RemoveRecentItem(string path)
         {
-            EnsureRecentItems();
-            if (!_recentItems.Contains(path))
-                return;
-            _recentItems.Remove(path);
+            RecentItemList.RemoveRecentItem(path);
         }
 
         /// <summary>
@@ -501,29 +472,8 @@ namespace Calretec.Boost.ViewModels
             // list.
             if (IsEditingExternalImage)
                 return;
-            EnsureRecentItems();
-            // Paths whose files no longer exist are pruned first, so the index and size limit
-            // below only count files that exist.
-            CheckRecentItems();
-            if (!File.Exists(path))
-                return;
-            if (_recentItems.Contains(path))
-            {
-                var index = _recentItems.IndexOf(path);
-                // A path already at the top is left alone and is not added to the jump list again.
-                if (index <= 0) return;
-                _recentItems.Move(index, 0);
+            if (RecentItemList.AddToRecentItems(path))
                 JumpList.AddToRecentCategory(path);
-                return;
-            }
-            _recentItems.Insert(0, path);
-            // The list is capped at 8 entries. After inserting at the front, the ninth entry
-            // (index 8) is the oldest one, and it is dropped.
-            if (_recentItems.Count > 8)
-            {
-                _recentItems.RemoveAt(8);
-            }
-            JumpList.AddToRecentCategory(path);
         }
 
         /// <summary>
@@ -558,7 +508,7 @@ namespace Calretec.Boost.ViewModels
             {
 
                 // An empty title falls back to AppName.
-                return MessageDialog.Show(System.Windows.Application.Current?.MainWindow,
+                return SimpleMessageDialog.Show(System.Windows.Application.Current?.MainWindow,
                     message, string.IsNullOrEmpty(title) ? AppName : title,
                     yesLabel: yesLabel, noLabel: noLabel, cancelLabel: cancelLabel, details: details,
                     header: header, content: content);
@@ -575,7 +525,7 @@ namespace Calretec.Boost.ViewModels
 
                 // Same as ShowMessageDialog, but the buttons are laid out in Yes, No, Cancel
                 // order.
-                return MessageDialog.Show(System.Windows.Application.Current?.MainWindow,
+                return SimpleMessageDialog.Show(System.Windows.Application.Current?.MainWindow,
                     message, string.IsNullOrEmpty(title) ? AppName : title,
                     yesLabel: yesLabel, noLabel: noLabel, cancelLabel: cancelLabel, details: details,
                     header: header, content: content, order: Controls.ButtonsOrder.YesNoCancel);

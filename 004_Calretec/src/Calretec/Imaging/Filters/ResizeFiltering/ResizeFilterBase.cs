@@ -38,7 +38,7 @@ public abstract partial class ResizeFilterBase
 		{
 			state.SourcePixels[i] = new Pixel(source.Pixels[i]);
 		}
-		state.IntermediatePixels = new Pixel[state.TargetHeight * state.TargetWidth];
+		state.IntermediatePixels = new Pixel[state.SourceHeight * state.TargetWidth];
 		state.ResultPixels = new Pixel[state.TargetHeight * state.TargetWidth];
 		// Per-axis scales come from the rounded sizes, so they can differ slightly from
 		// scaleFactor.

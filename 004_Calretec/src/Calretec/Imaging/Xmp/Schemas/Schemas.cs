@@ -1,5 +1,4 @@
 using System;
-using Calretec.Common;
 using Calretec.Imaging.Xmp;
 
 namespace Calretec.Imaging.Xmp.Schemas

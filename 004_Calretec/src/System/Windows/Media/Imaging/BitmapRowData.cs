@@ -5,7 +5,7 @@ namespace System.Windows.Media.Imaging
 	/// <summary>
 	/// Holds one row of pixels together with its row index, with any element type.
 	/// </summary>
-	public class BitmapRowData
+	public partial class BitmapRowData
 	{
 		public BitmapRowData(int y, Array pixels)
 		{

@@ -19,6 +19,11 @@ namespace System.Windows.Media
 		public float Saturation;
 
 		/// <summary>
+		/// Hue as a fraction of the full turn, 0..1.
+		/// </summary>
+		public float H => Hue / 360f;
+
+		/// <summary>
 		/// Initializes a new instance of the <see cref="HSL"/> struct.
 		/// </summary>
 		/// <param name="hue">The hue.</param>

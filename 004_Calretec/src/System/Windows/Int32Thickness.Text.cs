@@ -1,0 +1,13 @@
+namespace System.Windows;
+
+public partial struct Int32Thickness
+{
+    /// <summary>
+    /// The values separated by the culture's numeric list separator, each formatted with format.
+    /// </summary>
+    internal string ConvertToString(string format, IFormatProvider provider)
+    {
+        char separator = TokenizerHelper.GetNumericListSeparator(provider);
+        return string.Format(provider, "{1:"+format+"}{0}{2:"+format+"}{0}{3:"+format+"}{0}{4:"+format+"}", separator, _left, _top, _right, _bottom);
+    }
+}

@@ -1,0 +1,13 @@
+namespace System;
+
+public partial struct float3x3
+{
+    /// <summary>
+    /// The values separated by the culture's numeric list separator, each formatted with format.
+    /// </summary>
+    internal string ConvertToString(string format, IFormatProvider provider)
+    {
+        char separator = TokenizerHelper.GetNumericListSeparator(provider);
+        return string.Format(provider, "{1:"+format+"}{0}{2:"+format+"}{0}{3:"+format+"}{0}{4:"+format+"}{0}{5:"+format+"}{0}{6:"+format+"}{0}{7:"+format+"}{0}{8:"+format+"}{0}{9:"+format+"}", separator, _m11, _m12, _m13, _m21, _m22, _m23, _offsetX, _offsetY, _m33);
+    }
+}

@@ -1,0 +1,24 @@
+namespace Photolife;
+
+/// <summary>
+/// The areas of the main window that the view model fills: three WinUI islands (top bar, toolbar, main
+/// area), a WPF area and three Windows Forms hosts (tree view, keywords, Windows Forms area).
+/// </summary>
+public interface IMainWindow
+{
+	void SetTopbar(object content);
+
+	void SetToolbar(object content);
+
+	void SetWinUIArea(object content);
+
+	void SetWpfsArea(System.Windows.FrameworkElement content);
+
+	System.Windows.FrameworkElement WpfsArea();
+
+	void SetWinformsArea(System.Windows.Forms.Control control);
+
+	void SetTreeView(System.Windows.Forms.Control control);
+
+	void SetKeywords(System.Windows.Forms.Control control);
+}

@@ -1,0 +1,31 @@
+using System;
+
+namespace Photolife;
+
+/// <summary>
+/// The view model of the main window: when the window has loaded it creates the views of the WinUI
+/// interface (part 001) and hands each to its area of the window. No Windows Forms control exists for the
+/// tree view, keywords and Windows Forms hosts, and no WPF view for the WPF area: those stay empty.
+/// </summary>
+public class PhotolifeViewModel
+{
+	public IMainWindow Window { get; set; }
+
+	// The views join as part 001 brings them into its build: NavigationBar to the top bar, Toolbar to the
+	// toolbar, AnimatedHost (the pages, info panel and film strip) to the main WinUI area.
+	public void WindowLoaded()
+	{
+	}
+
+	public void WindowClosing()
+	{
+	}
+
+	/// <summary>
+	/// The window's message hook: every message goes on to the window unhandled.
+	/// </summary>
+	public IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
+	{
+		return IntPtr.Zero;
+	}
+}

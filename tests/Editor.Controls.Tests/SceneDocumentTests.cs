@@ -1,0 +1,59 @@
+using Calretec.Core;
+using Calretec.DesignSurface.Models;
+using Calretec.Documents;
+using Xunit;
+
+namespace Editor.Controls.Tests
+{
+    public class SceneDocumentTests
+    {
+        private sealed class TestSceneDocument : SceneDocument
+        {
+            public TestSceneDocument() : base(null, null, false) { }
+            public override IDocumentView CreateDefaultView() => null;
+        }
+
+        [Fact]
+        public void ACommittedEditTransactionIsOneUndoStep_AndAnOpenOneBlocksUndo()
+        {
+            var doc = new TestSceneDocument();
+            var a = new Holder();
+            using (ISceneEditTransaction t = doc.CreateEditTransaction("Edit"))
+            {
+                t.AddUndoUnit(new SetValueUnit(a, 0, 1));
+                t.AddUndoUnit(new SetValueUnit(new Holder(), 0, 2));
+                Assert.True(doc.HasOpenTransaction);
+                Assert.False(doc.CanUndo);
+                t.Commit();
+            }
+
+            Assert.True(doc.CanUndo);
+            Assert.True(doc.IsDirty);
+            Assert.Equal("Edit", doc.UndoDescription);
+            doc.Undo();
+            Assert.Equal(0, a.Value);
+            doc.Redo();
+            Assert.Equal(1, a.Value);
+        }
+
+        [Fact]
+        public void DisposingAnOpenTransactionCancelsIt_UnlessItAutoCommits()
+        {
+            var doc = new TestSceneDocument();
+            var a = new Holder();
+            using (ISceneEditTransaction t = doc.CreateEditTransaction("Dropped"))
+            {
+                t.AddUndoUnit(new SetValueUnit(a, 0, 5));
+            }
+            Assert.Equal(0, a.Value);
+            Assert.False(doc.CanUndo);
+
+            using (ISceneEditTransaction t = doc.CreateEditTransaction("Kept", false, true, SceneEditTransactionType.AutoCommitting))
+            {
+                t.AddUndoUnit(new SetValueUnit(a, 0, 7));
+            }
+            Assert.Equal(7, a.Value);
+            Assert.Equal("Kept", doc.UndoDescription);
+        }
+    }
+}

@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using uStorage.Command;
+using uStorage.Data;
+using Xunit;
+
+namespace Storage.Tests
+{
+    [Collection("library")]
+    public class AlbumFolderEventTests
+    {
+        [Fact]
+        public void FoldersAndAlbums_AreCreatedAndMovedInTheTree()
+        {
+            var db = TestLibrary.CreateNew();
+            var ex = db.Executor;
+            var trips = db.ExecCommand(new Folder_CreateNewInFolder(ex.RootFolder, "Trips"));
+            var album = db.ExecCommand(new Album_CreateNewInFolder(ex.RootFolder, "Rome"));
+
+            db.ExecCommand(new AlbumBase_MoveToFolder(trips, album));
+
+            Assert.Contains(trips, ex.Folder_FoldersAll(ex.RootFolder));
+            Assert.Contains(album, ex.Folder_AlbumsAll(trips));
+            Assert.DoesNotContain(album, ex.Folder_AlbumsAll(ex.RootFolder));
+            Assert.Same(trips, ex.GetObjectParent(album));
+        }
+
+        [Fact]
+        public void Events_MergeAndSplit_MoveTheirPictures()
+        {
+            var db = TestLibrary.CreateNew();
+            var ex = db.Executor;
+            var p1 = TestPictures.Add(db, "1.jpg", new DateTime(2020, 3, 1));
+            var p2 = TestPictures.Add(db, "2.jpg", new DateTime(2020, 3, 5));
+            var e1 = db.ExecCommand(new Event_CreateNew("March"));
+            var e2 = db.ExecCommand(new Event_CreateNew("More March"));
+            db.ExecCommand(new Event_AddToDefaultSet(e1));
+            db.ExecCommand(new Event_AddToDefaultSet(e2));
+            db.ExecCommand(new PictureFileParent_AddPictureFiles(e1, new List<PictureFile> { p1 }));
+            db.ExecCommand(new PictureFileParent_AddPictureFiles(e2, new List<PictureFile> { p2 }));
+
+            db.ExecCommand(new Event_Merge(e1, new List<Event> { e2 }));
+
+            Assert.Equal(new[] { p1, p2 }.OrderBy(p => p.ObjID), ex.PictureFileParent_GetPictures(e1).OrderBy(p => p.ObjID));
+            Assert.DoesNotContain(e2, ex.EventSet_Events(ex.EventsSet));
+            Assert.Equal(new DateTime(2020, 3, 1), e1.DtStart.Date);
+
+            var split = db.ExecCommand(new Event_Split(new List<PictureFile> { p2 }, "Split off"));
+
+            Assert.Equal(new[] { p2 }, ex.PictureFileParent_GetPictures(split));
+            Assert.Equal(new[] { p1 }, ex.PictureFileParent_GetPictures(e1));
+            Assert.Contains(split, ex.EventSet_Events(ex.EventsSet));
+        }
+
+        [Fact]
+        public void Albums_Merge_KeepsThePicturesOfBoth()
+        {
+            var db = TestLibrary.CreateNew();
+            var ex = db.Executor;
+            var p1 = TestPictures.Add(db, "1.jpg", new DateTime(2020, 3, 1));
+            var p2 = TestPictures.Add(db, "2.jpg", new DateTime(2020, 3, 5));
+            var a = db.ExecCommand(new Album_CreateNewInFolder(ex.RootFolder, "A"));
+            var b = db.ExecCommand(new Album_CreateNewInFolder(ex.RootFolder, "B"));
+            db.ExecCommand(new PictureFileParent_AddPictureFiles(a, new List<PictureFile> { p1 }));
+            db.ExecCommand(new PictureFileParent_AddPictureFiles(b, new List<PictureFile> { p2 }));
+
+            db.ExecCommand(new Album_Merge(a, new List<Album> { b }));
+
+            Assert.Equal(2, ex.PictureFileParent_GetPictures(a).Count);
+            Assert.DoesNotContain(b, ex.Albums);
+        }
+
+        [Fact]
+        public void FolderCover_IsThePictureChosen()
+        {
+            var db = TestLibrary.CreateNew();
+            var ex = db.Executor;
+            var p1 = TestPictures.Add(db, "1.jpg", new DateTime(2020, 3, 1));
+            var folder = db.ExecCommand(new Folder_CreateNewInFolder(ex.RootFolder, "F"));
+
+            db.ExecCommand(new Folder_SetCover(folder, p1));
+
+            Assert.Equal(p1.ObjID, folder.GetCoverFileId());
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using uStorage.Command;
+using uStorage.Data;
+using uStorage.Data.SmartAlbumValues;
+using Xunit;
+
+namespace Storage.Tests
+{
+    [Collection("library")]
+    public class SmartAlbumTests
+    {
+        [Fact]
+        public void SmartAlbum_MatchesAllOrAnyOfItsConditions()
+        {
+            var db = TestLibrary.CreateNew();
+            var ex = db.Executor;
+            var seaGood = TestPictures.Add(db, "1.jpg", new DateTime(2020, 1, 1), new[] { "sea" }, rating: 5);
+            var seaPoor = TestPictures.Add(db, "2.jpg", new DateTime(2020, 1, 2), new[] { "sea" }, rating: 1);
+            var hillGood = TestPictures.Add(db, "3.jpg", new DateTime(2020, 1, 3), new[] { "hill" }, rating: 4);
+            TestPictures.Add(db, "4.jpg", new DateTime(2020, 1, 4), new[] { "hill" }, rating: 2);
+
+            var smart = db.ExecCommand(new SmartAlbum_CreateDefault("Best of the sea"));
+            db.ExecCommand(new SmartAlbum_SetConditions(smart, new List<SmartAlbumCondition>
+            {
+                new SmartAlbumCondition { attribute = SAAttribute.Keyword, operation = SAOperation.Is, argument1 = new BaseValue { Value = "sea" } },
+                new SmartAlbumCondition { attribute = SAAttribute.Rating, operation = SAOperation.GreaterThan, argument1 = new RatingValue { Value = "3" } },
+            }));
+
+            Assert.Equal(new[] { seaGood }, ex.SmartAlbum_GetPictures(smart));
+
+            db.ExecCommand(new SmartAlbum_SetMaching(smart, false));
+
+            Assert.Equal(new[] { seaGood, seaPoor, hillGood }.OrderBy(p => p.ObjID), ex.SmartAlbum_GetPictures(smart).OrderBy(p => p.ObjID));
+            Assert.Contains(smart, ex.Folder_AlbumsAll(ex.RootFolder));
+        }
+    }
+}

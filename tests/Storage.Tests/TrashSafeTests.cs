@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using uStorage.Command;
+using uStorage.Data;
+using Xunit;
+
+namespace Storage.Tests
+{
+    [Collection("library")]
+    public class TrashSafeTests
+    {
+        [Fact]
+        public void Trash_DeleteRestoreAndDeleteForever()
+        {
+            var db = TestLibrary.CreateNew();
+            var ex = db.Executor;
+            var keep = TestPictures.Add(db, "keep.jpg", new DateTime(2020, 1, 1));
+            var gone = TestPictures.Add(db, "gone.jpg", new DateTime(2020, 1, 2));
+            var album = db.ExecCommand(new Album_CreateNewInFolder(ex.RootFolder, "A"));
+            db.ExecCommand(new PictureFileParent_AddPictureFiles(album, new List<PictureFile> { keep, gone }));
+
+            db.ExecCommand(new DbPhysical_MoveToTrashMultipleFiles(new List<PictureFile> { gone }, album));
+
+            Assert.True(gone.IsRemoved);
+            Assert.DoesNotContain(gone, ex.GetPictureFiles_NotDeleted());
+            Assert.Equal(new[] { keep }, ex.PictureFileParent_GetPictures(album));
+            var trash = ex.Trash_GetAllTrashObjects().Single(t => t.DeletedObjectID == gone.ObjID);
+
+            db.ExecCommand(new Trash_RestoreObject(trash));
+
+            Assert.False(gone.IsRemoved);
+            Assert.Contains(gone, ex.PictureFileParent_GetPictures(album));
+
+            db.ExecCommand(new DbPhysical_MoveToTrashMultipleFiles(new List<PictureFile> { gone }, album));
+            db.ExecCommand(new Trash_DeleteObjectForever(ex.Trash_GetAllTrashObjects().Single()));
+
+            Assert.False(ex.IsPictureFileExists(gone.ObjID));
+            Assert.Empty(ex.Trash_GetAllTrashObjects());
+            Assert.True(ex.IsPictureFileExists(keep.ObjID));
+        }
+
+        [Fact]
+        public void Safe_HidesItsPicturesWhileClosed()
+        {
+            var db = TestLibrary.CreateNew();
+            var ex = db.Executor;
+            var secret = TestPictures.Add(db, "secret.jpg", new DateTime(2020, 1, 1));
+            var open = TestPictures.Add(db, "open.jpg", new DateTime(2020, 1, 2));
+
+            var safe = db.ExecCommand(new Safe_Add("Private", "pw1"));
+            db.ExecCommand(new Safe_AddItems(safe, new List<DbPhysical> { secret }));
+            db.ExecCommand(new Safe_CloseSafeBySafe(safe));
+
+            Assert.DoesNotContain(secret, ex.FilesWithOutProtected());
+            Assert.Contains(open, ex.FilesWithOutProtected());
+
+            db.ExecCommand(new Safe_OpenSafeBySafe(safe));
+            Assert.Contains(secret, ex.FilesWithOutProtected());
+
+            db.ExecCommand(new Safe_ChangePassword(safe, "pw2"));
+            Assert.Equal("pw2", safe.Pass);
+            Assert.NotEqual("pw1", safe.Pass);
+        }
+    }
+}
