@@ -4,7 +4,7 @@ using uCoreServices.uException;
 
 namespace uStorage
 {
-    public class DBSessionRead : IDisposable
+    public partial class DBSessionRead : IDisposable
     {
         /// <summary>
         /// One process-wide lock shared by read and write sessions. Recursion is allowed, so a

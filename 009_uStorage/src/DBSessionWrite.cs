@@ -4,7 +4,7 @@ using uCoreServices.uException;
 
 namespace uStorage
 {
-    public class DBSessionWrite : IDisposable
+    public partial class DBSessionWrite : IDisposable
     {
         public DBSessionWrite()
         {

@@ -440,8 +440,9 @@ namespace uStorage
                     file.MetaDataArray.IPTC_Keywords.Remove(nestedFace.Name);
                 }
 
-                // Every file is reported as changed, even one with no nested faces.
-                changedPictureFiles.Add(file.ObjID);
+                // Only files that lost nested faces are reported as changed.
+                if (nestedFaces.Count > 0)
+                    changedPictureFiles.Add(file.ObjID);
             }
 
             GroupPeopleByTheirHues();

@@ -263,7 +263,8 @@ namespace uStorage
 
 
             }
-            return eventList;
+            // An event can pass more than one test; each is listed once.
+            return eventList.Distinct().ToList();
         }
         #endregion
         /// <summary>
@@ -516,9 +517,9 @@ namespace uStorage
             if (yr.Index.ExcludedIds == null)
                 yr.Index.ExcludedIds = new HashSet<int>();
 
-            // Keywords with fewer than two entries are reset to an empty set rather than removed,
-            // so the key stays present.
-            foreach (var keyword in yr.Index.IdGroups.Where(p => p.Value.Count < 2).ToList())
+            // Place groups left without a set get an empty one rather than being removed, so the
+            // key stays present (a place with a single picture keeps it).
+            foreach (var keyword in yr.Index.IdGroups.Where(p => p.Value == null).ToList())
             {
                 yr.Index.IdGroups[keyword.Key] = new HashSet<int>();
             }

@@ -458,9 +458,9 @@ namespace uStorage
 
 			var ret = new Dictionary<int, HashSet<int>>();
 
-			// The set of given ids is matched against the parent side of each link. The map is
+			// The set of given ids is matched against the picture side of each link. The map is
 			// keyed by picture id.
-			foreach (var i in yr.Index.PictureFileLinks.Where(it => pidx.Contains(it.Key.B)).ToList())
+			foreach (var i in yr.Index.PictureFileLinks.Where(it => pidx.Contains(it.Key.A)).ToList())
 			{
 				if (!ret.ContainsKey(i.Key.A)) ret.Add(i.Key.A, new HashSet<int>());
 

@@ -117,13 +117,12 @@ namespace uStorage
 
                         if (condition.operation == SAOperation.DoesNotContain)
                         {
-                            // This is not the exact negation of the Contains branch. Tags and
-                            // person names are tested the same way, but a null absolutefilepath
-                            // would throw here, whereas the Contains branch guards it with ?.
+                            // Tags and person names are tested the same way as in the Contains
+                            // branch, and a null path is guarded the same way.
                             content = FilesWithOutProtected().Where(b => (b.Name is null || ((string)b.Name).Contains(value) == false) &&
                                                         (b.Description is null || ((string)b.Description).Contains(value) == false )&&
                                                         (b.StringFileSecondPath is null || ((string)b.StringFileSecondPath).Contains(value) == false) &&
-                                                        (b.FullFilePath.ToString() is null || b.FullFilePath.ToString().Contains(value) == false)&&
+                                                        (b.FullFilePath?.ToString() is null || b.FullFilePath.ToString().Contains(value) == false)&&
                                                         ! b.MetaDataArray.IPTC_Keywords.Contains(value.ToLower())&&
                                                         b.PersonTags.All(c=>c is null || c.Name.ToLower().Contains(value.ToLower()) == false)
                                                         ).ToList();
@@ -542,9 +541,9 @@ namespace uStorage
                         if (value.StartsWith("1/"))
                         {
                             decimal.TryParse(value.Replace("1/", string.Empty), out valueOfShutter);
-                            // If N fails to parse or is 0, the value stays 0 and this division
-                            // throws DivideByZeroException.
-                            valueOfShutter = 1 / valueOfShutter;
+                            // If N fails to parse or is 0, the value stays 0 (no fraction).
+                            if (valueOfShutter != 0)
+                                valueOfShutter = 1 / valueOfShutter;
                         }
                         else
                         {

@@ -9,5 +9,12 @@ public enum MatchedObject
     Person,
     Location,
     PictureParent, // .NET File object type is object + "name" + other info as well
-    Folder
+    Folder,
+    // Kinds of text matches the search box offers.
+    Faces,
+    Comments,
+    Titles,
+    DateTaken,
+    DateAdded,
+    FullText
 }

@@ -52,6 +52,14 @@ namespace Storage.Tests
             Assert.Contains(there, ex.Geo_GetGPSPhotos());
             Assert.DoesNotContain(home, ex.Geo_GetGPSPhotos());
 
+            // The place keeps its single picture when the library is opened again.
+            db.sSaveDB();
+            db = TestLibrary.Reopen();
+            ex = db.Executor;
+            place = Assert.Single(ex.Geo_GetLocations());
+            there = ex.GetPictureFileByID(there.ObjID);
+            Assert.Equal(new[] { there }, ex.Geo_GetFiles(place));
+
             db.ExecCommand(new Location_Remove(new List<PictureFile> { there }));
             Assert.Empty(ex.Geo_Get(there));
         }

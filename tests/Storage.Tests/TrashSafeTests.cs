@@ -61,6 +61,19 @@ namespace Storage.Tests
             db.ExecCommand(new Safe_ChangePassword(safe, "pw2"));
             Assert.Equal("pw2", safe.Pass);
             Assert.NotEqual("pw1", safe.Pass);
+
+            // An open safe is closed again when the library is opened anew.
+            db.sSaveDB();
+            var again = TestLibrary.Reopen();
+            var reloaded = again.Executor.Safes.Single(s => s.ObjID == safe.ObjID);
+            Assert.False(reloaded.IsOpened());
+            Assert.DoesNotContain(again.Executor.FilesWithOutProtected(), p => p.ObjID == secret.ObjID);
+
+            // A wrong password opens nothing; the right one opens the safe.
+            again.Executor.Safes_ProcessTag("pw1");
+            Assert.False(reloaded.IsOpened());
+            again.Executor.Safes_ProcessTag("pw2");
+            Assert.True(reloaded.IsOpened());
         }
     }
 }

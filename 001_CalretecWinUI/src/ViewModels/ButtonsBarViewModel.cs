@@ -11,15 +11,9 @@ using CommunityToolkit.Mvvm.Input;
 using Microsoft.UI.Xaml;
 using Calretec.BusinessLogic;
 using Calretec.BusinessLogic.Notifications;
-using Calretec.Coroutines.Coroutines;
 using Calretec.Models;
 using uCoreServices;
 using uPhoto.Controls;
-using uPhoto.Coroutines.Dialogs;
-using uPhoto.Coroutines.Filters;
-using uPhoto.Coroutines.WebDav;
-using uPhoto.CustomControls;
-using uPhoto.Forms;
 using uStorage.Data;
 
 namespace Calretec.WinUI.ViewModels;

@@ -52,8 +52,8 @@ namespace Calretec.Engine.Adorners
             PropertyChangedEventManager.AddListener(CropBehavior, this, nameof(CropBehavior.IsStraightening));
             PropertyChangedEventManager.AddListener(CropBehavior, this, nameof(CropBehavior.DragStartPosition));
             PropertyChangedEventManager.AddListener(CropBehavior, this, nameof(CropBehavior.DragCurrentPosition));
-            PropertyChangedEventManager.AddListener(CropBehavior, this, nameof(CropBehavior.DragState));
-            PropertyChangedEventManager.AddListener(CropBehavior, this, nameof(CropBehavior.SelectedSnapGuides));
+            PropertyChangedEventManager.AddListener(CropBehavior, this, "DragState");
+            PropertyChangedEventManager.AddListener(CropBehavior, this, "SelectedSnapGuides");
         }
 
         private void UnregisterCropBehavior()
@@ -62,8 +62,8 @@ namespace Calretec.Engine.Adorners
             PropertyChangedEventManager.RemoveListener(CropBehavior, this, nameof(CropBehavior.IsStraightening));
             PropertyChangedEventManager.RemoveListener(CropBehavior, this, nameof(CropBehavior.DragStartPosition));
             PropertyChangedEventManager.RemoveListener(CropBehavior, this, nameof(CropBehavior.DragCurrentPosition));
-            PropertyChangedEventManager.RemoveListener(CropBehavior, this, nameof(CropBehavior.DragState));
-            PropertyChangedEventManager.RemoveListener(CropBehavior, this, nameof(CropBehavior.SelectedSnapGuides));
+            PropertyChangedEventManager.RemoveListener(CropBehavior, this, "DragState");
+            PropertyChangedEventManager.RemoveListener(CropBehavior, this, "SelectedSnapGuides");
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace Calretec.Engine.Adorners
                 }
             }
 
-            var state = CropBehavior.CropHelper;
+            var state = CropBehavior.cropHelper;
 
             // draw the uncropped portion
             drawingContext.PushClip(new RectangleGeometry(state.CropRect));
@@ -156,7 +156,7 @@ namespace Calretec.Engine.Adorners
             if (borderGeometry != null && !borderGeometry.IsEmpty())
             {
                 // draw snap guides border
-                drawingContext.DrawGeometry(Windows.Brushes.White, BoldWhitePen, borderGeometry);
+                drawingContext.DrawGeometry(Brushes.White, BoldWhitePen, borderGeometry);
             }
 
             // draw drag lines

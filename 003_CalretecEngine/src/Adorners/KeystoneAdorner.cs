@@ -115,15 +115,15 @@ namespace Calretec.Engine.Adorners
 			PropertyChangedEventManager.AddListener(KeystoneBehavior, this, nameof(KeystoneBehavior.CurrentAction));
 			// Line and margin changes reach no cached field; they only go through
 			// OnReceivePropertyChanged so the overlay redraws.
-			PropertyChangedEventManager.AddListener(KeystoneBehavior, this, nameof(KeystoneBehavior.TopLine));
-			PropertyChangedEventManager.AddListener(KeystoneBehavior, this, nameof(KeystoneBehavior.RightLine));
-			PropertyChangedEventManager.AddListener(KeystoneBehavior, this, nameof(KeystoneBehavior.BottomLine));
-			PropertyChangedEventManager.AddListener(KeystoneBehavior, this, nameof(KeystoneBehavior.LeftLine));
-			PropertyChangedEventManager.AddListener(KeystoneBehavior, this, nameof(KeystoneBehavior.MarginLeft));
-			PropertyChangedEventManager.AddListener(KeystoneBehavior, this, nameof(KeystoneBehavior.MarginTop));
-			PropertyChangedEventManager.AddListener(KeystoneBehavior, this, nameof(KeystoneBehavior.MarginRight));
-			PropertyChangedEventManager.AddListener(KeystoneBehavior, this, nameof(KeystoneBehavior.MarginBottom));
-			PropertyChangedEventManager.AddListener(KeystoneBehavior, this, nameof(KeystoneBehavior.MarginLocked));
+			PropertyChangedEventManager.AddListener(KeystoneBehavior, this, "TopLine");
+			PropertyChangedEventManager.AddListener(KeystoneBehavior, this, "RightLine");
+			PropertyChangedEventManager.AddListener(KeystoneBehavior, this, "BottomLine");
+			PropertyChangedEventManager.AddListener(KeystoneBehavior, this, "LeftLine");
+			PropertyChangedEventManager.AddListener(KeystoneBehavior, this, "MarginLeft");
+			PropertyChangedEventManager.AddListener(KeystoneBehavior, this, "MarginTop");
+			PropertyChangedEventManager.AddListener(KeystoneBehavior, this, "MarginRight");
+			PropertyChangedEventManager.AddListener(KeystoneBehavior, this, "MarginBottom");
+			PropertyChangedEventManager.AddListener(KeystoneBehavior, this, "MarginLocked");
 		}
 
 		private void OnDisconnect()
@@ -132,15 +132,15 @@ namespace Calretec.Engine.Adorners
 			PropertyChangedEventManager.RemoveListener(KeystoneBehavior, this, nameof(KeystoneBehavior.SelectedItem));
 			PropertyChangedEventManager.RemoveListener(KeystoneBehavior, this, nameof(KeystoneBehavior.HoverItem));
 			PropertyChangedEventManager.RemoveListener(KeystoneBehavior, this, nameof(KeystoneBehavior.CurrentAction));
-			PropertyChangedEventManager.RemoveListener(KeystoneBehavior, this, nameof(KeystoneBehavior.TopLine));
-			PropertyChangedEventManager.RemoveListener(KeystoneBehavior, this, nameof(KeystoneBehavior.RightLine));
-			PropertyChangedEventManager.RemoveListener(KeystoneBehavior, this, nameof(KeystoneBehavior.BottomLine));
-			PropertyChangedEventManager.RemoveListener(KeystoneBehavior, this, nameof(KeystoneBehavior.LeftLine));
-			PropertyChangedEventManager.RemoveListener(KeystoneBehavior, this, nameof(KeystoneBehavior.MarginLeft));
-			PropertyChangedEventManager.RemoveListener(KeystoneBehavior, this, nameof(KeystoneBehavior.MarginTop));
-			PropertyChangedEventManager.RemoveListener(KeystoneBehavior, this, nameof(KeystoneBehavior.MarginRight));
-			PropertyChangedEventManager.RemoveListener(KeystoneBehavior, this, nameof(KeystoneBehavior.MarginBottom));
-			PropertyChangedEventManager.RemoveListener(KeystoneBehavior, this, nameof(KeystoneBehavior.MarginLocked));
+			PropertyChangedEventManager.RemoveListener(KeystoneBehavior, this, "TopLine");
+			PropertyChangedEventManager.RemoveListener(KeystoneBehavior, this, "RightLine");
+			PropertyChangedEventManager.RemoveListener(KeystoneBehavior, this, "BottomLine");
+			PropertyChangedEventManager.RemoveListener(KeystoneBehavior, this, "LeftLine");
+			PropertyChangedEventManager.RemoveListener(KeystoneBehavior, this, "MarginLeft");
+			PropertyChangedEventManager.RemoveListener(KeystoneBehavior, this, "MarginTop");
+			PropertyChangedEventManager.RemoveListener(KeystoneBehavior, this, "MarginRight");
+			PropertyChangedEventManager.RemoveListener(KeystoneBehavior, this, "MarginBottom");
+			PropertyChangedEventManager.RemoveListener(KeystoneBehavior, this, "MarginLocked");
 		}
 
 		protected override bool OnReceivePropertyChanged(object sender, string propertyName)

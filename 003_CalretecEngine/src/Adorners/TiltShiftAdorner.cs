@@ -284,7 +284,7 @@ namespace Calretec.Engine.Adorners
 
 				// Shadows the field r1 with the brush radius from the behavior; the cached
 				// brushSize is not used for this.
-				double r1 = TiltShiftBehavior.GetRealBrushSize ();
+				double r1 = TiltShiftBehavior.BrushRadius ();
 
 				dc.DrawEllipse (new SolidColorBrush (Color.FromArgb (128, 0, 0, 0)), null, 
                    pointerPos.Value, r3, r3);

@@ -20,7 +20,7 @@ namespace Calretec.Engine.Adorners;
 /// lines while dragging. Nothing is drawn unless a WatermarkBehavior is set and its
 /// Settings.IsActive is true.
 /// </summary>
-public class WatermarkAdorner : AdornerBase
+public partial class WatermarkAdorner : AdornerBase
 {
     public WatermarkAdorner(EngineView view, UIElement adornedElement)
         : base(view, adornedElement)
@@ -198,25 +198,25 @@ public class WatermarkAdorner : AdornerBase
         PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.Angle));
         PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.Width));
         PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.Height));
-        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.CropRect));
-        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.CropAngle));
-        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.CanvasSize));
-        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.FontBoldItalicStyle));
-        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.FontFamily));
-        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.FontSize));
-        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.FontStretch));
-        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.FontStyle));
-        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.FontWeight));
-        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.TextFillId));
-        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.TextOutlineId));
-        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.TextBackgroundId));
-        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.TextOutlineThickness));
-        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.TextPadding));
-        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.TextOpacity));
-        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.TextAlignment));
-        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.TextWrapping));
-        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.MaxWidth));
-        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.MaxHeight));
+        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, "CropRect");
+        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, "CropAngle");
+        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, "CanvasSize");
+        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, "FontBoldItalicStyle");
+        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, "FontFamily");
+        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, "FontSize");
+        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, "FontStretch");
+        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, "FontStyle");
+        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, "FontWeight");
+        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, "TextFillId");
+        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, "TextOutlineId");
+        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, "TextBackgroundId");
+        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, "TextOutlineThickness");
+        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, "TextPadding");
+        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, "TextOpacity");
+        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, "TextAlignment");
+        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, "TextWrapping");
+        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, "MaxWidth");
+        PropertyChangedEventManager.AddListener(this.WatermarkBehavior, this, "MaxHeight");
         InvalidateVisual();
     }
 
@@ -230,26 +230,26 @@ public class WatermarkAdorner : AdornerBase
         PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.Angle));
         PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.Width));
         PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.Height));
-        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.CropRect));
-        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.CropAngle));
-        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.CanvasSize));
-        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.FontBoldItalicStyle));
+        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, "CropRect");
+        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, "CropAngle");
+        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, "CanvasSize");
+        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, "FontBoldItalicStyle");
         PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.TextBoxes));
-        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.FontFamily));
-        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.FontSize));
-        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.FontStretch));
-        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.FontStyle));
-        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.FontWeight));
-        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.TextFillId));
-        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.TextOutlineId));
-        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.TextBackgroundId));
-        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.TextOutlineThickness));
-        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.TextPadding));
-        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.TextOpacity));
-        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.TextAlignment));
-        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.TextWrapping));
-        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.MaxHeight));
-        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, nameof(this.WatermarkBehavior.MaxWidth));
+        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, "FontFamily");
+        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, "FontSize");
+        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, "FontStretch");
+        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, "FontStyle");
+        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, "FontWeight");
+        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, "TextFillId");
+        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, "TextOutlineId");
+        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, "TextBackgroundId");
+        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, "TextOutlineThickness");
+        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, "TextPadding");
+        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, "TextOpacity");
+        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, "TextAlignment");
+        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, "TextWrapping");
+        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, "MaxHeight");
+        PropertyChangedEventManager.RemoveListener(this.WatermarkBehavior, this, "MaxWidth");
     }
 
     protected override void OnActiveToolBehaviorChanged(ToolBehavior toolBehavior)
@@ -317,7 +317,7 @@ public class WatermarkAdorner : AdornerBase
                     Point start = snapLine.LineStart;
                     Point end = snapLine.LineEnd;
 
-                    if (snapLine.Orientation == Orientation.Horizontal)
+                    if (snapLine.Orientation == SnapLineOrientation.Horizontal)
                     {
                         // Guides are only ever lengthened to span the view rect, never shortened.
                         // For example, a horizontal line from X 100 to 200 with a view rect from 0
@@ -340,7 +340,7 @@ public class WatermarkAdorner : AdornerBase
                     // at start.Y 50 gives a band from Y 38 to 50.
                     if (snapLine.OffsetRelativeToTarget != 0)
                     {
-                        if (snapLine.Orientation == Orientation.Horizontal)
+                        if (snapLine.Orientation == SnapLineOrientation.Horizontal)
                         {
                             var rect = new Rect(Math.Min(start.X, end.X), start.Y + Math.Min(0, snapLine.OffsetRelativeToTarget),
                                 Math.Abs(end.X - start.X), Math.Abs(snapLine.OffsetRelativeToTarget));
@@ -483,15 +483,15 @@ public class WatermarkAdorner : AdornerBase
                     // Each icon is fitted into a 16 by 16 box and shifted back by half of the
                     // fitted size. It is then scaled for zoom, and finally moved by m10, m11 or
                     // m12 to a handle centre. In m1 * m10, m1 is applied first.
-                    var r0 = _rotateHandleGeometry.Bounds.GetStretchedRectAndMatrix(new Rect(0, 0, 16d, 16d), Stretch.Uniform, ref m1);
+                    var r0 = _rotateHandleGeometry.Bounds.GetStretchedRectAndMatrix(new Rect(0, 0, 16d, 16d), Stretch.Uniform, out m1);
                     m1.Translate(-r0.Width * 0.5, -r0.Height * 0.5);
                     m1.Scale(_invZoomFactor, _invZoomFactor);
 
-                    var r1 = _deleteHandleGeometry.Bounds.GetStretchedRectAndMatrix(new Rect(0, 0, 16d, 16d), Stretch.Uniform, ref m2);
+                    var r1 = _deleteHandleGeometry.Bounds.GetStretchedRectAndMatrix(new Rect(0, 0, 16d, 16d), Stretch.Uniform, out m2);
                     m2.Translate(-r1.Width * 0.5, -r1.Height * 0.5);
                     m2.Scale(_invZoomFactor, _invZoomFactor);
 
-                    var r2 = _resizeHandleGeometry.Bounds.GetStretchedRectAndMatrix(new Rect(0, 0, 16d, 16d), Stretch.Uniform, ref m3);
+                    var r2 = _resizeHandleGeometry.Bounds.GetStretchedRectAndMatrix(new Rect(0, 0, 16d, 16d), Stretch.Uniform, out m3);
                     m3.Translate(-r2.Width * 0.5, -r2.Height * 0.5);
                     m3.Scale(_invZoomFactor, _invZoomFactor);
 
@@ -524,7 +524,7 @@ public class WatermarkAdorner : AdornerBase
                 dc.DrawRectangle(null, YellowPen, rect);
             }
 
-            else if (currentAction == WatermarkBehavior.Action.Create && item == TextBoxes.Last() && this.WatermarkBehavior.NewTextBoxInfo is not null)
+            else if (currentAction == WatermarkBehavior.Action.Create && item == TextBoxes.Last() && this.WatermarkBehavior.m_CreatedTextBoxInfoViewModel is not null)
             {
                 dc.DrawRectangle(null, YellowPen, rect);
             }

@@ -23,8 +23,8 @@ public partial class PresetGalleryDialog : Window
 
         if (cvs.View.CanGroup)
         {
-            var groupDescription = new PropertyGroupDescription(nameof(Preset.Category));
-            // Presets sharing a Category value form one group; group headers follow the order in
+            var groupDescription = new PropertyGroupDescription(nameof(Preset.GroupName));
+            // Presets sharing a GroupName value form one group; group headers follow the order in
             // which categories first appear.
             cvs.View.GroupDescriptions.Add(groupDescription);
         }

@@ -16,6 +16,8 @@ namespace Calretec.Engine.Models
 	/// </summary>
 	public class EnlargeSettings : SettingsBase
 	{
+		// The settings this group belongs to: crop and orientation decide the size being enlarged.
+		private Settings _rootTransform => Host;
 
 		public EnlargeSettings()
 		{

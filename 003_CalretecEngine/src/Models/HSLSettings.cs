@@ -388,8 +388,8 @@ namespace Calretec.Engine.Models
             var keys = new List<double>();
             var values = new List<float3>();
 
-            var hueStops = BlackAndWhiteSettings.BuildHueStops(HueStops);
-            var smoothness = BlackAndWhiteSettings.BuildHueStops(Smoothness, hueStops);
+            var hueStops = BlackAndWhiteSettings.Unwrap(HueStops);
+            var smoothness = BlackAndWhiteSettings.GoodSmoothness(Smoothness, hueStops);
 
             var count = hueStops.Length;
             for (var i = 0; i < count; i++)
@@ -447,14 +447,14 @@ namespace Calretec.Engine.Models
 				Blue,
 				Magenta };
 
-            return BlackAndWhiteSettings.BuildBlackWhiteTable(hueStops, baseLightness, 30,
+            return BlackAndWhiteSettings.GetTable(hueStops, baseLightness, 30,
                 baseLuminosity, hasMask ? float.MinValue : -1.0, hasMask ? float.MaxValue : 1.0, !hasMask);
         }
 
         public dng_1d_table GetHueTable(double baseHue)
         {
-            var hueStops = BlackAndWhiteSettings.BuildHueStops(HueStops);
-            var smoothness = BlackAndWhiteSettings.BuildHueStops(Smoothness, hueStops);
+            var hueStops = BlackAndWhiteSettings.Unwrap(HueStops);
+            var smoothness = BlackAndWhiteSettings.GoodSmoothness(Smoothness, hueStops);
 
             var baseValues = new double[] {
 			    HueRed,
@@ -464,14 +464,14 @@ namespace Calretec.Engine.Models
 				HueBlue,
 				HueMagenta};
 
-            return BlackAndWhiteSettings.BuildBlackWhiteTable(hueStops, baseValues,
+            return BlackAndWhiteSettings.GetTable(hueStops, baseValues,
                 smoothness, baseHue, float.MinValue, float.MaxValue, false);
         }
 
         public dng_1d_table GetSaturationTable(double baseSaturation, bool hasMask)
         {
-            var hueStops = BlackAndWhiteSettings.BuildHueStops(HueStops);
-            var smoothness = BlackAndWhiteSettings.BuildHueStops(Smoothness, hueStops);
+            var hueStops = BlackAndWhiteSettings.Unwrap(HueStops);
+            var smoothness = BlackAndWhiteSettings.GoodSmoothness(Smoothness, hueStops);
 
             var baseValues = new double[] {
 			    SaturationRed,
@@ -483,14 +483,14 @@ namespace Calretec.Engine.Models
 
             // Saturation is passed as a 1 + s scale, so its unmasked range [0, 2] has neutral at
             // 1.
-            return BlackAndWhiteSettings.BuildBlackWhiteTable(hueStops, baseValues,
+            return BlackAndWhiteSettings.GetTable(hueStops, baseValues,
                 smoothness, 1.0 + baseSaturation, hasMask ? float.MinValue : 0.0, hasMask ? float.MaxValue : 2.0, false);
         }
 
         public dng_1d_table GetLuminosityTable(double baseLuminosity, bool hasMask)
         {
-            var hueStops = BlackAndWhiteSettings.BuildHueStops(HueStops);
-            var smoothness = BlackAndWhiteSettings.BuildHueStops(Smoothness, hueStops);
+            var hueStops = BlackAndWhiteSettings.Unwrap(HueStops);
+            var smoothness = BlackAndWhiteSettings.GoodSmoothness(Smoothness, hueStops);
 
             var baseValues = new double[] {
 			    LuminanceRed,
@@ -500,17 +500,17 @@ namespace Calretec.Engine.Models
 				LuminanceBlue,
 				LuminanceMagenta};
 
-            return BlackAndWhiteSettings.BuildBlackWhiteTable(hueStops, baseValues,
+            return BlackAndWhiteSettings.GetTable(hueStops, baseValues,
                 smoothness, baseLuminosity, hasMask ? float.MinValue : -1.0, hasMask ? float.MaxValue : 1.0, !hasMask);
         }
 
         public dng_1d_table GetMaskTable()
         {
-            var hueStops = BlackAndWhiteSettings.BuildHueStops(HueStops);
-            var smoothness = BlackAndWhiteSettings.BuildHueStops(Smoothness, hueStops);
+            var hueStops = BlackAndWhiteSettings.Unwrap(HueStops);
+            var smoothness = BlackAndWhiteSettings.GoodSmoothness(Smoothness, hueStops);
             
             // Table that isolates the band picked by ShowMaskIndex, used for the mask preview.
-            return BlackAndWhiteSettings.BuildHueTable(hueStops, ShowMaskIndex, smoothness);
+            return BlackAndWhiteSettings.ShowMask(hueStops, ShowMaskIndex, smoothness);
         }
     }
 }

@@ -97,7 +97,7 @@ namespace Calretec.Engine.Models
 
             XMP xmp = new();
             Calretec.Imaging.Xmp.EXIF xmpEXIF = new();
-            IPTC xmpIPTC = new();
+            Calretec.Imaging.Xmp.IPTC xmpIPTC = new();
 
             xmp.Read(metadata);
             xmpEXIF.Read(metadata);
@@ -180,12 +180,12 @@ namespace Calretec.Engine.Models
                 var allProperties = GetType().GetProperties();
                 foreach (var p in allProperties)
                 {
-                    var field = GetType().GetField("_" + p.Name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-                    if (field != null)
+                    var @field = GetType().GetField("_" + p.Name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                    if (@field != null)
                     {
                         // The casts assume every paired field holds a string; a non-string pair
                         // would throw here.
-                        if ((string?)p.GetValue(this, null) != (string?)field.GetValue(this))
+                        if ((string?)p.GetValue(this, null) != (string?)@field.GetValue(this))
                             return false;
                     }
                 }

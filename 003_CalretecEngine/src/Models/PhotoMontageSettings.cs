@@ -10,6 +10,7 @@ using System.Windows.Media.Imaging;
 
 using Newtonsoft.Json;
 
+using Calretec.Engine.Tools;
 using Calretec.Engine.Tools.Behaviors;
 using Calretec.Core.MVVM;
 using Calretec.Imaging;

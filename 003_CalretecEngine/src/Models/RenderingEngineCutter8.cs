@@ -19,6 +19,8 @@ public sealed class RenderingEngineCutter8 : RenderingEngine
     private int _renderingLevel = 10;
     internal readonly object bitmapLock = new();
     internal SuperGrabCutCache? _currentBitmap;
+    /// <summary>Taken by the view model while it swaps the mask cache and renders from it.</summary>
+    internal readonly object _grabCutCacheLock = new object();
 
     public RenderingEngineCutter8(string path) : base(path)
     {

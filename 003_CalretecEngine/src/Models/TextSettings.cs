@@ -50,7 +50,7 @@ namespace Calretec.Engine.Models
                     obj.PropertyChanged += this.Strokes_PropertyChanged;
             // A null name tells listeners that every property may have changed, including
             // IsDefault and IsIdentity.
-            base.RaisePropertyChanged(null);
+            base.RaisePropertyChanged((string)null);
         }
         void Strokes_PropertyChanged(object sender, PropertyChangedEventArgs e) {
             // Only detailed changes carry old and new values, so plain notifications are not

@@ -58,7 +58,7 @@ namespace Calretec.Engine.Models {
 					obj.PropertyChanged += this.Strokes_PropertyChanged;
 			// A null name refreshes every property, since identity and default state may depend on
 			// the strokes.
-			base.RaisePropertyChanged(null);
+			base.RaisePropertyChanged((string)null);
 		}
 		void Strokes_PropertyChanged(object sender, PropertyChangedEventArgs e) {
 			// The cast throws if a non-StrokeInfo object is hooked to this handler.

@@ -35,7 +35,7 @@ namespace Calretec.Engine.Tools
 			this.behavior=behavior;
 			// Delete removes this entry from the owning crop behavior; it is enabled only for
 			// user-defined ratios.
-			DeleteCommand = new RelayCommandOld(cr => this.behavior.RemoveAspect(this), (cr) => CanDelete(cr));
+			DeleteCommand = new RelayCommandOld(cr => this.behavior.RemoveMyCrop(this), (cr) => CanDelete(cr));
 		}
 		public void Swap(bool? isPortrait)
 		{
@@ -56,8 +56,11 @@ namespace Calretec.Engine.Tools
 		{
 			return IsUser;
 		}
-		/// <summary>The name of the ratio itself, without the suffix Title adds.</summary>
-		public string CropRatioName => cropRatio?.Name;
+		/// <summary>
+		/// The name of the ratio itself, without the suffix Title adds; the unconstrained ratio,
+		/// which has no name of its own, is "Unconstrained".
+		/// </summary>
+		public string CropRatioName => cropRatio == null ? null : cropRatio.Name ?? (cropRatio.IsUnconstrained ? "Unconstrained" : null);
 
 		public string Title
 		{

@@ -66,7 +66,7 @@ namespace Calretec.Engine.Tools
                 {
                     // For a photomontage the container is the selected backdrop's size rather than
                     // the view model's pixel size without frame.
-                    var size = photomontageBehavior.Tool.GetBackgroundSize(photomontageBehavior.SelectedBackdrop.FullName);
+                    var size = photomontageBehavior.ActiveViewModel.Settings.PhotoMontage.GetBackgroundSize(photomontageBehavior.SelectedBackdrop.FullName);
                     AddSnapLines(new Rect(0, 0, size.Width, size.Height), true, true, true);
                 }
                 else

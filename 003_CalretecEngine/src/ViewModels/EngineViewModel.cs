@@ -337,14 +337,14 @@ namespace Calretec.Engine.ViewModels
 
             SuperGrabCutCache grabCut;
 
-            grabCut = renderingEngine8.GetComputedGrabCut(renderingEngineSettings, default(CancellationToken));
+            grabCut = renderingEngine8.GenerateMask(renderingEngineSettings, default(CancellationToken));
             BitmapSource renderedImage = null;
             // The cache swap and the render must happen under the cutter's lock so a concurrent
             // render does not see a half-updated cache.
             lock (renderingEngine8._grabCutCacheLock)
             {
                 // A null result keeps the previous cut instead of clearing it.
-                renderingEngine8.GrabCutCache = grabCut ?? renderingEngine8.GrabCutCache;
+                renderingEngine8._currentBitmap = grabCut ?? renderingEngine8._currentBitmap;
                 renderedImage = renderingEngine8.CreateRenderChain(this.RenderingEngine.ImagePyramid.Last(), renderingEngineSettings, 1.0, ColorContextHelper.sRgbColorContext, PixelFormats.Bgra32, false, false);
             }
             

@@ -9,9 +9,7 @@ namespace uStorage.Data
     {
         public GoogleAlbumsSet()
         {
-            // Shares the enum value with FlickrAlbumsSet, so code that tests Type alone cannot
-            // tell the two apart.
-            Type = AlbumType.FlickrAlbumsSet;
+            Type = AlbumType.GoogleAlbumsSet;
         }
     }
 }

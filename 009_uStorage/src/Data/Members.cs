@@ -6,6 +6,15 @@ using uStorage.Data.Albums;
 // Stored ones take new protobuf tags after the existing ones.
 namespace uStorage.Data
 {
+    public partial class DbBase
+    {
+        /// <summary>Runs on each object read from the library file (the root type carries the hook).</summary>
+        [ProtoAfterDeserialization]
+        protected internal virtual void AfterLoad()
+        {
+        }
+    }
+
     public abstract partial class DbPhysical
     {
         /// <summary>The group (album set) the object was made for; copied with the object.</summary>
@@ -442,5 +451,14 @@ namespace uStorage.Data
     {
         /// <summary>Where the upload stands.</summary>
         [ProtoMember(20)] public WebAlbumTaskStatus Status;
+    }
+}
+
+namespace uStorage.Data
+{
+    public sealed partial class Safe
+    {
+        /// <summary>A safe read from the library file starts closed.</summary>
+        protected internal override void AfterLoad() => Status = SafeStatus.Close;
     }
 }

@@ -7,8 +7,8 @@ namespace uStorage.Data
 {
     /// <summary>
     /// The constructor is skipped on load, so the visible=true and Status=Close initializers apply
-    /// only to new objects. After a load, Status holds its default value Open, since it is not
-    /// serialized.
+    /// only to new objects. Status is not serialized: a loaded safe is set Closed before its data
+    /// is read.
     /// </summary>
     [ProtoBuf.ProtoContract(SkipConstructor = true)]
     public sealed partial class Safe : DbBase, IThumbObject, ISafe

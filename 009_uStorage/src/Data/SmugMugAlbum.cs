@@ -32,7 +32,7 @@ namespace uStorage.Data
         /// </summary>
         public override string URLToGo()
         {
-            return string.IsNullOrEmpty(FlickrSetUrl) ? "https://www.google.com" : FlickrSetUrl;
+            return string.IsNullOrEmpty(FlickrSetUrl) ? "https://www.smugmug.com" : FlickrSetUrl;
         }
         public override string StorageFolderName => "SmugMug";
 

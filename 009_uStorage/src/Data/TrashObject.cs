@@ -34,18 +34,18 @@ namespace uStorage.Data
         /// </summary>
         public string GetName()
         {
-            DbBase deletedObject = this.Executor.ObjectNullable(DeletedObjectID);
+            DbBase deletedObject = (this.Executor ?? DB.DBInstance.Executor).ObjectNullable(DeletedObjectID);
             if (deletedObject == null)
                 return string.Empty;
             return ((DbPhysical)deletedObject).GetName();
         }
         public string GetDescription()
         {
-            return ((DbPhysical)this.Executor.Obj(DeletedObjectID)).GetDescription();
+            return ((DbPhysical)(this.Executor ?? DB.DBInstance.Executor).Obj(DeletedObjectID)).GetDescription();
         }
         public uCoreServices.Enumerations.SpecialEffect GetEffectType()
         {
-            return ((DbPhysical)this.Executor.Obj(DeletedObjectID)).GetEffectType();
+            return ((DbPhysical)(this.Executor ?? DB.DBInstance.Executor).Obj(DeletedObjectID)).GetEffectType();
         }
     }
 }

@@ -30,7 +30,7 @@ namespace Calretec.Engine.Tools.Behaviors
         /// With selectedOnly set, only selected elements are candidates; elements in
         /// ignoredElements are skipped, and null means none are skipped.
         /// </summary>
-        IAldeTroElement GetSelectableElementAtPoint(Point pointerPosition, bool selectedOnly, IList<IAldeTroElement> ignoredElements = null);
+        IAldeTroElement GetSelectableElementAtPoint(Point pointerPosition, bool selectedOnly = false, IList<IAldeTroElement> ignoredElements = null);
 
         /// <summary>
         /// Returns every element under the point, not just one.

@@ -324,7 +324,7 @@ namespace Calretec.Engine.Tools.Behaviors
                 double num3 = 0;
                 // The helper takes the squared radius and decides the hit. The out values it fills
                 // are not used here.
-                return CollisionHelper.GetClosestPointOnLineSegment(hitPoint, p1, p2, rr, ref num1, ref closestPoint, ref num3);
+                return CollisionHelper.GetClosestPointOnLineSegment(hitPoint, p1, p2, rr, out num1, out closestPoint, out num3);
             }
 
             public override bool HitTest(Point hitPoint, Rect bounds, Matrix matrix, double zoom)

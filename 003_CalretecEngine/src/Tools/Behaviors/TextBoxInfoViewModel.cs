@@ -163,7 +163,7 @@ namespace Calretec.Engine.Tools.Behaviors
             rtb.SetBinding(Control.BorderBrushProperty, new Binding("Border") { Source = this });
             rtb.SetBinding(Control.BorderThicknessProperty, new Binding("ActualBorderThickness") { Source = this, Converter = new DoubleMultiplyConverter(), ConverterParameter = thicknessScale });
             rtb.SetBinding(Control.PaddingProperty, new Binding("Padding") { Source = this, Converter = new DoubleMultiplyConverter(), ConverterParameter = thicknessScale });
-            rtb.SetBinding(UIElement.VisibilityProperty, new Binding("IsTextVisible") { Source = parentVM.Settings, Converter = new BooleanToVisibilityConverter() });
+            rtb.SetBinding(UIElement.VisibilityProperty, new Binding("IsTextVisible") { Source = parentVM.Settings, Converter = new System.Windows.Controls.BooleanToVisibilityConverter() });
             var transformGroup = new TransformGroup();
             var backT = new TranslateTransform();
             var backS = new ScaleTransform();

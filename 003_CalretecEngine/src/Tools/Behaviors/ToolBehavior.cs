@@ -338,6 +338,34 @@ namespace Calretec.Engine.Tools.Behaviors
         /// The conversion helpers below all read ActiveViewModel and throw if it is null, so they
         /// are only usable while a view is active.
         /// </summary>
+        private Calretec.Core.ISceneEditTransaction _editTransaction;
+
+        /// <summary>True while this behaviour holds an open edit transaction.</summary>
+        protected bool IsEditTransactionOpen => _editTransaction != null;
+
+        /// <summary>
+        /// Opens one edit transaction on the document for the gesture in progress; a second call
+        /// while it is open does nothing. Edits made inside a view-model settings block go into
+        /// that block.
+        /// </summary>
+        protected void EnsureEditTransaction(string description)
+        {
+            if (_editTransaction != null || ActiveViewModel?.Document == null)
+                return;
+            _editTransaction = ActiveViewModel.Document.CreateEditTransaction(description);
+        }
+
+        /// <summary>Commits and closes the open edit transaction; without one it does nothing.</summary>
+        protected void CommitEditTransaction()
+        {
+            if (_editTransaction == null)
+                return;
+            var transaction = _editTransaction;
+            _editTransaction = null;
+            transaction.Commit(true);
+            transaction.Dispose();
+        }
+
         /// <summary>
         /// The hidden-string decoder some behaviours call for property names. It decodes
         /// nothing: it returns a token made from its argument alone.

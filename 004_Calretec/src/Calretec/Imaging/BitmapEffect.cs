@@ -27,7 +27,7 @@ namespace Calretec.Imaging
         [DllImport("msvcrt.dll", EntryPoint = "memcpy", CallingConvention = CallingConvention.Cdecl)]
         protected static extern IntPtr CopyMemory(IntPtr dest, IntPtr src, int count);
 
-        [DllImport("KERNEL32.dll", EntryPoint = "ZeroMemory")]
+        [DllImport("KERNEL32.dll", EntryPoint = "RtlZeroMemory")]
         protected static extern void ZeroMemory(IntPtr dest, int count);
 
         public BitmapEffect(BitmapSource source)

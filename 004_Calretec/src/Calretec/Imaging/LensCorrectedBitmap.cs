@@ -363,8 +363,8 @@ namespace Calretec.Imaging
                                 // is taken at radius 1.1.
                                 var rs = rad * (1.0 + this.distortion * f1 + 0.0 * f2);
 
-                                // At the exact centre rad is 0, and rs/rad becomes NaN.
-                                uv = this.center + vec * (rs / rad);
+                                // At the exact centre rad is 0 and the sample stays at the centre.
+                                uv = this.center + vec * (rad > 0 ? rs / rad : 1.0);
 
                                 var nx = (float)uv.X;
                                 var ny = (float)uv.Y;

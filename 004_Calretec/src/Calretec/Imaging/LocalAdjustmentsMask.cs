@@ -12,7 +12,7 @@ namespace Calretec.Imaging
     /// content is constant, all zero (unmasked) or at full value (all masked), so callers can skip
     /// per-pixel work.
     /// </summary>
-    public class LocalAdjustmentsMask : BufferedBitmap
+    public partial class LocalAdjustmentsMask : BufferedBitmap
     {
         GrayBitDepth bitDepth;
         internal uint maxValue;

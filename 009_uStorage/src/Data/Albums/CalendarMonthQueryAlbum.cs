@@ -30,10 +30,9 @@ namespace uStorage.Data.Albums
 
 
         /// <summary>
-        /// The end is always day 28, so days 29 to 31 are left out of the range. For example, Jan
-        /// 2024 gives 1 Jan to 28 Jan.
+        /// The end is the last day of the month. For example, Jan 2024 gives 1 Jan to 31 Jan.
         /// </summary>
-        public DateTime DtEnd => new DateTime(Year, Month, 28);
+        public DateTime DtEnd => new DateTime(Year, Month, DateTime.DaysInMonth(Year, Month));
 
         public override SpecialEffect GetEffectType()
         {

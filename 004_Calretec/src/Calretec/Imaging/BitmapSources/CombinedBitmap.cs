@@ -33,14 +33,14 @@ namespace Calretec.Imaging.BitmapSources
         public override int PixelHeight => Source1 == null ? base.PixelHeight : Source1.PixelHeight;
         public override BitmapPalette Palette => Source1 == null ? base.Palette : Source1.Palette;
 
-        public new ChainedBitmap Clone()
+        public new CombinedBitmap Clone()
         {
-            return (ChainedBitmap)base.Clone();
+            return (CombinedBitmap)base.Clone();
         }
 
-        public new ChainedBitmap CloneCurrentValue()
+        public new CombinedBitmap CloneCurrentValue()
         {
-            return (ChainedBitmap)base.CloneCurrentValue();
+            return (CombinedBitmap)base.CloneCurrentValue();
         }
 
         protected unsafe override void CopyPixelsCore(System.Windows.Int32Rect sourceRect, IntPtr buffer, int bufferSize, int stride)

@@ -274,9 +274,9 @@ namespace Calretec.Imaging.BitmapSources
                         else
                         {
                             memoryBitmapInMemory = new MemoryBitmap(
-                                 new ColorTransformedBitmap(
+                                 new ColorSpaceConvertedBitmap(
                                      site,
-                                     m_tracker, ColorSpaces.ProPhotoRGB, PixelFormats.Prgba128Float),
+                                     m_tracker, dng_space_ProPhoto.Instance, PixelFormats.Prgba128Float),
                                  new Int32Rect(0, 0, site.PixelWidth, site.PixelHeight), 16, new Int32Size(16, 2), new Int32Size(1, 1));
                         }
                         memoryBitmapInMemory.Freeze();

@@ -104,9 +104,8 @@ namespace Calretec.Imaging.BitmapSources
                         var initial = new Plane(dir, mid).GetSignedDistanceFromPoint(point);
                         if (initial < 0)
                         {
-                            // rd is zero when _midPoint is 0, and the division then gives NaN or
-                            // infinity.
-                            maskValue = initial < -rd ? 0 : 1 - (-initial / rd);
+                            // rd is zero when _midPoint is 0: the mask then steps straight to 0.
+                            maskValue = initial < -rd || rd == 0 ? 0 : 1 - (-initial / rd);
                         }
                         else
                         {

@@ -224,7 +224,7 @@ public class MemoryBitmap : BufferedBitmap
                     tileRect.Height = IntHelper.Min(tileHeight, source.PixelHeight - tileRect.Y);
 
                     int tileDestinationOffset = destinationOffset + xPosition * _bytesPerPixel + yPosition * Stride;
-                    CopyPixels(tileRect, Buffer + tileDestinationOffset, BufferSize - tileDestinationOffset, Stride);
+                    source.CopyPixels(tileRect, Buffer + tileDestinationOffset, BufferSize - tileDestinationOffset, Stride);
                 }
             });
         }
@@ -243,7 +243,7 @@ public class MemoryBitmap : BufferedBitmap
                     tileRect.Width = IntHelper.Min(tileWidth, source.PixelWidth - tileRect.X);
                     tileRect.Height = IntHelper.Min(tileHeight, source.PixelHeight - tileRect.Y);
 
-                    CopyPixels(tileRect, Buffer + tileDestinationOffset, BufferSize - tileDestinationOffset, Stride);
+                    source.CopyPixels(tileRect, Buffer + tileDestinationOffset, BufferSize - tileDestinationOffset, Stride);
                     xPosition += tileWidth;
                 }
 

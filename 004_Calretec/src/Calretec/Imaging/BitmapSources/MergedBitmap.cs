@@ -146,13 +146,13 @@ public class MergedBitmap : CustomBitmap
         source2?.Dispose();
     }
 
-    public new ChainedBitmap Clone()
+    public new MergedBitmap Clone()
     {
-        return (ChainedBitmap)base.Clone();
+        return (MergedBitmap)base.Clone();
     }
 
-    public new ChainedBitmap CloneCurrentValue()
+    public new MergedBitmap CloneCurrentValue()
     {
-        return (ChainedBitmap)base.CloneCurrentValue();
+        return (MergedBitmap)base.CloneCurrentValue();
     }
 }

@@ -111,10 +111,9 @@ namespace Calretec.Imaging.BitmapSources
                         var subBuffer = buffer + (subRect.Y * stride + subRect.X * elementSize);
                         base.CopyPixelsCore(subRect, subBuffer, subRect.Height * stride, stride);
 
-                        // Percent of tiles done, reported only when the value changes. With a
-                        // single tile this divides 0 by 0, giving NaN, and casting that to int
-                        // gives an unspecified value.
-                        var progress = (int)Math.Round((i / (double)(tileCount - 1)) * 100);
+                        // Percent of tiles done, reported only when the value changes; a single
+                        // tile is done at once.
+                        var progress = tileCount > 1 ? (int)Math.Round((i / (double)(tileCount - 1)) * 100) : 100;
                         if (_ProgressPercentage != progress)
                         {
                             _ProgressPercentage = progress;

@@ -232,8 +232,8 @@ public class HueSaturationControl : Control
 	private void UpdateSelector()
 	{
 		// The selector's distance from the centre is Saturation as a fraction of MaxSaturation; a
-		// MaxSaturation of zero gives a division by zero.
-		Vector offset = new Vector(_radius * (Saturation / MaxSaturation), 0.0);
+		// MaxSaturation of zero keeps it at the centre.
+		Vector offset = new Vector(MaxSaturation != 0 ? _radius * (Saturation / MaxSaturation) : 0.0, 0.0);
 		Matrix matrix = default(Matrix);
 		// Matrix.Rotate takes degrees, so Hue is used as stored.
 		matrix.Rotate(Hue);

@@ -108,8 +108,7 @@ public class XmpColorant : XmpStructure
 }
 
 /// <summary>
-/// Holds a date and a time, but writes only the calendar date, so the time of day is lost on
-/// output.
+/// Holds a date and a time and writes both (XMP date form, second precision).
 /// </summary>
 public class XmpDate : IXmpObject
 {
@@ -167,7 +166,7 @@ public class XmpDate : IXmpObject
     public object GetValue()
     {
         // Fixed pattern, so the output does not depend on culture.
-        return _date.ToString("yyyy-MM-dd");
+        return _date.ToString("yyyy-MM-ddTHH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
     }
 }
 
