@@ -3,7 +3,6 @@ using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Input;
 using Calretec.BusinessLogic;
-using Calretec.WinUI.Data;
 using Calretec.WinUI.Dialogs;
 using Calretec.WinUI.ViewModels;
 using Windows.Storage.Pickers;

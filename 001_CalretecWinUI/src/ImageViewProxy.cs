@@ -1,4 +1,3 @@
-using Calretec.BusinessLogic.Mediums;
 using Calretec.WinUI.ViewModels;
 
 namespace Calretec.WinUI;

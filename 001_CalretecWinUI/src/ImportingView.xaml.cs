@@ -4,7 +4,6 @@ using Microsoft.UI.Xaml.Input;
 using Calretec.BusinessLogic.Import;
 using Calretec.WinUI.ViewModels;
 using uCoreServices;
-using uCoreServices.Bindings;
 using uCoreServices.Jobs;
 
 namespace Calretec.WinUI

@@ -67,7 +67,7 @@ public sealed partial class Map : Page
         // the constructor.
         ViewModel.DpiScale  = XamlRoot.RasterizationScale;
         MapView.ZoomLevel   = 3;
-        MapView.Center      = new Location(29.784548925794873, -3.723712120538159);
+        MapView.Center      = new global::MapControl.Location(29.784548925794873, -3.723712120538159);
     }
 
     private void MapView_DoubleTapped(object sender, DoubleTappedRoutedEventArgs e)

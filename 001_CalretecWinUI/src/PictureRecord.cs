@@ -1,4 +1,4 @@
-internal sealed class PictureRecord
+internal sealed partial class PictureRecord
 {
     /// <summary>
     /// Public value-tuple field; reading it copies both numbers, so assign whole tuples.

@@ -144,9 +144,6 @@ public partial class InstanceExecutor
         yr.Index.ExcludedIds = new HashSet<int>(yr.Index.PictureFiles.Values.Where(p => p.Favorite).Select(p => p.ID));
     }
 
-    /// <summary>Flags or unflags the picture; PictureFile_TagUpdate brings the index up to date.</summary>
-    internal void PictureFile_SetTaggedMemoryOnly(PictureFile file, bool value) => file.tagged = value;
-
     /// <summary>Marks the picture as a favourite or not; PictureFile_TagUpdate brings the index up to date.</summary>
     internal void PictureFile_SetFavoritedMemoryOnly(PictureFile file, bool value) => file.favorite = value;
 
@@ -286,11 +283,7 @@ internal sealed class FaceCompareQueue
 {
     private readonly ConcurrentDictionary<int, byte> queue = new ConcurrentDictionary<int, byte>();
 
-    internal void AddToCompareQueue(int faceId) => queue.TryAdd(faceId, 0);
-
     internal void RemoveFromCompareQueue(int faceId) => queue.TryRemove(faceId, out _);
-
-    internal int Count => queue.Count;
 }
 
 /// <summary>Adding items to a safe and taking them out (the Safe_To_DbBase links).</summary>

@@ -1,8 +1,8 @@
-// Stand-in for the package Microsoft.Xaml.Behaviors.Wpf (not served by the registry here): the
-// Behavior base classes and the Interaction.Behaviors attached collection that attaches them.
+// Stand-in for the package Microsoft.Xaml.Behaviors.Wpf (not served by the registry here): only
+// the Behavior base classes that the three behaviours of 002 derive from (AssociatedObject,
+// OnAttached, OnDetaching, and Attach/Detach that set the object). Nothing in the code attaches
+// them through Interaction.Behaviors, so that collection is not stood in for.
 using System;
-using System.Collections.ObjectModel;
-using System.Collections.Specialized;
 using System.Windows;
 
 namespace Microsoft.Xaml.Behaviors
@@ -55,50 +55,5 @@ namespace Microsoft.Xaml.Behaviors
         }
 
         protected new T AssociatedObject => (T)base.AssociatedObject;
-    }
-
-    public sealed class BehaviorCollection : ObservableCollection<Behavior>
-    {
-        private readonly DependencyObject owner;
-
-        internal BehaviorCollection(DependencyObject owner)
-        {
-            this.owner = owner;
-        }
-
-        protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
-        {
-            if (e.OldItems != null)
-                foreach (Behavior behavior in e.OldItems)
-                    behavior.Detach();
-            if (e.NewItems != null)
-                foreach (Behavior behavior in e.NewItems)
-                    behavior.Attach(this.owner);
-            base.OnCollectionChanged(e);
-        }
-
-        protected override void ClearItems()
-        {
-            foreach (Behavior behavior in this)
-                behavior.Detach();
-            base.ClearItems();
-        }
-    }
-
-    public static class Interaction
-    {
-        private static readonly DependencyProperty BehaviorsProperty =
-            DependencyProperty.RegisterAttached("ShadowBehaviors", typeof(BehaviorCollection), typeof(Interaction), new PropertyMetadata(null));
-
-        public static BehaviorCollection GetBehaviors(DependencyObject obj)
-        {
-            BehaviorCollection behaviors = (BehaviorCollection)obj.GetValue(BehaviorsProperty);
-            if (behaviors == null)
-            {
-                behaviors = new BehaviorCollection(obj);
-                obj.SetValue(BehaviorsProperty, behaviors);
-            }
-            return behaviors;
-        }
     }
 }

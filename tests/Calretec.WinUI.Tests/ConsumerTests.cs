@@ -80,6 +80,21 @@ public class ConsumerTests
     }
 
     [Fact]
+    public void A_tree_node_shows_what_the_library_holds_for_it()
+    {
+        PictureFile pic = LibraryWithSelectedPicture();
+        DataContext.Instance.LoadItems = LibraryItems.For;
+        using var consumers = new LibraryConsumers();
+
+        Messages.Instance.Publish(new NavigationToNode(new Calretec.Models.Node_Photos()));
+
+        Assert.IsType<Calretec.Models.Node_Photos>(DataContext.Instance.CurrentState.SelectedObject);
+        ThumbInfo thumb = Assert.Single(DataContext.Instance.Thumbnails);
+        Assert.Same(pic, thumb.DBObject);
+        Assert.Equal(ItemType.Photo, thumb.Type);
+    }
+
+    [Fact]
     public void Move_to_trash_takes_the_picture_out_of_the_view()
     {
         PictureFile pic = LibraryWithSelectedPicture();

@@ -27,6 +27,15 @@ public class ColorSpaceTests
     }
 
     [Fact]
+    public void PcsWhiteIsD50()
+    {
+        dng_vector_3 white = dng_xy_coord.PCStoXYZ;
+        Assert.Equal(0.9642, white[0], 3);
+        Assert.Equal(1.0, white[1], 6);
+        Assert.Equal(0.8249, white[2], 3);
+    }
+
+    [Fact]
     public void ProPhotoToSrgbKeepsWhite()
     {
         dng_matrix m = dng_matrices.ProPhotoRGBToSRGB;

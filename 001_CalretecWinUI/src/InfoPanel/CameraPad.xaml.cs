@@ -2,16 +2,10 @@ using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;
 using Calretec.BusinessLogic;
-using Calretec.BusinessLogic.Bindings;
-using Calretec.Globalization;
-using Calretec.WinUI.Navigation;
 using Calretec.WinUI.ViewModels;
 using uCoreServices;
-using uCoreServices.Bindings;
 using uCoreServices.Jobs;
-using uPhoto.Services;
 using uStorage.Data;
-using EventType = uPhoto.Common.EventType;
 
 namespace Calretec.WinUI.InfoPanel
 {

@@ -2,7 +2,6 @@ using System.Linq;
 
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
-using Calretec.Server;
 using uPhoto;
 
 namespace Calretec.WinUI.InfoPanel;

@@ -23,7 +23,7 @@ public sealed partial class LocationPad
     {
         // Locations are added first and GPS points after them, so the map centres on a GPS point
         // whenever any exists.
-        ConcurrentBag<MapControl.Location> points = new();
+        List<MapControl.Location> points = new();
 
         foreach (uStorage.Data.Location location in ViewModel.LocationsModel.locations)
         {

@@ -207,6 +207,7 @@ public sealed partial class KeywordsEdit : UserControl
 
         change.Click += (sender, e) =>
         {
+            Messages.Instance.Publish(new InfoPanelKeywordChange(keyword));
         };
 
         flyout.Items.Add(change);
@@ -218,6 +219,7 @@ public sealed partial class KeywordsEdit : UserControl
 
         delete.Click += (sender, e) =>
         {
+            Messages.Instance.Publish(new InfoPanelKeywordDelete(keyword));
         };
 
         flyout.Items.Add(delete);

@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.ComponentModel;
 using Calretec.BusinessLogic;
+using uCoreServices.TreeView;
 
 namespace Calretec.WinUI.LibraryNavigation
 {
@@ -468,7 +469,7 @@ namespace Calretec.WinUI.LibraryNavigation
                     uStorage.DB.DBInstance.Executor.Folders_ApplyRebuiltTree(tree);
                 }
 
-                var root = project(tree);
+                var root = project(tree as uStorage.VirtualFolderNode);
 
                 SetFoldersRoot(root);
                 // Expansion is restored after SetFoldersRoot because restoring works on the new
@@ -514,7 +515,7 @@ namespace Calretec.WinUI.LibraryNavigation
 
             // The in-memory tree is already rebuilt; project it fresh and carry the
             // tree state (expansion + selection) over onto the new nodes.
-            var root = project(uStorage.DB.DBInstance.Executor.VirtualFolders);
+            var root = project(uStorage.DB.DBInstance.Executor.VirtualFolders as uStorage.VirtualFolderNode);
             SetFoldersRoot(root);
             restoreExpanded(root, expanded);
 

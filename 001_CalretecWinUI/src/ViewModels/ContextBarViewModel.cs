@@ -12,7 +12,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using uCoreServices;
 using uCoreServices.Interfaces;
-using uCoreServices.Settings;
 using uCoreServices.Text;
 using uCoreServices.TreeView;
 using uPhoto;
@@ -144,7 +143,7 @@ namespace Calretec.WinUI.ViewModels
 
             this.ctx.FilterControl.ViewModel.Set(e.GetFilter());
 
-            this.ctx.HolidayFilterControl.ViewModel.Set(ProjectSettings.Family.HolidayFilter);
+            this.ctx.HolidayFilterControl.ViewModel.Set(Settings.ProjectSettings.Family.HolidayFilter);
 
             #endregion
 
@@ -167,8 +166,8 @@ namespace Calretec.WinUI.ViewModels
 
             // The two selector items mirror the nested-content setting: the first item means
             // nested and the second means flat.
-            this.ctx.SecondSelectorItem.IsSelected = !ProjectSettings.ThumbViewer.Folders_ShowNestedContent;
-            this.ctx.FirstSelectorItem.IsSelected = ProjectSettings.ThumbViewer.Folders_ShowNestedContent;
+            this.ctx.SecondSelectorItem.IsSelected = !Settings.ProjectSettings.ThumbViewer.Folders_ShowNestedContent;
+            this.ctx.FirstSelectorItem.IsSelected = Settings.ProjectSettings.ThumbViewer.Folders_ShowNestedContent;
             #endregion
 
             //webalbums

@@ -7,7 +7,6 @@ using Microsoft.UI.Xaml.Media.Imaging;
 using Calretec.BusinessLogic;
 using Calretec.BusinessLogic.IO;
 using Calretec.BusinessLogic.Import;
-using Calretec.WinUI.Data;
 using System;
 using System.IO;
 using System.Reactive.Linq;

@@ -5,11 +5,8 @@ using Microsoft.UI.Xaml.Media.Imaging;
 using Calretec.BusinessLogic;
 using Calretec.BusinessLogic.Models;
 using CommunityToolkit.Mvvm.ComponentModel;
-using Calretec.Menu;
 using Calretec.UI.Keywords;
-using Calretec.UI.Selection;
 using Calretec.WinUI.InfoPanel;
-using Calretec.WinUI.Model;
 using Calretec.WinUI.ViewModels;
 using System;
 using System.Collections.Generic;
@@ -249,7 +246,7 @@ public partial class InfoPanelViewModel : ContextViewModel
         // unchanged rather than cleared.
         if (Model.Model is PictureFile pic)
         {
-            var items = uStorage.DB.DBInstance.Executor.Faces_Get(pic).Select(a => (PersonViewModel)a);
+            var items = uStorage.DB.DBInstance.Executor.Faces_Get(pic).Select(a => new PersonViewModel(a));
             // A null placeholder person is appended only for a single still image, giving the list
             // an entry for adding a face; videos and multi-selections get none.
             if (Model.IsSingle && Model.Model is IPictureFile && Model.Model is not IVideoFile)

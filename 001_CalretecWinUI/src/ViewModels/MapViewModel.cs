@@ -376,15 +376,22 @@ namespace Calretec.WinUI.ViewModels
         {
             if (Markers == null || !Markers.Any())
                 return;
-            // The map is reset before the scales are tried. The loop only uses the last scale's
-            // result, so the returned centre is the densest cell at scale 11.
+            // The map is reset before the scales are tried. Each finer scale looks only at the
+            // photos in the densest cell of the coarser one, so the centre is refined step by step.
             Control.MapView.ZoomLevel = 2;
             Control.MapView.Center = new Location(0, 0);
             var scales = new[] { 3.0, 6.0, 9.0, 11.0 };
             var center = new Location(0, 0);
+            var candidates = Markers;
             foreach (var scale in scales)
             {
-                center = GetCenter(Markers, scale);
+                center = GetCenter(candidates, scale);
+                var metersPerPixel = GetMetersPerPixelForZoom(scale);
+                var point = GetPoint(center.Latitude, center.Longitude);
+                var cell = ((int)(point.Item1 / metersPerPixel), (int)(point.Item2 / metersPerPixel));
+                var inCell = candidates.Where(p => ((int)(p.Position.Item1 / metersPerPixel), (int)(p.Position.Item2 / metersPerPixel)) == cell).ToList();
+                if (inCell.Count > 0)
+                    candidates = inCell;
             }
             Control.MapView.Center = center;
             Control.MapView.ZoomLevel = 11;

@@ -220,11 +220,15 @@ public class OrthoState : IDisposable
 			if (uCoreServices.FAL.FAL.GetFileFormat(vFull) == Enumerations.BinaryFormat.WicRAW)
 				state.cmdDecode.Input.SkipColorConversion = true;
 
-			// Run command
-			GraphicProcessor.Commands.CommandBase.RunCommand(state.cmdDecode);
-
-			// close stream
-			strm.Close();
+			// Run command; the stream is closed even when the command throws
+			try
+			{
+				GraphicProcessor.Commands.CommandBase.RunCommand(state.cmdDecode);
+			}
+			finally
+			{
+				strm.Close();
+			}
 
 			// Set state
 			state.OrthoPhase = OrthoPhase.OrthoProcessed;
@@ -251,8 +255,9 @@ public class OrthoState : IDisposable
 						return;
 					}
 
-					// Update state
-					state.OrthoScaleMode = OrthoScaleMode.OrthoHiRes;
+					// Update state: the hi-res tiles are used only when tiling did not fail
+					if (state.OrthoPhase != OrthoPhase.OrthoError)
+						state.OrthoScaleMode = OrthoScaleMode.OrthoHiRes;
 				}
 			}
 			else

@@ -9,6 +9,7 @@ using Calretec.BusinessLogic;
 using Calretec.WinUI;
 using uCoreServices;
 using uCoreServices.Text;
+using uCoreServices.Enumerations;
 using uPhoto.Controls;
 using uStorage;
 using uStorage.Data;
@@ -75,7 +76,7 @@ namespace Calretec.WinUI.ViewModels
             List<DateTime> dates = processed.Select(x => x.Date.GetValueOrDefault()).Where(x => x != DateTime.MinValue).ToList();
             DateTime min = dates.Count > 0 ? dates.Min() : DateTime.MinValue;
             DateTime max = dates.Count > 0 ? dates.Max() : DateTime.MinValue;
-            GroupInfo group = BODescription.GroupFromFilesList(processed.Select(x => x.Thumb.File).ToList());
+            GroupInfo group = BODescription.GroupFromFilesList(processed.Select(x => x.Thumb as PictureFile).ToList());
             
             // With no dated items both bounds stay MinValue and the title is cleared; one dated
             // item gives a range with min equal to max.

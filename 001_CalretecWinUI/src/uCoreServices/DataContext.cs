@@ -41,7 +41,7 @@ namespace uCoreServices
     /// the filters. The host shows the pages (<see cref="ShowState"/>); the library fills the items
     /// of a state (<see cref="LoadItems"/>).
     /// </summary>
-    public sealed class DataContext
+    public sealed partial class DataContext
     {
         public static DataContext Instance { get; } = new DataContext();
 

@@ -1,5 +1,6 @@
 #nullable enable
 using System.Collections.Concurrent;
+using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.WindowsRuntime;
 using Calretec.WinUI.MemoryCardBrowser;
 using Microsoft.UI.Dispatching;

@@ -12,7 +12,7 @@ namespace Calretec.Controls
         /// <summary>
         /// The logical parent, else the visual one.
         /// </summary>
-        private static DependencyObject GetParentElement(DependencyObject element)
+        internal static DependencyObject GetParentElement(DependencyObject element)
         {
             DependencyObject parent = LogicalTreeHelper.GetParent(element);
             if (parent == null && (element is Visual || element is System.Windows.Media.Media3D.Visual3D))
@@ -26,13 +26,7 @@ namespace Calretec.Controls
         /// <summary>
         /// The logical parent, else the visual one.
         /// </summary>
-        private static DependencyObject GetLogicalParent(DependencyObject element)
-        {
-            DependencyObject parent = LogicalTreeHelper.GetParent(element);
-            if (parent == null && (element is Visual || element is System.Windows.Media.Media3D.Visual3D))
-                parent = VisualTreeHelper.GetParent(element);
-            return parent;
-        }
+        private static DependencyObject GetLogicalParent(DependencyObject element) => Picker.GetParentElement(element);
     }
 
     public partial class ListBoxEx

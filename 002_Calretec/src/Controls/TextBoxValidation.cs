@@ -25,11 +25,7 @@ namespace Calretec.Controls
 
         public static Brush GetValidBrush(this DependencyObject element) => (Brush)element.GetValue(ValidBrushProperty);
 
-        public static void SetValidBrush(DependencyObject element, Brush value) => element.SetValue(ValidBrushProperty, value);
-
         public static Brush GetInvalidBrush(this DependencyObject element) => (Brush)element.GetValue(InvalidBrushProperty);
-
-        public static void SetInvalidBrush(DependencyObject element, Brush value) => element.SetValue(InvalidBrushProperty, value);
 
         private static void OnFormatChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {

@@ -123,14 +123,6 @@ namespace Calretec.Core
             this.Apply(list, primary);
         }
 
-        public void ToggleSelection(T item)
-        {
-            if (this.IsSelected(item))
-                this.RemoveSelection(item);
-            else
-                this.ExtendSelection(item);
-        }
-
         public void Clear()
         {
             if (this.IsEmpty)

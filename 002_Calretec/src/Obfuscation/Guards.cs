@@ -25,8 +25,6 @@ internal static class ai
 
     public static bool kq(Vector vector1, Vector vector2) => vector1.X.IsClose(vector2.X) && vector1.Y.IsClose(vector2.Y);
 
-    public static bool kq(Point point1, Point point2) => point1.X.IsClose(point2.X) && point1.Y.IsClose(point2.Y);
-
     public static bool kr(double value1, double value2) => value1.LessThan(value2);
 
     public static bool ks(double value1, double value2) => value1.GreaterThan(value2);

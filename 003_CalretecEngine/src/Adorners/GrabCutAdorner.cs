@@ -89,7 +89,7 @@ public class GrabCutAdorner : AdornerBase {
             }
 
             this.strokes = value;
-            RaisePropertyChanged();
+            RaisePropertyChanged(nameof(Strokes));
 
             if (this.strokes is null) {
                 return;
@@ -303,7 +303,7 @@ public class GrabCutAdorner : AdornerBase {
                 this.pointerPosition is not null &&
                 this.GrabCutBehavior.DrawMode !=GrabCutDrawMode.Rectangle &&
                 this.GrabCutBehavior.DrawMode != GrabCutDrawMode.Lasso) {
-            var brushRadius = this.GrabCutBehavior.GetBrushRadius();
+            var brushRadius = this.GrabCutBehavior.BrushSizeHalf();
             dc.DrawEllipse(null, WhitePenShadow, this.pointerPosition.Value, brushRadius, brushRadius);
         }
 
@@ -316,7 +316,7 @@ public class GrabCutAdorner : AdornerBase {
                 this.pointerPosition is not null &&
                 this.GrabCutBehavior.DrawMode != GrabCutDrawMode.Rectangle &&
                 this.GrabCutBehavior.DrawMode != GrabCutDrawMode.Lasso) {
-            var brushRadius = this.GrabCutBehavior.GetBrushRadius();
+            var brushRadius = this.GrabCutBehavior.BrushSizeHalf();
             dc.DrawEllipse(null, WhitePen, this.pointerPosition.Value, brushRadius, brushRadius);
         }
 
@@ -328,13 +328,13 @@ public class GrabCutAdorner : AdornerBase {
         if (GrabCutBehavior.DrawMode == GrabCutDrawMode.Rectangle) {
             // The Rect built from two points normalizes them, so dragging in any direction gives a
             // positive size. At least two points must exist in Rectangle mode.
-            dc.DrawRectangle(null, WhitePenShadow, new Rect(GrabCutBehavior!.Points[0], GrabCutBehavior.Points[1]));
-            dc.DrawRectangle(null, WhitePen, new Rect(GrabCutBehavior.Points[0], GrabCutBehavior.Points[1]));
+            dc.DrawRectangle(null, WhitePenShadow, new Rect(GrabCutBehavior!.mLasso[0], GrabCutBehavior.mLasso[1]));
+            dc.DrawRectangle(null, WhitePen, new Rect(GrabCutBehavior.mLasso[0], GrabCutBehavior.mLasso[1]));
         }
         else if (GrabCutBehavior.DrawMode == GrabCutDrawMode.Lasso) {
             // The tolerance is divided by the zoom so simplification stays constant on screen. A
             // tolerance of 2 at zoom 4 becomes 0.5 image units.
-            var simp = GeometryHelper.Simplify(this.GrabCutBehavior.Points, (GrabCutBehavior.FittingDistanceTolerance / GrabCutBehavior.ActiveView.ZoomFactor), 10);
+            var simp = GeometryHelper.Simplify(this.GrabCutBehavior.mLasso, (GrabCutBehavior.FittingDistanceTolerance / GrabCutBehavior.ActiveView.ZoomFactor), 10);
             var lassoGeometry = GeometryHelper.GetPathGeometryFromCatmullRomSpline(simp, 1.0 / 6, false);
             lassoGeometry.Freeze();
             // Too few points can yield an empty geometry, which is skipped rather than drawn.

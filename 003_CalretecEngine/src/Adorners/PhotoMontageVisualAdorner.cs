@@ -193,7 +193,7 @@ namespace Calretec.Engine.Adorners
 		/// </summary>
 		private void SubscribePhotoMontageBehavior()
 		{
-			var backgroundSize = PhotoMontageBehavior.ViewModel.GetBackgroundSize(PhotoMontageBehavior.SelectedBackdrop.FullName);
+			var backgroundSize = PhotoMontageBehavior.ToolSettings.GetBackgroundSize(PhotoMontageBehavior.SelectedBackdrop.FullName);
 			_visual = new Canvas { Width = backgroundSize.Width, Height = backgroundSize.Height, ClipToBounds = true};
 			Children.Add(_visual);
 			Elements = PhotoMontageBehavior.Masks;
@@ -229,7 +229,7 @@ namespace Calretec.Engine.Adorners
 				// A backdrop set to null leaves the canvas at its last size.
 				if (PhotoMontageBehavior.SelectedBackdrop is not null)
 				{
-					var backgroundSize = PhotoMontageBehavior.ViewModel.GetBackgroundSize(PhotoMontageBehavior.SelectedBackdrop.FullName);
+					var backgroundSize = PhotoMontageBehavior.ToolSettings.GetBackgroundSize(PhotoMontageBehavior.SelectedBackdrop.FullName);
 					_visual.Width = backgroundSize.Width;
 					_visual.Height = backgroundSize.Height;
 				}
@@ -250,7 +250,7 @@ namespace Calretec.Engine.Adorners
 				return;
 
 			//	Obtiene tamaño de la imagen de fondo seleccionada:
-			var backgroundSize = PhotoMontageBehavior.ViewModel.GetBackgroundSize(PhotoMontageBehavior.SelectedBackdrop.FullName);
+			var backgroundSize = PhotoMontageBehavior.ToolSettings.GetBackgroundSize(PhotoMontageBehavior.SelectedBackdrop.FullName);
 
 			// The background is drawn at its pixel size from the origin, under the element canvas.
 			var rect = new Rect(0, 0, background.PixelWidth, background.PixelHeight);

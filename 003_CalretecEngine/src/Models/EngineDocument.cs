@@ -46,9 +46,23 @@ namespace Calretec.Engine.Models
         /// Each view creates a new view model, and its Ready event is forwarded as this document's
         /// Ready.
         /// </summary>
+        private EngineViewModel viewModel;
+
+        /// <summary>
+        /// The edited photo, rendered with the current settings by the document's view model and
+        /// encoded in the format of the document's file.
+        /// </summary>
+        protected override void SaveCore(Stream stream)
+        {
+            if (viewModel == null)
+                throw new InvalidOperationException("The document has no view to render from.");
+            viewModel.WriteImage(stream, System.IO.Path.GetExtension(Path), viewModel.Settings, false);
+        }
+
         public override IDocumentView CreateDefaultView()
         {
             var vm = new EngineViewModel(this);
+            viewModel = vm;
             vm.Ready += OnReady;
             return new EngineView(vm);
         }

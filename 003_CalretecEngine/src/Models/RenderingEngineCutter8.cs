@@ -22,7 +22,7 @@ public sealed class RenderingEngineCutter8 : RenderingEngine
     /// <summary>Taken by the view model while it swaps the mask cache and renders from it.</summary>
     internal readonly object _grabCutCacheLock = new object();
 
-    public RenderingEngineCutter8(string path) : base(path)
+    public RenderingEngineCutter8(string path, EventHandler<List<Exception>> readyDelegate = null) : base(path, readyDelegate)
     {
     }
 
@@ -256,7 +256,7 @@ public sealed class RenderingEngineCutter8 : RenderingEngine
         transform.Scale((float)scale, (float)scale);
         int originalImageWidthScaled = preOrientedImageWidth;
         int originalImageHeightScaled = preOrientedImageHeight;
-        var maskHelper = new MaskHelper();
+        var maskHelper = new Calretec.Imaging.BitmapSources.MaskHelper();
         BitmapSource source2 = source;
         if (settings.GrabCut.AffectsRender && _currentBitmap != null)
         {
@@ -266,7 +266,7 @@ public sealed class RenderingEngineCutter8 : RenderingEngine
             bool overlayOnly = !renderTexts && settings.GrabCut.IsInTool && settings.GrabCut.ViewMode == SelectionView.Overlay;
             // In overlay view inside the tool, the cut-out is applied at overlay opacity for
             // preview; otherwise it is applied at full strength.
-            source = new ApplyGrabCutBitmap(source, _currentBitmap, settings.GrabCut.EdgeContrast, settings.GrabCut.EdgeShift, overlayOnly ? settings.GrabCut.OverlayOpacity : 1.0, applyWatermark: false, feather, resizeStep: 0.01);
+            source = new ApplyGrabCutBitmap(source, _currentBitmap, settings.GrabCut.EdgeContrast, settings.GrabCut.EdgeShift, overlayOnly ? settings.GrabCut.OverlayOpacity : 1.0, is16bit: false, feather, epsilon: 0.01);
         }
         // The cut-out is applied before rotation because the mask is generated in the unrotated
         // orientation.

@@ -83,7 +83,7 @@ namespace Calretec.Engine.Models
             // Every masked filter is gathered here before any pixel step is added. The same helper
             // is then shared by the exposure, basic, HSL, blur and mask-generator steps, so each
             // one reads the same filter list.
-            var maskHelper = new MaskHelper();
+            var maskHelper = new Calretec.Imaging.BitmapSources.MaskHelper();
 
             if (settings.GraduatedFilter is object && settings.GraduatedFilter.AffectsRender)
             {
@@ -547,7 +547,7 @@ namespace Calretec.Engine.Models
                 if (settings.Lut is object && settings.Lut.AffectsRender)
                 {
                     var newLut = (from p in LutIdToLutConverter.Luts
-                                  where p.Id == settings.Lut.LutId
+                                  where p.Id == settings.Lut.Id
                                   select p).FirstOrDefault();
 
                     // newLut is null when no LUT matches the id, and LutBitmap still receives it.
@@ -572,7 +572,9 @@ namespace Calretec.Engine.Models
                             textDatas.Add(textBox);
                         }
 
-                        source = new TextBitmap(source, textDatas);
+                        // The font sizes are already scaled by Clone (AdjustFontSize), so the
+                        // text layer adds no scale of its own.
+                        source = new TextBitmap(source, textDatas, 1.0);
                     }
                 }
 

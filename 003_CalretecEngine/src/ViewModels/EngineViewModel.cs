@@ -805,9 +805,14 @@ namespace Calretec.Engine.ViewModels
 
             int indexDotHappened = e.PropertyName.IndexOf('.');
 
-            // PropertyName must contain a dot; IndexOf returns -1 otherwise and Substring(0, -1)
-            // throws. The part before the dot must name a Settings property or GetProperty returns
-            // null and GetValue throws.
+            // A name without a dot is a value of Settings itself (Strength, Opacity, BlendMode):
+            // it is no group edit, so it only re-renders. Otherwise the part before the dot must
+            // name a Settings property or GetProperty returns null and GetValue throws.
+            if (indexDotHappened < 0)
+            {
+                this.SetModifiedSinceLastExport(true);
+                return;
+            }
             var propertyChanged = this.Settings.GetType().GetProperty(e.PropertyName.Substring(0, indexDotHappened)).GetValue(this.Settings) as SettingsBase;
 
             if (propertyChanged is PhotoMontageSettings)
@@ -1053,8 +1058,7 @@ namespace Calretec.Engine.ViewModels
         /// </summary>
         public void ExportWithFileNameAndPreset(string fileName, string presetFileName, bool exportOriginal = false)
         {
-            var settings = new Settings();
-            this.ApplyPresets(JsonConvert.SerializeObject(this.Settings), settings);
+            var settings = JsonConvert.DeserializeObject<Settings>(JsonConvert.SerializeObject(this.Settings));
             if (!string.IsNullOrEmpty(presetFileName))
                 this.ApplyPresetFile(presetFileName, settings);
             this.ExportToFile(fileName, settings, exportOriginal);
@@ -1076,38 +1080,13 @@ namespace Calretec.Engine.ViewModels
         /// </summary>
         private void ExportToFile(string fileName, Settings settings, bool exportOriginal)
         {
-            var engine = this.RenderingEngine;
             this.ExportLightException = null;
             this.IsExporting = true;
             try
             {
-                BitmapSource source = engine.ImagePyramid.Last();
-                BitmapSource rendered = exportOriginal
-                    ? engine.RenderOriginalImage(source, settings, 1.0, null, PixelFormats.Bgr32)
-                    : engine.CreateRenderChain(source, settings, 1.0, null, PixelFormats.Bgr32, true, this.ShouldExportWithWatermark);
-                var cached = new TopDownCachedBitmap(rendered, 64);
-                cached.ProgressPercentageChanged += this.TopDownCachedBitmap_ProgressPercentageChanged;
-
-                // The encoder and the metadata format name (BitmapMetadata.Format) follow the
-                // extension; anything unknown is written as JPEG.
-                BitmapEncoder encoder;
-                string format;
-                switch (Path.GetExtension(fileName).ToLowerInvariant())
-                {
-                    case ".png": encoder = new PngBitmapEncoder(); format = "png"; break;
-                    case ".tif":
-                    case ".tiff": encoder = new TiffBitmapEncoder(); format = "tiff"; break;
-                    case ".bmp": encoder = new BmpBitmapEncoder(); format = "bmp"; break;
-                    case ".wdp":
-                    case ".jxr": encoder = new WmpBitmapEncoder(); format = "wmphoto"; break;
-                    default: encoder = new JpegBitmapEncoder { QualityLevel = 95 }; format = "jpg"; break;
-                }
-                encoder.Frames.Add(BitmapFrame.Create(cached, null, this.CreateMetadata(format), null));
-
                 string temp = fileName + ".temp";
                 using (var stream = File.Create(temp))
-                    encoder.Save(stream);
-                cached.ProgressPercentageChanged -= this.TopDownCachedBitmap_ProgressPercentageChanged;
+                    this.WriteImage(stream, Path.GetExtension(fileName), settings, exportOriginal);
                 File.Copy(temp, fileName, true);
                 File.Delete(temp);
 
@@ -1122,6 +1101,39 @@ namespace Calretec.Engine.ViewModels
             {
                 this.IsExporting = false;
             }
+        }
+
+        /// <summary>
+        /// Renders the full-size image and encodes it into the stream in the format the extension
+        /// names (the document's Save writes the edited photo this way).
+        /// </summary>
+        internal void WriteImage(Stream stream, string extension, Settings settings, bool exportOriginal)
+        {
+            var engine = this.RenderingEngine;
+            BitmapSource source = engine.ImagePyramid.Last();
+            BitmapSource rendered = exportOriginal
+                ? engine.RenderOriginalImage(source, settings, 1.0, null, PixelFormats.Bgr32)
+                : engine.CreateRenderChain(source, settings, 1.0, null, PixelFormats.Bgr32, true, this.ShouldExportWithWatermark);
+            var cached = new TopDownCachedBitmap(rendered, 64);
+            cached.ProgressPercentageChanged += this.TopDownCachedBitmap_ProgressPercentageChanged;
+
+            // The encoder and the metadata format name (BitmapMetadata.Format) follow the
+            // extension; anything unknown is written as JPEG.
+            BitmapEncoder encoder;
+            string format;
+            switch ((extension ?? string.Empty).ToLowerInvariant())
+            {
+                case ".png": encoder = new PngBitmapEncoder(); format = "png"; break;
+                case ".tif":
+                case ".tiff": encoder = new TiffBitmapEncoder(); format = "tiff"; break;
+                case ".bmp": encoder = new BmpBitmapEncoder(); format = "bmp"; break;
+                case ".wdp":
+                case ".jxr": encoder = new WmpBitmapEncoder(); format = "wmphoto"; break;
+                default: encoder = new JpegBitmapEncoder { QualityLevel = 95 }; format = "jpg"; break;
+            }
+            encoder.Frames.Add(BitmapFrame.Create(cached, null, this.CreateMetadata(format), null));
+            encoder.Save(stream);
+            cached.ProgressPercentageChanged -= this.TopDownCachedBitmap_ProgressPercentageChanged;
         }
         public Exception ExportLightException { get; set; }
 

@@ -405,6 +405,11 @@ namespace System
             return (int)((x < 0) ? (x - 0.5) : (x + 0.5));
         }
 
+        public static int FloorToInt(double x)
+        {
+            return (int)Math.Floor(x);
+        }
+
         public static int FloatToInt(float x)
         {
             return (int)((x < 0) ? (x - 0.5) : (x + 0.5));

@@ -63,63 +63,34 @@ internal sealed partial class FaceFilterCache
 	/// Turns the picture by changing its orientation flag (the pixels stay as they are): in the
 	/// file for JPEG and TIFF, in the XMP sidecar for other formats.
 	/// </summary>
-	internal void eu(GraphicCmd_RotateFile c)
-	{
-		try
-		{
-			FileInfoExt fi = new FileInfoExt(c.Input.FilePath);
-			if (IsJpegOrTiff(fi))
+	internal void eu(GraphicCmd_RotateFile c) =>
+		Write(c, () => c.Input.FilePath,
+			file =>
 			{
-				using TagLib.File file = TagLib.File.Create(fi.FullName);
 				TagLib.Image.CombinedImageTag tag = ((TagLib.Image.File)file).ImageTag;
 				int current = (int)tag.Orientation;
 				tag.Orientation = (TagLib.Image.ImageOrientation)Rotate(current, c.Input.RotationDirection);
-				file.Save();
-			}
-			else
-				XmlNodeCache.UpdateSidecar(fi, xmp =>
-				{
-					int current = xmp.DoesPropertyExist(XmpConstants.NsTiff, "Orientation") ? xmp.GetPropertyInteger(XmpConstants.NsTiff, "Orientation") : 1;
-					xmp.SetPropertyInteger(XmpConstants.NsTiff, "Orientation", Rotate(current, c.Input.RotationDirection));
-				});
-			c.Result = ResultCode.Succesfull;
-		}
-		catch (Exception ex)
-		{
-			c.Exception = ex;
-			c.Result = ResultCode.FailedToWrite;
-		}
-	}
+			},
+			xmp =>
+			{
+				int current = xmp.DoesPropertyExist(XmpConstants.NsTiff, "Orientation") ? xmp.GetPropertyInteger(XmpConstants.NsTiff, "Orientation") : 1;
+				xmp.SetPropertyInteger(XmpConstants.NsTiff, "Orientation", Rotate(current, c.Input.RotationDirection));
+			});
 
 	/// <summary>
 	/// Writes Metadata.EXIF_TimeDigitized as the date taken (EXIF DateTimeOriginal and
 	/// DateTimeDigitized) for JPEG and TIFF, or into the XMP sidecar for other formats.
 	/// </summary>
-	internal void eu(GraphicCmd_WriteDate c)
-	{
-		try
-		{
-			FileInfoExt fi = new FileInfoExt(c.Input.FilePath);
-			DateTime date = c.Input.Metadata.EXIF_TimeDigitized;
-			if (IsJpegOrTiff(fi))
+	internal void eu(GraphicCmd_WriteDate c) =>
+		Write(c, () => c.Input.FilePath,
+			file =>
 			{
-				using TagLib.File file = TagLib.File.Create(fi.FullName);
 				TagLib.IFD.IFDTag exif = (TagLib.IFD.IFDTag)file.GetTag(TagLib.TagTypes.TiffIFD, true);
-				exif.DateTimeOriginal = date;
-				exif.DateTimeDigitized = date;
-				file.Save();
-			}
-			else
-				XmlNodeCache.UpdateSidecar(fi, xmp => xmp.SetProperty(XmpConstants.NsExif, "DateTimeOriginal",
-					date.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture)));
-			c.Result = ResultCode.Succesfull;
-		}
-		catch (Exception ex)
-		{
-			c.Exception = ex;
-			c.Result = ResultCode.FailedToWrite;
-		}
-	}
+				exif.DateTimeOriginal = c.Input.Metadata.EXIF_TimeDigitized;
+				exif.DateTimeDigitized = c.Input.Metadata.EXIF_TimeDigitized;
+			},
+			xmp => xmp.SetProperty(XmpConstants.NsExif, "DateTimeOriginal",
+				c.Input.Metadata.EXIF_TimeDigitized.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture)));
 
 	/// <summary>
 	/// Writes Metadata.IPTC_Keywords (and, with WriteFaces, Metadata.Faces) into a JPEG or TIFF, or
@@ -127,27 +98,43 @@ internal sealed partial class FaceFilterCache
 	/// </summary>
 	internal void eu(GraphicCmd_WriteKeywords c)
 	{
+		MetaData_GeneralItem meta = c.Input.Metadata;
+		Write(c, () => c.Input.FilePath,
+			file => ((TagLib.Image.File)file).ImageTag.Keywords = (meta.IPTC_Keywords ?? new List<string>()).ToArray(),
+			xmp =>
+			{
+				XmlNodeCache.WriteGeneral(xmp, meta);
+				if (c.Input.WriteFaces)
+					XmlNodeCache.WriteRegions(xmp, meta.Faces ?? new List<MetaData_Face>(), new Size(meta.Width, meta.Height));
+			},
+			fi =>
+			{
+				if (c.Input.WriteFaces && FAL.GetFileFormat(fi) == BinaryFormat.JPEG)
+					XmlNodeCache.hd(fi.FullName, meta.Faces);
+			});
+	}
+
+	/// <summary>
+	/// One file-level edit: in the file itself (TagLib) for JPEG and TIFF, then afterFile once it
+	/// is saved and closed; in the XMP sidecar for other formats. Sets Succesfull, or FailedToWrite
+	/// and Exception.
+	/// </summary>
+	private static void Write(CommandBase c, Func<string> path, Action<TagLib.File> inFile, Action<IXmpMeta> inSidecar, Action<FileInfoExt> afterFile = null)
+	{
 		try
 		{
-			FileInfoExt fi = new FileInfoExt(c.Input.FilePath);
-			MetaData_GeneralItem meta = c.Input.Metadata;
+			FileInfoExt fi = new FileInfoExt(path());
 			if (IsJpegOrTiff(fi))
 			{
 				using (TagLib.File file = TagLib.File.Create(fi.FullName))
 				{
-					((TagLib.Image.File)file).ImageTag.Keywords = (meta.IPTC_Keywords ?? new List<string>()).ToArray();
+					inFile(file);
 					file.Save();
 				}
-				if (c.Input.WriteFaces && FAL.GetFileFormat(fi) == BinaryFormat.JPEG)
-					XmlNodeCache.hd(fi.FullName, meta.Faces);
+				afterFile?.Invoke(fi);
 			}
 			else
-				XmlNodeCache.UpdateSidecar(fi, xmp =>
-				{
-					XmlNodeCache.WriteGeneral(xmp, meta);
-					if (c.Input.WriteFaces)
-						XmlNodeCache.WriteRegions(xmp, meta.Faces ?? new List<MetaData_Face>(), new Size(meta.Width, meta.Height));
-				});
+				XmlNodeCache.UpdateSidecar(fi, inSidecar);
 			c.Result = ResultCode.Succesfull;
 		}
 		catch (Exception ex)

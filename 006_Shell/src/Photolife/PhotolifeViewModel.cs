@@ -15,6 +15,7 @@ public class PhotolifeViewModel
 	// toolbar, AnimatedHost (the pages, info panel and film strip) to the main WinUI area.
 	public void WindowLoaded()
 	{
+		Window.SetTopbar(new Calretec.WinUI.NavigationBar());
 	}
 
 	public void WindowClosing()

@@ -270,9 +270,6 @@ namespace uStorage.Data
 
     public sealed partial class Safe
     {
-        /// <summary>Where the safe is kept (its name).</summary>
-        public string AbsolutePath => Name;
-
         /// <summary>The objects in the safe that pass the filter.</summary>
         internal List<DbPhysical> GetObjectCopyByFilter(Func<DbBase, bool> filter) =>
             DB.Instance.Links.Where(l => l.Type == LinkType.Safe_To_DbBase && l.A == ID)

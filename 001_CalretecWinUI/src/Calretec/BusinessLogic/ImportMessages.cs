@@ -14,3 +14,14 @@ namespace Calretec.BusinessLogic
         public SearchObjectSubmitted(uStorage.SearchObject obj) { this.obj = obj; }
     }
 }
+
+namespace Calretec.BusinessLogic
+{
+    /// <summary>A place of the info panel was chosen (to show or edit); null for the current one.</summary>
+    public class PlacesElementSelected
+    {
+        public object element;
+        public object location;
+        public PlacesElementSelected(object element, object location) { this.element = element; this.location = location; }
+    }
+}

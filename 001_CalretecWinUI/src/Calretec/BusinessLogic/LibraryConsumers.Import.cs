@@ -22,6 +22,8 @@ namespace Calretec.BusinessLogic
             var job = new Job_Import(request.ElementsInDirectory, request.EventName, request.StoreEventInDB, confirmFirst: !request.HasNoUI);
             DataContext.Instance.ImportJob = job;
             JobManager.Instance.Add(job);
+            // The import progress page shows the job.
+            DataContext.Instance.Navigate(job);
         }
 
         private static List<FileSystemInfoExt> ToInfos(IEnumerable<string> paths)

@@ -25,6 +25,8 @@ namespace Calretec.BusinessLogic
         public LibraryConsumers(Action<BaseCommand> exec = null)
         {
             this.exec = exec ?? (c => DB.DBInstance.ExecCommand(c));
+            // The navigation shows what the library holds for each object.
+            DataContext.Instance.LoadItems ??= LibraryItems.For;
             Messages bus = Messages.Instance;
             Add(bus.Observe<ToolbarClickHandler>(), e => OnToolbar(e.item));
             Add(bus.Observe<InfoPanelSetCaption>(), e => this.exec(new PictureFile_CaptionDescription(FilesOf(e.model), e.caption, null)));

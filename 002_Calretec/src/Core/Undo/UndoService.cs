@@ -121,28 +121,7 @@ namespace Calretec.Core.Undo
         /// </summary>
         public void Undo(IUndoUnitContainer container = null)
         {
-            if (this.openStack.Count > 0 || this.isUndoing || this.isRedoing)
-                throw new InvalidOperationException();
-            if (container != null && !this.undoStack.Contains(container))
-                throw new ArgumentException(null, nameof(container));
-            this.isUndoing = true;
-            try
-            {
-                while (this.undoStack.Count > 0)
-                {
-                    IUndoUnitContainer top = this.undoStack[this.undoStack.Count - 1];
-                    this.undoStack.RemoveAt(this.undoStack.Count - 1);
-                    top.Undo();
-                    this.redoStack.Add(top);
-                    if (container == null || ReferenceEquals(top, container))
-                        break;
-                }
-            }
-            finally
-            {
-                this.isUndoing = false;
-            }
-
+            this.Move(this.undoStack, this.redoStack, container, true);
             this.OnUndoStackChanged(UndoStackChangeType.NodeRemoved);
             this.OnRedoStackChanged(UndoStackChangeType.NodeAdded);
         }
@@ -152,30 +131,42 @@ namespace Calretec.Core.Undo
         /// </summary>
         public void Redo(IUndoUnitContainer container = null)
         {
+            this.Move(this.redoStack, this.undoStack, container, false);
+            this.OnRedoStackChanged(UndoStackChangeType.NodeRemoved);
+            this.OnUndoStackChanged(UndoStackChangeType.NodeAdded);
+        }
+
+        /// <summary>
+        /// Takes steps off one stack, undoing or redoing each, and puts them on the other.
+        /// </summary>
+        private void Move(List<IUndoUnitContainer> from, List<IUndoUnitContainer> to, IUndoUnitContainer container, bool undo)
+        {
             if (this.openStack.Count > 0 || this.isUndoing || this.isRedoing)
                 throw new InvalidOperationException();
-            if (container != null && !this.redoStack.Contains(container))
+            if (container != null && !from.Contains(container))
                 throw new ArgumentException(null, nameof(container));
-            this.isRedoing = true;
+            this.isUndoing = undo;
+            this.isRedoing = !undo;
             try
             {
-                while (this.redoStack.Count > 0)
+                while (from.Count > 0)
                 {
-                    IUndoUnitContainer top = this.redoStack[this.redoStack.Count - 1];
-                    this.redoStack.RemoveAt(this.redoStack.Count - 1);
-                    top.Redo();
-                    this.undoStack.Add(top);
+                    IUndoUnitContainer top = from[from.Count - 1];
+                    from.RemoveAt(from.Count - 1);
+                    if (undo)
+                        top.Undo();
+                    else
+                        top.Redo();
+                    to.Add(top);
                     if (container == null || ReferenceEquals(top, container))
                         break;
                 }
             }
             finally
             {
+                this.isUndoing = false;
                 this.isRedoing = false;
             }
-
-            this.OnRedoStackChanged(UndoStackChangeType.NodeRemoved);
-            this.OnUndoStackChanged(UndoStackChangeType.NodeAdded);
         }
 
         public void Clear()

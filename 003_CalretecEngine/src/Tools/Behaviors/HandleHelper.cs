@@ -84,12 +84,12 @@ namespace Calretec.Engine.Tools.Behaviors
             AddHandle(identifier, new AreaHandle() { Identifier = identifier, RelativeRect = relativeRect });
         }
 
-        public void AddPointHandle(object identifier, Point relativePosition, Vector direction, double pixelDistance, double pixelRadius)
+        public void AddPointHandle(object identifier, Point relativePosition, Vector direction, double pixelDistance = 0, double pixelRadius = 9)
         {
             AddHandle(identifier, new PointHandle() { RelativePosition = relativePosition, Direction = direction, PixelDistance = pixelDistance, PixelRadius = pixelRadius });
         }
 
-        public void AddLineHandle(object identifier, Point relativePosition1, Point relativePosition2, Vector direction, double pixelDistance, double pixelRadius)
+        public void AddLineHandle(object identifier, Point relativePosition1, Point relativePosition2, Vector direction, double pixelDistance = 0, double pixelRadius = 9)
         {
             AddHandle(identifier, new LineHandle() { RelativePosition1 = relativePosition1, RelativePosition2 = relativePosition2, Direction = direction, PixelDistance = pixelDistance, PixelRadius = pixelRadius });
         }

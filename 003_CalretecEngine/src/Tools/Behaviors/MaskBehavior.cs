@@ -14,7 +14,7 @@ using Calretec.Engine.Models.UndoUnits;
 
 namespace Calretec.Engine.Tools.Behaviors
 {
-    public class MaskBehavior : FilterBehavior, IGetPathEditorTarget, ISceneEditTransactionFactory
+    public partial class MaskBehavior : FilterBehavior, IGetPathEditorTarget, ISceneEditTransactionFactory
     {
         public enum Action
         {
@@ -1848,13 +1848,26 @@ namespace Calretec.Engine.Tools.Behaviors
             }
         }
 
+        /// <summary>
+        /// A new, empty path mask with the current adjustments, added to the list and selected;
+        /// the pen then gives it its first point.
+        /// </summary>
         public IPathElement CreatePathElement()
         {
-            throw new NotImplementedException();
+            var info = new PathFilterInfo(new Point()) { PathGeometry = string.Empty };
+            var element = new PathFilterInfoViewModel(this, info);
+            PathFilters.Add(element);
+            SelectedItem = element;
+            return element;
         }
 
+        /// <summary>Removes the path being edited.</summary>
         public void RemovePath()
         {
+            if (EditingElement is not PathFilterInfoViewModel element)
+                return;
+            EditingElement = null;
+            PathFilters.Remove(element);
         }
 
         public void AddPenUndoUnit(IUndoUnit undoUnit)
@@ -1883,14 +1896,27 @@ namespace Calretec.Engine.Tools.Behaviors
             editTransaction = null;
         }
 
+        /// <summary>The figures of the others move into first, and the others are removed.</summary>
         public void MakeCompoundPath(IPathElement first, List<IPathElement> others)
         {
-            throw new NotImplementedException();
+            var geometry = first.PathGeometry.CloneCurrentValue();
+            foreach (var other in others)
+            {
+                foreach (var figure in other.PathGeometry.Figures)
+                    geometry.Figures.Add(figure.CloneCurrentValue());
+                PathFilters.Remove(other as PathFilterInfoViewModel);
+            }
+            first.PathGeometry = geometry;
         }
 
+        /// <summary>
+        /// The path is complete: the pen lets go of it; without commit it is dropped.
+        /// </summary>
         public void FinalizePath(IPathElement element, bool commit)
         {
-            throw new NotImplementedException();
+            EditingElement = null;
+            if (!commit)
+                PathFilters.Remove(element as PathFilterInfoViewModel);
         }
 
 

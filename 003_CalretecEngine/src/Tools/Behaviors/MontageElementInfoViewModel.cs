@@ -15,7 +15,7 @@ using Calretec.Engine.Properties;
 
 namespace Calretec.Engine.Tools.Behaviors
 {
-    public class MontageElementInfoViewModel : LayerInfoViewModel<MontageElementInfo>, IAldeTroElement, IWeakEventListener, IDisposable
+    public partial class MontageElementInfoViewModel : LayerInfoViewModel<MontageElementInfo>, IAldeTroElement, IWeakEventListener, IDisposable
     {
         PhotoMontageBehavior behavior;
         static int referenceCount;
@@ -330,7 +330,7 @@ namespace Calretec.Engine.Tools.Behaviors
                     try
                     {
                         var image = new Image();
-                        image.SetBinding(Image.SourceProperty, new Binding(nameof(MontagePrintViewModel.Thumbnail)) { Source = behavior.ActiveViewModel.RenderingEngine });
+                        image.SetBinding(Image.SourceProperty, new Binding("Thumbnail") { Source = behavior.ActiveViewModel.RenderingEngine });
                         return image;
                     }
                     catch (Exception)

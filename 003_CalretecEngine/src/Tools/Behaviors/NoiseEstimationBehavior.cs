@@ -13,14 +13,14 @@ namespace Calretec.Engine.Tools.Behaviors;
 /// Tool behavior for the noise-estimation sample rectangle. The rectangle is dragged out, moved or
 /// resized on the canvas, and the denoise settings are exposed here for binding.
 /// </summary>
-public class NoiseEstimationBehavior : ToolBehavior
+public partial class NoiseEstimationBehavior : ToolBehavior
 {
     public NoiseEstimationBehavior(ToolBehaviorContext toolContext)
         : base(toolContext)
     {
         // Estimation can run only when no drag is in progress and the two corners are not close
         // together, so a drag in progress or a degenerate rectangle disables the command.
-        EstimateNoiseCommand = new(_ => DenoiseSettings.EstimateNoise(),
+        EstimateNoiseCommand = new(_ => EstimateNoise(),
             _ => _CurrentAction == Action.None && !StartPoint.IsClose(EndPoint));
     }
 

@@ -24,7 +24,7 @@ using System.Windows.Media.Imaging;
 
 namespace Calretec.Engine.Tools.Behaviors
 {
-    public class PhotoMontageBehavior :
+    public partial class PhotoMontageBehavior :
         MaskBaseBehavior<
             MontageElementInfo,
             MontageElementInfoViewModel,
@@ -269,10 +269,10 @@ namespace Calretec.Engine.Tools.Behaviors
             // removed item. First throws if only placeholders remain.
             if(backdrop == this.SelectedBackdrop)
             {
-                this.SelectedBackdrop = this.BackdropSource.Backdrops.First(b => !b.IsNewPlaceholder);
+                this.SelectedBackdrop = BackdropSource.Backdrops.First(b => !b.IsNewPlaceholder);
             }
 
-            this.BackdropSource.DeleteItem(backdrop);
+            BackdropSource.DeleteItem(backdrop);
         }
         protected Boolean CanDeleteBackdrop(Object parameter)
         {
@@ -292,19 +292,19 @@ namespace Calretec.Engine.Tools.Behaviors
         {
             this.MontageUndoService = new UndoService();
             this.ActiveViewModel.SizeChanged += OnActiveViewModelSizeChanged;
-            ((PhotoMontageModel)this.ActiveModel).IsEditing = true;
+            this.Settings.IsEditing = true;
             base.OnAttach();
 
             this.ActiveViewModel.BeginSettingsChanges(StringTable.Action_NewPhotoMontage);
             // A model with no background falls back to the first backdrop. First throws if the
             // backdrop source is empty.
-            if(String.IsNullOrEmpty(((PhotoMontageModel)this.ActiveModel).Background))
+            if(String.IsNullOrEmpty(this.Settings.Background))
             {
-                ((PhotoMontageModel)this.ActiveModel).Background = this.BackdropSource.Backdrops.First().Url;
+                this.Settings.Background = BackdropSource.Backdrops.First().Url;
             }
             // The field is written directly to avoid the setter, which would reload the image or
             // open a file picker.
-            this._selectedBackdrop = this.BackdropSource.Backdrops.First(IsCurrentBackground);
+            this._selectedBackdrop = BackdropSource.Backdrops.First(IsCurrentBackground);
             this.RaisePropertyChanged(nameof(this.SelectedBackdrop));
 
             //create destination element if none are present.
@@ -328,7 +328,7 @@ namespace Calretec.Engine.Tools.Behaviors
         protected override void OnDetach()
         {
             this.ActiveViewModel.SizeChanged -= OnActiveViewModelSizeChanged;
-            ((PhotoMontageModel)this.ActiveModel).IsEditing = false;
+            this.Settings.IsEditing = false;
             this._selectedBackdrop = null;
             this.SelectedClipart = null;
             this.RaisePropertyChanged(nameof(this.SelectedBackdrop));
@@ -441,7 +441,7 @@ namespace Calretec.Engine.Tools.Behaviors
             this.ActiveViewModel.BeginSettingsChanges(StringTable.Action_CreatePhotoMontageElement);
             this.Select(null);
             this.EditingItem = null;
-            this.OnCreate(ShapeType.Clipart, (elements[0] as Clipart).Url);
+            this.OnCreate(new object[] { ShapeType.Clipart, (elements[0] as Clipart).Url });
 
             MontageElementInfoViewModel mev = this.Masks.Last();
             // A dropped clipart gets a square of 100 screen pixels centred on the pointer,
@@ -581,7 +581,7 @@ namespace Calretec.Engine.Tools.Behaviors
                 // element.
                 if(this._currentDraggedMev == null)
                 {
-                    this.OnCreate(this.ShapeType, this.ShapeType == ShapeType.Clipart ? this.SelectedClipart?.Url : String.Empty);
+                    this.OnCreate(new object[] { this.ShapeType, this.ShapeType == ShapeType.Clipart ? this.SelectedClipart?.Url : String.Empty });
                     this._currentDraggedMev = (MontageElementInfoViewModel)this.Masks.Last();
 
                     this._currentDraggedMev.TranslateX = x;
@@ -838,7 +838,7 @@ namespace Calretec.Engine.Tools.Behaviors
         public GrabCutDrawMode DrawMode
         {
             get => this._drawMode;
-            set => this.SetAndRaisePropertyChanged(ref this._drawMode, value, nameof(this.ActiveAdorner));
+            set => this.SetAndRaisePropertyChanged(ref this._drawMode, value, nameof(this.DrawMode));
         }
 
         public Boolean IsRelative => true;
@@ -939,7 +939,7 @@ namespace Calretec.Engine.Tools.Behaviors
                     return;
                 if(this._selectedBackdrop.IsNewPlaceholder)
                 {
-                    var filePicker = FilePicker.GetOpenFilePicker(Application.Current.MainWindow, StringTable.OpenBackdrop, this.ImageFileFilter);
+                    var filePicker = FilePicker.GetOpenFilePicker(Application.Current.MainWindow, StringTable.OpenBackdrop, this.ImageFileFilter, false);
                     if(filePicker.ShowDialog() && this.IsAcceptableImageFile(filePicker.FileName))
                     {
                         // AddUserBackdrop queues the selection of the new backdrop itself, so this
@@ -963,7 +963,7 @@ namespace Calretec.Engine.Tools.Behaviors
                     {
                         try
                         {
-                            ((PhotoMontageModel)this.ActiveModel).Background = this._selectedBackdrop.Url;
+                            this.Settings.Background = this._selectedBackdrop.Url;
                             this.ActiveViewModel.ComputeBackgroundImage();
                             success = true;
                         } catch(Exception)
@@ -972,7 +972,7 @@ namespace Calretec.Engine.Tools.Behaviors
                     }
                     if(!success)
                     {
-                        this.BackdropSource.DeleteItem(this._selectedBackdrop);
+                        BackdropSource.DeleteItem(this._selectedBackdrop);
                         Application.Current.Dispatcher.BeginInvoke((System.Action)(() => this.SelectedBackdrop = this._selectedBackdrop = oldSelectedBackdrop));
                     }
                 }
@@ -991,24 +991,24 @@ namespace Calretec.Engine.Tools.Behaviors
         {
             get
             {
-                Int32Size size = ((PhotoMontageModel)this.ActiveModel).GetBackgroundSize(this.SelectedBackdrop.FullName);
+                Int32Size size = this.Settings.GetBackgroundSize(this.SelectedBackdrop.FullName);
                 Matrix scaler = Matrix.Identity;
                 scaler.Scale(size.Width, size.Height);
-                return scaler.Transform(((PhotoMontageModel)this.ActiveModel).CropRect);
+                return scaler.Transform(this.Settings.CropRect);
             }
             set
             {
                 // Pixel values are divided by the background size before being stored, so the
                 // model stays resolution independent. The equality check avoids a redundant change
                 // notification.
-                Int32Size size = ((PhotoMontageModel)this.ActiveModel).GetBackgroundSize(this.SelectedBackdrop.FullName);
+                Int32Size size = this.Settings.GetBackgroundSize(this.SelectedBackdrop.FullName);
                 Matrix scaler = Matrix.Identity;
                 scaler.Scale(1.0 / size.Width, 1.0 / size.Height);
                 Rect r = scaler.Transform(value);
                 r.Intersect(new Rect(0, 0, size.Width, size.Height));
-                if(((PhotoMontageModel)this.ActiveModel).CropRect == r)
+                if(this.Settings.CropRect == r)
                     return;
-                ((PhotoMontageModel)this.ActiveModel).CropRect = r;
+                this.Settings.CropRect = r;
                 this.RaisePropertyChanged(nameof(this.CropRect));
             }
         }
@@ -1019,7 +1019,7 @@ namespace Calretec.Engine.Tools.Behaviors
                 return;
             // Backdrops are matched by exact Url string. Adding the same path twice reuses the
             // existing entry.
-            Backdrop backdrop = this.BackdropSource.Backdrops.FirstOrDefault(HasFileUrl);
+            Backdrop backdrop = BackdropSource.Backdrops.FirstOrDefault(HasFileUrl);
             if(backdrop == null)
             {
                 Int32Size imageSize = ThumbnailHelper.GetImageSize(file);
@@ -1032,7 +1032,7 @@ namespace Calretec.Engine.Tools.Behaviors
                     };
                     // New user backdrops are inserted at the front of the list. A failure while
                     // constructing the backdrop is swallowed, leaving backdrop null.
-                    this.BackdropSource.Backdrops.Insert(0, backdrop);
+                    BackdropSource.Backdrops.Insert(0, backdrop);
                 } catch(Exception)
                 {
                 }
@@ -1103,7 +1103,7 @@ namespace Calretec.Engine.Tools.Behaviors
         {
             // Changes to Selection are ignored here; every other property is forwarded to the
             // selected element, if any.
-            if(propertyKey == nameof(this.Selection))
+            if(propertyKey == "Selection")
                 return;
             var selectedItem = this.SelectedItem;
             if(selectedItem == null)
@@ -1334,7 +1334,7 @@ namespace Calretec.Engine.Tools.Behaviors
         public BitmapSource Render(Int32 longEdge = Int32.MaxValue)
         {
             Double scale = 1;
-            Int32Size fullSize = ((PhotoMontageModel)this.ActiveModel).GetBackgroundSize();
+            Int32Size fullSize = this.Settings.GetBackgroundSize();
             _ = Math.Max(fullSize.Width, fullSize.Height);
             // The scale never exceeds 1, so longEdge only shrinks the output. Example: a 4000x3000
             // background with longEdge 1000 gives min(0.25, 0.333) = 0.25, so the result is
@@ -1399,42 +1399,42 @@ namespace Calretec.Engine.Tools.Behaviors
         /// </summary>
         public override Double TextTranslateXRelativeToAbsolute(Double radius)
         {
-            Int32Size size = ((PhotoMontageModel)this.ActiveModel).GetBackgroundSize(this.SelectedBackdrop.FullName);
+            Int32Size size = this.Settings.GetBackgroundSize(this.SelectedBackdrop.FullName);
             return size.Width * radius;
         }
         public override Double TextTranslateXAbsoluteToRelative(Double radius)
         {
-            Int32Size size = ((PhotoMontageModel)this.ActiveModel).GetBackgroundSize(this.SelectedBackdrop.FullName);
+            Int32Size size = this.Settings.GetBackgroundSize(this.SelectedBackdrop.FullName);
             return radius / size.Width;
         }
         public override Double TextTranslateYRelativeToAbsolute(Double radius)
         {
-            Int32Size size = ((PhotoMontageModel)this.ActiveModel).GetBackgroundSize(this.SelectedBackdrop.FullName);
+            Int32Size size = this.Settings.GetBackgroundSize(this.SelectedBackdrop.FullName);
             return size.Height * radius;
         }
         public override Double TextTranslateYAbsoluteToRelative(Double radius)
         {
-            Int32Size size = ((PhotoMontageModel)this.ActiveModel).GetBackgroundSize(this.SelectedBackdrop.FullName);
+            Int32Size size = this.Settings.GetBackgroundSize(this.SelectedBackdrop.FullName);
             return radius / size.Height;
         }
         public override Double TextWidthRelativeToAbsolute(Double radius)
         {
-            Int32Size size = ((PhotoMontageModel)this.ActiveModel).GetBackgroundSize(this.SelectedBackdrop.FullName);
+            Int32Size size = this.Settings.GetBackgroundSize(this.SelectedBackdrop.FullName);
             return size.Width * radius;
         }
         public override Double TextWidthAbsoluteToRelative(Double radius)
         {
-            Int32Size size = ((PhotoMontageModel)this.ActiveModel).GetBackgroundSize(this.SelectedBackdrop.FullName);
+            Int32Size size = this.Settings.GetBackgroundSize(this.SelectedBackdrop.FullName);
             return radius / size.Width;
         }
         public override Double TextHeightRelativeToAbsolute(Double radius)
         {
-            Int32Size size = ((PhotoMontageModel)this.ActiveModel).GetBackgroundSize(this.SelectedBackdrop.FullName);
+            Int32Size size = this.Settings.GetBackgroundSize(this.SelectedBackdrop.FullName);
             return size.Height * radius;
         }
         public override Double TextHeightAbsoluteToRelative(Double radius)
         {
-            Int32Size size = ((PhotoMontageModel)this.ActiveModel).GetBackgroundSize(this.SelectedBackdrop.FullName);
+            Int32Size size = this.Settings.GetBackgroundSize(this.SelectedBackdrop.FullName);
             return radius / size.Height;
         }
 
@@ -1442,7 +1442,7 @@ namespace Calretec.Engine.Tools.Behaviors
 
         private Boolean IsCurrentBackground(Backdrop backdrop)
         {
-            return backdrop.Url == ((PhotoMontageModel)this.ActiveModel).Background;
+            return backdrop.Url == this.Settings.Background;
         }
 
         public enum Action

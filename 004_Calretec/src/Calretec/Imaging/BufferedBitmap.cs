@@ -266,10 +266,13 @@ public class BufferedBitmap : CustomBitmap
         }
     }
 
-    protected override void DisposeUnmanagedResources()
+    /// <summary>
+    /// The buffer object frees its own native memory, also when it is finalized.
+    /// </summary>
+    protected override void DisposeManagedResources()
     {
         _buffer?.Dispose();
         _buffer = null;
-        base.DisposeUnmanagedResources();
+        base.DisposeManagedResources();
     }
 }

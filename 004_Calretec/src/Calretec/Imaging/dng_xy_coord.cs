@@ -4,8 +4,8 @@ using System.Globalization;
 namespace Calretec.Imaging;
 
 /// <summary>
-/// Chromaticity pair (x, y). It is a mutable reference type. The static white points below are
-/// shared instances, so setting X or Y, Negate or Clear on one changes it for every caller.
+/// Chromaticity pair (x, y). It is a mutable reference type; the static white points hand out
+/// fresh copies, so changing one does not change it for other callers.
 /// </summary>
 public class dng_xy_coord : IFormattable
 {
@@ -24,23 +24,23 @@ public class dng_xy_coord : IFormattable
 
     private static readonly dng_xy_coord StdAPoint = new dng_xy_coord(0.4476, 0.4074);
 
-    private static readonly dng_xy_coord D50Point = new dng_xy_coord(0.3324, 0.3474);
+    private static readonly dng_xy_coord D50Point = new dng_xy_coord(0.3457, 0.3585);
 
-    private static readonly dng_xy_coord D55Point = new dng_xy_coord(0.3457, 0.3585);
+    private static readonly dng_xy_coord D55Point = new dng_xy_coord(0.3324, 0.3474);
 
     private static readonly dng_xy_coord D65Point = new dng_xy_coord(0.3127, 0.329);
 
     private static readonly dng_xy_coord D75Point = new dng_xy_coord(0.299, 0.3149);
 
-    public static dng_xy_coord StdA => StdAPoint;
+    public static dng_xy_coord StdA => new dng_xy_coord(StdAPoint.fX, StdAPoint.fY);
 
-    public static dng_xy_coord D50 => D50Point;
+    public static dng_xy_coord D50 => new dng_xy_coord(D50Point.fX, D50Point.fY);
 
-    public static dng_xy_coord D55 => D55Point;
+    public static dng_xy_coord D55 => new dng_xy_coord(D55Point.fX, D55Point.fY);
 
-    public static dng_xy_coord D65 => D65Point;
+    public static dng_xy_coord D65 => new dng_xy_coord(D65Point.fX, D65Point.fY);
 
-    public static dng_xy_coord D75 => D75Point;
+    public static dng_xy_coord D75 => new dng_xy_coord(D75Point.fX, D75Point.fY);
 
     public double X
     {

@@ -241,8 +241,8 @@ public class ListerDirectory : ListerEntry, IListerDirectory
         List<BitmapSource> bitmapSourceList = new List<BitmapSource>();
         for (int index = 0; index < intMax1; ++index)
         {
-            string info;
-            BitmapSource bitmapSource = ThumbnailHelper.LoadThumbnailAndInfo(this.Files[index].FullName, 64, out info);
+            // The file's embedded thumbnail is taken when it has one.
+            BitmapSource bitmapSource = ThumbnailHelper.LoadThumbnail(this.Files[index].FullName, 64, BitmapCreateOptions.None, true);
             // Freezing is what lets a bitmap made on a worker thread be used by the UI thread in
             // the dispatcher callback.
             bitmapSource.Freeze();

@@ -1,10 +1,11 @@
-using System;
 using System.Windows.Media.Imaging;
+using Calretec.Imaging;
 
 namespace Engine.ViewModels;
 
 /// <summary>
-/// An image file in the lister; its thumbnail is decoded at 64 pixels wide on first read.
+/// An image file in the lister; its thumbnail (64 pixels wide, or the file's own) is read on
+/// first use.
 /// </summary>
 public class ListerPhoto : ListerEntry
 {
@@ -20,24 +21,7 @@ public class ListerPhoto : ListerEntry
         get
         {
             if (m_Thumbnail == null)
-            {
-                try
-                {
-                    var image = new BitmapImage();
-                    image.BeginInit();
-                    image.UriSource = new Uri(FullName);
-                    image.DecodePixelWidth = 64;
-                    image.CacheOption = BitmapCacheOption.OnLoad;
-                    image.CreateOptions = BitmapCreateOptions.IgnoreColorProfile;
-                    image.EndInit();
-                    image.Freeze();
-                    m_Thumbnail = image;
-                }
-                catch (Exception)
-                {
-                    // An unreadable file shows no thumbnail.
-                }
-            }
+                m_Thumbnail = ThumbnailHelper.LoadThumbnail(FullName, 64, BitmapCreateOptions.None, true);
             return m_Thumbnail;
         }
     }

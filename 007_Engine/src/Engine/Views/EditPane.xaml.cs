@@ -208,7 +208,7 @@ namespace Engine.Views
             {
                 return;
             }
-            AppUtil.OpenUrl(LocalizedSettingsHelper.GetSetting(Calretec.Engine.Properties.Resources.UpgradeUrl));
+            AppUtil.OpenUrl(LocalizedSettingsHelper.GetSetting("UpgradePageUrl"));
             freeEditorShellViewModel.TryTrackEvent("Not available clicked", "Texture", null);
         }
 
@@ -219,7 +219,7 @@ namespace Engine.Views
             {
                 return;
             }
-            AppUtil.OpenUrl(LocalizedSettingsHelper.GetSetting(Calretec.Engine.Properties.Resources.UpgradeUrl));
+            AppUtil.OpenUrl(LocalizedSettingsHelper.GetSetting("UpgradePageUrl"));
             freeEditorShellViewModel.TryTrackEvent("Not available clicked", "Effect", null);
         }
 
@@ -230,7 +230,7 @@ namespace Engine.Views
             {
                 return;
             }
-            AppUtil.OpenUrl(LocalizedSettingsHelper.GetSetting(Calretec.Engine.Properties.Resources.UpgradeUrl));
+            AppUtil.OpenUrl(LocalizedSettingsHelper.GetSetting("UpgradePageUrl"));
             freeEditorShellViewModel.TryTrackEvent("Not available clicked", "Color", null);
         }
 

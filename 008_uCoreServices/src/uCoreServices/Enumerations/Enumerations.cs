@@ -6,9 +6,6 @@ namespace uCoreServices.Enumerations
     /// <summary>Where a picture stands in face detection and recognition.</summary>
     public enum FaceRecognitionState { NotProcessed, Detected, Recognized, Failed }
 
-    /// <summary>Groups of file extensions.</summary>
-    public enum ExtensionSet { Basic, RAW, Video }
-
     /// <summary>Results of the selfie check of a picture, kept as text on the picture.</summary>
     public static class SelfieResult
     {

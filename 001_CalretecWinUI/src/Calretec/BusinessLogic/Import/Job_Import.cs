@@ -66,7 +66,10 @@ namespace Calretec.BusinessLogic.Import
 
         protected override void Execute(CancellationToken token)
         {
-            Phase = ImportPhase.Enumerating;
+            if (Phase != ImportPhase.PreparingPicasa)
+            {
+                Phase = ImportPhase.Enumerating;
+            }
             Collect(token);
             JobSize = Files.Count;
             Update();

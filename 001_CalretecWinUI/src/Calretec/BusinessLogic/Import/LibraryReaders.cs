@@ -21,6 +21,17 @@ namespace Calretec.BusinessLogic
 
         public List<string> Persons { get; } = new List<string>();
 
+        /// <summary>Progress of an import of the library: files looked at of all, their folders, albums and people.</summary>
+        public int FilesCount { get; set; }
+
+        public int TotalCount { get; set; }
+
+        public int FoldersCount { get; set; }
+
+        public int AlbumsAddedCount { get; set; }
+
+        public int PersonsAddedCount { get; set; }
+
         public static bool Exists() => File.Exists(Path.Combine(Db3, "imagedata_filename.pmp"));
 
         /// <summary>Reads the library; null when it is not there or can't be read.</summary>

@@ -278,11 +278,6 @@ namespace Editor.DesignSurface.Tools
             this.factories.Add(factory);
         }
 
-        public void Unregister(IModifierKeyBehaviorFactory factory)
-        {
-            this.factories.Remove(factory);
-        }
-
         internal void Update()
         {
             ExtendedModifierKeys modifiers = this.router.CurrentModifiers;

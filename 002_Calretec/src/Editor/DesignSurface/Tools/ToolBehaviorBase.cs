@@ -22,7 +22,6 @@ namespace Editor.DesignSurface.Tools
     {
         private readonly ToolBehaviorContext toolBehaviorContext;
         private bool isAttached;
-        private bool isSuspended;
 
         protected ToolBehaviorBase(ToolBehaviorContext toolContext)
         {
@@ -38,8 +37,6 @@ namespace Editor.DesignSurface.Tools
         public SceneViewModel ActiveViewModel => this.ActiveView?.ViewModel;
 
         public bool IsAttached => this.isAttached;
-
-        public bool IsSuspended => this.isSuspended;
 
         public bool IsDragging => this.ActiveView?.EventRouter != null && this.ActiveView.EventRouter.IsDragging;
 
@@ -79,7 +76,6 @@ namespace Editor.DesignSurface.Tools
         {
             this.OnDetach();
             this.isAttached = false;
-            this.isSuspended = false;
         }
 
         /// <summary>
@@ -87,7 +83,6 @@ namespace Editor.DesignSurface.Tools
         /// </summary>
         public void Suspend()
         {
-            this.isSuspended = true;
             this.OnSuspend();
         }
 
@@ -96,7 +91,6 @@ namespace Editor.DesignSurface.Tools
         /// </summary>
         public void Resume()
         {
-            this.isSuspended = false;
             this.OnResume();
         }
 

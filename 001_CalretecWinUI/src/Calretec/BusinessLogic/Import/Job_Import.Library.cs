@@ -1,0 +1,53 @@
+using GraphicProcessor;
+using GraphicProcessor.Commands;
+using uCoreServices.BusinessLogic;
+using uCoreServices.FAL;
+using uStorage;
+using uStorage.Data;
+
+namespace Calretec.BusinessLogic.Import
+{
+    public partial class Job_Import
+    {
+        /// <summary>
+        /// Reads the file's metadata and makes its square thumbnail, then adds it to the library.
+        /// A file whose metadata can't be read (not a picture or video) is skipped.
+        /// </summary>
+        partial void AddFile(FileInfoExt file, ref object added, ref bool existing)
+        {
+            var read = new GraphicCmd_ReadMetadata { FilePath = file };
+            read.Execute();
+            if (read.Result != ResultCode.Succesfull || read.Metadata == null)
+            {
+                return;
+            }
+            var decode = new GraphicCmd_PyramidDecode
+            {
+                Input = new GraphicCmd_PyramidDecode.InputParams
+                {
+                    FilePath = file,
+                    ThumbnailSize = uPhoto.BasicConstant.ThumbnailSize,
+                    Squared = true,
+                    OutputToStream = true,
+                    Metadata = read.Metadata,
+                },
+            };
+            CommandBase.RunCommand(decode);
+            var thumbnail = new MemoryStream();
+            Stream made = decode.Output?.ThumbnailStream;
+            if (made != null)
+            {
+                if (made.CanSeek)
+                {
+                    made.Position = 0;
+                }
+                made.CopyTo(thumbnail);
+                thumbnail.Position = 0;
+            }
+            var import = new FileImportResult { Metadata = read.Metadata, VideoMetadata = read.MetadataVideo, MemoryStream = thumbnail };
+            PictureFile picture = DB.DBInstance.Executor.sAddFile(file, import, out bool had);
+            existing = had;
+            added = picture;
+        }
+    }
+}

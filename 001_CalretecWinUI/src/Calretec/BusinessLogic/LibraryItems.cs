@@ -1,0 +1,49 @@
+using Calretec.Models;
+using uCoreServices.Enumerations;
+using uCoreServices.Interfaces;
+using uPhoto.Controls;
+using uStorage;
+using uStorage.Data;
+using uStorage.Data.Albums;
+
+namespace Calretec.BusinessLogic
+{
+    /// <summary>The items the library holds for what the navigation shows (a node, an album, a folder, a person…).</summary>
+    public static class LibraryItems
+    {
+        /// <summary>The items of the object as thumbnails, or null when the library holds none for it.</summary>
+        public static IEnumerable<ThumbInfo> For(object target)
+        {
+            InstanceExecutor executor = DB.DBInstance.Executor;
+            IEnumerable<IThumbObject> items = target switch
+            {
+                PictureFile file => new[] { file },
+                IEnumerable<PictureFile> files => files,
+                PictureFileParent parent => executor.PictureFileParent_FilesWithOutProtected(parent),
+                Folder folder => executor.Folder_FoldersWithOutProtected(folder).Cast<IThumbObject>()
+                    .Concat(executor.Folder_AlbumsWithOutProtected(folder)),
+                Person person => executor.Faces_Cluster_GetFiles(person).Values.Distinct(),
+                Node_Photos => executor.GetPictureFiles_NotDeleted(),
+                Node_Trash => executor.Trash_GetAllTrashObjects(),
+                Node_Faces => executor.Faces_GetPersons(),
+                _ => null,
+            };
+            return items?.Where(i => i != null).Select(ToThumb).ToList();
+        }
+
+        private static ThumbInfo ToThumb(IThumbObject item)
+        {
+            if (item is PictureFile file)
+            {
+                ItemType type = file.PictureFormat switch
+                {
+                    BinaryFormat.RAW or BinaryFormat.WicRAW => ItemType.RawImage,
+                    BinaryFormat.MP4 or BinaryFormat.M4V or BinaryFormat.Avi or BinaryFormat.Movie => ItemType.Video,
+                    _ => ItemType.Photo,
+                };
+                return new ThumbInfo(file, type, file.CreationTime);
+            }
+            return new ThumbInfo(item, item is Folder ? ItemType.Folder : ItemType.Other, item.SortDate);
+        }
+    }
+}
