@@ -14,6 +14,38 @@ public class NavigationTests
 {
     private static ThumbInfo Item(ItemType type) => new ThumbInfo(null, type);
 
+    private sealed class Thing : uCoreServices.Interfaces.IThumbObject
+    {
+        public string ThumbnailUrl => null;
+        public string GetName() => null;
+        public SpecialEffect GetEffectType() => default;
+        public string GetDescription() => null;
+        public int ObjID => 0;
+        public DateTime SortDate => DateTime.MinValue;
+    }
+
+    [Fact]
+    public void Next_and_previous_move_along_the_list_the_item_was_opened_from()
+    {
+        DataContext context = DataContext.Instance;
+        var a = new Thing();
+        var b = new Thing();
+        var list = new List<ThumbInfo> { new ThumbInfo(a), new ThumbInfo(b) };
+        context.LoadItems = o => o is string ? list : null;
+
+        context.Navigate("list");
+        context.Navigate(a);
+        context.NavigateSibling(1);
+        Assert.Same(b, context.CurrentState.SelectedObject);
+        context.NavigateSibling(1);
+        Assert.Same(b, context.CurrentState.SelectedObject);
+        context.NavigateSibling(-1);
+        Assert.Same(a, context.CurrentState.SelectedObject);
+
+        context.NavigationBackExec(a);
+        Assert.Equal("list", context.CurrentState.SelectedObject);
+    }
+
     [Fact]
     public void Navigate_back_selection_and_filter()
     {

@@ -21,6 +21,7 @@ using WinRT;
 using Color = Windows.UI.Color;
 using Point = System.Drawing.Point;
 using Size = System.Drawing.Size;
+using Rotation = GraphicProcessor.Rotation;
 
 namespace Calretec.WinUI.ViewModels;
 

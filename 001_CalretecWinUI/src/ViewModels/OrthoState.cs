@@ -5,20 +5,17 @@ using System.Windows.Media.Imaging;
 using Calretec.Models;
 using uCoreServices;
 using uCoreServices.Interfaces;
-using uCoreServices.Settings;
 using Calretec.BusinessLogic;
-using Calretec.BusinessLogic.OrthoView;
+using static Calretec.BusinessLogic.OrthoView;
+using uCoreServices.Enumerations;
 using uStorage.Data;
 using Windows.Graphics.DirectX;
 using static GraphicProcessor.Providers.GraphicDecode_WinLinux_TurboJpeg;
 using GraphicProcessor.Providers;
-using uCoreServices.FAL.Algorithm;
-using uCoreServices.FileSystems;
 using System.Diagnostics.CodeAnalysis;
 using Point = System.Windows.Point;
 using Microsoft.UI.Input;
 using System.Drawing;
-using WicNet;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Controls;
@@ -214,10 +211,10 @@ public class OrthoState : IDisposable
 			state.cmdDecode = GraphicCmd_PyramidDecode.ForViewing(
 				vFull,
 				new Size(state.PictureFile.MetaDataArray.Width, state.PictureFile.MetaDataArray.Height),
-				ProjectSettings.ImageProcessing.RAWFullDecode);
+				Settings.ProjectSettings.ImageProcessing.RAWFullDecode);
 
 			// RAW files are decoded with colour conversion turned off.
-			if (uCoreServices.FAL.FAL.GetFileFormat(vFull) == Enumerations.BinaryFormat.WicRAW)
+			if (uCoreServices.FAL.FAL.GetFileFormat(vFull) == BinaryFormat.WicRAW)
 				state.cmdDecode.Input.SkipColorConversion = true;
 
 			// Run command; the stream is closed even when the command throws

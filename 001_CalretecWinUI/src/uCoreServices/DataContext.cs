@@ -150,6 +150,27 @@ namespace uCoreServices
             Messages.Instance.Publish(new ContextSelectionChanged(CurrentState));
         }
 
+        /// <summary>
+        /// Shows the next (step 1) or previous (step -1) item of the list the shown item was
+        /// opened from; the way back still leads to that list.
+        /// </summary>
+        public void NavigateSibling(int step)
+        {
+            if (CurrentState == null || !CanGoBack)
+            {
+                return;
+            }
+            List<ThumbInfo> items = this.history.Peek().Thumbs.Where(t => t.IsVisible).ToList();
+            int index = items.FindIndex(t => ReferenceEquals(t.DBObject, CurrentState.SelectedObject));
+            if (index < 0 || index + step < 0 || index + step >= items.Count)
+            {
+                return;
+            }
+            var state = new uState(items[index + step].DBObject);
+            Reload(state);
+            Enter(state, false);
+        }
+
         public ThumbInfo GetFirstVisibleThumbnail() =>
             CurrentState?.Thumbs.FirstOrDefault(i => i.IsVisibleThumb && i.IsPointingMouse);
 

@@ -99,12 +99,44 @@ namespace Calretec.BusinessLogic
                         Calretec.Platform.Process.StartShell("explorer.exe", "/select,\"" + files[0].GetFullFilePath() + "\"");
                     }
                     break;
+                case ContextItem.RotateClockwise:
+                case ContextItem.RotateCounterclockwise:
+                    Rotate(files, item == ContextItem.RotateClockwise ? GraphicProcessor.Rotation.Rotate90 : GraphicProcessor.Rotation.Rotate270);
+                    break;
+                case ContextItem.SubSelectBack:
+                case ContextItem.SubSelectForw:
+                    DataContext.Instance.NavigateSibling(item == ContextItem.SubSelectForw ? 1 : -1);
+                    break;
+                case ContextItem.SubEditExternal:
+                    Messages.Instance.Publish(new ToolbarShowEditMenu(uCoreServices.Settings.ProjectSettings.ApplicationsToEdit.ApplicationPaths
+                        .Select(Calretec.Platform.Win.FileAssociations.GetApplicationDescriptor)
+                        .Where(d => d != null)
+                        .Select(d => new AppHandler { Name = d.AppName, Path = d.AppPath })
+                        .ToList()));
+                    break;
                 case ContextItem.SubEdit:
                     if (files.Count > 0)
                     {
                         StartEditor(files[0].GetFullFilePath());
                     }
                     break;
+            }
+        }
+
+        /// <summary>Turns the files on disk, then has the library read them again (thumbnail and metadata).</summary>
+        private void Rotate(List<PictureFile> files, GraphicProcessor.Rotation rotation)
+        {
+            foreach (PictureFile file in files)
+            {
+                string path = file.GetFullFilePath();
+                var rotate = new GraphicProcessor.GraphicCmd_RotateFile { Input = new GraphicProcessor.GraphicCmd_RotateFile.InputParams { FilePath = path, RotationDirection = rotation } };
+                GraphicProcessor.Commands.CommandBase.RunCommand(rotate);
+                var info = new FileInfoExt(path);
+                uCoreServices.BusinessLogic.FileImportResult import = Import.Job_Import.ReadForLibrary(info);
+                if (import != null)
+                {
+                    this.exec(new PictureFile_RecreateThumbAndMetadata(file, info, import));
+                }
             }
         }
 

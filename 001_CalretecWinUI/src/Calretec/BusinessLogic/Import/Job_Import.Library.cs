@@ -15,11 +15,24 @@ namespace Calretec.BusinessLogic.Import
         /// </summary>
         partial void AddFile(FileInfoExt file, ref object added, ref bool existing)
         {
+            FileImportResult import = ReadForLibrary(file);
+            if (import == null)
+            {
+                return;
+            }
+            PictureFile picture = DB.DBInstance.Executor.sAddFile(file, import, out bool had);
+            existing = had;
+            added = picture;
+        }
+
+        /// <summary>What the library keeps of a file: its metadata and square thumbnail; null when it is not a picture or video.</summary>
+        internal static FileImportResult ReadForLibrary(FileInfoExt file)
+        {
             var read = new GraphicCmd_ReadMetadata { FilePath = file };
             read.Execute();
             if (read.Result != ResultCode.Succesfull || read.Metadata == null)
             {
-                return;
+                return null;
             }
             var decode = new GraphicCmd_PyramidDecode
             {
@@ -44,10 +57,7 @@ namespace Calretec.BusinessLogic.Import
                 made.CopyTo(thumbnail);
                 thumbnail.Position = 0;
             }
-            var import = new FileImportResult { Metadata = read.Metadata, VideoMetadata = read.MetadataVideo, MemoryStream = thumbnail };
-            PictureFile picture = DB.DBInstance.Executor.sAddFile(file, import, out bool had);
-            existing = had;
-            added = picture;
+            return new FileImportResult { Metadata = read.Metadata, VideoMetadata = read.MetadataVideo, MemoryStream = thumbnail };
         }
     }
 }
