@@ -80,6 +80,19 @@ public class ConsumerTests
     }
 
     [Fact]
+    public void Keyword_delete_removes_the_keyword_from_the_selected_pictures()
+    {
+        PictureFile pic = LibraryWithSelectedPicture();
+        using var consumers = new LibraryConsumers();
+
+        Messages.Instance.Publish(new KeywordAddKeywords("sea, boat"));
+        Messages.Instance.Publish(new InfoPanelKeywordDelete("sea"));
+
+        Assert.DoesNotContain("sea", pic.MetaDataArray.IPTC_Keywords);
+        Assert.Contains("boat", pic.MetaDataArray.IPTC_Keywords);
+    }
+
+    [Fact]
     public void A_tree_node_shows_what_the_library_holds_for_it()
     {
         PictureFile pic = LibraryWithSelectedPicture();

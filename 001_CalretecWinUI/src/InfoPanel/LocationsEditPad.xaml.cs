@@ -136,7 +136,7 @@ public sealed partial class LocationPad : UserControl
         }
 
         // Locations flagged IsOverTheWorld alone do not show the map. Any raw GPS point does.
-        bool hasPoints = lm.locations.Any(l => l.GPS != null && !l.GPS.IsOverTheWorld)
+        bool hasPoints = lm.locations.Any(l => l.GPS is not null && !l.GPS.IsOverTheWorld)
             || lm.gpsPoints.Count > 0;
         this.mapPanel.Visibility = hasPoints ? Visibility.Visible : Visibility.Collapsed;
 

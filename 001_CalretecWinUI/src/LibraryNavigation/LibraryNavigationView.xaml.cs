@@ -1,5 +1,4 @@
 using System;
-using uStorage2.Info;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Collections.Specialized;
@@ -21,13 +20,11 @@ using uPhoto;
 using uPhoto.Controls;
 using uCoreServices;
 using uCoreServices.Interfaces;
-using uCoreServices.Settings;
 using uCoreServices.TreeView;
 using uStorage;
-using uStorage.Cache;
-using uStorage.Constants;
 using uStorage.Data;
-using uStorage.Properties;
+using Calretec.BusinessLogic;
+using DispatcherQueuePriority = Microsoft.UI.Dispatching.DispatcherQueuePriority;
 
 namespace Calretec.WinUI.LibraryNavigation;
 
@@ -178,7 +175,7 @@ public sealed partial class LibraryNavigationView : UserControl, ITreeView
 
     public async void ToggleFoldersLayout()
     {
-        bool wantNested = !ProjectSettings.TreePanel.LayoutNested;
+        bool wantNested = !Settings.ProjectSettings.TreePanel.LayoutNested;
         await SetLayoutNestedAsync(wantNested);
     }
 
@@ -628,16 +625,16 @@ public sealed partial class LibraryNavigationView : UserControl, ITreeView
 
     private void FoldersLayoutButton_Click(object sender, RoutedEventArgs e)
     {
-        bool nested = ProjectSettings.TreePanel.LayoutNested;
+        bool nested = Settings.ProjectSettings.TreePanel.LayoutNested;
         FlatLayoutItem.IsChecked = !nested;
         NestedLayoutItem.IsChecked = nested;
 
-        Tree_FoldersCover cover = ProjectSettings.TreePanel.FoldersCover;
+        Tree_FoldersCover cover = Settings.ProjectSettings.TreePanel.FoldersCover;
         NoCoversItem.IsChecked = cover == Tree_FoldersCover.None;
         SmallCoversItem.IsChecked = cover == Tree_FoldersCover.Small;
         LargeCoversItem.IsChecked = cover == Tree_FoldersCover.Large;
 
-        Tree_SortAlbums sort = ProjectSettings.TreePanel.FoldersSort;
+        Tree_SortAlbums sort = Settings.ProjectSettings.TreePanel.FoldersSort;
         SortNameItem.IsChecked = sort == Tree_SortAlbums.ByName;
         SortNewestItem.IsChecked = sort == Tree_SortAlbums.Newest;
         SortOldestItem.IsChecked = sort == Tree_SortAlbums.Oldest;
@@ -652,13 +649,13 @@ public sealed partial class LibraryNavigationView : UserControl, ITreeView
         // change and rebuild unless a new sort was actually chosen.
         if (sender is not RadioMenuFlyoutItem item || !item.IsChecked || item.Tag is not string token
             || !Enum.TryParse(token, out Tree_SortAlbums sort)
-            || ProjectSettings.TreePanel.FoldersSort == sort)
+            || Settings.ProjectSettings.TreePanel.FoldersSort == sort)
         {
             return;
         }
 
-        ProjectSettings.TreePanel.FoldersSort = sort;
-        await ViewModel.RebuildFolders(ProjectSettings.TreePanel.LayoutNested);
+        Settings.ProjectSettings.TreePanel.FoldersSort = sort;
+        await ViewModel.RebuildFolders(Settings.ProjectSettings.TreePanel.LayoutNested);
     }
 
     private async void FoldersLayoutItem_Click(object sender, RoutedEventArgs e)
@@ -676,12 +673,12 @@ public sealed partial class LibraryNavigationView : UserControl, ITreeView
     /// </summary>
     private async Task SetLayoutNestedAsync(bool nested)
     {
-        if (ProjectSettings.TreePanel.LayoutNested == nested)
+        if (Settings.ProjectSettings.TreePanel.LayoutNested == nested)
         {
             return;
         }
 
-        ProjectSettings.TreePanel.LayoutNested = nested;
+        Settings.ProjectSettings.TreePanel.LayoutNested = nested;
         await ViewModel.RebuildFolders(nested);
     }
 
@@ -690,7 +687,7 @@ public sealed partial class LibraryNavigationView : UserControl, ITreeView
         if (sender is RadioMenuFlyoutItem item && item.IsChecked && item.Tag is string token &&
             Enum.TryParse<Tree_FoldersCover>(token, out var cover))
         {
-            ProjectSettings.TreePanel.FoldersCover = cover;
+            Settings.ProjectSettings.TreePanel.FoldersCover = cover;
             ViewModel.FolderCoversRefreshHandler?.Invoke();
         }
     }
@@ -970,5 +967,14 @@ public sealed partial class LibraryNavigationView : UserControl, ITreeView
     {
         public List<IThumbObject> thumbs;
         public string rawText;
+
+        /// <summary>Loads the objects whose ids the drag text lists; unknown ids are skipped.</summary>
+        public void LoadThumbs()
+        {
+            thumbs = rawText.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
+                .Select(t => int.TryParse(t, out var id) ? uStorage.DB.DBInstance.Executor.ObjectNullable(id) as IThumbObject : null)
+                .Where(t => t != null)
+                .ToList();
+        }
     }
 }

@@ -104,6 +104,16 @@ public partial class NavigationNodeViewModel : ObservableObject
     /// </summary>
     public void Rebind(ITreeNode sourceNode) => SourceNode = sourceNode;
 
+    /// <summary>Loads the row's children on the way to a row being brought into view.</summary>
+    public NavigationNodeViewModel Controller => this;
+
+    /// <summary>The rows are built with their children, so loading them is expanding the row.</summary>
+    public bool LoadChildren()
+    {
+        IsExpanded = true;
+        return true;
+    }
+
     /// <summary>
     /// The key is fixed for the row's lifetime. A later node with the same key is attached through
     /// Rebind rather than a new instance.

@@ -202,7 +202,7 @@ namespace Calretec.WinUI.ViewModels
                 // The label rectangle is 90% of the virtual width and 40 high. With a virtual
                 // width of 1000 it spans 900 by 40, and the list is drawn 25 below its top (40 -
                 // 15).
-                double wA = DataContext.Instance.GetVirtualRect()!.Width * 0.9;
+                double wA = DataContext.Instance.GetVirtualRect()!.Value.Width * 0.9;
                 double hA = 40;
                 Rect atr = new Rect(0, 0, wA, hA);
 
@@ -334,7 +334,7 @@ namespace Calretec.WinUI.ViewModels
             int nestedFolderCount = 0;
 
             // The thumbnails are counted in parallel, so every counter is raised with Interlocked
-            // to keep increments from being lost. The case order matters: PictureFileOnVideo is
+            // to keep increments from being lost. The case order matters: VideoFile is
             // tested before PictureFile, and each thumbnail is counted only once.
             thumbs.AsParallel().ForEach(t =>
             {
@@ -346,7 +346,7 @@ namespace Calretec.WinUI.ViewModels
                     case VirtualFolderNode:
                         Interlocked.Increment(ref nestedFolderCount);
                         break;
-                    case PictureFileOnVideo:
+                    case VideoFile:
                         Interlocked.Increment(ref pictureCount);
                         break;
                     case PictureFile:
@@ -394,7 +394,7 @@ namespace Calretec.WinUI.ViewModels
             {
                 // Picture files are counted only when visible, while folders and first paths are
                 // counted whether or not they are visible.
-                int total  = thumbs.Count(z => z.Thumb is Folder or FirstPath);
+                int total  = thumbs.Count(z => (object)z.Thumb is Folder or FirstPath);
                 int filesV = thumbs.Count(z => z.Thumb is PictureFile && z.IsVisible);
                 return uCoreServices.Text.TextFormatter.FormatThumbs(filesV, 0, total, 0);
             }
@@ -402,7 +402,7 @@ namespace Calretec.WinUI.ViewModels
             // Album → count of contained files.
             if (m is PictureFileParent)
             {
-                int videos = thumbs.Count(t => t.Thumb is PictureFileOnVideo);
+                int videos = thumbs.Count(t => t.Thumb is VideoFile);
                 int photos = thumbs.Count(t => t.Thumb is PictureFile);
                 return uCoreServices.Text.TextFormatter.FormatThumbs(photos, videos, 0, 0);
             }

@@ -11,11 +11,13 @@ public class PhotolifeViewModel
 {
 	public IMainWindow Window { get; set; }
 
-	// The views join as part 001 brings them into its build: NavigationBar to the top bar, Toolbar to the
-	// toolbar, AnimatedHost (the pages, info panel and film strip) to the main WinUI area.
+	// NavigationBar to the top bar, Toolbar to the toolbar, AnimatedHost (the pages, info panel and film strip)
+	// to the main WinUI area.
 	public void WindowLoaded()
 	{
 		Window.SetTopbar(new Calretec.WinUI.NavigationBar());
+		Window.SetToolbar(new Calretec.WinUI.Toolbar());
+		Window.SetWinUIArea(new Calretec.WinUI.AnimatedHost());
 	}
 
 	public void WindowClosing()

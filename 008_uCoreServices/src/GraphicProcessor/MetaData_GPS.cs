@@ -69,6 +69,9 @@ namespace GraphicProcessor
 
         [DataMember(Order = 2)] public decimal Longitude;
 
+        /// <summary>The position lies outside the world's coordinates (no point on a map).</summary>
+        public bool IsOverTheWorld => Math.Abs(Latitude) > 90m || Math.Abs(Longitude) > 180m;
+
         internal static decimal Truncate(decimal value) => decimal.Truncate(value * 10000m) / 10000m;
 
         public override bool Equals(object obj) => obj is GPSDecimal o && Latitude == o.Latitude && Longitude == o.Longitude;

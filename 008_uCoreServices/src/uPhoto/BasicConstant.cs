@@ -14,7 +14,7 @@ namespace uPhoto
         /// <summary>Name of the default photo store folder, where imports are copied.</summary>
         public const string Path_LocalStoreDefault = "Photolife Local Store";
 
-        /// <summary>The image formats the graphic processor decodes, with their usual extensions.</summary>
+        /// <summary>The file formats the graphic processor takes (images, and the videos and audio of its metadata commands), with their usual extensions.</summary>
         public static readonly Dictionary<BinaryFormat, string> SupportedFormats = new Dictionary<BinaryFormat, string>
         {
             { BinaryFormat.JPEG, ".jpg;.jpeg;.jpe" },
@@ -25,6 +25,9 @@ namespace uPhoto
             { BinaryFormat.JPEG2000, ".jp2;.j2k" },
             { BinaryFormat.RAW, ".cr2;.cr3;.nef;.arw;.dng;.orf;.rw2;.raf;.pef;.srw" },
             { BinaryFormat.WicRAW, "" },
+            { BinaryFormat.M4V, ".m4v" },
+            { BinaryFormat.MP4, ".mp4" },
+            { BinaryFormat.Mp3, ".mp3" },
         };
     }
 }

@@ -464,6 +464,100 @@ namespace uPhoto
         {
             public static string Banner { get; set; } = "These photos are duplicates.\nThey have the same content.\nKeep one copy\nand move the others to the trash.";
         }
+
+        /// <summary>Labels of the EXIF tags (ExifTagTable of 005).</summary>
+        public static class Tags
+        {
+            public static string ImageWidth { get; set; } = "Image width";
+            public static string ImageHeight { get; set; } = "Image height";
+            public static string StripOffsets { get; set; } = "Strip offsets";
+            public static string RowsPerStrip { get; set; } = "Rows per strip";
+            public static string StripByteCounts { get; set; } = "Strip byte counts";
+            public static string PixelXDimension { get; set; } = "Pixel X dimension";
+            public static string PixelYDimension { get; set; } = "Pixel Y dimension";
+            public static string BitsPerSample { get; set; } = "Bits per sample";
+            public static string Compression { get; set; } = "Compression";
+            public static string PhotometricInterpretation { get; set; } = "Photometric interpretation";
+            public static string Orientation { get; set; } = "Orientation";
+            public static string SamplesPerPixel { get; set; } = "Samples per pixel";
+            public static string PlanarConfiguration { get; set; } = "Planar configuration";
+            public static string YCbCrSubSampling { get; set; } = "YCbCr subsampling";
+            public static string YCbCrPositioning { get; set; } = "YCbCr positioning";
+            public static string ResolutionUnit { get; set; } = "Resolution unit";
+            public static string TransferFunction { get; set; } = "Transfer function";
+            public static string ColorSpace { get; set; } = "Color space";
+            public static string ExposureProgram { get; set; } = "Exposure program";
+            public static string ISOSpeedRatings { get; set; } = "ISO speed ratings";
+            public static string MeteringMode { get; set; } = "Metering mode";
+            public static string LightSource { get; set; } = "Light source";
+            public static string Flash { get; set; } = "Flash";
+            public static string SubjectArea { get; set; } = "Subject area";
+            public static string FocalPlaneResolutionUnit { get; set; } = "Focal plane resolution unit";
+            public static string SubjectLocation { get; set; } = "Subject location";
+            public static string SensingMethod { get; set; } = "Sensing method";
+            public static string CustomRendered { get; set; } = "Custom rendered";
+            public static string ExposureMode { get; set; } = "Exposure mode";
+            public static string WhiteBalance { get; set; } = "White balance";
+            public static string FocalLengthIn35mmFilm { get; set; } = "Focal length in 35 mm film";
+            public static string SceneCaptureType { get; set; } = "Scene capture type";
+            public static string Contrast { get; set; } = "Contrast";
+            public static string Saturation { get; set; } = "Saturation";
+            public static string Sharpness { get; set; } = "Sharpness";
+            public static string SubjectDistanceRange { get; set; } = "Subject distance range";
+            public static string ShutterSpeedValue { get; set; } = "Shutter speed value";
+            public static string BrightnessValue { get; set; } = "Brightness value";
+            public static string ExposureBiasValue { get; set; } = "Exposure bias value";
+            public static string JPEGInterchangeFormat { get; set; } = "JPEG interchange format";
+            public static string JPEGInterchangeFormatLength { get; set; } = "JPEG interchange format length";
+            public static string XResolution { get; set; } = "X resolution";
+            public static string YResolution { get; set; } = "Y resolution";
+            public static string WhitePoint { get; set; } = "White point";
+            public static string PrimaryChromaticities { get; set; } = "Primary chromaticities";
+            public static string YCbCrCoefficients { get; set; } = "YCbCr coefficients";
+            public static string ReferenceBlackWhite { get; set; } = "Reference black white";
+            public static string CompressedBitsPerPixel { get; set; } = "Compressed bits per pixel";
+            public static string ExposureTime { get; set; } = "Exposure time";
+            public static string FNumber { get; set; } = "F-number";
+            public static string ApertureValue { get; set; } = "Aperture value";
+            public static string MaxApertureValue { get; set; } = "Max aperture value";
+            public static string SubjectDistance { get; set; } = "Subject distance";
+            public static string FocalLength { get; set; } = "Focal length";
+            public static string FlashEnergy { get; set; } = "Flash energy";
+            public static string FocalPlaneXResolution { get; set; } = "Focal plane X resolution";
+            public static string FocalPlaneYResolution { get; set; } = "Focal plane Y resolution";
+            public static string ExposureIndex { get; set; } = "Exposure index";
+            public static string DigitalZoomRatio { get; set; } = "Digital zoom ratio";
+            public static string GainControl { get; set; } = "Gain control";
+            public static string DateTime { get; set; } = "Date and time";
+            public static string ImageDescription { get; set; } = "Image description";
+            public static string Make { get; set; } = "Make";
+            public static string Model { get; set; } = "Model";
+            public static string Software { get; set; } = "Software";
+            public static string Artist { get; set; } = "Artist";
+            public static string Copyright { get; set; } = "Copyright";
+            public static string RelatedSoundFile { get; set; } = "Related sound file";
+            public static string DateTimeOriginal { get; set; } = "Date and time (original)";
+            public static string DateTimeDigitized { get; set; } = "Date and time (digitized)";
+            public static string SubSecTime { get; set; } = "Subseconds";
+            public static string SubSecTimeOriginal { get; set; } = "Subseconds (original)";
+            public static string SubSecTimeDigitized { get; set; } = "Subseconds (digitized)";
+            public static string ImageUniqueID { get; set; } = "Image unique ID";
+            public static string SpectralSensitivity { get; set; } = "Spectral sensitivity";
+            public static string OECF { get; set; } = "OECF";
+            public static string SpatialFrequencyResponse { get; set; } = "Spatial frequency response";
+            public static string FileSource { get; set; } = "File source";
+            public static string SceneType { get; set; } = "Scene type";
+            public static string CFAPattern { get; set; } = "CFA pattern";
+            public static string DeviceSettingDescription { get; set; } = "Device setting description";
+            public static string ExifVersion { get; set; } = "Exif version";
+            public static string FlashpixVersion { get; set; } = "FlashPix version";
+            public static string ComponentsConfiguration { get; set; } = "Components configuration";
+            public static string MakerNote { get; set; } = "Maker note";
+            public static string UserComment { get; set; } = "User comment";
+            public static string LensManufactor { get; set; } = "Lens manufacturer";
+            public static string LensModel { get; set; } = "Lens model";
+            public static string Rating { get; set; } = "Rating";
+        }
     }
 
     /// <summary>The same strings under their short name.</summary>

@@ -14,6 +14,8 @@ namespace uStorage.Data
         [ProtoMember(3)] public DateTime LastWriteTime;
         [ProtoMember(4)] public long Size;
         [ProtoMember(5)] public int PictureFileId;
+        /// <summary>The serial of the card's volume; empty or "0" when not known.</summary>
+        [ProtoMember(6)] public string VolumeSerialString;
 
         /// <summary>The id of the library picture made from this file.</summary>
         public int ID => PictureFileId;

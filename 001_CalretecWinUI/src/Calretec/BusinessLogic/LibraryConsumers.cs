@@ -34,6 +34,7 @@ namespace Calretec.BusinessLogic
             Add(bus.Observe<InfoPanelSetRating>(), e => FilesOf(e.model).ForEach(f => this.exec(new PictureFile_SetRating(f, e.rating))));
             Add(bus.Observe<InfoPanelKeywordAdd>(), e => AddKeywords(e.keyword));
             Add(bus.Observe<KeywordAddKeywords>(), e => AddKeywords(e.text));
+            Add(bus.Observe<InfoPanelKeywordDelete>(), e => SelectedFiles().ForEach(f => this.exec(new RemoveKeywordsInPictureFile(f, e.keyword))));
             Add(bus.Observe<NavigationToNode>(), e => DataContext.Instance.Navigate(e.node));
             Add(bus.Observe<NavigationGoBack>(), e => DataContext.Instance.NavigationBackExec(DataContext.Instance.CurrentState?.SelectedObject));
             Add(bus.Observe<FilmstripImageTapped>(), e => DataContext.Instance.Navigate(e.thumb?.DBObject));

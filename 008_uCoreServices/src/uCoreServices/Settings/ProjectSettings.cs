@@ -22,6 +22,8 @@ namespace uCoreServices
         [ProtoMember(9)] public Settings_ViewAndSorting ViewAndSorting = new Settings_ViewAndSorting();
         [ProtoMember(10)] public Settings_Keywords Keywords = new Settings_Keywords();
         [ProtoMember(11)] public Settings_Hints Hints = new Settings_Hints();
+        /// <summary>The watched folders (moved here from ProjectSettings2).</summary>
+        [ProtoMember(12)] public uStorage.Settings_Tracking TrackingFolders = new uStorage.Settings_Tracking();
     }
 
     /// <summary>The settings of the library in use.</summary>
@@ -117,6 +119,14 @@ namespace uCoreServices
     [ProtoContract]
     public class HolidayFilter
     {
+        [ProtoMember(1)] public bool Christian = true;
+        [ProtoMember(2)] public bool Halloween = true;
+        [ProtoMember(3)] public bool Hebrew = true;
+        [ProtoMember(4)] public bool USNational = true;
+        [ProtoMember(5)] public bool Valentyne = true;
+
+        /// <summary>Every holiday group is shown.</summary>
+        public bool All => Christian && Halloween && Hebrew && USNational && Valentyne;
     }
 
     [ProtoContract]

@@ -1,4 +1,3 @@
-using uStorage.Data;
 using ProtoBuf;
 
 namespace uStorage
