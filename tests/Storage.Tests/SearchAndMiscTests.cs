@@ -32,6 +32,25 @@ namespace Storage.Tests
         }
 
         [Fact]
+        public void Holidays_LeaveOutTheGroupsTheHolidayFilterTurnsOff()
+        {
+            var db = TestLibrary.CreateNew();
+            TestPictures.Add(db, "xmas.jpg", new DateTime(2020, 12, 25));
+            TestPictures.Add(db, "pumpkin.jpg", new DateTime(2020, 10, 31));
+            var filter = uCoreServices.Settings.ProjectSettings.Family.HolidayFilter;
+            filter.Christian = false;
+            try
+            {
+                var names = db.Executor.Get_Holidays().Select(h => h.Name).ToList();
+                Assert.Equal(new[] { "Halloween" }, names);
+            }
+            finally
+            {
+                filter.Christian = true;
+            }
+        }
+
+        [Fact]
         public void Duplicates_ArePicturesWithTheSameThumbnailHash()
         {
             var db = TestLibrary.CreateNew();

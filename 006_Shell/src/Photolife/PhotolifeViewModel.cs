@@ -1,4 +1,6 @@
 using System;
+using System.Threading.Tasks;
+using Calretec.BusinessLogic;
 
 namespace Photolife;
 
@@ -13,15 +15,42 @@ public class PhotolifeViewModel
 
 	// NavigationBar to the top bar, Toolbar to the toolbar, AnimatedHost (the pages, info panel and film strip)
 	// to the main WinUI area.
+	// Then the consumers of the bus start, the navigation shows its states in the host's frame, and the
+	// library loads off the UI thread; the host shows the outcome and asks again on Retry.
 	public void WindowLoaded()
 	{
 		Window.SetTopbar(new Calretec.WinUI.NavigationBar());
 		Window.SetToolbar(new Calretec.WinUI.Toolbar());
-		Window.SetWinUIArea(new Calretec.WinUI.AnimatedHost());
+		var host = new Calretec.WinUI.AnimatedHost();
+		Window.SetWinUIArea(host);
+		consumers = new LibraryConsumers();
+		NavigationHost.Attach(host.AnimatedFrame);
+		host.RetryLoadRequested += () => LoadLibrary(host);
+		LoadLibrary(host);
+	}
+
+	private LibraryConsumers consumers;
+
+	private static void LoadLibrary(Calretec.WinUI.AnimatedHost host)
+	{
+		var queue = host.DispatcherQueue;
+		Task.Run(() =>
+		{
+			try
+			{
+				uStorage.DB.Init();
+				queue.TryEnqueue(host.SetLibraryLoaded);
+			}
+			catch (Exception ex)
+			{
+				queue.TryEnqueue(() => host.SetLibraryLoadFailed(ex.Message));
+			}
+		});
 	}
 
 	public void WindowClosing()
 	{
+		consumers?.Dispose();
 	}
 
 	/// <summary>

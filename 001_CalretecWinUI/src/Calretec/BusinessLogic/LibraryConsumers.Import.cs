@@ -19,7 +19,7 @@ namespace Calretec.BusinessLogic
             {
                 return;
             }
-            var job = new Job_Import(request.ElementsInDirectory, request.EventName, request.StoreEventInDB, confirmFirst: !request.HasNoUI);
+            var job = new Job_Import(request.ElementsInDirectory, request.EventName, request.StoreEventInDB, confirmFirst: !request.HasNoUI) { RemovableDrive = request.RemovableDrive };
             DataContext.Instance.ImportJob = job;
             JobManager.Instance.Add(job);
             // The import progress page shows the job.

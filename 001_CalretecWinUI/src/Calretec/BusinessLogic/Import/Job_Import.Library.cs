@@ -23,7 +23,23 @@ namespace Calretec.BusinessLogic.Import
             PictureFile picture = DB.DBInstance.Executor.sAddFile(file, import, out bool had);
             existing = had;
             added = picture;
+            if (RemovableDrive != null && picture != null)
+            {
+                // The memory-card browser marks the card's files already imported from these records.
+                DB.DBInstance.ExecCommand(new uStorage.Command.AddMemoryCardFileCommand(new RemovableFile
+                {
+                    Path = file.FullName,
+                    Name = file.Name,
+                    LastWriteTime = file.LastWriteTime,
+                    Size = file.Length,
+                    PictureFileId = picture.ObjID,
+                    VolumeSerialString = RemovableDrive.VolumeSerial,
+                }));
+            }
         }
+
+        /// <summary>The memory card the files come from (null for other imports).</summary>
+        public DriveInfoExt RemovableDrive { get; init; }
 
         /// <summary>What the library keeps of a file: its metadata and square thumbnail; null when it is not a picture or video.</summary>
         internal static FileImportResult ReadForLibrary(FileInfoExt file)

@@ -11,6 +11,9 @@ namespace Calretec.BusinessLogic.Holidays
         public DateTime Start;
         public DateTime End;
 
+        /// <summary>The holiday filter's choice that shows this holiday (null: always shown).</summary>
+        internal Func<HolidayFilter, bool> ShownBy;
+
         public Holiday(string name, DateTime start, DateTime end)
         {
             Name = name;
@@ -45,7 +48,8 @@ namespace Calretec.BusinessLogic.Holidays
 
         /// <summary>
         /// Groups the items by the holiday their date falls on; holidays no item falls on are left
-        /// out. A search text keeps only holidays whose name contains it (ignoring case).
+        /// out. A search text keeps only holidays whose name contains it (ignoring case); the
+        /// filter drops the holidays of the groups it turns off.
         /// </summary>
         public Dictionary<Holiday, HolidayGroup> Map(List<ICalendarObject_2> items, HolidayFilter filter, string search)
         {
@@ -54,6 +58,8 @@ namespace Calretec.BusinessLogic.Holidays
             {
                 if (!string.IsNullOrEmpty(search) &&
                     holiday.Name.IndexOf(search.Trim(), StringComparison.CurrentCultureIgnoreCase) < 0)
+                    continue;
+                if (filter != null && holiday.ShownBy != null && !holiday.ShownBy(filter))
                     continue;
                 foreach (var item in items)
                 {
@@ -85,10 +91,10 @@ namespace Calretec.BusinessLogic.Holidays
                 years.Add(y, new HolidayYear(y, new List<Holiday>
                 {
                     new Holiday("New Year's Day", new DateTime(y, 1, 1), new DateTime(y, 1, 1)),
-                    new Holiday("Valentine's Day", new DateTime(y, 2, 14), new DateTime(y, 2, 14)),
-                    new Holiday("Easter", easter.AddDays(-2), easter.AddDays(1)),
-                    new Holiday("Halloween", new DateTime(y, 10, 31), new DateTime(y, 10, 31)),
-                    new Holiday("Christmas", new DateTime(y, 12, 24), new DateTime(y, 12, 26)),
+                    new Holiday("Valentine's Day", new DateTime(y, 2, 14), new DateTime(y, 2, 14)) { ShownBy = f => f.Valentyne },
+                    new Holiday("Easter", easter.AddDays(-2), easter.AddDays(1)) { ShownBy = f => f.Christian },
+                    new Holiday("Halloween", new DateTime(y, 10, 31), new DateTime(y, 10, 31)) { ShownBy = f => f.Halloween },
+                    new Holiday("Christmas", new DateTime(y, 12, 24), new DateTime(y, 12, 26)) { ShownBy = f => f.Christian },
                     new Holiday("New Year's Eve", new DateTime(y, 12, 31), new DateTime(y, 12, 31)),
                 }));
             }
