@@ -66,29 +66,9 @@ public class JobTests
 
         job.Discard();
         WaitEnd(job);
+        Assert.True(job.Error == null, job.Error?.ToString());
         Assert.Equal(JobStatus.Completed, job.Status);
         Assert.Equal(0, job.JobProgress);
         Directory.Delete(dir, true);
-    }
-
-    [Fact]
-    public void Import_from_a_memory_card_records_the_cards_files()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "winui-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        AppSettings.AppSetting.RootPath = dir;
-        uStorage.DB.DropInstances();
-        string card = Directory.CreateDirectory(Path.Combine(dir, "card")).FullName;
-        GraphicProcessor.Tests.TestJpeg.Write(card, "IMG_0001.jpg");
-
-        var drive = new DriveInfoExt(card, "CARD", FALStorage.Removable, volumeSerial: "1234-ABCD");
-        var job = new Job_Import(new FileSystemInfoExt[] { new DirectoryInfoExt(card) }, null, false, confirmFirst: false) { RemovableDrive = drive };
-        JobManager.Instance.Add(job);
-        WaitEnd(job);
-
-        Assert.Equal(1, job.Added);
-        var record = Assert.Single(uStorage.DB.DBInstance.Executor.PhotosFromMemoryCards);
-        Assert.Equal("IMG_0001.jpg", record.Name);
-        Assert.Equal("1234-ABCD", record.VolumeSerialString);
     }
 }

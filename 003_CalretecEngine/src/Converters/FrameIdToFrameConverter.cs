@@ -297,7 +297,7 @@ namespace Calretec.Engine.Converters
 					GC.Collect();
 					GC.WaitForPendingFinalizers();
 					
-					FrameCore frameBitmap = FrameCore.Create(frame.Id, frame.SidePaths.ToArray(), currentSideIndex: 0, mipMapLevel: 0);
+					FrameCore frameBitmap = FrameCore.Create(frame.Id, frame.SidePaths.ToArray(), frame.OpaqueWidth, 0);
 					StringBuilder sizes = new StringBuilder();
 					
 					int minimum = 10000000;
@@ -375,9 +375,9 @@ namespace Calretec.Engine.Converters
                         frame.Id == "XMP_4x3_1x1-aligned" || frame.Id == "XMP_16x9_1x1-aligned" || frame.Id == "XMP_16x9_1x1-inset"    || frame.Id == "XMP_16x10_1x1-inset" ||
                         frame.Id == "XMP_16x10_1x1-aligned"))) opacity = 1;
                         
-                    var framedBitmap = new FramedBitmap3(pixelRect90, frame, opacity: opacity, currentMipMapLevel: 0, 
-                                                         forThumbnail: true,
-                                                         backgroundColor: frame.Colorizable ? Colors.White : Colors.Transparent);
+                    var framedBitmap = new FramedBitmap3(pixelRect90, frame, scale: opacity, angle: 0, 
+                                                         outside: true,
+                                                         color: frame.Colorizable ? Colors.White : Colors.Transparent);
                     MemoryBitmap pixelRect = new MemoryBitmap(framedBitmap, 16);
 					
 					var scale = (double)thumbWidth / framedBitmap.PixelWidth;

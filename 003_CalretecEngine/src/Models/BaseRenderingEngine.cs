@@ -476,14 +476,14 @@ namespace Calretec.Engine.Models
 		
 		public bool IsMonitorCmyk(ICCProfile profile)
 		{
-			if (profile.DeviceClass != ICCDeviceClass.Monitor) return false; // тупо не то — принтер да и только
-			return profile.ColorSpace == ICCProfileColorSpaceType.CMYK;
+			if (profile.DeviceClass != DeviceClassEnum.DisplayDevice) return false; // тупо не то — принтер да и только
+			return profile.ColorSpace == ColorSpaceSignature.cmykData;
 		}
 		
 		public bool IsMonitorRgb(ICCProfile profile)
 		{
-			if (profile.DeviceClass != ICCDeviceClass.Monitor) return false; // тупо не то — принтер да и только
-			return profile.ColorSpace == ICCProfileColorSpaceType.RGB;
+			if (profile.DeviceClass != DeviceClassEnum.DisplayDevice) return false; // тупо не то — принтер да и только
+			return profile.ColorSpace == ColorSpaceSignature.rgbData;
 		}
 
 		/// <summary>

@@ -88,13 +88,13 @@ namespace Calretec.Engine.Models
             if (settings.GraduatedFilter is object && settings.GraduatedFilter.AffectsRender)
             {
                 maskHelper.GraduatedFilters.AddRange(from p in settings.GraduatedFilter.GraduatedFilters
-                                                     select new GraduatedFilterModel(p));
+                                                     select p.ToModel());
             }
 
             if (settings.RadialFilter is object && settings.RadialFilter.AffectsRender)
             {
                 maskHelper.RadialFilters.AddRange(from p in settings.RadialFilter.RadialFilters
-                                                  select new RadialFilterModel(p));
+                                                  select p.ToModel());
             }
 
             if (settings.PaintFilter is object && settings.PaintFilter.AffectsRender)
@@ -199,7 +199,7 @@ namespace Calretec.Engine.Models
 
             if (settings.Dust is object && settings.Dust.AffectsRender)
             {
-                var dusts = (from p in settings.Dust.Dusts select new DustModel(p)).ToList();
+                var dusts = (from p in settings.Dust.Dusts select p.ToModel()).ToList();
                 // The dust repair radius of 10 is given in full-resolution pixels and scales with
                 // the render, so a preview at scale 0.5 uses 5.
                 source = new DustCleanedBitmap(source, dusts, 10 * scale, 1);

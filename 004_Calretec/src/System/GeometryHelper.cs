@@ -413,7 +413,7 @@ public static class GeometryHelper
         return pathGeometry;
     }
 
-    public static PointCollection Simplify(PointCollection points, double tolerance, int lookAhead)
+    public static PointCollection Simplify(this PointCollection points, double tolerance, int lookAhead)
     {
         try
         {

@@ -33,5 +33,19 @@ public enum CodePath
     /// <summary>
     /// OpenCL code path.
     /// </summary>
-    OpenCL
+    OpenCL,
+
+    /// <summary>
+    /// Intel IPP library code paths.
+    /// </summary>
+    IPP,
+    IPPAsm,
+    IPP_AVX2,
+
+    /// <summary>
+    /// Reference (plain managed) code path.
+    /// </summary>
+    ReferenceC = CSharp,
+
+    SSE4 = SSE
 }

@@ -28,5 +28,13 @@ public enum DesaturateStyle
     /// <summary>
     /// Geometry style.
     /// </summary>
-    Geometry
+    Geometry,
+
+    /// <summary>
+    /// Whole image (no gradient or strokes).
+    /// </summary>
+    Global = None,
+    Gradient = Linear,
+    Paint = Brush,
+    Painting = Brush
 };

@@ -24,6 +24,19 @@ namespace Calretec.Imaging
 
         }
 
+        public MetadataProperty<double?> ExposureTime => exif<double?>("System.Photo.ExposureTime");
+
+        public MetadataProperty<double?> FNumber => exif<double?>("System.Photo.FNumber");
+
+        public MetadataProperty<ExifExposureProgram?> ExposureProgram
+        {
+            get
+            {
+                var p = exif<uint?>("System.Photo.ExposureProgram");
+                return new MetadataProperty<ExifExposureProgram?>() { Value = (ExifExposureProgram?)p.Value, Description = p.Description };
+            }
+        }
+
         private void Update(ExifTag tag)
         {
             var obj = _metadata.SafeGetQuery(tag.QueryString);

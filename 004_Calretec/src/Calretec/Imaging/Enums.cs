@@ -217,7 +217,8 @@ namespace Calretec.Imaging
         RednessSquaredOrPurpleFringing = 21,
         New = 22,
         New2 = 23,
-        New3 = 24
+        New3 = 24,
+        RedEyeTol2OldStd = 25
     }
 
     /// <summary>
@@ -238,7 +239,10 @@ namespace Calretec.Imaging
         Black = 7,
         Hue = 8,
         Saturation = 9,
-        Value = 10        
+        Value = 10,
+        Magenta = Magneta,
+        ExtLuminosity = 11,
+        ExtLightness = 12
     }
 
     /// <summary>
@@ -247,6 +251,7 @@ namespace Calretec.Imaging
     public enum ParametricMaskEasingFunction
     {
         None = 0,
+        Linear = None,
         Quadratic = 1,
         Cubic = 2,
         Quartic = 3,
@@ -269,7 +274,10 @@ namespace Calretec.Imaging
         Linear = 1,
         Radial = 2,
         Brush = 3,
-        Geometry = 4
+        Geometry = 4,
+        Circular = Radial,
+        Paint = Brush,
+        Freeform = Geometry
     }
 
     /// <summary>
@@ -282,7 +290,8 @@ namespace Calretec.Imaging
         ProPhotoRGB = 3,
         ColorMatch = 4,
         GrayscaleGamma18 = 5,
-        GrayscaleGamma22 = 6
+        GrayscaleGamma22 = 6,
+        dng_space_sRGB = sRGB
     }
 
     /// <summary>

@@ -7,5 +7,12 @@ public enum GraduatedFilterType
 {
     Classic,
     Reversed,
-    Dual
+    Dual,
+    OneSided = Classic,
+    TwoSided = Dual,
+    Linear = Classic,
+    Band = Dual,
+    Radial,
+    Color,
+    Blur
 }

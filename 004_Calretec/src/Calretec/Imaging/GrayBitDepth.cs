@@ -7,5 +7,7 @@ public enum GrayBitDepth
 {
     EightBit = 1,
     SixteenBit = 2,
-    ThirtyTwoBit = 4
+    ThirtyTwoBit = 4,
+    Bit8 = EightBit,
+    Bit16 = SixteenBit
 }

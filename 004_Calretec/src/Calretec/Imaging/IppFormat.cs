@@ -45,4 +45,10 @@ public enum IppFormat : uint
 	ippFormat_32f_AC4 = 33u,
 	ippFormat_32sc_AC4 = 34u,
 	ippFormat_32fc_AC4 = 35u,
+	Gray = ippFormat_8u_C1,
+	Ipp8u = ippFormat_8u_C1,
+	Gray32F = ippFormat_32f_C1,
+	Ipp32f = ippFormat_32f_C3,
+	Float4 = ippFormat_32f_C4,
+	RgbAFloat = ippFormat_32f_C4,
 }

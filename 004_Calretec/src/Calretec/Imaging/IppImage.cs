@@ -196,6 +196,13 @@ namespace Calretec.Imaging
         }
         #endregion
 
+        public bool IsFrozen { get; private set; }
+
+        /// <summary>
+        /// Marks the image as finished, before it is handed to another thread.
+        /// </summary>
+        public void Freeze() => IsFrozen = true;
+
         public bool IsRGB
         {
             get { return _isRGB; }

@@ -109,6 +109,23 @@ public class dng_space_sRGB : dng_color_space
 }
 
 /// <summary>
+/// ProPhoto (ROMM) primaries with a linear (gamma 1) tone curve.
+/// </summary>
+public class dng_space_ProPhotoGamma1 : dng_color_space
+{
+	public static readonly dng_space_ProPhotoGamma1 Instance = new dng_space_ProPhotoGamma1();
+
+	private dng_space_ProPhotoGamma1()
+	{
+		SetMatrixToPCS(new dng_matrix_3by3(0.7977, 0.1352, 0.0313,
+										   0.2880, 0.7119, 0.0001,
+										   0.0000, 0.0000, 0.8249));
+	}
+
+	public override dng_1d_function GammaFunction => dng_1d_identity.Instance;
+}
+
+/// <summary>
 /// ProPhoto (ROMM) primaries with the 1.8 tone curve.
 /// </summary>
 public class dng_space_ProPhoto : dng_color_space

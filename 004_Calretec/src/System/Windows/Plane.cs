@@ -638,7 +638,7 @@ namespace System.Windows;
         /// Returns the closest square distance (faster then ClosestPointDistanceOnLineSegment)
         /// between point and ClosestPointOnLineSegment.
         /// </summary>
-        public static double ClosestPointDistanceSquaredOnLineSegment(Point point, Point lineStart, Point lineEnd)
+        public static double ClosestPointDistanceSquaredOnLineSegment(this Point point, Point lineStart, Point lineEnd)
         {
             return DistanceSquared(point, ClosestPointOnLineSegment(point, lineStart, lineEnd));
         }

@@ -57,6 +57,12 @@ namespace Calretec.Imaging.BitmapSources
         OnBlack = 2,
         OnWhite = 3,
         BlackAndWhite = 4,
+        Natural = 5,
+        CutOut = OnTransparent,
+        Overlay = OnColor,
+        BlackMask = OnBlack,
+        WhiteMask = OnWhite,
+        ChromaKeyAlpha = BlackAndWhite,
     }
 
     /// <summary>

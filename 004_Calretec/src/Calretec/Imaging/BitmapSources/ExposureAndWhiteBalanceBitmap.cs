@@ -33,7 +33,7 @@ public class ExposureAndWhiteBalanceBitmap : MaskedBitmapEx
         double blackPoint,
         double whitePoint,
         double minBlackPoint,
-        bool isLinearRGB) :
+        bool isLinearRGB = false) :
         base(source)
     {
         _temperature = (float)temperature;

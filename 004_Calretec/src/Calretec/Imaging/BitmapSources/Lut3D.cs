@@ -46,6 +46,11 @@ public class Lut3D : DisposableObject {
         Load(path);
     }
 
+    /// <summary>
+    /// The id a LUT is picked by in settings: its title.
+    /// </summary>
+    public string Id => Title;
+
     public Lut3D() {
         Init(2, true);
         title = "Identity";

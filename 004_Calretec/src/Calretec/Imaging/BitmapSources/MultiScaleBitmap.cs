@@ -86,6 +86,11 @@ public partial class MultiScaleBitmap : ChainedBitmap, IMultiScaleTileSource
         Initialize();
     }
 
+    /// <summary>
+    /// A pyramid of 512-pixel tiles overlapping by 1 pixel over one bitmap.
+    /// </summary>
+    public static MultiScaleBitmap Create(BitmapSource source) => new MultiScaleBitmap(source, 512, 512, 1, 1);
+
     public static int GetMaximumLevel(int pixelWidth, int pixelHeight)
     {
         // Levels needed to halve the larger side down to one pixel, e.g. 1000 px gives ceil(log2

@@ -17,7 +17,7 @@ public class UnsharpMaskBitmapYUV : ChainedBitmap
 
     protected UnsharpMaskBitmapYUV() { }
 
-    public UnsharpMaskBitmapYUV(BitmapSource source, float[] unsharpMask, double edgeThreshold, double edgeBlurRadius, double fadeAmount, UnsharpMaskFlag flag) : base(source)
+    public UnsharpMaskBitmapYUV(BitmapSource source, float[] unsharpMask, double edgeThreshold, double edgeBlurRadius, double fadeAmount, UnsharpMaskFlag flag = UnsharpMaskFlag.None) : base(source)
     {
         this.fadeAmount = (float)fadeAmount;
         this.flag = flag;

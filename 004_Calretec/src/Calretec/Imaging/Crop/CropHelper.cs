@@ -29,7 +29,9 @@ namespace Calretec.Imaging.Crop
             Line2,
             Line3,
             InsideRect,
-            OutsideRect
+            OutsideRect,
+            MoveCrop = InsideRect,
+            RotateCrop = OutsideRect
         }
 
         public enum RectangleSide

@@ -34,8 +34,14 @@ namespace System.Windows.Media
         /// afterwards does not recompute them.
         /// </summary>
         public ColorMatrix RGB2XYZ, XYZ2RGB;
+        /// <summary>
+        /// The profile description of the space ("sRGB IEC61966-2.1" for sRGB, else its name).
+        /// </summary>
+        public string Description;
+
         public ColorSpace(ColorSpaceEnum space)
         {
+            Description = space == ColorSpaceEnum.sRGB ? "sRGB IEC61966-2.1" : space.ToString();
             // Every case must set all fields, because the matrix code after the switch reads the
             // primaries and white of whichever branch ran.
             switch (space)

@@ -23,6 +23,23 @@ namespace System.Windows.Media
         private static ColorSpace srgb = new ColorSpace(ColorSpaceEnum.sRGB);
         private static ColorSpace srgbD50 = new ColorSpace(ColorSpaceEnum.sRGB_D50);
 
+        /// <summary>
+        /// ProPhoto RGB as the ECI ships it (v2 and v4 perceptual ICC profiles).
+        /// </summary>
+        public static ColorSpace eci_ProPhoto_RGB_v2_Perceptual
+        {
+            get
+            {
+                return new ColorSpace(ColorSpaceEnum.ProPhotoRGB) { Description = "eciProPhotoRGB_v2_Perceptual" };
+            }
+        }
+        public static ColorSpace eci_ProPhoto_RGB_v4_Perceptual
+        {
+            get
+            {
+                return new ColorSpace(ColorSpaceEnum.ProPhotoRGB) { Description = "eciProPhotoRGB_v4_Perceptual" };
+            }
+        }
         public static ColorSpace AdobeRGB
         {
             get

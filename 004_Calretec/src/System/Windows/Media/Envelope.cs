@@ -21,7 +21,8 @@ namespace System.Windows.Media
 		TCBSpline,
 		BezierSpline,
 		HermiteSpline,
-		Burst
+		Burst,
+		EaseInOut = Bezier
 	}
 	/// <summary>
 	/// What an envelope should do before the first or past the last key.

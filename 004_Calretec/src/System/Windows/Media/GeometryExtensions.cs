@@ -58,7 +58,7 @@ namespace System.Windows.Media
 		/// </summary>
 		/// <param name="abbreviatedGeometry">The abbreviated geometry string.</param>
 		/// <returns>The path geometry.</returns>
-		public static PathGeometry ConvertToPathGeometry(string abbreviatedGeometry)
+		public static PathGeometry ConvertToPathGeometry(this string abbreviatedGeometry)
 		{
 			PathGeometry retval = new PathGeometry();
 			// If the conversion does not produce a figure collection, an empty geometry is

@@ -49,6 +49,16 @@ namespace System.Windows.Media.Imaging
         /// <param name="sourceRect">Specifies the rectangle dimensions of sourceBuffer to copy. Specify <see cref="System.Windows.Int32Rect.Empty"/> to copy the entire source bitmap.</param>
         /// <param name="stride">The stride.</param>
         /// <returns>An array of image data.</returns>
+        /// <summary>
+        /// The raw bytes of one pixel (up to 16), in the bitmap's own format.
+        /// </summary>
+        public static unsafe Pixel128 GetPixel(this BitmapSource bitmapSource, int x, int y)
+        {
+            Pixel128 pixel = default;
+            bitmapSource.CopyPixels(new Int32Rect(x, y, 1, 1), (IntPtr)(&pixel), sizeof(Pixel128), sizeof(Pixel128));
+            return pixel;
+        }
+
         public static Array GetPixels(this BitmapSource bitmapSource, Int32Rect sourceRect, out int stride)
         {
             // The stride comes from the rectangle's width padded to 4 bytes. The buffer is sized
