@@ -1,6 +1,7 @@
 // Stand-in for Win2D (NuGet Microsoft.Graphics.Win2D, not served here), used only when the build does not
 // run on Windows (see WinUI.Stubs.targets). Only the types and members part 001 calls; it draws nothing.
 using System;
+using System.Threading.Tasks;
 using Windows.Foundation;
 using Windows.Graphics.DirectX;
 using Windows.UI;
@@ -11,7 +12,27 @@ namespace Microsoft.Graphics.Canvas
 
     public enum CanvasUnits { Dips, Pixels }
 
-    public sealed class CanvasDevice : IDisposable
+    public interface ICanvasResourceCreator
+    {
+    }
+
+    public interface ICanvasImage : IDisposable
+    {
+    }
+
+    public sealed class CanvasBitmap : ICanvasImage
+    {
+        // Decodes nothing: every bitmap is one empty pixel.
+        public static IAsyncOperation<CanvasBitmap> LoadAsync(ICanvasResourceCreator resourceCreator,
+            global::Windows.Storage.Streams.IRandomAccessStream stream) =>
+            Task.FromResult(new CanvasBitmap()).AsAsyncOperation();
+
+        public global::Windows.Graphics.Imaging.BitmapSize SizeInPixels => new global::Windows.Graphics.Imaging.BitmapSize { Width = 1, Height = 1 };
+
+        public void Dispose() { }
+    }
+
+    public sealed class CanvasDevice : ICanvasResourceCreator, IDisposable
     {
         private static readonly CanvasDevice Shared = new CanvasDevice();
 
@@ -45,6 +66,16 @@ namespace Microsoft.Graphics.Canvas
     public sealed class CanvasDrawingSession : IDisposable
     {
         public CanvasUnits Units { get; set; }
+
+        public void Clear(Color color) { }
+
+        public void DrawImage(ICanvasImage image, Rect destinationRectangle, Rect sourceRectangle) { }
+
+        public void FillRectangle(Rect rect, Color color) { }
+
+        public void DrawRectangle(Rect rect, Color color, float strokeWidth) { }
+
+        public void DrawText(string text, float x, float y, Color color) { }
 
         public void Dispose() { }
     }

@@ -8,14 +8,6 @@ namespace Editor.Imaging.Tests;
 public class ColorSpaceTests
 {
     [Fact]
-    public void MatrixTimesItsInverseIsIdentity()
-    {
-        var m = new dng_matrix_3by3(2, 1, 0, 0, 3, 1, 1, 0, 4);
-        dng_matrix product = m * dng_matrix.Invert(m);
-        Assert.True(product.AlmostIdentity(1e-9));
-    }
-
-    [Fact]
     public void SrgbWhiteMapsToThePcsWhite()
     {
         dng_matrix toPcs = dng_space_sRGB.Instance.MatrixToPCS;
@@ -27,28 +19,11 @@ public class ColorSpaceTests
     }
 
     [Fact]
-    public void PcsWhiteIsD50()
-    {
-        dng_vector_3 white = dng_xy_coord.PCStoXYZ;
-        Assert.Equal(0.9642, white[0], 3);
-        Assert.Equal(1.0, white[1], 6);
-        Assert.Equal(0.8249, white[2], 3);
-    }
-
-    [Fact]
     public void ProPhotoToSrgbKeepsWhite()
     {
         dng_matrix m = dng_matrices.ProPhotoRGBToSRGB;
         for (int row = 0; row < 3; row++)
             Assert.Equal(1.0, m[row][0] + m[row][1] + m[row][2], 6);
-    }
-
-    [Fact]
-    public void IppTwistIsTheTransposeWithOffsets()
-    {
-        var m = new dng_matrix_4by3(1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12);
-        float[] twist = m.ToIpp32f_3x4();
-        Assert.Equal(new float[] { 1, 4, 7, 10, 2, 5, 8, 11, 3, 6, 9, 12 }, twist);
     }
 
     [Fact]

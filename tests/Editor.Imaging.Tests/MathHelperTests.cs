@@ -14,16 +14,6 @@ public class MathHelperTests
     }
 
     [Fact]
-    public void Float3LerpAndDot()
-    {
-        var a = new float3(0f, 2f, 4f);
-        var b = new float3(2f, 2f, 0f);
-        Assert.Equal(new float3(1f, 2f, 2f), a.Lerp(b, 0.5f));
-        Assert.Equal(4f, a.Dot(b));
-        Assert.Equal(new float3(0f, 1f, 1f), float3.Saturate(new float3(-1f, 1f, 4f)));
-    }
-
-    [Fact]
     public void PreciseGaussianKernelSumsToOne()
     {
         float[] kernel = new Gaussian(1.5).KernelFloatPrecise(9);

@@ -44,13 +44,13 @@ namespace Calretec.BusinessLogic
                 case Node_ImportBrowser:
                     return new ImportBrowserPageViewModel(typeof(ImportBrowserPage), state).View;
                 case Node_Faces:
-                    return new PeoplePageViewModel(typeof(PeoplePage), state, new ThumbsViewModel(typeof(ThumbsView), state)).View;
+                    return new PeoplePageViewModel(typeof(PeoplePage), state, new ThumbsViewModel(typeof(ThumbsGridView), state)).View;
                 case Node_Duplicates:
                     return new DuplicatesViewModel(typeof(DuplicatesPage), state).View;
                 case Import.Job_Import:
                     return new ImportingViewModel(typeof(ImportingView), state).View;
                 default:
-                    return new ThumbsViewModel(typeof(ThumbsView), state).View;
+                    return new ThumbsViewModel(typeof(ThumbsGridView), state).View;
             }
         }
     }
