@@ -7,14 +7,6 @@ namespace uPhoto
     /// <summary>An observable collection whose whole content can be replaced with one Reset notice.</summary>
     public class ObservableCollectionEx<T> : ObservableCollection<T>
     {
-        public ObservableCollectionEx()
-        {
-        }
-
-        public ObservableCollectionEx(IEnumerable<T> items) : base(items)
-        {
-        }
-
         public void SetContent(IEnumerable<T> items)
         {
             List<T> list = items?.ToList() ?? new List<T>();

@@ -33,9 +33,6 @@ namespace Calretec.Models
 
     public class Node_Protected : Node_Base { }
 
-    /// <summary>The web albums section.</summary>
-    public class Node_WEB : Node_Base { }
-
     /// <summary>The web albums of one service.</summary>
     public class Node_WebAlbums : Node_Base { }
 
