@@ -7,7 +7,7 @@ using float4 = System.float4;
 namespace Calretec.Imaging.BitmapSources;
 
 // ReSharper disable once IdentifierTypo
-public class Derivatives2 : IDisposable
+public partial class Derivatives2 : IDisposable
 {
     private readonly float[]         mFirstStageWeights;
     private readonly float[]         mSecondStageWeights;

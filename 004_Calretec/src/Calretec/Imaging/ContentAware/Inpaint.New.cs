@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 using System.Windows;
+using ab = Calretec.Imaging.ContentAware.Optimizer.ImageOperationsNew;
 
 namespace Calretec.Imaging.ContentAware
 {
@@ -99,7 +100,7 @@ namespace Calretec.Imaging.ContentAware
 				ab levelValidation = new ab(current, this.pyramid[i], size);
 				// The first level is set up from scratch; each later level is built from the
 				// previous level's result.
-				validation = ((validation == null) ? levelValidation.esh() : levelValidation.ig(validation));
+				validation = ((validation == null) ? levelValidation.Calculate() : levelValidation.Calculate(validation));
 				stopwatch2.Stop();
 				validationSeconds += stopwatch2.Elapsed.TotalSeconds;
 				Stopwatch stopwatch3 = new Stopwatch();
@@ -134,7 +135,7 @@ namespace Calretec.Imaging.ContentAware
 		{
 			int size = Math.Min(2 * i, 4);
 			int level = Math.Min(5, i);
-			MaskedImageNew current = validation.hx;
+			MaskedImageNew current = validation.Source;
 			MaskedImageNew next = null;
 			for (int j = 1; j <= size; j++)
 			{
@@ -142,9 +143,9 @@ namespace Calretec.Imaging.ContentAware
 				{
 					// From the second pass on, the previous pass's output becomes the working
 					// image.
-					validation.hx = (current = next);
+					validation.Source = (current = next);
 				}
-				validation.ig(level);
+				validation.Converge(level);
 				MaskedImageNew temp;
 				bool scale;
 				if (i >= 1 && j == size)
@@ -159,7 +160,7 @@ namespace Calretec.Imaging.ContentAware
 					next = current.Copy();
 					scale = false;
 				}
-				validation.ig(temp, next, scale);
+				validation.Vote(temp, next, scale);
 			}
 			return next;
 		}

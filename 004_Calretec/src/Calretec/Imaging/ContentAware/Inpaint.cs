@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Threading;
+using ANNcalculator = Calretec.Imaging.ContentAware.Optimizer.ImageOperations;
 
 namespace Calretec.Imaging.ContentAware
 {
@@ -46,12 +47,12 @@ namespace Calretec.Imaging.ContentAware
          _srcPyramid = new List<MaskedImage> { source };
          // Halves the image until a side falls to the radius or no masked pixels remain. If the
          // source is already unmasked or small, the pyramid holds only the source. The loop then
-         // never runs and the result is source.Resize().
-         while (source.Width > radius && source.Height > radius && source.Masked())
+         // never runs and the result is source.CopyWithoutMask().
+         while (source.Width > radius && source.Height > radius && source.HasMask())
          {
             _srcPyramid.Add(source = source.Downsample());
          }
-         var target = source.Resize();
+         var target = source.CopyWithoutMask();
 
          // ピラミッドを下から順に探索
          ANNcalculator calculator = null;
@@ -125,7 +126,7 @@ namespace Calretec.Imaging.ContentAware
          var nnf_iters = Math.Min(2 * level, 4);
          var nnf_patch_dist_weight = Math.Min(5, level);
 
-         img = calculator._target;
+         img = calculator.Source;
 
          img1 = null;
          for (i = 1; i <= nnf_iters; ++i)
@@ -133,7 +134,7 @@ namespace Calretec.Imaging.ContentAware
             if (img1 != null)
             {
                // After the first iteration, the previous output becomes the calculator's target.
-               calculator._target = img = img1;
+               calculator.Source = img = img1;
             }
 
             calculator.Converge(nnf_patch_dist_weight);
@@ -149,7 +150,7 @@ namespace Calretec.Imaging.ContentAware
             else
             {
                nextTarget = _srcPyramid[level];
-               img1 = img.Copy();
+               img1 = img.Clone();
                voting = false;
             }
 
