@@ -153,10 +153,24 @@ namespace Calretec.WinUI
             Thumbnails.AddRange(thumbs);
         }
 
+        /// <summary>
+        /// A tap shows the photo; with Ctrl or Shift it selects instead (as in the grid), so the
+        /// commands act on several photos of the strip.
+        /// </summary>
         private void Grid_Tapped(object sender, TappedRoutedEventArgs e)
         {
-            Messages.Instance.Publish(new FilmstripImageTapped((sender as Grid)?.DataContext as ThumbInfo));
+            var thumb = (sender as Grid)?.DataContext as ThumbInfo;
+            bool ctrl = IsDown(Windows.System.VirtualKey.Control), shift = IsDown(Windows.System.VirtualKey.Shift);
+            if (ctrl || shift)
+            {
+                uCoreServices.DataContext.Instance.Select(Thumbnails, thumb, ctrl, shift);
+                return;
+            }
+            Messages.Instance.Publish(new FilmstripImageTapped(thumb));
         }
+
+        private static bool IsDown(Windows.System.VirtualKey key) =>
+            (Microsoft.UI.Input.InputKeyboardSource.GetKeyStateForCurrentThread(key) & Windows.UI.Core.CoreVirtualKeyStates.Down) == Windows.UI.Core.CoreVirtualKeyStates.Down;
 
         public void ScrollToItem(ThumbInfo? target, bool animate)
         {

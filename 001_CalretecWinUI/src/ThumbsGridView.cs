@@ -1,8 +1,12 @@
 using System.Runtime.InteropServices;
+using Calretec.BusinessLogic;
 using Microsoft.Graphics.Canvas;
 using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Input;
+using uCoreServices;
 using uPhoto.Controls;
 using Windows.Foundation;
+using Windows.System;
 using Windows.UI;
 
 namespace Calretec.WinUI;
@@ -10,9 +14,10 @@ namespace Calretec.WinUI;
 /// <summary>
 /// The thumbnails grid drawn: the thumbnails of the state in rows (under their group headers when
 /// the state has groups), each as its bitmap, or a placeholder while it loads, with its selection
-/// and hover state.
+/// and hover state. A click selects (Ctrl and Shift as in a list), a double click or Enter opens
+/// the item, a right click opens the context menu.
 /// </summary>
-public class ThumbsGridView : ThumbsView
+public class ThumbsGridView : ThumbsView, Infrastructure.IKeyEventReceiver
 {
     private const int ThumbSize = 160;
     private const int Spacing = 8;
@@ -29,7 +34,77 @@ public class ThumbsGridView : ThumbsView
     private readonly Dictionary<ThumbInfo, CanvasBitmap> bitmaps = new();
     private int offset;
 
+    // The thumbnails drawn last: all shown ones in order (for Shift ranges) and the cells on screen.
+    private readonly List<ThumbInfo> order = new();
+    private readonly List<(Rect Rect, ThumbInfo Thumb)> cells = new();
+
     public ThumbsGridView(Calretec.ViewModels.ThumbsViewModel m) : base(m)
+    {
+        SwapChainHost.PointerPressed += OnPointerPressed;
+        SwapChainHost.DoubleTapped += (_, e) => Open(ThumbAt(e.GetPosition(SwapChainHost)));
+        SwapChainHost.RightTapped += OnRightTapped;
+    }
+
+    public override void NavigatingTo()
+    {
+        // Drawn again when the selection changes elsewhere (a menu) or the layout changes.
+        Subscriptions.Add(Messages.Instance.Observe<ContextSelectionChanged>().ObserveOnUI().Subscribe(_ => Refresh()));
+        Subscriptions.Add(Messages.Instance.Observe<ToolbarThumbnailLayout>().ObserveOnUI().Subscribe(_ => Refresh()));
+    }
+
+    public override void NavigatingFrom() => Subscriptions.Clear();
+
+    /// <summary>The thumbnail under a point of the grid (in view units), or null.</summary>
+    private ThumbInfo ThumbAt(Point point)
+    {
+        double scale = SwapChainHost.ActualWidth > 0 ? PixelsWidth / SwapChainHost.ActualWidth : 1;
+        var pixel = new Point(point.X * scale, point.Y * scale);
+        return this.cells.FirstOrDefault(c => c.Rect.Contains(pixel)).Thumb;
+    }
+
+    private void OnPointerPressed(object sender, PointerRoutedEventArgs e)
+    {
+        var point = e.GetCurrentPoint(SwapChainHost);
+        if (!point.Properties.IsLeftButtonPressed)
+        {
+            return;
+        }
+        uCoreServices.DataContext.Instance.Select(this.order, ThumbAt(point.Position),
+            e.KeyModifiers.HasFlag(VirtualKeyModifiers.Control), e.KeyModifiers.HasFlag(VirtualKeyModifiers.Shift));
+        Focus();
+        Refresh();
+    }
+
+    private void OnRightTapped(object sender, RightTappedRoutedEventArgs e)
+    {
+        Point position = e.GetPosition(SwapChainHost);
+        ThumbInfo thumb = ThumbAt(position);
+        if (thumb != null && !thumb.IsSelected)
+        {
+            uCoreServices.DataContext.Instance.Select(this.order, thumb, false, false);
+            Refresh();
+        }
+        SharedMenu.Show(SwapChainHost, position);
+    }
+
+    /// <summary>Opens an item: a photo in the viewer, a folder or album with its items.</summary>
+    private static void Open(ThumbInfo thumb)
+    {
+        if (thumb?.DBObject != null)
+        {
+            uCoreServices.DataContext.Instance.Navigate(thumb.DBObject);
+        }
+    }
+
+    public void PreviewKeyDown(object sender, VirtualKey key)
+    {
+        if (key == VirtualKey.Enter)
+        {
+            Open(uCoreServices.DataContext.Instance.Selection.FirstOrDefault());
+        }
+    }
+
+    public void PreviewKeyUp(object sender, VirtualKey key)
     {
     }
 
@@ -52,7 +127,10 @@ public class ThumbsGridView : ThumbsView
         int height = PixelsHeight;
         int columns = Math.Max(1, (width - Spacing) / (ThumbSize + Spacing));
         var flags = model.DrawFlags;
+        flags.SquareMode = uCoreServices.Settings.ProjectSettings.ThumbViewer.LayoutMode == ThumbnailLayoutMode.Square;
         model.VisibleThumbs.Clear();
+        this.order.Clear();
+        this.cells.Clear();
 
         // The groups of the state, or all its thumbnails as one group without a header.
         var groups = model.Groups.Count > 0
@@ -75,6 +153,7 @@ public class ThumbsGridView : ThumbsView
             }
 
             var thumbs = groups[g].Thumbnails.Where(t => t.IsVisible).ToList();
+            this.order.AddRange(thumbs);
             for (int i = 0; i < thumbs.Count; i++)
             {
                 var rect = new Rect(Spacing + (i % columns) * (ThumbSize + Spacing),
@@ -84,6 +163,7 @@ public class ThumbsGridView : ThumbsView
                 if (thumb.IsVisibleThumb)
                 {
                     model.VisibleThumbs.Add(thumb);
+                    this.cells.Add((rect, thumb));
                     DrawThumb(ds, model, thumb, rect);
                 }
             }

@@ -48,6 +48,9 @@ namespace uCoreServices
         private readonly Stack<uState> history = new Stack<uState>();
         private readonly ObservableCollectionEx<ThumbInfo> none = new ObservableCollectionEx<ThumbInfo>();
 
+        /// <summary>The item last clicked without Shift: where a Shift click's range starts.</summary>
+        private ThumbInfo anchor;
+
         public uState CurrentState { get; private set; }
 
         public bool CanGoBack => this.history.Count > 0;
@@ -151,6 +154,32 @@ namespace uCoreServices
         }
 
         /// <summary>
+        /// Selects as a click on an item of a list does: the item alone; with Ctrl the item is
+        /// added or taken away; with Shift the items from the last item clicked to this one, in
+        /// the order shown (with Ctrl as well, added to the selection). A click on no item (null)
+        /// clears the selection.
+        /// </summary>
+        public void Select(IList<ThumbInfo> shown, ThumbInfo item, bool ctrl, bool shift)
+        {
+            List<ThumbInfo> selected = ctrl ? Selection.ToList() : new List<ThumbInfo>();
+            int from = this.anchor == null ? -1 : shown.IndexOf(this.anchor);
+            int to = item == null ? -1 : shown.IndexOf(item);
+            if (shift && from >= 0 && to >= 0)
+            {
+                selected.AddRange(shown.Skip(Math.Min(from, to)).Take(Math.Abs(to - from) + 1));
+            }
+            else
+            {
+                if (item != null && !(ctrl && selected.Remove(item)))
+                {
+                    selected.Add(item);
+                }
+                this.anchor = item;
+            }
+            SetSelection(selected);
+        }
+
+        /// <summary>
         /// Shows the next (step 1) or previous (step -1) item of the list the shown item was
         /// opened from; the way back still leads to that list.
         /// </summary>
@@ -181,6 +210,14 @@ namespace uCoreServices
             {
                 state.Thumbs.SetContent(items);
                 state.Selection.SetContent(state.Selection.Where(state.Thumbs.Contains).ToList());
+                // A state showing one of its items (the viewer) has that item selected, so the
+                // commands act on what is shown.
+                ThumbInfo shown = state.Thumbs.FirstOrDefault(t => ReferenceEquals(t.DBObject, state.SelectedObject));
+                if (shown != null && state.Selection.Count == 0)
+                {
+                    shown.IsSelected = true;
+                    state.Selection.SetContent(new[] { shown });
+                }
             }
             ApplyFilter(state);
         }

@@ -160,6 +160,12 @@ internal sealed partial class FaceFilterCache
 		int[] clockwise = { 0, 6, 7, 8, 5, 2, 3, 4, 1 };
 		if (orientation < 1 || orientation > 8)
 			orientation = 1;
+		if (rotation == Rotation.FlipHorizontal)
+		{
+			// The orientation that shows the picture as before, mirrored left to right.
+			int[] mirrored = { 0, 2, 1, 4, 3, 6, 5, 8, 7 };
+			return mirrored[orientation];
+		}
 		int quarterTurnsClockwise = rotation switch
 		{
 			Rotation.Rotate90 => 3,

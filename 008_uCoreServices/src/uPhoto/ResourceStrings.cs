@@ -202,6 +202,17 @@ namespace uPhoto
             public static string is_imported_already { get; set; } = "is imported already";
         }
 
+        public static class Menu
+        {
+            public static string Edit { get; set; } = "Edit";
+            public static string File { get; set; } = "File";
+            public static string Help { get; set; } = "Help";
+            public static string Report_a_problem { get; set; } = "Report a problem";
+            public static string Select_all { get; set; } = "Select all";
+            public static string Select_none { get; set; } = "Select none";
+            public static string View { get; set; } = "View";
+        }
+
         public static class MultiplePad
         {
             public static string Albums { get; set; } = "Albums";
@@ -237,6 +248,9 @@ namespace uPhoto
             public static string Add_safe { get; set; } = "Add safe";
             public static string Close_safe { get; set; } = "Close safe";
             public static string Open_safe { get; set; } = "Open safe";
+            public static string Password { get; set; } = "Password";
+            public static string Safe_name { get; set; } = "Safe name";
+            public static string Wrong_password { get; set; } = "Wrong password: the safe stays closed.";
         }
 
         public static class Settings
@@ -287,6 +301,7 @@ namespace uPhoto
             public static string Print { get; set; } = "Print";
             public static string Retry_Upload { get; set; } = "Retry Upload";
             public static string Select_share_target { get; set; } = "Select share target";
+            public static string Not_connected { get; set; } = "No account of this web album service is connected: nothing was sent.";
             public static string Send_by_email { get; set; } = "Send by email";
             public static string Set_as_wallpaper { get; set; } = "Set as wallpaper";
             public static string Uploaded { get; set; } = "Uploaded";
