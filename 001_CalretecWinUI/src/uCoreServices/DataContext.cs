@@ -208,8 +208,13 @@ namespace uCoreServices
             IEnumerable<ThumbInfo> items = LoadItems?.Invoke(state.SelectedObject);
             if (items != null)
             {
+                List<ThumbInfo> before = state.Selection.ToList();
                 state.Thumbs.SetContent(items);
-                state.Selection.SetContent(state.Selection.Where(state.Thumbs.Contains).ToList());
+                // Reloaded items are new objects: an item stays selected when it, or its library
+                // object, was.
+                List<ThumbInfo> kept = state.Thumbs.Where(t => before.Contains(t) || (t.DBObject != null && before.Any(b => ReferenceEquals(b.DBObject, t.DBObject)))).ToList();
+                kept.ForEach(t => t.IsSelected = true);
+                state.Selection.SetContent(kept);
                 // A state showing one of its items (the viewer) has that item selected, so the
                 // commands act on what is shown.
                 ThumbInfo shown = state.Thumbs.FirstOrDefault(t => ReferenceEquals(t.DBObject, state.SelectedObject));

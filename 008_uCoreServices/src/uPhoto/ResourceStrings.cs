@@ -153,6 +153,7 @@ namespace uPhoto
         {
             public static string Add_a_caption { get; set; } = "Add a caption";
             public static string Add_a_description { get; set; } = "Add a description";
+            public static string Date_taken { get; set; } = "Date taken";
             public static string Date_Taken_Format { get; set; } = "Date Taken Format";
         }
 

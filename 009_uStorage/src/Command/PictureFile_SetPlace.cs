@@ -4,7 +4,10 @@ using uStorage.Data;
 
 namespace uStorage.Command
 {
-    /// <summary>Gives the pictures a place (their IPTC place fields) and files them under its location.</summary>
+    /// <summary>
+    /// Gives the pictures a place (their IPTC place fields) and files them under its location; an
+    /// empty place leaves them filed only by their GPS position, if they have one.
+    /// </summary>
     public class PictureFile_SetPlace : BaseCommand
     {
         public PictureFile_SetPlace(List<PictureFile> files, MetaData_IPTC place) : base(null)
@@ -19,6 +22,7 @@ namespace uStorage.Command
             {
                 if (executor.Obj(id) is PictureFile file)
                 {
+                    executor.Geo_RemoveLocations(new[] { file });
                     file.MetaDataArray.IPTC = new MetaData_IPTC { City = place.City, Country = place.Country, ProvinceState = place.ProvinceState, SubLocation = place.SubLocation };
                     executor.Add_Ndx_FileLocationChanges(file);
                 }

@@ -39,6 +39,8 @@ namespace Calretec.BusinessLogic
             Add(bus.Observe<NavigationGoBack>(), e => DataContext.Instance.NavigationBackExec(DataContext.Instance.CurrentState?.SelectedObject));
             Add(bus.Observe<FilmstripImageTapped>(), e => DataContext.Instance.Navigate(e.thumb?.DBObject));
             Add(bus.Observe<MapShowPhotosCluster>(), e => DataContext.Instance.Navigate(e.files));
+            Add(bus.Observe<MenuExecuteAction>(), e => OnMenuAction(e.action));
+            SubscribeCommands(bus);
             SubscribeImport(bus);
         }
 
@@ -102,7 +104,11 @@ namespace Calretec.BusinessLogic
                     break;
                 case ContextItem.RotateClockwise:
                 case ContextItem.RotateCounterclockwise:
-                    Rotate(files, item == ContextItem.RotateClockwise ? GraphicProcessor.Rotation.Rotate90 : GraphicProcessor.Rotation.Rotate270);
+                    // Rotation names a counter-clockwise turn: a clockwise quarter is Rotate270.
+                    Rotate(files, item == ContextItem.RotateClockwise ? GraphicProcessor.Rotation.Rotate270 : GraphicProcessor.Rotation.Rotate90);
+                    break;
+                case ContextItem.FlipHorizontal:
+                    Rotate(files, GraphicProcessor.Rotation.FlipHorizontal);
                     break;
                 case ContextItem.SubSelectBack:
                 case ContextItem.SubSelectForw:
@@ -120,6 +126,9 @@ namespace Calretec.BusinessLogic
                     {
                         StartEditor(files[0].GetFullFilePath());
                     }
+                    break;
+                default:
+                    OnCommand(item, files, current);
                     break;
             }
         }
