@@ -40,6 +40,8 @@ public class ThumbsGridView : ThumbsView, Infrastructure.IKeyEventReceiver
 
     public ThumbsGridView(Calretec.ViewModels.ThumbsViewModel m) : base(m)
     {
+        // Focusable, so a click gives it the keys (Enter opens the selected item).
+        IsTabStop = true;
         SwapChainHost.PointerPressed += OnPointerPressed;
         SwapChainHost.DoubleTapped += (_, e) => Open(ThumbAt(e.GetPosition(SwapChainHost)));
         SwapChainHost.RightTapped += OnRightTapped;

@@ -34,6 +34,14 @@ namespace Calretec.WinUI
 
         public void Show(object targetElement, object point)
         {
+            if (this.flyout.Items.Count == 0)
+            {
+                // The menu-bar items this menu reuses (found by MainMenu.Translate): their caption and action.
+                foreach (KeyValuePair<string, ContextMenuDesc> entry in MenuDescription.ThumbsMenu.Where(e => e.Value.XamlMenuItem != null))
+                {
+                    this.flyout.Items.Add(new MenuFlyoutItem { Text = entry.Value.XamlMenuItem.Text, Tag = entry.Key });
+                }
+            }
             foreach (MenuFlyoutItem item in this.flyout.Items.OfType<MenuFlyoutItem>())
             {
                 item.Click -= Item_Click;

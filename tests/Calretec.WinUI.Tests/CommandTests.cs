@@ -211,6 +211,47 @@ public class CommandTests
     }
 
     [Fact]
+    public void The_info_panel_follows_the_selection_and_its_model_takes_the_edits()
+    {
+        List<PictureFile> pics = LibraryShowing("a.jpg", "b.jpg");
+        using var consumers = new LibraryConsumers();
+        Messages.Instance.Publish(new KeywordAddKeywords("sea"));
+        // The panel observes on the UI thread: here, the publishing thread.
+        MessagesExtensions.UIScheduler = System.Reactive.Concurrency.ImmediateScheduler.Instance;
+        var panel = new Calretec.WinUI.ViewModels.InfoPanelViewModel();
+        panel.Attach();
+
+        DataContext.Instance.SetSelection(DataContext.Instance.Thumbnails.Where(t => t.DBObject == pics[0]));
+        Assert.Same(pics[0], panel.Model.Model);
+        Assert.Equal(new[] { "sea" }, panel.Keywords);
+        Assert.Equal(pics[0].GetFullFilePath(), panel.FilePath);
+        Messages.Instance.Publish(new InfoPanelSetRating(panel.Model.Model, 4));
+        Assert.Equal(4, pics[0].MetaDataArray.Rating);
+
+        DataContext.Instance.SetSelection(DataContext.Instance.Thumbnails);
+        Assert.Equal(2, panel.PhotosCount);
+        Messages.Instance.Publish(new InfoPanelSetCaption(panel.Model.Model, "Harbour"));
+        Assert.All(pics, p => Assert.Equal("Harbour", p.MetaDataArray.Caption));
+        panel.Dispose();
+        MessagesExtensions.UIScheduler = null;
+    }
+
+    [Fact]
+    public void The_menu_description_reads_as_the_main_menu_translates_it()
+    {
+        var doc = new System.Xml.XmlDocument();
+        doc.LoadXml(MenuDescription.Xml);
+        List<System.Xml.XmlNode> items = doc.SelectNodes("/xaml/MenuItem").Cast<System.Xml.XmlNode>().ToList();
+
+        // Translate makes dictionaries by Message and by appbar; the toolbar reads two appbar names.
+        Dictionary<string, string> byAppbar = items.ToDictionary(i => i.Attributes["appbar"].Value, i => i.Attributes["Message"].Value);
+        Assert.Equal(items.Count, items.Select(i => i.Attributes["Message"].Value).Distinct().Count());
+        Assert.Equal("RotateClockwise", byAppbar["Rotate_Clockwise"]);
+        Assert.Equal("RotateCounterclockwise", byAppbar["Rotate_Counter_Clockwise"]);
+        Assert.All(MenuDescription.ThumbsMenu.Keys, tag => Assert.Contains(tag, byAppbar.Values));
+    }
+
+    [Fact]
     public void Email_goes_to_the_mail_client_and_export_copies_into_the_folder_chosen()
     {
         PictureFile pic = LibraryShowing("a b.jpg")[0];

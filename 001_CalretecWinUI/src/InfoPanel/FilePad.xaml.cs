@@ -92,11 +92,36 @@ namespace Calretec.WinUI.InfoPanel
         #endregion
 
         /// <summary>
-        /// Fires for user changes and for programmatic ones, including the reset in SetRating.
+        /// Fires for user changes and for programmatic ones, including the reset in SetRating, but
+        /// not while Show puts the shown picture's rating in.
         /// </summary>
         private void OnRatingValueChanged(Microsoft.UI.Xaml.Controls.RatingControl d, object sender)
         {
-            ViewModel.ApplyRating(d.Value);
+            if (!_showing)
+            {
+                ViewModel.ApplyRating(d.Value);
+            }
+        }
+
+        private bool _showing;
+
+        /// <summary>The picture shown: its name, date taken (a tap changes it), file, rating and caption.</summary>
+        internal void Show()
+        {
+            _headerText.Text = ViewModel.Filename ?? string.Empty;
+            _subHeaderText.Text = ViewModel.DateText ?? string.Empty;
+            _detailText.Text = ViewModel.FilePath ?? string.Empty;
+            _captionText.Text = ViewModel.Model.Caption ?? string.Empty;
+            _addCaptionText.Text = ViewModel.TitleHintText;
+            _showing = true;
+            _rating.Value = ViewModel.Rating > 0 ? ViewModel.Rating : -1;
+            _showing = false;
+            VisualStateManager.GoToState(this, string.IsNullOrEmpty(ViewModel.Model.Caption) ? "CaptionHideState" : "CaptionDisplayState", false);
+        }
+
+        private void OnDateTapped(object sender, Microsoft.UI.Xaml.Input.TappedRoutedEventArgs e)
+        {
+            Calretec.BusinessLogic.Messages.Instance.Publish(new Calretec.BusinessLogic.MenuExecuteAction("ChangeDate"));
         }
 
         public void SetRating()

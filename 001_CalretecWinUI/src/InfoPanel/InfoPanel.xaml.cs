@@ -43,6 +43,15 @@ namespace Calretec.WinUI.InfoPanel
         public InfoPanelViewModel ViewModel => _viewModel;
         #endregion
 
+        /// <summary>Shows the pads of what the model shows now: FileState, MultipleState or CollectionState.</summary>
+        internal void ShowModel(string state)
+        {
+            VisualStateManager.GoToState(this, state, false);
+            filePadSection.Show();
+            VisualStateManager.GoToState(descriptionSection, string.IsNullOrEmpty(ViewModel.DescriptionText) ? "NoField" : "ViewView", false);
+            locationSection.Update();
+        }
+
         public void SetPanelBackground(Brush brush)
         {
             _infoPanel.Background = brush;

@@ -34,6 +34,8 @@ public sealed partial class KeywordsPad : UserControl
     {
         ViewModel        = vm;
         DataContext      = ViewModel;
+        // The keywords of the shown pictures (bound by x:Bind as well where it is compiled).
+        KeywordsRepeater.ItemsSource = ViewModel.Keywords;
         // Forces the collapsed state at start so the add row is hidden until the placeholder text
         // is tapped.
         VisualStateManager.GoToState(this, "HideAdd", true);

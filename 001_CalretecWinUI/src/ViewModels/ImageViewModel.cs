@@ -88,6 +88,30 @@ public partial class ImageViewModel : BaseViewModel<Calretec.WinUI.ImageView, Im
                     .Sample(TimeSpan.FromMilliseconds(200.0))
                     .ObserveOnUI()
                     .Subscribe(e => this.View.FilmStripGL.ScrollToItem(e.target, e.animate)));
+        // The toolbar's film strip toggle and zoom buttons act on the viewer.
+        Subscriptions.Add(
+            Messages.Instance.Observe<ToolbarToggleFilmstrip>()
+                    .ObserveOnUI()
+                    .Subscribe(e => View.FilmRow.Height = e.visible ? GridLength.Auto : new GridLength(0, GridUnitType.Pixel)));
+        Subscriptions.Add(
+            Messages.Instance.Observe<ToolbarClickHandler>()
+                    .Where(e => e.item == ContextItem.SubZoom100 || e.item == ContextItem.SubZoomFit)
+                    .ObserveOnUI()
+                    .Subscribe(e => Zoom(e.item == ContextItem.SubZoom100)));
+    }
+
+    /// <summary>
+    /// Actual size (an image pixel to a screen pixel) or the whole image fitted in the view: the
+    /// scale the picture is drawn at, from its middle.
+    /// </summary>
+    private void Zoom(bool actualSize)
+    {
+        double pixels = View.XamlRoot?.RasterizationScale ?? 1;
+        Scale = actualSize || CurrentImageSize.Width <= 0 || CurrentImageSize.Height <= 0
+            ? 1
+            : Math.Min(View.ActualWidth * pixels / CurrentImageSize.Width, View.ActualHeight * pixels / CurrentImageSize.Height);
+        SetShift(0, 0);
+        View.Refresh();
     }
 
     /// <summary>

@@ -87,7 +87,7 @@ public partial class InfoPanelViewModel : ContextViewModel
         set => SetProperty(ref right, value);
     }
     [ObservableProperty]
-    public partial InfoPanel2ViewModel Model { get; set; }
+    public partial InfoPanel2ViewModel Model { get; set; } = new();
 
     [ObservableProperty]
     public partial LcdViewmodel LcdModel { get; set; }
@@ -144,8 +144,39 @@ public partial class InfoPanelViewModel : ContextViewModel
     [ObservableProperty]
     public partial Microsoft.UI.Xaml.Media.Imaging.BitmapSource CollectionCover { get; set; }
 
+    // The counts of a multiple selection (MultiplePad).
+    [ObservableProperty]
+    public partial bool HasPhotos { get; set; }
+    [ObservableProperty]
+    public partial int PhotosCount { get; set; }
+    [ObservableProperty]
+    public partial bool HasMovies { get; set; }
+    [ObservableProperty]
+    public partial int MoviesCount { get; set; }
+    [ObservableProperty]
+    public partial bool HasEvents { get; set; }
+    [ObservableProperty]
+    public partial int EventsCount { get; set; }
+    [ObservableProperty]
+    public partial bool HasAlbums { get; set; }
+    [ObservableProperty]
+    public partial int AlbumsCount { get; set; }
+    [ObservableProperty]
+    public partial bool HasPersons { get; set; }
+    [ObservableProperty]
+    public partial int PersonsCount { get; set; }
+
+    /// <summary>The label of the description field (DescriptionPad).</summary>
+    public string DescriptionIdentifier => DescriptionHintText;
+
     public override void Attach()
     {
+        // The panel shows what the page has selected, and the page's object when nothing is.
+        Subscriptions.Add(Calretec.BusinessLogic.Messages.Instance.Observe<ContextSelectionChanged>().Select(e => e.state)
+            .Merge(Calretec.BusinessLogic.Messages.Instance.Observe<ContextObjectChanged>().Select(e => e.state))
+            .ObserveOnUI()
+            .Subscribe(Show));
+
         // Sample keeps only the latest description message in each 100 ms window, so rapid bursts
         // of edits apply just once per window and intermediate text is dropped; applying happens
         // on the UI thread because it touches bound properties and visual states.
@@ -159,6 +190,52 @@ public partial class InfoPanelViewModel : ContextViewModel
             }));
 
     }
+
+    /// <summary>
+    /// Shows one selected picture (its file, date, caption, rating, description, keywords, place
+    /// and faces), the counts of several selected items, or, with nothing selected, the object the
+    /// page shows (an album, an event…) with its cover. Edits then go to what is shown.
+    /// </summary>
+    internal void Show(uState state)
+    {
+        List<object> selected = state?.Selection.Select(t => (object)t.DBObject).Where(o => o != null).ToList() ?? new List<object>();
+        object shown = selected.Count == 1 ? selected[0] : selected.Count > 1 ? selected : state?.SelectedObject;
+        PictureFile picture = shown as PictureFile;
+        List<PictureFile> files = selected.OfType<PictureFile>().ToList();
+        Model = new InfoPanel2ViewModel
+        {
+            Model = shown,
+            IsSingle = selected.Count <= 1,
+            Caption = picture?.MetaDataArray.Caption,
+            Description = picture?.MetaDataArray.Description,
+        };
+        CaptionText = Model.Caption;
+        DescriptionText = Model.Description;
+        Rating = picture?.MetaDataArray.Rating ?? 0;
+        Filename = picture?.GetName() ?? (shown as IThumbObject)?.GetName();
+        FilePath = picture?.GetFullFilePath();
+        FilePathVisibility = FilePath == null ? Visibility.Collapsed : Visibility.Visible;
+        DateText = picture?.MetaDataArray.EXIF_TimeDigitized.ToString("g");
+        Keywords.SetContent(files.SelectMany(f => f.MetaDataArray.IPTC_Keywords ?? new List<string>()).Distinct().OrderBy(k => k));
+        (HasPhotos, PhotosCount) = Count(files.Count(f => !f.IsVideo));
+        (HasMovies, MoviesCount) = Count(files.Count(f => f.IsVideo));
+        (HasEvents, EventsCount) = Count(selected.OfType<Event>().Count());
+        (HasAlbums, AlbumsCount) = Count(selected.OfType<Album>().Count());
+        (HasPersons, PersonsCount) = Count(selected.OfType<Person>().Count());
+        LocationsModel = new LocationsModel
+        {
+            locations = files.Count > 0 ? uStorage.DB.DBInstance.Executor.Geo_Get(files) : new List<Location>(),
+            gpsPoints = files.Select(f => f.MetaDataArray.GPS).Where(g => g?.Latitude != null && g.Longitude != null).ToList(),
+        };
+        InitFaces(null);
+        InfoPanel?.ShowModel(picture != null ? "FileState" : selected.Count > 1 ? "MultipleState" : "CollectionState");
+        if (picture == null && selected.Count == 0 && shown is DbBase)
+        {
+            SetCollectionCover();
+        }
+    }
+
+    private static (bool, int) Count(int count) => (count > 0, count);
 
     /// <summary>
     /// The description is stored untrimmed, unlike the caption, so leading and trailing whitespace

@@ -115,6 +115,8 @@ public partial class ToolbarViewModel : ObservableObject
             if (toolButton.Key != ContextItem.SubShare)
                 btn.Tapped += (sender, _) => Messages.Instance.Publish(new ToolbarClickHandler((ContextItem)((Microsoft.UI.Xaml.Controls.Button) sender).Tag));
         }
+        // Share opens the system's share panel over the window (the consumers hand the files to it).
+        view.BtnShare.Click += (_, _) => Messages.Instance.Publish(new ToolbarClickHandler(ContextItem.SubShare));
 
         // The tree view always starts shown. The other panels and the layout are restored from
         // settings. This must happen before the first RefreshButtonsState call below so the icon
@@ -177,6 +179,11 @@ public partial class ToolbarViewModel : ObservableObject
         // elements.
         Messages.Instance.Observe<NavigationCompleted>().ObserveOnUI().Subscribe(Update_Toolbar_Context);
         Messages.Instance.Observe<ToolbarShowEditMenu>().ObserveOnUI().Subscribe(EditFunction_Handler);
+        Messages.Instance.Observe<ToolbarThumbnailLayout>().ObserveOnUI().Subscribe(e =>
+        {
+            SelectedThumbnailLayout = e.layout;
+            RefreshButtonsState();
+        });
     }
 
     /// <summary>
@@ -236,6 +243,8 @@ public partial class ToolbarViewModel : ObservableObject
         ZoomButtonsVisible = DataContext.Instance.CurrentState.View is ImageView
             ? Microsoft.UI.Xaml.Visibility.Visible
             : Microsoft.UI.Xaml.Visibility.Collapsed;
+        // The layout buttons act on a page of thumbnails, not on the viewer.
+        BtnThumbnailLayoutEnabled = DataContext.Instance.CurrentState.View is not ImageView;
     }
 
     /// <summary>

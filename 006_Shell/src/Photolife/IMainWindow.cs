@@ -21,4 +21,7 @@ public interface IMainWindow
 	void SetTreeView(System.Windows.Forms.Control control);
 
 	void SetKeywords(System.Windows.Forms.Control control);
+
+	/// <summary>Shows or hides the tree area (the toolbar's tree toggle).</summary>
+	void ShowTreeArea(bool visible);
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Calretec.BusinessLogic;
 
@@ -19,7 +20,7 @@ public class PhotolifeViewModel
 	// library loads off the UI thread; the host shows the outcome and asks again on Retry.
 	public void WindowLoaded()
 	{
-		Window.SetTopbar(new Calretec.WinUI.NavigationBar());
+		Window.SetTopbar(topbar = new Calretec.WinUI.NavigationBar());
 		Window.SetToolbar(new Calretec.WinUI.Toolbar());
 		var host = new Calretec.WinUI.AnimatedHost();
 		Window.SetWinUIArea(host);
@@ -27,9 +28,58 @@ public class PhotolifeViewModel
 		NavigationHost.Attach(host.AnimatedFrame);
 		host.RetryLoadRequested += () => LoadLibrary(host);
 		LoadLibrary(host);
+		JoinCommands(host);
 	}
 
 	private LibraryConsumers consumers;
+
+	// The top bar, whose menu strip is the main menu.
+	private Calretec.WinUI.NavigationBar topbar;
+
+	private readonly System.Reactive.Disposables.CompositeDisposable joins = new System.Reactive.Disposables.CompositeDisposable();
+
+	/// <summary>
+	/// The commands' joins: the main menu gets its captions and actions (and the toolbar its captions
+	/// from it), the consumers ask and tell over the main area, the toolbar's toggles show and hide the
+	/// tree, info and keywords panels, its dual view opens, and the keywords panel follows its mode and
+	/// the selection.
+	/// </summary>
+	private void JoinCommands(Calretec.WinUI.AnimatedHost host)
+	{
+		topbar.MenuStrip.Translate(MenuDescription.Xml, MenuDescription.ThumbsMenu);
+		Calretec.WinUI.ViewModels.ToolbarViewModel.Instance.Translate();
+		Calretec.WinUI.Dialogs.CommandDialogs.Attach(consumers, host);
+		ShowPanel(host.InfoPanel, host.GridSplitter, uCoreServices.Settings.ProjectSettings.MainWindow.InfoPanel);
+		ShowPanel(host.KeywordsPanel, host.LowPanelSplitter, uCoreServices.Settings.ProjectSettings.MainWindow.KeywordsPanel);
+		Messages bus = Messages.Instance;
+		joins.Add(bus.Observe<ToolbarToggleTreeview>().ObserveOnUI().Subscribe(e => Window.ShowTreeArea(e.visible)));
+		joins.Add(bus.Observe<ToolbarToggleInfopanel>().ObserveOnUI().Subscribe(e => ShowPanel(host.InfoPanel, host.GridSplitter, e.visible)));
+		joins.Add(bus.Observe<ToolbarToggleKeywords>().ObserveOnUI().Subscribe(e => ShowPanel(host.KeywordsPanel, host.LowPanelSplitter, e.visible)));
+		joins.Add(bus.Observe<ToolbarDualView>().ObserveOnUI().Subscribe(_ => Calretec.WinUI.DualView.Toggle(host)));
+		joins.Add(bus.Observe<KeywordSwitchToSearch>().ObserveOnUI().Subscribe(_ => host.KeywordsPanel.InitToSearch(KeywordLists.ForSearch())));
+		joins.Add(bus.Observe<KeywordSwitchToEdit>().ObserveOnUI().Subscribe(_ => ShowKeywords(host.KeywordsPanel, edit: true)));
+		joins.Add(bus.Observe<ContextSelectionChanged>().Select(_ => 0).Merge(bus.Observe<ContextObjectChanged>().Select(_ => 0))
+			.ObserveOnUI().Subscribe(_ => ShowKeywords(host.KeywordsPanel)));
+	}
+
+	private static void ShowPanel(Microsoft.UI.Xaml.UIElement panel, Microsoft.UI.Xaml.UIElement splitter, bool visible)
+	{
+		panel.Visibility = splitter.Visibility = visible ? Microsoft.UI.Xaml.Visibility.Visible : Microsoft.UI.Xaml.Visibility.Collapsed;
+	}
+
+	/// <summary>The keywords panel in its mode: the selection's keywords to edit, else the library's to search.</summary>
+	private static void ShowKeywords(Calretec.WinUI.Keywords.KeywordPanelView panel, bool edit = false)
+	{
+		if (edit || panel.ControlMode == Calretec.WinUI.Keywords.KeywordPanelView.ControlModes.Edit)
+		{
+			var (up, down) = KeywordLists.ForEdit();
+			panel.InitToEdit(up, down);
+		}
+		else
+		{
+			panel.InitToSearch(KeywordLists.ForSearch());
+		}
+	}
 
 	private static void LoadLibrary(Calretec.WinUI.AnimatedHost host)
 	{
@@ -51,6 +101,7 @@ public class PhotolifeViewModel
 	public void WindowClosing()
 	{
 		consumers?.Dispose();
+		joins.Dispose();
 	}
 
 	/// <summary>

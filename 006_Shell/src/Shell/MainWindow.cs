@@ -155,6 +155,21 @@ public sealed partial class MainWindow : System.Windows.Window, IMainWindow
         return this.WpfAreaFrame.Content as System.Windows.FrameworkElement;
     }
 
+    public void ShowTreeArea(bool visible)
+    {
+        // The tree's column and its splitter go; the column keeps its width for when it comes back.
+        System.Windows.Controls.ColumnDefinition column = this.MainGrid.ColumnDefinitions[0];
+        if (!visible && column.Width.Value > 0)
+        {
+            this.treeWidth = column.Width;
+        }
+        column.MinWidth = visible ? 120 : 0;
+        column.Width = visible ? this.treeWidth : new GridLength(0);
+        this.TreeViewGrid.Visibility = this.TreeSplitter.Visibility = visible ? Visibility.Visible : Visibility.Collapsed;
+    }
+
+    private GridLength treeWidth = new GridLength(280);
+
     internal void ScheduleFocus()
     {
         base.Dispatcher.BeginInvoke((Delegate)new System.Action(this.FocusContent), System.Windows.Threading.DispatcherPriority.Loaded, Array.Empty<object>());

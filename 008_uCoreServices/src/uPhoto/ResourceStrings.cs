@@ -211,6 +211,7 @@ namespace uPhoto
             public static string Report_a_problem { get; set; } = "Report a problem";
             public static string Select_all { get; set; } = "Select all";
             public static string Select_none { get; set; } = "Select none";
+            public static string Settings { get; set; } = "Settings";
             public static string View { get; set; } = "View";
         }
 

@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Reactive.Linq;
 using Calretec.BusinessLogic.WebAlbums;
 using Calretec.UI.Keywords;
 using GraphicProcessor;
@@ -55,6 +56,13 @@ namespace Calretec.BusinessLogic
             Add(bus.Observe<KeywordSwitchToSearch>(), _ => this.keywordsEditing = false);
             Add(bus.Observe<KeywordClick>(), e => OnKeywordClick(e.info?.Keyword, e.append));
             Add(bus.Observe<ToolbarAddNewItem>(), _ => Run(AddNewItem));
+            // The panels and the settings follow the toolbar's toggles; after a keyword edit (handled
+            // above) the panels show the pictures again.
+            Add(bus.Observe<ToolbarToggleInfopanel>(), e => uCoreServices.Settings.ProjectSettings.MainWindow.InfoPanel = e.visible);
+            Add(bus.Observe<ToolbarToggleKeywords>(), e => uCoreServices.Settings.ProjectSettings.MainWindow.KeywordsPanel = e.visible);
+            Add(bus.Observe<ToolbarToggleFilmstrip>(), e => uCoreServices.Settings.ProjectSettings.ThumbViewer.Stripe_Visibility = e.visible);
+            Add(bus.Observe<InfoPanelKeywordAdd>().Select(_ => 0).Merge(bus.Observe<KeywordAddKeywords>().Select(_ => 0)).Merge(bus.Observe<InfoPanelKeywordDelete>().Select(_ => 0)),
+                _ => SelectionChanged());
         }
 
         /// <summary>
