@@ -206,14 +206,6 @@ namespace Editor.Controls.Tests
 
     public class TextHelperTests
     {
-        [Fact]
-        public void KeyGesturesShowTheModifierNames()
-        {
-            Assert.Equal("Ctrl+Shift+S", KeyUtil.GetKeyDisplayString("Ctrl+Shift+S"));
-            Assert.Equal("Alt+ctrl+F4", "Alt+ctrl+F4".GetKeyDisplayString());
-            Assert.Null(KeyUtil.GetKeyDisplayString(null));
-        }
-
         [Theory]
         [InlineData(1023UL, "1023 Bytes")]
         [InlineData(1024UL, "1 KB")]

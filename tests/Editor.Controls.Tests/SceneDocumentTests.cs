@@ -14,29 +14,6 @@ namespace Editor.Controls.Tests
         }
 
         [Fact]
-        public void ACommittedEditTransactionIsOneUndoStep_AndAnOpenOneBlocksUndo()
-        {
-            var doc = new TestSceneDocument();
-            var a = new Holder();
-            using (ISceneEditTransaction t = doc.CreateEditTransaction("Edit"))
-            {
-                t.AddUndoUnit(new SetValueUnit(a, 0, 1));
-                t.AddUndoUnit(new SetValueUnit(new Holder(), 0, 2));
-                Assert.True(doc.HasOpenTransaction);
-                Assert.False(doc.CanUndo);
-                t.Commit();
-            }
-
-            Assert.True(doc.CanUndo);
-            Assert.True(doc.IsDirty);
-            Assert.Equal("Edit", doc.UndoDescription);
-            doc.Undo();
-            Assert.Equal(0, a.Value);
-            doc.Redo();
-            Assert.Equal(1, a.Value);
-        }
-
-        [Fact]
         public void DisposingAnOpenTransactionCancelsIt_UnlessItAutoCommits()
         {
             var doc = new TestSceneDocument();

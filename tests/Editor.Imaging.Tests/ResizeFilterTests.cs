@@ -16,23 +16,26 @@ public class ResizeFilterTests
     }
 
     [Fact]
-    public void DownscalingKeepsAFlatImageFlat()
+    public void DownscalingARampAveragesNeighbouringColumnsInOrder()
     {
         // Shrinking needs the intermediate image to be as tall as the source.
-        var pixels = new Float3[6 * 4];
+        var pixels = new Float3[8 * 4];
         for (int i = 0; i < pixels.Length; i++)
-            pixels[i] = new Float3(0.2f, 0.4f, 0.6f);
-        var source = new BitmapData(pixels, 6, 4);
+        {
+            float v = (i % 8) / 7f;
+            pixels[i] = new Float3(v, v, v);
+        }
+        var source = new BitmapData(pixels, 8, 4);
 
         BitmapData result = new LanczosResizeFilter(3f).Resize(source, 0.5);
 
-        Assert.Equal(3, result.Width);
+        Assert.Equal(4, result.Width);
         Assert.Equal(2, result.Height);
-        foreach (Float3 p in result.Pixels)
+        for (int x = 0; x < 4; x++)
         {
-            Assert.InRange(p.B, 0.19f, 0.21f);
-            Assert.InRange(p.G, 0.39f, 0.41f);
-            Assert.InRange(p.R, 0.59f, 0.61f);
+            // Each output column stands over source columns 2x and 2x+1, whose mean is (4x+1)/14.
+            Assert.InRange(result.Pixels[x].B, (4 * x + 1) / 14f - 0.06f, (4 * x + 1) / 14f + 0.06f);
+            Assert.Equal(result.Pixels[x].B, result.Pixels[4 + x].B, 4);
         }
     }
 
