@@ -14,8 +14,10 @@ using Calretec.Engine.ViewModels;
 namespace Calretec.Engine.Models
 {
     /// <summary>
-    /// Scene document for the engine view. It reports itself as never dirty and uses its own undo
-    /// history while in a photomontage.
+    /// Scene document for the engine view. Its undo history does not make it dirty (the edits are
+    /// counted by its view model, ModifiedSinceLastExport); only a change marked on the document
+    /// itself does (SourceChanged, the "-dirty" switch). It uses its own undo history while in a
+    /// photomontage.
     /// </summary>
     public class EngineDocument : SceneDocument, INotifyPropertyChanged
     {
@@ -79,7 +81,7 @@ namespace Calretec.Engine.Models
 
         public override bool IsDirty
         {
-            get { return false; }
+            get { return SourceIsDirty; }
         }
 
         public bool IsInPhotomontage

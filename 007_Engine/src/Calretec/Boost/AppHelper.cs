@@ -359,10 +359,6 @@ namespace Calretec.Boost
 		/// </summary>
 		public void OnStartup(StartupEventArgs e, bool checkForUpdate = true)
 		{
-			bool noBoost = e.Args.Contains("/noboost");
-			if (noBoost)
-				return;
-
 			// forceExit is passed to CheckForSerialization, which does not use it.
 			bool forceExit = e.Args.Contains("/RunOnce");
 
@@ -370,6 +366,11 @@ namespace Calretec.Boost
 			HwndSource source = HwndSource.FromHwnd(Helper.Handle);
 			source.AddHook(winProc);
 			CheckForSerialization(forceExit);
+
+			// "/noboost" skips only what follows the licence check: registration and the update check.
+			bool noBoost = e.Args.Contains("/noboost");
+			if (noBoost)
+				return;
 
 			if (IsOLRAvailable && IsFirstLaunch == false)
 				this.OnLineRegister(false);

@@ -221,7 +221,11 @@ namespace Engine.ViewModels
         {
             if (ActiveViewModel == null)
                 return;
+            ActiveViewModel.ExportLightException = null;
             ActiveViewModel.Export(isFull);
+            // A failed export is kept by the view model; it is shown as a failed open or save is.
+            if (ActiveViewModel.ExportLightException != null)
+                ShowMessageDialog(StringTable.CannotExportPhoto, null, Calretec.Boost.Properties.StringTable.OK, null, null, ActiveViewModel.ExportLightException.Message);
         }
 
         /// <summary>
@@ -377,6 +381,25 @@ namespace Engine.ViewModels
         #endregion
 
         #region Edit and return
+        /// <summary>
+        /// The editor's document does not count the edits (EngineDocument); the active view model
+        /// does, until the image is written (ModifiedSinceLastExport).
+        /// </summary>
+        public override bool IsProjectDirty
+        {
+            get { return base.IsProjectDirty || (ActiveViewModel != null && ActiveViewModel.ModifiedSinceLastExport); }
+        }
+
+        /// <summary>
+        /// Saving the document writes the rendered image as an export does, so the edits are written.
+        /// </summary>
+        protected override void OnSaved(object sender, EventArgs e)
+        {
+            if (ActiveViewModel != null)
+                ActiveViewModel.ModifiedSinceLastExport = false;
+            base.OnSaved(sender, e);
+        }
+
         /// <summary>
         /// Saves the image handed over by <paramref name="exitAndReturnTo"/> and ends the editor,
         /// bringing that program back if it is no longer running.

@@ -791,8 +791,8 @@ namespace Engine.Views
 
             if (e.Command == ApplicationCommandsEx.SaveAs)
             {
-                // SaveAs calls the same Export(false) as Save and is told apart only in tracking.
-                vm.Export(false);
+                // Save As exports to a file the user picks; Save writes over the open image.
+                vm.Export(true);
 
                 vm.TryTrackEvent("c", "SaveAs", null, -1);
 

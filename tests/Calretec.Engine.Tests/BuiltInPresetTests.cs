@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Calretec.Engine.Models;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Calretec.Engine.Tests;
+
+/// <summary>
+/// The built-in presets as the designer context loads them: PresetManager reads the preset
+/// resources of Calretec.Resources (002) and PresetGroup decodes each into the preset text the
+/// view model applies (EngineViewModel.ApplyPresets). PresetManager's constructor builds a WPF
+/// collection view and Preset's constructor reaches MessageBox, neither of which loads here, so the
+/// loader and the decoder are run on instances made without their constructors.
+/// </summary>
+public class BuiltInPresetTests
+{
+    [Fact]
+    public void EveryBuiltInPresetDecodesToSettingsSectionsAtTheirDefaults()
+    {
+        var manager = (PresetManager)RuntimeHelpers.GetUninitializedObject(typeof(PresetManager));
+        Invoke(manager, "LoadBuiltInPresets");
+        var groups = Field<List<Tuple<string, object>>>(manager, "_builtInGroups");
+
+        // The groups PresetGroup receives, with 56 presets (Group9Preset2 reads SharedPreset),
+        // and the data of the root's trailing "Original" preset.
+        Assert.Equal(10, groups.Count);
+        var data = groups.SelectMany(g => ((Dictionary<string, byte[]>)g.Item2).Values).ToList();
+        Assert.Equal(56, data.Count);
+        data.Add(Field<byte[]>(manager, "_presetGroupData"));
+
+        var reader = RuntimeHelpers.GetUninitializedObject(typeof(PresetGroup));
+        foreach (var bytes in data)
+        {
+            var text = (string)Invoke(reader, "convert", bytes)!;
+            // ApplyPresets: a JSON object whose keys name Settings sections.
+            var json = JObject.Parse(text);
+            Assert.NotEmpty(json.Properties());
+            foreach (var section in json.Properties())
+            {
+                var property = typeof(Settings).GetProperty(section.Name);
+                Assert.NotNull(property);
+                // Each value the preset sets is the setting's default.
+                var values = section.Value.ToObject(property!.PropertyType)!;
+                var defaults = Activator.CreateInstance(property.PropertyType)!;
+                foreach (var value in ((JObject)section.Value).Properties())
+                {
+                    var setting = property.PropertyType.GetProperty(value.Name)!;
+                    Assert.Equal(setting.GetValue(defaults), setting.GetValue(values));
+                }
+            }
+        }
+    }
+
+    static object? Invoke(object target, string method, params object[] args) =>
+        target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(target, args);
+
+    static T Field<T>(object target, string field) =>
+        (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(target)!;
+}
