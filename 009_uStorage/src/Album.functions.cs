@@ -471,6 +471,8 @@ namespace uStorage
             return f is TrashObject t && objs.ToList().Exists(o => o.DeletedObjectID == t.Parent);
           }
           );
+      // The trash records passed in go as well, whether or not their file was purged.
+      objs.ToList().ForEach(t => yr.Records.Remove(t.ObjID));
     }
 
     internal void InstanceExecutor_PictureFileParent_MarkDeletedPermanently(PictureFileParent parent)

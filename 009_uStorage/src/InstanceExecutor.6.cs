@@ -19,8 +19,8 @@ public partial class InstanceExecutor
 	internal void yv(Safe safe, string value) => safe.SetPass(value);
 
 	/// <summary>
-	/// Hides any thumb whose Id is in the trash, so trashed pictures never show up in text search
-	/// results.
+	/// Hides any thumb whose object is in the trash, so trashed pictures never show up in text
+	/// search results.
 	/// </summary>
 	public List<IThumbObject> Search(string str)
 	{
@@ -31,7 +31,7 @@ public partial class InstanceExecutor
 		   .Instance
 		   .GetRecords()
 		   .OfType<TrashObject>()
-		   .Select(a => a.ID)
+		   .Select(a => a.DeletedObjectID)
 		   .Distinct())
 		{
 			trash.Add(trashId);

@@ -110,14 +110,15 @@ public partial class InstanceExecutor
 
     /// <summary>
     /// The match is a case-insensitive substring test on the four place fields, using
-    /// current-culture lowercasing. A null filter throws, and every location must have a non-null
-    /// IPTC.
+    /// current-culture lowercasing. A null filter throws; a place known from GPS alone (no IPTC)
+    /// has no name and does not match.
     /// </summary>
     public List<Location> Geo_GetLocations(string filter)
     {
         filter = filter.ToLower();
         return yr.Index.Locations.Values.Where(a =>
         {
+            if (a.IPTC is null) return false;
             if (a.IPTC.City != null && a.IPTC.City.ToLower().Contains(filter)) return true;
             if (a.IPTC.Country != null && a.IPTC.Country.ToLower().Contains(filter)) return true;
             if (a.IPTC.ProvinceState != null && a.IPTC.ProvinceState.ToLower().Contains(filter)) return true;
@@ -131,6 +132,8 @@ public partial class InstanceExecutor
     /// </summary>
     public List<Location> Geo_GetLocationsExact(string filter) => yr.Index.Locations.Values.Where(a =>
                                                                   {
+                                                                      if(a.IPTC is null)
+                                                                          return false;
                                                                       if(a.IPTC.City == filter)
                                                                           return true;
                                                                       if(a.IPTC.Country == filter)
