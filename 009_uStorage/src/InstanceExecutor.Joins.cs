@@ -319,11 +319,10 @@ public partial class InstanceExecutor
     }
 
     /// <summary>
-    /// The trash record itself is the link between the trash and its item: nothing is added.
+    /// Links a trash record to this library again (its Executor is not saved), so that it can
+    /// name and draw its deleted item when handed out as a thumb.
     /// </summary>
-    internal void AddNotExistedObjectsLinkToTrash(TrashObject trash)
-    {
-    }
+    internal void AddNotExistedObjectsLinkToTrash(TrashObject trash) => trash.Executor = this;
 
     /// <summary>Forgets the parent of a trash record when that parent no longer exists.</summary>
     internal void RemoveNotExistedObjectsLinkToTrash(TrashObject trash)

@@ -61,5 +61,39 @@ namespace Storage.Tests
             Assert.Equal(0, ex.Trash_Count());
             Assert.False(ex.IsPictureFileExists(gone.ObjID));
         }
+
+        [Fact]
+        public void TrashItems_HandedOutAsThumbs_AreLinkedToTheirLibrary()
+        {
+            var db = TestLibrary.CreateNew();
+            var gone = TestPictures.Add(db, "gone.jpg", new DateTime(2020, 1, 1));
+            db.ExecCommand(new DbPhysical_MoveToTrashMultipleFiles(new List<PictureFile> { gone }, null));
+            db.sSaveDB();
+            var ex = TestLibrary.Reopen().Executor;
+
+            var item = Assert.IsType<TrashObject>(Assert.Single(ex.GetDeletedItem()));
+
+            Assert.Same(ex, item.Executor);
+            Assert.Equal(gone.GetName(), item.GetName());
+        }
+
+        [Fact]
+        public void OpeningAnOlderLibrary_RecountsTheRatingOfAlbumPictures()
+        {
+            var db = TestLibrary.CreateNew();
+            var ex = db.Executor;
+            var inAlbum = TestPictures.Add(db, "best.jpg", new DateTime(2020, 1, 1), rating: 5);
+            var album = db.ExecCommand(new Album_CreateNewInFolder(ex.RootFolder, "Best"));
+            db.ExecCommand(new PictureFileParent_AddPictureFiles(album, new List<PictureFile> { inAlbum }));
+            uStorage.DB.Instance.SchemaAge = 37;
+            db.sSaveDB();
+
+            ex = TestLibrary.Reopen().Executor;
+
+            var rated = ex.GetPictureFileByID(inAlbum.ObjID);
+            Assert.Equal(1, rated.CacheState);
+            double recounted = rated.ScoreCached;
+            Assert.Equal(rated.Score, recounted, 6);
+        }
     }
 }

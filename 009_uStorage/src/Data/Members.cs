@@ -225,10 +225,16 @@ namespace uStorage
     public partial class Instance
     {
         /// <summary>
-        /// Marks an object as changed. The library is saved as a whole, so nothing more is kept.
+        /// Marks an object as changed: what is worked out from it is worked out again. An album or
+        /// event has the rating (score) of its pictures recounted; the library is saved as a
+        /// whole, so nothing more is kept (a changed filter is saved as it is).
         /// </summary>
         internal void bfx(object changed)
         {
+            if (changed is not Data.PictureFileParent parent) return;
+            foreach (var link in Index.PictureFileLinks.Keys.Where(l => l.B == parent.ID).ToList())
+                if (Index.PictureFiles.TryGetValue(link.A, out var file))
+                    DB.DBInstance.Executor.PictureFile_SetScoreSilent(file, DB.DBInstance.Executor.PictureFile_PerformRating(file));
         }
     }
 }
