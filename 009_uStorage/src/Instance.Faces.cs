@@ -138,6 +138,8 @@ namespace uStorage
             face.X = f.X;
             face.Y = f.Y;
             face.Origin = f.Origin;
+            // Read from the picture, not scored by a recognizer: how sure its person is stays unknown.
+            face.UnknownConfidence = true;
             // Links the metadata entry back to the new face object, which the later lookups by
             // FaceObjectId rely on.
             f.FaceObjectId = face.ID;

@@ -441,7 +441,8 @@ public partial class InstanceExecutor
 
     /// <summary>
     /// Only the Added entries are acted on: a new person is created when no person has that
-    /// UniqueID, otherwise the face is attached to the existing person.
+    /// UniqueID (or, for a face with a name, that name), otherwise the face is attached to the
+    /// existing person.
     /// </summary>
     internal List<FileFaceChange> Add_Ndx_FileFaceChanges(PictureFile file)
     {
@@ -449,7 +450,8 @@ public partial class InstanceExecutor
         var diffs = CreateCheckFileFaces(file);
         foreach (var add in diffs.Added)
         {
-            var found = yr.Index.Persons.Values.Where(a => a.ID == add.PersonId).FirstOrDefault();
+            var found = yr.Index.Persons.Values.Where(a => a.ID == add.PersonId).FirstOrDefault()
+                        ?? (string.IsNullOrEmpty(add.Name) ? null : yr.Index.Persons.Values.FirstOrDefault(a => a.Name == add.Name));
             if (found == null)
             {
                 Face_CreatePerson(add, file, out var person, out var face);

@@ -95,5 +95,19 @@ namespace Storage.Tests
             double recounted = rated.ScoreCached;
             Assert.Equal(rated.Score, recounted, 6);
         }
+        [Fact]
+        public void NamedFacesFromMetadata_JoinThePersonOfThatName_WhosePageShowsThem()
+        {
+            var db = TestLibrary.CreateNew();
+            var ex = db.Executor;
+            MetaData_Face Alice() => new MetaData_Face { X = 0.4f, Y = 0.4f, W = 0.2f, H = 0.2f, Name = "Alice" };
+            var p1 = TestPictures.Add(db, "alice1.jpg", new DateTime(2020, 1, 1), faces: new[] { Alice() });
+            var p2 = TestPictures.Add(db, "alice2.jpg", new DateTime(2020, 1, 2), faces: new[] { Alice() });
+
+            var alice = Assert.Single(ex.Faces_GetPersons());
+
+            Assert.Equal("Alice", alice.Name);
+            Assert.Equal(new[] { p1, p2 }.OrderBy(p => p.ObjID), ex.Faces_Cluster_GetFiles(alice).Values.OrderBy(p => p.ObjID));
+        }
     }
 }

@@ -358,7 +358,10 @@ namespace uStorage.Data
 
     public partial class Face
     {
-        /// <summary>The recognizer could not tell whose face it is.</summary>
+        /// <summary>
+        /// No recognizer scored the face (it was read from the picture's metadata), so how sure
+        /// its person is stays unknown; such faces are shown on their person's page.
+        /// </summary>
         [ProtoMember(22)] public bool UnknownConfidence;
     }
 }
