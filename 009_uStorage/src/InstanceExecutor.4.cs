@@ -105,19 +105,19 @@ namespace uStorage
 					LabelsDescriptor result = new LabelsDescriptor();
 
 					// Dates are worked out only when both are unset, and are stored back on the
-					// event, so later calls reuse them. The first out receives the last-modified
-					// time and the second the created time.
+					// event, so later calls reuse them. The first out receives the start (earliest)
+					// date and the second the end (latest).
 					if (obj2.DateStart == DateTime.MinValue && obj2.DateEnd == DateTime.MinValue)
-						PictureFile.Calculate_Dates(this.PictureFileParent_FilesWithOutProtected(obj2), out obj2.DateEnd, out obj2.DateStart);
+						PictureFile.Calculate_Dates(this.PictureFileParent_FilesWithOutProtected(obj2), out obj2.DateStart, out obj2.DateEnd);
 
 					if (obj2.DateStart != DateTime.MinValue && obj2.DateEnd != DateTime.MinValue)
 					{
 						// A range is shown only when the two dates fall on different days.
 						// Otherwise a single date is shown.
-						if (obj2.DateEnd.Date != obj2.DateStart.Date)
-							result.Left = string.Format(StringStore.il(-868613172), obj2.DateEnd.ToString(StringStore.il(-868613124)), obj2.DateStart.ToString(StringStore.il(-868613124)));
+						if (obj2.DateStart.Date != obj2.DateEnd.Date)
+							result.Left = string.Format(StringStore.il(-868613172), obj2.DateStart.ToString(StringStore.il(-868613124)), obj2.DateEnd.ToString(StringStore.il(-868613124)));
 						else
-							result.Left = obj2.DateEnd.ToString(StringStore.il(-868613124));
+							result.Left = obj2.DateStart.ToString(StringStore.il(-868613124));
 					}
 					else
 						result.Left = string.Empty;

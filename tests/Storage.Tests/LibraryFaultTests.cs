@@ -109,5 +109,22 @@ namespace Storage.Tests
             Assert.Equal("Alice", alice.Name);
             Assert.Equal(new[] { p1, p2 }.OrderBy(p => p.ObjID), ex.Faces_Cluster_GetFiles(alice).Values.OrderBy(p => p.ObjID));
         }
+        [Fact]
+        public void EventLabel_WorksOutTheEventsStartAndEnd()
+        {
+            var db = TestLibrary.CreateNew();
+            var ex = db.Executor;
+            var early = TestPictures.Add(db, "early.jpg", new DateTime(2020, 5, 1));
+            var late = TestPictures.Add(db, "late.jpg", new DateTime(2020, 5, 9));
+            var trip = db.ExecCommand(new Event_CreateNew("Trip"));
+            db.ExecCommand(new Event_AddToDefaultSet(trip));
+            db.ExecCommand(new PictureFileParent_AttachPictureFile(trip, late));
+            db.ExecCommand(new PictureFileParent_AttachPictureFile(trip, early));
+
+            ex.GetLabels(trip, uCoreServices.Enumerations.ThumbState.Loaded);
+
+            Assert.Equal(new DateTime(2020, 5, 1), trip.DtStart.Date);
+            Assert.Equal(new DateTime(2020, 5, 9), trip.DtEnd.Date);
+        }
     }
 }
