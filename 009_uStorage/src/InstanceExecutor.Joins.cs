@@ -161,6 +161,34 @@ public partial class InstanceExecutor
         }
     }
 
+    // ---- live albums ----
+
+    /// <summary>Whether the picture lies in the folder of the path or below it.</summary>
+    private static bool IsUnderPath(PictureFile file, string path)
+    {
+        string folder = file.GetFileFirstPath, root = path.TrimEnd('\\', '/');
+        return !string.IsNullOrEmpty(root) && folder.StartsWith(root, StringComparison.OrdinalIgnoreCase)
+               && (folder.Length == root.Length || folder[root.Length] is '\\' or '/');
+    }
+
+    /// <summary>The live album holds the pictures under the paths of its conditions, and only those.</summary>
+    internal void LiveAlbum_Refresh(LiveAlbum album)
+    {
+        foreach (var file in yr.Index.PictureFiles.Values)
+            if (album.Conditions.Any(c => c.Path != null && IsUnderPath(file, c.Path)))
+                ys.lq(file, album);
+            else
+                yr.Index.PictureFileLinks.TryRemove(new Link_PictureFile_To_Parent(file.ID, album.ID), out _);
+    }
+
+    /// <summary>A picture added to the library joins the live albums whose paths it lies under.</summary>
+    internal void LiveAlbums_AddFile(PictureFile file)
+    {
+        foreach (var album in LiveAlbums)
+            if (album.Conditions.Any(c => c.Path != null && IsUnderPath(file, c.Path)))
+                ys.lq(file, album);
+    }
+
     // ---- trash ----
 
     /// <summary>Drops the trash records of an object that came back from the trash.</summary>

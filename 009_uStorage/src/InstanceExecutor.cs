@@ -233,6 +233,7 @@ public partial class InstanceExecutor
         yr.Index.IdsByKey.TryAdd(fileInfo.FullName.ToLowerInvariant(), file.ObjID);
 
         yv(file, fileInfo, true, cmd.Metadata, cmd.VideoMetadata, cmd.MemoryStream, cmd.FaceChips);
+        LiveAlbums_AddFile(file);
         return file;
     }
 

@@ -126,5 +126,23 @@ namespace Storage.Tests
             Assert.Equal(new DateTime(2020, 5, 1), trip.DtStart.Date);
             Assert.Equal(new DateTime(2020, 5, 9), trip.DtEnd.Date);
         }
+        [Fact]
+        public void LiveAlbum_HoldsThePicturesUnderItsPath_AlsoAfterAnImport()
+        {
+            var db = TestLibrary.CreateNew();
+            var ex = db.Executor;
+            string trip = System.IO.Path.Combine(AppSettings.AppSetting.RootPath, "photos", "trip");
+            System.IO.Directory.CreateDirectory(trip);
+            var before = TestPictures.Add(db, "trip/1.jpg", new DateTime(2020, 7, 1));
+            var elsewhere = TestPictures.Add(db, "home.jpg", new DateTime(2020, 7, 2));
+            var live = db.ExecCommand(new LiveAlbum_CreateNew("Trip"));
+
+            db.ExecCommand(new LiveAlbum_SetConditions(live, new List<LiveAlbumCondition> { new LiveAlbumCondition { Path = trip } }));
+            Assert.Equal(new[] { before }, ex.PictureFileParent_FilesWithOutProtected(live));
+
+            var imported = TestPictures.Add(db, "trip/2.jpg", new DateTime(2020, 7, 3));
+            Assert.Equal(new[] { before, imported }.OrderBy(p => p.ObjID), ex.PictureFileParent_FilesWithOutProtected(live).OrderBy(p => p.ObjID));
+            Assert.DoesNotContain(elsewhere, ex.PictureFileParent_FilesWithOutProtected(live));
+        }
     }
 }

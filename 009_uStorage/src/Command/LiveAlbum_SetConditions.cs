@@ -12,8 +12,9 @@ namespace uStorage.Command
 
         internal override void ExecuteCore()
         {
-            // Replaces the album's conditions with the given list.
+            // Replaces the album's conditions with the given list; its pictures follow them.
             GetLiveAlbum(args[0]).SetConditions((List<LiveAlbumCondition>)args[1]);
+            executor.LiveAlbum_Refresh(GetLiveAlbum(args[0]));
         }
     }
 }
