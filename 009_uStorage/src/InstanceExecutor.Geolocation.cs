@@ -110,14 +110,15 @@ public partial class InstanceExecutor
 
     /// <summary>
     /// The match is a case-insensitive substring test on the four place fields, using
-    /// current-culture lowercasing. A null filter throws, and every location must have a non-null
-    /// IPTC.
+    /// current-culture lowercasing. A null filter throws; a place known from GPS alone (no IPTC)
+    /// has no name and does not match.
     /// </summary>
     public List<Location> Geo_GetLocations(string filter)
     {
         filter = filter.ToLower();
         return yr.Index.Locations.Values.Where(a =>
         {
+            if (a.IPTC is null) return false;
             if (a.IPTC.City != null && a.IPTC.City.ToLower().Contains(filter)) return true;
             if (a.IPTC.Country != null && a.IPTC.Country.ToLower().Contains(filter)) return true;
             if (a.IPTC.ProvinceState != null && a.IPTC.ProvinceState.ToLower().Contains(filter)) return true;
@@ -131,6 +132,8 @@ public partial class InstanceExecutor
     /// </summary>
     public List<Location> Geo_GetLocationsExact(string filter) => yr.Index.Locations.Values.Where(a =>
                                                                   {
+                                                                      if(a.IPTC is null)
+                                                                          return false;
                                                                       if(a.IPTC.City == filter)
                                                                           return true;
                                                                       if(a.IPTC.Country == filter)
@@ -438,7 +441,8 @@ public partial class InstanceExecutor
 
     /// <summary>
     /// Only the Added entries are acted on: a new person is created when no person has that
-    /// UniqueID, otherwise the face is attached to the existing person.
+    /// UniqueID (or, for a face with a name, that name), otherwise the face is attached to the
+    /// existing person.
     /// </summary>
     internal List<FileFaceChange> Add_Ndx_FileFaceChanges(PictureFile file)
     {
@@ -446,7 +450,8 @@ public partial class InstanceExecutor
         var diffs = CreateCheckFileFaces(file);
         foreach (var add in diffs.Added)
         {
-            var found = yr.Index.Persons.Values.Where(a => a.ID == add.PersonId).FirstOrDefault();
+            var found = yr.Index.Persons.Values.Where(a => a.ID == add.PersonId).FirstOrDefault()
+                        ?? (string.IsNullOrEmpty(add.Name) ? null : yr.Index.Persons.Values.FirstOrDefault(a => a.Name == add.Name));
             if (found == null)
             {
                 Face_CreatePerson(add, file, out var person, out var face);
