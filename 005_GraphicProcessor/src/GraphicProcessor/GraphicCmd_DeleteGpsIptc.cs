@@ -30,22 +30,18 @@ public class GraphicCmd_DeleteGpsIptc : CommandBase
 			Result = ResultCode.FailedToRead;
 			return;
 		}
-		// JPEG and TIFF (where the place and GPS tags live) and Mp3 and Mp4 reach the removal call;
-		// other supported formats return with Result unchanged.
-		bool flag = fileFormat == BinaryFormat.JPG || fileFormat == BinaryFormat.TIFF || fileFormat == BinaryFormat.Mp3 || fileFormat == BinaryFormat.Mp4;
-		if (flag)
+		// Every supported format reaches the removal: from the file for JPEG and TIFF, from the
+		// XMP sidecar for the others.
+		try
 		{
-			try
-			{
-				global::ImageLoadSettings.RemoveIptcAndGps(FilePath, Iptc, Gps);
-			}
-			catch (Exception exception)
-			{
-				// The caught exception is kept alongside FailedToWrite so the caller can see the
-				// cause.
-				Exception = exception;
-				Result = ResultCode.FailedToWrite;
-			}
+			global::ImageLoadSettings.RemoveIptcAndGps(FilePath, Iptc, Gps);
+		}
+		catch (Exception exception)
+		{
+			// The caught exception is kept alongside FailedToWrite so the caller can see the
+			// cause.
+			Exception = exception;
+			Result = ResultCode.FailedToWrite;
 		}
 	}
 }

@@ -513,7 +513,7 @@ namespace GraphicProcessor {
                 this.Result = GraphicProcessor.Commands.ResultCode.FailedToRead;
                 return;
             }
-            // Only JPEG and TIFF take the image path. M4V takes the video path.
+            // Only JPEG and TIFF take the image path; every other format keeps it in its XMP sidecar.
             bool isJpegOrTiff;
             if ((fileFormat == uCoreServices.Enumerations.BinaryFormat.JPG)) {
                 isJpegOrTiff = true;
@@ -533,14 +533,12 @@ namespace GraphicProcessor {
                 }
             }
             else {
-                if ((fileFormat == uCoreServices.Enumerations.BinaryFormat.M4V)) {
-                    try {
-                        XmlNodeCache.hd(new FileInfoExt(this.FilePath), this.Metadata, null, Size.Empty);
-                    }
-                    catch (Exception ex) {
-                        this.Exception = ex;
-                        this.Result = GraphicProcessor.Commands.ResultCode.FailedToWrite;
-                    }
+                try {
+                    XmlNodeCache.hd(new FileInfoExt(this.FilePath), this.Metadata, null, Size.Empty);
+                }
+                catch (Exception ex) {
+                    this.Exception = ex;
+                    this.Result = GraphicProcessor.Commands.ResultCode.FailedToWrite;
                 }
             }
         }
@@ -618,8 +616,7 @@ namespace GraphicProcessor {
                 this.Result = GraphicProcessor.Commands.ResultCode.FailedToRead;
                 return;
             }
-            // Only JPEG and TIFF take the image path. M4V takes the video path. Other supported
-            // formats are not written, and Result is not set here.
+            // Only JPEG and TIFF take the image path; every other format keeps it in its XMP sidecar.
             bool isJpegOrTiff;
             if ((fileFormat == uCoreServices.Enumerations.BinaryFormat.JPG)) {
                 isJpegOrTiff = true;
@@ -639,14 +636,12 @@ namespace GraphicProcessor {
                 }
             }
             else {
-                if ((fileFormat == uCoreServices.Enumerations.BinaryFormat.M4V)) {
-                    try {
-                        XmlNodeCache.hd(new FileInfoExt(this.FilePath), this.Metadata, null, Size.Empty);
-                    }
-                    catch (Exception ex) {
-                        this.Exception = ex;
-                        this.Result = GraphicProcessor.Commands.ResultCode.FailedToWrite;
-                    }
+                try {
+                    XmlNodeCache.hd(new FileInfoExt(this.FilePath), this.Metadata, null, Size.Empty);
+                }
+                catch (Exception ex) {
+                    this.Exception = ex;
+                    this.Result = GraphicProcessor.Commands.ResultCode.FailedToWrite;
                 }
             }
         }
@@ -715,7 +710,7 @@ namespace GraphicProcessor {
     using uPhoto;
     
     /// <summary>
-    /// Writes IPTC and GPS data into JPEG or TIFF files only.
+    /// Writes IPTC and GPS data into JPEG or TIFF files, or into the XMP sidecar of other formats.
     /// </summary>
     public class GraphicCmd_WriteGpsIptc : CommandBase {
         
@@ -735,23 +730,14 @@ namespace GraphicProcessor {
                 this.Result = GraphicProcessor.Commands.ResultCode.FailedToRead;
                 return;
             }
-            bool isJpegOrTiff;
-            if ((fileFormat == uCoreServices.Enumerations.BinaryFormat.JPG)) {
-                isJpegOrTiff = true;
+            // GPS and IPTC go into the file for JPEG and TIFF, into the XMP sidecar for the other
+            // supported formats.
+            try {
+                ImageLoadSettings.fq(this.FilePath, this.Metadata, this.GPS);
             }
-            else {
-                isJpegOrTiff = (fileFormat == uCoreServices.Enumerations.BinaryFormat.TIFF);
-            }
-            // GPS and IPTC are written only for JPEG and TIFF. Any other supported format passes
-            // the checks but nothing is written.
-            if (isJpegOrTiff) {
-                try {
-                    ImageLoadSettings.fq(this.FilePath, this.Metadata, this.GPS);
-                }
-                catch (Exception ex) {
-                    this.Exception = ex;
-                    this.Result = GraphicProcessor.Commands.ResultCode.FailedToWrite;
-                }
+            catch (Exception ex) {
+                this.Exception = ex;
+                this.Result = GraphicProcessor.Commands.ResultCode.FailedToWrite;
             }
         }
     }
@@ -837,8 +823,8 @@ namespace GraphicProcessor {
                 this.Result = GraphicProcessor.Commands.ResultCode.FailedToRead;
                 return;
             }
-            // Only JPEG and TIFF take the image path, where only the rating is passed. M4V takes
-            // the video path, where the whole Metadata item is passed.
+            // Only JPEG and TIFF take the image path, where only the rating is passed. Every other
+            // format takes the XMP sidecar, where the whole Metadata item is passed.
             bool isJpegOrTiff;
             if ((fileFormat == uCoreServices.Enumerations.BinaryFormat.JPG)) {
                 isJpegOrTiff = true;
@@ -856,16 +842,12 @@ namespace GraphicProcessor {
                 }
             }
             else {
-                // Supported formats other than JPEG, TIFF and M4V fall through without writing,
-                // and Result is not set here.
-                if ((fileFormat == uCoreServices.Enumerations.BinaryFormat.M4V)) {
-                    try {
-                        XmlNodeCache.hd(new FileInfoExt(this.FilePath), this.Metadata, null, Size.Empty);
-                    }
-                    catch (Exception ex) {
-                        this.Exception = ex;
-                        this.Result = GraphicProcessor.Commands.ResultCode.FailedToWrite;
-                    }
+                try {
+                    XmlNodeCache.hd(new FileInfoExt(this.FilePath), this.Metadata, null, Size.Empty);
+                }
+                catch (Exception ex) {
+                    this.Exception = ex;
+                    this.Result = GraphicProcessor.Commands.ResultCode.FailedToWrite;
                 }
             }
         }

@@ -100,7 +100,12 @@ internal sealed partial class FaceFilterCache
 	{
 		MetaData_GeneralItem meta = c.Input.Metadata;
 		Write(c, () => c.Input.FilePath,
-			file => ((TagLib.Image.File)file).ImageTag.Keywords = (meta.IPTC_Keywords ?? new List<string>()).ToArray(),
+			file =>
+			{
+				// The keywords are kept in XMP (dc:subject): the tag is made first when the file has none.
+				file.GetTag(TagLib.TagTypes.XMP, true);
+				((TagLib.Image.File)file).ImageTag.Keywords = (meta.IPTC_Keywords ?? new List<string>()).ToArray();
+			},
 			xmp =>
 			{
 				XmlNodeCache.WriteGeneral(xmp, meta);

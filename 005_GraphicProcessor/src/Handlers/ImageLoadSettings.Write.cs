@@ -1,4 +1,5 @@
 using GraphicProcessor;
+using System.Globalization;
 using uCoreServices.FAL;
 using XmpCore;
 
@@ -20,19 +21,64 @@ internal sealed partial class ImageLoadSettings
 
 	/// <summary>
 	/// Writes the place (XMP photoshop:City/State/Country, Iptc4xmpCore:Location/CountryCode) and
-	/// the GPS position (EXIF GPS); a null argument leaves its fields as they are.
+	/// the GPS position (EXIF GPS): into the file for JPEG and TIFF, into the XMP sidecar (exif:GPS
+	/// coordinates) for other formats; a null argument leaves its fields as they are.
 	/// </summary>
-	internal static void fq(string path, MetaData_IPTC iptc, MetaData_GPS gps) => Edit(path, (tag, xmp) =>
+	internal static void fq(string path, MetaData_IPTC iptc, MetaData_GPS gps)
 	{
-		if (iptc != null)
-			SetPlace(xmp, iptc);
-		if (gps != null && gps.Latitude != null && gps.Longitude != null)
+		bool hasPosition = gps != null && gps.Latitude != null && gps.Longitude != null;
+		FileInfoExt fi = new FileInfoExt(path);
+		if (!FaceFilterCache.IsJpegOrTiff(fi))
 		{
-			GPSDecimal position = gps.ToDecimal();
-			tag.Latitude = (double)position.Latitude;
-			tag.Longitude = (double)position.Longitude;
+			XmlNodeCache.UpdateSidecar(fi, xmp =>
+			{
+				if (iptc != null)
+					SetPlace(xmp, iptc);
+				if (hasPosition)
+				{
+					GPSDecimal position = gps.ToDecimal();
+					xmp.SetProperty(XmpConstants.NsExif, "GPSLatitude", Coordinate(position.Latitude, "N", "S"));
+					xmp.SetProperty(XmpConstants.NsExif, "GPSLongitude", Coordinate(position.Longitude, "E", "W"));
+				}
+			});
+			return;
 		}
-	});
+		Edit(path, (tag, xmp) =>
+		{
+			if (iptc != null)
+				SetPlace(xmp, iptc);
+			if (hasPosition)
+			{
+				GPSDecimal position = gps.ToDecimal();
+				tag.Latitude = (double)position.Latitude;
+				tag.Longitude = (double)position.Longitude;
+			}
+		});
+	}
+
+	/// <summary>An XMP GPS coordinate, "DDD,MM.mmk" (degrees, decimal minutes, reference letter).</summary>
+	private static string Coordinate(decimal value, string positive, string negative)
+	{
+		decimal degrees = decimal.Truncate(Math.Abs(value));
+		return string.Format(CultureInfo.InvariantCulture, "{0},{1:0.######}{2}", degrees, (Math.Abs(value) - degrees) * 60m, value < 0 ? negative : positive);
+	}
+
+	private static void SetPlace(IXmpMeta xmp, MetaData_IPTC place)
+	{
+		SetOrDelete(xmp, XmpConstants.NsPhotoshop, "City", place.City);
+		SetOrDelete(xmp, XmpConstants.NsPhotoshop, "State", place.ProvinceState);
+		SetOrDelete(xmp, XmpConstants.NsPhotoshop, "Country", place.Country);
+		SetOrDelete(xmp, XmpConstants.NsIptccore, "Location", place.SubLocation);
+		SetOrDelete(xmp, XmpConstants.NsIptccore, "CountryCode", place.CountryCode);
+	}
+
+	private static void SetOrDelete(IXmpMeta xmp, string ns, string name, string value)
+	{
+		if (string.IsNullOrEmpty(value))
+			xmp.DeleteProperty(ns, name);
+		else
+			xmp.SetProperty(ns, name, value);
+	}
 
 	/// <summary>
 	/// Removes the place fields (iptc) and the GPS position (gps): from the file for JPEG and TIFF,
