@@ -106,6 +106,9 @@ public class dng_space_sRGB : dng_color_space
 	}
 
 	public override dng_1d_function GammaFunction => dng_function_GammaEncode_sRGB.Instance;
+
+	/// <summary>The sRGB display profile, made from these primaries and this curve.</summary>
+	public override byte[] ICCProfileBytes => MatrixProfile("sRGB IEC61966-2.1");
 }
 
 /// <summary>
