@@ -3,6 +3,7 @@ using Calretec.Core;
 using Calretec.Engine.Models;
 using Calretec.DesignSurface;
 using Calretec.Documents;
+using Calretec.Imaging.Lensfun;
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -32,6 +33,9 @@ namespace Calretec.Engine
                 dirPath = Path.Combine(AppUtil.AppDirectory, "Presets");
             }
             this.presetManager = new PresetManager(dirPath,  AppUtil.RenderPresetDirectory, true);
+
+            // The lens profiles (lensfun XML files) the lens corrections list by maker and model.
+            LensfunDatabase.Init(Path.Combine(AppUtil.AppDirectory, EngineContants.AssetsFolder, EngineContants.LensfunFolder));
         }
 
         public IServiceProvider ServiceProvider

@@ -11,6 +11,7 @@ namespace Calretec.Engine
         public const string TexturesFolder = "Textures";
         public const string PreviewFolder = "Previews";
         public const string ReproLabFolder = "ReproLab";
+        public const string LensfunFolder = "Lensfun";
         public const string ThemeAssets = "ThemeAssets\\";
 
         public const string WildCard = "*";
