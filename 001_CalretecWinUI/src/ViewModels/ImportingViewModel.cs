@@ -46,6 +46,22 @@ namespace Calretec.WinUI.ViewModels
         private string captionFilesWillBeCopied = ResourceStrings.ImportOptions.Files_will_be_copied_to_this_PC;
         [ObservableProperty]
         private string captionLocalFiles = ResourceStrings.Import.Calretec_does_not_copy_photos;
+        [ObservableProperty] private string captionResult;
+
+        // The cards and texts of the view follow the properties (set on the view's thread).
+        partial void OnImportProgressCardVisibilityChanged(Visibility value) => View.ImportProgressCard.Visibility = value;
+        partial void OnImportPendingStartCardVisibilityChanged(Visibility value) => View.ImportPendingStartCard.Visibility = value;
+        partial void OnImportCollectingFilesCardVisibilityChanged(Visibility value) => View.ImportCollectingFilesCard.Visibility = value;
+        partial void OnCaptionChanged(string value) => View.ProgressCaption.Text = View.ImportStatusText.Text = value;
+        partial void OnCaptionPreparingChanged(string value) => View.ImportStatusText.Text = value;
+        partial void OnCaptionWaitingToStartChanged(string value) => View.PendingSummary.Text = value;
+        partial void OnCaptionFilesCountChanged(string value) => View.CollectingFiles.Text = value;
+        partial void OnCaptionFOldersCountChanged(string value) => View.CollectingFolders.Text = value;
+        partial void OnPicasaVisibilityChanged(Visibility value) => View.PicasaPanel.Visibility = value;
+        partial void OnCaptionPicasaAlbumsChanged(string value) => View.PicasaAlbums.Text = value;
+        partial void OnCaptionPicasaPersonsChanged(string value) => View.PicasaPersons.Text = value;
+        partial void OnCaptionCopyDestinationChanged(string value) => View.ProgressDetails.Text = value;
+        partial void OnCaptionResultChanged(string value) => View.ProgressResult.Text = value;
 
         /// <summary>
         /// Takes the view type and app state and passes them to the base view model; the screen
@@ -90,6 +106,20 @@ namespace Calretec.WinUI.ViewModels
             if (e == null || e != DataContext.Instance.ImportJob)
                 return;
 
+            if (e.Pending)
+            {
+                // The files are collected and the job waits for Start or Cancel.
+                View.DispatcherQueue.TryEnqueue(() =>
+                {
+                    ImportProgressCardVisibility = Visibility.Collapsed;
+                    ImportCollectingFilesCardVisibility = Visibility.Collapsed;
+                    ImportPendingStartCardVisibility = Visibility.Visible;
+                    CaptionWaitingToStart = Import_CollectingFiles_NumFiles.Value(e.JobSize);
+                    View.PendingDetails.Text = CaptionLocalFiles;
+                });
+                return;
+            }
+
             if (e.Phase == ImportPhase.Enumerating)
             {
                 // Messages arrive on a background thread, so bound properties are changed only
@@ -99,6 +129,7 @@ namespace Calretec.WinUI.ViewModels
                     ImportProgressCardVisibility = Visibility.Collapsed;
                     ImportPendingStartCardVisibility = Visibility.Collapsed;
                     ImportCollectingFilesCardVisibility = Visibility.Visible;
+                    CaptionFilesCount = Import_CollectingFiles_NumFiles.Value(e.JobSize);
 
                     var p = e as Job_PicasaImport;
 
@@ -171,6 +202,11 @@ namespace Calretec.WinUI.ViewModels
                     Caption = percent + "%";
 
                     CaptionCopyDestination = Import_Details_NumPictures.Value(e.JobProgress, e.JobSize);
+                    View.ImportProgressBar.Value = percent;
+                    // When every file is done, what the import added (and, from Picasa, the albums and people).
+                    var p = (e as Job_PicasaImport)?.Picasa;
+                    CaptionResult = e.JobProgress < e.JobSize ? string.Empty : Import_Result.Value(e.Added, e.Existing)
+                        + (p == null ? string.Empty : ", " + Import_CollectingFiles_Albums.Value(p.AlbumsAddedCount) + ", " + Import_CollectingFiles_Persons.Value(p.PersonsAddedCount));
                     // The thumbnail of the file just imported replaces the one shown.
                     View.ImportThumbnail.Source = await WinBitmap.LoadWriteableBitmapFromStreamAsync(stream, WinBitmap.ItemGridWidth);
                 });

@@ -1,4 +1,8 @@
 using System.Collections.Generic;
+using System.Reactive.Linq;
+using Calretec.BusinessLogic;
+using Calretec.WinUI.MemoryCardBrowser;
+using uCoreServices.Jobs;
 using Microsoft.UI.Xaml.Media.Imaging;
 using uCoreServices;
 using uStorage;
@@ -8,8 +12,25 @@ namespace Calretec.WinUI.ViewModels
 {
     public class McBrowserPageViewModel : BaseViewModel<McBrowserPage, McBrowserPageViewModel>
     {
+        /// <summary>The memory-card browser's import runs as the import job, which its buttons stop or cancel.</summary>
         public McBrowserPageViewModel(Type viewType, uState state) : base(viewType, state)
         {
+            View.Browser.ImportStart += OnImportStart;
+            View.Browser.ImportStop += (s, e) => JobManager.Instance.Stop(DataContext.Instance.ImportJob);
+            View.Browser.ImportCancel += (s, e) => JobManager.Instance.Cancel(DataContext.Instance.ImportJob);
+        }
+
+        /// <summary>Refused while another import runs; the browser shows its import until the job ends.</summary>
+        private bool OnImportStart()
+        {
+            if (DataContext.Instance.ImportJob?.IsAlive == true)
+            {
+                return false;
+            }
+            View.Browser.Mode = McBrowserView.ControlMode.Importing;
+            Messages.Instance.Observe<JobStatusDelete>().Where(e => e.o == DataContext.Instance.ImportJob).Take(1)
+                .Subscribe(_ => View.DispatcherQueue.TryEnqueue(View.Browser.ImportCompleted));
+            return true;
         }
 
         public Calretec.UI.DriveNode DriveNode => State.SelectedObject as Calretec.UI.DriveNode;

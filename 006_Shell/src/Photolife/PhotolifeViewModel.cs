@@ -31,7 +31,7 @@ public class PhotolifeViewModel
 
 	private LibraryConsumers consumers;
 
-	private static void LoadLibrary(Calretec.WinUI.AnimatedHost host)
+	private void LoadLibrary(Calretec.WinUI.AnimatedHost host)
 	{
 		var queue = host.DispatcherQueue;
 		Task.Run(() =>
@@ -40,6 +40,8 @@ public class PhotolifeViewModel
 			{
 				uStorage.DB.Init();
 				queue.TryEnqueue(host.SetLibraryLoaded);
+				// The new files of the tracked folders come in after the load.
+				consumers.LibraryLoaded();
 			}
 			catch (Exception ex)
 			{

@@ -77,8 +77,7 @@ namespace Calretec.BusinessLogic
                     this.exec(new PictureFile_SetFavoritedMultiple(files, item == ContextItem.SubSetFavorite));
                     break;
                 case ContextItem.SubMoveToTrash:
-                    this.exec(new DbPhysical_MoveToTrashMultipleFiles(files, current as DbBase));
-                    DataContext.Instance.Refresh();
+                    MoveToTrash(files, current);
                     break;
                 case ContextItem.SubTrashBinRestore:
                     this.exec(new Trash_RestoreMultipleObject(SelectedObjects<TrashObject>()));

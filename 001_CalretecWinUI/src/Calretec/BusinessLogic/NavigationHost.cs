@@ -49,6 +49,10 @@ namespace Calretec.BusinessLogic
                     return new DuplicatesViewModel(typeof(DuplicatesPage), state).View;
                 case Import.Job_Import:
                     return new ImportingViewModel(typeof(ImportingView), state).View;
+                case Calretec.UI.DriveNode:
+                    return new McBrowserPageViewModel(typeof(McBrowserPage), state).View;
+                case StorePage store:
+                    return store;
                 default:
                     return new ThumbsViewModel(typeof(ThumbsGridView), state).View;
             }

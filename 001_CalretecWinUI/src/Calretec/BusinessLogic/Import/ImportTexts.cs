@@ -38,4 +38,9 @@ namespace Calretec.BusinessLogic
     {
         public static string Value(int done, int total) => string.Format(CultureInfo.CurrentCulture, "{0} of {1} pictures", done, total);
     }
+
+    public static class Import_Result
+    {
+        public static string Value(int added, int existing) => string.Format(CultureInfo.CurrentCulture, "{0} added, {1} already in the library", added, existing);
+    }
 }

@@ -3,6 +3,7 @@ using GraphicProcessor.Commands;
 using uCoreServices.BusinessLogic;
 using uCoreServices.FAL;
 using uStorage;
+using uStorage.Command;
 using uStorage.Data;
 
 namespace Calretec.BusinessLogic.Import
@@ -15,11 +16,12 @@ namespace Calretec.BusinessLogic.Import
         /// </summary>
         partial void AddFile(FileInfoExt file, ref object added, ref bool existing)
         {
-            FileImportResult import = ReadForLibrary(file);
+            FileImportResult import = Read(file);
             if (import == null)
             {
                 return;
             }
+            OnRead(file, import);
             PictureFile picture = DB.DBInstance.Executor.sAddFile(file, import, out bool had);
             existing = had;
             added = picture;
@@ -37,6 +39,30 @@ namespace Calretec.BusinessLogic.Import
                 }));
             }
         }
+
+        /// <summary>Adds what the import's source knows of the file to what was read from it.</summary>
+        protected virtual void OnRead(FileInfoExt file, FileImportResult import)
+        {
+        }
+
+        /// <summary>
+        /// With an event asked for (StoreEventInDB), the pictures the import added make a new event,
+        /// named EventName, among the library's events.
+        /// </summary>
+        partial void AddEvent()
+        {
+            List<PictureFile> pictures = AddedPictures.OfType<PictureFile>().ToList();
+            if (!StoreEventInDB || pictures.Count == 0)
+            {
+                return;
+            }
+            Event created = DB.DBInstance.ExecCommand(new Event_CreateNew(EventName ?? string.Empty));
+            DB.DBInstance.ExecCommand(new Event_AddToDefaultSet(created));
+            DB.DBInstance.ExecCommand(new PictureFileParent_AddPictureFiles(created, pictures));
+        }
+
+        /// <summary>Reads a file for the library (a test reads files without the Windows imaging).</summary>
+        internal static Func<FileInfoExt, FileImportResult> Read = ReadForLibrary;
 
         /// <summary>The memory card the files come from (null for other imports).</summary>
         public DriveInfoExt RemovableDrive { get; init; }

@@ -51,6 +51,14 @@ namespace Calretec.BusinessLogic.Import
 
         public int Existing { get; private set; }
 
+        /// <summary>Waits for the user's word (Confirm or Discard) with the files collected.</summary>
+        public bool Pending { get; private set; }
+
+        /// <summary>The pictures this import added to the library, and those it found already there.</summary>
+        protected List<object> AddedPictures { get; } = new List<object>();
+
+        protected List<object> FoundPictures { get; } = new List<object>();
+
         /// <summary>Starts the import the job waits for.</summary>
         public void Confirm()
         {
@@ -72,8 +80,10 @@ namespace Calretec.BusinessLogic.Import
             }
             Collect(token);
             JobSize = Files.Count;
+            Pending = !this.decided.IsSet;
             Update();
             this.decided.Wait(token);
+            Pending = false;
             if (this.discarded)
             {
                 return;
@@ -88,19 +98,25 @@ namespace Calretec.BusinessLogic.Import
                 if (existing)
                 {
                     Existing++;
+                    FoundPictures.Add(added);
                 }
                 else if (added != null)
                 {
                     Added++;
+                    AddedPictures.Add(added);
                 }
                 State = added;
                 JobProgress++;
                 Update();
             }
+            AddEvent();
         }
 
         /// <summary>Adds one file to the library (the library part of the job).</summary>
         partial void AddFile(FileInfoExt file, ref object added, ref bool existing);
+
+        /// <summary>Makes the event of the import from the pictures it added (the library part of the job).</summary>
+        partial void AddEvent();
 
         private void Collect(CancellationToken token)
         {
@@ -120,7 +136,7 @@ namespace Calretec.BusinessLogic.Import
             }
         }
 
-        private void Update()
+        protected void Update()
         {
             Messages.Instance.Publish(new OnJobImportUpdate(this));
         }
