@@ -148,6 +148,9 @@ public sealed class AnimatedFrame : ContentControl, IMainFrame
 			{
 				completedAnimationTo.Completed();
 			}
+			// The switch is done: the page left and the page entered get their after-navigation calls.
+			(previousElement as INavigationCallbacks)?.OnNavigatedFrom();
+			(newElement as INavigationCallbacks)?.OnNavigatedTo();
 			// The next queued navigation starts here. Its own completion is enqueued separately,
 			// so the shared shell args below still describe this switch first.
 			OnAnimationCompleted();

@@ -36,6 +36,16 @@ public sealed partial class NavigationBar : UserControl
         this.SearchBox.QuerySubmitted += OnSubmit;
         this.DataContext = ViewModel;
         ViewModel.View = this;
+        // Back goes to the place before; it and the tabs show as the view model says.
+        BtnBack.Command = ViewModel.CommandBack;
+        ShowBackAndTabs();
+        ViewModel.PropertyChanged += (_, _) => ShowBackAndTabs();
+    }
+
+    private void ShowBackAndTabs()
+    {
+        BtnBack.Visibility = ViewModel.BtnBackVisibility;
+        SectionBar.Visibility = ViewModel.TabsVisibility;
     }
 
 

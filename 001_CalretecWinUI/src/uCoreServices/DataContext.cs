@@ -52,6 +52,9 @@ namespace uCoreServices
 
         public bool CanGoBack => this.history.Count > 0;
 
+        /// <summary>The place before the current one (the list a shown item was opened from), or null.</summary>
+        public uState PreviousState => CanGoBack ? this.history.Peek() : null;
+
         public ObservableCollectionEx<ThumbInfo> Selection => CurrentState?.Selection ?? this.none;
 
         public ObservableCollectionEx<ThumbInfo> Thumbnails => CurrentState?.Thumbs ?? this.none;

@@ -1,8 +1,8 @@
 namespace Photolife;
 
 /// <summary>
-/// The areas of the main window that the view model fills: three WinUI islands (top bar, toolbar, main
-/// area), a WPF area and three Windows Forms hosts (tree view, keywords, Windows Forms area).
+/// The areas of the main window that the view model fills: four WinUI islands (top bar, toolbar, main
+/// area, tree area), a WPF area and three Windows Forms hosts (tree view, keywords, Windows Forms area).
 /// </summary>
 public interface IMainWindow
 {
@@ -11,6 +11,9 @@ public interface IMainWindow
 	void SetToolbar(object content);
 
 	void SetWinUIArea(object content);
+
+	/// <summary>The tree area: a WinUI island (the library tree).</summary>
+	void SetTreeArea(object content);
 
 	void SetWpfsArea(System.Windows.FrameworkElement content);
 

@@ -23,6 +23,7 @@ public class PhotolifeViewModel
 		Window.SetToolbar(new Calretec.WinUI.Toolbar());
 		var host = new Calretec.WinUI.AnimatedHost();
 		Window.SetWinUIArea(host);
+		Window.SetTreeArea(tree = new Calretec.WinUI.LibraryNavigation.LibraryNavigationView());
 		consumers = new LibraryConsumers();
 		NavigationHost.Attach(host.AnimatedFrame);
 		host.RetryLoadRequested += () => LoadLibrary(host);
@@ -31,7 +32,17 @@ public class PhotolifeViewModel
 
 	private LibraryConsumers consumers;
 
-	private static void LoadLibrary(Calretec.WinUI.AnimatedHost host)
+	// The library tree (LibraryNavigationView), in the tree area of the window.
+	private Calretec.WinUI.LibraryNavigation.LibraryNavigationView tree;
+
+	/// <summary>Once the library is loaded, the tree shows it and the navigation goes to its start.</summary>
+	private void ShowLibrary()
+	{
+		tree.ShowLibrary();
+		uCoreServices.DataContext.Instance.Navigate(LibraryTree.Start);
+	}
+
+	private void LoadLibrary(Calretec.WinUI.AnimatedHost host)
 	{
 		var queue = host.DispatcherQueue;
 		Task.Run(() =>
@@ -40,6 +51,7 @@ public class PhotolifeViewModel
 			{
 				uStorage.DB.Init();
 				queue.TryEnqueue(host.SetLibraryLoaded);
+				queue.TryEnqueue(ShowLibrary);
 			}
 			catch (Exception ex)
 			{

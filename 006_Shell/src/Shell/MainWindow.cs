@@ -118,6 +118,11 @@ public sealed partial class MainWindow : System.Windows.Window, IMainWindow
         this.WinUIAreaHost.GetXamlSource().Content = (Microsoft.UI.Xaml.UIElement)content;
     }
 
+    public void SetTreeArea(object content)
+    {
+        this.TreeIslandHost.GetXamlSource().Content = (Microsoft.UI.Xaml.UIElement)content;
+    }
+
     public void SetWpfsArea(System.Windows.FrameworkElement content)
     {
         this.WpfAreaFrame.Content = content;
@@ -126,6 +131,8 @@ public sealed partial class MainWindow : System.Windows.Window, IMainWindow
     public void SetWinformsArea(System.Windows.Forms.Control control)
     {
         this.WinformsHost.Child = control;
+        // The area stays collapsed while empty, so its host does not cover the pages.
+        this.WinformsGrid.Visibility = control == null ? Visibility.Collapsed : Visibility.Visible;
     }
 
     private void OutlookBar1_SizeChanged(object sender, SizeChangedEventArgs e)
@@ -135,10 +142,12 @@ public sealed partial class MainWindow : System.Windows.Window, IMainWindow
     public void SetTreeView(System.Windows.Forms.Control control)
     {
         this.TreeViewHost.Child = control;
+        this.TreeViewHost.Visibility = control == null ? Visibility.Collapsed : Visibility.Visible;
     }
 
     private void TreeViewGrid_SizeChanged(object sender, SizeChangedEventArgs e)
     {
+        ResizeIsland(this.TreeIslandHost, this.TreeViewGrid);
     }
 
     public void SetKeywords(System.Windows.Forms.Control control)

@@ -418,6 +418,14 @@ namespace uPhoto
             public static string Show_Timeline { get; set; } = "Show Timeline";
             public static string Small_covers { get; set; } = "Small covers";
             public static string Sort { get; set; } = "Sort";
+            public static string Events { get; set; } = "Events";
+            public static string Places { get; set; } = "Places";
+            public static string Duplicates { get; set; } = "Duplicates";
+            public static string Trash { get; set; } = "Trash";
+            public static string New_album { get; set; } = "New album";
+            public static string New_folder { get; set; } = "New folder";
+            public static string New_smart_album { get; set; } = "New smart album";
+            public static string New_live_album { get; set; } = "New live album";
         }
 
         public static class frmExportPhotos

@@ -26,9 +26,10 @@ namespace Calretec.BusinessLogic
             }
         }
 
-        /// <summary>The program's binding of a flyout by a hidden key; that table is not held by any part: it does nothing.</summary>
-        public static void axd(MenuFlyout flyout, string key)
-        {
-        }
+        /// <summary>
+        /// Binds a flyout under a hidden key: kept like any named flyout, its tagged items get their
+        /// caption (the menu then carries its actions by their tags).
+        /// </summary>
+        public static void axd(MenuFlyout flyout, string key) => Bind(flyout, key);
     }
 }

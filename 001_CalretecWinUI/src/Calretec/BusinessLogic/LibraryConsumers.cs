@@ -40,10 +40,14 @@ namespace Calretec.BusinessLogic
             Add(bus.Observe<FilmstripImageTapped>(), e => DataContext.Instance.Navigate(e.thumb?.DBObject));
             Add(bus.Observe<MapShowPhotosCluster>(), e => DataContext.Instance.Navigate(e.files));
             SubscribeImport(bus);
+            SubscribeNavigation(bus);
         }
 
         /// <summary>The import requests (the import part of the consumers).</summary>
         partial void SubscribeImport(Messages bus);
+
+        /// <summary>The tabs and the search (the navigation part of the consumers).</summary>
+        partial void SubscribeNavigation(Messages bus);
 
         public void Dispose() => this.subscriptions.Dispose();
 

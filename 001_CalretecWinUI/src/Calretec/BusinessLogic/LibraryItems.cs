@@ -18,12 +18,20 @@ namespace Calretec.BusinessLogic
             IEnumerable<IThumbObject> items = target switch
             {
                 PictureFile file => new[] { file },
-                IEnumerable<PictureFile> files => files,
+                IEnumerable<IThumbObject> found => found,
                 PictureFileParent parent => executor.PictureFileParent_FilesWithOutProtected(parent),
+                CalendarMonthQueryAlbum month => executor.CalendarMonth_FilesWithOutProtected(month),
+                AlbumBase album => executor.AlbumBase_GetContentWithoutProtected(album),
                 Folder folder => executor.Folder_FoldersWithOutProtected(folder).Cast<IThumbObject>()
                     .Concat(executor.Folder_AlbumsWithOutProtected(folder)),
+                VirtualFolderNode onDisk => executor.VirtualFolder_GetContent(onDisk, uCoreServices.Settings.ProjectSettings.ThumbViewer.Folders_ShowNestedContent),
                 Person person => executor.Faces_Cluster_GetFiles(person).Values.Distinct(),
+                Location place => executor.Geo_GetFiles(place),
                 Node_Photos => executor.GetPictureFiles_NotDeleted(),
+                Node_Years => executor.Calendar_GetYears(),
+                Node_Months => executor.Calendar_GetMonths(),
+                Node_Events => executor.EventSet_EventsWithOutProtected(executor.EventsSet),
+                Node_Places => executor.Geo_GetGPSPhotos(),
                 Node_Trash => executor.Trash_GetAllTrashObjects(),
                 Node_Faces => executor.Faces_GetPersons(),
                 _ => null,

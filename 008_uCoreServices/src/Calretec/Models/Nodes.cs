@@ -23,6 +23,9 @@ namespace Calretec.Models
     /// <summary>Events.</summary>
     public class Node_Events : Node_Base { }
 
+    /// <summary>Places: the photos with a GPS position, on the map.</summary>
+    public class Node_Places : Node_Base { }
+
     /// <summary>People.</summary>
     public class Node_Faces : Node_Base { }
 

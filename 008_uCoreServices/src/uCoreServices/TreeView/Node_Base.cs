@@ -1,12 +1,11 @@
 namespace uCoreServices.TreeView
 {
     /// <summary>
-    /// A fixed section of the sidebar tree (all photos, years, events …), with its name and the
-    /// tree node it stands for.
+    /// A fixed section of the sidebar tree (all photos, years, events …), known by its name like
+    /// every fixed node, with the tree node it stands for.
     /// </summary>
-    public abstract class Node_Base : ITreeNode
+    public abstract class Node_Base : TreeNodeBase
     {
-        public string Name { get; set; }
         public ITreeNode TreeNode { get; set; }
     }
 }
