@@ -6,15 +6,16 @@ namespace Photolife;
 
 /// <summary>
 /// The view model of the main window: when the window has loaded it creates the views of the WinUI
-/// interface (part 001) and hands each to its area of the window. No Windows Forms control exists for the
-/// tree view, keywords and Windows Forms hosts, and no WPF view for the WPF area: those stay empty.
+/// interface (part 001) and hands each to its area of the window (the library tree to the tree area's
+/// island). No Windows Forms control exists for the tree view, keywords and Windows Forms hosts, and no WPF
+/// view for the WPF area: those stay empty.
 /// </summary>
 public class PhotolifeViewModel
 {
 	public IMainWindow Window { get; set; }
 
 	// NavigationBar to the top bar, Toolbar to the toolbar, AnimatedHost (the pages, info panel and film strip)
-	// to the main WinUI area.
+	// to the main WinUI area, LibraryNavigationView (the library tree) to the tree area.
 	// Then the consumers of the bus start, the navigation shows its states in the host's frame, and the
 	// library loads off the UI thread; the host shows the outcome and asks again on Retry.
 	public void WindowLoaded()
