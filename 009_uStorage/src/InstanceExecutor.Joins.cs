@@ -129,12 +129,13 @@ public partial class InstanceExecutor
         PictureFileParent_AddPictureFile(file, destination);
     }
 
-    /// <summary>Takes the pictures out of every album and event.</summary>
+    /// <summary>Takes the pictures out of every album and event, and out of the library.</summary>
     internal void PictureFileParent_BulkDeletePictureFile(List<PictureFile> files)
     {
         var ids = new HashSet<int>(files.Select(f => f.ID));
         foreach (var link in yr.Index.PictureFileLinks.Keys.Where(l => ids.Contains(l.A)).ToList())
             yr.Index.PictureFileLinks.TryRemove(link, out _);
+        DeleteFiles(files);
     }
 
     /// <summary>Rebuilds the flagged and favourite indexes from the pictures' marks.</summary>

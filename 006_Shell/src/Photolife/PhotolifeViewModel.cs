@@ -51,6 +51,7 @@ public class PhotolifeViewModel
 			try
 			{
 				uStorage.DB.Init();
+				libraryLoaded = true;
 				queue.TryEnqueue(host.SetLibraryLoaded);
 				queue.TryEnqueue(ShowLibrary);
 				// The new files of the tracked folders come in after the load.
@@ -63,9 +64,17 @@ public class PhotolifeViewModel
 		});
 	}
 
+	// Set once the library has loaded: only then is there a library to save at the end.
+	private volatile bool libraryLoaded;
+
 	public void WindowClosing()
 	{
 		consumers?.Dispose();
+		// The library saves itself every few hundred commands; those since its last save are written now.
+		if (libraryLoaded && !uStorage.DB.DBInstance.DbLog.IsQueueEmpty())
+		{
+			uStorage.DB.DBInstance.sSaveDB();
+		}
 	}
 
 	/// <summary>
