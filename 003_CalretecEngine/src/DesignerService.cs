@@ -45,6 +45,17 @@ namespace Calretec.Engine
             this.ToolManager.Add(new LuminosityMaskTool(this.toolContext));
             this.ToolManager.Add(new InfoTool(this.toolContext));
             this.ToolManager.Add(new DesaturateTool(this.toolContext));
+
+            // The tools whose settings groups (or, for the photo montage, the DeleteBackdrop
+            // command) name them; the editor's palettes switch to them.
+            this.ToolManager.Add(new BlackAndWhiteTool(this.toolContext));
+            this.ToolManager.Add(new ClusterMaskTool(this.toolContext));
+            this.ToolManager.Add(new ColorRangeFilterTool(this.toolContext));
+            this.ToolManager.Add(new GrabCutTool(this.toolContext));
+            this.ToolManager.Add(new HSLTool(this.toolContext));
+            this.ToolManager.Add(new NoiseEstimationTool(this.toolContext));
+            this.ToolManager.Add(new PhotoMontageTool(this.toolContext));
+            this.ToolManager.Add(new WhiteBalanceTool(this.toolContext));
         }
 
         public IDocument CreateDocument()

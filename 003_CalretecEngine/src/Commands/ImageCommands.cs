@@ -116,7 +116,7 @@ namespace Calretec.Engine.Commands
         {
             get
             {
-                // Returns a new list on each call; Activate is not in it.
+                // Returns a new list on each call.
                 return new List<RoutedUICommand>()
                 {
                     Reset,
@@ -127,7 +127,9 @@ namespace Calretec.Engine.Commands
                     RotateLeft,
                     RotateRight,
                     FlipX,
-                    FlipY
+                    FlipY,
+                    Activate,
+                    CreateRenderPreset
                 };
             }
         }
@@ -142,5 +144,6 @@ namespace Calretec.Engine.Commands
         public static RoutedUICommand PasteAdjustments { get { return CreateUICommand(nameof(PasteAdjustments)); } }
         public static RoutedUICommand ImportRenderPreset { get { return CreateUICommand(nameof(ImportRenderPreset)); } }
         public static RoutedUICommand Activate { get { return CreateUICommand(nameof(Activate)); } }
+        public static RoutedUICommand CreateRenderPreset { get { return CreateUICommand(nameof(CreateRenderPreset)); } }
     }
 }

@@ -107,6 +107,20 @@ namespace Calretec.Engine.Models
             if (_watermarkPyramid == null)
             {
                 _watermarkPyramid = new List<BitmapSource>();
+                // The watermark image (a blank placeholder: the art does not ship) is the level
+                // for scale 1; each level before it is half the next, down to 1/128.
+                using (var stream = typeof(BaseRenderingEngine).Assembly.GetManifestResourceStream("Calretec.Engine.Resources.Watermark.png"))
+                {
+                    BitmapSource level = BitmapDecoder.Create(stream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad).Frames[0];
+                    level.Freeze();
+                    _watermarkPyramid.Add(level);
+                    for (int i = 0; i < 7; i++)
+                    {
+                        level = new TransformedBitmap(level, new ScaleTransform(0.5, 0.5));
+                        level.Freeze();
+                        _watermarkPyramid.Insert(0, level);
+                    }
+                }
             }
         }
 		

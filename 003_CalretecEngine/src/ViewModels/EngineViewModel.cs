@@ -997,9 +997,9 @@ namespace Calretec.Engine.ViewModels
         /// A copy of the source image's metadata for the export, when it is of the same container
         /// format (WIC cannot carry metadata across formats); null otherwise.
         /// </summary>
-        public BitmapMetadata CreateMetadata(string containerFormat)
+        public BitmapMetadata CreateMetadata(string containerFormat, RenderingEngine engine = null)
         {
-            var metadata = this.RenderingEngine?.Metadata;
+            var metadata = (engine ?? this.RenderingEngine)?.Metadata;
             if (metadata == null || !string.Equals(metadata.Format, containerFormat, StringComparison.OrdinalIgnoreCase))
                 return null;
             return metadata.Clone();
@@ -1065,6 +1065,36 @@ namespace Calretec.Engine.ViewModels
         }
 
         /// <summary>
+        /// Renders the picture of sourceFileName from its own pixels, loaded here, with a copy of
+        /// the current settings and writes it to fileName (the batch export runs this for each
+        /// image of a folder). The rendering runs on a worker thread; a failure is kept in
+        /// ExportLightException.
+        /// </summary>
+        public Task ExportFileAsync(string sourceFileName, string fileName)
+        {
+            var settings = JsonConvert.DeserializeObject<Settings>(JsonConvert.SerializeObject(this.Settings));
+            return Task.Run(() =>
+            {
+                RenderingEngine engine = null;
+                try
+                {
+                    engine = new RenderingEngineEditorV2(sourceFileName, null);
+                    // Builds the pyramid here and now; true means it failed.
+                    if (engine.InitializeTask(CancellationToken.None))
+                        throw engine.Errors.Last();
+                }
+                catch (Exception ex)
+                {
+                    engine?.Dispose();
+                    this.ExportLightException = ex;
+                    return;
+                }
+                using (engine)
+                    this.ExportToFile(fileName, settings, false, engine);
+            });
+        }
+
+        /// <summary>
         /// Exports the image with the current settings to fileName.
         /// </summary>
         public void ExportWithPreset(string fileName)
@@ -1076,9 +1106,9 @@ namespace Calretec.Engine.ViewModels
         /// Renders the full-size image with the given settings (with the watermark where the
         /// licence asks for it) and writes it in the format the file extension names. The file is
         /// written beside the target first and then moved over it. A failure is kept in
-        /// ExportLightException.
+        /// ExportLightException. Without an engine the open image is rendered.
         /// </summary>
-        private void ExportToFile(string fileName, Settings settings, bool exportOriginal)
+        private void ExportToFile(string fileName, Settings settings, bool exportOriginal, RenderingEngine engine = null)
         {
             this.ExportLightException = null;
             this.IsExporting = true;
@@ -1086,7 +1116,7 @@ namespace Calretec.Engine.ViewModels
             {
                 string temp = fileName + ".temp";
                 using (var stream = File.Create(temp))
-                    this.WriteImage(stream, Path.GetExtension(fileName), settings, exportOriginal);
+                    this.WriteImage(stream, Path.GetExtension(fileName), settings, exportOriginal, engine);
                 File.Copy(temp, fileName, true);
                 File.Delete(temp);
 
@@ -1105,11 +1135,12 @@ namespace Calretec.Engine.ViewModels
 
         /// <summary>
         /// Renders the full-size image and encodes it into the stream in the format the extension
-        /// names (the document's Save writes the edited photo this way).
+        /// names (the document's Save writes the edited photo this way). Without an engine the
+        /// open image is rendered.
         /// </summary>
-        internal void WriteImage(Stream stream, string extension, Settings settings, bool exportOriginal)
+        internal void WriteImage(Stream stream, string extension, Settings settings, bool exportOriginal, RenderingEngine engine = null)
         {
-            var engine = this.RenderingEngine;
+            engine ??= this.RenderingEngine;
             BitmapSource source = engine.ImagePyramid.Last();
             BitmapSource rendered = exportOriginal
                 ? engine.RenderOriginalImage(source, settings, 1.0, null, PixelFormats.Bgr32)
@@ -1131,7 +1162,7 @@ namespace Calretec.Engine.ViewModels
                 case ".jxr": encoder = new WmpBitmapEncoder(); format = "wmphoto"; break;
                 default: encoder = new JpegBitmapEncoder { QualityLevel = 95 }; format = "jpg"; break;
             }
-            encoder.Frames.Add(BitmapFrame.Create(cached, null, this.CreateMetadata(format), null));
+            encoder.Frames.Add(BitmapFrame.Create(cached, null, this.CreateMetadata(format, engine), null));
             encoder.Save(stream);
             cached.ProgressPercentageChanged -= this.TopDownCachedBitmap_ProgressPercentageChanged;
         }
@@ -1354,6 +1385,10 @@ namespace Calretec.Engine.ViewModels
                 HasFrameWatermark = false;
             else if (HasFrameWatermark)
                 HasTextureWatermark = false;
+
+            // Exports carry the watermark while the licence is missing or a trial, and while the
+            // picture uses a preset, frame or texture above the licence's tier.
+            this.DesignerContext.HasWatermark = this.PresetManager.IsTrial || this.HasWatermark;
 
             // Flags update even before loading finishes; the render itself waits until the engine
             // is ready.

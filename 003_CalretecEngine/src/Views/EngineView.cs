@@ -1252,6 +1252,11 @@ namespace Calretec.Engine.Views
             DesaturateAdorner = new DesaturateAdorner(this, ((Artboard as ContentControl).Content as UIElement));
             DesaturateAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsDesaturateAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
             this.GetAdornerLayer().Add(DesaturateAdorner);
+            ClusterMaskAdorner = AddToolAdorner(new ClusterMaskAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IsClusterMaskAdornerVisible));
+            ColorRangeFilterAdorner = AddToolAdorner(new ColorRangeFilterAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IsColorRangeFilterAdornerVisible));
+            GrabCutAdorner = AddToolAdorner(new GrabCutAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IsGrabCutAdornerVisible));
+            NoiseEstimationAdorner = AddToolAdorner(new NoiseEstimationAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IsNoiseEstimationAdornerVisible));
+            PhotoMontageAdorner = AddToolAdorner(new PhotoMontageAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IsPhotoMontageAdornerVisible));
 
             // The tutorial adorner exists only when its HTML file was found. Its visibility is not
             // bound.
@@ -1259,6 +1264,17 @@ namespace Calretec.Engine.Views
             {
                 this.GetAdornerLayer().Add(TutorialAdorner);
             }
+        }
+
+        /// <summary>
+        /// Adds the overlay of a tool to the adorner layer, shown while the view's flag of that
+        /// name is on (the tool's behaviour switches it).
+        /// </summary>
+        private T AddToolAdorner<T>(T adorner, string visibleFlag) where T : AdornerBase
+        {
+            adorner.SetBinding(UIElement.VisibilityProperty, new Binding(visibleFlag) { Source = this, Converter = new BooleanToVisibilityConverter() });
+            this.GetAdornerLayer().Add(adorner);
+            return adorner;
         }
 
         /// <summary>
@@ -1272,6 +1288,19 @@ namespace Calretec.Engine.Views
                 return;
             }
 
+            foreach (var adorner in new AdornerBase[] { ClusterMaskAdorner, ColorRangeFilterAdorner, GrabCutAdorner, NoiseEstimationAdorner, PhotoMontageAdorner })
+            {
+                if (adorner == null)
+                    continue;
+                this.GetAdornerLayer().Remove(adorner);
+                adorner.ClearValue(UIElement.VisibilityProperty);
+                adorner.Dispose();
+            }
+            ClusterMaskAdorner = null;
+            ColorRangeFilterAdorner = null;
+            GrabCutAdorner = null;
+            NoiseEstimationAdorner = null;
+            PhotoMontageAdorner = null;
             if (GraduatedFilterAdorner != null)
             {
                 this.GetAdornerLayer().Remove(GraduatedFilterAdorner);

@@ -12,7 +12,7 @@ namespace Engine.ViewModels
     /// </summary>
     public class EngineShellViewModel : ShellViewModel
     {
-        private static readonly Regex s_ImageExtensionRegex = new Regex(
+        protected static readonly Regex s_ImageExtensionRegex = new Regex(
             @"\.(jpe?g|jpe|jfif|png|bmp|dib|gif|tiff?|wdp|jxr|hdp|dng)$",
             RegexOptions.IgnoreCase | RegexOptions.CultureInvariant | RegexOptions.Compiled);
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
@@ -230,12 +231,14 @@ namespace Engine.ViewModels
         public bool BatchIsCancellationRequested { get; set; }
 
         /// <summary>
-        /// Exports every image of the open image's folder with the current settings into a folder
-        /// the user picks.
+        /// Exports every image of the open image's folder into a folder the user picks, each
+        /// rendered from its own pixels with the current settings (one after the other, so the Stop
+        /// button can end the batch between two images).
         /// </summary>
-        public void BatchExport(bool isFull)
+        public async void BatchExport(bool isFull)
         {
-            if (ActiveViewModel == null || string.IsNullOrEmpty(CurrentFile))
+            var viewModel = ActiveViewModel;
+            if (viewModel == null || string.IsNullOrEmpty(CurrentFile))
                 return;
             var picker = new FolderPicker { SelectedPath = Path.GetDirectoryName(CurrentFile) };
             bool picked;
@@ -245,12 +248,31 @@ namespace Engine.ViewModels
                 return;
 
             BatchIsCancellationRequested = false;
-            foreach (var file in Directory.GetFiles(Path.GetDirectoryName(CurrentFile)).Where(IsAcceptableImageFile))
+            foreach (var file in GetBatchExportFiles(CurrentFile, picker.SelectedPath))
             {
                 if (BatchIsCancellationRequested)
                     break;
-                ActiveViewModel.ExportWithFileNameAndPreset(Path.Combine(picker.SelectedPath, Path.GetFileName(file)), null, isFull);
+                await viewModel.ExportFileAsync(file.Key, file.Value);
             }
+        }
+
+        /// <summary>
+        /// The images of currentFile's folder (by name), each with the file its copy is written to
+        /// in targetFolder: its own name with the editor's suffix ("photo.jpg" gives
+        /// "photo_edited.jpg"). An image whose copy would fall on one of the folder's images is
+        /// left out, so no original is written over.
+        /// </summary>
+        public static List<KeyValuePair<string, string>> GetBatchExportFiles(string currentFile, string targetFolder)
+        {
+            var sources = Directory.GetFiles(Path.GetDirectoryName(currentFile))
+                .Where(f => s_ImageExtensionRegex.IsMatch(f))
+                .OrderBy(f => f, StringComparer.OrdinalIgnoreCase)
+                .ToList();
+            return sources
+                .Select(f => new KeyValuePair<string, string>(f, Path.Combine(targetFolder,
+                    Path.GetFileNameWithoutExtension(f) + StringTable.Suffix + Path.GetExtension(f))))
+                .Where(pair => !sources.Contains(Path.GetFullPath(pair.Value), StringComparer.OrdinalIgnoreCase))
+                .ToList();
         }
         #endregion
 

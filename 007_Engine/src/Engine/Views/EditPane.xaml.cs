@@ -16,11 +16,13 @@ using Calretec.Controls;
 using Calretec.Controls.Commands;
 using Calretec.Core;
 using Calretec.DesignSurface;
+using Calretec.Engine.ViewModels;
 using Calretec.Engine;
 using Calretec.Engine.Converters;
 using Calretec.Engine.Models;
 using Calretec.Engine.Tools;
 using Calretec.Imaging.BitmapSources;
+using Calretec.Imaging.Controls;
 using Calretec.ServiceLocation;
 using Engine.ViewModels;
 using Engine.Converters;
@@ -62,6 +64,14 @@ namespace Engine.Views
         private System.Windows.Threading.DispatcherTimer logTimerForPresets;
         private System.Windows.Threading.DispatcherTimer logTimerForFrames;
         private System.Windows.Threading.DispatcherTimer logTimerForTextures;
+        /// <summary>
+        /// Every palette that shows a tool's panel (the tool is its own panel), with its tool.
+        /// </summary>
+        private Dictionary<Palette, Type> toolPalettes;
+        /// <summary>
+        /// The view model a slider drag began its grouped settings change on, until the drag ends.
+        /// </summary>
+        private EngineViewModel draggingViewModel;
 
         /// <summary>
         /// Builds the commands before the DataContext is known. The stored filters are applied at
@@ -169,6 +179,53 @@ namespace Engine.Views
             TiltShiftPalette.NotAvailableClick += TiltShiftPalette_NotAvailableClick;
             ColorEffectPalette.NotAvailableClick += ColorBalancePalette_NotAvailableClick;
             FilterPalette.NotAvailableClick += ColorBalancePalette_NotAvailableClick;
+            UpdateNotAvailablePalettes();
+
+            // The colour balance wheel registers its properties under hidden names, so it is
+            // bound here rather than in the markup.
+            ColorBalanceControl.SetBinding(HueSaturationControl.HueProperty, new Binding("ActiveViewModel.Settings.ColorBalance.Hue"));
+            ColorBalanceControl.SetBinding(HueSaturationControl.SaturationProperty, new Binding("ActiveViewModel.Settings.ColorBalance.Saturation"));
+
+            toolPalettes = new Dictionary<Palette, Type>
+            {
+                { PrimaryEditsPalette, typeof(CropTool) },
+                { InfoPalette, typeof(InfoTool) },
+                { TiltShiftPalette, typeof(TiltShiftTool) },
+                { WatermarkPalette, typeof(WatermarkTool) },
+                { LuminosityMaskPalette, typeof(MaskTool) },
+                { DesaturatePalette, typeof(DesaturateTool) },
+                { RedEyePalette, typeof(RedEyeCorrectionTool) },
+                { LuminosityPalette, typeof(LuminosityMaskTool) },
+                { GraduatedFilterPalette, typeof(GraduatedFilterTool) },
+                { RadialFilterPalette, typeof(RadialFilterTool) },
+                { PaintFilterPalette, typeof(PaintFilterTool) },
+                { DustPalette, typeof(DustTool) },
+                { KeystonePalette, typeof(KeystoneTool) },
+                { DeblurPalette, typeof(DeblurTool) },
+                { BlackAndWhitePalette, typeof(BlackAndWhiteTool) },
+                { HSLPalette, typeof(HSLTool) },
+                { WhiteBalancePalette, typeof(WhiteBalanceTool) },
+                { ColorRangeFilterPalette, typeof(ColorRangeFilterTool) },
+                { ClusterMaskPalette, typeof(ClusterMaskTool) },
+                { GrabCutPalette, typeof(GrabCutTool) },
+                { NoiseEstimationPalette, typeof(NoiseEstimationTool) },
+                { PhotoMontagePalette, typeof(PhotoMontageTool) },
+            };
+            foreach (var pair in toolPalettes)
+            {
+                // The crop panel sits above the primary edits' sliders.
+                var host = pair.Key == PrimaryEditsPalette ? CropToolHost : pair.Key;
+                host.Content = freeEditorShellViewModel.ToolService.FindTool(pair.Value);
+            }
+        }
+
+        /// <summary>
+        /// Below Pro the premium palettes show their upgrade button (NotAvailableClick).
+        /// </summary>
+        private void UpdateNotAvailablePalettes()
+        {
+            TexturePalette.IsNotAvailable = TiltShiftPalette.IsNotAvailable = ColorEffectPalette.IsNotAvailable
+                = FilterPalette.IsNotAvailable = !freeEditorShellViewModel.IsPro;
         }
 
         /// <summary>
@@ -673,6 +730,12 @@ namespace Engine.Views
             InfoPalette.IsExpanded = e.Tool is InfoTool;
             TiltShiftPalette.IsExpanded = e.Tool is TiltShiftTool;
             WatermarkPalette.IsExpanded = e.Tool is WatermarkTool;
+            // The other tools' palettes follow the active tool the same way, so a tool switched
+            // to by a command shows its panel.
+            foreach (var pair in toolPalettes)
+            {
+                pair.Key.IsExpanded = pair.Value.IsInstanceOfType(e.Tool);
+            }
             isInitializing = false;
         }
 
@@ -694,6 +757,7 @@ namespace Engine.Views
         /// </summary>
         private void FeaturesChanged_Handler(object sender, EventArgs e)
         {
+            UpdateNotAvailablePalettes();
             if (frameCollectionViewSource != null && frameCollectionViewSource.View != null)
             {
                 frameCollectionViewSource.View.Refresh();
@@ -838,6 +902,19 @@ namespace Engine.Views
             freeEditorShellViewModel.ToolService.ActiveTool = freeEditorShellViewModel.ToolService.FindTool(typeof(RedEyeCorrectionTool));
         }
 
+        /// <summary>
+        /// The same for the palettes of the tools below, which share this handler.
+        /// </summary>
+        private void ToolPalette_Expanded(object sender, System.Windows.RoutedEventArgs e)
+        {
+            Type toolType = toolPalettes[(Palette)sender];
+            if (toolType.IsInstanceOfType(freeEditorShellViewModel.ToolService.ActiveTool))
+            {
+                return;
+            }
+            freeEditorShellViewModel.ToolService.ActiveTool = freeEditorShellViewModel.ToolService.FindTool(toolType);
+        }
+
         private void LuminosityMaskPalette_Expanded(object sender, System.Windows.RoutedEventArgs e)
         {
             if (freeEditorShellViewModel.ToolService.ActiveTool is MaskTool)
@@ -971,6 +1048,31 @@ namespace Engine.Views
         }
 
         /// <summary>
+        /// A drag of an adjustment slider's thumb is one grouped settings change, so it re-renders
+        /// as it goes and is undone in one step; the undo step is named after the bound value.
+        /// </summary>
+        private void Slider_DragStarted(object sender, System.Windows.Controls.Primitives.DragStartedEventArgs e)
+        {
+            var slider = (e.OriginalSource as FrameworkElement)?.TemplatedParent as Slider;
+            if (slider == null || freeEditorShellViewModel.ActiveViewModel == null)
+            {
+                return;
+            }
+            draggingViewModel = freeEditorShellViewModel.ActiveViewModel;
+            draggingViewModel.BeginSettingsChanges(BindingOperations.GetBinding(slider, Slider.ValueProperty)?.Path.Path);
+        }
+
+        private void Slider_DragCompleted(object sender, System.Windows.Controls.Primitives.DragCompletedEventArgs e)
+        {
+            if (draggingViewModel == null)
+            {
+                return;
+            }
+            draggingViewModel.EndSettingsChanges();
+            draggingViewModel = null;
+        }
+
+        /// <summary>
         /// Swallows right clicks inside the lists so they do not change the selection. The pane's
         /// context menu still opens from the palette.
         /// </summary>
@@ -1016,11 +1118,23 @@ namespace Engine.Views
             {
                 return;
             }
+            // The chosen preset is applied to the open image as one undo step; the licence tier
+            // still decides whether it is watermarked.
+            if (freeEditorShellViewModel.ActiveViewModel != null)
+            {
+                freeEditorShellViewModel.ActiveViewModel.SelectedPreset = buffer;
+            }
             freeEditorShellViewModel.TryTrackEvent("Effect", "Preset selected", buffer.Name);
         }
 
         private void frameListBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
+            // The chosen frame is applied to the open image; the "None" entry (a null Id) removes
+            // it.
+            if (e.AddedItems != null && e.AddedItems.Count == 1 && freeEditorShellViewModel?.ActiveViewModel != null)
+            {
+                freeEditorShellViewModel.ActiveViewModel.Settings.Frame.FrameId = (e.AddedItems[0] as Frame).Id;
+            }
             // Requires exactly one removed item as well, so the first selection, made when nothing
             // was selected before, is not tracked.
             if (e.AddedItems == null || e.AddedItems.Count != 1 || e.RemovedItems == null || e.RemovedItems.Count != 1)
@@ -1038,6 +1152,10 @@ namespace Engine.Views
 
         private void textureListBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
+            if (e.AddedItems != null && e.AddedItems.Count == 1 && freeEditorShellViewModel?.ActiveViewModel != null)
+            {
+                freeEditorShellViewModel.ActiveViewModel.Settings.Texture.TextureId = (e.AddedItems[0] as Texture).Id;
+            }
             if (e.AddedItems == null || e.AddedItems.Count != 1 || e.RemovedItems == null || e.RemovedItems.Count != 1)
             {
                 return;

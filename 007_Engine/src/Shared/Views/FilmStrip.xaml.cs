@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
 using System.Management;
 using System.Windows;
 using System.Windows.Controls;
@@ -7,6 +9,7 @@ using System.Windows.Input;
 using Engine.ViewModels;
 using Calretec.Boost;
 using Calretec.Controls;
+using Calretec.Controls.Commands;
 
 namespace Shared.Views;
 
@@ -65,6 +68,47 @@ public partial class FilmStrip : UserControl
 		}
 
 		Lister.Favorites.CollectionChanged += new NotifyCollectionChangedEventHandler(FavoritesCollectionChanged);
+
+		// Picking a photo in the strip opens it (after the save prompt); the strip follows the
+		// open photo.
+		var editor = DataContext as FreeEditorShellViewModel;
+		if (editor == null)
+		{
+			return;
+		}
+		Lister.SelectFileCommand = new RelayCommandOld(path =>
+		{
+			if (!string.Equals((string)path, editor.CurrentFile, StringComparison.OrdinalIgnoreCase))
+			{
+				editor.CurrentFile = (string)path;
+			}
+		});
+		editor.PropertyChanged += (s, a) =>
+		{
+			if (a.PropertyName == nameof(FreeEditorShellViewModel.CurrentFile))
+			{
+				ShowFile(editor);
+			}
+		};
+	}
+
+	/// <summary>
+	/// Shows the open photo's folder with that photo picked. Picking it runs SelectFileCommand,
+	/// which finds the photo already open.
+	/// </summary>
+	private void ShowFile(FreeEditorShellViewModel editor)
+	{
+		var file = editor.CurrentFile;
+		if (string.IsNullOrEmpty(file))
+		{
+			return;
+		}
+		var folder = Path.GetDirectoryName(file);
+		if (Lister.CurrentDirectory == null || !string.Equals(Lister.CurrentDirectory.FullName, folder, StringComparison.OrdinalIgnoreCase))
+		{
+			Lister.CurrentDirectory = new ListerDirectory(folder, editor.ImageExtensionRegex);
+		}
+		Lister.CurrentFile = Lister.Files.FirstOrDefault(f => string.Equals(f.FullName, file, StringComparison.OrdinalIgnoreCase));
 	}
 
 	private void ListerRefresh(object sender, EventArgs e)
