@@ -90,6 +90,9 @@ namespace Engine.Views
             filterFramesCommand = new RelayCommandOld(FilterFramesCommand_ExecuteDelegate);
 
             DataContextChanged += EditPane_DataContextChanged;
+            // Also when the slider has handled the drag events itself.
+            AddHandler(System.Windows.Controls.Primitives.Thumb.DragStartedEvent, new System.Windows.Controls.Primitives.DragStartedEventHandler(Slider_DragStarted), true);
+            AddHandler(System.Windows.Controls.Primitives.Thumb.DragCompletedEvent, new System.Windows.Controls.Primitives.DragCompletedEventHandler(Slider_DragCompleted), true);
 
             // Runs before EditPane_DataContextChanged, so it must not touch
             // freeEditorShellViewModel. It writes and saves the setting back even when unchanged.
@@ -903,7 +906,7 @@ namespace Engine.Views
         }
 
         /// <summary>
-        /// The same for the palettes of the tools below, which share this handler.
+        /// The same for the tool palettes without a handler of their own (see toolPalettes).
         /// </summary>
         private void ToolPalette_Expanded(object sender, System.Windows.RoutedEventArgs e)
         {
@@ -1048,21 +1051,21 @@ namespace Engine.Views
         }
 
         /// <summary>
-        /// A drag of an adjustment slider's thumb is one grouped settings change, so it re-renders
-        /// as it goes and is undone in one step; the undo step is named after the bound value.
+        /// A drag of an adjustment slider's thumb, or of a point of the tone curve, is one grouped
+        /// settings change: it re-renders as it goes and is undone in one step, named after the
+        /// value it changes.
         /// </summary>
-        private void Slider_DragStarted(object sender, System.Windows.Controls.Primitives.DragStartedEventArgs e)
+        private void BeginAdjustmentDrag(string description)
         {
-            var slider = (e.OriginalSource as FrameworkElement)?.TemplatedParent as Slider;
-            if (slider == null || freeEditorShellViewModel.ActiveViewModel == null)
+            if (draggingViewModel != null || freeEditorShellViewModel.ActiveViewModel == null)
             {
                 return;
             }
             draggingViewModel = freeEditorShellViewModel.ActiveViewModel;
-            draggingViewModel.BeginSettingsChanges(BindingOperations.GetBinding(slider, Slider.ValueProperty)?.Path.Path);
+            draggingViewModel.BeginSettingsChanges(description);
         }
 
-        private void Slider_DragCompleted(object sender, System.Windows.Controls.Primitives.DragCompletedEventArgs e)
+        private void EndAdjustmentDrag()
         {
             if (draggingViewModel == null)
             {
@@ -1070,6 +1073,33 @@ namespace Engine.Views
             }
             draggingViewModel.EndSettingsChanges();
             draggingViewModel = null;
+        }
+
+        private void Slider_DragStarted(object sender, System.Windows.Controls.Primitives.DragStartedEventArgs e)
+        {
+            // Only sliders: the scroll bars' thumbs change no setting.
+            if ((e.OriginalSource as FrameworkElement)?.TemplatedParent is Slider slider)
+            {
+                BeginAdjustmentDrag(BindingOperations.GetBinding(slider, Slider.ValueProperty)?.Path.Path);
+            }
+        }
+
+        private void Slider_DragCompleted(object sender, System.Windows.Controls.Primitives.DragCompletedEventArgs e)
+        {
+            EndAdjustmentDrag();
+        }
+
+        /// <summary>
+        /// The curve holds the mouse while a point is dragged.
+        /// </summary>
+        private void ToneCurveControl_GotMouseCapture(object sender, System.Windows.Input.MouseEventArgs e)
+        {
+            BeginAdjustmentDrag(nameof(Calretec.Engine.Models.Settings.ToneCurve));
+        }
+
+        private void ToneCurveControl_LostMouseCapture(object sender, System.Windows.Input.MouseEventArgs e)
+        {
+            EndAdjustmentDrag();
         }
 
         /// <summary>
