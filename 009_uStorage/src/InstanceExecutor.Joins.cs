@@ -129,12 +129,13 @@ public partial class InstanceExecutor
         PictureFileParent_AddPictureFile(file, destination);
     }
 
-    /// <summary>Takes the pictures out of every album and event.</summary>
+    /// <summary>Takes the pictures out of every album and event, and out of the library.</summary>
     internal void PictureFileParent_BulkDeletePictureFile(List<PictureFile> files)
     {
         var ids = new HashSet<int>(files.Select(f => f.ID));
         foreach (var link in yr.Index.PictureFileLinks.Keys.Where(l => ids.Contains(l.A)).ToList())
             yr.Index.PictureFileLinks.TryRemove(link, out _);
+        DeleteFiles(files);
     }
 
     /// <summary>Rebuilds the flagged and favourite indexes from the pictures' marks.</summary>
@@ -159,6 +160,34 @@ public partial class InstanceExecutor
             te.SetDateEnd(se.DtEnd);
             te.Tag = se.Tag;
         }
+    }
+
+    // ---- live albums ----
+
+    /// <summary>Whether the picture lies in the folder of the path or below it.</summary>
+    private static bool IsUnderPath(PictureFile file, string path)
+    {
+        string folder = file.GetFileFirstPath, root = path.TrimEnd('\\', '/');
+        return !string.IsNullOrEmpty(root) && folder.StartsWith(root, StringComparison.OrdinalIgnoreCase)
+               && (folder.Length == root.Length || folder[root.Length] is '\\' or '/');
+    }
+
+    /// <summary>The live album holds the pictures under the paths of its conditions, and only those.</summary>
+    internal void LiveAlbum_Refresh(LiveAlbum album)
+    {
+        foreach (var file in yr.Index.PictureFiles.Values)
+            if (album.Conditions.Any(c => c.Path != null && IsUnderPath(file, c.Path)))
+                ys.lq(file, album);
+            else
+                yr.Index.PictureFileLinks.TryRemove(new Link_PictureFile_To_Parent(file.ID, album.ID), out _);
+    }
+
+    /// <summary>A picture added to the library joins the live albums whose paths it lies under.</summary>
+    internal void LiveAlbums_AddFile(PictureFile file)
+    {
+        foreach (var album in LiveAlbums)
+            if (album.Conditions.Any(c => c.Path != null && IsUnderPath(file, c.Path)))
+                ys.lq(file, album);
     }
 
     // ---- trash ----
@@ -319,11 +348,10 @@ public partial class InstanceExecutor
     }
 
     /// <summary>
-    /// The trash record itself is the link between the trash and its item: nothing is added.
+    /// Links a trash record to this library again (its Executor is not saved), so that it can
+    /// name and draw its deleted item when handed out as a thumb.
     /// </summary>
-    internal void AddNotExistedObjectsLinkToTrash(TrashObject trash)
-    {
-    }
+    internal void AddNotExistedObjectsLinkToTrash(TrashObject trash) => trash.Executor = this;
 
     /// <summary>Forgets the parent of a trash record when that parent no longer exists.</summary>
     internal void RemoveNotExistedObjectsLinkToTrash(TrashObject trash)

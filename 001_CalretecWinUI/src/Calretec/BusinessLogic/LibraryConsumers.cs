@@ -42,10 +42,14 @@ namespace Calretec.BusinessLogic
             Add(bus.Observe<MenuExecuteAction>(), e => OnMenuAction(e.action));
             SubscribeCommands(bus);
             SubscribeImport(bus);
+            SubscribeNavigation(bus);
         }
 
         /// <summary>The import requests (the import part of the consumers).</summary>
         partial void SubscribeImport(Messages bus);
+
+        /// <summary>The tabs and the search (the navigation part of the consumers).</summary>
+        partial void SubscribeNavigation(Messages bus);
 
         public void Dispose() => this.subscriptions.Dispose();
 
@@ -79,8 +83,7 @@ namespace Calretec.BusinessLogic
                     this.exec(new PictureFile_SetFavoritedMultiple(files, item == ContextItem.SubSetFavorite));
                     break;
                 case ContextItem.SubMoveToTrash:
-                    this.exec(new DbPhysical_MoveToTrashMultipleFiles(files, current as DbBase));
-                    DataContext.Instance.Refresh();
+                    MoveToTrash(files, current);
                     break;
                 case ContextItem.SubTrashBinRestore:
                     this.exec(new Trash_RestoreMultipleObject(SelectedObjects<TrashObject>()));

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
@@ -221,7 +222,11 @@ namespace Engine.ViewModels
         {
             if (ActiveViewModel == null)
                 return;
+            ActiveViewModel.ExportLightException = null;
             ActiveViewModel.Export(isFull);
+            // A failed export is kept by the view model; it is shown as a failed open or save is.
+            if (ActiveViewModel.ExportLightException != null)
+                ShowMessageDialog(StringTable.CannotExportPhoto, null, Calretec.Boost.Properties.StringTable.OK, null, null, ActiveViewModel.ExportLightException.Message);
         }
 
         /// <summary>
@@ -230,12 +235,14 @@ namespace Engine.ViewModels
         public bool BatchIsCancellationRequested { get; set; }
 
         /// <summary>
-        /// Exports every image of the open image's folder with the current settings into a folder
-        /// the user picks.
+        /// Exports every image of the open image's folder into a folder the user picks, each
+        /// rendered from its own pixels with the current settings (one after the other, so the Stop
+        /// button can end the batch between two images).
         /// </summary>
-        public void BatchExport(bool isFull)
+        public async void BatchExport(bool isFull)
         {
-            if (ActiveViewModel == null || string.IsNullOrEmpty(CurrentFile))
+            var viewModel = ActiveViewModel;
+            if (viewModel == null || string.IsNullOrEmpty(CurrentFile))
                 return;
             var picker = new FolderPicker { SelectedPath = Path.GetDirectoryName(CurrentFile) };
             bool picked;
@@ -245,12 +252,31 @@ namespace Engine.ViewModels
                 return;
 
             BatchIsCancellationRequested = false;
-            foreach (var file in Directory.GetFiles(Path.GetDirectoryName(CurrentFile)).Where(IsAcceptableImageFile))
+            foreach (var file in GetBatchExportFiles(CurrentFile, picker.SelectedPath))
             {
                 if (BatchIsCancellationRequested)
                     break;
-                ActiveViewModel.ExportWithFileNameAndPreset(Path.Combine(picker.SelectedPath, Path.GetFileName(file)), null, isFull);
+                await viewModel.ExportFileAsync(file.Key, file.Value);
             }
+        }
+
+        /// <summary>
+        /// The images of currentFile's folder (by name), each with the file its copy is written to
+        /// in targetFolder: its own name with the editor's suffix ("photo.jpg" gives
+        /// "photo_edited.jpg"). An image whose copy would fall on one of the folder's images is
+        /// left out, so no original is written over.
+        /// </summary>
+        public static List<KeyValuePair<string, string>> GetBatchExportFiles(string currentFile, string targetFolder)
+        {
+            var sources = Directory.GetFiles(Path.GetDirectoryName(currentFile))
+                .Where(f => s_ImageExtensionRegex.IsMatch(f))
+                .OrderBy(f => f, StringComparer.OrdinalIgnoreCase)
+                .ToList();
+            return sources
+                .Select(f => new KeyValuePair<string, string>(f, Path.Combine(targetFolder,
+                    Path.GetFileNameWithoutExtension(f) + StringTable.Suffix + Path.GetExtension(f))))
+                .Where(pair => !sources.Contains(Path.GetFullPath(pair.Value), StringComparer.OrdinalIgnoreCase))
+                .ToList();
         }
         #endregion
 
@@ -377,6 +403,25 @@ namespace Engine.ViewModels
         #endregion
 
         #region Edit and return
+        /// <summary>
+        /// The editor's document does not count the edits (EngineDocument); the active view model
+        /// does, until the image is written (ModifiedSinceLastExport).
+        /// </summary>
+        public override bool IsProjectDirty
+        {
+            get { return base.IsProjectDirty || (ActiveViewModel != null && ActiveViewModel.ModifiedSinceLastExport); }
+        }
+
+        /// <summary>
+        /// Saving the document writes the rendered image as an export does, so the edits are written.
+        /// </summary>
+        protected override void OnSaved(object sender, EventArgs e)
+        {
+            if (ActiveViewModel != null)
+                ActiveViewModel.ModifiedSinceLastExport = false;
+            base.OnSaved(sender, e);
+        }
+
         /// <summary>
         /// Saves the image handed over by <paramref name="exitAndReturnTo"/> and ends the editor,
         /// bringing that program back if it is no longer running.
