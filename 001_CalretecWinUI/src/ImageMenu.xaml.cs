@@ -19,6 +19,16 @@ public sealed partial class ImageMenu : UserControl, IContextMenu
 
     public void Show(object targetElement, object point)
     {
+        if (!this.ContextMenuFlyout.Items.OfType<MenuFlyoutItem>().Any())
+        {
+            // The menu-bar items the photo's menu reuses (found by MainMenu.Translate): their caption and action.
+            foreach (KeyValuePair<string, ContextMenuDesc> entry in MenuDescription.ThumbsMenu.Where(e => e.Value.XamlMenuItem != null))
+            {
+                var item = new MenuFlyoutItem { Text = entry.Value.XamlMenuItem.Text, Tag = entry.Key };
+                item.Click += DebugMenu_Click;
+                this.ContextMenuFlyout.Items.Add(item);
+            }
+        }
         // The casts throw if the caller passes anything other than a FrameworkElement and a
         // Windows.Foundation.Point.
         this.ContextMenuFlyout.ShowAt((FrameworkElement)targetElement, (Windows.Foundation.Point)point);

@@ -41,6 +41,8 @@ namespace Calretec.WinUI
 				item.Text = ImageViewModel.FormatSlideshowInterval(int.Parse((string)item.Tag));
 			}
 			Loaded += ImageView_Loaded;
+			// A right click opens the photo's context menu.
+			SwapChainHost.RightTapped += (_, e) => SharedMenu.Show(SwapChainHost, e.GetPosition(SwapChainHost));
 			SwapChainHost.SizeChanged += ImageView_SizeChanged;
 			ImageView_SizeChanged();
 			var mtc = new MyTransportControls

@@ -103,6 +103,9 @@ public class CommandTests
         Messages.Instance.Publish(new MenuExecuteAction("AddSafe"));
         Safe safe = Assert.Single(DB.DBInstance.Executor.Safes);
         Assert.Equal("Private", safe.Name);
+        // The safes page shows it.
+        Assert.IsType<Calretec.Models.Node_Protected>(DataContext.Instance.CurrentState.SelectedObject);
+        Assert.Same(safe, Assert.Single(DataContext.Instance.Thumbnails).DBObject);
         DB.DBInstance.ExecCommand(new Safe_CloseSafeBySafe(safe));
 
         Messages.Instance.Publish(new MenuExecuteAction("OpenSafe"));

@@ -75,7 +75,7 @@ namespace Calretec.BusinessLogic
             switch (action)
             {
                 case "AddSafe":
-                    Run(async () => await AddSafe());
+                    Run(AddAndShowSafe);
                     break;
                 case "OpenSafe":
                     Run(OpenSafe);
@@ -204,8 +204,15 @@ namespace Calretec.BusinessLogic
                 return null;
             }
             this.exec(new Safe_Add(name.Trim(), password));
-            DataContext.Instance.Refresh();
             return DB.DBInstance.Executor.Safes.LastOrDefault(s => s.Name == name.Trim());
+        }
+
+        private async Task AddAndShowSafe()
+        {
+            if (await AddSafe() != null)
+            {
+                ShowSafes();
+            }
         }
 
         /// <summary>Asks a password: the safes it belongs to open; a wrong one opens none and the user is told.</summary>
@@ -221,8 +228,22 @@ namespace Calretec.BusinessLogic
             if (!closed.Any(s => s.IsOpened()))
             {
                 TellUser(ResourceStrings.Protected.Wrong_password);
+                return;
             }
-            DataContext.Instance.Refresh();
+            ShowSafes();
+        }
+
+        /// <summary>The safes page (Protected) shows the safes, the open ones with what they hold.</summary>
+        private static void ShowSafes()
+        {
+            if (DataContext.Instance.CurrentState?.SelectedObject is Calretec.Models.Node_Protected)
+            {
+                DataContext.Instance.Refresh();
+            }
+            else
+            {
+                DataContext.Instance.Navigate(new Calretec.Models.Node_Protected());
+            }
         }
 
         /// <summary>Puts the selected items into the safe shown, else the first open one, else a new one.</summary>
@@ -351,7 +372,7 @@ namespace Calretec.BusinessLogic
         {
             if (DataContext.Instance.CurrentState?.SelectedObject is Calretec.Models.Node_Protected)
             {
-                await AddSafe();
+                await AddAndShowSafe();
                 return;
             }
             List<PictureFile> files = SelectedFiles();

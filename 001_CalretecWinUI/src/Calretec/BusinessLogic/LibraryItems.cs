@@ -34,6 +34,8 @@ namespace Calretec.BusinessLogic
                 Node_Places => executor.Geo_GetGPSPhotos(),
                 Node_Trash => executor.Trash_GetAllTrashObjects(),
                 Node_Faces => executor.Faces_GetPersons(),
+                Node_Protected => executor.Safes,
+                Safe safe => safe.IsOpened() ? executor.Safe_GetSafedObjects(safe) : Enumerable.Empty<IThumbObject>(),
                 _ => null,
             };
             return items?.Where(i => i != null).Select(ToThumb).ToList();

@@ -46,7 +46,7 @@ namespace Calretec.BusinessLogic
         public static string Xml => new XElement("xaml", Items.Select(i => new XElement("MenuItem",
             new XAttribute("Message", i.Message), new XAttribute("Title", i.Title), new XAttribute("appbar", i.Appbar)))).ToString();
 
-        /// <summary>The context menu of the thumbnails: the menu-bar items it shows, by tag (Translate fills them).</summary>
+        /// <summary>The context menu of the thumbnails and of the viewer: the menu-bar items it shows, by tag (Translate fills them).</summary>
         public static Dictionary<string, ContextMenuDesc> ThumbsMenu { get; } = new[]
         {
             "SubSetFlag", "SubSetFavorite", "RotateClockwise", "RotateCounterclockwise", "SubGeoTagImages",
