@@ -98,6 +98,8 @@ public sealed partial class LocationPad : UserControl
         else if (lm.locations.Count == 0 && lm.gpsPoints.Count == 0)
         {
             VisualStateManager.GoToState(this, "Empty", false);
+            // A picture without a place offers one (a tap on the title asks it).
+            lm.LocationTitle = uPhoto.ResourceStrings.Places.Add_a_Location;
             lm.BtnEditVisibility = lm.gpsPoints.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
             lm.BtnEditEnabled = lm.CanChangeLocation;
         }
