@@ -5,14 +5,12 @@ using Microsoft.UI.Xaml.Controls;
 using Windows.ApplicationModel.DataTransfer;
 using Windows.Foundation;
 using Windows.Storage;
-using WinRT.Interop;
 
 namespace Calretec.WinUI.Dialogs;
 
 /// <summary>
 /// What the library commands ask of the user and hand to the system, shown over a part of the
-/// main window: a text or password prompt, a message, the folder picker and the system's share
-/// panel.
+/// main window: a text or password prompt, a message and the system's share panel.
 /// </summary>
 public static class CommandDialogs
 {
@@ -21,7 +19,6 @@ public static class CommandDialogs
     {
         consumers.AskText = (title, text, password) => AskAsync(over.XamlRoot, title, text, password);
         consumers.TellUser = message => Tell(over.XamlRoot, message);
-        consumers.ChooseFolder = () => PickFolderAsync(WindowOf(over));
         consumers.ShareFiles = files => Share(WindowOf(over), files);
     }
 
@@ -48,14 +45,6 @@ public static class CommandDialogs
     private static async void Tell(XamlRoot root, string message)
     {
         await new ContentDialog { XamlRoot = root, Content = message, CloseButtonText = ResourceStrings.Buttons.Ok }.ShowAsync();
-    }
-
-    private static async Task<string> PickFolderAsync(nint owner)
-    {
-        var picker = new Windows.Storage.Pickers.FolderPicker();
-        InitializeWithWindow.Initialize(picker, owner);
-        picker.FileTypeFilter.Add("*");
-        return (await picker.PickSingleFolderAsync())?.Path;
     }
 
     /// <summary>The system's share panel over the window, offering the files.</summary>

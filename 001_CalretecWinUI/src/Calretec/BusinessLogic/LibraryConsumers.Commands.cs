@@ -29,8 +29,8 @@ namespace Calretec.BusinessLogic
         /// <summary>Tells the user why a command did nothing (a wrong password, a refused upload).</summary>
         public Action<string> TellUser { get; set; } = uCoreServices.Logger.Logger.Append;
 
-        /// <summary>Lets the user choose a folder; null when cancelled.</summary>
-        public Func<Task<string>> ChooseFolder { get; set; } = () => Task.FromResult<string>(null);
+        /// <summary>Lets the user choose a folder (the folder picker over the main window); null when cancelled.</summary>
+        public Func<Task<string>> ChooseFolder { get; set; } = () => PickFolder(Owner);
 
         /// <summary>Hands a document or an address to the system with a verb (null: open; "print").</summary>
         public Action<string, string> ShellOpen { get; set; } = OpenWithShell;
