@@ -56,6 +56,7 @@ namespace Calretec.Engine
             this.ToolManager.Add(new NoiseEstimationTool(this.toolContext));
             this.ToolManager.Add(new PhotoMontageTool(this.toolContext));
             this.ToolManager.Add(new WhiteBalanceTool(this.toolContext));
+            this.ToolManager.Add(new GeometryFilterTool(this.toolContext));
         }
 
         public IDocument CreateDocument()

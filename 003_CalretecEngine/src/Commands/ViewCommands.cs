@@ -141,6 +141,9 @@ namespace Calretec.Engine.Commands {
 		public static RoutedUICommand ZoomToFactor {
 			get { return GetCommand(Command.ZoomToFactor); }
 		}
+		public static RoutedUICommand DualView {
+			get { return GetCommand(Command.DualView); }
+		}
 		public static RoutedUICommand CycleViewMode {
 			get { return GetCommand(Command.CycleViewMode); }
 		}

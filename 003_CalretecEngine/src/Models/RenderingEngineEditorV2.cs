@@ -485,6 +485,15 @@ namespace Calretec.Engine.Models
             }
             #endregion
 
+            #region Colorize
+            // The chain's pixels are 128-bit sRGB (converted from sRGB to the destination at the
+            // end), so the tint is applied by the sRGB form of the filter.
+            if (settings.Colorize is object && settings.Colorize.AffectsRender)
+            {
+                source = new ColorizedBitmapSRGB(source, settings.Colorize.Hue, settings.Colorize.Saturation, settings.Colorize.PreserveLuminosity);
+            }
+            #endregion
+
             #region Color Balance
             if (settings.ColorBalance is object && settings.ColorBalance.AffectsRender)
             {

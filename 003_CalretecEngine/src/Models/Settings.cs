@@ -750,6 +750,17 @@ namespace Calretec.Engine.Models
 
         #endregion RadialFilter
 
+        #region GeometryFilter
+
+        private GeometryFilterSettings _GeometryFilter = new();
+        public GeometryFilterSettings GeometryFilter
+        {
+            get => _GeometryFilter;
+            set => SetAndRaisePropertyChanged(ref _GeometryFilter, value);
+        }
+
+        #endregion GeometryFilter
+
         #region TiltShift
 
         private TiltShiftSettings _TiltShift;

@@ -1332,6 +1332,16 @@ namespace Calretec.Engine.ViewModels
         public bool ShouldExportWithWatermark => this.DesignerContext.HasWatermark;
 
         /// <summary>
+        /// Set by each render from GetComposedIsVisual; the view shows its premium (activation)
+        /// overlay while it is true.
+        /// </summary>
+        public bool IsPremiumVisible
+        {
+            get { return this._isPremiumVisible; }
+            private set { this.SetAndRaisePropertyChanged(ref this._isPremiumVisible, value, nameof(IsPremiumVisible)); }
+        }
+
+        /// <summary>
         /// Returns true only outside Pro and Plus when any premium effect changes the render.
         /// </summary>
         private bool GetComposedIsVisual()
@@ -1389,6 +1399,7 @@ namespace Calretec.Engine.ViewModels
             // Exports carry the watermark while the licence is missing or a trial, and while the
             // picture uses a preset, frame or texture above the licence's tier.
             this.DesignerContext.HasWatermark = this.PresetManager.IsTrial || this.HasWatermark;
+            this.IsPremiumVisible = this.GetComposedIsVisual();
 
             // Flags update even before loading finishes; the render itself waits until the engine
             // is ready.
@@ -1740,6 +1751,7 @@ namespace Calretec.Engine.ViewModels
         private bool _hasTextureWatermark;
         private bool _hasFrameWatermark;
         private bool _hasPresetWatermark;
+        private bool _isPremiumVisible;
         private bool _isRendering;
         private bool _isWhiteBalance;
         private Color? _currentColor;

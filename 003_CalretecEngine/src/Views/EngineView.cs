@@ -1257,6 +1257,12 @@ namespace Calretec.Engine.Views
             GrabCutAdorner = AddToolAdorner(new GrabCutAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IsGrabCutAdornerVisible));
             NoiseEstimationAdorner = AddToolAdorner(new NoiseEstimationAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IsNoiseEstimationAdornerVisible));
             PhotoMontageAdorner = AddToolAdorner(new PhotoMontageAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IsPhotoMontageAdornerVisible));
+            GeometryFilterAdorner = AddToolAdorner(new GeometryFilterAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IsGeometryFilterAdornerVisible));
+            // The licence tier's overlays, above the tools' ones: the tiled logo while exports carry
+            // the watermark, the activation panel while premium adjustments change the render
+            // below the licence's tier.
+            LogoAdorner = AddToolAdorner(new LogoAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IDesignerContext.HasWatermark), ViewModel.DesignerContext);
+            PremiumAdorner = AddToolAdorner(new PremiumAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(EngineViewModel.IsPremiumVisible), ViewModel);
 
             // The tutorial adorner exists only when its HTML file was found. Its visibility is not
             // bound.
@@ -1268,11 +1274,11 @@ namespace Calretec.Engine.Views
 
         /// <summary>
         /// Adds the overlay of a tool to the adorner layer, shown while the view's flag of that
-        /// name is on (the tool's behaviour switches it).
+        /// name is on (the tool's behaviour switches it), or the flag of the source given.
         /// </summary>
-        private T AddToolAdorner<T>(T adorner, string visibleFlag) where T : AdornerBase
+        private T AddToolAdorner<T>(T adorner, string visibleFlag, object source = null) where T : AdornerBase
         {
-            adorner.SetBinding(UIElement.VisibilityProperty, new Binding(visibleFlag) { Source = this, Converter = new BooleanToVisibilityConverter() });
+            adorner.SetBinding(UIElement.VisibilityProperty, new Binding(visibleFlag) { Source = source ?? this, Converter = new BooleanToVisibilityConverter() });
             this.GetAdornerLayer().Add(adorner);
             return adorner;
         }
@@ -1288,7 +1294,7 @@ namespace Calretec.Engine.Views
                 return;
             }
 
-            foreach (var adorner in new AdornerBase[] { ClusterMaskAdorner, ColorRangeFilterAdorner, GrabCutAdorner, NoiseEstimationAdorner, PhotoMontageAdorner })
+            foreach (var adorner in new AdornerBase[] { ClusterMaskAdorner, ColorRangeFilterAdorner, GrabCutAdorner, NoiseEstimationAdorner, PhotoMontageAdorner, GeometryFilterAdorner, LogoAdorner, PremiumAdorner })
             {
                 if (adorner == null)
                     continue;
@@ -1301,6 +1307,9 @@ namespace Calretec.Engine.Views
             GrabCutAdorner = null;
             NoiseEstimationAdorner = null;
             PhotoMontageAdorner = null;
+            GeometryFilterAdorner = null;
+            LogoAdorner = null;
+            PremiumAdorner = null;
             if (GraduatedFilterAdorner != null)
             {
                 this.GetAdornerLayer().Remove(GraduatedFilterAdorner);

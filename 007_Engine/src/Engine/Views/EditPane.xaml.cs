@@ -202,6 +202,7 @@ namespace Engine.Views
                 { GraduatedFilterPalette, typeof(GraduatedFilterTool) },
                 { RadialFilterPalette, typeof(RadialFilterTool) },
                 { PaintFilterPalette, typeof(PaintFilterTool) },
+                { GeometryFilterPalette, typeof(GeometryFilterTool) },
                 { DustPalette, typeof(DustTool) },
                 { KeystonePalette, typeof(KeystoneTool) },
                 { DeblurPalette, typeof(DeblurTool) },
