@@ -4,7 +4,8 @@ using Calretec.Engine.ViewModels;
 namespace Calretec.Engine.Commands;
 
 /// <summary>
-/// CanExecute is always true and Execute does nothing, so invoking this command has no effect.
+/// CanExecute is always true. The editor window handles the routed Activate command itself (its
+/// licence activation window), so Execute is not reached from there and does nothing.
 /// </summary>
 public class ActivateCommand : EngineBaseCommand
 {

@@ -17,8 +17,8 @@ public static class BehaviorCommands
     private static readonly TypeConverter _keyGestureConverter = new KeyGestureConverter();
 
     /// <summary>
-    /// The command text comes from the ORDINAL_ resource and falls back to the bare name; the key
-    /// gestures come from COMMANDGESTURE_.
+    /// The command text comes from the Command.<name>.Text resource (or the table's entry under the
+    /// bare name) and falls back to the bare name; the key gestures come from Command.<name>.Key.
     /// </summary>
     private static RoutedUICommand Cmd(string name)
     {
@@ -32,7 +32,8 @@ public static class BehaviorCommands
     }
 
     private static string LookupResource(string cmdName)
-        => StringTable.ResourceManager.GetString($"ORDINAL_{cmdName}", StringTable.Culture) ?? cmdName;
+        => StringTable.ResourceManager.GetString($"Command.{cmdName}.Text", StringTable.Culture)
+            ?? StringTable.ResourceManager.GetString(cmdName, StringTable.Culture) ?? cmdName;
 
     /// <summary>
     /// Joins the key and modifier as "key+modifier" and parses the result with the invariant
@@ -99,7 +100,7 @@ public static class BehaviorCommands
     {
         InputGestureCollection inputgestures = [];
 
-        string? resourceName = StringTable.ResourceManager.GetString($"COMMANDGESTURE_{cmdName}", StringTable.Culture);
+        string? resourceName = StringTable.ResourceManager.GetString($"Command.{cmdName}.Key", StringTable.Culture);
         BehaviorCommands.Gestures(resourceName, KeyUtil.GetKeyDisplayString(resourceName), inputgestures);
 
         return inputgestures;

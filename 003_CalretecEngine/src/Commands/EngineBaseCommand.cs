@@ -26,8 +26,8 @@ public class EngineBaseCommand : SceneCommand
     protected bool IsInPhotoMontageTool => this.ViewModel!.DesignerContext.ToolManager.ActiveTool is PhotoMontageTool;
 
     /// <summary>
-    /// The undo label strips "Command" from the type name and looks up ORDINAL_ plus the rest, e.g.
-    /// FlipXCommand looks up ORDINAL_FlipX, falling back to "FlipX".
+    /// The undo label strips "Command" from the type name and looks up that command's text, e.g.
+    /// FlipXCommand looks up Command.FlipX.Text, falling back to "FlipX".
     /// </summary>
     /// <summary>
     /// The command class for a routed command name: the class is named after the routed command
@@ -37,6 +37,6 @@ public class EngineBaseCommand : SceneCommand
     public static Type GetCommandType(string commandName) =>
         Type.GetType(typeof(EngineBaseCommand).FullName!.Replace(nameof(EngineBaseCommand), commandName + "Command"));
 
-    protected string UndoString => StringTable.ResourceManager.GetString($"ORDINAL_{ this.GetType().Name.Replace("Command", string.Empty)}")
+    protected string UndoString => StringTable.ResourceManager.GetString($"Command.{ this.GetType().Name.Replace("Command", string.Empty)}.Text")
         ?? this.GetType().Name.Replace("Command", string.Empty);
 }

@@ -35,23 +35,23 @@ namespace Calretec.Engine.Commands
 
         static string GetName(string name)
         {
-            // Looks up "Name" plus the command name, for example "NameReset"; when no resource
-            // exists the raw command name becomes the text.
-            return StringTable.ResourceManager.GetString(string.Format("Name{0}", name), StringTable.Culture) ?? name;
+            // Looks up "Command.<name>.Text", for example "Command.Reset.Text"; when no resource
+            // exists CreateUICommand uses the raw command name as the text.
+            return StringTable.ResourceManager.GetString(string.Format("Command.{0}.Text", name), StringTable.Culture);
         }
         static KeyGesture CreateKeyGesture(string key, string modifiers)
         {
-            // Joins key and modifiers as "key+modifiers", so with key "R" and modifiers "Ctrl" the
-            // converter receives "R+Ctrl".
-            if (!string.IsNullOrEmpty(modifiers)) key = key + "+" + modifiers;
+            // Joins the gesture and its display text with the converter's display-text separator,
+            // so gesture "Ctrl+R" with display text "Ctrl+R" gives "Ctrl+R,Ctrl+R".
+            if (!string.IsNullOrEmpty(modifiers)) key = key + "," + modifiers;
             // The "as" cast gives null when the result is not a KeyGesture; callers skip null
             // gestures.
             return m_converter.ConvertFromInvariantString(key) as KeyGesture;
         }        
 
         /// <summary>
-        /// Pairs the Nth ';'-separated key with the Nth ';'-separated modifier, so "A;B" with
-        /// "Ctrl;Shift" gives two gestures.
+        /// Pairs the Nth ';'-separated gesture with the Nth ';'-separated display text, so
+        /// "Ctrl+A;Ctrl+B" with "Ctrl+A;Ctrl+B" gives two gestures.
         /// </summary>
         static void ParseGettures(string keysString, string modifiersString, InputGestureCollection gestureCollection)
         {
@@ -102,9 +102,9 @@ namespace Calretec.Engine.Commands
         static InputGestureCollection GetDefaultGestures(string commandName)
         {
             var g = new InputGestureCollection();
-            // Reads "Key" plus the command name, for example "KeyRotateLeft"; a missing resource
-            // gives null and the collection stays empty.
-            var keysString = StringTable.ResourceManager.GetString(string.Format("Key{0}", commandName), StringTable.Culture);
+            // Reads "Command.<name>.Key", for example "Command.CopyAdjustments.Key"; a missing
+            // resource gives null and the collection stays empty.
+            var keysString = StringTable.ResourceManager.GetString(string.Format("Command.{0}.Key", commandName), StringTable.Culture);
             ParseGettures(keysString, KeyUtil.GetKeyDisplayString(keysString), g);
             return g;
         }

@@ -35,20 +35,21 @@ namespace Calretec.Engine.Commands
 
         static string GetName(string name)
         {
-            // Uses the "Name" plus command-name resource, and falls back to the raw command name
-            // when that resource is missing.
-            return StringTable.ResourceManager.GetString(string.Format("Name{0}", name), StringTable.Culture) ?? name;
+            // Uses the "Command.<name>.Text" resource, else the tool's palette name
+            // ("Correction.Crop" for CropTool); CreateUICommand falls back to the raw command name.
+            return StringTable.ResourceManager.GetString(string.Format("Command.{0}.Text", name), StringTable.Culture)
+                ?? StringTable.ResourceManager.GetString("Correction." + name.Replace("Tool", string.Empty), StringTable.Culture);
         }
         static KeyGesture CreateKeyGesture(string key, string modifiers)
         {
-            // Passes the converter a string like "M+Ctrl" for key "M" with modifiers "Ctrl".
-            if (!string.IsNullOrEmpty(modifiers)) key = key + "+" + modifiers;
+            // Passes the converter a string like "Ctrl+M,Ctrl+M": the gesture, then its display text.
+            if (!string.IsNullOrEmpty(modifiers)) key = key + "," + modifiers;
             return m_converter.ConvertFromInvariantString(key) as KeyGesture;
         }
 
         /// <summary>
-        /// Pairs the Nth ';'-separated key with the Nth modifier; a missing modifier means the key
-        /// is converted on its own.
+        /// Pairs the Nth ';'-separated gesture with the Nth display text; a missing display text
+        /// means the gesture is converted on its own.
         /// </summary>
         static void ParseGettures(string keysString, string modifiersString, InputGestureCollection gestureCollection)
         {
@@ -93,9 +94,9 @@ namespace Calretec.Engine.Commands
         static InputGestureCollection GetDefaultGestures(string commandName)
         {
             var g = new InputGestureCollection();
-            // A missing "Key" plus command-name resource gives null, and the command then has no
+            // A missing "Command.<name>.Key" resource gives null, and the command then has no
             // default gestures.
-            var keysString = StringTable.ResourceManager.GetString(string.Format("Key{0}", commandName), StringTable.Culture);
+            var keysString = StringTable.ResourceManager.GetString(string.Format("Command.{0}.Key", commandName), StringTable.Culture);
             ParseGettures(keysString, KeyUtil.GetKeyDisplayString(keysString), g);
             return g;
         }

@@ -39,23 +39,24 @@ namespace Calretec.Engine.Commands {
 			return Enum.GetName(typeof(Command), command);
 		}
 		static string GetDescription(Command command) {
-			string result = Calretec.Engine.Properties.StringTable.ResourceManager.GetString(String.Format("ViewCommand_{0}_Description", Enum.GetName(typeof(Command), command)), Calretec.Engine.Properties.StringTable.Culture);
-			Guard.CheckForNull(command, String.Format("ViewCommand_{0}_Description", Enum.GetName(typeof(Command), command)));
+			string result = Calretec.Engine.Properties.StringTable.ResourceManager.GetString(String.Format("Command.{0}.Text", Enum.GetName(typeof(Command), command)), Calretec.Engine.Properties.StringTable.Culture);
+			Guard.CheckForNull(command, String.Format("Command.{0}.Text", Enum.GetName(typeof(Command), command)));
 			return result;
 		}
 		/// <summary>
-		/// The modifier text is joined after the key with "+" and parsed with the invariant
-		/// converter; a result that is not a KeyGesture becomes null and the caller skips it.
+		/// The display text is joined after the gesture with the converter's display-text
+		/// separator "," and parsed with the invariant converter; a result that is not a KeyGesture
+		/// becomes null and the caller skips it.
 		/// </summary>
 		static KeyGesture GetGesture(string gesture, string modifiers) {
 			if(!String.IsNullOrEmpty(modifiers))
-				gesture = gesture + "+" + modifiers;
+				gesture = gesture + "," + modifiers;
 			return converter.ConvertFromInvariantString(gesture) as KeyGesture;
 		}
 		/// <summary>
-		/// Pairs comma-separated gesture and modifier entries by position, e.g. "A,B" with
-		/// "Ctrl,Alt" gives two gestures. When the modifier list runs out first, the remaining
-		/// gestures get an empty modifier. An empty or null gesture list adds nothing.
+		/// Pairs comma-separated gesture and display-text entries by position, e.g. "Ctrl+A,Ctrl+B"
+		/// with "Ctrl+A,Ctrl+B" gives two gestures. When the display list runs out first, the
+		/// remaining gestures get no display text. An empty or null gesture list adds nothing.
 		/// </summary>
 		static void FormatGestures(string gestures, string modifiers, InputGestureCollection result) {
 			if(modifiers == null)
@@ -85,14 +86,14 @@ namespace Calretec.Engine.Commands {
 			}
 		}
 		/// <summary>
-		/// Reads ViewCommand_{name}_Gestures and ViewCommand_{name}_Modifiers from the string table
-		/// for its current culture.
+		/// Reads Command.{name}.Key (the gesture) and Command.{name}Key.DisplayString (its display
+		/// text) from the string table for its current culture.
 		/// </summary>
 		static InputGestureCollection GetDefaultGestures(Command command) {
 			InputGestureCollection result = new InputGestureCollection();
 			var commandName = Enum.GetName(typeof(Command), command);
-			var gestures = Calretec.Engine.Properties.StringTable.ResourceManager.GetString(String.Format("ViewCommand_{0}_Gestures", commandName), Calretec.Engine.Properties.StringTable.Culture);
-			var modifiers = Calretec.Engine.Properties.StringTable.ResourceManager.GetString(String.Format("ViewCommand_{0}_Modifiers", commandName), Calretec.Engine.Properties.StringTable.Culture);
+			var gestures = Calretec.Engine.Properties.StringTable.ResourceManager.GetString(String.Format("Command.{0}.Key", commandName), Calretec.Engine.Properties.StringTable.Culture);
+			var modifiers = Calretec.Engine.Properties.StringTable.ResourceManager.GetString(String.Format("Command.{0}Key.DisplayString", commandName), Calretec.Engine.Properties.StringTable.Culture);
 			FormatGestures(gestures, modifiers, result);
 			return result;
 		}

@@ -1256,6 +1256,8 @@ namespace Calretec.Engine.Views
             ColorRangeFilterAdorner = AddToolAdorner(new ColorRangeFilterAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IsColorRangeFilterAdornerVisible));
             GrabCutAdorner = AddToolAdorner(new GrabCutAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IsGrabCutAdornerVisible));
             NoiseEstimationAdorner = AddToolAdorner(new NoiseEstimationAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IsNoiseEstimationAdornerVisible));
+            // The montage's backdrop and element visuals, under the montage's handles.
+            PhotoMontageVisualAdorner = AddToolAdorner(new PhotoMontageVisualAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IsPhotoMontageAdornerVisible));
             PhotoMontageAdorner = AddToolAdorner(new PhotoMontageAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IsPhotoMontageAdornerVisible));
             GeometryFilterAdorner = AddToolAdorner(new GeometryFilterAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IsGeometryFilterAdornerVisible));
             // The licence tier's overlays, above the tools' ones: the tiled logo while exports carry
@@ -1294,7 +1296,7 @@ namespace Calretec.Engine.Views
                 return;
             }
 
-            foreach (var adorner in new AdornerBase[] { ClusterMaskAdorner, ColorRangeFilterAdorner, GrabCutAdorner, NoiseEstimationAdorner, PhotoMontageAdorner, GeometryFilterAdorner, LogoAdorner, PremiumAdorner })
+            foreach (var adorner in new AdornerBase[] { ClusterMaskAdorner, ColorRangeFilterAdorner, GrabCutAdorner, NoiseEstimationAdorner, PhotoMontageVisualAdorner, PhotoMontageAdorner, GeometryFilterAdorner, LogoAdorner, PremiumAdorner })
             {
                 if (adorner == null)
                     continue;
@@ -1306,6 +1308,7 @@ namespace Calretec.Engine.Views
             ColorRangeFilterAdorner = null;
             GrabCutAdorner = null;
             NoiseEstimationAdorner = null;
+            PhotoMontageVisualAdorner = null;
             PhotoMontageAdorner = null;
             GeometryFilterAdorner = null;
             LogoAdorner = null;

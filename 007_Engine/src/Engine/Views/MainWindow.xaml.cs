@@ -986,6 +986,21 @@ namespace Engine.Views
                 return;
             }
 
+            // The premium overlay's Activate button (003 PremiumAdorner): the licence check's
+            // activation window, which offers to buy (the buy page) or to close. It changes no
+            // licence state; a key would need the licence server.
+            if (e.Command == ImageCommands.Activate)
+            {
+                var app = (Application.Current as App);
+
+                mainWindow.ShowWindowAsModalWithOwner(new SerializationDialog(app.Helper.ProductName, app.LicenseInformation,
+                        LocalizedSettingsHelper.GetSetting("BuyPageUrl"), StringTable.FeatureAvailableInPremium));
+
+                e.Handled = true;
+
+                return;
+            }
+
             if (e.Command == ApplicationCommandsEx.Upgrade)
             {
                 AppUtil.OpenUrl(LocalizedSettingsHelper.GetSetting("UpgradePageUrl"));

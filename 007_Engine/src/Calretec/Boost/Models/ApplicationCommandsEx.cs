@@ -53,9 +53,10 @@ public static class ApplicationCommandsEx
 	/// <returns>The name of the command as it should be displayed to end users</returns>
 	private static string GetCommandName(string name)
 	{
-		// The resource key is "cmd_" plus the name, for example "cmd_SaveAs". A missing entry
-		// yields the bare name, so a command still shows readable text before it is translated.
-		return Properties.StringTable.ResourceManager.GetString("cmd_" + name, Properties.StringTable.Culture) ?? name;
+		// The resource key is "Command_" plus the name plus "Text", for example "Command_SaveAsText".
+		// A missing entry yields the bare name, so a command still shows readable text before it
+		// is translated.
+		return Properties.StringTable.ResourceManager.GetString("Command_" + name + "Text", Properties.StringTable.Culture) ?? name;
 	}
 
 	/// <summary>
@@ -143,9 +144,9 @@ public static class ApplicationCommandsEx
 	private static InputGestureCollection GetInputGestures(string name)
 	{
 		InputGestureCollection inputGestureCollection = new InputGestureCollection();
-		// Gestures come from "gst_" plus the name and display texts from "alt_" plus the name.
-		// With no "gst_" entry, the command gets an empty gesture collection.
-		ParseGestures(Properties.StringTable.ResourceManager.GetString("gst_" + name, Properties.StringTable.Culture), Properties.StringTable.ResourceManager.GetString("alt_" + name, Properties.StringTable.Culture), inputGestureCollection);
+		// Gestures come from "Command_<name>Key" and display texts from "Command_<name>KeyDisplayString".
+		// With no "Command_<name>Key" entry, the command gets an empty gesture collection.
+		ParseGestures(Properties.StringTable.ResourceManager.GetString("Command_" + name + "Key", Properties.StringTable.Culture), Properties.StringTable.ResourceManager.GetString("Command_" + name + "KeyDisplayString", Properties.StringTable.Culture), inputGestureCollection);
 		return inputGestureCollection;
 	}
 
