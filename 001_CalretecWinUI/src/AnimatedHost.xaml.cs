@@ -38,6 +38,18 @@ public sealed partial class AnimatedHost : Page
 		// Drops stay disabled until SetLibraryLoaded.
 		AnimatedFrame.AllowDrop = false;
 		SetLibraryLoading();
+		News.OpenNews.Click += (_, _) => Calretec.BusinessLogic.Messages.Instance.Publish(new Calretec.BusinessLogic.MenuExecuteAction("News"));
+		_ = ShowNewsAsync();
+	}
+
+	/// <summary>
+	/// The news line under the pages: the news of the state the store's purchase check answers (as
+	/// the start page's news block has it); its button opens the store.
+	/// </summary>
+	private async Task ShowNewsAsync()
+	{
+		(_, News.NewsText.Text, string button) = NewsBlockView.Texts((await StoreStandIn.Validate()).success, false);
+		News.OpenNews.Content = button;
 	}
 
 	public event Action RetryLoadRequested;

@@ -88,6 +88,16 @@ public sealed partial class Home : Page
         }
 
         ViewModel.WlpgVisibility = WlpgDatabase.Exists() ? Visibility.Visible : Visibility.Collapsed;
+        _ = ShowNewsAsync();
+    }
+
+    /// <summary>
+    /// The news block, for the state the store's purchase check answers (a subscription or none);
+    /// its button opens the store.
+    /// </summary>
+    async Task ShowNewsAsync()
+    {
+        NewsBlock.Init((await StoreStandIn.Validate()).success, false);
     }
 
     /// <summary>Load Picasa library stats off the UI thread.</summary>

@@ -55,7 +55,8 @@ namespace Calretec.WinUI
 			MediaPlayer.TransportControls = mtc;
 			MediaPlayer.AreTransportControlsEnabled = true;
 		}
-		public virtual void OnLoad(RoutedEventArgs e) { }
+		/// <summary>The photo is decoded each time the viewer loads (a viewer shown again decodes it anew).</summary>
+		public virtual void OnLoad(RoutedEventArgs e) => ViewModel.Open();
 
 		/// <summary>
 		/// This overload runs only from the constructor. The slide-in distance uses ActualHeight at
@@ -159,6 +160,7 @@ namespace Calretec.WinUI
 				SwapChainHost.Children.Remove(swapChainPanel);
 			}
 			swapChain?.Dispose();
+			ClearTextures();
 			// The panel's chain and _swapChain can be the same object. This check stops it from
 			// being disposed twice.
 			if (!ReferenceEquals(_swapChain, swapChain))
@@ -169,7 +171,65 @@ namespace Calretec.WinUI
 			// Clearing this lets the next Loaded event build a new panel and swap chain.
 			_isLoaded = false;
 		}
-		public virtual void OnDrawContent(CanvasDrawingSession ds) { }
+		/// <summary>
+		/// Draws the photo once its frame has made the tiles: each tile at its place in the picture,
+		/// which is drawn at the view model's scale (fitted while it is 0) from the middle of the
+		/// view, moved by its shift. Until then only the background, and the draw counts as skipped,
+		/// so the frame's completion draws again.
+		/// </summary>
+		public virtual void OnDrawContent(CanvasDrawingSession ds)
+		{
+			ds.Clear(ViewModel.BackgroundColor);
+			OrthoState frame = ViewModel.CurrentFrame;
+			if (frame.OrthoPhase != OrthoView.OrthoPhase.OrthoComplete || frame.OrthoScaleMode != OrthoView.OrthoScaleMode.OrthoHiRes)
+			{
+				_refreshNeeded = true;
+				return;
+			}
+			if (!ReferenceEquals(_texturedFrame, frame))
+			{
+				ClearTextures();
+				_texturedFrame = frame;
+			}
+			double pixels = XamlRoot?.RasterizationScale ?? 1;
+			double width = _swapChainPanel.SwapChain.Size.Width * pixels, height = _swapChainPanel.SwapChain.Size.Height * pixels;
+			System.Drawing.RectangleF picture = ImageViewModel.PictureRect(frame.BitmapSize, ViewModel.Scale, ViewModel.Shift, width, height);
+			double scale = picture.Width / frame.BitmapSize.Width;
+			foreach (OrthoView.OrthoTile tile in frame.moImageArray)
+			{
+				var target = new Windows.Foundation.Rect(picture.X + tile.Coordinate.X * scale, picture.Y + tile.Coordinate.Y * scale, tile.Width * scale, tile.Height * scale);
+				if (target.Right > 0 && target.Bottom > 0 && target.Left < width && target.Top < height)
+				{
+					ds.DrawImage(TextureOf(tile), target, new Windows.Foundation.Rect(0, 0, tile.Width, tile.Height));
+				}
+			}
+		}
+
+		// The textures of the tiles of the frame drawn, made on the device as they are first drawn.
+		private readonly System.Collections.Generic.Dictionary<OrthoView.OrthoTile, CanvasBitmap> _textures = new();
+		private OrthoState _texturedFrame;
+
+		private CanvasBitmap TextureOf(OrthoView.OrthoTile tile)
+		{
+			if (!_textures.TryGetValue(tile, out CanvasBitmap texture))
+			{
+				var pixels = new byte[tile.Width * tile.Height * 4];
+				tile.Bitmap.CopyPixels(pixels, tile.Width * 4, 0);
+				texture = _textures[tile] = CanvasBitmap.CreateFromBytes(_device, pixels, tile.Width, tile.Height,
+					Windows.Graphics.DirectX.DirectXPixelFormat.B8G8R8A8UIntNormalized);
+			}
+			return texture;
+		}
+
+		private void ClearTextures()
+		{
+			foreach (CanvasBitmap texture in _textures.Values)
+			{
+				texture.Dispose();
+			}
+			_textures.Clear();
+			_texturedFrame = null;
+		}
 		private volatile bool _refreshNeeded;
 		public void RefreshIfSkipped()
 		{
@@ -237,6 +297,8 @@ namespace Calretec.WinUI
 					_swapChain.Dispose();
 					_swapChain = null;
 				}
+				// The textures belong to the lost device.
+				ClearTextures();
 
 				_device = CanvasDevice.GetSharedDevice();
 

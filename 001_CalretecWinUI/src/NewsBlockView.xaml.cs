@@ -16,6 +16,16 @@ public sealed partial class NewsBlockView : Page
     /// </summary>
     public void Init(bool sub, bool logger)
     {
+        (Title.Text, Text.Text, string btn_txt) = Texts(sub, logger);
+        OpenNewsBtn.Content = btn_txt;
+    }
+
+    /// <summary>
+    /// The title, text and button caption of the news for the program's state (a subscription or
+    /// none); the news panel of the main window shows them too.
+    /// </summary>
+    public static (string title, string text, string button) Texts(bool sub, bool logger)
+    {
         string title, text, btn_txt;
 
         if (!sub)
@@ -84,9 +94,7 @@ public sealed partial class NewsBlockView : Page
         }
 
         // Every branch assigns all three strings, so these assignments always have values.
-        Title.Text = title;
-        Text.Text = text;
-        OpenNewsBtn.Content = btn_txt;
+        return (title, text, btn_txt);
     }
 
     /// <summary>

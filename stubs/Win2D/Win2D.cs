@@ -27,6 +27,10 @@ namespace Microsoft.Graphics.Canvas
             global::Windows.Storage.Streams.IRandomAccessStream stream) =>
             Task.FromResult(new CanvasBitmap()).AsAsyncOperation();
 
+        // Keeps no pixels, as LoadAsync.
+        public static CanvasBitmap CreateFromBytes(ICanvasResourceCreator resourceCreator, byte[] bytes,
+            int widthInPixels, int heightInPixels, DirectXPixelFormat format) => new CanvasBitmap();
+
         public global::Windows.Graphics.Imaging.BitmapSize SizeInPixels => new global::Windows.Graphics.Imaging.BitmapSize { Width = 1, Height = 1 };
 
         public void Dispose() { }

@@ -175,18 +175,17 @@ public class CommandTests
         Messages.Instance.Publish(new InfoPanelKeywordChange("sea"));
         Assert.Equal(new[] { "boat", "ocean" }, pics[0].MetaDataArray.IPTC_Keywords.OrderBy(k => k));
 
-        // Edit mode: a click puts the keyword in place of the others, Shift+click adds it.
+        // Edit mode: a click adds the keyword to the selected photos, whose other keywords stay.
         Messages.Instance.Publish(new KeywordSwitchToEdit());
-        Messages.Instance.Publish(new KeywordClick(new KeywordInfo("harbour", KeywordBadgeType.Read), true));
-        Assert.Equal(new[] { "boat", "harbour", "ocean" }, pics[1].MetaDataArray.IPTC_Keywords.OrderBy(k => k));
         DataContext.Instance.SetSelection(DataContext.Instance.Thumbnails.Where(t => t.DBObject == pics[1]));
         Messages.Instance.Publish(new KeywordClick(new KeywordInfo("harbour", KeywordBadgeType.Read), false));
-        Assert.Equal(new[] { "harbour" }, pics[1].MetaDataArray.IPTC_Keywords);
+        Assert.Equal(new[] { "boat", "harbour", "ocean" }, pics[1].MetaDataArray.IPTC_Keywords.OrderBy(k => k));
+        Assert.Equal(new[] { "boat", "ocean" }, pics[0].MetaDataArray.IPTC_Keywords.OrderBy(k => k));
 
         // Search mode: the photos with the keyword are shown.
         Messages.Instance.Publish(new KeywordSwitchToSearch());
-        Messages.Instance.Publish(new KeywordClick(new KeywordInfo("ocean", KeywordBadgeType.Read), false));
-        Assert.Equal(new[] { pics[0] }, DataContext.Instance.Thumbnails.Select(t => t.DBObject));
+        Messages.Instance.Publish(new KeywordClick(new KeywordInfo("harbour", KeywordBadgeType.Read), false));
+        Assert.Equal(new[] { pics[1] }, DataContext.Instance.Thumbnails.Select(t => t.DBObject));
     }
 
     [Fact]

@@ -53,7 +53,7 @@ public class TreeNavigationTests
         PictureFile pic = NewLibrary(withPicture: true);
         InstanceExecutor executor = DB.DBInstance.Executor;
 
-        Assert.Equal(new Node_Base[] { LibraryTree.Photos, LibraryTree.Events, LibraryTree.People, LibraryTree.Places, LibraryTree.Trash, LibraryTree.Import },
+        Assert.Equal(new Node_Base[] { LibraryTree.Photos, LibraryTree.Events, LibraryTree.People, LibraryTree.Places, LibraryTree.Trash, LibraryTree.Protected, LibraryTree.Import },
             LibraryTree.Sections(executor));
         Assert.Equal(ResourceStrings.Tree.My_albums, LibraryTree.Albums(executor).Name);
 

@@ -230,8 +230,9 @@ public sealed partial class KeywordsEdit : UserControl
 
     private static void OnChipTapped(KeywordChipItem item)
     {
-        // The Shift state is read when the tap is handled. Shift down means add to the selected
-        // photos' keywords rather than replace them.
+        // The Shift state is read when the tap is handled and passed on as the search chips pass it
+        // (there it adds to the keywords searched). Here the tap applies the keyword to the
+        // selected photos; their other keywords stay (the chip's menu deletes one).
         bool append = (InputKeyboardSource.GetKeyStateForCurrentThread(Windows.System.VirtualKey.Shift) & Windows.UI.Core.CoreVirtualKeyStates.Down) == Windows.UI.Core.CoreVirtualKeyStates.Down;
 
         Messages.Instance.Publish(new KeywordClick(item.Info, append));

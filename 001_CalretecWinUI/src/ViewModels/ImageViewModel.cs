@@ -56,6 +56,7 @@ public partial class ImageViewModel : BaseViewModel<Calretec.WinUI.ImageView, Im
     public Point                             moMouseCurrentPoint;
     public Point                             moMouseDown;
     private Point                             shift = new Point(0, 0);
+    // The scale the picture is drawn at (view pixels to a picture pixel); 0 fits it in the view.
     public double                            Scale;
     public Size                              NormalizedSize;
     public Size                              CurrentImageSize;
@@ -98,6 +99,30 @@ public partial class ImageViewModel : BaseViewModel<Calretec.WinUI.ImageView, Im
                     .Where(e => e.item == ContextItem.SubZoom100 || e.item == ContextItem.SubZoomFit)
                     .ObserveOnUI()
                     .Subscribe(e => Zoom(e.item == ContextItem.SubZoom100)));
+        // A photo the rotate and flip commands turned (its file first) is decoded again.
+        Subscriptions.Add(
+            Messages.Instance.Observe<ToolbarClickHandler>()
+                    .Where(e => e.item is ContextItem.RotateClockwise or ContextItem.RotateCounterclockwise or ContextItem.FlipHorizontal)
+                    .ObserveOnUI()
+                    .Subscribe(_ => Open()));
+    }
+
+    /// <summary>
+    /// Starts decoding the photo shown, in a new frame, off the UI thread; the view draws it once
+    /// the frame's steps have made its tiles. The view calls it when it loads: each photo opened
+    /// (the next and the previous too) has its own viewer.
+    /// </summary>
+    public void Open()
+    {
+        if (State.SelectedObject is not PictureFile picture)
+        {
+            return;
+        }
+        CurrentFrame.Dispose();
+        var frame = new OrthoState { PictureFile = picture, OrthoPhase = OrthoView.OrthoPhase.OrthoInit };
+        CurrentFrame = frame;
+        ImageView view = View;
+        System.Threading.Tasks.Task.Run(() => frame.Ortho_DecodeAndTexture(frame, view));
     }
 
     /// <summary>
@@ -106,12 +131,23 @@ public partial class ImageViewModel : BaseViewModel<Calretec.WinUI.ImageView, Im
     /// </summary>
     private void Zoom(bool actualSize)
     {
-        double pixels = View.XamlRoot?.RasterizationScale ?? 1;
-        Scale = actualSize || CurrentImageSize.Width <= 0 || CurrentImageSize.Height <= 0
-            ? 1
-            : Math.Min(View.ActualWidth * pixels / CurrentImageSize.Width, View.ActualHeight * pixels / CurrentImageSize.Height);
+        Scale = actualSize ? 1 : 0;
         SetShift(0, 0);
         View.Refresh();
+    }
+
+    /// <summary>
+    /// Where a picture of the given size is drawn in a view of the given size (pixels): at the
+    /// scale (0: fitted in the view), from the view's middle, moved by the shift.
+    /// </summary>
+    public static RectangleF PictureRect(Size picture, double scale, Point shift, double viewWidth, double viewHeight)
+    {
+        if (scale <= 0)
+        {
+            scale = picture.Width > 0 && picture.Height > 0 ? Math.Min(viewWidth / picture.Width, viewHeight / picture.Height) : 1;
+        }
+        double width = picture.Width * scale, height = picture.Height * scale;
+        return new RectangleF((float)((viewWidth - width) / 2 + shift.X), (float)((viewHeight - height) / 2 + shift.Y), (float)width, (float)height);
     }
 
     /// <summary>
@@ -194,6 +230,8 @@ public partial class ImageViewModel : BaseViewModel<Calretec.WinUI.ImageView, Im
 
     public new void Dispose()
     {
+        // The decode of the photo stops with its viewer.
+        CurrentFrame.Dispose();
         Subscriptions.Clear();
         Subscriptions.Dispose();
     }

@@ -133,6 +133,8 @@ public class OrthoState : IDisposable
 					// Image
 					var bitmapTile = new WriteableBitmap(twidth, theight, 96, 96, System.Windows.Media.PixelFormats.Bgra32, null);
 					bitmapTile.WritePixels(new System.Windows.Int32Rect(0, 0, twidth, theight), pixels, twidth * 4, 0);
+					// Frozen, so the view reads the tile's pixels on the UI thread to make its texture.
+					bitmapTile.Freeze();
 
 					var coordinate = new System.Drawing.Point(x * tileWidth, y * tileWidth);
 
@@ -212,6 +214,8 @@ public class OrthoState : IDisposable
 				vFull,
 				new Size(state.PictureFile.MetaDataArray.Width, state.PictureFile.MetaDataArray.Height),
 				Settings.ProjectSettings.ImageProcessing.RAWFullDecode);
+			// The picture is turned upright by its EXIF orientation, as its thumbnail is.
+			state.cmdDecode.Input.Metadata = state.PictureFile.MetaDataArray;
 
 			// RAW files are decoded with colour conversion turned off.
 			if (uCoreServices.FAL.FAL.GetFileFormat(vFull) == BinaryFormat.WicRAW)

@@ -26,7 +26,8 @@ public class PhotolifeViewModel
 		var host = new Calretec.WinUI.AnimatedHost();
 		Window.SetWinUIArea(host);
 		Window.SetTreeArea(tree = new Calretec.WinUI.LibraryNavigation.LibraryNavigationView());
-		consumers = new LibraryConsumers();
+		// The consumers' library commands and imports have the tree show the library again.
+		consumers = new LibraryConsumers { Tree = tree.ViewModel };
 		NavigationHost.Attach(host.AnimatedFrame);
 		host.RetryLoadRequested += () => LoadLibrary(host);
 		LoadLibrary(host);

@@ -439,6 +439,7 @@ namespace uPhoto
             public static string Places { get; set; } = "Places";
             public static string Duplicates { get; set; } = "Duplicates";
             public static string Trash { get; set; } = "Trash";
+            public static string Protected { get; set; } = "Protected";
             public static string New_album { get; set; } = "New album";
             public static string New_folder { get; set; } = "New folder";
             public static string New_smart_album { get; set; } = "New smart album";

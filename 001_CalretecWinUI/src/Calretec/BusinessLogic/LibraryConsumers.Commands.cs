@@ -41,6 +41,12 @@ namespace Calretec.BusinessLogic
         /// <summary>Makes a picture the desktop wallpaper, filling the screen (true) or fitted in it.</summary>
         public Action<string, bool> SetWallpaper { get; set; } = Calretec.Platform.Win.Wallpaper.Set;
 
+        /// <summary>
+        /// The library tree, asked to show the library again after a command adds, merges, protects
+        /// or restores albums, folders or events, or opens a safe, and after an import (the window sets it).
+        /// </summary>
+        public uCoreServices.TreeView.ILibraryNavigation Tree { get; set; }
+
         /// <summary>The keywords panel is in its edit mode (its switch says so); else it searches.</summary>
         private bool keywordsEditing;
 
@@ -186,6 +192,7 @@ namespace Calretec.BusinessLogic
             if (selected.Count > 1)
             {
                 this.exec(merge(selected[0], selected.Skip(1).ToList()));
+                TreeChanged();
                 DataContext.Instance.Refresh();
             }
         }
@@ -233,16 +240,17 @@ namespace Calretec.BusinessLogic
             ShowSafes();
         }
 
-        /// <summary>The safes page (Protected) shows the safes, the open ones with what they hold.</summary>
-        private static void ShowSafes()
+        /// <summary>The safes page (the tree's Protected section) shows the safes, the open ones with what they hold.</summary>
+        private void ShowSafes()
         {
+            TreeChanged();
             if (DataContext.Instance.CurrentState?.SelectedObject is Calretec.Models.Node_Protected)
             {
                 DataContext.Instance.Refresh();
             }
             else
             {
-                DataContext.Instance.Navigate(new Calretec.Models.Node_Protected());
+                DataContext.Instance.Navigate(LibraryTree.Protected);
             }
         }
 
@@ -260,6 +268,7 @@ namespace Calretec.BusinessLogic
             if (safe != null)
             {
                 this.exec(new Safe_AddItems(safe, items));
+                TreeChanged();
                 DataContext.Instance.Refresh();
             }
         }
@@ -276,6 +285,7 @@ namespace Calretec.BusinessLogic
                     this.exec(new Safe_RemoveItems(safe, held));
                 }
             }
+            TreeChanged();
             DataContext.Instance.Refresh();
         }
 
@@ -331,8 +341,8 @@ namespace Calretec.BusinessLogic
 
         /// <summary>
         /// A keyword chip clicked. In search mode the photos with the keyword are shown (Shift: with
-        /// the keywords clicked before as well); in edit mode the keyword goes to the selected
-        /// photos, in place of their keywords, or (Shift) added to them.
+        /// the keywords clicked before as well); in edit mode the keyword is added to the selected
+        /// photos (their other keywords stay; the chip's menu deletes one).
         /// </summary>
         private void OnKeywordClick(string keyword, bool append)
         {
@@ -352,13 +362,6 @@ namespace Calretec.BusinessLogic
             }
             foreach (PictureFile file in SelectedFiles())
             {
-                if (!append)
-                {
-                    foreach (string other in file.MetaDataArray.IPTC_Keywords.Where(k => k != keyword).ToList())
-                    {
-                        this.exec(new RemoveKeywordsInPictureFile(file, other));
-                    }
-                }
                 this.exec(new AddKeywordsToPictureFile(file, keyword));
             }
             SelectionChanged();
@@ -387,6 +390,7 @@ namespace Calretec.BusinessLogic
             {
                 this.exec(new PictureFileParent_AddPictureFiles(album, files));
             }
+            TreeChanged();
             DataContext.Instance.Navigate(album);
         }
 
@@ -420,6 +424,9 @@ namespace Calretec.BusinessLogic
                 TellUser(error);
             }
         }
+
+        /// <summary>The tree shows the library again (its albums, folders, events or safes changed).</summary>
+        private void TreeChanged() => Tree?.RefreshDataSource();
 
         /// <summary>The info and keywords panels show the selection again (its pictures changed).</summary>
         private static void SelectionChanged()

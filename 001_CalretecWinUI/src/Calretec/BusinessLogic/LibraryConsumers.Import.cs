@@ -24,6 +24,8 @@ namespace Calretec.BusinessLogic
             // New files of the tracked folders are imported quietly, with no page and no event.
             this.tracker = new FolderTracker(files => JobManager.Instance.Add(new Job_Import(files, null, false, confirmFirst: false)));
             this.subscriptions.Add(this.tracker);
+            // An import that ended (its folders and event are in the library) shows in the tree.
+            Add(bus.Observe<JobStatusDelete>().Where(e => e.o is Job_Import).ObserveOnUI(), _ => TreeChanged());
         }
 
         /// <summary>The library has loaded: the tracked folders are looked at and watched.</summary>

@@ -87,6 +87,7 @@ namespace Calretec.BusinessLogic
                     break;
                 case ContextItem.SubTrashBinRestore:
                     this.exec(new Trash_RestoreMultipleObject(SelectedObjects<TrashObject>()));
+                    TreeChanged();
                     DataContext.Instance.Refresh();
                     break;
                 case ContextItem.SubTrashBin:

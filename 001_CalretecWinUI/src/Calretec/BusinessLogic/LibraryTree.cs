@@ -30,6 +30,9 @@ namespace Calretec.BusinessLogic
 
         public static Node_Trash Trash { get; } = new Node_Trash { Name = ResourceStrings.Tree.Trash };
 
+        /// <summary>The safes (the protected items).</summary>
+        public static Node_Protected Protected { get; } = new Node_Protected { Name = ResourceStrings.Tree.Protected };
+
         public static Node_ImportBrowser Import { get; } = new Node_ImportBrowser { Name = ResourceStrings.Buttons.Import };
 
         /// <summary>The navigation starts with all photos (the start page shows while the library holds none).</summary>
@@ -40,7 +43,7 @@ namespace Calretec.BusinessLogic
 
         /// <summary>
         /// The fixed sections: the duplicates only while the library holds some and the setting
-        /// shows them.
+        /// shows them; the safes beside the trash.
         /// </summary>
         public static List<Node_Base> Sections(InstanceExecutor executor)
         {
@@ -50,6 +53,7 @@ namespace Calretec.BusinessLogic
                 sections.Add(Duplicates);
             }
             sections.Add(Trash);
+            sections.Add(Protected);
             sections.Add(Import);
             return sections;
         }
