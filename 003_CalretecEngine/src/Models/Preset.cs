@@ -366,9 +366,9 @@ namespace Calretec.Engine.Models
                     Priority = int.Parse(parts[0]);
                 }
 
-                // Looks up a localised "Category_" string, with spaces turned into underscores and
+                // Looks up a localised "Category." string, with spaces turned into underscores and
                 // closing brackets removed, and falls back to the raw name.
-                _groupName = StringTable.ResourceManager.GetString("Category_" + _groupName.Replace(' ', '_').Replace(")", ""), StringTable.Culture) ?? _groupName;
+                _groupName = StringTable.ResourceManager.GetString("Category." + _groupName.Replace(' ', '_').Replace(")", ""), StringTable.Culture) ?? _groupName;
             }
 
             return _groupName;
