@@ -96,11 +96,12 @@ namespace uStorage
         /// <summary>Takes the pictures out of the album or event.</summary>
         internal void lr(List<PictureFile> files, PictureFileParent parent) => PictureFiles_RemoveLinks(files, parent);
 
+        /// <summary>Takes the pictures out of the album or event, or out of all of them when the parent is null.</summary>
         internal void PictureFiles_RemoveLinks(List<PictureFile> files, PictureFileParent parent)
         {
-            if (parent == null) return;
-            foreach (var file in files)
-                lo.Index.PictureFileLinks.TryRemove(new Link_PictureFile_To_Parent(file.ID, parent.ID), out _);
+            var ids = new HashSet<int>(files.Select(f => f.ID));
+            foreach (var link in lo.Index.PictureFileLinks.Keys.Where(l => ids.Contains(l.A) && (parent == null || l.B == parent.ID)).ToList())
+                lo.Index.PictureFileLinks.TryRemove(link, out _);
         }
 
         /// <summary>The parent links of each of the pictures, by picture id.</summary>
