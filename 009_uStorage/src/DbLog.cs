@@ -23,7 +23,8 @@ namespace uStorage
         /// </summary>
         public volatile int Counter = 600;
         
-        internal void Put(BaseCommand command)
+        /// <summary>Counts a command, or a change made outside one (an added file, the settings): with none, the log is empty.</summary>
+        public void Put(BaseCommand command = null)
         {
             System.Threading.Interlocked.Increment(ref logQueueSize);
         }

@@ -96,7 +96,7 @@ public partial class InstanceExecutor
 					 .Index
 					 .IdsByName
 					 .Where(a => Regex.IsMatch(a.Key, @$"\b{Regex.Escape(str)}", RegexOptions.IgnoreCase))
-					 .Select(a => DbBaseToSearchObject(null, yr.Records[a.Value])!)
+					 .Select(a => DbBaseToSearchObject(null, Obj(a.Value))!)
 					 .Take(5));
 
 		objs.AddRange(Faces_GetPersons()

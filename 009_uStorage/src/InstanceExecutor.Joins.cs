@@ -300,6 +300,7 @@ public partial class InstanceExecutor
         {
             Person p => new SearchObject { Id = p.ID, Name = p.Name, Type = MatchedObject.Person },
             Folder f => new SearchObject { Id = f.ID, Name = f.Name, Type = MatchedObject.Folder },
+            FirstPath fp => new SearchObject { Id = fp.ID, Name = fp.Path, Type = MatchedObject.Folder },
             Location l => new SearchObject { Id = l.ID, Name = l.City ?? l.Country, Type = MatchedObject.Location },
             DbPhysical d => new SearchObject { Id = d.ID, Name = d.Name, Type = MatchedObject.PictureParent },
             _ => new SearchObject { Id = obj.ID, Type = MatchedObject.None }

@@ -234,6 +234,8 @@ public partial class InstanceExecutor
 
         yv(file, fileInfo, true, cmd.Metadata, cmd.VideoMetadata, cmd.MemoryStream, cmd.FaceChips);
         LiveAlbums_AddFile(file);
+        // The added file is no command: the log counts it, so the library knows it has it to save.
+        DB.DBInstance.DbLog.Put();
         return file;
     }
 

@@ -28,6 +28,7 @@ internal sealed partial class LibraryData
             var created = new FirstPath(directory, directory);
             Fabric.InitNoAdd(created);
             FirstPaths.Add(created.ID, created);
+            IdsByName[NameKey(created.Path)] = created.ID;
             return created;
         }
     }
@@ -41,6 +42,9 @@ internal sealed partial class LibraryData
 
     private static string Key(string directory) =>
         (directory ?? string.Empty).Replace('/', '\\').TrimEnd('\\').ToLowerInvariant();
+
+    /// <summary>The key of a first path in IdsByName: its path lowercased, without surrounding backslashes.</summary>
+    private static string NameKey(string path) => path.ToLowerInvariant().Trim('\\');
 }
 
 /// <summary>
@@ -106,7 +110,10 @@ internal sealed partial class LibraryData
     internal void RemoveFirstPath(FirstPath path)
     {
         lock (syncRoot)
+        {
             FirstPaths.Remove(path.ID);
+            IdsByName.Remove(NameKey(path.Path));
+        }
     }
 }
 
@@ -116,6 +123,10 @@ internal sealed partial class LibraryData
     internal void SetPath(FirstPath path, string newPath)
     {
         lock (syncRoot)
+        {
+            IdsByName.Remove(NameKey(path.Path));
             path.RenameTo(newPath);
+            IdsByName[NameKey(newPath)] = path.ID;
+        }
     }
 }

@@ -122,7 +122,8 @@ public class PhotolifeViewModel
 	{
 		consumers?.Dispose();
 		joins.Dispose();
-		// The library saves itself every few hundred commands; those since its last save are written now.
+		// The library saves itself every few hundred commands; the changes since its last save (commands,
+		// imported files, settings) are written now.
 		if (libraryLoaded && !uStorage.DB.DBInstance.DbLog.IsQueueEmpty())
 		{
 			uStorage.DB.DBInstance.sSaveDB();

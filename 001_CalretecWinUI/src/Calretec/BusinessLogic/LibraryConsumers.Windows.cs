@@ -53,6 +53,8 @@ namespace Calretec.BusinessLogic
             };
             if (await new SettingsWindow(context).ShowAsync(Owner, RequestedTheme))
             {
+                // The settings are kept in the library: it has them to save.
+                DB.DBInstance.DbLog.Put();
                 Settings_Tracking tracking = Settings.ProjectSettings.TrackingFolders;
                 _ = Task.Run(() => this.tracker.Start(tracking));
             }

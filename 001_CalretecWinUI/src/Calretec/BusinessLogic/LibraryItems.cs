@@ -25,6 +25,7 @@ namespace Calretec.BusinessLogic
                 Folder folder => executor.Folder_FoldersWithOutProtected(folder).Cast<IThumbObject>()
                     .Concat(executor.Folder_AlbumsWithOutProtected(folder)),
                 VirtualFolderNode onDisk => executor.VirtualFolder_GetContent(onDisk, uCoreServices.Settings.ProjectSettings.ThumbViewer.Folders_ShowNestedContent),
+                FirstPath onDisk => executor.Folders_GetPicturesByFirstPath(new List<FirstPath> { onDisk }).Values.SelectMany(f => f),
                 Person person => executor.Faces_Cluster_GetFiles(person).Values.Distinct(),
                 Location place => executor.Geo_GetFiles(place),
                 Node_Photos => executor.GetPictureFiles_NotDeleted(),
