@@ -544,7 +544,11 @@ namespace Calretec.Engine.Models
 			// The ordered scheduler runs the load ahead of any render queued after it.
 			_loadTask = Task.Factory.StartNew(() =>
 				{
-					InitializeTask(cancellationToken);
+					// Ready only when the pyramid was built; either way the load's errors are
+					// handed to the Ready event and the delegate given to the constructor.
+					IsReady = !InitializeTask(cancellationToken);
+					Ready?.Invoke(this, Errors);
+					_readyDelegate?.Invoke(this, Errors);
 				}
 				, cancellationToken
 				, TaskCreationOptions.LongRunning

@@ -248,7 +248,7 @@ namespace Calretec.Engine.ViewModels
 
                 if (oldEngine != null)
                 {
-                    PropertyChangedEventManager.RemoveListener(oldEngine, this, nameof(IsLoaded));
+                    PropertyChangedEventManager.RemoveListener(oldEngine, this, nameof(RenderingEngine.IsReady));
                     PropertyChangedEventManager.RemoveListener(oldEngine, this, "RenderedImage");
                     PropertyChangedEventManager.RemoveListener(oldEngine, this, nameof(LoadProgressPercentage));
                     PropertyChangedEventManager.RemoveListener(oldEngine, this, nameof(IsRendering));
@@ -261,7 +261,7 @@ namespace Calretec.Engine.ViewModels
                 if (value == null)
                     return;
                 this.RenderingEngine.RenderCompleted += this.RenderingEngine_RenderCompleted;
-                PropertyChangedEventManager.AddListener(this.RenderingEngine, this, nameof(IsLoaded));
+                PropertyChangedEventManager.AddListener(this.RenderingEngine, this, nameof(RenderingEngine.IsReady));
                 PropertyChangedEventManager.AddListener(this.RenderingEngine, this, "RenderedImage");
                 PropertyChangedEventManager.AddListener(this.RenderingEngine, this, nameof(LoadProgressPercentage));
                 PropertyChangedEventManager.AddListener(this.RenderingEngine, this, nameof(IsRendering));
@@ -284,7 +284,7 @@ namespace Calretec.Engine.ViewModels
                 this.RenderingEngine.ProgressPercentageChanged += this.RenderingEngine_ProgressPercentageChanged;
                 this.RenderingEngine.LoadAsync();
 
-                // An engine not ready after LoadAsync reports loading later through the IsLoaded
+                // An engine not ready after LoadAsync reports loading later through the IsReady
                 // weak event.
                 if (!this.RenderingEngine.IsReady) return;
 
@@ -742,7 +742,7 @@ namespace Calretec.Engine.ViewModels
             PresetManager.UpdatePreset -= PresetManager_UpdatePreset;
             UnregisterCommands();
 
-            PropertyChangedEventManager.RemoveListener(this.RenderingEngine, this, nameof(IsLoaded));
+            PropertyChangedEventManager.RemoveListener(this.RenderingEngine, this, nameof(RenderingEngine.IsReady));
             PropertyChangedEventManager.RemoveListener(this.RenderingEngine, this, "RenderedImage");
             PropertyChangedEventManager.RemoveListener(this.RenderingEngine, this, nameof(LoadProgressPercentage));
 
@@ -1812,13 +1812,13 @@ namespace Calretec.Engine.ViewModels
             if (this.IsDisposed)
                 return true;
 
-            if (propertyChangedArgs.PropertyName == nameof(IsLoaded))
+            if (propertyChangedArgs.PropertyName == nameof(RenderingEngine.IsReady))
             {
                 if (!this.IsDisposed && !this.IsDisposing)
                 {
-                    // The first IsLoaded notification is handled once; the listener removes itself
+                    // The first IsReady notification is handled once; the listener removes itself
                     // so later ones from this engine are ignored.
-                    PropertyChangedEventManager.RemoveListener(this.RenderingEngine, this, nameof(IsLoaded));
+                    PropertyChangedEventManager.RemoveListener(this.RenderingEngine, this, nameof(RenderingEngine.IsReady));
 
                     this.IsLoaded = true;
                     this.RaisePropertyChanged(nameof(IsLoading));
