@@ -159,6 +159,13 @@ namespace Engine.Views
             freeEditorShellViewModel = (DataContext as FreeEditorShellViewModel);
             freeEditorShellViewModel.ToolService.ActiveToolChanged += ToolService_ActiveToolChanged;
             freeEditorShellViewModel.FeaturesChanged += FeaturesChanged_Handler;
+            // A document opening binds the lists (and the palettes follow the tool still active),
+            // so they show their items before any tool is picked.
+            freeEditorShellViewModel.PropertyChanged += (s, a) =>
+            {
+                if (a.PropertyName == nameof(FreeEditorShellViewModel.ActiveViewModel) && freeEditorShellViewModel.ActiveViewModel != null)
+                    ToolService_ActiveToolChanged(this, new Editor.DesignSurface.Tools.ToolEventArgs(freeEditorShellViewModel.ToolService.ActiveTool));
+            };
 
             PresetPalette.ResetCommand = ResetPreset;
 
