@@ -965,22 +965,8 @@ namespace Calretec.Engine.ViewModels
             this.SetModifiedSinceLastExport(true);
         }
 
-        /// <summary>
-        /// Writes the current settings as JSON to the sidecar file (".PhotoFix\<name>.PhotoFix.xml"
-        /// beside the image), then clears the selected preset, since the edit no longer matches it.
-        /// A folder that cannot be written leaves the sidecar out; the edit itself goes on.
-        /// </summary>
         private void SerializeSettingsToFile(string filename, JsonSerializerSettings serializerSettings)
         {
-            try
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(filename));
-                File.WriteAllText(filename, JsonConvert.SerializeObject(this.Settings, Formatting.Indented, serializerSettings));
-            }
-            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
-            {
-            }
-
             // Applying a preset raises many setting changes; without this guard each would clear
             // the preset being selected.
             if (this._isSettingPreset)
@@ -1106,7 +1092,8 @@ namespace Calretec.Engine.ViewModels
         /// Renders the full-size image with the given settings (with the watermark where the
         /// licence asks for it) and writes it in the format the file extension names. The file is
         /// written beside the target first and then moved over it. A failure is kept in
-        /// ExportLightException. Without an engine the open image is rendered.
+        /// ExportLightException. Without an engine the open image is rendered, and only then is
+        /// its ModifiedSinceLastExport cleared.
         /// </summary>
         private void ExportToFile(string fileName, Settings settings, bool exportOriginal, RenderingEngine engine = null)
         {
@@ -1120,7 +1107,8 @@ namespace Calretec.Engine.ViewModels
                 File.Copy(temp, fileName, true);
                 File.Delete(temp);
 
-                this.ModifiedSinceLastExport = false;
+                if (engine == null)
+                    this.ModifiedSinceLastExport = false;
                 this.Exported?.Invoke(this, EventArgs.Empty);
             }
             catch (Exception ex)

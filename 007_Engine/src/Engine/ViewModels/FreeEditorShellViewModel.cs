@@ -252,12 +252,18 @@ namespace Engine.ViewModels
                 return;
 
             BatchIsCancellationRequested = false;
+            var failed = new List<string>();
             foreach (var file in GetBatchExportFiles(CurrentFile, picker.SelectedPath))
             {
                 if (BatchIsCancellationRequested)
                     break;
                 await viewModel.ExportFileAsync(file.Key, file.Value);
+                if (viewModel.ExportLightException != null)
+                    failed.Add(Path.GetFileName(file.Key) + ": " + viewModel.ExportLightException.Message);
             }
+            // The files that failed are shown as a failed export of the open image is.
+            if (failed.Count > 0)
+                ShowMessageDialog(StringTable.CannotExportPhoto, null, Calretec.Boost.Properties.StringTable.OK, null, null, string.Join(Environment.NewLine, failed));
         }
 
         /// <summary>
