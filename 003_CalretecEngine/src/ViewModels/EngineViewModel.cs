@@ -248,7 +248,7 @@ namespace Calretec.Engine.ViewModels
 
                 if (oldEngine != null)
                 {
-                    PropertyChangedEventManager.RemoveListener(oldEngine, this, nameof(IsLoaded));
+                    PropertyChangedEventManager.RemoveListener(oldEngine, this, nameof(RenderingEngine.IsReady));
                     PropertyChangedEventManager.RemoveListener(oldEngine, this, "RenderedImage");
                     PropertyChangedEventManager.RemoveListener(oldEngine, this, nameof(LoadProgressPercentage));
                     PropertyChangedEventManager.RemoveListener(oldEngine, this, nameof(IsRendering));
@@ -261,7 +261,7 @@ namespace Calretec.Engine.ViewModels
                 if (value == null)
                     return;
                 this.RenderingEngine.RenderCompleted += this.RenderingEngine_RenderCompleted;
-                PropertyChangedEventManager.AddListener(this.RenderingEngine, this, nameof(IsLoaded));
+                PropertyChangedEventManager.AddListener(this.RenderingEngine, this, nameof(RenderingEngine.IsReady));
                 PropertyChangedEventManager.AddListener(this.RenderingEngine, this, "RenderedImage");
                 PropertyChangedEventManager.AddListener(this.RenderingEngine, this, nameof(LoadProgressPercentage));
                 PropertyChangedEventManager.AddListener(this.RenderingEngine, this, nameof(IsRendering));
@@ -284,7 +284,7 @@ namespace Calretec.Engine.ViewModels
                 this.RenderingEngine.ProgressPercentageChanged += this.RenderingEngine_ProgressPercentageChanged;
                 this.RenderingEngine.LoadAsync();
 
-                // An engine not ready after LoadAsync reports loading later through the IsLoaded
+                // An engine not ready after LoadAsync reports loading later through the IsReady
                 // weak event.
                 if (!this.RenderingEngine.IsReady) return;
 
@@ -742,7 +742,7 @@ namespace Calretec.Engine.ViewModels
             PresetManager.UpdatePreset -= PresetManager_UpdatePreset;
             UnregisterCommands();
 
-            PropertyChangedEventManager.RemoveListener(this.RenderingEngine, this, nameof(IsLoaded));
+            PropertyChangedEventManager.RemoveListener(this.RenderingEngine, this, nameof(RenderingEngine.IsReady));
             PropertyChangedEventManager.RemoveListener(this.RenderingEngine, this, "RenderedImage");
             PropertyChangedEventManager.RemoveListener(this.RenderingEngine, this, nameof(LoadProgressPercentage));
 
@@ -965,22 +965,8 @@ namespace Calretec.Engine.ViewModels
             this.SetModifiedSinceLastExport(true);
         }
 
-        /// <summary>
-        /// Writes the current settings as JSON to the sidecar file (".PhotoFix\<name>.PhotoFix.xml"
-        /// beside the image), then clears the selected preset, since the edit no longer matches it.
-        /// A folder that cannot be written leaves the sidecar out; the edit itself goes on.
-        /// </summary>
         private void SerializeSettingsToFile(string filename, JsonSerializerSettings serializerSettings)
         {
-            try
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(filename));
-                File.WriteAllText(filename, JsonConvert.SerializeObject(this.Settings, Formatting.Indented, serializerSettings));
-            }
-            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
-            {
-            }
-
             // Applying a preset raises many setting changes; without this guard each would clear
             // the preset being selected.
             if (this._isSettingPreset)
@@ -1106,7 +1092,8 @@ namespace Calretec.Engine.ViewModels
         /// Renders the full-size image with the given settings (with the watermark where the
         /// licence asks for it) and writes it in the format the file extension names. The file is
         /// written beside the target first and then moved over it. A failure is kept in
-        /// ExportLightException. Without an engine the open image is rendered.
+        /// ExportLightException. Without an engine the open image is rendered, and only then is
+        /// its ModifiedSinceLastExport cleared.
         /// </summary>
         private void ExportToFile(string fileName, Settings settings, bool exportOriginal, RenderingEngine engine = null)
         {
@@ -1120,7 +1107,8 @@ namespace Calretec.Engine.ViewModels
                 File.Copy(temp, fileName, true);
                 File.Delete(temp);
 
-                this.ModifiedSinceLastExport = false;
+                if (engine == null)
+                    this.ModifiedSinceLastExport = false;
                 this.Exported?.Invoke(this, EventArgs.Empty);
             }
             catch (Exception ex)
@@ -1812,13 +1800,13 @@ namespace Calretec.Engine.ViewModels
             if (this.IsDisposed)
                 return true;
 
-            if (propertyChangedArgs.PropertyName == nameof(IsLoaded))
+            if (propertyChangedArgs.PropertyName == nameof(RenderingEngine.IsReady))
             {
                 if (!this.IsDisposed && !this.IsDisposing)
                 {
-                    // The first IsLoaded notification is handled once; the listener removes itself
+                    // The first IsReady notification is handled once; the listener removes itself
                     // so later ones from this engine are ignored.
-                    PropertyChangedEventManager.RemoveListener(this.RenderingEngine, this, nameof(IsLoaded));
+                    PropertyChangedEventManager.RemoveListener(this.RenderingEngine, this, nameof(RenderingEngine.IsReady));
 
                     this.IsLoaded = true;
                     this.RaisePropertyChanged(nameof(IsLoading));
