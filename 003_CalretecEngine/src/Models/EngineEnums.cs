@@ -66,12 +66,19 @@ public enum EnlargeResolutionUnit
     Centimeters
 }
 
+/// <summary>
+/// The one wheel (Hue, Saturation) goes by three names: the render colours with it in Basic,
+/// ColorBalanceSettings.IsIdentity counts it in Common, and the reset and the preflight call it
+/// All (the free mode). They are one value, the default. ThreeWay is read as any mode but those and
+/// SplitToning: shadows, midtones and highlights.
+/// </summary>
 public enum ColorBalanceMode
 {
-    Basic,
-    Common,
-    SplitToning,
-    All
+    All,
+    Basic = All,
+    Common = All,
+    ThreeWay,
+    SplitToning
 }
 
 public enum HSLMode

@@ -188,6 +188,13 @@ namespace Engine.Views
             // bound here rather than in the markup.
             ColorBalanceControl.SetBinding(HueSaturationControl.HueProperty, new Binding("ActiveViewModel.Settings.ColorBalance.Hue"));
             ColorBalanceControl.SetBinding(HueSaturationControl.SaturationProperty, new Binding("ActiveViewModel.Settings.ColorBalance.Saturation"));
+            // The mode buttons show and set the modes the render reads: the wheel, three-way and
+            // split toning.
+            foreach (var (button, mode) in new[] { (ColorBalanceModeAllButton, ColorBalanceMode.All), (ColorBalanceModeShadowsButton, ColorBalanceMode.ThreeWay), (ColorBalanceModeHighlightsButton, ColorBalanceMode.SplitToning) })
+            {
+                button.SetBinding(RadioButton.IsCheckedProperty, new Binding("ActiveViewModel.Settings.ColorBalance.Mode") { Mode = BindingMode.OneWay, Converter = new Calretec.Controls.Converters.EnumToValueConverter { TrueValue = true, FalseValue = false }, ConverterParameter = mode });
+                button.Checked += (_, _) => freeEditorShellViewModel.ActiveViewModel.Settings.ColorBalance.Mode = mode;
+            }
 
             toolPalettes = new Dictionary<Palette, Type>
             {
