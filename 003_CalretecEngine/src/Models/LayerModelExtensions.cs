@@ -1,3 +1,4 @@
+using Calretec.Imaging;
 using Calretec.Imaging.BitmapSources;
 
 namespace Calretec.Engine.Models
@@ -20,6 +21,40 @@ namespace Calretec.Engine.Models
         }
 
         public static DustModel ToModel(this DustInfo info) => new DustModel(info.Center, info.Radius, info.Source, info.Opacity, info.Feather);
+
+        // The layers below hold points relative to the picture (0..1) and radii relative to its
+        // long edge; the render chain's transform and long edge (destMax) put them in its pixels.
+        public static GeometryFilterModel ToModel(this GeometryFilterInfo info, float3x3 transform, double destMax)
+        {
+            var model = new GeometryFilterModel((from p in info.Points select transform.Transform(p)).ToArray(), info.Radius * destMax, info.Feather) { IsClosed = info.IsClosed, IsFilled = info.IsFilled };
+            return CopyAdjustments(info, model);
+        }
+
+        public static PaintFilterModel ToModel(this PaintFilterInfo info, float3x3 transform, double destMax)
+        {
+            var model = new PaintFilterModel(from p in info.Strokes select p.ToModel(transform, destMax));
+            return CopyAdjustments(info, model);
+        }
+
+        public static PaintFilterModel.StrokeModel ToModel(this StrokeInfo stroke, float3x3 transform, double destMax) => new PaintFilterModel.StrokeModel
+        {
+            Hardness = stroke.Hardness,
+            Opacity = stroke.Opacity,
+            Mask = stroke.Mask,
+            Value = stroke.Value,
+            Flow = stroke.Flow,
+            Radius = stroke.Radius * destMax,
+            Points = (from p in stroke.Points select transform.Transform(p)).ToList(),
+        };
+
+        public static RedEyeCorrectionModel ToModel(this RedEyeCorrectionInfo info, float3x3 transform, double destMax) =>
+            new RedEyeCorrectionModel(transform.Transform(info.Center), info.Radius * destMax) { Feather = info.Feather, Darken = info.Darken };
+
+        // A luminosity mask weighs its layer by its input channel through its curve; a colour
+        // range by the hue through its hue table.
+        public static CurveMaskModel ToModel(this LuminosityMaskInfo info) => CopyAdjustments(info, new CurveMaskModel(info.Input, info.Table));
+
+        public static CurveMaskModel ToModel(this ColorRangeFilterInfo info) => CopyAdjustments(info, new CurveMaskModel(ParametricMaskInput.Hue, info.HueTable));
 
         static T CopyAdjustments<T>(AdjustmentsLayerInfo info, T model) where T : AdjustmentsLayerModel
         {

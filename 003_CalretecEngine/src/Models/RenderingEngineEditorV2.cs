@@ -190,6 +190,59 @@ namespace Calretec.Engine.Models
 
             }
 
+            // The desaturate tool's shape takes its saturation as a masked filter, gathered like
+            // the tilt-shift's blur (its Global style is identity).
+            if (settings.Desaturate is object && settings.Desaturate.AffectsRender)
+            {
+                var desaturate = settings.Desaturate;
+
+                if (desaturate.Style == DesaturateStyle.Linear)
+                {
+                    maskHelper.GraduatedFilters.Add(new GraduatedFilterModel(transform.Transform(desaturate.StartPoint), transform.Transform(desaturate.EndPoint))
+                    {
+                        Saturation = desaturate.Saturation,
+                        MidPoint = desaturate.MidPoint,
+                    });
+                }
+                else if (desaturate.Style == DesaturateStyle.Radial)
+                {
+                    // The radius is relative to the picture's width (DesaturateBehavior.Radius).
+                    maskHelper.RadialFilters.Add(new RadialFilterModel(transform.Transform(desaturate.Center), desaturate.Radius * destWidth, desaturate.Radius * destWidth)
+                    {
+                        Saturation = desaturate.Saturation,
+                        Feather = desaturate.Feather,
+                    });
+                }
+                else if (desaturate.Style == DesaturateStyle.Paint)
+                {
+                    maskHelper.PaintFilters.Add(new PaintFilterModel(from p in desaturate.Strokes select p.ToModel(transform, destMax)) { Saturation = desaturate.Saturation });
+                }
+            }
+
+            // The mask tool's filters and the geometry, luminosity-mask and colour-range layers
+            // are masked filters too.
+            if (settings.Mask is object && settings.Mask.AffectsRender)
+            {
+                maskHelper.GraduatedFilters.AddRange(from p in settings.Mask.GraduatedFilters select p.ToModel());
+                maskHelper.RadialFilters.AddRange(from p in settings.Mask.RadialFilters select p.ToModel());
+                maskHelper.PaintFilters.AddRange(from p in settings.Mask.PaintFilters select p.ToModel(transform, destMax));
+            }
+
+            if (settings.GeometryFilter is object && settings.GeometryFilter.AffectsRender)
+            {
+                maskHelper.GeometryFilters.AddRange(from p in settings.GeometryFilter.Masks select p.ToModel(transform, destMax));
+            }
+
+            if (settings.LuminosityMask is object && settings.LuminosityMask.AffectsRender)
+            {
+                maskHelper.LuminosityMasks.AddRange(from p in settings.LuminosityMask.LuminosityMasks select p.ToModel());
+            }
+
+            if (settings.ColorRangeFilter is object && settings.ColorRangeFilter.AffectsRender)
+            {
+                maskHelper.LuminosityMasks.AddRange(from p in settings.ColorRangeFilter.Masks select p.ToModel());
+            }
+
             // Orientation is applied before dust, keystone and crop. Those settings are in the
             // oriented frame, so moving this step later would misplace them.
             if (settings.Orientation is object && settings.Orientation.AffectsRender)
@@ -257,6 +310,20 @@ namespace Calretec.Engine.Models
                 }
             }
 
+            if (settings.RedEyeCorrection is object && settings.RedEyeCorrection.AffectsRender)
+            {
+                var redEye = settings.RedEyeCorrection;
+                var eyes = from p in redEye.RedEyeCorrections where p.IsActive select p.ToModel(transform, destMax);
+                source = new RedEyeCorrectedBitmap(source, eyes, redEye.MedianRadius, redEye.CloseRadius, redEye.Threshold, redEye.Algo, redEye.ShowRedness, redEye.ThresholdRB, redEye.ThresholdBG, redEye.ThresholdR);
+            }
+
+            // Deblur's kernel is traced by its tool (DeblurSettings.UpdateKernel); until a trace
+            // ends there is none.
+            if (settings.Deblur is object && settings.Deblur.IsActive && settings.Deblur.Kernel is object)
+            {
+                source = new DebluredBitmap(source, settings.Deblur.Kernel);
+            }
+
             // These flags are reset below. They record whether brightness and saturation get
             // folded into the HSL tables instead of being applied by BasicAdjustmentsBitmap.
             bool ignoreBrightness = false, ignoreSaturation = false, saturation = false, brightness = false;
@@ -290,6 +357,15 @@ namespace Calretec.Engine.Models
                         MaskHelper = maskHelper
                     };
                 }
+            }
+            #endregion
+
+            #region White Balance
+            // The white balance tool's temperature and tint (its picked kelvin has no 004 class,
+            // see README.md) shift the white as the basic adjustments' ones do.
+            if (settings.WhiteBalance is object && settings.WhiteBalance.AffectsRender && (!settings.WhiteBalance.Temperature.IsZero() || !settings.WhiteBalance.Tint.IsZero()))
+            {
+                source = new ExposureAndWhiteBalanceBitmap(source, ColorSpaces.sRGB, 0, settings.WhiteBalance.Temperature, settings.WhiteBalance.Tint, 0, 1, 0);
             }
             #endregion
 

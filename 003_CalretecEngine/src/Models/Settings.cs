@@ -71,6 +71,10 @@ namespace Calretec.Engine.Models
         {
             GetSettings().ForEach(x => x.Reset());
         }
+        /// <summary>
+        /// The group of type T, which a tool's behaviour edits (the tool configuration).
+        /// </summary>
+        public T GetToolSettings<T>() where T : SettingsBase => GetSettings().OfType<T>().First();
         public void Save(string fileName, JsonSerializerSettings? settings = null, CryptionType cryptionType = CryptionType.Premium)
         {
             // Serialization runs outside the try block, so a serialization exception reaches the
@@ -760,6 +764,20 @@ namespace Calretec.Engine.Models
         }
 
         #endregion GeometryFilter
+
+        #region Deblur
+
+        // The traced kernel is a bitmap, which JSON does not carry, so the group stays with the
+        // open picture: presets and the JSON copies leave it out.
+        private DeblurSettings _Deblur = new();
+        [JsonIgnore]
+        public DeblurSettings Deblur
+        {
+            get => _Deblur;
+            set => SetAndRaisePropertyChanged(ref _Deblur, value);
+        }
+
+        #endregion Deblur
 
         #region TiltShift
 

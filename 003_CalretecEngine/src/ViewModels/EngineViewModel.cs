@@ -1479,6 +1479,9 @@ namespace Calretec.Engine.ViewModels
             }
         }
 
+        /// <summary>The settings groups the tools edit (Settings.GetToolSettings).</summary>
+        public Settings ToolConfiguration => this.Settings;
+
         /// <summary>
         /// Rotations of 90 or 270 degrees swap width and height; for example 270 % 180 is 90, so
         /// the image is treated as turned.

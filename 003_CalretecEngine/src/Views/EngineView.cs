@@ -1454,6 +1454,8 @@ namespace Calretec.Engine.Views
             get { return base.ViewModel as EngineViewModel; }
         }
 
+        public EngineViewModel CanvasModel => ViewModel;
+
         /// <summary>
         /// The setter moves the pan/zoom and Loaded handlers from the old viewer to the new one.
         /// Setting null only detaches them.

@@ -24,9 +24,7 @@ namespace Calretec.Engine.Tools.Behaviors
         {
         }
 
-        // The deblur values are not a group of the document's Settings, so the behaviour keeps its
-        // own for as long as the tool is active.
-        private DeblurSettings Settings { get; } = new DeblurSettings();
+        private DeblurSettings Settings => CanvasContext.CanvasModel.ToolConfiguration.GetToolSettings<DeblurSettings>();
         public double Radius
         {
             get => Settings.Radius;

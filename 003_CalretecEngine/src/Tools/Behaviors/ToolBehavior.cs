@@ -58,6 +58,9 @@ namespace Calretec.Engine.Tools.Behaviors
             get { return base.ActiveViewModel as EngineViewModel; }
         }
 
+        /// <summary>The view the behaviour works on (its CanvasModel holds the tool configuration).</summary>
+        protected EngineView CanvasContext => ActiveView;
+
         public override bool HandleLeftButtonDown(double[] pointerPosition, int clickCount)
         {
             // Reset before OnButtonDown so a subclass sees false for a new press, whatever the
