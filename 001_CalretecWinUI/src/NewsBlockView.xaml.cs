@@ -41,8 +41,8 @@ public sealed partial class NewsBlockView : Page
                     break;
                 case "belarusian":
                     title = "Увага!";
-                    text = "Неўзабаве будзе пераведзена на платную аснову.";
-                    btn_txt = "Падрабязней";
+                    text = "Текст паведамлення.";
+                    btn_txt = "Тэкст кнопкі";
                     break;
                 case "spanish":
                     title = "Atención!";
@@ -60,7 +60,7 @@ public sealed partial class NewsBlockView : Page
                     btn_txt = "Détails";
                     break;
                 case "italian":
-                    title = "Attenzione!";
+                    title = "Отгенція!";
                     text = "Ben presto verrà trasferito su base a pagamento.";
                     btn_txt = "Maggiori informazioni";
                     break;

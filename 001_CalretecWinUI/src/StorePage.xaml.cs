@@ -29,7 +29,6 @@ namespace Calretec.WinUI
     /// </summary>
     public System.Func<string, string, System.Threading.Tasks.Task<(bool success, string reason)>>? ActivateAsync { get; set; }
     public System.Func<System.Threading.Tasks.Task<(bool success, string reason)>>? DeactivateAsync { get; set; }
-    public System.Func<System.Threading.Tasks.Task<(bool success, string reason)>>? ValidateAsync { get; set; }
 
     private void WebView_CoreWebView2Initialized(Microsoft.UI.Xaml.Controls.WebView2 sender, Microsoft.UI.Xaml.Controls.CoreWebView2InitializedEventArgs args)
     {
@@ -85,8 +84,8 @@ namespace Calretec.WinUI
               : () => this.ActivateAsync!(license ?? "", ctx ?? ""));
             break;
           case "validate":
-            // A "validate" message runs ValidateAsync and answers with "validateResult".
-            await PostProxyResultAsync(sender, "validateResult", this.ValidateAsync);
+            // A "validate" message runs DeactivateAsync and answers with "validateResult".
+            await PostProxyResultAsync(sender, "validateResult", this.DeactivateAsync);
             break;
         }
       }

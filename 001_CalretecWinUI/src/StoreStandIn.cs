@@ -17,7 +17,6 @@ public static class StoreStandIn
     public static void Attach(StorePage page)
     {
         page.ActivateAsync = Activate;
-        page.ValidateAsync = Validate;
         page.DeactivateAsync = Deactivate;
     }
 
