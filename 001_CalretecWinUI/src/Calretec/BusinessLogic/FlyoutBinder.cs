@@ -3,8 +3,7 @@ using Microsoft.UI.Xaml.Controls;
 namespace Calretec.BusinessLogic
 {
     /// <summary>
-    /// Keeps the program's context-menu flyouts by name, so the menu description can reach them,
-    /// and gives untitled tagged items their tag as caption.
+    /// Keeps the program's context-menu flyouts by name, so the menu description can reach them.
     /// </summary>
     public static class FlyoutBinder
     {
@@ -17,18 +16,11 @@ namespace Calretec.BusinessLogic
                 return;
             }
             Flyouts[name] = flyout;
-            foreach (MenuFlyoutItem item in flyout.Items.OfType<MenuFlyoutItem>())
-            {
-                if (string.IsNullOrEmpty(item.Text) && item.Tag is string tag)
-                {
-                    item.Text = tag.Replace('_', ' ');
-                }
-            }
         }
 
         /// <summary>
-        /// Binds a flyout under a hidden key: kept like any named flyout, its tagged items get their
-        /// caption (the menu then carries its actions by their tags).
+        /// Binds a flyout under a hidden key: kept like any named flyout (its items carry their actions
+        /// by their tags; their captions are the program's hidden strings, not given here).
         /// </summary>
         public static void axd(MenuFlyout flyout, string key) => Bind(flyout, key);
     }
