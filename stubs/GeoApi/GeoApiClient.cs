@@ -1,13 +1,17 @@
 namespace Calretec.BusinessLogic.GeoApi
 {
-    /// <summary>The map services: the tile sources of the light and dark maps.</summary>
+    /// <summary>
+    /// Stands in for the program's map service, an outside server that no part names: it would give the
+    /// tile addresses of the light and dark maps. This stand-in offers none, so the maps draw no tiles and
+    /// the map page shows its notice that the map services are unavailable.
+    /// </summary>
     public static class GeoApiClient
     {
         public sealed class MapsSettingsInfo
         {
-            public string MapUrlLight { get; set; } = "https://tile.openstreetmap.org/{z}/{x}/{y}.png";
+            public string MapUrlLight { get; set; }
 
-            public string MapUrlDark { get; set; } = "https://basemaps.cartocdn.com/dark_all/{z}/{x}/{y}.png";
+            public string MapUrlDark { get; set; }
         }
 
         public static MapsSettingsInfo MapsSettings { get; } = new MapsSettingsInfo();
