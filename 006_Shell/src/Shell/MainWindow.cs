@@ -105,6 +105,11 @@ public sealed partial class MainWindow : System.Windows.Window, IMainWindow
 
     public void SetTopbar(object content)
     {
+        // The bar's rows take the height they need: in a stack it is measured without a height limit,
+        // and the top row follows its height.
+        var bar = (Microsoft.UI.Xaml.FrameworkElement)content;
+        bar.SizeChanged += (_, e) => this.TopbarGrid.Height = e.NewSize.Height;
+        content = new Microsoft.UI.Xaml.Controls.StackPanel { Children = { bar } };
         this.TopbarHost.GetXamlSource().Content = (Microsoft.UI.Xaml.UIElement)content;
     }
 
@@ -153,6 +158,7 @@ public sealed partial class MainWindow : System.Windows.Window, IMainWindow
     public void SetKeywords(System.Windows.Forms.Control control)
     {
         this.KeywordsHost.Child = control;
+        this.KeywordsGrid.Visibility = this.KeywordsSplitter.Visibility = control == null ? Visibility.Collapsed : Visibility.Visible;
     }
 
     private void KeywordsGrid_SizeChanged(object sender, SizeChangedEventArgs e)
