@@ -37,6 +37,8 @@ internal sealed class WinUIApplication : Microsoft.UI.Xaml.Application, IXamlMet
 		// Merging XamlControlsResources gives island content the standard WinUI control styles and
 		// theme resources.
 		Resources.MergedDictionaries.Add(new XamlControlsResources());
+		// Then 001's own resources (its converters, strings, styles and brushes).
+		Calretec.WinUI.AppResources.Merge(this);
 	}
 
 	// The controls' provider first, then 001's: a type either knows is found.
