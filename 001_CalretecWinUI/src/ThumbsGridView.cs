@@ -45,6 +45,7 @@ public class ThumbsGridView : ThumbsView, Infrastructure.IKeyEventReceiver
         SwapChainHost.PointerPressed += OnPointerPressed;
         SwapChainHost.DoubleTapped += (_, e) => Open(ThumbAt(e.GetPosition(SwapChainHost)));
         SwapChainHost.RightTapped += OnRightTapped;
+        SwapChainHost.DragStarting += OnDragStarting;
     }
 
     public override void NavigatingTo()
@@ -87,6 +88,15 @@ public class ThumbsGridView : ThumbsView, Infrastructure.IKeyEventReceiver
             Refresh();
         }
         SharedMenu.Show(SwapChainHost, position);
+    }
+
+    /// <summary>A drag carries the selected items: their ids in the text the library tree reads on a drop.</summary>
+    private void OnDragStarting(UIElement sender, DragStartingEventArgs e)
+    {
+        List<int> ids = uCoreServices.DataContext.Instance.Selection.Where(t => t.DBObject != null).Select(t => t.DBObject.ObjID).ToList();
+        e.Cancel = ids.Count == 0;
+        e.Data.SetText(uStorage.Constants.MediaItemPrefix + string.Join(",", ids));
+        e.Data.RequestedOperation = Windows.ApplicationModel.DataTransfer.DataPackageOperation.Copy;
     }
 
     /// <summary>Opens an item: a photo in the viewer, a folder or album with its items.</summary>

@@ -44,7 +44,7 @@ public partial class ThumbsView: ThumbsViewProxy, IInteractionTrackerOwner, IThu
         Loaded += ctrl_Loaded;
         SwapChainHost.SizeChanged += ctrl_SizeChanged;
         SwapChainHost.AllowDrop = true;
-        SwapChainHost.CanDrag = false;
+        SwapChainHost.CanDrag = true;
         VerticalScrollBar.Scroll += ctrl_ViewChanged;
     }
 

@@ -801,6 +801,8 @@ public sealed partial class LibraryNavigationView : UserControl, ITreeView
 
     private void CreateAlbumButton_Click(object sender, RoutedEventArgs e)
     {
+        // The header's items create in "My albums", not in the row last right-clicked.
+        _contextNode = null;
         FlyoutBinder.axd(CreateAlbumFlyout, ResourceLookup.aey(1826985710));
         CreateAlbumFlyout.ShowAt((FrameworkElement)sender);
     }
