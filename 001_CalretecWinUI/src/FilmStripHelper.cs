@@ -18,6 +18,9 @@ namespace Calretec.WinUI
             return (items != null && items.Count > 0 && items.Count < 20) ? HorizontalAlignment.Center : HorizontalAlignment.Left;
         }
 
+        /// <summary>The thumbnail file of a photo of the strip.</summary>
+        public static Uri ThumbnailOf(uCoreServices.Interfaces.IThumbObject item) => new Uri(item.ThumbnailUrl);
+
         public static Thickness GetBorderThickness(bool isCurrentFrame)
         {
             return isCurrentFrame ? _borderThickness : _borderlessThickness;

@@ -203,6 +203,12 @@ namespace Calretec.WinUI
 					ds.DrawImage(TextureOf(tile), target, new Windows.Foundation.Rect(0, 0, tile.Width, tile.Height));
 				}
 			}
+			// The faces, each a frame at its place on the picture (their rectangles are fractions of it).
+			foreach (GLRect face in ViewModel.Faces.Where(f => f.Visible))
+			{
+				ds.DrawRectangle(new Windows.Foundation.Rect(picture.X + face.Rectangle.X * picture.Width, picture.Y + face.Rectangle.Y * picture.Height,
+					face.Rectangle.Width * picture.Width, face.Rectangle.Height * picture.Height), Microsoft.UI.Colors.White, 2);
+			}
 		}
 
 		// The textures of the tiles of the frame drawn, made on the device as they are first drawn.

@@ -50,6 +50,8 @@ public sealed class Slideshow
     {
         var model = new ImageViewModel(typeof(ImageView), new uState(this.photos[this.index].DBObject));
         model.SlideshowPanelVisibility = Visibility.Visible;
+        // The panel with the slideshow's buttons has its room whether the film strip is on or off.
+        model.View.FilmRow.Height = GridLength.Auto;
         model.OnSlideshowForward = () => Move(1);
         model.OnSlideshowBackward = () => Move(-1);
         model.OnSlideshowBegin = () => Move(-this.index);

@@ -121,6 +121,8 @@ public partial class ImageViewModel : BaseViewModel<Calretec.WinUI.ImageView, Im
         CurrentFrame.Dispose();
         var frame = new OrthoState { PictureFile = picture, OrthoPhase = OrthoView.OrthoPhase.OrthoInit };
         CurrentFrame = frame;
+        // The faces of the photo, placed on it (upright) for the view to draw.
+        FillFaces(uStorage.DB.DBInstance.Executor.Faces_Get(picture));
         ImageView view = View;
         System.Threading.Tasks.Task.Run(() => frame.Ortho_DecodeAndTexture(frame, view));
     }

@@ -198,7 +198,20 @@ namespace uCoreServices
             {
                 return;
             }
-            var state = new uState(items[index + step].DBObject);
+            NavigateInList(items[index + step].DBObject);
+        }
+
+        /// <summary>
+        /// Shows an item of the list the shown item was opened from (a photo of the film strip);
+        /// the way back still leads to that list.
+        /// </summary>
+        public void NavigateInList(object target)
+        {
+            if (target == null)
+            {
+                return;
+            }
+            var state = new uState(target);
             Reload(state);
             Enter(state, false);
         }

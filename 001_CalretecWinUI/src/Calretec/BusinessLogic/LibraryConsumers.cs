@@ -37,7 +37,7 @@ namespace Calretec.BusinessLogic
             Add(bus.Observe<InfoPanelKeywordDelete>(), e => SelectedFiles().ForEach(f => this.exec(new RemoveKeywordsInPictureFile(f, e.keyword))));
             Add(bus.Observe<NavigationToNode>(), e => DataContext.Instance.Navigate(e.node));
             Add(bus.Observe<NavigationGoBack>(), e => DataContext.Instance.NavigationBackExec(DataContext.Instance.CurrentState?.SelectedObject));
-            Add(bus.Observe<FilmstripImageTapped>(), e => DataContext.Instance.Navigate(e.thumb?.DBObject));
+            Add(bus.Observe<FilmstripImageTapped>(), e => DataContext.Instance.NavigateInList(e.thumb?.DBObject));
             Add(bus.Observe<MapShowPhotosCluster>(), e => DataContext.Instance.Navigate(e.files));
             Add(bus.Observe<MenuExecuteAction>(), e => OnMenuAction(e.action));
             SubscribeCommands(bus);
