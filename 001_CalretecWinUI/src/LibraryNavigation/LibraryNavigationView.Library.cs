@@ -56,6 +56,7 @@ public sealed partial class LibraryNavigationView
         ViewModel.DeleteRequested += node => ShowChanged(null, false, () => LibraryTreeCommands.Delete(node.SourceNode));
         NodeActivated += node => uCoreServices.DataContext.Instance.Navigate(node.SourceNode);
         MenuActionRequested += (action, node) => ShowChanged(LibraryTreeCommands.Run(action, node?.SourceNode), true);
+        LibraryTreeCommands.EditSmartAlbum = editor => _ = new Dialogs.SmartAlbumEditor(editor) { XamlRoot = XamlRoot }.ShowAsync();
         TreeDropRequested += (drag, dragged, target) => ShowChanged(LibraryTreeCommands.Drop(drag, dragged, target as ITreeNode), false);
         // The row of what the navigation shows is the selected one (after a tab, Back or a search too).
         Messages.Instance.Observe<NavigationCompleted>().ObserveOnUI()

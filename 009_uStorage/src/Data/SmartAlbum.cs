@@ -52,6 +52,8 @@ namespace uStorage.Data
         /// </summary>
         internal void SetConditions(List<SmartAlbumCondition> newConditions)
         {
+            // An album loaded without conditions has no list (see above).
+            conditions ??= new List<SmartAlbumCondition>();
             conditions.Clear();
             conditions.AddRange(newConditions.ToArray());
         }

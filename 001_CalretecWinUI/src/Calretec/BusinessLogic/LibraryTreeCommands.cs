@@ -1,4 +1,5 @@
 using Calretec.BusinessLogic.Import;
+using Calretec.WinUI.ViewModels;
 using uCoreServices;
 using uCoreServices.FAL;
 using uCoreServices.Interfaces;
@@ -17,6 +18,9 @@ namespace Calretec.BusinessLogic
     /// </summary>
     public static class LibraryTreeCommands
     {
+        /// <summary>Shows the conditions of a smart album to edit (the tree's dialog; its OK saves them).</summary>
+        public static Action<SmartAlbumEditorViewModel> EditSmartAlbum;
+
         /// <summary>
         /// Runs a menu action on the row it was chosen for (the new items go into that folder,
         /// else into "My albums"); gives the album or folder it created, to be renamed in place.
@@ -37,6 +41,9 @@ namespace Calretec.BusinessLogic
                     return IntoFolder(db, folder, db.ExecCommand(new LiveAlbum_CreateNew(ResourceStrings.Tree.New_live_album)));
                 case "Add_photos":
                     Drop(Drag.Photos, DataContext.Instance.Selection.Select(t => t.DBObject).ToList(), node);
+                    break;
+                case "Edit_smart_album":
+                    EditSmartAlbum?.Invoke(new SmartAlbumEditorViewModel((SmartAlbum)node));
                     break;
                 case "Refresh_album":
                     if (node is LiveAlbum live)
