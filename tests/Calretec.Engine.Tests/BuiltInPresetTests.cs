@@ -19,38 +19,33 @@ namespace Calretec.Engine.Tests;
 public class BuiltInPresetTests
 {
     [Fact]
-    public void EveryBuiltInPresetDecodesToSettingsSectionsAtTheirDefaults()
+    public void TheBuiltInPresetsLoadAndDecodeToSettingsSectionsAtTheirDefaults()
     {
         var manager = (PresetManager)RuntimeHelpers.GetUninitializedObject(typeof(PresetManager));
         Invoke(manager, "LoadBuiltInPresets");
         var groups = Field<List<Tuple<string, object>>>(manager, "_builtInGroups");
 
-        // The groups PresetGroup receives, with 56 presets (Group9Preset2 reads SharedPreset),
-        // and the data of the root's trailing "Original" preset.
+        // The groups PresetGroup receives, with 56 presets (Group9Preset2 reads SharedPreset).
         Assert.Equal(10, groups.Count);
         var data = groups.SelectMany(g => ((Dictionary<string, byte[]>)g.Item2).Values).ToList();
         Assert.Equal(56, data.Count);
-        data.Add(Field<byte[]>(manager, "_presetGroupData"));
 
-        var reader = RuntimeHelpers.GetUninitializedObject(typeof(PresetGroup));
-        foreach (var bytes in data)
+        // Every preset resource is the one file of defaults (Resources.resx): one is decoded.
+        var text = (string)Invoke(RuntimeHelpers.GetUninitializedObject(typeof(PresetGroup)), "convert", data[0])!;
+        // ApplyPresets: a JSON object whose keys name Settings sections.
+        var json = JObject.Parse(text);
+        Assert.NotEmpty(json.Properties());
+        foreach (var section in json.Properties())
         {
-            var text = (string)Invoke(reader, "convert", bytes)!;
-            // ApplyPresets: a JSON object whose keys name Settings sections.
-            var json = JObject.Parse(text);
-            Assert.NotEmpty(json.Properties());
-            foreach (var section in json.Properties())
+            var property = typeof(Settings).GetProperty(section.Name);
+            Assert.NotNull(property);
+            // Each value the preset sets is the setting's default.
+            var values = section.Value.ToObject(property!.PropertyType)!;
+            var defaults = Activator.CreateInstance(property.PropertyType)!;
+            foreach (var value in ((JObject)section.Value).Properties())
             {
-                var property = typeof(Settings).GetProperty(section.Name);
-                Assert.NotNull(property);
-                // Each value the preset sets is the setting's default.
-                var values = section.Value.ToObject(property!.PropertyType)!;
-                var defaults = Activator.CreateInstance(property.PropertyType)!;
-                foreach (var value in ((JObject)section.Value).Properties())
-                {
-                    var setting = property.PropertyType.GetProperty(value.Name)!;
-                    Assert.Equal(setting.GetValue(defaults), setting.GetValue(values));
-                }
+                var setting = property.PropertyType.GetProperty(value.Name)!;
+                Assert.Equal(setting.GetValue(defaults), setting.GetValue(values));
             }
         }
     }

@@ -4,15 +4,14 @@ using System.Linq;
 using System.Reflection.Metadata;
 using System.Reflection.Metadata.Ecma335;
 using System.Reflection.PortableExecutable;
-using Calretec.Engine.Commands;
 using Xunit;
 
 namespace Calretec.Engine.Tests;
 
 /// <summary>
-/// The window registers the routed commands of each list's AllCommands and forwards them by name
-/// to the command classes; the lists are WPF objects, so they are read from the engine
-/// assembly's metadata.
+/// The window registers the routed commands of each list's AllCommands (CommandWiringTests checks
+/// that their names reach the command classes); the lists are WPF objects, so they are read from
+/// the engine assembly's metadata.
 /// </summary>
 public class CommandListTests
 {
@@ -49,22 +48,6 @@ public class CommandListTests
 
             Assert.NotEmpty(commands);
             Assert.Empty(commands.Where(c => !listed.Contains(c)));
-        }
-    }
-
-    [Fact]
-    public void EveryViewCommandNameResolvesToItsClass()
-    {
-        var md = Open(out var pe);
-        using (pe)
-        {
-            var enumType = Type(md, "ViewCommands").GetNestedTypes().Select(md.GetTypeDefinition).Single(t => md.GetString(t.Name) == "Command");
-            var names = enumType.GetFields().Select(f => md.GetString(md.GetFieldDefinition(f).Name))
-                .Where(n => n != "value__" && n != "Last")
-                .ToList();
-
-            Assert.Contains("DualView", names);
-            Assert.Empty(names.Where(n => EngineBaseCommand.GetCommandType(n) is not Type t || !typeof(EngineBaseCommand).IsAssignableFrom(t)));
         }
     }
 }

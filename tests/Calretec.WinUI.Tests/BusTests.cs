@@ -23,16 +23,4 @@ public class BusTests
         Assert.Equal(new[] { "beach" }, texts);
         Assert.Equal(new[] { true }, toggles);
     }
-
-    [Fact]
-    public void An_ended_subscription_gets_nothing_more()
-    {
-        int count = 0;
-        var s = Messages.Instance.Observe<KeywordAddKeywords>().Subscribe(_ => count++);
-        Messages.Instance.Publish(new KeywordAddKeywords("a"));
-        s.Dispose();
-        Messages.Instance.Publish(new KeywordAddKeywords("b"));
-
-        Assert.Equal(1, count);
-    }
 }

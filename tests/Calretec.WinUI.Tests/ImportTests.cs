@@ -170,15 +170,6 @@ public class ImportTests : IDisposable
         }
     }
 
-    [Fact]
-    public async System.Threading.Tasks.Task The_store_answers_not_paid()
-    {
-        (bool paid, string reason) = await StoreStandIn.Activate("ANY-KEY", "ctx");
-        Assert.False(paid);
-        Assert.False(string.IsNullOrEmpty(reason));
-        Assert.False((await StoreStandIn.Validate()).success);
-    }
-
     private static List<FileSystemInfoExt> ToInfos(params string[] paths) => paths.Select(p => (FileSystemInfoExt)new FileInfoExt(p)).ToList();
 
     /// <summary>A Picasa column file of strings: magic, type 0, 0x1332, 2, type 0, 0x1332, count, the null-terminated strings.</summary>

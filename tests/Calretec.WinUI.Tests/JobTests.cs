@@ -60,7 +60,7 @@ public class JobTests
 
         var job = new Job_Import(new FileSystemInfoExt[] { new DirectoryInfoExt(dir) }, "Trip", true, confirmFirst: true);
         JobManager.Instance.Add(job);
-        SpinWait.SpinUntil(() => job.JobSize == 2, TimeSpan.FromSeconds(10));
+        Assert.True(SpinWait.SpinUntil(() => job.JobSize == 2, TimeSpan.FromSeconds(10)));
         Assert.True(job.IsRunning);
         Assert.Equal(ImportPhase.Enumerating, job.Phase);
 

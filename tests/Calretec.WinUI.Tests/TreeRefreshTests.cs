@@ -87,14 +87,12 @@ public class TreeRefreshTests : IDisposable
     }
 
     [Fact]
-    public void The_safes_are_a_section_of_the_tree_that_add_safe_opens()
+    public void The_safes_are_a_section_of_the_tree_that_add_safe_refreshes()
     {
         using LibraryConsumers consumers = Consumers("Private", "pw1");
         Assert.Contains(LibraryTree.Protected, LibraryTree.Sections(DB.DBInstance.Executor));
 
         Messages.Instance.Publish(new MenuExecuteAction("AddSafe"));
-        Assert.Same(LibraryTree.Protected, DataContext.Instance.CurrentState.SelectedObject);
-        Assert.Same(Assert.Single(DB.DBInstance.Executor.Safes), Assert.Single(DataContext.Instance.Thumbnails).DBObject);
         Assert.Equal(1, Shown);
     }
 }

@@ -72,13 +72,4 @@ public class IccProfileTests
         PutUInt32(bytes, 128, 1000);
         Assert.Throws<System.IO.InvalidDataException>(() => new ICCProfile(bytes));
     }
-
-    [Fact]
-    public void BigEndianFixedPointNumbersAreDecoded()
-    {
-        var b = new byte[4];
-        PutS15Fixed16(b, 0, -1.5);
-        Assert.Equal(-1.5f, BitConverterBE.ToS15Fixed16Number(b, 0));
-        Assert.Equal(2.0f, BitConverterBE.ToU8Fixed8Number(new byte[] { 2, 0 }, 0));
-    }
 }

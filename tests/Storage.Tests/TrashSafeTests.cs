@@ -60,7 +60,6 @@ namespace Storage.Tests
 
             db.ExecCommand(new Safe_ChangePassword(safe, "pw2"));
             Assert.Equal("pw2", safe.Pass);
-            Assert.NotEqual("pw1", safe.Pass);
 
             // An open safe is closed again when the library is opened anew.
             db.sSaveDB();
