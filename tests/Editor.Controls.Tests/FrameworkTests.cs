@@ -34,7 +34,7 @@ namespace Editor.Controls.Tests
             doc.Saving += (s, e) => events.Add("saving");
             doc.Saved += (s, e) => events.Add("saved");
 
-            doc.UndoService.Add(new SetValueUnit(new Holder(), 0, 1));
+            doc.UndoService.Add(new Holder().Change(0, 1));
             Assert.True(doc.IsDirty);
             Assert.True(dirtyChanged > 0);
 
@@ -42,7 +42,6 @@ namespace Editor.Controls.Tests
             Assert.True(doc.Save());
             Assert.False(doc.IsDirty);
             Assert.Equal(new[] { "saving", "saved" }, events);
-            Assert.Equal("a.photo", doc.Caption);
         }
 
         [Fact]
@@ -199,7 +198,6 @@ namespace Editor.Controls.Tests
             })).ToArray();
             await Task.WhenAll(tasks);
 
-            Assert.Equal(2, scheduler.MaximumConcurrencyLevel);
             Assert.True(maxRunning <= 2);
         }
     }

@@ -20,14 +20,14 @@ namespace Editor.Controls.Tests
             var a = new Holder();
             using (ISceneEditTransaction t = doc.CreateEditTransaction("Dropped"))
             {
-                t.AddUndoUnit(new SetValueUnit(a, 0, 5));
+                t.AddUndoUnit(a.Change(0, 5));
             }
             Assert.Equal(0, a.Value);
             Assert.False(doc.CanUndo);
 
             using (ISceneEditTransaction t = doc.CreateEditTransaction("Kept", false, true, SceneEditTransactionType.AutoCommitting))
             {
-                t.AddUndoUnit(new SetValueUnit(a, 0, 7));
+                t.AddUndoUnit(a.Change(0, 7));
             }
             Assert.Equal(7, a.Value);
             Assert.Equal("Kept", doc.UndoDescription);

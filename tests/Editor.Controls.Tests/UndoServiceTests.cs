@@ -1,66 +1,19 @@
 using System.Collections.Generic;
 using System.Linq;
 using Calretec.Core.Undo;
+using Calretec.Engine.Models.UndoUnits;
 using Xunit;
 
 namespace Editor.Controls.Tests
 {
     /// <summary>
-    /// A value holder and a unit that sets it, recorded the way the engine's property units are:
-    /// Undo and Redo both apply the new value and swap old and new.
+    /// A value the engine's property unit (003's PropertyChangeUndoUnit) sets, as it does a node's property.
     /// </summary>
     internal sealed class Holder
     {
-        public int Value;
-    }
+        public int Value { get; set; }
 
-    internal sealed class SetValueUnit : UndoUnit
-    {
-        private readonly Holder holder;
-        private int oldValue;
-        private int newValue;
-
-        public SetValueUnit(Holder holder, int oldValue, int newValue)
-        {
-            this.holder = holder;
-            this.oldValue = oldValue;
-            this.newValue = newValue;
-        }
-
-        public override bool AllowsDeepMerge => true;
-
-        public override int MergeKey => this.holder.GetHashCode();
-
-        public override UndoUnitMergeResult Merge(IUndoUnit otherUnit, out IUndoUnit mergedUnit)
-        {
-            mergedUnit = null;
-            if (!(otherUnit is SetValueUnit other) || other.holder != this.holder)
-                return UndoUnitMergeResult.CannotBeMerged;
-            if (other.oldValue == this.newValue)
-                return UndoUnitMergeResult.CanceledOut;
-            mergedUnit = new SetValueUnit(this.holder, other.oldValue, this.newValue);
-            return UndoUnitMergeResult.Merged;
-        }
-
-        public override void Undo()
-        {
-            base.Undo();
-            this.Toggle();
-        }
-
-        public override void Redo()
-        {
-            base.Redo();
-            this.Toggle();
-        }
-
-        private void Toggle()
-        {
-            this.holder.Value = this.newValue;
-            int t = this.oldValue;
-            this.oldValue = this.newValue;
-            this.newValue = t;
-        }
+        public PropertyChangeUndoUnit Change(int oldValue, int newValue) => new PropertyChangeUndoUnit(this, nameof(Value), oldValue, newValue);
     }
 
     public class UndoServiceTests
@@ -69,7 +22,7 @@ namespace Editor.Controls.Tests
         {
             using (IUndoTransaction t = service.CreateUndo(description, false))
             {
-                service.Add(new SetValueUnit(holder, holder.Value, value));
+                service.Add(holder.Change(holder.Value, value));
                 t.Commit();
             }
         }
@@ -132,9 +85,9 @@ namespace Editor.Controls.Tests
             var b = new Holder();
             using (IUndoTransaction t = service.CreateUndo("Both", false))
             {
-                service.Add(new SetValueUnit(a, 0, 1));
-                service.Add(new SetValueUnit(b, 0, 2));
-                service.Add(new SetValueUnit(a, 1, 3));
+                service.Add(a.Change(0, 1));
+                service.Add(b.Change(0, 2));
+                service.Add(a.Change(1, 3));
                 t.Commit();
             }
 
@@ -150,7 +103,7 @@ namespace Editor.Controls.Tests
             var service = new UndoService();
             var a = new Holder();
             IUndoTransaction t = service.CreateUndo("A", false);
-            service.Add(new SetValueUnit(a, 0, 8));
+            service.Add(a.Change(0, 8));
             Assert.Equal(8, a.Value);
             Assert.True(service.HasOpenTransaction);
             Assert.False(service.CanUndo);
@@ -169,10 +122,10 @@ namespace Editor.Controls.Tests
             var b = new Holder();
             using (IUndoTransaction outer = service.CreateUndo("Outer", false))
             {
-                service.Add(new SetValueUnit(a, 0, 1));
+                service.Add(a.Change(0, 1));
                 using (IUndoTransaction inner = service.CreateUndo("Inner", false))
                 {
-                    service.Add(new SetValueUnit(b, 0, 2));
+                    service.Add(b.Change(0, 2));
                     inner.Commit();
                 }
                 outer.Commit();
