@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using AppSettings;
 using Calretec.BusinessLogic;
@@ -202,14 +203,14 @@ public class CommandTests
         DataContext.Instance.NavigationBackExec(trip);
         DataContext.Instance.SetSelection(DataContext.Instance.Thumbnails.Where(t => t.DBObject == pics[0]));
         Messages.Instance.Publish(new ToolbarAddNewItem());
-        Album more = (Album)DataContext.Instance.CurrentState.SelectedObject;
+        Assert.Equal(2, executor.Albums.Count());
 
-        DataContext.Instance.LoadItems = _ => new[] { new ThumbInfo(trip), new ThumbInfo(more) };
-        DataContext.Instance.Navigate("albums");
+        // "My albums" shows both; merging them keeps one with the photos of both.
+        DataContext.Instance.Navigate(executor.RootFolder);
         DataContext.Instance.SetSelection(DataContext.Instance.Thumbnails);
         Messages.Instance.Publish(new ToolbarClickHandler(ContextItem.SubMergeAlbums));
-        Assert.DoesNotContain(more, executor.Albums);
-        Assert.Equal(2, executor.PictureFileParent_GetPictures(trip).Count);
+        Album kept = Assert.Single(executor.Albums);
+        Assert.Equal(2, executor.PictureFileParent_GetPictures(kept).Count);
     }
 
     [Fact]
@@ -227,13 +228,14 @@ public class CommandTests
         Assert.Same(pics[0], panel.Model.Model);
         Assert.Equal(new[] { "sea" }, panel.Keywords);
         Assert.Equal(pics[0].GetFullFilePath(), panel.FilePath);
-        Messages.Instance.Publish(new InfoPanelSetRating(panel.Model.Model, 4));
-        Assert.Equal(4, pics[0].MetaDataArray.Rating);
+        // The rating slider's value, rounded to a star, goes to what the panel shows.
+        panel.ApplyRating(3.6);
+        Assert.Equal(new[] { 4, 0 }, pics.Select(p => p.MetaDataArray.Rating));
 
         DataContext.Instance.SetSelection(DataContext.Instance.Thumbnails);
         Assert.Equal(2, panel.PhotosCount);
-        Messages.Instance.Publish(new InfoPanelSetCaption(panel.Model.Model, "Harbour"));
-        Assert.All(pics, p => Assert.Equal("Harbour", p.MetaDataArray.Caption));
+        panel.ApplyRating(2);
+        Assert.All(pics, p => Assert.Equal(2, p.MetaDataArray.Rating));
         panel.Dispose();
         MessagesExtensions.UIScheduler = null;
     }
@@ -241,16 +243,15 @@ public class CommandTests
     [Fact]
     public void The_menu_description_reads_as_the_main_menu_translates_it()
     {
-        var doc = new System.Xml.XmlDocument();
-        doc.LoadXml(MenuDescription.Xml);
-        List<System.Xml.XmlNode> items = doc.SelectNodes("/xaml/MenuItem").Cast<System.Xml.XmlNode>().ToList();
+        // As the window starts (PhotolifeViewModel): the menu takes the description, the toolbar
+        // reads its captions from it. The menu and its bar are WinUI controls, so the menu is made
+        // without its constructor: its bar stays null and only the description is read.
+        var menu = (Calretec.WinUI.MainMenu)RuntimeHelpers.GetUninitializedObject(typeof(Calretec.WinUI.MainMenu));
+        menu.Translate(MenuDescription.Xml, MenuDescription.ThumbsMenu);
+        var toolbar = (Calretec.WinUI.ViewModels.ToolbarViewModel)RuntimeHelpers.GetUninitializedObject(typeof(Calretec.WinUI.ViewModels.ToolbarViewModel));
+        toolbar.Translate();
 
-        // Translate makes dictionaries by Message and by appbar; the toolbar reads two appbar names.
-        Dictionary<string, string> byAppbar = items.ToDictionary(i => i.Attributes["appbar"].Value, i => i.Attributes["Message"].Value);
-        Assert.Equal(items.Count, items.Select(i => i.Attributes["Message"].Value).Distinct().Count());
-        Assert.Equal("RotateClockwise", byAppbar["Rotate_Clockwise"]);
-        Assert.Equal("RotateCounterclockwise", byAppbar["Rotate_Counter_Clockwise"]);
-        Assert.All(MenuDescription.ThumbsMenu.Keys, tag => Assert.Contains(tag, byAppbar.Values));
+        Assert.Equal(("RotateClockwise", "RotateCounterclockwise"), (toolbar.CaptionRotateClockWise, toolbar.CaptionRotateCounterClockWise));
     }
 
     [Fact]

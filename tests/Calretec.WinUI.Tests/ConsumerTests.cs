@@ -39,7 +39,7 @@ public class ConsumerTests
         };
         PictureFile pic = db.Executor.sAddFile(new FileInfoExt(path), import, out _);
 
-        DataContext.Instance.LoadItems = o => o is List<PictureFile> files ? files.Select(f => new ThumbInfo(f, ItemType.Photo)).ToList() : null;
+        DataContext.Instance.LoadItems = LibraryItems.For;
         DataContext.Instance.Navigate(new List<PictureFile> { pic });
         DataContext.Instance.SetSelection(DataContext.Instance.Thumbnails);
         return pic;
@@ -96,7 +96,6 @@ public class ConsumerTests
     public void A_tree_node_shows_what_the_library_holds_for_it()
     {
         PictureFile pic = LibraryWithSelectedPicture();
-        DataContext.Instance.LoadItems = LibraryItems.For;
         using var consumers = new LibraryConsumers();
 
         Messages.Instance.Publish(new NavigationToNode(new Calretec.Models.Node_Photos()));
@@ -111,7 +110,8 @@ public class ConsumerTests
     public void Move_to_trash_takes_the_picture_out_of_the_view()
     {
         PictureFile pic = LibraryWithSelectedPicture();
-        DataContext.Instance.LoadItems = o => o is List<PictureFile> files ? files.Where(f => DB.DBInstance.Executor.GetPictureFiles_NotDeleted().Contains(f)).Select(f => new ThumbInfo(f, ItemType.Photo)).ToList() : null;
+        DataContext.Instance.Navigate(LibraryTree.Photos);
+        DataContext.Instance.SetSelection(DataContext.Instance.Thumbnails);
         using var consumers = new LibraryConsumers();
 
         Messages.Instance.Publish(new ToolbarClickHandler(ContextItem.SubMoveToTrash));
