@@ -1,11 +1,10 @@
-using System.Linq;
 using Xunit;
 
 namespace Engine.Tests;
 
 /// <summary>
 /// The colorize palette's settings reach the picture only through the render chain; the chain is
-/// WPF, so the filters it creates and the settings it reads are taken from the metadata.
+/// WPF, so what feeds the filter it creates is read from the metadata.
 /// </summary>
 public class ColorizeRenderTests
 {
@@ -13,14 +12,12 @@ public class ColorizeRenderTests
     public void TheRenderChainTintsWithTheColorizeSettings()
     {
         using var engine = new EngineAssembly("Calretec.Engine.dll");
-        var chain = engine.Methods(engine.Type("Calretec.Engine.Models", "RenderingEngineEditorV2"))
-            .Single(m => engine.Md.GetString(m.Name) == "CreateRenderChain");
+        var chain = engine.Steps(engine.Method("Calretec.Engine.Models", "RenderingEngineEditorV2", "CreateRenderChain"));
 
-        var created = engine.Tokens(chain, ToolPaletteTests.Newobj).Select(t => engine.Name(t.token)).ToHashSet();
-        var read = engine.Tokens(chain, ToolPaletteTests.Call, ToolPaletteTests.Callvirt).Select(t => engine.Member(t.token)).ToHashSet();
-
-        Assert.Contains("ColorizedBitmapSRGB", created);
-        Assert.Contains("ColorizeSettings.get_Hue", read);
-        Assert.Contains("ColorizeSettings.get_Saturation", read);
+        // The tint takes the chain's source, then the settings' hue, saturation and luminosity
+        // flag, and becomes the chain's source.
+        Assert.True(EngineAssembly.Feeds(chain, "ldarg.1", "callvirt Settings.get_Colorize", "callvirt ColorizeSettings.get_Hue",
+            "callvirt Settings.get_Colorize", "callvirt ColorizeSettings.get_Saturation",
+            "callvirt Settings.get_Colorize", "callvirt ColorizeSettings.get_PreserveLuminosity", "newobj ColorizedBitmapSRGB..ctor", "starg.s"));
     }
 }

@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection.Emit;
 using System.Reflection.Metadata;
 using System.Reflection.Metadata.Ecma335;
 using System.Reflection.PortableExecutable;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Engine.Tests;
@@ -38,6 +40,7 @@ internal sealed class EngineAssembly : IDisposable
         HandleKind.TypeReference => Md.GetString(Md.GetTypeReference((TypeReferenceHandle)handle).Name),
         HandleKind.MemberReference => Name(Md.GetMemberReference((MemberReferenceHandle)handle).Parent),
         HandleKind.MethodDefinition => Name(Md.GetMethodDefinition((MethodDefinitionHandle)handle).GetDeclaringType()),
+        HandleKind.FieldDefinition => Name(Md.GetFieldDefinition((FieldDefinitionHandle)handle).GetDeclaringType()),
         _ => "",
     };
 
@@ -48,8 +51,56 @@ internal sealed class EngineAssembly : IDisposable
     {
         HandleKind.MemberReference => Name(handle) + "." + Md.GetString(Md.GetMemberReference((MemberReferenceHandle)handle).Name),
         HandleKind.MethodDefinition => Name(handle) + "." + Md.GetString(Md.GetMethodDefinition((MethodDefinitionHandle)handle).Name),
+        HandleKind.MethodSpecification => Member(Md.GetMethodSpecification((MethodSpecificationHandle)handle).Method),
+        HandleKind.FieldDefinition => Name(handle) + "." + Md.GetString(Md.GetFieldDefinition((FieldDefinitionHandle)handle).Name),
         _ => "",
     };
+
+    static readonly Dictionary<short, OpCode> OpCodesByValue = typeof(OpCodes).GetFields()
+        .Select(f => (OpCode)f.GetValue(null)!).ToDictionary(o => o.Value);
+
+    /// <summary>
+    /// A method body's instructions in order, joined by " | ": a call, newobj or field access as
+    /// "op Type.Member", a type operand as "op Type", ldstr as "ldstr text", any other as its opcode.
+    /// </summary>
+    public string Steps(MethodDefinition method)
+    {
+        var il = pe.GetMethodBody(method.RelativeVirtualAddress).GetILBytes()!;
+        var steps = new List<string>();
+        for (int i = 0; i < il.Length;)
+        {
+            var op = OpCodesByValue[il[i] == 0xFE ? (short)(0xFE00 | il[i + 1]) : il[i]];
+            i += op.Size;
+            int size = op.OperandType switch
+            {
+                OperandType.InlineNone => 0,
+                OperandType.ShortInlineBrTarget or OperandType.ShortInlineI or OperandType.ShortInlineVar => 1,
+                OperandType.InlineVar => 2,
+                OperandType.InlineI8 or OperandType.InlineR => 8,
+                OperandType.InlineSwitch => 4 + 4 * BitConverter.ToInt32(il, i),
+                _ => 4,
+            };
+            steps.Add(op.OperandType switch
+            {
+                OperandType.InlineMethod or OperandType.InlineField => op.Name + " " + Member(MetadataTokens.EntityHandle(BitConverter.ToInt32(il, i))),
+                OperandType.InlineType => op.Name + " " + Name(MetadataTokens.EntityHandle(BitConverter.ToInt32(il, i))),
+                OperandType.InlineString => op.Name + " " + Md.GetUserString(MetadataTokens.UserStringHandle(BitConverter.ToInt32(il, i) & 0xFFFFFF)),
+                _ => op.Name!,
+            });
+            i += size;
+        }
+        return string.Join(" | ", steps);
+    }
+
+    /// <summary>
+    /// Whether the steps hold these in order, with at most two loads (ld…, of the next argument)
+    /// between one and the next: so each one's result feeds the next.
+    /// </summary>
+    public static bool Feeds(string steps, params string[] chain) =>
+        Regex.IsMatch(steps, string.Join(@" \| (?:ld[^|]* \| ){0,2}", chain.Select(Regex.Escape)));
+
+    public MethodDefinition Method(string ns, string type, string name) =>
+        Type(ns, type).GetMethods().Select(Md.GetMethodDefinition).Single(m => Md.GetString(m.Name) == name);
 
     /// <summary>
     /// The (opcode, token) pairs of a method body whose opcode is one of those given.
