@@ -170,6 +170,55 @@ public class ImportTests : IDisposable
         }
     }
 
+    private static void ImportFolders(params string[] folders)
+    {
+        using var consumers = new LibraryConsumers();
+        Messages.Instance.Publish(new ImportRequestRegular(new ImportRequest { HasNoUI = true, ElementsInDirectory = folders.Select(f => (FileSystemInfoExt)new DirectoryInfoExt(f)).ToList() }));
+        WaitEnd(DataContext.Instance.ImportJob);
+    }
+
+    /// <summary>Forgets the library and opens it from its file, as Photolife does at start.</summary>
+    private static InstanceExecutor Reopen()
+    {
+        DB.DropInstances();
+        return DB.DBInstance.Executor;
+    }
+
+    [Fact]
+    public void An_import_alone_is_saved_when_Photolife_closes()
+    {
+        // The library as it is after a load or a save: nothing left to save.
+        this.db.sSaveDB();
+        string card = Path.Combine(this.dir, "card");
+        Picture(card, "a.jpg");
+        ImportFolders(card);
+
+        // Photolife's window saves at close only what its log counts (PhotolifeViewModel.WindowClosing).
+        Assert.False(this.db.DbLog.IsQueueEmpty());
+        this.db.sSaveDB();
+
+        Assert.Single(Reopen().GetAllFiles(), f => f.FileNameOriginal == "a.jpg");
+    }
+
+    [Fact]
+    public void The_node_of_a_folder_on_disk_lists_its_pictures()
+    {
+        string trip = Path.Combine(this.dir, "trip"), home = Path.Combine(this.dir, "home");
+        Picture(trip, "a.jpg");
+        Picture(trip, "b.jpg");
+        Picture(home, "c.jpg");
+        ImportFolders(trip, home);
+        this.db.sSaveDB();
+
+        InstanceExecutor ex = Reopen();
+        VirtualFolderNode node = Assert.Single(Nodes((VirtualFolderNode)ex.VirtualFolders), n => (n.Object as FirstPath)?.Path == trip);
+
+        Assert.Equal(new[] { "a.jpg", "b.jpg" }, LibraryItems.For(node).Select(t => ((PictureFile)t.DBObject).FileNameOriginal).Order());
+    }
+
+    private static IEnumerable<VirtualFolderNode> Nodes(VirtualFolderNode node) =>
+        node.Nodes.Cast<VirtualFolderNode>().SelectMany(n => Nodes(n).Prepend(n));
+
     private static List<FileSystemInfoExt> ToInfos(params string[] paths) => paths.Select(p => (FileSystemInfoExt)new FileInfoExt(p)).ToList();
 
     /// <summary>A Picasa column file of strings: magic, type 0, 0x1332, 2, type 0, 0x1332, count, the null-terminated strings.</summary>
