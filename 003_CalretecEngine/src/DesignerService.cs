@@ -46,15 +46,14 @@ namespace Calretec.Engine
             this.ToolManager.Add(new InfoTool(this.toolContext));
             this.ToolManager.Add(new DesaturateTool(this.toolContext));
 
-            // The tools whose settings groups (or, for the photo montage, the DeleteBackdrop
-            // command) name them; the editor's palettes switch to them.
+            // The tools whose settings groups name them; the editor's palettes switch to them.
+            // Grab-cut and photo montage are not registered: they need RenderingEngineCutter8,
+            // an engine the editor never creates.
             this.ToolManager.Add(new BlackAndWhiteTool(this.toolContext));
             this.ToolManager.Add(new ClusterMaskTool(this.toolContext));
             this.ToolManager.Add(new ColorRangeFilterTool(this.toolContext));
-            this.ToolManager.Add(new GrabCutTool(this.toolContext));
             this.ToolManager.Add(new HSLTool(this.toolContext));
             this.ToolManager.Add(new NoiseEstimationTool(this.toolContext));
-            this.ToolManager.Add(new PhotoMontageTool(this.toolContext));
             this.ToolManager.Add(new WhiteBalanceTool(this.toolContext));
             this.ToolManager.Add(new GeometryFilterTool(this.toolContext));
         }

@@ -195,7 +195,10 @@ public class ToolPaletteTests
 
         var reached = PaletteTools(editor).Concat(commands).ToHashSet();
 
-        Assert.Contains("PhotoMontageTool", Registered(engine));
+        Assert.Contains("HSLTool", Registered(engine));
+        // These two need RenderingEngineCutter8, an engine the editor never creates.
+        Assert.DoesNotContain("PhotoMontageTool", Registered(engine));
+        Assert.DoesNotContain("GrabCutTool", Registered(engine));
         Assert.Empty(Registered(engine).Except(reached));
     }
 }

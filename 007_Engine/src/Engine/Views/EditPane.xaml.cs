@@ -225,9 +225,7 @@ namespace Engine.Views
                 { WhiteBalancePalette, typeof(WhiteBalanceTool) },
                 { ColorRangeFilterPalette, typeof(ColorRangeFilterTool) },
                 { ClusterMaskPalette, typeof(ClusterMaskTool) },
-                { GrabCutPalette, typeof(GrabCutTool) },
                 { NoiseEstimationPalette, typeof(NoiseEstimationTool) },
-                { PhotoMontagePalette, typeof(PhotoMontageTool) },
             };
             foreach (var pair in toolPalettes)
             {
