@@ -17,7 +17,6 @@ using Calretec.Engine.Tools;
 using Engine.Converters;
 using Engine.Properties;
 using Engine.ViewModels;
-using Engine.Models;
 using StringTable = Calretec.Boost.Properties.StringTable;
 using Calretec.Engine.Tools.Behaviors;
 using Window = System.Windows.Window;
@@ -83,13 +82,136 @@ namespace Engine.Views
                 Application.Current.MainWindow.WindowState = WindowState.Normal;
             }
 
-            var commandLine = EditorCommandLine.Parse(args);
+            // Loader!
+            
+            const String runLoaderOnExitArgument = "-runloader";
 
-            if (commandLine.RunLoaderOnExit) App.RunLoaderOnExit = true;
-            if (commandLine.ExternalEditorName != null) _vm.ExternalEditorName = commandLine.ExternalEditorName;
-            if (commandLine.HasExitAndReturnTo) App.ExitAndReturnTo = commandLine.ExitAndReturnTo;
+            // List.Remove drops only the first occurrence. A repeated switch stays in the list and
+            // could end up as the file to open.
+            if (args.Contains(runLoaderOnExitArgument))
+            {
+                args.Remove(runLoaderOnExitArgument);
 
-            var dirtyAfterOpen = commandLine.DirtyAfterOpen;
+                App.RunLoaderOnExit = true;
+            }
+
+            const String editAndReturnArgument = "-editandreturn";
+            const String editAndReturnArgumentPhotoEditor = "-editpe";
+            const String editAndReturnArgumentPhotoClip = "-editpc";
+            const String editAndReturnArgumentPhotoEraser = "-editpr";
+            const String editAndReturnArgumentPhotoFocus = "-editpf";
+            const String editAndReturnArgumentPhotoPrint = "-editpp";
+            const String editAndReturnArgumentPhotoMaximizer = "-editpm";
+
+            // The long form expects the path of the calling executable as the next argument. The
+            // short -editXX switches are only honoured when this long form is absent.
+            if (args.Contains(editAndReturnArgument))
+            {
+                Int32 index = args.IndexOf(editAndReturnArgument);
+
+                // A trailing -editandreturn with nothing after it is still removed. No return
+                // target is set in that case.
+                if (args.Count > index + 1)
+                {
+                    String exitAndReturnTo = args[index + 1];
+
+                    // Builds a display name from the executable path. For example,
+                    // "…\PhotoEditor.vshost.exe" gives "PhotoEditor.vshost", then "Photo
+                    // Editor.vshost", then "Photo Editor". The name is set even when the file does
+                    // not exist.
+                    _vm.ExternalEditorName = Path.GetFileNameWithoutExtension(exitAndReturnTo)
+                            .Replace("PhotoEditor", "Photo Editor")
+                            .Replace(".exe", String.Empty)
+                            .Replace(".vshost", String.Empty);
+
+                    // The return target is only recorded for an existing file. Without it, the
+                    // image is not opened in external-edit mode further down.
+                    if (File.Exists(exitAndReturnTo)) App.ExitAndReturnTo = exitAndReturnTo;
+
+                    // The path after the switch is removed before the switch itself. Removing
+                    // index first would shift the path down to index and leave RemoveAt(index + 1)
+                    // pointing past it.
+                    args.RemoveAt(index + 1);
+                }
+
+                args.RemoveAt(index);
+                // Any short switches passed along with the long form are discarded. Otherwise one
+                // of them could be taken as the file name.
+                args.Remove(editAndReturnArgumentPhotoPrint);
+                args.Remove(editAndReturnArgumentPhotoEditor);
+                args.Remove(editAndReturnArgumentPhotoFocus);
+                args.Remove(editAndReturnArgumentPhotoEraser);
+                args.Remove(editAndReturnArgumentPhotoMaximizer);
+                args.Remove(editAndReturnArgumentPhotoClip);
+            }
+            else
+            {
+                // The short switches are checked one after another and each overwrites the name
+                // and target. If several are given, the last block that matches wins, so Photo
+                // Maximizer beats Print Editor, and so on.
+                if (args.Contains(editAndReturnArgumentPhotoEditor))
+                {
+                    args.Remove(editAndReturnArgumentPhotoEditor);
+
+                    _vm.ExternalEditorName = "Photo Editor";
+                    App.ExitAndReturnTo = AppEnvironment.PhotoEditorPath;
+                }
+
+                if (args.Contains(editAndReturnArgumentPhotoClip))
+                {
+                    args.Remove(editAndReturnArgumentPhotoClip);
+
+                    _vm.ExternalEditorName = "Photo Clips";
+                    App.ExitAndReturnTo = AppEnvironment.PhotoClipPath;
+                }
+
+                if (args.Contains(editAndReturnArgumentPhotoEraser))
+                {
+                    args.Remove(editAndReturnArgumentPhotoEraser);
+
+                    _vm.ExternalEditorName = "Photo Eraser";
+                    App.ExitAndReturnTo = AppEnvironment.PhotoEraserPath;
+                }
+
+                if (args.Contains(editAndReturnArgumentPhotoFocus))
+                {
+                    args.Remove(editAndReturnArgumentPhotoFocus);
+
+                    _vm.ExternalEditorName = "Photo Focus";
+                    App.ExitAndReturnTo = AppEnvironment.PhotoFocusPath;
+                }
+
+                if (args.Contains(editAndReturnArgumentPhotoPrint))
+                {
+                    args.Remove(editAndReturnArgumentPhotoPrint);
+
+                    _vm.ExternalEditorName = "Print Editor";
+                    App.ExitAndReturnTo = AppEnvironment.PhotoPrintPath;
+                }
+
+                if (args.Contains(editAndReturnArgumentPhotoMaximizer))
+                {
+                    args.Remove(editAndReturnArgumentPhotoMaximizer);
+
+                    _vm.ExternalEditorName = "Photo Maximizer";
+                    App.ExitAndReturnTo = AppEnvironment.PhotoMaximizerPath;
+                }
+            }
+            
+            // Load document!
+
+            const String dirtyAfterOpenArgument = "-dirty";
+
+            var dirtyAfterOpen = false;
+
+            // "-dirty" marks the opened image as changed. It also hands the file to the temp-file
+            // manager for deletion, so only pass it for a throwaway copy.
+            if (args.Contains(dirtyAfterOpenArgument))
+            {
+                args.Remove(dirtyAfterOpenArgument);
+
+                dirtyAfterOpen = true;
+            }
 
             // Only the first remaining argument is used. Further arguments are ignored, and an
             // argument that is not an acceptable image or does not exist is skipped without any

@@ -1,7 +1,6 @@
 using Editor.DesignSurface.Tools;
 using Microsoft.Win32;
 using Calretec.Boost.Properties;
-using Calretec.Boost.Models;
 using Calretec.Controls;
 using Calretec.Core.MVVM;
 using Calretec.Core.Undo;
@@ -410,20 +409,29 @@ namespace Calretec.Boost.ViewModels
         }
 
         #region Recent items
-        private RecentItemList _recentItemList;
+        private ObservableCollection<string> _recentItems;
 
         /// <summary>
-        /// The list itself lives in RecentItemList; it is created on first use and reads
-        /// RecentDocuments then.
+        /// Built lazily on first use from RecentDocuments, keeping only files that still exist and
+        /// dropping duplicates. Later changes to RecentDocuments do not rebuild it.
         /// </summary>
-        private RecentItemList RecentItemList
+        private void EnsureRecentItems()
         {
-            get
+            if (_recentItems != null)
+                return;
+            var recentItems = new List<string>();
+            if (RecentDocuments != null)
             {
-                if (_recentItemList == null)
-                    _recentItemList = new RecentItemList(() => RecentDocuments, OnRecentItemsCollectionChanged);
-                return _recentItemList;
+                foreach (var item in RecentDocuments)
+                {
+                    if (File.Exists(item) && !recentItems.Contains(item))
+                        recentItems.Add(item);
+                }
             }
+
+            _recentItems = new ObservableCollection<string>(recentItems);
+
+            _recentItems.CollectionChanged += OnRecentItemsCollectionChanged;
         }
 
         /// <summary>
@@ -431,7 +439,13 @@ namespace Calretec.Boost.ViewModels
         /// </summary>
         public ReadOnlyObservableCollection<string> RecentItems
         {
-            get { return RecentItemList.RecentItems; }
+            get
+            {
+                EnsureRecentItems();
+                // A new read-only wrapper is returned on each call, but every wrapper is over the
+                // same list, so all of them see later changes.
+                return new ReadOnlyObservableCollection<string>(_recentItems);
+            }
         }
         protected virtual void OnRecentItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
@@ -442,7 +456,8 @@ namespace Calretec.Boost.ViewModels
         /// </summary>
         public void ClearRecentItems()
         {
-            RecentItemList.ClearRecentItems();
+            EnsureRecentItems();
+            _recentItems.Clear();
         }
 
         /// <summary>
@@ -450,7 +465,15 @@ namespace Calretec.Boost.ViewModels
         /// </summary>
         public void CheckRecentItems()
         {
-            RecentItemList.CheckRecentItems();
+            EnsureRecentItems();
+            var i = _recentItems.Count;
+            // The loop walks backwards so that RemoveAt does not shift entries that have not been
+            // checked yet.
+            while (i-- > 0)
+            {
+                if (!File.Exists(_recentItems[i]))
+                    _recentItems.RemoveAt(i);
+            }
         }
 
         /// <summary>
@@ -459,7 +482,10 @@ namespace Calretec.Boost.ViewModels
         /// <param name="path">The path to remove</param>
         public void RemoveRecentItem(string path)
         {
-            RecentItemList.RemoveRecentItem(path);
+            EnsureRecentItems();
+            if (!_recentItems.Contains(path))
+                return;
+            _recentItems.Remove(path);
         }
 
         /// <summary>
@@ -472,8 +498,29 @@ namespace Calretec.Boost.ViewModels
             // list.
             if (IsEditingExternalImage)
                 return;
-            if (RecentItemList.AddToRecentItems(path))
+            EnsureRecentItems();
+            // Paths whose files no longer exist are pruned first, so the index and size limit
+            // below only count files that exist.
+            CheckRecentItems();
+            if (!File.Exists(path))
+                return;
+            if (_recentItems.Contains(path))
+            {
+                var index = _recentItems.IndexOf(path);
+                // A path already at the top is left alone and is not added to the jump list again.
+                if (index <= 0) return;
+                _recentItems.Move(index, 0);
                 JumpList.AddToRecentCategory(path);
+                return;
+            }
+            _recentItems.Insert(0, path);
+            // The list is capped at 8 entries. After inserting at the front, the ninth entry
+            // (index 8) is the oldest one, and it is dropped.
+            if (_recentItems.Count > 8)
+            {
+                _recentItems.RemoveAt(8);
+            }
+            JumpList.AddToRecentCategory(path);
         }
 
         /// <summary>
