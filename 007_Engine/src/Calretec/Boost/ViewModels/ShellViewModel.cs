@@ -829,10 +829,16 @@ namespace Calretec.Boost.ViewModels
                 {
                     using (var stream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
                     {
-                        // When duplicating, the stream opens with no file name. The new document
-                        // then has no path, so the first save goes through Save As, and nothing is
-                        // added to the recent items.
-                        OpenProject(stream, duplicate ? null : fileName, addToRecentFiles: !forcereload);
+                        // The stream only checks that the file can be read before the open
+                        // picture is closed: the engine reads the picture from the document's
+                        // path, and the end of its load is heard through the document's Ready
+                        // (OnOpenedProjectReady).
+                        // When duplicating, the new document then has no path, so the first save
+                        // goes through Save As, and nothing is added to the recent items.
+                        if (_OpenProject(fileName, OnOpenedProjectReady) && !duplicate && !forcereload)
+                            AddToRecentItems(fileName);
+                        if (duplicate)
+                            ActiveDocument.Path = null;
                         if (forcereload)
                         { //reset filename to original for "reload"
                             // After a reload the document keeps its previous path, which may
@@ -893,6 +899,26 @@ namespace Calretec.Boost.ViewModels
         private void OnProjectReady(object sender, List<Exception> e)
         {
             _ready?.Invoke(sender, e);
+        }
+
+        /// <summary>
+        /// Raised from the engine's load task when it ends. A picture whose pyramid could not be
+        /// built is closed, which ends its loading, and reported as one that cannot be opened.
+        /// </summary>
+        private void OnOpenedProjectReady(object sender, List<Exception> errors)
+        {
+            var engine = sender as BaseRenderingEngine;
+            if (engine == null || engine.IsReady)
+                return;
+            Application.Current?.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                // A picture closed or replaced in the meantime is left alone.
+                if ((ActiveViewModel as Calretec.Engine.ViewModels.EngineViewModel)?.RenderingEngine != engine)
+                    return;
+                RemoveRecentItem(ActiveDocument.Path);
+                ReallyCloseProject();
+                ShowCannotOpenProjectMessage(errors.LastOrDefault());
+            }));
         }
 
 
