@@ -56,6 +56,22 @@ public partial class InstanceExecutor
     {
     }
 
+    /// <summary>A folder's cover: the cover of its first item that has one (empty when none has).</summary>
+    private byte[] FirstCover(List<DbBase> items)
+    {
+        foreach (DbBase item in items)
+        {
+            using Stream cover = Thumbnails_GetThumbnail(item);
+            if (cover?.Length > 0)
+            {
+                var bytes = new MemoryStream();
+                cover.CopyTo(bytes);
+                return bytes.ToArray();
+            }
+        }
+        return Array.Empty<byte>();
+    }
+
     // ---- lookups and filters ----
 
     /// <summary>The picture or record with the id, as a physical object, or null.</summary>

@@ -66,6 +66,7 @@ public partial class InstanceExecutor
         Fabric.Executor = this;
         // Covers come from the stored thumbnails until the program registers its own renderer.
         DBToBusinessLogic ??= new StoredThumbnails();
+        BuildFolderCover = FirstCover;
     }
 
     public Instance Library => yr;

@@ -84,6 +84,9 @@ public class TreeRefreshTests : IDisposable
         File.WriteAllBytes(path, Jpeg);
         Messages.Instance.Publish(new ImportRequestRegular(new ImportRequest { HasNoUI = true, StoreEventInDB = true, EventName = "Beach", ElementsInDirectory = new List<FileSystemInfoExt> { new FileInfoExt(path) } }));
         Assert.True(SpinWait.SpinUntil(() => Shown == 2, TimeSpan.FromSeconds(10)));
+        // The folder imported is among the folders the tree shows (rebuilt before it was asked to show them).
+        InstanceExecutor ex = DB.DBInstance.Executor;
+        Assert.Equal(ex.GetActualFirstPaths(), ((VirtualFolderNode)ex.VirtualFolders).GetNestedPaths());
     }
 
     [Fact]

@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using AppSettings;
+using uCoreServices;
+using uStorage;
 using uStorage.Command;
 using uStorage.Data;
 using Xunit;
@@ -82,6 +86,43 @@ namespace Storage.Tests
             db.ExecCommand(new Folder_SetCover(folder, p1));
 
             Assert.Equal(p1.ObjID, folder.GetCoverFileId());
+        }
+
+        [Fact]
+        public void FolderThumbnail_IsTheCoverOfItsFirstAlbum()
+        {
+            var db = TestLibrary.CreateNew();
+            var ex = db.Executor;
+            byte[] thumbnail = { 1, 2, 3, 4 };
+            var p1 = TestPictures.Add(db, "1.jpg", new DateTime(2020, 3, 1), thumbnail: thumbnail);
+            var folder = db.ExecCommand(new Folder_CreateNewInFolder(ex.RootFolder, "Trips"));
+            var album = db.ExecCommand(new Album_CreateNewInFolder(folder, "Rome"));
+            db.ExecCommand(new PictureFileParent_AddPictureFiles(album, new List<PictureFile> { p1 }));
+
+            using var cover = (MemoryStream)ex.Thumbnails_GetThumbnail(folder);
+
+            Assert.Equal(thumbnail, cover.ToArray());
+        }
+
+        [Fact]
+        public void FoldersOnDisk_RebuiltByTheirCommand_FollowTheSortChosen()
+        {
+            var db = TestLibrary.CreateNew();
+            foreach (var (name, changed) in new[] { ("b", new DateTime(2020, 1, 1)), ("a", new DateTime(2022, 1, 1)), ("c", new DateTime(2021, 1, 1)) })
+            {
+                TestPictures.Add(db, name + ".jpg", changed, folder: name);
+                Directory.SetLastWriteTime(Path.Combine(AppSetting.RootPath, name), changed);
+            }
+            string[] Shown() => ((VirtualFolderNode)db.Executor.VirtualFolders).Nodes.Select(n => Path.GetFileName(((VirtualFolderNode)n).Name)).ToArray();
+
+            // The values the folders menu sets (its items' tags), the flat layout rebuilt as the tree does.
+            Settings.ProjectSettings.TreePanel.FoldersSort = Enum.Parse<Tree_SortAlbums>("Oldest");
+            db.ExecCommand(new RebuildFoldersTree(true, false));
+            Assert.Equal(new[] { "b", "c", "a" }, Shown());
+
+            Settings.ProjectSettings.TreePanel.FoldersSort = Enum.Parse<Tree_SortAlbums>("RecentChanged");
+            db.ExecCommand(new RebuildFoldersTree(true, false));
+            Assert.Equal(new[] { "a", "c", "b" }, Shown());
         }
     }
 }

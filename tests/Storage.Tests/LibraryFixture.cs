@@ -50,14 +50,14 @@ namespace Storage.Tests
         private static readonly byte[] Jpeg = { 0xFF, 0xD8, 0xFF, 0xE0, 0x00, 0x10, 0x4A, 0x46, 0x49, 0x46, 0x00, 0x01, 0xFF, 0xD9 };
 
         /// <summary>
-        /// Writes a picture file next to the library and adds it with the given metadata, as the
-        /// import does after reading the file.
+        /// Writes a picture file next to the library (in its folder) and adds it with the given
+        /// metadata, as the import does after reading the file.
         /// </summary>
         public static PictureFile Add(DB db, string name, DateTime taken, IEnumerable<string> keywords = null,
             string camera = "", int rating = 0, string description = "", byte[] thumbnail = null,
-            IEnumerable<MetaData_Face> faces = null, MetaData_GPS gps = null, MetaData_IPTC iptc = null)
+            IEnumerable<MetaData_Face> faces = null, MetaData_GPS gps = null, MetaData_IPTC iptc = null, string folder = "photos")
         {
-            string dir = Path.Combine(AppSetting.RootPath, "photos");
+            string dir = Path.Combine(AppSetting.RootPath, folder);
             Directory.CreateDirectory(dir);
             string path = Path.Combine(dir, name);
             File.WriteAllBytes(path, Jpeg);

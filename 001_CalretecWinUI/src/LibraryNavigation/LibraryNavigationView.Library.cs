@@ -1,5 +1,7 @@
 using System.Reactive.Linq;
+using System.Runtime.InteropServices.WindowsRuntime;
 using Calretec.BusinessLogic;
+using Microsoft.UI.Xaml.Media.Imaging;
 using uCoreServices;
 using uCoreServices.TreeView;
 using uStorage;
@@ -44,6 +46,7 @@ public sealed partial class LibraryNavigationView
         _libraryJoined = true;
         ViewModel.FoldersProjector = root => FolderRow(root, null, Settings.ProjectSettings.TreePanel.LayoutNested);
         ViewModel.RefreshHandler = ShowLibrary;
+        ViewModel.FolderCoversRefreshHandler = ShowFolderCovers;
         ViewModel.RenameHandler = (node, name) =>
         {
             var result = LibraryTreeCommands.Rename(node.SourceNode, name);
@@ -117,5 +120,40 @@ public sealed partial class LibraryNavigationView
     private static IEnumerable<VirtualFolderNode> Stored(VirtualFolderNode node)
     {
         return node.Nodes.OfType<VirtualFolderNode>().SelectMany(n => (n.Object is FirstPath ? new[] { n } : Array.Empty<VirtualFolderNode>()).Concat(Stored(n)));
+    }
+
+    /// <summary>
+    /// The rows of the folders on disk show the folder's cover (made by the library from the first
+    /// pictures in and under the folder) at the size chosen in the folders menu, or no cover.
+    /// </summary>
+    private async void ShowFolderCovers()
+    {
+        Tree_FoldersCover size = Settings.ProjectSettings.TreePanel.FoldersCover;
+        InstanceExecutor executor = DB.DBInstance.Executor;
+        foreach (NavigationNodeViewModel row in FolderRows(ViewModel.FoldersRoot).ToList())
+        {
+            byte[] cover = size == Tree_FoldersCover.None || row.SourceNode is not VirtualFolderNode node ? null
+                : await Task.Run(() => executor.BuildFolderCover(executor.VirtualFolder_GetContent(node, true).OfType<DbBase>().Take(4).ToList()));
+            // A choice made meanwhile has its own pass.
+            if (Settings.ProjectSettings.TreePanel.FoldersCover != size)
+            {
+                return;
+            }
+            row.CoverSize = size == Tree_FoldersCover.Large ? 48 : 24;
+            row.Cover = cover?.Length > 0 ? await CoverImage(cover, row.CoverSize) : null;
+        }
+    }
+
+    private static async Task<BitmapImage> CoverImage(byte[] cover, double size)
+    {
+        var image = new BitmapImage { DecodePixelWidth = (int)size };
+        using var stream = new MemoryStream(cover).AsRandomAccessStream();
+        await image.SetSourceAsync(stream);
+        return image;
+    }
+
+    private static IEnumerable<NavigationNodeViewModel> FolderRows(NavigationNodeViewModel root)
+    {
+        return root?.Children.SelectMany(row => FolderRows(row).Prepend(row)) ?? Enumerable.Empty<NavigationNodeViewModel>();
     }
 }

@@ -450,10 +450,14 @@ namespace Calretec.WinUI.LibraryNavigation
 
             try
             {
-                // Reading the virtual folder tree runs off the UI thread. Everything after the
-                // await runs on the captured context, so the view-model updates stay on the UI
-                // thread.
-                var tree = await System.Threading.Tasks.Task.Run(() => uStorage.DB.DBInstance.Executor.VirtualFolders);
+                // Rebuilding the virtual folder tree (in the layout and sort chosen) and reading it
+                // run off the UI thread. Everything after the await runs on the captured context,
+                // so the view-model updates stay on the UI thread.
+                var tree = await System.Threading.Tasks.Task.Run(() =>
+                {
+                    uStorage.DB.DBInstance.ExecCommand(new uStorage.Command.RebuildFoldersTree(true, nested));
+                    return uStorage.DB.DBInstance.Executor.VirtualFolders;
+                });
 
                 // A newer rebuild, or NotifyExternalFoldersRebuild, has bumped the generation, so
                 // this result is stale. Returning here also skips applying it to the database.

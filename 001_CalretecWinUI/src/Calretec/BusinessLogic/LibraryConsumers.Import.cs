@@ -3,6 +3,7 @@ using Calretec.BusinessLogic.Import;
 using uCoreServices;
 using uCoreServices.FAL;
 using uCoreServices.Jobs;
+using uStorage.Command;
 
 namespace Calretec.BusinessLogic
 {
@@ -24,8 +25,13 @@ namespace Calretec.BusinessLogic
             // New files of the tracked folders are imported quietly, with no page and no event.
             this.tracker = new FolderTracker(files => JobManager.Instance.Add(new Job_Import(files, null, false, confirmFirst: false)));
             this.subscriptions.Add(this.tracker);
-            // An import that ended (its folders and event are in the library) shows in the tree.
-            Add(bus.Observe<JobStatusDelete>().Where(e => e.o is Job_Import).ObserveOnUI(), _ => TreeChanged());
+            // An import that ended (its folders and event are in the library) shows in the tree:
+            // the folders are rebuilt in the layout and sort chosen, then the tree is shown again.
+            Add(bus.Observe<JobStatusDelete>().Where(e => e.o is Job_Import).ObserveOnUI(), _ =>
+            {
+                this.exec(new RebuildFoldersTree(true, Settings.ProjectSettings.TreePanel.LayoutNested));
+                TreeChanged();
+            });
         }
 
         /// <summary>The library has loaded: the tracked folders are looked at and watched.</summary>

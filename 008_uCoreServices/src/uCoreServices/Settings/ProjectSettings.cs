@@ -35,8 +35,11 @@ namespace uCoreServices
     public enum WindowBackdrop { Acrylic, Mica, Solid }
     public enum MouseWheel_Action { Zooms, Navigates }
     public enum Tree_FoldersCover { None, Small, Large }
-    /// <summary>Sort order of albums and folders in the tree.</summary>
-    public enum Tree_SortAlbums { ByName, Date, DateInv, NewToOld, OldToNew, Newest, Oldest, RecentChanged }
+    /// <summary>
+    /// Sort order of albums and folders in the tree. The folders menu's Oldest and RecentChanged are
+    /// the orders the folder list reads as DateInv and Date (Newest is its default order).
+    /// </summary>
+    public enum Tree_SortAlbums { ByName, Date, DateInv, NewToOld, OldToNew, Newest, Oldest = DateInv, RecentChanged = Date }
     public enum ThumbnailLayoutMode { Default, Square, LineFlow }
 
     [ProtoContract]
