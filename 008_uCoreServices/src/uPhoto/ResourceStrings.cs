@@ -485,6 +485,12 @@ namespace uPhoto
             public static string New_folder { get; set; } = "New folder";
             public static string New_smart_album { get; set; } = "New smart album";
             public static string New_live_album { get; set; } = "New live album";
+            public static string Add_photos { get; set; } = "Add photos";
+            public static string Edit_smart_album { get; set; } = "Edit smart album";
+            public static string Refresh_album { get; set; } = "Refresh album";
+            public static string Rename { get; set; } = "Rename";
+            public static string Open_in_Explorer { get; set; } = "Open in Explorer";
+            public static string Import_folder { get; set; } = "Import folder";
         }
 
         public static class frmExportPhotos

@@ -19,9 +19,19 @@ namespace Calretec.BusinessLogic
         }
 
         /// <summary>
-        /// Binds a flyout under a hidden key: kept like any named flyout (its items carry their actions
-        /// by their tags; their captions are the program's hidden strings, not given here).
+        /// Binds a tree's flyout under a hidden key: kept like any named flyout, and its items, which
+        /// carry their actions by their tags, get their captions by tag from MenuDescription.TreeMenu.
         /// </summary>
-        public static void axd(MenuFlyout flyout, string key) => Bind(flyout, key);
+        public static void axd(MenuFlyout flyout, string key)
+        {
+            Bind(flyout, key);
+            foreach (MenuFlyoutItem item in flyout.Items.OfType<MenuFlyoutItem>())
+            {
+                if (item.Tag is string tag && MenuDescription.TreeMenu.TryGetValue(tag, out string caption))
+                {
+                    item.Text = caption;
+                }
+            }
+        }
     }
 }

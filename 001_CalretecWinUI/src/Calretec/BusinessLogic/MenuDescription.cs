@@ -52,5 +52,25 @@ namespace Calretec.BusinessLogic
             "SubSetFlag", "SubSetFavorite", "RotateClockwise", "RotateCounterclockwise", "SubGeoTagImages",
             "SubProtect", "SubEdit", "SubOpenInExplorer", "SendByEmail", "SubMoveToTrash",
         }.ToDictionary(tag => tag, _ => new ContextMenuDesc());
+
+        /// <summary>
+        /// The tree's row menu and the albums header's "+" menu: each item's caption by its tag (the
+        /// Delete item's tag is set for the row, as DeleteAlbum or RemoveFolder); FlyoutBinder.axd sets them.
+        /// </summary>
+        public static Dictionary<string, string> TreeMenu => new Dictionary<string, string>
+        {
+            ["Add_photos"] = ResourceStrings.Tree.Add_photos,
+            ["Edit_smart_album"] = ResourceStrings.Tree.Edit_smart_album,
+            ["Refresh_album"] = ResourceStrings.Tree.Refresh_album,
+            ["Rename"] = ResourceStrings.Tree.Rename,
+            ["DeleteAlbum"] = ResourceStrings.Toolbar.Delete,
+            ["RemoveFolder"] = ResourceStrings.Toolbar.Delete,
+            ["Open_in_Explorer"] = ResourceStrings.Tree.Open_in_Explorer,
+            ["Import_folder"] = ResourceStrings.Tree.Import_folder,
+            ["New_album"] = ResourceStrings.Tree.New_album,
+            ["New_smart_album"] = ResourceStrings.Tree.New_smart_album,
+            ["New_live_album"] = ResourceStrings.Tree.New_live_album,
+            ["New_folder"] = ResourceStrings.Tree.New_folder,
+        };
     }
 }
