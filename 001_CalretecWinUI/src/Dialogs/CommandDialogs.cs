@@ -10,16 +10,18 @@ namespace Calretec.WinUI.Dialogs;
 
 /// <summary>
 /// What the library commands ask of the user and hand to the system, shown over a part of the
-/// main window: a text or password prompt, a message and the system's share panel.
+/// main window: a text or password prompt, a message, the system's share panel and the tree's
+/// smart album editor.
 /// </summary>
 public static class CommandDialogs
 {
-    /// <summary>The commands of the consumers ask and tell over the element's window.</summary>
+    /// <summary>The commands of the consumers and the tree's smart album editor ask and tell over the element's window.</summary>
     public static void Attach(LibraryConsumers consumers, UIElement over)
     {
         consumers.AskText = (title, text, password) => AskAsync(over.XamlRoot, title, text, password);
         consumers.TellUser = message => Tell(over.XamlRoot, message);
         consumers.ShareFiles = files => Share(WindowOf(over), files);
+        LibraryTreeCommands.EditSmartAlbum = editor => _ = new SmartAlbumEditor(editor) { XamlRoot = over.XamlRoot }.ShowAsync();
     }
 
     /// <summary>A prompt for a text (or a password); null when cancelled.</summary>

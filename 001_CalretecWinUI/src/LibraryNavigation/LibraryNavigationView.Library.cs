@@ -44,6 +44,7 @@ public sealed partial class LibraryNavigationView
         _libraryJoined = true;
         ViewModel.FoldersProjector = root => FolderRow(root, null, Settings.ProjectSettings.TreePanel.LayoutNested);
         ViewModel.RefreshHandler = ShowLibrary;
+        // CommitRename keeps the editor open on the first value: open while the name is refused.
         ViewModel.RenameHandler = (node, name) =>
         {
             var result = LibraryTreeCommands.Rename(node.SourceNode, name);
@@ -51,12 +52,11 @@ public sealed partial class LibraryNavigationView
             {
                 node.DisplayName = name.Trim();
             }
-            return result;
+            return (!result.success, result.error);
         };
         ViewModel.DeleteRequested += node => ShowChanged(null, false, () => LibraryTreeCommands.Delete(node.SourceNode));
         NodeActivated += node => uCoreServices.DataContext.Instance.Navigate(node.SourceNode);
         MenuActionRequested += (action, node) => ShowChanged(LibraryTreeCommands.Run(action, node?.SourceNode), true);
-        LibraryTreeCommands.EditSmartAlbum = editor => _ = new Dialogs.SmartAlbumEditor(editor) { XamlRoot = XamlRoot }.ShowAsync();
         TreeDropRequested += (drag, dragged, target) => ShowChanged(LibraryTreeCommands.Drop(drag, dragged, target as ITreeNode), false);
         // The row of what the navigation shows is the selected one (after a tab, Back or a search too).
         Messages.Instance.Observe<NavigationCompleted>().ObserveOnUI()

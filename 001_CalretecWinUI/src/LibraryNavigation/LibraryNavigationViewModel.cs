@@ -382,13 +382,13 @@ namespace Calretec.WinUI.LibraryNavigation
                 return null;
             }
 
-            // With no RenameHandler the result is (false, null): the editor stays open and no
-            // error is shown.
+            // With no RenameHandler the result is (false, null): editing ends and no error is
+            // shown.
             var (success, error) = RenameHandler?.Invoke(node, node.EditText) ?? (false, null);
 
-            // A successful rename closes the editor; a failed one keeps it open. The error is
-            // stored and also returned to the caller.
-            node.IsEditing = !success;
+            // IsEditing is set to the handler's first value, so the handler decides whether the
+            // editor stays open. The error is stored and also returned to the caller.
+            node.IsEditing = success;
             RenameError = error;
             return error;
         }
