@@ -8,19 +8,26 @@ namespace Calretec.Engine.Models
     /// </summary>
     public static class LayerModelExtensions
     {
-        public static GraduatedFilterModel ToModel(this GraduatedFilterInfo info)
+        // Graduated and radial filters hold points relative to the picture (0..1), a radial
+        // filter's RadiusX relative to its width and RadiusY to its height, and its angle less the
+        // crop's (RadialFilterInfoViewModel); the render chain's transform puts them in its pixels.
+        public static GraduatedFilterModel ToModel(this GraduatedFilterInfo info, float3x3 transform)
         {
-            var model = new GraduatedFilterModel(info.StartPoint, info.EndPoint) { MidPoint = info.MidPoint, FilterType = info.FilterType };
+            var model = new GraduatedFilterModel(transform.Transform(info.StartPoint), transform.Transform(info.EndPoint)) { MidPoint = info.MidPoint, FilterType = info.FilterType };
             return CopyAdjustments(info, model);
         }
 
-        public static RadialFilterModel ToModel(this RadialFilterInfo info)
+        public static RadialFilterModel ToModel(this RadialFilterInfo info, float3x3 transform)
         {
-            var model = new RadialFilterModel(info.Center, info.RadiusX, info.RadiusY) { Angle = info.Angle, Feather = info.Feather };
+            var axisX = transform.Transform(new Vector(info.RadiusX, 0));
+            var model = new RadialFilterModel(transform.Transform(info.Center), axisX.Length, transform.Transform(new Vector(0, info.RadiusY)).Length) { Angle = info.Angle + Vector.AngleBetween(new Vector(1, 0), axisX), Feather = info.Feather };
             return CopyAdjustments(info, model);
         }
 
-        public static DustModel ToModel(this DustInfo info) => new DustModel(info.Center, info.Radius, info.Source, info.Opacity, info.Feather);
+        // A dust spot's centre and source are relative to the picture (0..1) and its radius r is
+        // 0.1 r² of its diagonal (DustInfoViewModel); the transform and diagonal are the render's.
+        public static DustModel ToModel(this DustInfo info, float3x3 transform, double diagonal) =>
+            new DustModel(transform.Transform(info.Center), 0.1 * info.Radius * info.Radius * diagonal, transform.Transform(info.Source), info.Opacity, info.Feather) { Mode = info.Mode };
 
         // The layers below hold points relative to the picture (0..1) and radii relative to its
         // long edge; the render chain's transform and long edge (destMax) put them in its pixels.

@@ -88,13 +88,13 @@ namespace Calretec.Engine.Models
             if (settings.GraduatedFilter is object && settings.GraduatedFilter.AffectsRender)
             {
                 maskHelper.GraduatedFilters.AddRange(from p in settings.GraduatedFilter.GraduatedFilters
-                                                     select p.ToModel());
+                                                     select p.ToModel(transform));
             }
 
             if (settings.RadialFilter is object && settings.RadialFilter.AffectsRender)
             {
                 maskHelper.RadialFilters.AddRange(from p in settings.RadialFilter.RadialFilters
-                                                  select p.ToModel());
+                                                  select p.ToModel(transform));
             }
 
             if (settings.PaintFilter is object && settings.PaintFilter.AffectsRender)
@@ -223,8 +223,8 @@ namespace Calretec.Engine.Models
             // are masked filters too.
             if (settings.Mask is object && settings.Mask.AffectsRender)
             {
-                maskHelper.GraduatedFilters.AddRange(from p in settings.Mask.GraduatedFilters select p.ToModel());
-                maskHelper.RadialFilters.AddRange(from p in settings.Mask.RadialFilters select p.ToModel());
+                maskHelper.GraduatedFilters.AddRange(from p in settings.Mask.GraduatedFilters select p.ToModel(transform));
+                maskHelper.RadialFilters.AddRange(from p in settings.Mask.RadialFilters select p.ToModel(transform));
                 maskHelper.PaintFilters.AddRange(from p in settings.Mask.PaintFilters select p.ToModel(transform, destMax));
             }
 
@@ -252,7 +252,8 @@ namespace Calretec.Engine.Models
 
             if (settings.Dust is object && settings.Dust.AffectsRender)
             {
-                var dusts = (from p in settings.Dust.Dusts select p.ToModel()).ToList();
+                // Dust comes before the crop: its spots go into the oriented picture's pixels.
+                var dusts = (from p in settings.Dust.Dusts select p.ToModel(float3x3.CreateScaling((float)destWidth, (float)destHeight), destDiagonal)).ToList();
                 // The dust repair radius of 10 is given in full-resolution pixels and scales with
                 // the render, so a preview at scale 0.5 uses 5.
                 source = new DustCleanedBitmap(source, dusts, 10 * scale, 1);
@@ -361,11 +362,13 @@ namespace Calretec.Engine.Models
             #endregion
 
             #region White Balance
-            // The white balance tool's temperature and tint (its picked kelvin has no 004 class,
-            // see README.md) shift the white as the basic adjustments' ones do.
-            if (settings.WhiteBalance is object && settings.WhiteBalance.AffectsRender && (!settings.WhiteBalance.Temperature.IsZero() || !settings.WhiteBalance.Tint.IsZero()))
+            // The white balance tool's temperature and tint shift the white as the basic
+            // adjustments' ones do; its picked kelvin (WhiteBalanceBehavior) is balanced to the
+            // default one, the temperature GetCCTAt gives a neutral grey.
+            if (settings.WhiteBalance is object && settings.WhiteBalance.AffectsRender)
             {
-                source = new ExposureAndWhiteBalanceBitmap(source, ColorSpaces.sRGB, 0, settings.WhiteBalance.Temperature, settings.WhiteBalance.Tint, 0, 1, 0);
+                source = new ExposureAndWhiteBalanceBitmap(source, ColorSpaces.sRGB, 0, settings.WhiteBalance.Temperature, settings.WhiteBalance.Tint, 0, 1, 0,
+                    kelvin: settings.WhiteBalance.TemperatureKelvin, neutralKelvin: WhiteBalanceSettings.DefaultTemperature);
             }
             #endregion
 

@@ -32,7 +32,7 @@ public class ColorTemperatureBitmap : ChainedBitmap
     /// largest channel becomes 1; for example, a warm K gives a red multiplier of 1 with green and
     /// blue below 1.
     /// </summary>
-    void GetColorWhitePoint(float K, out float Rx, out float Gx, out float Bx)
+    public static void GetColorWhitePoint(float K, out float Rx, out float Gx, out float Bx)
     {
         if (K < MinK)
         {

@@ -33,7 +33,9 @@ public class ExposureAndWhiteBalanceBitmap : MaskedBitmapEx
         double blackPoint,
         double whitePoint,
         double minBlackPoint,
-        bool isLinearRGB = false) :
+        bool isLinearRGB = false,
+        double kelvin = 0,
+        double neutralKelvin = 0) :
         base(source)
     {
         _temperature = (float)temperature;
@@ -46,8 +48,9 @@ public class ExposureAndWhiteBalanceBitmap : MaskedBitmapEx
         _isLinearRGB = isLinearRGB;
 
         // Temperature and tint shift Lab b and a by 50 per unit, and the Bradford adaptation from
-        // that white to the reference white gives the matrix.
-        if (!_temperature.IsZero() || !_tint.IsZero())
+        // that white to the reference white gives the matrix. A picked colour temperature (kelvin)
+        // adds the adaptation from its white to the white of the neutral one.
+        if (!_temperature.IsZero() || !_tint.IsZero() || kelvin != neutralKelvin)
         {
             var refWhite = ColorUtility.GetRefWhite(cs.Illuminant);
             var src = refWhite;
@@ -58,6 +61,7 @@ public class ExposureAndWhiteBalanceBitmap : MaskedBitmapEx
             srcLab.Lab2XYZ(ref src, refWhite);
             _temp = cs.RGB2XYZ;
             _temp.Adaptation(src, refWhite, AdaptationMethod.Bradford);
+            _temp.Adaptation(KelvinWhite(kelvin, cs), KelvinWhite(neutralKelvin, cs), AdaptationMethod.Bradford);
             _temp.Append(cs.XYZ2RGB);
         }
 
@@ -82,6 +86,17 @@ public class ExposureAndWhiteBalanceBitmap : MaskedBitmapEx
             else
                 _curveTable.Initialize(exposureTone);
         }
+    }
+
+    /// <summary>
+    /// The white of a colour temperature (ColorTemperatureBitmap.GetColorWhitePoint, linear RGB)
+    /// in XYZ, at Y = 1 so that the adaptation keeps the exposure.
+    /// </summary>
+    static XYZ KelvinWhite(double kelvin, ColorSpace cs)
+    {
+        ColorTemperatureBitmap.GetColorWhitePoint((float)kelvin, out var r, out var g, out var b);
+        var white = cs.RGB2XYZ.Transform(new XYZ(r, g, b));
+        return new XYZ(white.X / white.Y, 1, white.Z / white.Y);
     }
 
     protected override void DisposeManagedResources()
