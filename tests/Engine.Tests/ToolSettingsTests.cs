@@ -62,4 +62,31 @@ public class ToolSettingsTests
         Assert.Contains("GeometryFilterSettings", groups);
         Assert.Empty(groups.Except(properties));
     }
+
+    static string[] Attributes(EngineAssembly engine, CustomAttributeHandleCollection attributes) =>
+        attributes.Select(a => engine.Name(engine.Md.GetCustomAttribute(a).Constructor)).ToArray();
+
+    /// <summary>
+    /// The export, the batch export and the preset previews render JSON copies of the whole
+    /// Settings (JsonConvert); the Settings types cannot load here, so what the serializer writes
+    /// and calls back is read from their attributes.
+    /// </summary>
+    [Fact]
+    public void TheJsonCopiesOfTheSettingsKeepDeblurAndRebuildItsKernel()
+    {
+        using var engine = new EngineAssembly("Calretec.Engine.dll");
+        var md = engine.Md;
+        string[] PropertyAttributes(string type, string name) => Attributes(engine, engine.Type("Calretec.Engine.Models", type).GetProperties()
+            .Select(md.GetPropertyDefinition).Single(p => md.GetString(p.Name) == name).GetCustomAttributes());
+
+        // The group and its trace and radius are written; its kernel bitmap is not ...
+        Assert.DoesNotContain("JsonIgnoreAttribute", PropertyAttributes("Settings", "Deblur"));
+        Assert.DoesNotContain("JsonIgnoreAttribute", PropertyAttributes("DeblurSettings", "Points"));
+        Assert.DoesNotContain("JsonIgnoreAttribute", PropertyAttributes("DeblurSettings", "Radius"));
+        Assert.Contains("JsonIgnoreAttribute", PropertyAttributes("DeblurSettings", "Kernel"));
+        // ... and is traced again from them when a copy is read back.
+        var readBack = engine.Type("Calretec.Engine.Models", "DeblurSettings").GetMethods().Select(md.GetMethodDefinition)
+            .Single(m => Attributes(engine, m.GetCustomAttributes()).Contains("OnDeserializedAttribute"));
+        Assert.Matches(@"call DeblurSettings\.get_Points .* call DeblurSettings\.UpdateKernel", engine.Steps(readBack));
+    }
 }

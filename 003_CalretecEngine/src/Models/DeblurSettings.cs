@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using Calretec.Imaging.BitmapSources;
+using Newtonsoft.Json;
 
 namespace Calretec.Engine.Models;
 
@@ -51,10 +53,19 @@ public class DeblurSettings : SettingsBase
     }
 
     MemoryBitmap? kernel;
+    [JsonIgnore]
     public MemoryBitmap? Kernel
     {
         get => kernel;
         set => SetAndRaisePropertyChanged(ref kernel, value, nameof(Kernel));
+    }
+
+    // JSON does not carry the kernel bitmap: a copy read back rebuilds it from its trace.
+    [OnDeserialized]
+    void OnDeserialized(StreamingContext context)
+    {
+        if (Points.Count > 0)
+            UpdateKernel();
     }
 
     public unsafe void UpdateKernel()

@@ -767,10 +767,9 @@ namespace Calretec.Engine.Models
 
         #region Deblur
 
-        // The traced kernel is a bitmap, which JSON does not carry, so the group stays with the
-        // open picture: presets and the JSON copies leave it out.
+        // The JSON copies carry the trace and radius; the kernel bitmap is rebuilt from them when
+        // read back (DeblurSettings.OnDeserialized).
         private DeblurSettings _Deblur = new();
-        [JsonIgnore]
         public DeblurSettings Deblur
         {
             get => _Deblur;
