@@ -38,6 +38,18 @@ public class ColorBalanceSettings : SettingsBase
         get; set => SetAndRaisePropertyChanged(ref field, value);
     }
 
+    /// <summary>
+    /// The value the palette's wheel edits (<paramref name="value"/> is Hue or Saturation): the
+    /// master one, or the picked zone's (Shadows, Midtones or Highlights) in three-way, or in split
+    /// toning, which has no midtones (its shadows stand in).
+    /// </summary>
+    public string GetWheelProperty(string zone, string value) => Mode switch
+    {
+        ColorBalanceMode.All => value,
+        ColorBalanceMode.SplitToning => nameof(ColorBalanceMode.SplitToning) + (zone == "Highlights" ? zone : "Shadows") + value,
+        _ => zone + value,
+    };
+
     public double Hue { get => _hue; set => SetAndRaisePropertyChanged(ref _hue, value); }
     public double Saturation { get => _saturation; set => SetAndRaisePropertyChanged(ref _saturation, value); }
 

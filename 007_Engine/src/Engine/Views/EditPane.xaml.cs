@@ -196,11 +196,15 @@ namespace Engine.Views
             ColorBalanceControl.SetBinding(HueSaturationControl.HueProperty, new Binding("ActiveViewModel.Settings.ColorBalance.Hue"));
             ColorBalanceControl.SetBinding(HueSaturationControl.SaturationProperty, new Binding("ActiveViewModel.Settings.ColorBalance.Saturation"));
             // The mode buttons show and set the modes the render reads: the wheel, three-way and
-            // split toning.
+            // split toning. In each the wheel edits the values the mode renders (BindColorBalanceWheel).
             foreach (var (button, mode) in new[] { (ColorBalanceModeAllButton, ColorBalanceMode.All), (ColorBalanceModeShadowsButton, ColorBalanceMode.ThreeWay), (ColorBalanceModeHighlightsButton, ColorBalanceMode.SplitToning) })
             {
                 button.SetBinding(RadioButton.IsCheckedProperty, new Binding("ActiveViewModel.Settings.ColorBalance.Mode") { Mode = BindingMode.OneWay, Converter = new Calretec.Controls.Converters.EnumToValueConverter { TrueValue = true, FalseValue = false }, ConverterParameter = mode });
-                button.Checked += (_, _) => freeEditorShellViewModel.ActiveViewModel.Settings.ColorBalance.Mode = mode;
+                button.Checked += (_, _) => { freeEditorShellViewModel.ActiveViewModel.Settings.ColorBalance.Mode = mode; BindColorBalanceWheel(); };
+            }
+            foreach (var button in ColorBalanceZoneGrid.Children.OfType<RadioButton>())
+            {
+                button.Checked += (_, _) => BindColorBalanceWheel();
             }
 
             toolPalettes = new Dictionary<Palette, Type>
@@ -1338,6 +1342,22 @@ namespace Engine.Views
             }
 
             System.Windows.MessageBox.Show(sb.ToString());
+        }
+
+        /// <summary>
+        /// Binds the colour balance wheel to the values the mode renders: the master hue and
+        /// saturation, or those of the zone picked under the mode buttons (split toning has no
+        /// midtones), as ColorBalanceSettings.GetWheelProperty names them.
+        /// </summary>
+        private void BindColorBalanceWheel()
+        {
+            var balance = freeEditorShellViewModel.ActiveViewModel?.Settings.ColorBalance;
+            if (balance == null) return;
+            var zone = (string)ColorBalanceZoneGrid.Children.OfType<RadioButton>().First(p => p.IsChecked == true).Tag;
+            ColorBalanceZoneGrid.IsEnabled = balance.Mode != ColorBalanceMode.All;
+            ColorBalanceZoneMidtonesButton.IsEnabled = balance.Mode == ColorBalanceMode.ThreeWay;
+            ColorBalanceControl.SetBinding(HueSaturationControl.HueProperty, new Binding("ActiveViewModel.Settings.ColorBalance." + balance.GetWheelProperty(zone, "Hue")));
+            ColorBalanceControl.SetBinding(HueSaturationControl.SaturationProperty, new Binding("ActiveViewModel.Settings.ColorBalance." + balance.GetWheelProperty(zone, "Saturation")));
         }
 
         private void ColorBalanceControl_PreviewMouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
