@@ -560,14 +560,13 @@ namespace Calretec.Imaging.BitmapSources
 
                             Int32Rect maskRect = new Int32Rect(0, 0, sourceRect.Width, sourceRect.Height);
 
-                            if (mask.Input == ParametricMaskInput.Hue)
-                            {
-                                IPP.RGBToHue_32f_AC4C1R(
-                                    buffer,
-                                    stride,
-                                    srcMask.Buffer, srcMask.Stride,
-                                    maskRect);
-                            }
+                            // The mask takes the input's channel as the mask preview does; the
+                            // CMYK inputs convert their pixels in place, so they get a copy of the
+                            // luminosity map, which the next masks read as it is.
+                            IppImage pixels = new IppImage(sourceRect.Width, sourceRect.Height, IppFormat.ippFormat_32f_C4);
+                            IPP.Copy_32f_C4R(buffer, stride, pixels, pixels.Stride, maskRect);
+                            LuminosityMaskBitmap.CopyChannel(mask.Input, pixels, pixels.Stride, srcMask.Buffer, srcMask.Stride, maskRect);
+                            pixels.Dispose();
 
                             SSE.Curve_32f_C1IR(
                                 srcMask.Buffer, srcMask.Stride,
