@@ -56,6 +56,29 @@ namespace Calretec.Engine.Models
 
         public static CurveMaskModel ToModel(this ColorRangeFilterInfo info) => CopyAdjustments(info, new CurveMaskModel(ParametricMaskInput.Hue, info.HueTable));
 
+        // A cluster mask seed's reach is relative to the picture's diagonal; it takes the colour
+        // under its centre from the pixels its mask is built over, as the tool's overlay does
+        // (ClusterMaskBehavior.ApplyMasks).
+        public static ClusterMaskModel ToModel(this ClusterMaskInfo info, float3x3 transform, double destDiagonal, System.Windows.Media.Imaging.BitmapSource source)
+        {
+            var center = transform.Transform(info.Center);
+            using var pixel = new IppImage(source, new Int32Rect(Math.Clamp((int)center.X, 0, source.PixelWidth - 1), Math.Clamp((int)center.Y, 0, source.PixelHeight - 1), 1, 1));
+            var color = pixel.GetPixel(0, 0);
+            return CopyAdjustments(info, new ClusterMaskModel(new float2((float)center.X, (float)center.Y), new float3(color[0], color[1], color[2]), (float)(info.Lambda * destDiagonal)));
+        }
+
+        // Path markup relative to the picture (the mask tool's path filters, the desaturate tool's
+        // Geometry style) flattens, to a quarter of the render's pixel, to one polygon a figure
+        // (GeometryHelper.GetPoints), put in the render's pixels and filled by the geometry mask,
+        // with a one-pixel edge.
+        public static IEnumerable<GeometryFilterModel> ToModels(string pathGeometry, float3x3 transform, double destMax) =>
+            from figure in GeometryHelper.GetPoints(Geometry.Parse(pathGeometry).GetFlattenedPathGeometry(0.25 / destMax, ToleranceType.Absolute))
+            where figure.Count > 2
+            select new GeometryFilterModel((from p in figure select transform.Transform(p)).ToArray(), 1, 0) { IsClosed = true, IsFilled = true };
+
+        public static IEnumerable<GeometryFilterModel> ToModels(this PathFilterInfo info, float3x3 transform, double destMax) =>
+            from model in ToModels(info.PathGeometry, transform, destMax) select CopyAdjustments(info, model);
+
         static T CopyAdjustments<T>(AdjustmentsLayerInfo info, T model) where T : AdjustmentsLayerModel
         {
             model.Exposure = info.Exposure;

@@ -217,6 +217,14 @@ namespace Calretec.Engine.Models
                 {
                     maskHelper.PaintFilters.Add(new PaintFilterModel(from p in desaturate.Strokes select p.ToModel(transform, destMax)) { Saturation = desaturate.Saturation });
                 }
+                else if (desaturate.Style == DesaturateStyle.Geometry && !string.IsNullOrEmpty(desaturate.Geometry))
+                {
+                    foreach (var model in LayerModelExtensions.ToModels(desaturate.Geometry, transform, destMax))
+                    {
+                        model.Saturation = desaturate.Saturation;
+                        maskHelper.GeometryFilters.Add(model);
+                    }
+                }
             }
 
             // The mask tool's filters and the geometry, luminosity-mask and colour-range layers
@@ -226,6 +234,7 @@ namespace Calretec.Engine.Models
                 maskHelper.GraduatedFilters.AddRange(from p in settings.Mask.GraduatedFilters select p.ToModel());
                 maskHelper.RadialFilters.AddRange(from p in settings.Mask.RadialFilters select p.ToModel());
                 maskHelper.PaintFilters.AddRange(from p in settings.Mask.PaintFilters select p.ToModel(transform, destMax));
+                maskHelper.GeometryFilters.AddRange(settings.Mask.PathFilters.SelectMany(p => p.ToModels(transform, destMax)));
             }
 
             if (settings.GeometryFilter is object && settings.GeometryFilter.AffectsRender)
@@ -327,6 +336,16 @@ namespace Calretec.Engine.Models
             // These flags are reset below. They record whether brightness and saturation get
             // folded into the HSL tables instead of being applied by BasicAdjustmentsBitmap.
             bool ignoreBrightness = false, ignoreSaturation = false, saturation = false, brightness = false;
+
+            // Cluster masks are masked filters too; each seed takes the colour under its centre
+            // from the pixels here, which its mask is built over (maskSource below).
+            if (settings.ClusterMask is object && settings.ClusterMask.AffectsRender)
+            {
+                foreach (var seed in settings.ClusterMask.Masks)
+                {
+                    maskHelper.ClusterMasks.Add(seed.ToModel(transform, destDiagonal, source));
+                }
+            }
 
             var basicAdjustmentsMask = !maskHelper.IsIdentity(source.Bounds(), MaskSemantic.Exposure);
             // Keeps the geometry-corrected image from before any tonal change. MaskGeneratorBitmap

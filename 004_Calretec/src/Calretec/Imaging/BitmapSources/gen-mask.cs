@@ -53,7 +53,8 @@ namespace Calretec.Imaging.BitmapSources
                     maskedBitmapRegion = maskedBitmapRegion.Union(localAdjustment.Region);
                 }
 
-                if (this.MaskHelper.LuminosityMasks.Count > 0)
+                // Curve and cluster masks are built from the pixels before the adjustments.
+                if (this.MaskHelper.LuminosityMasks.Count > 0 || this.MaskHelper.ClusterMasks.Count > 0)
                 {
                     IppImage luminosityMap = new IppImage(
                         this._luminositySource,
@@ -148,6 +149,11 @@ namespace Calretec.Imaging.BitmapSources
             get { return this._geometryFilters; }
         }
 
+        public List<ClusterMaskModel> ClusterMasks
+        {
+            get { return this._clusterMasks; }
+        }
+
         public Boolean
         HasFilters
         {
@@ -157,7 +163,8 @@ namespace Calretec.Imaging.BitmapSources
                     || this._radialFilters.Count > 0
                     || this.LuminosityMasks.Count > 0
                     || this._paintFilters.Count > 0
-                    || this.GeometryFilters.Count > 0;
+                    || this.GeometryFilters.Count > 0
+                    || this.ClusterMasks.Count > 0;
             }
         }
 
@@ -171,7 +178,8 @@ namespace Calretec.Imaging.BitmapSources
                 && !this.RadialFilters.Any(x => x.IsIntersecting(sourceRect.AsRect(), semantic))
                 && !this.PaintFilters.Any(x => x.IsIntersecting(sourceRect.AsRect(), semantic))
                 && !this.GeometryFilters.Any(x => x.IsIntersecting(sourceRect.AsRect(), semantic))
-                && !this.LuminosityMasks.Any(x => x.IsIntersecting(sourceRect.AsRect(), semantic));
+                && !this.LuminosityMasks.Any(x => x.IsIntersecting(sourceRect.AsRect(), semantic))
+                && !this.ClusterMasks.Any(x => x.IsIntersecting(sourceRect.AsRect(), semantic));
         }
 
         private object _maskMapSyncRoot = new object();
@@ -242,6 +250,7 @@ namespace Calretec.Imaging.BitmapSources
             orderedModels.AddRange(this._geometryFilters.Where(x => x.IsIntersecting(sourceRegion)));
 
             orderedModels.AddRange(this._luminosityMasks);
+            orderedModels.AddRange(this._clusterMasks);
 
             #region Semantics Cache
 
@@ -573,6 +582,23 @@ namespace Calretec.Imaging.BitmapSources
                                 maskRect,
                                 mask.Table.Table, mask.Table.Count);
                         }
+                        else if (maskParameter is ClusterMaskModel cluster)
+                        {
+                            // The seed's mask is built as the cluster mask tool builds its
+                            // overlay (8-bit, 255 where it reaches), then taken to 0..1.
+                            Int32Rect maskRect = new Int32Rect(0, 0, sourceRect.Width, sourceRect.Height);
+                            IppImage clusterMask = new IppImage(sourceRect.Width, sourceRect.Height, IppFormat.ippFormat_8u_C1);
+                            SSE.CreateMask_32f8u_C3C1R(
+                                buffer, stride,
+                                clusterMask, clusterMask.Stride,
+                                maskRect,
+                                new[] { new float2(cluster.Center.X - sourceRect.X, cluster.Center.Y - sourceRect.Y) },
+                                new[] { cluster.Color },
+                                new[] { cluster.Lambda },
+                                1);
+                            IPP.Scale_8u32f_C1R(clusterMask, clusterMask.Stride, srcMask.Buffer, srcMask.Stride, maskRect);
+                            clusterMask.Dispose();
+                        }
                         #endregion
 
                         if (hasToBeBlended)
@@ -611,6 +637,7 @@ namespace Calretec.Imaging.BitmapSources
         private readonly List<RadialFilterModel> _radialFilters;
         private readonly List<PaintFilterModel> _paintFilters;
         private readonly List<GeometryFilterModel> _geometryFilters = new List<GeometryFilterModel>();
+        private readonly List<ClusterMaskModel> _clusterMasks = new List<ClusterMaskModel>();
     }
 
     // Buffer contains the result of a mask being applied to an entire image (including black surrounding areas)
