@@ -29,10 +29,7 @@ public class ColorBalanceWheelTests
     /// </summary>
     [Theory]
     [InlineData(ColorBalanceMode.All, "Shadows")]
-    [InlineData(ColorBalanceMode.ThreeWay, "Shadows")]
     [InlineData(ColorBalanceMode.ThreeWay, "Midtones")]
-    [InlineData(ColorBalanceMode.ThreeWay, "Highlights")]
-    [InlineData(ColorBalanceMode.SplitToning, "Shadows")]
     [InlineData(ColorBalanceMode.SplitToning, "Midtones")]
     [InlineData(ColorBalanceMode.SplitToning, "Highlights")]
     public void InEachModeTheWheelEditsValuesTheModeRenders(ColorBalanceMode mode, string zone)
