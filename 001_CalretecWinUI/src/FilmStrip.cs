@@ -151,6 +151,8 @@ namespace Calretec.WinUI
         {
             Thumbnails.Clear();
             Thumbnails.AddRange(thumbs);
+            tracker_ItemsRepeater.ItemsSource = null;
+            tracker_ItemsRepeater.ItemsSource = Thumbnails;
         }
 
         /// <summary>
