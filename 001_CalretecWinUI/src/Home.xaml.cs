@@ -156,9 +156,10 @@ public sealed partial class Home : Page
     public void ActivateSpot()
     {
         DragDropSpot.Stroke = new SolidColorBrush(Colors.Goldenrod);
+        DragDropSpot.StrokeDashArray = new DoubleCollection { 3, 3 };
 
-        // This animates Width from 6 to 0 once a second, forever. Width is not a render property,
-        // so it must be a dependent animation, or it will not run.
+        // This animates the outline's StrokeDashOffset from 6 to 0 once a second, forever.
+        // StrokeDashOffset is not a render property, so it must be a dependent animation, or it will not run.
         DoubleAnimation da = new()
         {
             From = 6,
@@ -169,7 +170,7 @@ public sealed partial class Home : Page
         };
 
         Storyboard.SetTarget(da, DragDropSpot);
-        Storyboard.SetTargetProperty(da, "(FrameworkElement.Width)");
+        Storyboard.SetTargetProperty(da, "(Shape.StrokeDashOffset)");
 
         // A new storyboard replaces the reference on each call and the earlier one is not stopped
         // here. ResetSpot can stop only the latest one.
@@ -185,6 +186,7 @@ public sealed partial class Home : Page
     public void ResetSpot()
     {
         DragDropSpot.Stroke = new SolidColorBrush(Colors.Gray);
+        DragDropSpot.ClearValue(Microsoft.UI.Xaml.Shapes.Shape.StrokeDashArrayProperty);
         _spotStoryboard?.Stop();
         // Clears any highlight set while hovering or dragging.
         DragDropSpot.Fill = null;
