@@ -112,7 +112,7 @@ public sealed partial class LocationPad : UserControl
                 if (lm.locations[0].HerePlace != null)
                 {
                     string second = lm.locations[0].HerePlace.title;
-                    string first = lm.locations[0].IPTC.ToString();
+                    string first = lm.locations[0].IPTC?.ToString() ?? string.Empty;
 
                     if (first == second)
                     {
