@@ -480,6 +480,14 @@ namespace Calretec.WinUI.LibraryNavigation
                 // nodes by key. The old nodes are no longer in the tree.
                 restoreExpanded(root, expanded);
 
+                var reselected = FindByKey(selected);
+
+                if (reselected != null)
+                {
+                    reselected.IsSelected = true;
+                    currentSelection = reselected;
+                }
+
                 // If the previous selection's key no longer exists in the index, the selection
                 // falls back to the folders root. It is not left pointing at nothing.
                 if (selected != null && FindByKey(selected) == null)
@@ -513,6 +521,7 @@ namespace Calretec.WinUI.LibraryNavigation
             // The generation is bumped with no later check, so any in-flight RebuildFolders
             // becomes stale and drops its result. This method itself runs synchronously.
             ++rebuildGeneration;
+            FoldersBusy = false;
 
             var expanded = collectExpanded(FoldersRoot);
             var selected = SelectedKey;
