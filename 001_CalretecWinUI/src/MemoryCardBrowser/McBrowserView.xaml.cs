@@ -145,17 +145,23 @@ namespace Calretec.WinUI.MemoryCardBrowser
             Mode = ControlMode.Searching;
 
             var progress = new Progress<int>(i => { });
+            var drive = _currentDrive!;
 
             List<FileInfoExt> items;
 
             try
             {
-                items = await Task.Run(() => Scan(_currentDrive!, progress));
+                items = await Task.Run(() => Scan(drive, progress));
             }
             catch (Exception ex)
             {
                 Logger.Append("MemoryCardBrowser.McBrowserView.GetDriveContent::CreateList [exception] " + ex);
                 items = new List<FileInfoExt>();
+            }
+
+            if (!ReferenceEquals(drive, _currentDrive))
+            {
+                return;
             }
 
             // Sorting by date here also covers the empty list a failed scan leaves.
@@ -354,6 +360,7 @@ namespace Calretec.WinUI.MemoryCardBrowser
                     // Thumbnail reads from the portable device are paused while it is busy with
                     // the import; ImportCompleted and stop/cancel turn them back on.
                     FileViewer.DontReadPortableThumbnails = true;
+                    UpdateUi();
 
                     Messages.Instance.Publish(new ImportRequestRegular(ImportArguments));
                 }
