@@ -131,7 +131,7 @@ namespace Calretec.WinUI.SettingsUI
             bool removeConfirmed = await ShowConfirmationDialogAsync(
                 connector.Title,
                 connector.RemoveConfirmation);
-            if (!removeConfirmed)
+            if (!removeConfirmed || connector != this.connector)
                 return;
 
             connector.Remove();
