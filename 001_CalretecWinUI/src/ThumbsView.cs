@@ -354,6 +354,7 @@ public partial class ThumbsView: ThumbsViewProxy, IInteractionTrackerOwner, IThu
                 Windows.Graphics.DirectX.DirectXPixelFormat.B8G8R8A8UIntNormalized, 2,
                 CanvasAlphaMode.Premultiplied);
             SwapChainPanel.SwapChain = _swapChain;
+            _recreating = false;
             Refresh();
         }
         catch (Exception)
