@@ -311,10 +311,10 @@ namespace Calretec.WinUI.ViewModels
             var map2 = map.MapProjection;
 
             // Web Mercator: размер пикселя в метрах
-            double metersPerPixel = 156543.03392804097 * Math.Cos(centerLocation.Latitude * Math.PI / 180.0) / Math.Pow(2, zoomLevel);
+            double metersPerPixel = 156543.03392804097 / Math.Pow(2, zoomLevel);
 
-            // Offsets are taken in the projection's map units, then divided by a metres-per-pixel
-            // value that includes the cos(latitude) factor.
+            // Offsets are taken in the projection's map units, then divided by the map units per
+            // pixel at this zoom level.
             var latLon = (Point)map2.LocationToMap(position);
             var centLatLon = (Point)map2.LocationToMap(centerLocation);
 
