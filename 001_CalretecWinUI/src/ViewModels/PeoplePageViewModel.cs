@@ -81,7 +81,7 @@ namespace Calretec.WinUI.ViewModels
         {
            // suspendClicked mirrors the last status update's suspend flag: while recognition can
            // be suspended the click sends "Suspend", otherwise "Resume".
-           Messages.Instance.Publish(new FacesRecognitionStopStartEngine(suspendClicked ? "Resume" : "Suspend"));
+           Messages.Instance.Publish(new FacesRecognitionStopStartEngine(suspendClicked ? "Suspend" : "Resume"));
         }
 
         public void UpdateUI(string text, bool suspend, bool resume)
