@@ -391,10 +391,10 @@ namespace Calretec.Common.Helpers
             bool append =
                 ((appendISOCurrencySymbol == AppendISOCurrencySymbolStrategy.AppendAlways) ||
                  ((appendISOCurrencySymbol == AppendISOCurrencySymbolStrategy.AppendAuto) && currencyShares.ContainsKey(isoCurrencySymbol) && (currencyShares[isoCurrencySymbol].Count > 1)));
-            // PrependAuto reads currencyShares through the indexer without a ContainsKey check.
+            // PrependAuto also checks ContainsKey, so an absent code simply means it is not prepended.
             bool prepend =
                 ((appendISOCurrencySymbol == AppendISOCurrencySymbolStrategy.PrependAlways) ||
-                 ((appendISOCurrencySymbol == AppendISOCurrencySymbolStrategy.PrependAuto) && (currencyShares[isoCurrencySymbol].Count > 1)));
+                 ((appendISOCurrencySymbol == AppendISOCurrencySymbolStrategy.PrependAuto) && currencyShares.ContainsKey(isoCurrencySymbol) && (currencyShares[isoCurrencySymbol].Count > 1)));
 
             // Append and prepend come from different enum values, so at most one of them is true.
             // The code is never added on both sides.
