@@ -87,7 +87,7 @@ namespace Calretec.Controls
             {
                 // Inserts only when the starting index is within the copy; a -1 index from an
                 // unindexed notification makes the copy skip those items.
-                if(ObjectSource().Count >= e.NewStartingIndex)
+                if(e.NewStartingIndex >= 0 && ObjectSource().Count >= e.NewStartingIndex)
                     for (int i = 0; i < e.NewItems.Count; i++)
                         ObjectSource().Insert(e.NewStartingIndex + i , e.NewItems[i]);
             }
@@ -103,10 +103,11 @@ namespace Calretec.Controls
                 for (int i = 0; i < e.OldItems.Count; i++)
                     AdapterItems().Remove(e.OldItems[i]);
             }
-            // A Reset carries no item lists, so only the adapter items are emptied and the source
-            // copy is kept as it was.
+            // A Reset carries no item lists, so the adapter items are emptied and the source
+            // copy is taken again from the bound collection.
             if (e.Action == NotifyCollectionChangedAction.Reset)
             {
+                ObjectSource(ItemsSource == null ? null : new List<object>(ItemsSource.Cast<object>()));
                 _adapterItemsRest();
                 return;
             }
