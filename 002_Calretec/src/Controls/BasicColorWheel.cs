@@ -31,11 +31,12 @@ namespace Calretec.Controls
 
         /// <summary>
         /// Each instance gets its own settings object, since the registered default is null.
-        /// Falloff is computed here because the change callbacks do not run for default Values.
+        /// Colors, brushes and Falloff are computed here because the change callbacks do not run for default Values.
         /// </summary>
         public BasicColorWheel()
         {
             TemplateSettings = new ColorWheelTemplateSettings();
+            UpdateValues();
             UpdateRenderCachedData();
         }
 
@@ -259,7 +260,7 @@ namespace Calretec.Controls
                 double c = v2 - v1;
                 // The distance from the segment start is brought into [0, 360) so that a segment
                 // crossing the seam still matches.
-                double d = angle - v1;
+                double d = Range(angle - v1, 0.0, 360.0);
                 if (d < 0.0f) d += 360.0f;
                 if (d < c) return i;
             }
