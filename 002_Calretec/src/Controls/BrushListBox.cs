@@ -98,7 +98,7 @@ namespace Calretec.Controls
         };
 
         public event EventHandler Picked;
-        private static ObservableCollection<SolidColorBrush> RecycledColors;
+        private ObservableCollection<SolidColorBrush> RecycledColors;
 
         public BrushListBox()
         {
