@@ -60,7 +60,7 @@ namespace Calretec.Controls
                 // IsDropDownOpen on this control follows the part's IsDropDownOpen through this
                 // binding, so setting the part's state also updates this control and raises
                 // IsDropDownOpenChanged.
-                SetBinding(IsDropDownOpenProperty, new Binding("IsDropDownOpen") { Source = _dropDown });
+                SetBinding(IsDropDownOpenProperty, new Binding("IsDropDownOpen") { Source = _dropDown, Mode = BindingMode.TwoWay });
             }
         }
 
