@@ -750,7 +750,7 @@ public class CalendarView : Control
 	/// of the current month, then days of the next month up to the end of the last week. Existing
 	/// items are reused by index and any surplus is removed from the end, so the list always ends
 	/// up exactly as long as the grid. Month must be in 1 to 12 and Year must be a year the
-	/// culture's calendar and DateTimeOffset both accept, otherwise the lookups below throw.
+	/// Gregorian calendar and DateTimeOffset both accept, otherwise the lookups below throw.
 	/// </summary>
 	private void BuildDays()
 	{
@@ -758,11 +758,11 @@ public class CalendarView : Control
 		if (_userViewUpdating)
 			return;
 
-		// The month name and the day count follow the current culture when the grid is built. A
-		// culture change later does not refresh them until Month, Year, FirstDayOfWeek or the
-		// template changes.
+		// The month name follows the current culture when the grid is built. A culture change
+		// later does not refresh it until Month, Year, FirstDayOfWeek or the template changes.
+		// Year and Month are Gregorian, so the day count uses the Gregorian calendar.
 		DateTimeFormatInfo formatinfo = CultureInfo.CurrentCulture.DateTimeFormat;
-		Calendar calendar = formatinfo.Calendar;
+		Calendar calendar = new GregorianCalendar();
 
 		// MonthNames is zero-based, so Month 1 reads index 0.
 		Title = string.Concat(formatinfo.MonthNames[Month - 1], " ", Year.ToString());
@@ -810,8 +810,8 @@ public class CalendarView : Control
 			counter++;
 		}
 
-		// daysCount comes from the culture's calendar, so this loop covers every day the month has
-		// there.
+		// daysCount comes from the Gregorian calendar, so this loop covers every day the month
+		// has there.
 		for (int n = 0; n < daysCount; n++)
 		{
 			if (counter < _dayItems.Count)
