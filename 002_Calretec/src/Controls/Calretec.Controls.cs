@@ -35,7 +35,7 @@ namespace Calretec.Controls
 			var converter = new ColorConverter();
 			// Entries are '|'-separated and empty ones are dropped, so "#F00||#0F0" yields two
 			// brushes. Each entry must parse as a color or the converter throws.
-			var values = newValue!.Split(['|'], StringSplitOptions.RemoveEmptyEntries);
+			var values = (newValue ?? string.Empty).Split(['|'], StringSplitOptions.RemoveEmptyEntries);
 			foreach (var value in values)
 				_stepBrushes.Add(new SolidColorBrush((WinColor)converter.ConvertFromInvariantString(value)!));
 			InvalidateVisual();
