@@ -126,13 +126,13 @@ namespace Calretec.Controls.Commands
 
 		public bool CanExecute(object? parameter)
 		{
-			// A null parameter cast to a value-type T throws here.
-			return (_canExecute == null || _canExecute((T)parameter!));
+			// A null parameter is passed as default(T), since casting null to a value-type T would throw.
+			return (_canExecute == null || _canExecute(parameter == null ? default(T)! : (T)parameter));
 		}
 
 		public void Execute(object? parameter)
 		{
-			_execute((T)parameter!);
+			_execute(parameter == null ? default(T)! : (T)parameter);
 		}
 
 		#endregion
