@@ -42,9 +42,9 @@ namespace Calretec.Controls.Converters
 
             // Luminance goes 0, 0.5 and 1 at offsets 0, 0.5 and 1, with saturation held at one
             // half.
-            gradientStops.Add(new GradientStop(_hslColor(hue, 0.5, 0.0), 0.0));
+            gradientStops.Add(new GradientStop(_hslColor(hue, 0.0, 0.5), 0.0));
             gradientStops.Add(new GradientStop(_hslColor(hue, 0.5, 0.5), 0.5));
-            gradientStops.Add(new GradientStop(_hslColor(hue, 0.5, 1.0), 1.0));
+            gradientStops.Add(new GradientStop(_hslColor(hue, 1.0, 0.5), 1.0));
 
             var result = new LinearGradientBrush(gradientStops, new Point(0, 0.5), new Point(1, 0.5));
 
