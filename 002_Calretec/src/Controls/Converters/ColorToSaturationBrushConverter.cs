@@ -42,8 +42,8 @@ namespace Calretec.Controls.Converters
 
             // Two stops only: saturation 0 at the left edge and 1 at the right, both at luminance
             // 0.5.
-            gradientStops.Add(new GradientStop(_hslColor(hue, 0.0, 0.5), 0.0));
-            gradientStops.Add(new GradientStop(_hslColor(hue, 1.0, 0.5), 1.0));
+            gradientStops.Add(new GradientStop(_hslColor(hue, 0.5, 0.0), 0.0));
+            gradientStops.Add(new GradientStop(_hslColor(hue, 0.5, 1.0), 1.0));
 
             var result = new LinearGradientBrush(gradientStops, new Point(0, 0.5), new Point(1, 0.5));
 
