@@ -92,13 +92,13 @@ namespace Calretec.Controls.Converters
         public static Visibility IntToVisible(object value, object parameter)
         {
             bool result = false;
-            if (parameter is int)
+            if (value is int)
             {
-                result = (int)parameter != 0;
+                result = (int)value != 0;
             }
-            else if (parameter is int?)
+            else if (value is int?)
             {
-                int? value2 = (int?)parameter;
+                int? value2 = (int?)value;
                 result = value2.HasValue && value2.Value != 0;
             }
 
