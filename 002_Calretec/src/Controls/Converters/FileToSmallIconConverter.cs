@@ -23,8 +23,8 @@ public class FileToSmallIconConverter : IValueConverter
     }
 
     /// <summary>
-    /// Shared by every instance and keyed only by extension, so the first icon read for an
-    /// extension is reused for all later paths with it, whether small or large was asked for first.
+    /// Shared by every instance and keyed by icon size and path, so an icon is read once for each
+    /// path and size.
     /// </summary>
     private static Dictionary<string, BitmapImage> cache = new Dictionary<string, BitmapImage>();
 
@@ -61,10 +61,11 @@ public class FileToSmallIconConverter : IValueConverter
         if (!string.IsNullOrEmpty(extension))
         {
             BitmapImage? result;
-            if (!cache.TryGetValue(extension, out result))
+            var key = ((isList || isLarge) ? "large|" : "small|") + path;
+            if (!cache.TryGetValue(key, out result))
             {
                 result = ReadIcon(path, (isList || isLarge));
-                cache.Add(extension, result);
+                cache.Add(key, result);
             }
             bitmapImage = result;
         }
