@@ -45,7 +45,7 @@ public class LogValueConverter : UnitConverter
     protected override string ToString(double d, CultureInfo culture)
     {
         // Example with base 10: 2 shows as 100 and -1 as 0.1, formatted with Format.
-        return d >= 0.0 ? Math.Pow(this.positiveBase, d).ToString(this.Format) : Math.Pow(this.negativeBase, d).ToString(this.Format);
+        return d >= 0.0 ? (Math.Pow(this.positiveBase, d) / this.Conversions[this.Unit]).ToString(this.Format) : (Math.Pow(this.negativeBase, d) / this.Conversions[this.Unit]).ToString(this.Format);
     }
 
     protected override object FromString(string s, CultureInfo culture)
