@@ -40,8 +40,8 @@ public class MinValueConverter : IValueConverter
         }
         else if (parameter is string)
         {
-            // The parameter is parsed with the current culture and throws on bad text.
-            f2 = double.Parse((string)parameter);
+            // The parameter is parsed with the invariant culture and throws on bad text.
+            f2 = double.Parse((string)parameter, CultureInfo.InvariantCulture);
         }
         return Math.Min(f1, f2);
     }
