@@ -43,7 +43,7 @@ namespace Calretec.Controls.Converters
                 return 0.0;
 
             // A scroll bar that is not Visible gets no panning thumb, so its size is 0.0.
-            if ((Visibility)values[0] != Visibility.Visible)
+            if (values[0] is Visibility && (Visibility)values[0] != Visibility.Visible)
             {
                 return 0.0;
             }
