@@ -205,8 +205,8 @@ namespace Calretec.Controls.Converters
 			if (double.TryParse(number, NumberStyles.Float, culture, out result))
 			{
 				// use the default multiple
-				if (unitLength == 0 && !string.IsNullOrEmpty(Unit))
-					m = this.Conversions[this.Unit];
+				if (unitLength == 0 && !string.IsNullOrEmpty(Unit) && !this.Conversions.TryGetValue(this.Unit, out m))
+					m = 1d;
 				// normalize
 				return result * m;
 			}
@@ -215,8 +215,8 @@ namespace Calretec.Controls.Converters
 			if (double.TryParse(number, NumberStyles.Float, CultureInfo.InvariantCulture, out result))
 			{
 				// use the default multiple
-				if (unitLength == 0 && !string.IsNullOrEmpty(Unit))
-					m = this.Conversions[this.Unit];
+				if (unitLength == 0 && !string.IsNullOrEmpty(Unit) && !this.Conversions.TryGetValue(this.Unit, out m))
+					m = 1d;
 				// normalize
 				return result * m;
 			}
