@@ -27,7 +27,7 @@ namespace Calretec.Controls.Converters
 
 		protected override string ToString(double d, CultureInfo culture)
 		{
-			return (d * d).ToString("D");
+			return (d * d * 100).ToString("F0", culture);
 		}
 
 		protected override object FromString(string s, CultureInfo culture)
