@@ -260,6 +260,9 @@ namespace Calretec.Controls
             {
                 var keyAnimation = new DoubleAnimationUsingKeyFrames();
 
+                Storyboard.SetTarget(keyAnimation, Target as DependencyObject);
+                Storyboard.SetTargetProperty(keyAnimation, new System.Windows.PropertyPath(PropertyPath));
+
                 keyFrames = keyAnimation.KeyFrames;
 
                 Storyboard.Children.Add(keyAnimation);
@@ -335,9 +338,9 @@ namespace Calretec.Controls
 
                 int index = 0;
 
-                foreach (DoubleAnimationUsingKeyFrames keyAnimation in Storyboard.Children)
+                foreach (Timeline keyAnimation in Storyboard.Children)
                 {
-                    if (Storyboard.GetTarget(keyAnimation) == target && Storyboard.GetTargetProperty(keyAnimation).Path == path)
+                    if (keyAnimation is DoubleAnimationUsingKeyFrames && Storyboard.GetTarget(keyAnimation) == target && Storyboard.GetTargetProperty(keyAnimation).Path == path)
                     {
                         break;
                     }
@@ -554,16 +557,16 @@ namespace Calretec.Controls
 
         /// <summary>
         /// Finds the key frames of the animation in the storyboard that matches both Target and
-        /// PropertyPath; null when any of the three is unset or no animation matches. Each child is
-        /// enumerated as a DoubleAnimationUsingKeyFrames.
+        /// PropertyPath; null when any of the three is unset or no animation matches. Only
+        /// DoubleAnimationUsingKeyFrames children are considered.
         /// </summary>
         private DoubleKeyFrameCollection GetKeyFrames()
         {
             if (Storyboard != null && PropertyPath != null && Target != null)
             {
-                foreach (DoubleAnimationUsingKeyFrames keyAnimation in Storyboard.Children)
+                foreach (Timeline timeline in Storyboard.Children)
                 {
-                    if (Storyboard.GetTarget(keyAnimation) == Target && Storyboard.GetTargetProperty(keyAnimation).Path == PropertyPath)
+                    if (timeline is DoubleAnimationUsingKeyFrames keyAnimation && Storyboard.GetTarget(keyAnimation) == Target && Storyboard.GetTargetProperty(keyAnimation).Path == PropertyPath)
                     {
                         return keyAnimation.KeyFrames;
                     }
