@@ -114,7 +114,7 @@ namespace Calretec.Controls
             double maximum = this.Maximum;
             double maxValue = this.MaxValue;
             double minValue = this.MinValue;
-            bool flag = !DoubleUtil.AreClose(this.PendingMinValue, minValue) && this.PendingMinValue >= minimum && this.PendingMinValue <= maximum && this.PendingMinValue <= maxValue;
+            bool flag = this.PendingMinValue >= minimum && this.PendingMinValue <= maximum && this.PendingMinValue <= maxValue;
             if (flag)
             {
                 double num = this.PendingMinValue;
@@ -157,7 +157,7 @@ namespace Calretec.Controls
             double maximum = this.Maximum;
             double minValue = this.MinValue;
             double maxValue = this.MaxValue;
-            bool flag = !DoubleUtil.AreClose(this.PendingMaxValue, maxValue) && this.PendingMaxValue >= minimum && this.PendingMaxValue <= maximum && this.PendingMaxValue >= minValue;
+            bool flag = this.PendingMaxValue >= minimum && this.PendingMaxValue <= maximum && this.PendingMaxValue >= minValue;
             if (flag)
             {
                 double num = this.PendingMaxValue;
