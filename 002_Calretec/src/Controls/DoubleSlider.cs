@@ -403,8 +403,8 @@ namespace Calretec.Controls
 
             if (this._tooltip == null)
             {
-                // Created only once and then reused. Its PlacementTarget stays set to the first
-                // thumb that was dragged.
+                // Created only once and then reused. Its PlacementTarget is moved to the thumb
+                // being dragged each time a drag starts.
                 this._tooltip = new ToolTip
                 {
                     Placement = PlacementMode.Custom,
@@ -413,6 +413,7 @@ namespace Calretec.Controls
                 };
             }
 
+            this._tooltip.PlacementTarget = thumb;
             thumb.ToolTip = this._tooltip;
 
             this._tooltip.Content = this.FormatValue(this.GetThumbType(thumb));
