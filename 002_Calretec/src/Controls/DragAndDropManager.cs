@@ -263,7 +263,7 @@ namespace Calretec.Controls
             s_hitResultsList.Clear();
             
             VisualTreeHelper.HitTest(RootVisual, null, MyHitTestResult, new PointHitTestParameters(
-                RootVisual.TransformToVisual(Application.Current.MainWindow).Transform(Options.CurrentDragPoint)));
+                Options.CurrentDragPoint));
                     if (s_hitResultsList.Count > 0)
                         foreach (object obj in s_hitResultsList)
                         {
@@ -425,7 +425,10 @@ namespace Calretec.Controls
             if (s_lastDestination != Options.Destination)
             {
                 if (s_lastDestination != null)
+                {
                     restoreOldState();
+                    Options.Status = DragStatus.DropPossible;
+                }
                 s_lastDestination = Options.Destination;
             }
         }
@@ -609,6 +612,8 @@ namespace Calretec.Controls
                 return;
             }
             s_lastMouseDown = e.OriginalSource as FrameworkElement;
+            if (s_lastMouseDown == null)
+                return;
             s_lastMouseDown.MouseLeftButtonUp += OnDragSourceMouseLeftButtonUp;
             s_lastMouseDown.MouseLeftButtonDown += OnDragSourceMouseLeftButtonDown;
    
