@@ -219,7 +219,7 @@ namespace Calretec.Controls
         protected virtual void OnButtonsOrderChanged(ButtonsOrder oldValue, ButtonsOrder newValue)
         {
             // Clearing first is required, because a button is still a child of the panel and
-            // cannot be added twice. The rebuild adds only yes, no and cancel. Any order value not
+            // cannot be added twice. The rebuild adds yes, no, maybe and cancel. Any order value not
             // listed leaves the panel empty.
             buttonPanel.Children.Clear();
 
@@ -228,6 +228,7 @@ namespace Calretec.Controls
                 case ButtonsOrder.CancelNoYes:
 
                     buttonPanel.Children.Add(cancelButton);
+                    buttonPanel.Children.Add(maybeButton);
                     buttonPanel.Children.Add(noButton);
                     buttonPanel.Children.Add(yesButton);
                     break;
@@ -235,6 +236,7 @@ namespace Calretec.Controls
 
                     buttonPanel.Children.Add(yesButton);
                     buttonPanel.Children.Add(noButton);
+                    buttonPanel.Children.Add(maybeButton);
                     buttonPanel.Children.Add(cancelButton);
                     break;
             }
