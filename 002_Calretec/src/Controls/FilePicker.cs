@@ -88,7 +88,7 @@ namespace Calretec.Controls
                     // The pattern becomes an alternation of endings. For example, "*.jpg;*.jpeg"
                     // becomes ".jpg|.jpeg". The path must start with a drive letter or a \\server
                     // prefix, so relative names never match.
-                    if (new Regex(@"^(([a-zA-Z]\:)|(\\{2}\w+)\$?)(\\(\w[\w ]*))*(" + filters[i * 2 + 1].Replace("*", string.Empty).Replace(';', '|') + @")$").IsMatch(defaultFileName))
+                    if (new Regex(@"^(([a-zA-Z]\:)|(\\{2}\w+)\$?)(\\([^\\]+))*(" + filters[i * 2 + 1].Replace("*", string.Empty).Replace(';', '|') + @")$").IsMatch(defaultFileName))
                     {
                         saveFileDialog.FilterIndex = i + 1;
                         usedExtension = true;
