@@ -296,8 +296,13 @@ namespace Calretec.Controls
                 if (oldValue is ContextMenu)
                 {
                     // Clearing IsChecked removes any binding on it, the one from the constructor
-                    // included, and it is not restored when the flyout stops being a ContextMenu.
+                    // included, so that binding is set again here.
                     this.ClearValue(ToggleButton.IsCheckedProperty);
+                    this.SetBinding(IsCheckedProperty, new Binding("IsFlyoutOpen")
+                    {
+                        Source = this,
+                        Mode = BindingMode.TwoWay
+                    });
                 }
             }
 
@@ -544,7 +549,7 @@ namespace Calretec.Controls
             {
                 if (e.OriginalSource == this)
                 {
-                    if (Mouse.Captured != null && IsAnElementForFlyoutButton(this, Mouse.Captured as DependencyObject) == false)
+                    if (Mouse.Captured == null || IsAnElementForFlyoutButton(this, Mouse.Captured as DependencyObject) == false)
                     {
                         ClosePopup();
                     }
