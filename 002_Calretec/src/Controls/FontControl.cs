@@ -136,6 +136,8 @@ namespace Calretec.Controls
             UpdateCurrentIsItalic();
             UpdateCurrentIsUnderline();
             UpdateCurrentIsStrikethrough();
+            UpdateCurrentIsSubscript();
+            UpdateCurrentIsSuperscript();
             UpdateCurrentFontSize();
             UpdateCurrentFontFamily();
             UpdateCurrentForeground();
