@@ -33,7 +33,7 @@ public class GradientBrushEditor : Control
 	private CollectionViewSource viewSource;
 
 	/// <summary>
-	/// Set while the editor itself updates the color or Angle, so those changes are not written
+	/// Set while the editor itself updates the color, Angle or GradientType, so those changes are not written
 	/// back into the brush.
 	/// </summary>
 	private bool dontApply;
@@ -187,9 +187,11 @@ public class GradientBrushEditor : Control
 			if (spectrumControl != null)
 			{
 				dontApply = true;
-				// Expects at least one stop; with an empty stop list CurrentItem is null and the
-				// cast to GradientStopViewModel throws.
-				spectrumControl.Value = ((GradientStopViewModel)viewSource.View.CurrentItem).Color;
+				// With an empty stop list CurrentItem is null and the spectrum keeps its color.
+				if (viewSource.View.CurrentItem != null)
+				{
+					spectrumControl.Value = ((GradientStopViewModel)viewSource.View.CurrentItem).Color;
+				}
 				dontApply = false;
 			}
 			if (!(stopSelector == null))
@@ -279,6 +281,10 @@ public class GradientBrushEditor : Control
 
 	protected virtual void OnGradientTypeChanged(GradientType oldValue, GradientType newValue)
 	{
+		if (dontApply)
+		{
+			return;
+		}
 		// Builds a new brush with the same stop collection; with Value null this throws.
 		if (newValue == GradientType.Linear)
 		{
@@ -342,7 +348,9 @@ public class GradientBrushEditor : Control
 	{
 		if (!(Value == null))
 		{
+			dontApply = true;
 			GradientType = ((Value is LinearGradientBrush) ? GradientType.Linear : GradientType.Radial);
+			dontApply = false;
 		}
 	}
 }
