@@ -11,12 +11,12 @@ public class GroupStackPanel : StackPanel
     }
 
     /// <summary>
-    /// Keyed by child element and shared by every panel, so each control is recorded once across
-    /// all panels; adding an already-recorded control again would throw in Dictionary.Add.
+    /// Keyed by child element and held per panel, so each control is recorded once while it is a
+    /// child; adding an already-recorded control again would throw in Dictionary.Add.
     /// </summary>
-    private static Dictionary<UIElement, Thickness> savedMargins = new Dictionary<UIElement, Thickness>();
+    private Dictionary<UIElement, Thickness> savedMargins = new Dictionary<UIElement, Thickness>();
 
-    private static Dictionary<UIElement, CornerRadius> savedCornerRadii = new Dictionary<UIElement, CornerRadius>();
+    private Dictionary<UIElement, CornerRadius> savedCornerRadii = new Dictionary<UIElement, CornerRadius>();
 
     public static readonly DependencyProperty OldMarginProperty = DependencyProperty.RegisterAttached("OldMargin", typeof(Thickness), typeof(GroupStackPanel),
             new UIPropertyMetadata(new Thickness(), OnOldMarginChanged));
@@ -41,6 +41,7 @@ public class GroupStackPanel : StackPanel
         if (visualRemoved == null || !(visualRemoved is Control))
             return;
         Control control1 = visualRemoved as Control;
+        control1.Loaded -= HandleNewControlOnOtherControls;
         // Restores the margin the control had before joining, so a control moved to another
         // container does not keep the -1 overlap.
         if (savedMargins.TryGetValue(control1, out Thickness margin))
