@@ -113,7 +113,7 @@ public class GroupedListView : ListView
     {
         var groupNames = new List<string>();
         ICollectionView collectionView = ItemsSource as ICollectionView;
-        if (collectionView != null)
+        if (collectionView != null && collectionView.Groups != null)
             foreach (var group in collectionView.Groups)
             {
                 // Groups are read by reflection on a "Name" property; groups whose name is not a
