@@ -485,14 +485,13 @@ namespace Calretec.Controls.Helpers
             // produces a result where the symbol ends the string before any code is appended.
             var result = string.Format(GetAnyCultureInfoForCurrency(isoCurrencySymbol) ?? CultureInfo.InvariantCulture, ap.mb(411674518), amount);
 
-            // For the Auto variants, the indexer on the symbol table throws KeyNotFoundException
-            // when the given string is not a key there. This differs from TryGetValue, which is
-            // used for the other two tables.
-            bool appendIsoCurrenctSymbolOnTheEnd = appendISOCurrencySymbol == AppendISOCurrencySymbolStrategy.AppendAlways || (appendISOCurrencySymbol == AppendISOCurrencySymbolStrategy.AppendAlways && m_dictionaryCurrencySymbolToIsoCurrencySymbols[isoCurrencySymbol].Count > 1);
+            // For the Auto variants, the values of the symbol table are searched for a list that
+            // contains the given currency code, since that table is keyed by display symbol.
+            bool appendIsoCurrenctSymbolOnTheEnd = appendISOCurrencySymbol == AppendISOCurrencySymbolStrategy.AppendAlways || (appendISOCurrencySymbol == AppendISOCurrencySymbolStrategy.AppendAuto && m_dictionaryCurrencySymbolToIsoCurrencySymbols.Values.Any(codes => codes.Count > 1 && codes.Contains(isoCurrencySymbol)));
             // A list count above one in the third table means several currency codes share one
             // display symbol. That is the case in which the code is added so the reader can tell
             // those currencies apart.
-            bool prependIsoCurrencySymbolAtTheBeginning = appendISOCurrencySymbol == AppendISOCurrencySymbolStrategy.PrependAlways || (appendISOCurrencySymbol == AppendISOCurrencySymbolStrategy.PrependAuto && m_dictionaryCurrencySymbolToIsoCurrencySymbols[isoCurrencySymbol].Count > 1);
+            bool prependIsoCurrencySymbolAtTheBeginning = appendISOCurrencySymbol == AppendISOCurrencySymbolStrategy.PrependAlways || (appendISOCurrencySymbol == AppendISOCurrencySymbolStrategy.PrependAuto && m_dictionaryCurrencySymbolToIsoCurrencySymbols.Values.Any(codes => codes.Count > 1 && codes.Contains(isoCurrencySymbol)));
 
             // The separator string between the formatted amount and the code is the same one used
             // for prepending below. Changing it affects both positions.
