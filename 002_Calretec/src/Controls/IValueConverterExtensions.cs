@@ -11,7 +11,7 @@ namespace Calretec.Controls
         {
             // No converter parameter is passed, and the result is cast directly to T, so a result
             // of the wrong type throws.
-            return ( T ) converter.ConvertBack ( value, typeof ( T ), null, CultureInfo.CurrentUICulture );
+            return ( T ) converter.ConvertBack ( value, typeof ( T ), null, CultureInfo.InvariantCulture );
         }
     }
 }
