@@ -157,6 +157,7 @@ namespace Calretec.Controls
 				else
 				{
 					base.SelectedValue = DependencyProperty.UnsetValue;
+					this.MostSelectedValue = null;
 				}
 				this.m_SelectionChangedHandled = false;
 			}
