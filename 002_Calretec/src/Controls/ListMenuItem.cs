@@ -23,11 +23,12 @@ namespace Calretec.Controls
 		}
 
 		/// <summary>
-		/// A plain property with no change notification, so bindings read it once.
+		/// Forwards to the inherited items source.
 		/// </summary>
 		public IEnumerable ItemsSource
 		{
-			get; set;
+			get { return base.ItemsSource; }
+			set { base.ItemsSource = value; }
 		}
 	}
 }
