@@ -814,7 +814,10 @@ public class Lister: Control, INotifyPropertyChanged
                // A new navigation discards the forward history, as in a browser. The current
                // folder becomes the nearest back entry.
                lister.ForwardItems.Clear();
-               lister.BackwardItems.Insert(0, lister.CurrentDirectory);
+               if (lister.CurrentDirectory != null)
+               {
+                  lister.BackwardItems.Insert(0, lister.CurrentDirectory);
+               }
 
                lister.CurrentDirectory = directory;
             }
@@ -929,7 +932,7 @@ public class Lister: Control, INotifyPropertyChanged
       if(e.Command == RemoveFromFavoritesCommand)
       {
          var directory = (e.Parameter as IListerDirectory) ?? lister.CurrentDirectory;
-         lister.Favorites.Remove(directory);
+         lister.Favorites.Remove(lister.Favorites.FirstOrDefault(i => i.FullName == directory.FullName));
          return;
       }
       
