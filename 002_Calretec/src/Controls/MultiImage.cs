@@ -9,8 +9,8 @@ namespace Calretec.Controls;
 public partial class MultiImage : Control
 {
     /// <summary>
-    /// Setting Source rebuilds SourceCollection; a null Source clears it, and the items control
-    /// keeps whatever ItemsSource it had until a non-null Source arrives.
+    /// Setting Source rebuilds SourceCollection; a null Source clears it and the items control's
+    /// ItemsSource.
     /// </summary>
     public static readonly DependencyProperty SourceProperty = DependencyProperty.Register(nameof (Source), typeof (ITileSource2), typeof (MultiImage), new PropertyMetadata((object)null, new PropertyChangedCallback(MultiImage.OnSourceChanged)));
     private ItemsControl itemsControl;
@@ -69,6 +69,8 @@ public partial class MultiImage : Control
         if (newValue == null)
         {
             this.SourceCollection = null;
+            if (this.itemsControl != null)
+                this.itemsControl.ItemsSource = null;
         }
         else
         {
