@@ -179,7 +179,7 @@ public class MultiScaleImage : Control
             // reloaded.
             if (this.itemsCollection != null && this.itemsCollection.Source.ImageSize == newValue.ImageSize)
             {
-                this.viewLevel = Math.Min(this.viewLevel, this.itemsCollection.Source.ZoomLimitLevel);
+                this.viewLevel = Math.Min(this.viewLevel, newValue.ZoomLimitLevel);
                 this.itemsCollection.SetSource(newValue, (IEnumerable<int>) this.itemsCollection.GetVisibleItems(this.viewRect, this.viewLevel).ToList<int>());
             }
             else
