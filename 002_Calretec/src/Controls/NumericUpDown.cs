@@ -299,7 +299,7 @@ namespace Calretec.Controls
 
         void OnDragStarted(object sender, DragStartedEventArgs e)
         {
-            IsDragging = false;
+            IsDragging = true;
             // Capturing the mouse keeps delta events coming when the pointer leaves the panner
             // during a drag. OnDragCompleted releases the capture.
             Mouse.Capture(sender as IInputElement);
