@@ -72,6 +72,9 @@ namespace Calretec.Controls
 			ItemsControl header = this.GetTemplateChild("PART_Header") as ItemsControl;
 			header.ItemsSource = this.m_Headers;
             // One header per item in item order, so header position matches item index.
+            // A later template application reuses the headers already built, since each page's
+            // tooltip was moved into its header the first time.
+            if (m_Headers.Count == 0)
             for (int i = this.Items.Count, j = 0; j < i; j++)
             {
                 m_Headers.Add(new PivotHeader(this.SafeContainerFromIndex(j) as OldPivotItem));
