@@ -115,10 +115,10 @@ namespace Calretec.Controls
                 // tolerant comparison, so rounding noise does not push a child out.
                 if (DoubleUtil.GreaterThan(stackHelper.StackLength + childSize.StackLength, constraintSize.StackLength))
                 {
-                    // Everything from index 0 up to this child is reported as overflow. With 5
-                    // children, stopping at loop step 2 (index 2) gives 5 - 1 - 2 = 2, so indices
-                    // 0 and 1 overflow.
-                    overflowItemCount = visibleChildrenCount - 1 - childrenCount;
+                    // Everything from index 0 up to and including this child is reported as
+                    // overflow. With 5 children, stopping at loop step 3 (index 1) gives
+                    // 5 - 3 = 2, so indices 0 and 1 overflow.
+                    overflowItemCount = visibleChildrenCount - childrenCount;
                     break;
                 }
 
@@ -181,7 +181,7 @@ namespace Calretec.Controls
                 // the children that were already counted are placed in one pass.
                 if (DoubleUtil.GreaterThan(stackHelper.StackLength + stackHelper2.StackLength, finalStackSize.StackLength))
                 {
-                    // firstVisibleIndex stays 0 in this method, so the range passed runs from
+                    // firstVisibleIndex is still 0 at this point, so the range passed runs from
                     // index 0 and includes the leading overflow children.
                     Arrange(offset, stackHelper.PixedTypeLength, firstVisibleIndex, childCount,
                             arrangeFixSize, layoutFarSide);
@@ -199,6 +199,8 @@ namespace Calretec.Controls
                 // rect keeps them laid out but gives them no visible space.
                 internalChildren[i].Arrange(new Rect(0, 0, 0, 0));
             }
+
+            firstVisibleIndex = overflowItemCount;
 
             // if there are still items left at the end, arrange them now
             if (firstVisibleIndex < visibleChildrenCount)
