@@ -23,24 +23,31 @@ namespace Calretec.Controls
         #region Overrides of ItemsControl
 
         /// <summary>
-        /// Items are cast to Palette here, so any other item type added directly throws an invalid
-        /// cast.
+        /// Only Palette items are subscribed here; any other item type added directly is skipped.
         /// </summary>
         protected override void OnItemsChanged(System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             base.OnItemsChanged(e);
             if (e.NewItems != null)
             {
-                foreach (Palette palette in e.NewItems)
+                foreach (object newItem in e.NewItems)
                 {
-                    palette.IsPaletteVisibleChanged += PaletteIsExpandedChanged;
+                    Palette palette = newItem as Palette;
+                    if (palette != null)
+                    {
+                        palette.IsPaletteVisibleChanged += PaletteIsExpandedChanged;
+                    }
                 }
             }
             if (e.OldItems != null)
             {
-                foreach (Palette palette in e.OldItems)
+                foreach (object oldItem in e.OldItems)
                 {
-                    palette.IsPaletteVisibleChanged -= PaletteIsExpandedChanged;
+                    Palette palette = oldItem as Palette;
+                    if (palette != null)
+                    {
+                        palette.IsPaletteVisibleChanged -= PaletteIsExpandedChanged;
+                    }
                 }
             }
             // Recomputed after every change, including Reset, which gives no NewItems or OldItems
@@ -88,10 +95,11 @@ namespace Calretec.Controls
                 return;
             }
 
-            // Every item is cast to Palette, so a Separator in Items throws here.
-            foreach (Palette otherItem in Items)
+            // Each item is resolved to its Palette container; items without one are skipped.
+            foreach (object element in Items)
             {
-                if (otherItem == item)
+                Palette otherItem = element as Palette ?? ItemContainerGenerator.ContainerFromItem(element) as Palette;
+                if (otherItem == null || otherItem == item)
                 {
                     continue;
                 }
@@ -132,9 +140,10 @@ namespace Calretec.Controls
         /// </summary>
         private void PaletteIsExpandedChanged()
         {
-            foreach (Palette palette in Items)
+            foreach (object element in Items)
             {
-                if (palette.IsPaletteVisible)
+                Palette palette = element as Palette;
+                if (palette != null && palette.IsPaletteVisible)
                 {
                     HasVisibleChildren = true;
                     return;
@@ -168,11 +177,11 @@ namespace Calretec.Controls
             {
                 int index = -1;
                 int count = 0;
-                // Items are cast to Expander here but to Palette below, so every item must satisfy
-                // both casts.
-                foreach (Expander item in Items)
+                // Items that are not an Expander here, or not a Palette below, are skipped.
+                foreach (object element in Items)
                 {
-                    if (item.IsExpanded)
+                    Expander item = element as Expander;
+                    if (item != null && item.IsExpanded)
                     {
                         index = count;
                         break;
@@ -188,9 +197,10 @@ namespace Calretec.Controls
                     index = 0;
                 }
 
-                foreach (Palette item in Items)
+                foreach (object element in Items)
                 {
-                    if (item.IsExpanded)
+                    Palette item = element as Palette;
+                    if (item != null && item.IsExpanded)
                     {
                         item.IsExpanded = Items[index] == item;
                     }
