@@ -1314,9 +1314,7 @@ namespace Calretec.Controls
 		private void OnDpiChanged(object sender, EventArgs e)
 		{
 			var dpiDecorator = (DpiDecorator)sender;
-			// The handler detaches after the first DPI change, so later changes are not picked up
-			// unless the template is applied again.
-			dpiDecorator.DpiChanged -= OnDpiChanged;
+			// The handler stays attached, so every DPI change is picked up.
 			transformToDevice = dpiDecorator.TransformToDevice.HasValue ? dpiDecorator.TransformToDevice.Value : Matrix.Identity;
 		}
 
@@ -1945,8 +1943,15 @@ namespace Calretec.Controls
 						item.ZoomToCenterItem.IsInContentSpace ? RelativeCoordinates.Content : RelativeCoordinates.Viewport);
 					break;
 				case HandledCoreDelegateQueueItemCodes.ZoomToRect:
-					// The rectangle is always passed with true, whatever IsInContentSpace says.
-					scrollInfo.ZoomToRect(item.ZoomToRectItem.TargetRect, true);
+					// The second argument is enlargeToFit, not the space, so a viewport rectangle is
+					// first turned into content coordinates, as in ZoomAroundViewCenter.
+					var zoomRect = item.ZoomToRectItem.TargetRect;
+					if (!item.ZoomToRectItem.IsInContentSpace)
+					{
+						zoomRect.Offset(scrollInfo.HorizontalOffset, scrollInfo.VerticalOffset);
+						zoomRect.Scale(1.0 / scrollInfo.ZoomFactor, 1.0 / scrollInfo.ZoomFactor);
+					}
+					scrollInfo.ZoomToRect(zoomRect, true);
 					break;
 				case HandledCoreDelegateQueueItemCodes.ZoomIn:
 					scrollInfo.ZoomIn(
