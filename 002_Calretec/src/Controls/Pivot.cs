@@ -150,11 +150,11 @@ public class Pivot : ListBox
 	/// </summary>
 	private void UpdateItemPositions(SelectionChangedEventArgs a)
 	{
-		PivotItem pivotItem = base.SelectedItem as PivotItem;
+		int num = base.SelectedIndex;
+		PivotItem pivotItem = (num >= 0) ? (ItemsControlExtensions.SafeContainerFromIndex(this, num) as PivotItem) : null;
 		pivotItem?.SetPosition(PivotItemPosition.Center, isTemplateApplied && a != null && a.RemovedItems.Count > 0);
-		// When no PivotItem is selected, num is -1, the first loop does nothing and every
+		// When nothing is selected, num is -1, the first loop does nothing and every
 		// container goes to the right.
-		int num = base.Items.IndexOf(pivotItem);
 		for (int i = 0; i < num; i++)
 		{
 			// Indexes whose container is not a PivotItem are skipped.
