@@ -563,9 +563,8 @@ namespace Calretec.Controls
                     {
                         StyleService.SetIcon(editor, i.Value.Icon);
                     }
-                    // Groups are looked up by the localised header string while creation uses the
-                    // raw group name, so this only matches again when localisation returns the
-                    // name unchanged.
+                    // Groups are looked up by the raw group name stored as their UniqueId, which
+                    // is also what creation sets.
                     var group = GetGroup(i.Value.GroupName);
                     if (group == null)
                     {
@@ -728,7 +727,7 @@ namespace Calretec.Controls
         /// </summary>
         public AdjustmentItemSection GetGroup(string uniqueId)
         {
-            var myItems = PropertyGroups.Where((i) => i.Header as string == uniqueId);
+            var myItems = PropertyGroups.Where((i) => GetUniqueId(i) == uniqueId);
             if (myItems.Count() == 1)
             {
                 return myItems.First();
