@@ -124,6 +124,9 @@ namespace Calretec.Controls
         protected QuadRangeBase()
             : base()
         {
+            m_PendingInnerMin = InnerMinValue;
+            m_PendingInnerMax = InnerMaxValue;
+            m_PendingOuterMax = OuterMaxValue;
         }
         /// <summary>
         /// These fields hold the values most recently requested from outside, used by coercion to
@@ -131,6 +134,9 @@ namespace Calretec.Controls
         /// </summary>
         double m_PendingMaximum;
 	double m_PendingInner;
+	double m_PendingInnerMin;
+	double m_PendingInnerMax;
+	double m_PendingOuterMax;
 	double m_PendingMinimum;
 
 	/// <summary>
@@ -180,10 +186,10 @@ namespace Calretec.Controls
             // The pending value is taken only if it is not already current and fits every bound:
             // the overall range, the outer span, and not past InnerMaxValue. Otherwise the current
             // value is clamped below.
-            if (!DoubleUtil.AreClose(m_PendingInner, innerMin) && m_PendingInner >= minimum && m_PendingInner <= maximum
-                && m_PendingInner <= innerMax && m_PendingInner >= outerMin && m_PendingInner <= outerMax)
+            if (!DoubleUtil.AreClose(m_PendingInnerMin, innerMin) && m_PendingInnerMin >= minimum && m_PendingInnerMin <= maximum
+                && m_PendingInnerMin <= innerMax && m_PendingInnerMin >= outerMin && m_PendingInnerMin <= outerMax)
             {
-                double value = m_PendingInner;
+                double value = m_PendingInnerMin;
                 SetValue(InnerMinValueProperty, value);
                 return;
             }
@@ -227,10 +233,10 @@ namespace Calretec.Controls
 
             // This mirrors the InnerMinValue check. The pending value must not fall below
             // InnerMinValue and must stay inside both the overall range and the outer span.
-            if (!DoubleUtil.AreClose(m_PendingInner, innerMax) && m_PendingInner >= minimum && m_PendingInner <= maximum
-                && m_PendingInner >= innerMin && m_PendingInner >= outerMin && m_PendingInner <= outerMax)
+            if (!DoubleUtil.AreClose(m_PendingInnerMax, innerMax) && m_PendingInnerMax >= minimum && m_PendingInnerMax <= maximum
+                && m_PendingInnerMax >= innerMin && m_PendingInnerMax >= outerMin && m_PendingInnerMax <= outerMax)
             {
-                double value = m_PendingInner;
+                double value = m_PendingInnerMax;
                 SetValue(InnerMaxValueProperty, value);
                 return;
             }
@@ -312,10 +318,10 @@ namespace Calretec.Controls
             double outerMin = OuterMinValue;
             double outerMax = OuterMaxValue;
 
-            if (!DoubleUtil.AreClose(m_PendingInner, outerMax) && m_PendingInner >= minimum && m_PendingInner <= maximum
-                && m_PendingInner >= outerMin)
+            if (!DoubleUtil.AreClose(m_PendingOuterMax, outerMax) && m_PendingOuterMax >= minimum && m_PendingOuterMax <= maximum
+                && m_PendingOuterMax >= outerMin)
             {
-                double value = m_PendingInner;
+                double value = m_PendingOuterMax;
                 // Snapping works the same way as for OuterMinValue. Zero turns it off; any other
                 // value rounds to the nearest multiple.
                 if (FrameRate != 0.0)
@@ -418,12 +424,16 @@ namespace Calretec.Controls
                 rangeBase.m_CurrentMaximum = (double)e.OldValue;
                 rangeBase.m_CurrentInner = rangeBase.InnerMinValue;
             }
+            double oldInnerMaxValue = rangeBase.InnerMaxValue;
+            double oldOuterMaxValue = rangeBase.OuterMaxValue;
 
             // The counter is raised while coercion writes properties. Nested change callbacks then
             // only coerce and return, and events are raised once by the outermost call.
             rangeBase.m_PendingValuesNestedCallCount++;
 
             rangeBase.CoerceMaximum();
+            rangeBase.CoerceOuterMaxValue();
+            rangeBase.CoerceInnerMaxValue();
             rangeBase.CoerceInnerMinValue();
 
             rangeBase.m_PendingValuesNestedCallCount--;
@@ -442,6 +452,18 @@ namespace Calretec.Controls
             if (!DoubleUtil.AreClose(rangeBase.m_CurrentMaximum, newMaximum))
             {
                 rangeBase.OnMaximumChanged(rangeBase.m_CurrentMaximum, newMaximum);
+            }
+
+            double newOuterMaxValue = rangeBase.OuterMaxValue;
+            if (!DoubleUtil.AreClose(oldOuterMaxValue, newOuterMaxValue))
+            {
+                rangeBase.OnOuterMaxValueChanged(oldOuterMaxValue, newOuterMaxValue);
+            }
+
+            double newInnerMaxValue = rangeBase.InnerMaxValue;
+            if (!DoubleUtil.AreClose(oldInnerMaxValue, newInnerMaxValue))
+            {
+                rangeBase.OnInnerMaxValueChanged(oldInnerMaxValue, newInnerMaxValue);
             }
 
             double newInnerMinValue = rangeBase.InnerMinValue;
@@ -561,11 +583,12 @@ namespace Calretec.Controls
             // during coercion is a correction, not a new request.
             if (rangeBase.m_PendingValuesNestedCallCount == 0)
             {
-                // InnerMinValue, InnerMaxValue, OuterMinValue and OuterMaxValue all share
-                // m_PendingInner and m_CurrentInner. Each outermost change takes them over for the
-                // property being set.
+                // InnerMinValue, InnerMaxValue, OuterMinValue and OuterMaxValue share
+                // m_CurrentInner, which each outermost change takes over for the property being
+                // set. The requested value is also kept in the property's own pending field.
                 rangeBase.m_PendingInner = (double)e.NewValue;
                 rangeBase.m_CurrentInner = (double)e.OldValue;
+                rangeBase.m_PendingInnerMin = (double)e.NewValue;
             }
 
             rangeBase.m_PendingValuesNestedCallCount++;
@@ -622,6 +645,7 @@ namespace Calretec.Controls
             {
                 rangeBase.m_PendingInner = (double)e.NewValue;
                 rangeBase.m_CurrentInner = (double)e.OldValue;
+                rangeBase.m_PendingInnerMax = (double)e.NewValue;
             }
 
             rangeBase.m_PendingValuesNestedCallCount++;
@@ -730,6 +754,7 @@ namespace Calretec.Controls
             {
                 rangeBase.m_PendingInner = (double)e.NewValue;
                 rangeBase.m_CurrentInner = (double)e.OldValue;
+                rangeBase.m_PendingOuterMax = (double)e.NewValue;
             }
 
             rangeBase.m_PendingValuesNestedCallCount++;
