@@ -173,16 +173,16 @@ namespace Calretec.Controls
             switch (thumbIndex)
             {
                 case 0:
-                    return OuterMinValue.ToString("C", numberFormatInfo);
+                    return OuterMinValue.ToString("N", numberFormatInfo);
 
                 case 2:
-                    return InnerMinValue.ToString("C", numberFormatInfo);
+                    return InnerMinValue.ToString("N", numberFormatInfo);
 
                 case 4:
-                    return InnerMaxValue.ToString("C", numberFormatInfo);
+                    return InnerMaxValue.ToString("N", numberFormatInfo);
 
                 case 6:
-                    return OuterMaxValue.ToString("C", numberFormatInfo);
+                    return OuterMaxValue.ToString("N", numberFormatInfo);
 
                 default:
                     return string.Empty;
@@ -494,6 +494,7 @@ namespace Calretec.Controls
                     CustomPopupPlacementCallback = new CustomPopupPlacementCallback(CustomPopupPlacementCallback)
                 };
             }
+            s_autoToolTip.PlacementTarget = thumb;
             thumb.ToolTip = s_autoToolTip;
             // IsOpen is set after the content so the first frame already shows the value.
             s_autoToolTip.Content = FormatAutoToolTipContent(GetThumbIndex(thumb));
@@ -570,9 +571,9 @@ namespace Calretec.Controls
                     num = Minimum + Math.Round((a - Minimum) / TickFrequency) * TickFrequency;
                     num2 = Math.Min(Maximum, num + TickFrequency);
                 }
-                // The result is num2 only when a sits roughly midway between the two neighbours;
-                // otherwise it is num.
-                a = MathHelpers.AreRoughlyEqual(a, (num + num2) * 0.5) ? num2 : num;
+                // The result is num2 when a sits at or above the midpoint between the two
+                // neighbours; otherwise it is num.
+                a = MathHelpers.AreReallyGreaterThan(a, (num + num2) * 0.5) || MathHelpers.AreRoughlyEqual(a, (num + num2) * 0.5) ? num2 : num;
             }
             return a;
         }
