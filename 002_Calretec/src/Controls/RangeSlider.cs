@@ -519,10 +519,10 @@ namespace Calretec.Controls
         protected override void OnPreviewMouseLeftButtonDown(MouseButtonEventArgs e)
         {
             // With IsMoveToPointEnabled, a press jumps a thumb to the pointer. The min track is
-            // tried first. The max track is used only when the min track or its thumb is missing,
-            // or when the pointer is over the min thumb. The press is marked handled even if the
-            // point maps to infinity.
-            if (IsMoveToPointEnabled && GetMinTrack() != null && GetMinTrack().Thumb != null && !GetMinTrack().Thumb.IsMouseOver)
+            // tried first. The max track is used only when the min track or its thumb is missing.
+            // A press over either thumb is left to that thumb. The press is marked handled even
+            // if the point maps to infinity.
+            if (IsMoveToPointEnabled && GetMinTrack() != null && GetMinTrack().Thumb != null && !GetMinTrack().Thumb.IsMouseOver && !(GetMaxTrack() != null && GetMaxTrack().Thumb != null && GetMaxTrack().Thumb.IsMouseOver))
             {
                 double newValue = GetMinTrack().ValueFromPoint(e.MouseDevice.GetPosition(GetMinTrack()));
                 if (!double.IsInfinity(newValue))
@@ -531,7 +531,7 @@ namespace Calretec.Controls
                 }
                 e.Handled = true;
             }
-            else if (IsMoveToPointEnabled && GetMaxTrack() != null && GetMaxTrack().Thumb != null && !GetMaxTrack().Thumb.IsMouseOver)
+            else if (IsMoveToPointEnabled && GetMaxTrack() != null && GetMaxTrack().Thumb != null && !GetMaxTrack().Thumb.IsMouseOver && !(GetMinTrack() != null && GetMinTrack().Thumb != null && GetMinTrack().Thumb.IsMouseOver))
             {
                 double newValue = GetMaxTrack().ValueFromPoint(e.MouseDevice.GetPosition(GetMaxTrack()));
                 if (!double.IsInfinity(newValue))
