@@ -182,7 +182,7 @@ namespace Calretec.Controls
 
             // Handlers are detached from the previous template part before attaching to the new
             // one, so reapplying a template does not double the events.
-            thumb = GetTemplateChild("PART_Track") as Thumb;
+            thumb = (GetTemplateChild("PART_Track") as Track)?.Thumb;
 
             if (thumb != null)
             {
