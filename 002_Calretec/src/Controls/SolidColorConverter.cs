@@ -35,8 +35,8 @@ namespace Calretec.Controls
 
                 try
                 {
-                    // A string the converter cannot parse lands in the empty catch and then
-                    // reaches the throw below.
+                    // A string the converter cannot parse lands in the catch, which returns
+                    // an unset value.
                     var color = (Color)converter.ConvertFromInvariantString((string)value);
 
                     // Drop the alpha channel
@@ -51,6 +51,7 @@ namespace Calretec.Controls
                 }
                 catch (System.Exception)
                 {
+                    return System.Windows.DependencyProperty.UnsetValue;
                 }
             }
             
