@@ -384,7 +384,7 @@ namespace Calretec.Controls
         }
 
         /// <summary>
-        /// Parses the text through the converter, or with CurrentUICulture when there is none, and
+        /// Parses the text through the converter, or with CurrentCulture when there is none, and
         /// clamps the result. Text that does not parse leaves Value unchanged. Either way the box
         /// is rewritten from Value, which discards the bad input.
         /// </summary>
@@ -403,7 +403,7 @@ namespace Calretec.Controls
                 else if (this.Converter.ConvertBack((object) this.inputTextBox.Text, typeof (double), (object) null, CultureInfo.CurrentUICulture) is double number)
                     Value = Math.Max(Math.Min(number, Maximum), Minimum);
             }
-            else if (double.TryParse(this.inputTextBox.Text, NumberStyles.Any, (IFormatProvider) CultureInfo.CurrentUICulture, out double result))
+            else if (double.TryParse(this.inputTextBox.Text, NumberStyles.Any, (IFormatProvider) CultureInfo.CurrentCulture, out double result))
                 Value = Math.Max(Math.Min(result, Maximum), Minimum);
             UpdateEditText();
         }
@@ -697,7 +697,7 @@ namespace Calretec.Controls
                         Conversions = {
                 {
                   "ms",
-                  1.0
+                  0.001
                 },
                 {
                   "s",
@@ -757,23 +757,23 @@ namespace Calretec.Controls
                 },
                 {
                   "ms",
-                  0.04
+                  0.025
                 },
                 {
                   "s",
-                  0.04
+                  25.0
                 },
                 {
                   "min",
-                  0.000666666666666667
+                  1500.0
                 },
                 {
                   "h",
-                  1.11111111111111E-05
+                  90000.0
                 },
                 {
                   "hr",
-                  1.11111111111111E-05
+                  90000.0
                 }
               }
                     };
@@ -1010,7 +1010,7 @@ namespace Calretec.Controls
                         Conversions = {
                 {
                   "ppc",
-                  1.0
+                  2.54
                 },
                 {
                   "ppi",
@@ -1022,7 +1022,7 @@ namespace Calretec.Controls
                 },
                 {
                   "dpi",
-                  0.3937007874015748
+                  1.0
                 }
               }
                     };
