@@ -535,7 +535,7 @@ namespace Calretec.Controls
                     {
                         (g.Transform as TransformGroup).Children[0] = new ScaleTransform((double)e.NewValue, (double)e.NewValue);
                     }
-                    else if (path.RenderTransform is TransformGroup && (path.RenderTransform as TransformGroup).Children[0] is ScaleTransform)
+                    else if (path.RenderTransform is TransformGroup && (path.RenderTransform as TransformGroup).Children[0] is ScaleTransform && ((path.RenderTransform as TransformGroup).Children[0] as ScaleTransform).ScaleX > 0)
                     {
                         (path.RenderTransform as TransformGroup).Children[0] = new ScaleTransform((double)e.NewValue, (double)e.NewValue);
                     }
@@ -565,7 +565,7 @@ namespace Calretec.Controls
                             {
                                 (g.Transform as TransformGroup).Children[0] = new ScaleTransform((double)e.NewValue, (double)e.NewValue);
                             }
-                            else if (path.RenderTransform is TransformGroup && (path.RenderTransform as TransformGroup).Children[0] is ScaleTransform)
+                            else if (path.RenderTransform is TransformGroup && (path.RenderTransform as TransformGroup).Children[0] is ScaleTransform && ((path.RenderTransform as TransformGroup).Children[0] as ScaleTransform).ScaleX > 0)
                             {
                                 (path.RenderTransform as TransformGroup).Children[0] = new ScaleTransform((double)e.NewValue, (double)e.NewValue);
                             }
