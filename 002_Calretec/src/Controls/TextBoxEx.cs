@@ -118,7 +118,7 @@ public class TextBoxEx : TextBox
             // The toggle button's checked state mirrors IsDropDownOpen, which itself follows the
             // menu's IsOpen.
             _toggleButton.SetBinding(ToggleButton.IsCheckedProperty,
-                new Binding(nameof(IsDropDownOpen)) { Source = this });
+                new Binding(nameof(IsDropDownOpen)) { Source = this, Mode = BindingMode.OneWay });
             _toggleButton.Click += ToggleButton_OnClick;
         }
 
@@ -427,7 +427,7 @@ public class TextBoxEx : TextBox
                         RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(Button), 1)
                     };
                     path.SetBinding(Shape.FillProperty, binding);
-                    return pathGeometry;
+                    return path;
                 }
                 catch (Exception)
                 {
