@@ -113,7 +113,7 @@ namespace Calretec.Controls
                     // With the List flag, input is split on commas and semicolons and every part
                     // must match; a trailing separator yields an empty part that fails.
                     foreach (var email in password.Split(new[] { ',', ';' }))
-                        if (!IsEmailValid(email))
+                        if (!IsEmailValid(email.Trim()))
                         {
                             MarkInvalid(Properties.StringTable.Validation_EmailsNotValid);
                             return;
