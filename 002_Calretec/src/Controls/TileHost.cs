@@ -80,7 +80,9 @@ namespace Calretec.Controls
         {
             // Each render builds a new visual that replaces the old one as the only child. The
             // image fills the element's Width and Height; Scale does not enter the rectangle.
+            if (this.drawingVisual != null) RemoveVisualChild(this.drawingVisual);
             this.drawingVisual = new DrawingVisual();
+            AddVisualChild(this.drawingVisual);
             using (DrawingContext drawingContext = this.drawingVisual.RenderOpen())
             {
                 drawingContext.DrawImage(Source, new Rect(0, 0, this.Width, this.Height));
@@ -148,7 +150,9 @@ namespace Calretec.Controls
         /// </summary>
         private void Render()
         {
+            if (drawingVisual != null) RemoveVisualChild(drawingVisual);
             drawingVisual = new DrawingVisual();
+            AddVisualChild(drawingVisual);
             // Element size uses the bitmap's DPI-based size, while the drawn rectangle uses pixel
             // counts. At 96 DPI they match; a 200-pixel-wide image at 192 DPI gives Width 100 and
             // a 200-wide rectangle.
