@@ -421,7 +421,7 @@ namespace Calretec.Controls
                 {
                     // The point comes back only when the cursor is again between the neighbours
                     // around the gap it left.
-                    if ((_moveOld.X > _points[_activePointIndex - 1].X) && (_moveOld.X < _points[_activePointIndex].X))
+                    if ((position.X > _points[_activePointIndex - 1].X) && (position.X < _points[_activePointIndex].X))
                     {
                         _points.Insert(_activePointIndex, _moveOld);
                         _points[_activePointIndex] = position;
