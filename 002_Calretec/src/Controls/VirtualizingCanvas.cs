@@ -88,10 +88,24 @@ typeof(UIElement), new FrameworkPropertyMetadata(OnCanvasDimensionChanged));
                 case NotifyCollectionChangedAction.Replace:
                 case NotifyCollectionChangedAction.Move:
                     RemoveInternalChildRange(args.Position.Index, args.ItemUICount);
+                    SyncGroupedItems();
+                    break;
+                case NotifyCollectionChangedAction.Add:
+                    SyncGroupedItems();
                     break;
                 case NotifyCollectionChangedAction.Reset:
                     groupedItems.Clear();
                     break;
+            }
+        }
+
+        private void SyncGroupedItems()
+        {
+            IItemContainerGenerator generator = ItemContainerGenerator;
+            groupedItems.Clear();
+            for (int i = 0; i < InternalChildren.Count; i++)
+            {
+                groupedItems.Add(generator.IndexFromGeneratorPosition(new GeneratorPosition(i, 0)));
             }
         }
 
