@@ -192,7 +192,20 @@ namespace Calretec.DesignSurface.ViewModels
         protected void ClearItems()
         {
             this.CheckReentrancy();
+            List<SceneElement> removed = new List<SceneElement>();
+            foreach (SceneElement child in this)
+            {
+                removed.Add(child);
+            }
+            foreach (SceneElement child in removed)
+            {
+                this.ParentSceneNode.OnChildRemoving(child);
+            }
             this.ParentDocumentNode.Children.Clear();
+            foreach (SceneElement child in removed)
+            {
+                this.ParentSceneNode.OnChildRemoved(child);
+            }
             this.OnPropertyChanged("Count");
             this.OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
