@@ -200,8 +200,6 @@ namespace Calretec.Helpers
 
             // The format is prepared the same way as in GetFormattedAddress, so both methods see
             // the same lines.
-            if (format.IndexOf("[State]", StringComparison.OrdinalIgnoreCase) == -1)
-                format = format.IndexOf("master.aspx?ct=", StringComparison.OrdinalIgnoreCase) != -1 ? "[City] [PostalCode]\r\n" + format : "[City] [State] [PostalCode]\r\n" + format;
 
 
             // Chunks are split on '|' and tokens on '#'. Brackets are then trimmed and the names
@@ -247,11 +245,6 @@ namespace Calretec.Helpers
             // Ensure that every line ends with \r\n so that it is easier to parse 
             if (!format.EndsWith("\r\n", StringComparison.OrdinalIgnoreCase))
                 format = string.Format("{0}\r\n", format);
-
-            // The prefixed line is added before the format, so those fields come first in the
-            // output.
-            if (format.IndexOf("[State]", StringComparison.OrdinalIgnoreCase) == -1)
-                format = format.IndexOf("master.aspx?ct=", StringComparison.OrdinalIgnoreCase) != -1 ? "[City] [PostalCode]\r\n" + format : "[City] [State] [PostalCode]\r\n" + format;
 
             StringBuilder address = new StringBuilder();
             string[] lines = format.Split('|');
