@@ -70,9 +70,8 @@ namespace Calretec.Helpers
             int iNameHomeCode;
             int iNameEnglishDefaultCode;
             iNameHomeCode = headers.IndexOf("Name-" + homeCountryCode);
-            // Both indexes use the same home column, so AltNames repeats the local name unless the
-            // fallback below is taken.
-            iNameEnglishDefaultCode = headers.IndexOf("Name-" + homeCountryCode);
+            // The alternate name comes from the Name-GBR column, as in the fallback below.
+            iNameEnglishDefaultCode = headers.IndexOf("Name-GBR");
             int iIsDistributionChannel = headers.IndexOf("IsDistributionChannel");
             int iNameTwoCode = headers.IndexOf("Name-GB");
             int iNameThreeCode = headers.IndexOf("Name-GBR");
