@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 
 namespace System
@@ -12,6 +13,15 @@ namespace System
     /// </summary>
     public static class CommonExtensions
     {
+        // Originals already copied during the current DeepCopy call, matched by reference.
+        [ThreadStatic]
+        private static Dictionary<object, object>? _deepCopies;
+
+        private sealed class ReferenceComparer : IEqualityComparer<object>
+        {
+            public new bool Equals(object? x, object? y) => ReferenceEquals(x, y);
+            public int GetHashCode(object obj) => RuntimeHelpers.GetHashCode(obj);
+        }
         /// <summary>
         /// Fast ForEach
         /// </summary>
@@ -34,6 +44,16 @@ namespace System
         {
             if (obj == null) return null;
 
+            if (_deepCopies == null)
+            {
+                // Copies made during one call are tracked so shared and circular references resolve to one copy.
+                _deepCopies = new Dictionary<object, object>(new ReferenceComparer());
+                try { return obj.DeepCopy(); }
+                finally { _deepCopies = null; }
+            }
+
+            if (_deepCopies.TryGetValue(obj, out var existing)) return (T)existing;
+
             // The runtime type is used rather than T, so a derived instance is copied as its own
             // type.
             var type = obj.GetType();
@@ -44,10 +64,24 @@ namespace System
             {
                 return obj; // Immutable types are safe to copy directly
             }
+            else if (type.IsArray)
+            {
+                var array = (Array)(object)obj;
+                var copyArray = (Array)array.Clone();
+                _deepCopies[obj] = copyArray;
+                if (array.Rank == 1)
+                {
+                    for (int i = array.GetLowerBound(0); i <= array.GetUpperBound(0); i++)
+                        copyArray.SetValue(array.GetValue(i).DeepCopy(), i);
+                }
+
+                return (T)(object)copyArray;
+            }
             else if (typeof(IList).IsAssignableFrom(type))
             {
                 // The list type needs a public parameterless constructor, or Activator throws.
                 var copyList = (IList)Activator.CreateInstance(type)!;
+                _deepCopies[obj] = copyList;
                 ((IEnumerable)obj).ForEach((a) =>
                 {
                     // Null elements come back from DeepCopy as null and are added as null.
@@ -61,10 +95,11 @@ namespace System
                 // The same constructor rule applies as for lists. Fields and read-only properties
                 // keep whatever the constructor set.
                 var copyObj = Activator.CreateInstance(obj.GetType());
+                _deepCopies[obj] = copyObj!;
 
                 foreach (var property in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
                 {
-                    if (property.CanRead && property.CanWrite)
+                    if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0)
                     {
                         var originalValue = property.GetValue(obj, null);
                         var copyValue = property.GetValue(copyObj, null);
