@@ -14,7 +14,7 @@ namespace System.Windows.Controls
         internal static extern int SetCursor(int hcursor);
 
         [DllImport("user32", ExactSpelling = true, CharSet = CharSet.Auto)]
-        internal static extern int GetCapture(int hWnd);
+        internal static extern int GetCapture();
 
         [DllImport("user32", ExactSpelling = true, CharSet = CharSet.Auto)]
         internal static extern int SetCapture(int hWnd);
