@@ -24,11 +24,11 @@ namespace System.Windows.Controls
             {
                 return IntersectionDetail.Empty;
             }
-            else if (start.CompareTo(rtb.Selection.Start) >= 0 || end.CompareTo(rtb.Selection.End) <= 0)
+            else if (start.CompareTo(rtb.Selection.Start) >= 0 && end.CompareTo(rtb.Selection.End) <= 0)
             {
                 return IntersectionDetail.FullyInside;
             }
-            else if (rtb.Selection.Start.CompareTo(start) < 0 && rtb.Selection.End.CompareTo(end) > 0)
+            else if (rtb.Selection.Start.CompareTo(start) < 0 || rtb.Selection.End.CompareTo(end) > 0)
             {
                 return IntersectionDetail.Intersects;
             }
@@ -160,6 +160,7 @@ namespace System.Windows.Controls
                             // else before the next, else at the end.
                             Block? txtBlockListAfter = _block.NextBlock;
                             Block? txtBlockListBefore = _block.PreviousBlock;
+                            rtb.Document.Blocks.Remove(_paragraph);
                             List _list = new List(new ListItem(_paragraph));
                             _list.MarkerStyle = style;
                             if (txtBlockListBefore != null)
