@@ -183,8 +183,9 @@ namespace Calretec.Engine.Adorners
             // changes; each name listed here is the only change that reaches the handler below.
             PropertyChangedEventManager.AddListener(ClusterMaskBehavior, this, PropertyTokens.ClusterMaskBehavior.Masks);
             PropertyChangedEventManager.AddListener(ClusterMaskBehavior, this, PropertyTokens.ClusterMaskBehavior.MaskBitmap);
-            // ShowMask is handled below but not registered, so its change never reaches this
+            // ShowMask is handled below and registered here, so its change reaches this
             // adorner.
+            PropertyChangedEventManager.AddListener(ClusterMaskBehavior, this, PropertyTokens.ClusterMaskBehavior.ShowMask);
             PropertyChangedEventManager.AddListener(ClusterMaskBehavior, this, PropertyTokens.ClusterMaskBehavior.IsIdentity);
             PropertyChangedEventManager.AddListener(ClusterMaskBehavior, this, PropertyTokens.ClusterMaskBehavior.SelectedItem);
             PropertyChangedEventManager.AddListener(ClusterMaskBehavior, this, PropertyTokens.ClusterMaskBehavior.HoverItem);
@@ -194,6 +195,7 @@ namespace Calretec.Engine.Adorners
         {
             PropertyChangedEventManager.RemoveListener(ClusterMaskBehavior, this, PropertyTokens.ClusterMaskBehavior.Masks);
             PropertyChangedEventManager.RemoveListener(ClusterMaskBehavior, this, PropertyTokens.ClusterMaskBehavior.MaskBitmap);
+            PropertyChangedEventManager.RemoveListener(ClusterMaskBehavior, this, PropertyTokens.ClusterMaskBehavior.ShowMask);
             PropertyChangedEventManager.RemoveListener(ClusterMaskBehavior, this, PropertyTokens.ClusterMaskBehavior.IsIdentity);
             PropertyChangedEventManager.RemoveListener(ClusterMaskBehavior, this, PropertyTokens.ClusterMaskBehavior.SelectedItem);
             PropertyChangedEventManager.RemoveListener(ClusterMaskBehavior, this, PropertyTokens.ClusterMaskBehavior.HoverItem);
