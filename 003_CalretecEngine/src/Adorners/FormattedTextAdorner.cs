@@ -114,6 +114,19 @@ namespace Calretec.Engine.Adorners
 					}
 					break;
 				case NotifyCollectionChangedAction.Replace:
+					foreach (TextBoxInfo textbox in e.OldItems)
+					{
+						textbox.PropertyChanged -= OnTextBoxPropertyChanged;
+						this.Children.Remove(_visuals[textbox]);
+						_visuals.Remove(textbox);
+					}
+					insertIndex = e.NewStartingIndex;
+					foreach (TextBoxInfo textbox in e.NewItems)
+					{
+						_visuals.Add(textbox, CreateDrawingVisual(textbox));
+						this.Children.Insert(insertIndex++, _visuals[textbox]);
+						textbox.PropertyChanged += OnTextBoxPropertyChanged;
+					}
 					Console.WriteLine("List changed!");
 					break;
 				case NotifyCollectionChangedAction.Move:
@@ -135,9 +148,9 @@ namespace Calretec.Engine.Adorners
 					break;
 				case NotifyCollectionChangedAction.Reset:
 					Console.WriteLine("RESET: " + _visuals.Count + " items");
-					// Removes entries from _visuals while enumerating it, which the dictionary
-					// does not allow once the map holds any entry.
-					foreach (var kvp in _visuals)
+					// Enumerates a copy of _visuals, since entries are removed from the map inside
+					// the loop.
+					foreach (var kvp in new List<KeyValuePair<TextBoxInfo, DrawingVisual>>(_visuals))
 					{
 						var textbox = kvp.Key;
 						textbox.PropertyChanged -= OnTextBoxPropertyChanged;
