@@ -153,7 +153,9 @@ namespace Calretec.Engine.Adorners
 
             Brush centerBrush = Brushes.White;
 
-            // Masks can be null when the behavior has none, and this loop assumes a collection.
+            // Masks can be null when the behavior has none; then there is nothing to draw.
+            if (this.Masks is null)
+                return;
             foreach (GeometryFilterInfoViewModel mask in this.Masks)
             {
                 Point centerP = mask.StartPoint;
