@@ -747,7 +747,7 @@ namespace Calretec.Engine.Adorners
                                         dc.DrawLine(WhitePenShadow, point8, point9);
                                         dc.DrawEllipse(null, WhitePenShadow, point8, num5, num5);
                                         dc.DrawLine(WhitePen, point8, point9);
-                                        dc.DrawEllipse(null, bitArray[num8] ? BoldWhitePen : WhitePen, point8, num5, num5);
+                                        dc.DrawEllipse(null, bitArray[num8 + 1] ? BoldWhitePen : WhitePen, point8, num5, num5);
                                     }
                                 }
                                 dc.DrawRectangle(null, WhitePenShadow, new Rect(point9.X - num4, point9.Y - num4, 2 * num4, 2 * num4));
