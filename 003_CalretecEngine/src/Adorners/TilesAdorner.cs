@@ -48,6 +48,7 @@ namespace Calretec.Engine.Adorners
             this.m_MultiScaleBitmap = this.ViewModel.MultiScaleBitmap;
 
             this.__CalculateVisibleTilesUntilFill();
+            this.InvalidateVisual();
 
             return true;
         }
