@@ -26,6 +26,8 @@ public class WatermarkTextAdorner : AdornerBase
 
     private ObservableCollection<TextBoxInfoViewModel>? textBoxes;
 
+    private List<TextBoxInfoViewModel> attachedTextBoxes = new List<TextBoxInfoViewModel>();
+
     public WatermarkTextAdorner(EngineView view, UIElement adornedElement) : base(view, adornedElement)
     {
         this.IsHitTestVisible = true;
@@ -83,6 +85,7 @@ public class WatermarkTextAdorner : AdornerBase
             }
 
             this.textBoxes = value;
+            this.attachedTextBoxes = value is null ? new List<TextBoxInfoViewModel>() : new List<TextBoxInfoViewModel>(value);
 
             this.RaisePropertyChanged(nameof(TextBoxes));
 
@@ -101,8 +104,7 @@ public class WatermarkTextAdorner : AdornerBase
     }
 
     /// <summary>
-    /// Keeps Children in step with the collection. Reset and Replace are not handled here, so
-    /// children change only on Add, Remove and Move.
+    /// Keeps Children in step with the collection on Add, Remove, Replace, Move and Reset.
     /// </summary>
     private void OnTextBoxesCollectionChanged(object? sender, NotifyCollectionChangedEventArgs args)
     {
@@ -127,8 +129,23 @@ public class WatermarkTextAdorner : AdornerBase
                     textBox.PropertyChanged -= this.OnTextBoxesItemChanged;
                 }
                 break;
+            case NotifyCollectionChangedAction.Reset:
+                foreach (TextBoxInfoViewModel textBox in this.attachedTextBoxes)
+                {
+                    this.Children.Remove(textBox.RichTextBox);
+
+                    textBox.PropertyChanged -= this.OnTextBoxesItemChanged;
+                }
+                foreach (TextBoxInfoViewModel textBox in this.textBoxes!)
+                {
+                    this.Children.Add(textBox.RichTextBox);
+
+                    textBox.PropertyChanged += this.OnTextBoxesItemChanged;
+                }
+                break;
             // A move is handled as a remove followed by a reinsert at the new index, with the
             // subscription dropped and taken again.
+            case NotifyCollectionChangedAction.Replace:
             case NotifyCollectionChangedAction.Move:
                 foreach (TextBoxInfoViewModel textBox in args.OldItems!)
                 {
@@ -146,21 +163,22 @@ public class WatermarkTextAdorner : AdornerBase
                 break;
         }
 
+        this.attachedTextBoxes = new List<TextBoxInfoViewModel>(this.textBoxes!);
+
         this.InvalidateVisual();
     }
 
     /// <summary>
-    /// When an item swaps its RichTextBox, the new control is added; the old one is removed only
-    /// when the new value is null.
+    /// When an item swaps its RichTextBox, the old control is removed and the new one is added.
     /// </summary>
     private void OnTextBoxesItemChanged(object? sender, PropertyChangedEventArgs args)
     {
         if (args.PropertyName == nameof(TextBoxInfoViewModel.RichTextBox) && args is DetailedPropertyChangedEventArgs e)
         {
+            if (e.OldValue != null)
+                this.Children.Remove(e.OldValue as UIElement);
             if (e.NewValue != null)
                 this.Children.Add(e.NewValue as UIElement);
-            else if (e.OldValue != null)
-                this.Children.Remove(e.OldValue as UIElement);
         }
 
         this.InvalidateVisual();
