@@ -36,19 +36,20 @@ public static class BehaviorCommands
             ?? StringTable.ResourceManager.GetString(cmdName, StringTable.Culture) ?? cmdName;
 
     /// <summary>
-    /// Joins the key and modifier as "key+modifier" and parses the result with the invariant
-    /// converter; a result that is not a KeyGesture gives null.
+    /// Parses the key string with the invariant converter and uses the second string, when given,
+    /// as the display text; a result that is not a KeyGesture gives null.
     /// </summary>
     private static KeyGesture? Gesture(string keyString, string? modifierString)
     {
-        if (!string.IsNullOrEmpty(modifierString))
-            keyString = $"{keyString}+{modifierString}";
-        return BehaviorCommands._keyGestureConverter.ConvertFromInvariantString(keyString) as KeyGesture;
+        KeyGesture? gesture = BehaviorCommands._keyGestureConverter.ConvertFromInvariantString(keyString) as KeyGesture;
+        if (gesture != null && !string.IsNullOrEmpty(modifierString))
+            gesture = new KeyGesture(gesture.Key, gesture.Modifiers, modifierString);
+        return gesture;
     }
 
     /// <summary>
-    /// Walks both strings one '+' segment at a time and pairs each segment with its counterpart at
-    /// the same position, e.g. "A+B" gives the pairs (A, A') and (B, B'). A null or empty gesture
+    /// Walks both strings one ';' segment at a time and pairs each segment with its counterpart at
+    /// the same position, e.g. "A;B" gives the pairs (A, A') and (B, B'). A null or empty gesture
     /// string adds no gestures.
     /// </summary>
     private static void Gestures(string? gestureString, string? gestureStringGlobalized, InputGestureCollection inputgestures)
@@ -60,7 +61,7 @@ public static class BehaviorCommands
         while (!string.IsNullOrEmpty(gestureString))
         {
             // Split gesture into a pair of strings
-            int iPlus = gestureString.IndexOf('+');
+            int iPlus = gestureString.IndexOf(';');
             string keyString;
             if (iPlus >= 0)
             {
@@ -74,7 +75,7 @@ public static class BehaviorCommands
             }
 
             // Split globalizedGesture into a pair of strings
-            iPlus = gestureStringGlobalized!.IndexOf('+');
+            iPlus = gestureStringGlobalized!.IndexOf(';');
             string globalizedKeyString;
             if (iPlus >= 0)
             {
