@@ -388,7 +388,7 @@ namespace Calretec.Engine.Controls
                 return false;
             }
 
-            return !string.IsNullOrEmpty(PresetName);
+            return SelectedFolder != null && !string.IsNullOrEmpty(PresetName);
         }
 
         public List<PropertyToSerialize> PropertiesToSerialize { get; private set; }
