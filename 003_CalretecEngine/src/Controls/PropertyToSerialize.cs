@@ -76,7 +76,6 @@ public partial class PropertyToSerialize : NotificationObject
                 RaisePropertyChanged(nameof(IsSerialized));
                 if (_parent != null)
                     _parent.UpdateIsSerializedFromChildren();
-                else
                 if (HasSubProperties && ! _ignoreChangedEvents && _isSerialized.HasValue)
                 {
                     // The flag stops each child's change from recomputing this parent while the
