@@ -144,7 +144,7 @@ namespace Calretec.Engine.Converters
 					string[] sideFileNames = files.Where(file => ((file.EndsWith("1.png") || file.EndsWith("1-100.png") || file.EndsWith("1_100.png"))  || (file.EndsWith("1!.png") || file.EndsWith("1-100!.png") || file.EndsWith("1_100!.png")) ||
 					                                              (file.EndsWith("2.png") || file.EndsWith("2-100.png") || file.EndsWith("2_100.png"))  || (file.EndsWith("2!.png") || file.EndsWith("2-100!.png") || file.EndsWith("2_100!.png")) ||
 					                                              (file.EndsWith("3.png") || file.EndsWith("3-100.png") || file.EndsWith("3_100.png"))  || (file.EndsWith("3!.png") || file.EndsWith("3-100!.png") || file.EndsWith("3_100!.png")) ||
-					                                              ((file.EndsWith("4.png") && !file.StartsWith("Docs_Alex_Moor_2015-05-01_Corrections_Framelines_XR_Alignment-Test-2_B4")) || file.EndsWith("4-100.png") || file.EndsWith("4_100.png")) || (file.EndsWith("4!.png") || file.EndsWith("4-100!.png") || file.EndsWith("4_100!.png")))).ToArray();
+					                                              ((file.EndsWith("4.png") && !Path.GetFileName(file).StartsWith("Docs_Alex_Moor_2015-05-01_Corrections_Framelines_XR_Alignment-Test-2_B4")) || file.EndsWith("4-100.png") || file.EndsWith("4_100.png")) || (file.EndsWith("4!.png") || file.EndsWith("4-100!.png") || file.EndsWith("4_100!.png")))).ToArray();
 					
 					string path1 = null, path2 = null, path3 = null, path4 = null;
 					
@@ -155,7 +155,7 @@ namespace Calretec.Engine.Converters
 						// Assumes the name has a '.' or '_' at index 4 or later. An earlier
 						// separator makes the Substring length negative and throws, which the
 						// outer catch reports.
-						var temp = name.Substring(4, index -4);
+						var temp = name.Substring(4, index -4).Replace("-100", String.Empty);
 
 						if (temp.Contains('1'))
 							path1 = file.Substring(assetsPath.Length + 1);
@@ -287,7 +287,7 @@ namespace Calretec.Engine.Converters
 			{
 				try
 				{						
-                    var pixelRect90 = new MemoryBitmap(new ColorTransformedBitmap(new BitmapImage(new Uri(Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(frame.SidePaths.FirstOrDefault(p => !String.IsNullOrEmpty(p)))), EngineContants.WhiteDotPng).Replace(EngineContants.FramesFolder, framesPath))), 
+                    var pixelRect90 = new MemoryBitmap(new ColorTransformedBitmap(new BitmapImage(new Uri(Path.Combine(Path.GetDirectoryName(frame.SidePaths.FirstOrDefault(p => !String.IsNullOrEmpty(p))), EngineContants.WhiteDotPng).Replace(EngineContants.FramesFolder, framesPath))), 
                                                                                   new System.Colorimetry.ICCProfile(ColorContextHelper.sRgbColorContext.GetProfileBytes()), 
                                                                                   ColorSpaces.ProPhotoRGB, 
                                                                                   System.Windows.Media.PixelFormats.Rgba128Float), 16, new Int32Size(16, 2));
