@@ -69,22 +69,22 @@ public class BlackAndWhiteSettings : SettingsBase
 
         hue = MathHelper.Range(hue, _hueStops[0], _hueStops[0] + 360);
 
-        // Stops are compared raw; the last stop is below the first plus 360, so the wrap-around
-        // band never matches and those hues return 0.
+        // The wrap-around band after the last stop ends at the first stop plus 360.
         for (int i = 0; i < _hueStops.Length; i++)
         {
             int j = (i + 1) % _hueStops.Length;
-            if (hue >= _hueStops[i] && hue < _hueStops[j])
+            var end = j == 0 ? _hueStops[0] + 360 : _hueStops[j];
+            if (hue >= _hueStops[i] && hue < end)
             {
                 if (hue < _hueStops[i] + _smoothness)
                 {
                     // Within smoothness above stop i the index ramps from the previous band; at
-                    // hue = stop i it equals i - 1, wrapped.
-                    return ((i - 1 + _hueStops.Length) % _hueStops.Length) + (hue - _hueStops[i]) / _smoothness;
+                    // hue = stop i it equals i - 1/2, wrapped.
+                    return ((i - 1 + _hueStops.Length) % _hueStops.Length) + 0.5 + 0.5 * (hue - _hueStops[i]) / _smoothness;
                 }
                 else
                 {
-                    if (hue < _hueStops[j] - _smoothness)
+                    if (hue < end - _smoothness)
                     {
                         return i;
                     }
@@ -92,8 +92,8 @@ public class BlackAndWhiteSettings : SettingsBase
                     {
                         // Within smoothness below stop j the index ramps toward i + 1; at hue 20
                         // with stop j at 30 and smoothness 30, t = 2/3 and the index is i + 1/3.
-                        var t = (hue - (_hueStops[j] - _smoothness)) / _smoothness;
-                        return i + 1 - t;
+                        var t = (hue - (end - _smoothness)) / _smoothness;
+                        return i + 0.5 * t;
                     }
                 }
             }
