@@ -272,7 +272,7 @@ namespace Calretec.Engine.Models
             }
 
             // Create bitmap
-            canvas.Measure(canvas.DesiredSize);
+            canvas.Measure(new System.Windows.Size(size.Width, size.Height));
             canvas.Arrange(new System.Windows.Rect(canvas.DesiredSize));
             // Rendered at 96 DPI so one device-independent unit is one pixel, then converted to
             // Gray8 so each pixel holds the mask value.
