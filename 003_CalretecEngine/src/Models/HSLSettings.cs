@@ -116,7 +116,8 @@ namespace Calretec.Engine.Models
             for (int i = 0; i < hueStops.Length; i++)
             {
                 int next = ((i + 1) % hueStops.Length);
-                if (hue >= hueStops[i] && hue < hueStops[next])
+                double end = hueStops[next] + (next == 0 ? 360.0 : 0.0);
+                if (hue >= hueStops[i] && hue < end)
                 {
                     if (hue < (hueStops[i] + smoothness))
                     {
@@ -124,17 +125,16 @@ namespace Calretec.Engine.Models
                         // last) toward band i, adding the fraction already covered.
                         return ((i - 1 + hueStops.Length) % hueStops.Length) + (hue - hueStops[i]) / smoothness;
                     }
-                    else if (hue < (hueStops[next] - smoothness))
+                    else if (hue < (end - smoothness))
                     {
                         return i;
                     }
                     else
                     {
-                        // Exit ramp over the last smoothness degrees before the next stop. The
-                        // result falls from i + 1 toward i, so it mirrors the ramp on the next
-                        // band's entry.
-                        double t = (hue - (hueStops[next] - smoothness)) / smoothness;
-                        return i + (1.0 - t);
+                        // Last smoothness degrees before the next stop. The result holds at i
+                        // so it meets the next band's entry ramp, which carries it on to i + 1.
+                        double t = (hue - (end - smoothness)) / smoothness;
+                        return i;
                     }
                 }
             }
