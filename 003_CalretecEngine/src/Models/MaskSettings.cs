@@ -48,14 +48,17 @@ namespace Calretec.Engine.Models
                     if (item is PaintFilterInfo paintFilter)
                     {
                         paintFilter.Strokes.CollectionChanged -= StrokeCollection_CollectionChanged;
+
+                        foreach (StrokeInfo stroke in paintFilter.Strokes)
+                            stroke.PropertyChanged -= StrokeViewModel_PropertyChanged;
                     }
                 }
             }
 
             if (e.NewItems is not null)
             {
-                // Strokes already inside a paint filter when it is added are not hooked here, only
-                // strokes added to its list later, so their property changes are not reported.
+                // Strokes already inside a paint filter when it is added are hooked here, and
+                // strokes added to its list later are hooked by the stroke collection handler.
                 foreach (AdjustmentsLayerInfo item in e.NewItems)
                 {
                     item.PropertyChanged += GradFilter_PropertyChanged;
@@ -63,6 +66,9 @@ namespace Calretec.Engine.Models
                     if (item is PaintFilterInfo paintFilter)
                     {
                         paintFilter.Strokes.CollectionChanged += StrokeCollection_CollectionChanged;
+
+                        foreach (StrokeInfo stroke in paintFilter.Strokes)
+                            stroke.PropertyChanged += StrokeViewModel_PropertyChanged;
                     }
                 }
             }
