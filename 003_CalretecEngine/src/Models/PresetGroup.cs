@@ -308,6 +308,10 @@ namespace Calretec.Engine.Models
                 {
                     preset.FileName = Path.Combine(folderName, preset.Name) + Preset.Extension;
                 }
+                foreach (PresetGroup group in Groups)
+                {
+                    group.UpdatePaths(Path.Combine(folderName, Path.GetFileName(group.FileName)));
+                }
             }
             catch (Exception ex)
             {
@@ -320,22 +324,42 @@ namespace Calretec.Engine.Models
             if (SimpleMessageDialog.Show(System.Windows.Application.Current.MainWindow, StringTable.DeletePreset_Message, StringTable.DeletePreset_Title, StringTable.DeletePreset_Delete, StringTable.Cancel) != MessageDialogResult.OK)
                 return;
 
-            // Walks backwards so RemoveAt does not shift the items still to visit.
-            for (int i = Presets.Count; i-- > 0; )
+            try
             {
-                Preset preset = Presets[i];
-                Presets.RemoveAt(i);
-                // Presets move up to the parent folder instead of being deleted; a clash with an
-                // existing file there makes File.Move throw midway.
-                Parent.Presets.Add(preset);
-                string wrongPath = Path.Combine(Parent.FileName, preset.Name) + Preset.Extension;
-                File.Move(preset.FileName, wrongPath);
-                preset.FileName = wrongPath;
-            }
+                // Walks backwards so RemoveAt does not shift the items still to visit.
+                for (int i = Presets.Count; i-- > 0; )
+                {
+                    Preset preset = Presets[i];
+                    // Presets move up to the parent folder instead of being deleted; a clash with an
+                    // existing file there makes File.Move throw midway.
+                    string wrongPath = Path.Combine(Parent.FileName, preset.Name) + Preset.Extension;
+                    File.Move(preset.FileName, wrongPath);
+                    preset.FileName = wrongPath;
+                    Presets.RemoveAt(i);
+                    Parent.Presets.Add(preset);
+                }
 
-            // Directory.Delete without recursion fails if subfolders or other files remain.
-            Directory.Delete(this.FileName);
-            Parent.Groups.Remove(this);
+                // Directory.Delete without recursion fails if subfolders or other files remain.
+                Directory.Delete(this.FileName);
+                Parent.Groups.Remove(this);
+            }
+            catch (Exception ex)
+            {
+                SimpleMessageDialog.Show(System.Windows.Application.Current.MainWindow, ex.Message, null, StringTable.OK);
+            }
+        }
+
+        private void UpdatePaths(string folderName)
+        {
+            FileName = folderName;
+            foreach (Preset preset in Presets)
+            {
+                preset.FileName = Path.Combine(folderName, Path.GetFileName(preset.FileName));
+            }
+            foreach (PresetGroup group in Groups)
+            {
+                group.UpdatePaths(Path.Combine(folderName, Path.GetFileName(group.FileName)));
+            }
         }
     }
 }
