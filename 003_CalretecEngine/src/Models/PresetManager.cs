@@ -268,11 +268,25 @@ namespace Calretec.Engine.Models
         }
 
         /// <summary>
-        /// Called from the constructor and again from FavoritesFirst; it adds to _groups, _presets
-        /// and the sort and group descriptions without clearing them first.
+        /// Called from the constructor and again from FavoritesFirst; it clears _groups, _presets
+        /// and the sort and group descriptions before adding to them.
         /// </summary>
         private void Initialize()
         {
+            Groups.CollectionChanged -= Groups_CollectionChanged;
+            foreach (PresetGroup group in Groups)
+            {
+                group.Presets.CollectionChanged -= Presets_CollectionChanged;
+                group.Groups.CollectionChanged -= Groups_CollectionChanged;
+                group.NeedsRefresh -= Group_NeedsRefresh;
+            }
+            _groups.Clear();
+            _presets.ToList().ForEach(RemovePreset);
+            _viewSource.GroupDescriptions.Clear();
+            _viewSource.SortDescriptions.Clear();
+            _viewSource.Filter -= ViewSource_Filter;
+            _viewSource.Filter -= ViewSource_Filter;
+
             if (_presetGroupData == null)
                 LoadBuiltInPresets();
 
@@ -283,7 +297,7 @@ namespace Calretec.Engine.Models
             _userPresetGroup = new PresetGroup(_userPresetFolder, (PresetGroup)null, true);
             _userPresetGroup.Name = StringTable.UserPresets;
 
-            // The user root is added second, so CreateFolder can reach it as _groups[1].
+            // The user root is added after the built-in groups; CreateFolder uses _userPresetGroup.
             _groups.Add(_appPresetGroup);
             _appPresetGroup.GetAllGroups().ToList().ForEach(AddGroup);
             _groups.Add(_userPresetGroup);
@@ -304,10 +318,11 @@ namespace Calretec.Engine.Models
 
             _viewSource.Source = _presets;
             _viewSource.GroupDescriptions.Add(new PropertyGroupDescription("GroupName"));
-            // Sort keys apply in this order: group order first, then favourites before the rest,
-            // then path, order and names as tie-breakers.
+            // Sort keys apply in this order: group order first, then favourites before the rest
+            // when FavoritesFirst is set, then path, order and names as tie-breakers.
             _viewSource.SortDescriptions.Add(new SortDescription("GroupOrder", ListSortDirection.Ascending));
-            _viewSource.SortDescriptions.Add(new SortDescription("IsFavorite", ListSortDirection.Descending));
+            if (_favoritesFirst)
+                _viewSource.SortDescriptions.Add(new SortDescription("IsFavorite", ListSortDirection.Descending));
             _viewSource.SortDescriptions.Add(new SortDescription("GroupPath", ListSortDirection.Ascending));
             _viewSource.SortDescriptions.Add(new SortDescription("Order", ListSortDirection.Ascending));
             _viewSource.SortDescriptions.Add(new SortDescription("GroupName", ListSortDirection.Ascending));
@@ -483,7 +498,7 @@ namespace Calretec.Engine.Models
                 return null;
 
             Directory.CreateDirectory(path);
-            PresetGroup group = new PresetGroup(path, _groups[1], true);
+            PresetGroup group = new PresetGroup(path, _userPresetGroup, true);
             _groups.Add(group);
             return group;
         }
