@@ -81,7 +81,7 @@ namespace Calretec.Engine.Models
 				}
 				else
 				{
-					source = RenderOriginalImage(ImagePyramid[i], settings, 1.0, null, destinationFormat);
+					source = RenderOriginalImage(ImagePyramid[i], settings, scale, null, destinationFormat);
 				}
 
 				// A null or empty result stops the loop, so the smaller levels are left out and
