@@ -197,10 +197,9 @@ public sealed class RenderingEngineCutter8 : RenderingEngine
     {
         if (HasTransparency)
         {
-            // Reads the level two steps below the rendering level, so the pyramid must hold at
-            // least _renderingLevel - 1 entries; with a small image whose maximum level is under
-            // 2, this index goes negative.
-            var preview = ImagePyramid[_renderingLevel - 2] as IppMemoryBitmap;
+            // Reads the level two steps below the rendering level, or level 0 when the rendering
+            // level is under 2.
+            var preview = ImagePyramid[Math.Max(0, _renderingLevel - 2)] as IppMemoryBitmap;
             if (preview!.Format == PixelFormats.Bgra32 || preview.Format == PixelFormats.Rgba64)
             {
                 var mask = new IppImage(preview.PixelWidth, preview.PixelHeight, IppFormat.Gray, default(Int32Thickness), true);
