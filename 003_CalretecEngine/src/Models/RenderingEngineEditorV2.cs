@@ -394,7 +394,7 @@ namespace Calretec.Engine.Models
             #region HSL
             // When HSL is active, saturation and brightness are taken out of the basic step and
             // passed into the HSL tables, so they are not applied twice.
-            ignoreBrightness = settings.HSL.AffectsRender;
+            ignoreBrightness = settings.HSL.AffectsRender || settings.BlackAndWhite.AffectsRender;
             ignoreSaturation = settings.HSL.AffectsRender;
             saturation = settings.BasicAdjustments.IsActive && !settings.BasicAdjustments.Saturation.IsZero();
             var maskedSaturation = !maskHelper.IsIdentity(source.Bounds(), MaskSemantic.Saturation);
@@ -524,10 +524,10 @@ namespace Calretec.Engine.Models
 
             if (!maskHelper.IsIdentity(source.Bounds(), MaskSemantic.Blur))
             {
-                // Example: scale 0.5, BlurRadius 0.1 and destWidth 1500 give 1.5. Note that
-                // destWidth already includes scale, so scale counts twice. Radii under one third
-                // of a pixel are skipped as invisible.
-                var radius = scale * settings.TiltShift.BlurRadius * destWidth * 0.02;
+                // Example: BlurRadius 0.1 and destWidth 1500 give 3. Note that destWidth already
+                // includes scale, so scale counts once. Radii under one third of a pixel are
+                // skipped as invisible.
+                var radius = settings.TiltShift.BlurRadius * destWidth * 0.02;
 
                 if (radius.GreaterThanOrClose(1.0 / 3.0))
                 {
@@ -792,7 +792,7 @@ namespace Calretec.Engine.Models
 
                 // The airlight is estimated from cachedBitmap, the unconverted pixels, not from
                 // the colour-converted baseSource.
-                var source = new IppImage((BitmapSource)cachedBitmap, cachedBitmap.Bounds(), 0, IppFormat.Ipp32f, cachedBitmap.Format.IsRGB());
+                var source = new IppImage((BitmapSource)cachedBitmap, cachedBitmap.Bounds(), 0, IppFormat.ippFormat_8u_C3, cachedBitmap.Format.IsRGB());
                 var w = source.Width;
                 var h = source.Height;
                 var minMatte = new IppImage(w, h, IppFormat.Ipp8u, default, true);
