@@ -41,7 +41,7 @@ namespace Calretec.Engine.Models
         /// For example, 10 by 15 at 300 dpi becomes "10x15cm 300dpi", or "Name (10x15cm 300dpi)"
         /// when a name is given.
         /// </summary>
-        public ResizePreset(string name, EnlargeMode mode, EnlargeUnit unit, double? dw, double? dh, double? mpix, double? percent, double dpi, bool fill)
+        public ResizePreset(string name, EnlargeMode mode, EnlargeUnit unit, [JsonProperty("DesiredWidth")] double? dw, [JsonProperty("DesiredHeight")] double? dh, double? mpix, double? percent, double dpi, bool fill)
         {
             Mode = mode;
             Unit = unit;
