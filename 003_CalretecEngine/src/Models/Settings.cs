@@ -955,9 +955,14 @@ namespace Calretec.Engine.Models
             // Only groups that are non-null at this moment are hooked.
             GetSettings().ForEach(OnPopulating);
 
+            RedEyeCorrection.RedEyeCorrections.CollectionChanged += RedEyeCorrections_CollectionChanged;
             GraduatedFilter.GraduatedFilters.CollectionChanged += GraduatedFilters_CollectionChanged;
             RadialFilter.RadialFilters.CollectionChanged += RadialFilters_CollectionChanged;
             PaintFilter.PaintFilters.CollectionChanged += PaintFilters_CollectionChanged;
+            foreach (PaintFilterInfo item in PaintFilter.PaintFilters)
+            {
+                item.Strokes.CollectionChanged += PaintFilterStrokes_CollectionChanged;
+            }
             TiltShift.Strokes.CollectionChanged += Strokes_CollectionChanged;
             Text.TextBoxes.CollectionChanged += TextBoxes_CollectionChanged;
         }
@@ -1129,6 +1134,10 @@ namespace Calretec.Engine.Models
             GraduatedFilter.GraduatedFilters.CollectionChanged -= GraduatedFilters_CollectionChanged;
             RadialFilter.RadialFilters.CollectionChanged -= RadialFilters_CollectionChanged;
             PaintFilter.PaintFilters.CollectionChanged -= PaintFilters_CollectionChanged;
+            foreach (PaintFilterInfo item in PaintFilter.PaintFilters)
+            {
+                item.Strokes.CollectionChanged -= PaintFilterStrokes_CollectionChanged;
+            }
             TiltShift.Strokes.CollectionChanged -= Strokes_CollectionChanged;
             Text.TextBoxes.CollectionChanged -= TextBoxes_CollectionChanged;
 
