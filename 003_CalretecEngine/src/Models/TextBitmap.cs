@@ -220,9 +220,9 @@ namespace Calretec.Engine.Models
 					}
 					else
 					{
-						// Other path: Pbgra32 pixels are read straight through float4 pointers
-						// with no color conversion.
-						var pt = new IppImage(bmapt, bmapt.Bounds());
+						// Other path: Pbgra32 pixels are format-converted to premultiplied 128-bit
+						// float pixels with no color profile conversion.
+						var pt = new IppImage(new FormatConvertedBitmap(bmapt, PixelFormats.Prgba128Float, null, 0), bmapt.Bounds());
 						// blend the text over the buffer
 						var pSrcBase = pt.Buffer;
 						var srcStride = pt.Stride;
