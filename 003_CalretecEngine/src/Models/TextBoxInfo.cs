@@ -82,10 +82,10 @@ namespace Calretec.Engine.Models {
 				// Text is copied in slices up to each size value, the value is rewritten, and
 				// copying resumes at its terminator, so everything else passes through unchanged.
 				while(pos != -1) {
-					var end = rtf.IndexOf("\\", pos);
-					// RTF sizes are in half-points and end at the next backslash; with f = 1.5,
-					// "\fs24" becomes "\fs36". If no backslash follows, end is -1 and Substring
-					// throws.
+					var end = pos;
+					while(end < rtf.Length && rtf[end] >= '0' && rtf[end] <= '9') end++;
+					// RTF sizes are in half-points and end at the first non-digit; with f = 1.5,
+					// "\fs24" becomes "\fs36".
 					var size = rtf.Substring(pos, end - pos);
 					int sz;
 					if(int.TryParse(size, out sz)) {
@@ -94,7 +94,7 @@ namespace Calretec.Engine.Models {
 						sb.Append(sz.ToString());
 					} else
 						sb.Append(size);
-					pos = rtf.IndexOf(sizetag, end + 1);
+					pos = rtf.IndexOf(sizetag, end);
 					if(pos == -1) {
 						sb.Append(rtf, end, rtf.Length - end);
 						break;
