@@ -105,10 +105,11 @@ namespace Calretec.Engine.Tools
             UpdateShaderValue(InputProperty);
 
             // Pushes defaults to the shader, since property-changed callbacks only fire on later
-            // changes. OpacityProperty is not pushed here.
+            // changes.
             UpdateShaderValue(HueStartProperty);
             UpdateShaderValue(HueEndProperty);
             UpdateShaderValue(HueSmoothnessProperty);
+            UpdateShaderValue(OpacityProperty);
         }
 
         /// <summary>
