@@ -51,15 +51,30 @@ namespace Calretec.Engine.Tools.Behaviors
             var str = File.ReadAllText(FullName);
             // The first width=" in the file is parsed and rounded up, for example 12.3 becomes 13.
             // The height is searched for only after that point.
-            var start = str.IndexOf("width=\"") + 7;
+            var start = str.IndexOf("width=\"");
+            if (start < 0)
+            {
+                var vb = str.IndexOf("viewBox=\"") + 9;
+                var parts = str.Substring(vb, str.IndexOf('"', vb) - vb).Split(new[] { ' ', ',', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                _width = (int)Math.Ceiling(ParseLength(parts[2]));
+                _height = (int)Math.Ceiling(ParseLength(parts[3]));
+                return;
+            }
+            start += 7;
             var end = str.IndexOf('"', start) - start;
             var wStr = str.Substring(start, end);
-            _width = (int)Math.Ceiling(double.Parse(wStr, System.Globalization.CultureInfo.InvariantCulture));
+            _width = (int)Math.Ceiling(ParseLength(wStr));
             start = str.IndexOf("height=\"", start)+8;
             end = str.IndexOf('"', start) - start;
             var hStr = str.Substring(start, end);
-            _height = (int)Math.Ceiling(double.Parse(hStr, System.Globalization.CultureInfo.InvariantCulture));
+            _height = (int)Math.Ceiling(ParseLength(hStr));
 
+        }
+
+        private static double ParseLength(string s)
+        {
+            var num = System.Text.RegularExpressions.Regex.Match(s, @"^\s*[-+]?(\d*\.)?\d+([eE][-+]?\d+)?").Value;
+            return double.Parse(num, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
         }
         [JsonIgnore]
         public BitmapSource Thumbnail
