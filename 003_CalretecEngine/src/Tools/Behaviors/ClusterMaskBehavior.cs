@@ -123,6 +123,7 @@ namespace Calretec.Engine.Tools.Behaviors
         /// </summary>
         void ApplyMasks()
         {
+            if (MaskBitmap == null || ActiveViewModel.RenderingEngine.OriginalCropImage == null) return;
             // The original is converted from the ProPhoto-gamma-1 space to sRGB as four float
             // channels. The native mask routine reads that Float4 layout.
             ColorSpaceConvertedBitmap convertedBitmap = new ColorSpaceConvertedBitmap(ActiveViewModel.RenderingEngine.OriginalCropImage, dng_space_ProPhotoGamma1.Instance, dng_space_sRGB.Instance, PixelFormats.Rgba128Float);
@@ -137,7 +138,7 @@ namespace Calretec.Engine.Tools.Behaviors
             {
                 Point center = Masks[i].Center;
                 centers[i] = new float2((float)center.X * scale, (float)center.Y * scale);
-                lambdas[i] = (float)Masks[i].Lambda;
+                lambdas[i] = (float)Masks[i].Lambda * scale;
                 float[] pixel = ippImage.GetPixel(centers[i].X, centers[i].Y);
                 maskColors[i] = new float3(pixel[0], pixel[1], pixel[2]);
             }
