@@ -144,9 +144,8 @@ namespace Calretec.Engine.Tools.Behaviors
                 return;
             }
             bool reference = false;
-            // Fits against the current pixel size, unlike the setter, which uses the oriented
-            // original size.
-            Size size = new System.Windows.Size(this.ActiveViewModel.PixelWidth, this.ActiveViewModel.PixelHeight);
+            // Fits against the oriented original size, as the setter does.
+            Size size = new System.Windows.Size(this.ActiveViewModel.OriginalPixelWidthWithOrientation, this.ActiveViewModel.OriginalPixelHeightWithOrientation);
             Size size2 = this.SelectedCropRatio.Model.Constrain(size, reference);
             double angle = this.cropHelper.Angle;
             this.cropHelper.CropRect = this.cropHelper.ValidateInputCropRect(new Rect(size).Constrain(size2, reference), angle, true);
