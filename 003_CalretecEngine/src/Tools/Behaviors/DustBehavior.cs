@@ -154,9 +154,10 @@ public class DustBehavior : MaskBaseBehavior<DustInfo, DustInfoViewModel, DustSe
         Random random = new();
         Point point = center;
         bool intersects = false;
-        // Loops until a candidate's bounding square lies fully inside the image, so it never ends
-        // if no such spot exists, e.g. a patch wider than the image.
-        while (!intersects)
+        int attempts = 0;
+        // Loops until a candidate's bounding square lies fully inside the image, giving up after a
+        // bounded number of tries if no such spot exists, e.g. a patch wider than the image.
+        while (!intersects && attempts++ < 1000)
         {
             // Random direction scaled to two radii plus the gap, so the source circle sits just
             // clear of the center circle; radius 10 and gap 5 give distance 25.
@@ -170,7 +171,7 @@ public class DustBehavior : MaskBaseBehavior<DustInfo, DustInfoViewModel, DustSe
             // the bounds.
             intersects = rect.Intersect(bounds) == rect;
         }
-        return point;
+        return intersects ? point : center;
     }
 
     protected override bool OnButtonDown(Point pointerPosition, int clickCount)
@@ -195,9 +196,9 @@ public class DustBehavior : MaskBaseBehavior<DustInfo, DustInfoViewModel, DustSe
             dustInfo.Model.Center = PointToNormalizedPoint(pointerPosition);
             dustInfo.Model.Source = PointToNormalizedPoint(source);
         }
-        else if (CurrentAction == Action.MoveCenter)
+        else if (CurrentAction == Action.MoveCenter || CurrentAction == Action.ResizeCenter)
         {
-            // Only MoveCenter changes the selection; source and resize actions already act on the
+            // Only center actions change the selection; source actions already act on the
             // selected item.
             Select(dustInfo);
         }
