@@ -79,9 +79,11 @@ public class GeometryFilterInfoViewModel(ToolBehavior behavior, GeometryFilterIn
             {
                 return;
             }
-            // This writes into the model array in place, so no Points change notification is
-            // raised and the caches are not cleared.
-            Model.Points[0] = owner.PointToNormalizedPoint(value);
+            // A new array is assigned so the Points change notification is raised and the caches
+            // are cleared.
+            var points = Model.Points.ToArray();
+            points[0] = owner.PointToNormalizedPoint(value);
+            Model.Points = points;
         }
     }
 
@@ -204,9 +206,9 @@ public class GeometryFilterInfoViewModel(ToolBehavior behavior, GeometryFilterIn
             return point.Distance(points[0]);
         }
 
-        // Starts from the closing segment from last to first point, even on an open shape. The
+        // Starts from the closing segment from last to first point only on a closed shape. The
         // square root is taken once at the end, on squared distances.
-        double minDist = point.ClosestPointDistanceSquaredOnLineSegment(points[0], points[^1]);
+        double minDist = IsClosed ? point.ClosestPointDistanceSquaredOnLineSegment(points[0], points[^1]) : double.MaxValue;
         for (int i = 1; i < points.Length; i++)
         {
             minDist = Math.Min(minDist, point.ClosestPointDistanceSquaredOnLineSegment(points[i - 1], points[i]));
