@@ -44,7 +44,10 @@ public class GrabCutShapeInfoViewModel : LayerInfoViewModel<GrabCutShapeInfo>
             mOutlineGeometry = null;
         }
         else if (e.PropertyName == nameof(Shape))
+        {
             mGeometry = null;
+            mOutlineGeometry = null;
+        }
     }
 
     /// <summary>
@@ -77,7 +80,7 @@ public class GrabCutShapeInfoViewModel : LayerInfoViewModel<GrabCutShapeInfo>
             using (var context = geometry.Open())
             {
                 // Needs at least one point; an empty point array would fail here.
-                context.BeginFigure(mPoints[0], false, false);
+                context.BeginFigure(mPoints[0], true, true);
                 context.PolyLineTo(mPoints.Skip(1).ToArray(), true, true);
             }
 
