@@ -208,7 +208,7 @@ namespace Calretec.Engine.Tools.Behaviors
                 // of the right edge.
                 Point p = new Point(elementRect.X + RelativePosition.X * elementRect.Width, elementRect.Y + RelativePosition.Y * elementRect.Height);
                 // The offset is added along the image axes, unrotated.
-                p += (PixelDistance * Direction.X * new Vector(1, 0) + PixelDistance * Direction.Y * new Vector(0, 1));
+                p += (PixelDistance / viewZoom * Direction.X * new Vector(1, 0) + PixelDistance / viewZoom * Direction.Y * new Vector(0, 1));
                 // Squared distances are compared so no square root is needed.
                 return hitPoint.DistanceSquared(p) <= rr;
             }
@@ -317,8 +317,8 @@ namespace Calretec.Engine.Tools.Behaviors
             {
                 double r = PixelRadius / viewZoom;
                 double rr = r * r;
-                Point p1 = new Point(elementRect.X + RelativePosition1.X * elementRect.Width, elementRect.Y + RelativePosition1.Y * elementRect.Height);
-                Point p2 = new Point(elementRect.X + RelativePosition2.X * elementRect.Width, elementRect.Y + RelativePosition2.Y * elementRect.Height);
+                Point p1 = new Point(elementRect.X + RelativePosition1.X * elementRect.Width, elementRect.Y + RelativePosition1.Y * elementRect.Height) + (PixelDistance / viewZoom * Direction.X * new Vector(1, 0) + PixelDistance / viewZoom * Direction.Y * new Vector(0, 1));
+                Point p2 = new Point(elementRect.X + RelativePosition2.X * elementRect.Width, elementRect.Y + RelativePosition2.Y * elementRect.Height) + (PixelDistance / viewZoom * Direction.X * new Vector(1, 0) + PixelDistance / viewZoom * Direction.Y * new Vector(0, 1));
                 double num1 = 0;
                 Point closestPoint = new Point();
                 double num3 = 0;
@@ -333,8 +333,8 @@ namespace Calretec.Engine.Tools.Behaviors
                 Vector vy = matrix.BasisY().Normalized();
                 // Both ends get the same offset along the rotated axes, so the segment moves
                 // sideways without turning.
-                Point p1 = matrix.Transform(bounds.RelativePoint(RelativePosition1)) + (PixelDistance * Direction.X * vx + PixelDistance * Direction.Y * vy);
-                Point p2 = matrix.Transform(bounds.RelativePoint(RelativePosition2)) + (PixelDistance * Direction.X * vx + PixelDistance * Direction.Y * vy);
+                Point p1 = matrix.Transform(bounds.RelativePoint(RelativePosition1)) + (PixelDistance / zoom * Direction.X * vx + PixelDistance / zoom * Direction.Y * vy);
+                Point p2 = matrix.Transform(bounds.RelativePoint(RelativePosition2)) + (PixelDistance / zoom * Direction.X * vx + PixelDistance / zoom * Direction.Y * vy);
                 double r = PixelRadius / zoom;
                 double rr = r * r;
                 return CollisionHelper.ClosestPointDistanceSquaredOnLineSegment(hitPoint, p1, p2) <= rr;
