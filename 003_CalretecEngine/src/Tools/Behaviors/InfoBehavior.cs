@@ -1,4 +1,5 @@
 using Editor.DesignSurface.Tools;
+using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -90,9 +91,11 @@ namespace Calretec.Engine.Tools.Behaviors
             {
                 // Adding 0.5 before truncating rounds to the nearest pixel for the non-negative
                 // coordinates allowed here. For example, 3.6 becomes 4 and 3.4 becomes 3.
-                InputPixel = source.GetPixel((int)(pt.X + 0.5), (int)(pt.Y + 0.5));
-                X = (int)(pt.X + 0.5);
-                Y = (int)(pt.Y + 0.5);
+                var px = Math.Min((int)(pt.X + 0.5), source.PixelWidth - 1);
+                var py = Math.Min((int)(pt.Y + 0.5), source.PixelHeight - 1);
+                InputPixel = source.GetPixel(px, py);
+                X = px;
+                Y = py;
             }
             else
             {
