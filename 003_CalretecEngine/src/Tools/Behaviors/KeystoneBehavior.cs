@@ -109,7 +109,7 @@ public class KeystoneBehavior : MaskBaseBehavior<KeystoneLine, KeystoneLineViewM
 			Point loc6 = pv.Transform(p7);
 			// The horizontal ratio compares the gap at the right edge to the gap at the left edge,
 			// measured where the corrected horizontal guides meet both side edges.
-			if (CollisionHelper.LineLineIntersect(loc3, p13, r.TopLeft, r.BottomLeft, out Point leftStart) && CollisionHelper.LineLineIntersect(loc5, p13, r.TopLeft, r.BottomLeft, out Point leftEnd) && CollisionHelper.LineLineIntersect(loc3, p13, r.TopRight, r.BottomRight, out Point rightStart) && CollisionHelper.LineLineIntersect(loc5, p13, r.TopRight, r.BottomRight, out Point rightEnd))
+			if (CollisionHelper.LineLineIntersect(loc3, loc4, r.TopLeft, r.BottomLeft, out Point leftStart) && CollisionHelper.LineLineIntersect(loc5, loc6, r.TopLeft, r.BottomLeft, out Point leftEnd) && CollisionHelper.LineLineIntersect(loc3, loc4, r.TopRight, r.BottomRight, out Point rightStart) && CollisionHelper.LineLineIntersect(loc5, loc6, r.TopRight, r.BottomRight, out Point rightEnd))
 			{
 				h = rightStart.Distance(rightEnd) / leftStart.Distance(leftEnd);
 			}
