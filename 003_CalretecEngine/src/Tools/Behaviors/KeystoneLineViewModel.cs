@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using System.ComponentModel;
 using Calretec.Engine.Models;
 
 namespace Calretec.Engine.Tools.Behaviors;
@@ -59,10 +60,22 @@ public class KeystoneLineViewModel : LayerInfoViewModel<KeystoneLine>
 		: base(model)
 	{
 		_behavior = behavior;
-		// The settings change the mapping between normalized and view points, so direction flags
-		// may change even if the model does not.
+		((INotifyPropertyChanged)this).PropertyChanged += delegate(object sender, PropertyChangedEventArgs e)
+		{
+			if (e.PropertyName == "Start" || e.PropertyName == "End")
+			{
+				RaisePropertyChanged("Segment");
+				RaisePropertyChanged("IsHorizontal");
+				RaisePropertyChanged("IsVertical");
+			}
+		};
+		// The settings change the mapping between normalized and view points, so view positions and
+		// direction flags may change even if the model does not.
 		behavior.GetSettings().PropertyChanged += delegate
 		{
+			RaisePropertyChanged("Start");
+			RaisePropertyChanged("End");
+			RaisePropertyChanged("Segment");
 			RaisePropertyChanged("IsHorizontal");
 			RaisePropertyChanged("IsVertical");
 		};
