@@ -400,7 +400,7 @@ namespace Calretec.Engine.Tools.Behaviors
                     // A Reset event carries no old items, so the whole settings list is emptied
                     // from the end.
                     while (_Masks.Count > 0) {
-                        (Masks.Last() as IDisposable)?.Dispose();
+                        (Masks.LastOrDefault() as IDisposable)?.Dispose();
                         _Masks.RemoveAt(_Masks.Count - 1);
                     }
                     _suppressSelfNotify = false;
@@ -440,10 +440,11 @@ namespace Calretec.Engine.Tools.Behaviors
                     break;
 
                 case NotifyCollectionChangedAction.Move:
-                    // Unlike the other cases, this move is not guarded, so OnMasksChanged moves
-                    // the settings list back. That call repeats the same move on the collection
-                    // that raised it.
+                    // Like the other cases, this move is guarded, so OnMasksChanged does not
+                    // repeat it on the collection that raised it.
+                    _suppressCollectionChanged = true;
                     Masks.Move(e.OldStartingIndex, e.NewStartingIndex);
+                    _suppressCollectionChanged = false;
                     break;
 
                 case NotifyCollectionChangedAction.Reset:
