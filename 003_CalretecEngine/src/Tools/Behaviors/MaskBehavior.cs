@@ -832,11 +832,10 @@ namespace Calretec.Engine.Tools.Behaviors
                 }
                 else if (this.SelectedItem is PathFilterInfoViewModel)
                 {
-                    // Once a path mask is selected, every press returns here as an append, so the
-                    // scan over the other masks below never runs for it.
+                    // A selected path mask has no handles of its own here. Whether a press appends
+                    // to it is decided after the scan over the other masks below.
                     var pathFilter = (PathFilterInfoViewModel)this.SelectedItem;
                     item = pathFilter;
-                    return Action.Path_Append;
                 }
                 else if (this.SelectedItem is PaintFilterInfoViewModel)
                 {
@@ -891,8 +890,8 @@ namespace Calretec.Engine.Tools.Behaviors
             {
                 var selectedPathFilter = (PathFilterInfoViewModel)SelectedItem;
                 item = SelectedItem;
-                // Reached only when the selected item is a path. This is because of the early
-                // return above.
+                // Reached only when the selected item is a path. It appends only while the last
+                // figure is still open.
                 if (selectedPathFilter.PathGeometry.Figures.Count > 0 && !System.Windows.Media.PathGeometryHelper.GetLastFigure(selectedPathFilter.PathGeometry).IsClosed)
                 {
                     return Action.Path_Append;
@@ -1299,10 +1298,10 @@ namespace Calretec.Engine.Tools.Behaviors
                     {
                         if (radialFilter != null)
                         {
-                            // The offset is signed, so a drag up or to the left gives negative
-                            // radii. OnDragEnd then treats that as too small and drops the filter.
-                            radialFilter.RadiusX = offset.X;
-                            radialFilter.RadiusY = offset.Y;
+                            // The offset is signed, so its absolute value is taken to keep the
+                            // radii positive whichever way the drag goes.
+                            radialFilter.RadiusX = Math.Abs(offset.X);
+                            radialFilter.RadiusY = Math.Abs(offset.Y);
                             CommitEditTransaction();
                             return true;
                         }
@@ -1476,6 +1475,10 @@ namespace Calretec.Engine.Tools.Behaviors
                 ActiveViewModel.EndSettingsChanges(false, true);
             }
             else if (CurrentAction == Action.Path_TangentUpdate)
+            {
+                ActiveViewModel.EndSettingsChanges(true, true);
+            }
+            else if (CurrentAction == Action.Paint_Append && ActiveViewModel.IsInSettingsChanges)
             {
                 ActiveViewModel.EndSettingsChanges(true, true);
             }
