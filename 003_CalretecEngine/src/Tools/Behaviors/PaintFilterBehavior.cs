@@ -136,6 +136,8 @@ public class PaintFilterBehavior : AdjustmentsMaskBaseBehavior<PaintFilterInfo, 
 
         if (CurrentAction == Action.Append)
         {
+            ActiveViewModel.BeginSettingsChanges(_HB(528));
+
             var lastStroke = SelectedItem.Strokes.Last();
 
             // A press extends the last stroke only when every brush parameter matches and opacity
