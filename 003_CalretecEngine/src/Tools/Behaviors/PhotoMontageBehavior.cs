@@ -469,6 +469,8 @@ namespace Calretec.Engine.Tools.Behaviors
 
             this.PointerPosition = pointerPosition;
             this.CurrentAction = this.GetAction(pointerPosition, clickCount, out MontageElementInfoViewModel item);
+            if(this.CurrentAction >= Action.CropTopLeft && this.CurrentAction <= Action.CropBottomRight)
+                this._cropSnapRect = this.CropRect;
             if(this.CurrentAction == Action.CreateShape)
             {
                 this.Select(null);
@@ -1005,7 +1007,7 @@ namespace Calretec.Engine.Tools.Behaviors
                 Matrix scaler = Matrix.Identity;
                 scaler.Scale(1.0 / size.Width, 1.0 / size.Height);
                 Rect r = scaler.Transform(value);
-                r.Intersect(new Rect(0, 0, size.Width, size.Height));
+                r.Intersect(new Rect(0, 0, 1, 1));
                 if(this.Settings.CropRect == r)
                     return;
                 this.Settings.CropRect = r;
@@ -1358,10 +1360,10 @@ namespace Calretec.Engine.Tools.Behaviors
 
                     var visualTransform = new MatrixTransform(mev.GetEffectiveRenderTransform());
                     var transforms = new TransformGroup();
-                    // The output scale is applied inside each element's own transform, so element
+                    // The output scale is applied after each element's own transform, so element
                     // positions kept in background pixels line up with the scaled background.
-                    transforms.Children.Add(new ScaleTransform(scale, scale));
                     transforms.Children.Add(visualTransform);
+                    transforms.Children.Add(new ScaleTransform(scale, scale));
 
                     var iCap = mev.GetRenderVisual();
                     iCap.Width = mev.Width;
