@@ -53,14 +53,16 @@ namespace Calretec.Engine.Tools.Behaviors
             bool found = false;
             for (i = 0; i < src.Height; ++i)
             {
-                byte* buf_src = (byte*)src.GetBuffer(0, i);
+                float* buf_src = (float*)src.GetBuffer(0, i);
                 float* buf_dst = (float*)dst.GetBuffer(0, i);
                 for (j = 0; j < src.Width; ++j)
                 {
-                    // Each pixel is read as three consecutive bytes, R, G and B in that order.
+                    // Each pixel is read as four consecutive floats, R, G, B and A in that order;
+                    // alpha is skipped.
                     var r = *buf_src++;
                     var g = *buf_src++;
                     var b = *buf_src++;
+                    buf_src++;
                     // Redness ratio (1.5R - G - B) / R, floored at 0; a black pixel (R = 0) counts
                     // as 0 to avoid dividing by zero. Example: R=200, G=60, B=40 gives
                     // (300-100)/200 = 1.0, squared to 1.0.
