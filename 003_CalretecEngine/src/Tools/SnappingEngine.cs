@@ -117,7 +117,7 @@ namespace Calretec.Engine.Tools
 
         public Vector SnapPoint(Point point)
         {
-            return SnapPoint(point, EdgeFlags.None);
+            return SnapPoint(point, EdgeFlags.Left | EdgeFlags.Right | EdgeFlags.Top | EdgeFlags.Bottom);
         }
 
         public bool IsStarted
