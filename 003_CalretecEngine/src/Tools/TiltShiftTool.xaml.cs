@@ -18,6 +18,7 @@ namespace Calretec.Engine.Tools
 
             this.radio_tltshSlide.Visibility = Visibility.Visible;
             this.tltshslide.Visibility = Visibility.Collapsed;
+            this.radio_tltshCustom.Visibility = this.ShowCustom ? Visibility.Visible : Visibility.Collapsed;
         }
 
         public static readonly DependencyProperty ShowCustomProperty =
@@ -48,7 +49,7 @@ namespace Calretec.Engine.Tools
 
             // Binds to whatever behavior is on top of the router after Activate pushed this tool's
             // behavior, so bindings reach the TiltShiftBehavior.
-            this.DataContext = this.ActiveView.EventRouter.ActiveBehavior;
+            this.DataContext = this.ActiveView.EventRouter?.ActiveBehavior;
         }
 
         protected override void OnDeactivate()
@@ -86,8 +87,8 @@ namespace Calretec.Engine.Tools
         }
 
         /// <summary>
-        /// Shows the custom radio button only while ShowCustom is true. Its default is false, but
-        /// nothing is hidden until the first change.
+        /// Shows the custom radio button only while ShowCustom is true. Its default is false, and
+        /// the constructor applies it.
         /// </summary>
         protected virtual void OnShowCustomChanged(bool oldValue, bool newValue)
         {
