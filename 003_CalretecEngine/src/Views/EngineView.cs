@@ -596,9 +596,16 @@ namespace Calretec.Engine.Views
 
                     {
                         _imageContainerWithOffset.Children.Add(_backgroundFillRectangle);
-                        _imageContainerWithOffset.Children.Add(_renderedImage);
-                        _renderedImage.SetBinding(FrameworkElement.WidthProperty, new Binding(nameof(EngineViewModel.ImageRenderWidth)) { Source = ViewModel });
-                        _renderedImage.SetBinding(FrameworkElement.HeightProperty, new Binding(nameof(EngineViewModel.ImageRenderHeight)) { Source = ViewModel });
+                        if (_renderedImage != null)
+                        {
+                            _imageContainerWithOffset.Children.Add(_renderedImage);
+                            _renderedImage.SetBinding(FrameworkElement.WidthProperty, new Binding(nameof(EngineViewModel.ImageRenderWidth)) { Source = ViewModel });
+                            _renderedImage.SetBinding(FrameworkElement.HeightProperty, new Binding(nameof(EngineViewModel.ImageRenderHeight)) { Source = ViewModel });
+                        }
+                        else
+                        {
+                            _imageContainerWithOffset.Children.Add(_thumbnailImage);
+                        }
                     }
                 }
             }
@@ -888,9 +895,16 @@ namespace Calretec.Engine.Views
 
                     _imageContainerWithOffset.SetBinding(FrameworkElement.WidthProperty, new Binding(nameof(EngineViewModel.ImageRenderWidth)) { Source = ViewModel });
                     _imageContainerWithOffset.SetBinding(FrameworkElement.HeightProperty, new Binding(nameof(EngineViewModel.ImageRenderHeight)) { Source = ViewModel });
-                    _imageContainerWithOffset.Children.Add(_renderedImage);
-                    _renderedImage.SetBinding(FrameworkElement.WidthProperty, new Binding(nameof(EngineViewModel.ImageRenderWidth)) { Source = ViewModel });
-                    _renderedImage.SetBinding(FrameworkElement.HeightProperty, new Binding(nameof(EngineViewModel.ImageRenderHeight)) { Source = ViewModel });
+                    if (_renderedImage != null)
+                    {
+                        _imageContainerWithOffset.Children.Add(_renderedImage);
+                        _renderedImage.SetBinding(FrameworkElement.WidthProperty, new Binding(nameof(EngineViewModel.ImageRenderWidth)) { Source = ViewModel });
+                        _renderedImage.SetBinding(FrameworkElement.HeightProperty, new Binding(nameof(EngineViewModel.ImageRenderHeight)) { Source = ViewModel });
+                    }
+                    else
+                    {
+                        _imageContainerWithOffset.Children.Add(_thumbnailImage);
+                    }
 
                     // Without a layout there is nothing to zoom or center yet.
                     if (Artboard.ActualWidth <= 0)
