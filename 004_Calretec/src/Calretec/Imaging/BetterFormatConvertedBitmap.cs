@@ -55,7 +55,7 @@ namespace Calretec.Imaging
                 src = ((WMI.WriteableBitmap)Source).BackBuffer + sourceRect.X * sbpp +
                     sourceRect.Y * srcStride;
             }
-            else if (Source.Format.BitsPerPixel > _format.BitsPerPixel)
+            else
             {
                 ipp = new IppImage(Source, sourceRect);
                 src = ipp.Buffer;
@@ -222,7 +222,10 @@ namespace Calretec.Imaging
 
             // From here on, the source is always read through a fresh IppImage of sourceRect,
             // whatever was chosen above.
+            if (ipp != null) ipp.Dispose();
             ipp = new IppImage(Source, sourceRect);
+            try
+            {
             Int32Size dsize = sourceRect.Size();
 
             // These vectorised paths need the destination address and stride to pass
@@ -680,8 +683,12 @@ namespace Calretec.Imaging
             }
 
             // The generic path always allocates ipp at the top of this section, so it is released
-            // here on every path that reaches the end.
-            ipp.Dispose();
+            // here on every path that leaves it.
+            }
+            finally
+            {
+                ipp.Dispose();
+            }
         }
 
         #region Методы, не связанные с Freezable
