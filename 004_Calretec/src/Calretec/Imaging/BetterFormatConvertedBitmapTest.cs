@@ -92,6 +92,8 @@ namespace Calretec.Imaging
             }
             // Copy pixels from source to a temporary bitmap
             var temp = new MemoryBitmap(sourceRect.Width, sourceRect.Height, base.Format, 64, new Int32Size(32, 32), new Int32Size(0, 0));
+            try
+            {
             base.CopyPixelsCore(sourceRect, temp.Buffer, temp.BufferSize, temp.Stride);
 
             if (base.Format == PixelFormats.Rgba128Float)
@@ -139,11 +141,11 @@ namespace Calretec.Imaging
                         buffer, stride, ref sourceSize);
                 return;
             }
-            // Bgra32 and Bgr32 sources get their own routine. Every other 4-byte source goes to
-            // the Rgba32 routine.
+            // Bgra32, Bgr32 and Pbgra32 sources get their own routine. Every other 4-byte source
+            // goes to the Rgba32 routine.
             if (base.Format.BytesPerPixel() == 4 && _destinationFormat.BytesPerPixel() == 16)
             {
-                if (base.Format == PixelFormats.Bgra32 || base.Format == PixelFormats.Bgr32)
+                if (base.Format == PixelFormats.Bgra32 || base.Format == PixelFormats.Bgr32 || base.Format == PixelFormats.Pbgra32)
                 {
                     SSE.ImageConvert_Bgra32_Rgba128F(temp.Buffer, temp.Stride,
                             buffer, stride, ref sourceSize);
@@ -155,11 +157,11 @@ namespace Calretec.Imaging
                 }
                 return;
             }
-            // Only non-BGR destinations return here. Bgra32 and Bgr32 destinations fall through to
-            // the scalar loops below.
+            // Only non-BGR destinations return here. Bgra32, Bgr32 and Pbgra32 destinations fall
+            // through to the scalar loops below.
             if (base.Format.BytesPerPixel() == 16 && _destinationFormat.BytesPerPixel() == 4)
             {
-                if (_destinationFormat != PixelFormats.Bgra32 && _destinationFormat != PixelFormats.Bgr32)
+                if (_destinationFormat != PixelFormats.Bgra32 && _destinationFormat != PixelFormats.Bgr32 && _destinationFormat != PixelFormats.Pbgra32)
                 {
                     SSE.ImageConvert_Rgba128F_Rgba32(temp.Buffer, temp.Stride,
                        buffer, stride, ref sourceSize);
@@ -366,7 +368,11 @@ namespace Calretec.Imaging
                     }
                 }
             }
-            temp.Dispose();
+            }
+            finally
+            {
+                temp.Dispose();
+            }
         }
 
         /// <summary>
