@@ -201,7 +201,7 @@ namespace Calretec.Imaging
             // is accepted, and offset is counted in bytes.
             fixed (byte* buffer = (byte[])pixels)
             {
-                CopyPixels(sourceRect, new IntPtr(buffer + offset), pixels.Length, stride);
+                CopyPixels(sourceRect, new IntPtr(buffer + offset), pixels.Length - offset, stride);
             }
         }
 
