@@ -83,7 +83,7 @@ namespace Calretec.Imaging.BitmapSources
                 double k = -(1.0 / dim) * (1.0 / (this.h * this.h));
 
                 double d;
-                int filled = 0;
+                int filled = 65536 * dim;
                 for (pel = 0; pel < 65536 * dim; ++pel)
                 {
                     // This is exp(-max(d - 2σ², 0) / (3h²)). The table is filled until a weight
@@ -132,10 +132,10 @@ namespace Calretec.Imaging.BitmapSources
                                         {
                                             t1 = *t1_ptr++;
                                             t2 = *t2_ptr++;
-                                            // Channels are scaled by 256, so the squared
+                                            // Channels are scaled by 255, so the squared
                                             // differences roughly match the 8-bit range the table
                                             // was built for.
-                                            float4 diff = (t1 - t2) * 256f;
+                                            float4 diff = (t1 - t2) * 255f;
                                             currentVal += ((double)diff.X * diff.X + (double)diff.Y * diff.Y + (double)diff.Z * diff.Z);
                                         }
                                     }
