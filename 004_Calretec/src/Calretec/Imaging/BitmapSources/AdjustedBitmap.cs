@@ -190,6 +190,12 @@ namespace Calretec.Imaging.BitmapSources
             _tint = src._tint;
             _blacks = src._blacks;
             _whites = src._whites;
+            _blackPoint = src._blackPoint;
+            _showMask = src._showMask;
+            _power = src._power;
+            _local = src._local;
+            _isLab = src._isLab;
+            _basic = src._basic;
         }
 
         /// <summary>
