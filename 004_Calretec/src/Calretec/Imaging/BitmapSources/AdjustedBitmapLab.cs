@@ -197,6 +197,25 @@ namespace Calretec.Imaging.BitmapSources
 		protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
 		{
 			base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
+
+			if (sourceBitmap is AdjustedBitmapLab src)
+			{
+				_exposure = src._exposure;
+				_brightness = src._brightness;
+				_contrast = src._contrast;
+				_procontrast = src._procontrast;
+				_saturation = src._saturation;
+				_shadows = src._shadows;
+				_vibrance = src._vibrance;
+				_highlights = src._highlights;
+				_darks = src._darks;
+				_whites = src._whites;
+				_temperature = src._temperature;
+				_tint = src._tint;
+				_colorMatrix = src._colorMatrix;
+				_flags = src._flags;
+				_isLinear = src._isLinear;
+			}
 		}
 	}
 }
