@@ -82,7 +82,8 @@ namespace Calretec.Imaging.BitmapSources
                 int tmpStride = tmpRect.Width * 4 * 4;
                 int tmpBufferSize = tmpStride * tmpRect.Height;
 
-                IntPtr tmpBuffer = new AlignedMemory(tmpBufferSize, 16).DangerousGetHandle();
+                using AlignedMemory tmpMemory = new AlignedMemory(tmpBufferSize, 16);
+                IntPtr tmpBuffer = tmpMemory.DangerousGetHandle();
                 base.CopyPixelsCore(tmpRect, tmpBuffer + 0, tmpBufferSize, tmpStride);
 
                 int d_short = (sourceRect.X - tmpRect.X);
@@ -184,8 +185,8 @@ namespace Calretec.Imaging.BitmapSources
                         oldVal = minVal + c;
 
                         // RGB is scaled by the ratio of new to old encoded luma. This keeps the
-                        // hue, but divides by zero when yg is 0 on a black pixel.
-                        microAdjust = oldVal / yg;
+                        // hue. A black pixel, where yg is 0, stays black.
+                        microAdjust = yg > 0 ? oldVal / yg : 0;
 
                         var ynh = (Math.Pow(oldVal, 2.2));
 
