@@ -34,8 +34,8 @@ public class BlockBitmap : ChainedBitmap, ITileSource2
     {
         this.Source = source;
 
-        // Source is set only for these loops; OnLoad fills the cache from every tile while it is
-        // available, then the source is dropped.
+        // OnLoad fills the cache from every tile while Source is available, then the source is
+        // dropped only if every tile stayed cached.
         if (CacheOption == BitmapCacheOption.OnLoad)
         {
             foreach (Tile2 tile in VisibleTiles(new Rect(0, 0, PixelWidth, PixelHeight)))
@@ -45,7 +45,7 @@ public class BlockBitmap : ChainedBitmap, ITileSource2
             }
         }
 
-        this.Source = null;
+        if (CacheOption == BitmapCacheOption.OnLoad && tilesCache.Count == Columns * Rows) this.Source = null;
     }
 
     public BlockBitmap(BitmapSource source, int tileSize, int tileOverlap, BitmapCacheOption cacheOption)
@@ -62,7 +62,7 @@ public class BlockBitmap : ChainedBitmap, ITileSource2
             }
         }
 
-        this.Source = null;
+        if (CacheOption == BitmapCacheOption.OnLoad && tilesCache.Count == Columns * Rows) this.Source = null;
     }
 
     public BlockBitmap(int pixelWidth, int pixelHeight, double dpiX, double dpiY, PixelFormat pixelFormat, BitmapPalette palette, int tileWidth, int tileHeight, int tileOverlapX, int tileOverlapY, BitmapCacheOption cacheOption)
@@ -99,11 +99,10 @@ public class BlockBitmap : ChainedBitmap, ITileSource2
 
     public BitmapSource CacheTile(int tileId, BitmapSource source)
     {
-        // The lookup runs outside the lock, so two callers can both miss and both reach Add.
-        if (tilesCache.ContainsKey(tileId)) return tilesCache[tileId];
-
         lock (_cacheLock)
         {
+            // The lookup runs inside the lock, so only one caller can miss and reach Add.
+            if (tilesCache.ContainsKey(tileId)) return tilesCache[tileId];
             // FIFO eviction: at 100 entries the oldest inserted tile goes, however recently it was
             // read.
             if (tilesCacheOrder.Count >= 100)
@@ -122,7 +121,10 @@ public class BlockBitmap : ChainedBitmap, ITileSource2
 
     private BitmapSource GetCachedTile(int tileId)
     {
-        if (tilesCache.ContainsKey(tileId)) return tilesCache[tileId];
+        lock (_cacheLock)
+        {
+            if (tilesCache.ContainsKey(tileId)) return tilesCache[tileId];
+        }
         return null;
     }
 
@@ -290,8 +292,11 @@ public class BlockBitmap : ChainedBitmap, ITileSource2
     protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
     {
         base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
-        // Only CacheOption is copied here; the cached tiles are not.
-        CacheOption = ((BlockBitmap)sourceBitmap).CacheOption;
+        // CacheOption and the geometry are copied here; the cached tiles are not.
+        var other = (BlockBitmap)sourceBitmap;
+        CacheOption = other.CacheOption;
+        Init(other.pixelWidth, other.pixelHeight, other.dpiX, other.dpiY, other.pixelFormat, other.palette, other.tileWidth, other.tileHeight, other.tileOverlapX, other.tileOverlapY);
+        CopyFromSourceIfMissing = other.CopyFromSourceIfMissing;
     }
 
     public Int32Rect GetTileSourceRect(int column, int row)
