@@ -315,12 +315,12 @@ namespace Calretec.Imaging.BitmapSources
             var fillRect = sourceRect.Inflate(sx, sy, ex, ey);
             var sourceStrip = fillRect.Width * 4 * sizeof(ushort);
             var sourceBufferSize = sourceStrip * fillRect.Height;
-            AlignedMemory _sourceBuffer = new AlignedMemory(sourceBufferSize, 16);
+            using AlignedMemory _sourceBuffer = new AlignedMemory(sourceBufferSize, 16);
             var sourceBuffer = _sourceBuffer.DangerousGetHandle();
             base.CopyPixelsCore(fillRect, sourceBuffer, sourceBufferSize, sourceStrip);
             sourceBuffer += (sy * sourceStrip + sx * 4 * sizeof(ushort));
             var accStrip = sourceRect.Width * 3 * sizeof(float);
-            var accBuffers = new AlignedMemory(accStrip * kernel.Length, 16);
+            using var accBuffers = new AlignedMemory(accStrip * kernel.Length, 16);
             var accPointer = accBuffers.DangerousGetHandle();
             var ends = new float*[kernel.Length];
 
@@ -449,12 +449,12 @@ namespace Calretec.Imaging.BitmapSources
             var fillRect = sourceRect.Inflate(sx, sy, ex, ey);
             var sourceStrip = fillRect.Width * 4 * sizeof(float);
             var sourceBufferSize = sourceStrip * fillRect.Height;
-            AlignedMemory _sourceBuffer = new AlignedMemory(sourceBufferSize, 16);
+            using AlignedMemory _sourceBuffer = new AlignedMemory(sourceBufferSize, 16);
             var sourceBuffer = _sourceBuffer.DangerousGetHandle();
             base.CopyPixelsCore(fillRect, sourceBuffer, sourceBufferSize, sourceStrip);
             sourceBuffer += (sy * sourceStrip + sx * 4 * sizeof(float));
             var accStrip = sourceRect.Width * 3 * sizeof(float);
-            var accBuffers = new AlignedMemory(accStrip * kernel.Length, 16);
+            using var accBuffers = new AlignedMemory(accStrip * kernel.Length, 16);
             var accPointer = accBuffers.DangerousGetHandle();
             ends = new float3*[kernel.Length];
 
@@ -546,8 +546,8 @@ namespace Calretec.Imaging.BitmapSources
 
             var bounds = new Int32Rect(0, 0, PixelWidth, PixelHeight);
 
-            // 32-bit formats are not blurred and are copied as they are.
-            if (Format.BitsPerPixel == 32)
+            // Formats other than 64 and 128 bits are not blurred and are copied as they are.
+            if (Format.BitsPerPixel != 64 && Format.BitsPerPixel != 128)
                 base.CopyPixelsCore(sourceRect, buffer, bufferSize, stride);
             else if (Format.BitsPerPixel == 64)
                 BlurRgba48F(sourceRect, buffer, stride);
