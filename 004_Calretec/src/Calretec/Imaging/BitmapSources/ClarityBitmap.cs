@@ -47,11 +47,13 @@ namespace Calretec.Imaging.BitmapSources
             // Assumes 64-bit pixels with four 16-bit channels, i.e. 8 bytes each.
             int rowByteStride = inflatedSourceRect.Width * 8;
             int rows = inflatedSourceRect.Height * rowByteStride;
-            IntPtr inflatedBuffer = new AlignedMemory(rows, 16, false).DangerousGetHandle();
+            var inflatedMemory = new AlignedMemory(rows, 16, false);
+            IntPtr inflatedBuffer = inflatedMemory.DangerousGetHandle();
             base.CopyPixelsCore(inflatedSourceRect, inflatedBuffer, rows, rowByteStride);
             IntPtr hsubtotal = inflatedBuffer + (top * rowByteStride + left * 8);
             int smallByteStride = sourceRect.Width * 4;
-            IntPtr hsmall = new AlignedMemory(smallByteStride * _n, 16, false).DangerousGetHandle();
+            var smallMemory = new AlignedMemory(smallByteStride * _n, 16, false);
+            IntPtr hsmall = smallMemory.DangerousGetHandle();
             // Ring of row pointers to horizontal box averages; each row is computed only once,
             // when it first enters the window.
             var h = new float*[_n];
@@ -129,6 +131,8 @@ namespace Calretec.Imaging.BitmapSources
                 }
                 h[_n - 1] = null;
             }
+            smallMemory.Dispose();
+            inflatedMemory.Dispose();
         }
         protected override void CopyPixelsCore(System.Windows.Int32Rect sourceRect, IntPtr buffer, int bufferSize, int stride)
         {
