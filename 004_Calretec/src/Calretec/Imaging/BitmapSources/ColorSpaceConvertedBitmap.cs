@@ -319,6 +319,7 @@ public class ColorSpaceConvertedBitmap : ChainedBitmap
             }
 
             dest.ConvertPixels(noOffsetRect, buffer, bufferSize, stride, IPP.GetIppFormat(Format), false);
+            FillAlpha(sourceRect, noOffsetRect, buffer, bufferSize, stride);
             return;
         }
 
@@ -353,6 +354,11 @@ public class ColorSpaceConvertedBitmap : ChainedBitmap
         // Only RGB is written here, so alpha is filled in below when the target format has it.
         image.ConvertPixels(noOffsetRect, buffer, bufferSize, stride, IPP.GetIppFormat(Format), this.format.IsRGB());
 
+        FillAlpha(sourceRect, noOffsetRect, buffer, bufferSize, stride);
+    }
+
+    private void FillAlpha(Int32Rect sourceRect, Int32Rect noOffsetRect, IntPtr buffer, int bufferSize, int stride)
+    {
         if (!this.format.HasAlpha())
         {
             return;
@@ -421,5 +427,11 @@ public class ColorSpaceConvertedBitmap : ChainedBitmap
     protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
     {
         base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
+        var other = (ColorSpaceConvertedBitmap)sourceBitmap;
+        this.format = other.format;
+        this.curves = other.curves;
+        this.degammas = other.degammas;
+        this.matrix = other.matrix;
+        this.flag = other.flag;
     }
 }
