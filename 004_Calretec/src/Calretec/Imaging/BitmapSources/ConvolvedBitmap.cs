@@ -141,6 +141,9 @@ namespace Calretec.Imaging.BitmapSources
                 }
                 tempPtr[kernelSize - 1] = null;
             }
+
+            p.Dispose();
+            p1.Dispose();
         }
 
         protected override void CopyPixelsCore(Int32Rect sourceRect, IntPtr buffer, int bufferSize, int stride)
