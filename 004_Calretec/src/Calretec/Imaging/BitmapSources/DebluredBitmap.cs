@@ -134,6 +134,8 @@ namespace Calretec.Imaging.BitmapSources
             {
                 MemoryUtil.CopyUnmanagedMemory(tempMemory1.DangerousGetHandle() + (pS * 16) + ((i0 + pS1) * inSizeX), buffer + (i0 * stride), sourceRect.Width * 16);
             }
+
+            tempMemory1.Dispose();
         }
 
 
