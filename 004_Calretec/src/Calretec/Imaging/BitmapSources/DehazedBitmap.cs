@@ -124,6 +124,14 @@ namespace Calretec.Imaging.BitmapSources
         protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
         {
             base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
+            var other = (DehazedBitmap)sourceBitmap;
+            this.amount = other.amount;
+            this.radius = other.radius;
+            this.airlight = other.airlight;
+            this.t0 = other.t0;
+            this.w = other.w;
+            this.lambda = other.lambda;
+            this.sigmaColor = other.sigmaColor;
         }
     }
 }
