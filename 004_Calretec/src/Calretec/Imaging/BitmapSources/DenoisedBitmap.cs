@@ -153,7 +153,7 @@ namespace Calretec.Imaging.BitmapSources
                     using (var src2 = new IppImage(this.Source, sourceRect, border, IppFormat.ippFormat_8u_C3, true)) {
                         if (this.sigmaColor > 0) {
                             using (var temp = new IppImage(src.Width, src.Height, IppFormat.ippFormat_32f_C3, src.BorderInMem, true)) {
-                                CV.FastGlobalSmootherFilter((IntPtr)src2, src2.Stride, CV.CV_8UC3, (IntPtr)src, src.Stride, CV.CV_32FC3, (IntPtr)dst, dst.Stride, CV.CV_32FC3,
+                                CV.FastGlobalSmootherFilter((IntPtr)src2, src2.Stride, CV.CV_8UC3, (IntPtr)src, src.Stride, CV.CV_32FC3, (IntPtr)temp, temp.Stride, CV.CV_32FC3,
                                     inflated, this.lambdaColor, this.sigmaColor * 255, this.lambdaAttenuation, this.iterations);
 
                                 // The byte offsets 4 and 8 select the second and third float
