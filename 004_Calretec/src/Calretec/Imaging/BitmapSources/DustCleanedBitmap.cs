@@ -141,7 +141,7 @@ public class DustCleanedBitmap : ChainedBitmap
                 currentPix = tmp + pSrc[backIndex + widthTrunc].Lerp(pSrc[backIndex + widthTrunc + 1], widthFrac);
             }
             {
-                var div2 = 1f / ct;
+                var div2 = reciprocalWindowSize;
                 pDst[backIndex] = currentPix * div2;
                 var sss = Sum(pSrc, norm, backIndex, out var ct4);
                 currentPix = currentPix - pSrc[backIndex - widthTrunc].Lerp(pSrc[backIndex - widthTrunc - 1], widthFrac)
@@ -305,6 +305,8 @@ public class DustCleanedBitmap : ChainedBitmap
 
         // Copies the spot list so that a clone does not share the list with the original.
         _dusts = [.. ((DustCleanedBitmap)sourceBitmap)._dusts];
+        _sigma = ((DustCleanedBitmap)sourceBitmap)._sigma;
+        _sigmaColor = ((DustCleanedBitmap)sourceBitmap)._sigmaColor;
     }
 }
 
