@@ -68,7 +68,7 @@ public class ExposureAndWhiteBalanceBitmap : MaskedBitmapEx
         if (_blackPoint > 0 || _minBlackPoint > 0 || _whitePoint < 1)
         {
             var exposureRamp =
-                new dng_function_exposure_ramp(_whitePoint, _blackPoint, _blackPoint);
+                new dng_function_exposure_ramp(_whitePoint, _blackPoint, _minBlackPoint);
             _curveInvTable = new dng_1d_table(4096);
             _curveInvTable.Initialize(exposureRamp);
         }
@@ -78,7 +78,7 @@ public class ExposureAndWhiteBalanceBitmap : MaskedBitmapEx
         if (_exposure < 0)
         {
             var exposureRamp =
-            new dng_function_exposure_ramp(_whitePoint, _blackPoint, _blackPoint);
+            new dng_function_exposure_ramp(_whitePoint, _blackPoint, _minBlackPoint);
             var exposureTone = new dng_function_exposure_tone(_exposure);
             _curveTable = new dng_1d_table(4096);
             if (_blackPoint > 0 || _minBlackPoint > 0 || _whitePoint < 1)
