@@ -82,8 +82,7 @@ public class ExposureBitmap : ChainedBitmap
     }
 
     /// <summary>
-    /// Only the exposure and shadow values are copied; the tables keep the values set when the
-    /// object was built.
+    /// The exposure and shadow values and the exposure table are copied from the source.
     /// </summary>
     protected override void CopyCore(CustomBitmap sourceBitmap,
         bool useCurrentValue, bool willBeFrozen)
@@ -93,5 +92,6 @@ public class ExposureBitmap : ChainedBitmap
         var src = (ExposureBitmap)sourceBitmap;
         _exp = src._exp;
         _shadow = src._shadow;
+        _exposureTable = src._exposureTable;
     }
 }
