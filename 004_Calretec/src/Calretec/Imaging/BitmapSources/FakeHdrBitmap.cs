@@ -110,7 +110,8 @@ namespace Calretec.Imaging.BitmapSources
             {
                 // With a nonzero sigma the pixels are read from a separate bordered copy, and each
                 // channel blends with itself rather than with alpha.
-                var imgSub = new IppImage(this.Source, sourceRect, edgetapWidth);
+                using (var imgSub = new IppImage(this.Source, sourceRect, edgetapWidth))
+                {
 
                 var realSourceRect = new Int32Rect(0, 0, sourceRect.Width, sourceRect.Height);
 
@@ -129,6 +130,7 @@ namespace Calretec.Imaging.BitmapSources
                         inBufferFloat += 4;
                         bufferFloat += 4;
                     }
+                }
                 }
             }
         }
