@@ -201,6 +201,8 @@ namespace Calretec.Imaging.BitmapSources
                 if (!_loading)
                 {
                     _loading = true;
+                    try
+                    {
                     m_SidesData = new List<MemoryBitmap>(4);
                     string designDirectory = Path.Combine(AppUtil.AppDirectory, "Design");
                     for (int i = 0; i < 4; i++)
@@ -218,7 +220,16 @@ namespace Calretec.Imaging.BitmapSources
                             }
                         }
                     }
-                    _loading = false;
+                    }
+                    catch
+                    {
+                        m_SidesData = null;
+                        throw;
+                    }
+                    finally
+                    {
+                        _loading = false;
+                    }
                 }
                 else
                 {
