@@ -259,7 +259,7 @@ namespace Calretec.Imaging.BitmapSources
                         var site = new BitmapImage();
                         site.BeginInit();
                         site.CreateOptions = BitmapCreateOptions.PreservePixelFormat;
-                        site.UriSource = new Uri(decodedPath, UriKind.Relative);
+                        site.UriSource = new Uri(decodedPath, UriKind.Absolute);
                         // Decoding at the level's maximum width avoids decoding at full resolution
                         // and then scaling down.
                         site.DecodePixelWidth = maxNeed;
