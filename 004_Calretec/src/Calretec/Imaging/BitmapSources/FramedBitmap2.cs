@@ -245,6 +245,17 @@ public class FramedBitmap2: ChainedBitmap
     {
         base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
 
-        _clipped = ((FramedBitmap2)sourceBitmap)._clipped;
+        var src = (FramedBitmap2)sourceBitmap;
+        _clipped = src._clipped;
+        _width = src._width;
+        _height = src._height;
+        _sides = src._sides;
+        _outside = src._outside;
+        _padding = src._padding;
+        _sidePadding = src._sidePadding;
+        _angle = src._angle;
+        _color = src._color;
+        _scale = src._scale;
+        _codePath = src._codePath;
     }
 }
