@@ -242,6 +242,16 @@ public class FramedBitmap3 : ChainedBitmap
     {
         base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
 
-        _clipped = ((FramedBitmap3)sourceBitmap)._clipped;
+        var source = (FramedBitmap3)sourceBitmap;
+        _clipped = source._clipped;
+        _scale = source._scale;
+        _width = source._width;
+        _height = source._height;
+        _sides = source._sides;
+        _outside = source._outside;
+        _padding = source._padding;
+        _sidePadding = source._sidePadding;
+        _angle = source._angle;
+        _color = source._color;
     }
 }
