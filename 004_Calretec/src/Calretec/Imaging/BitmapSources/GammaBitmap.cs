@@ -129,5 +129,6 @@ public class GammaBitmap : ChainedBitmap
         base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
 
         _opacity = ((GammaBitmap)sourceBitmap)._opacity;
+        _table = ((GammaBitmap)sourceBitmap)._table;
     }
 }
