@@ -62,7 +62,8 @@ public class GlowedBitmap : ChainedBitmap
       var extendedStd        = width * 8;
       var extendedBufferSize = extendedStd * height;
 
-      var extendedBmp = new AlignedMemory(extendedBufferSize, 16, false).DangerousGetHandle();
+      using var extendedMem = new AlignedMemory(extendedBufferSize, 16, false);
+      var extendedBmp = extendedMem.DangerousGetHandle();
       base.CopyPixelsCore(extendedRoi, extendedBmp, extendedBufferSize, extendedStd);
 
       // Points at the first requested pixel inside the bordered copy; negative row and column
@@ -71,7 +72,8 @@ public class GlowedBitmap : ChainedBitmap
       // Three floats per pixel, since alpha is not blurred.
       var stdFiltered = sourceRect.Width * 4 * 3;
       var filteredLen = _k.Length;
-      var filteredBmp    = new AlignedMemory(stdFiltered * filteredLen, 16, false).DangerousGetHandle();
+      using var filteredMem = new AlignedMemory(stdFiltered * filteredLen, 16, false);
+      var filteredBmp    = filteredMem.DangerousGetHandle();
       var filteredBuffer = new float*[filteredLen];
       // Last usable row and column index relative to the request, so kernel taps past the picture
       // edge are skipped rather than read.
@@ -171,6 +173,7 @@ public class GlowedBitmap : ChainedBitmap
           CopyPixels64to64(sourceRect, buffer, stride);
           break;
         case 128:
+        default:
           base.CopyPixelsCore(sourceRect, buffer, bufferSize, stride);
           break;
       }
