@@ -27,7 +27,7 @@ public partial class GrabCutCache
     public const byte GC_PR_FGD = 3;  // probable foreground
 
     /// <summary>
-    /// One lock per tile across all levels, so different tiles can be filled at once.
+    /// One lock per tile across all levels.
     /// </summary>
     private readonly object[] _objs;
 
@@ -115,6 +115,7 @@ public partial class GrabCutCache
     {
         IppMemoryBitmap maskCache = null;
         lock (_lock)
+        {
             maskCache = _maskBitmap;
 
         // Without a mask everything is foreground.
@@ -170,7 +171,7 @@ public partial class GrabCutCache
             var rect = new Int32Rect(0, 0, sourceRect.Width, sourceRect.Height);
             IPP.Copy_8u_C1R(levelBuffer.Buffer + offset, levelBuffer.Stride, buffer, stride, rect);
         }
-
+        }
     }
 
     private void ApplyGrabCut(IppImage image, IppMemoryBitmap sourceBitmap, Int32Rect roi, int iterations) {
@@ -215,6 +216,7 @@ public partial class GrabCutCache
         useGrabCut = false;
       }
       else if (hist[GC_BGD] + hist[GC_FGD] == sum) {
+        this.MapPixels(image, GrabMask, roi);
         useGrabCut = false;
       }
       if (!useGrabCut)
@@ -410,11 +412,8 @@ public partial class GrabCutCache
 
     public IEnumerable<Tile> VisibleTiles(Int32Rect rect, int level)
     {
-        // Scales the rect origin by the inverse level scale; width and height are kept.
-        var ratio = 1 / ScaleAtLevel(level);
+        // The rect is already in pixels of this level; origin, width and height are kept.
         var r2 = rect;
-        r2.X = (int)(r2.X * ratio);
-        r2.Y = (int)(r2.Y * ratio);
         foreach (var p in GetTiles(new Rect(r2.X, r2.Y, r2.Width, r2.Height)))
         {
             var tile = new Tile(level, (int)p.X, (int)p.Y);
