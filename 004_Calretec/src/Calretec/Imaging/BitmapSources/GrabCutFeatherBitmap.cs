@@ -57,6 +57,7 @@ public class GrabCutFeatherBitmap : MaskedBitmapEx
           CV.GuidedFilter_8u_C3C1R(src3C, src3C.Stride, a1C, a1C.Stride, a1C, a1C.Stride, roi, _radius, (double)_epsilon * _epsilon);
 
       src3C.Dispose();
+      src.Dispose();
 
       // Writes the filtered alpha back into byte 3 of each output pixel.
       IPP.Copy_8u_C1C4R(a1C, a1C.Stride,buffer+3, stride, b);
