@@ -196,6 +196,7 @@ namespace Calretec.Imaging.BitmapSources
                 }
 
                 CV.GrabCut_8u_C3C1R(bgrImage, bgrImage.Stride, mask, mask.Stride, bounds, _iterations);
+                bgrImage.Dispose();
 
                 // Adjust all background pixels from the source bitmap
                 Lut(mask, s_Gc8u);
@@ -234,6 +235,7 @@ namespace Calretec.Imaging.BitmapSources
                     mask, mask.Stride,
                     buffer + 3, stride,
                     bounds);
+                mask.Dispose();
             }
             else
             {
