@@ -16,9 +16,8 @@ namespace Calretec.Imaging.BitmapSources
         {
             StartPoint = startPoint;
             EndPoint = endPoint;
-            // These radii are fixed at construction time. Later changes to StartPoint, EndPoint or
-            // MidPoint do not update them, although the Reversed and Dual branches work from the
-            // live points.
+            // These radii reflect the points at construction time. Every branch of Evaluate,
+            // including the linear one, works from the live points.
             _fullEffectRadius = (float)StartPoint.Distance(EndPoint);
             _falloffRadius = _fullEffectRadius * (float)_midPoint;
         }
@@ -69,12 +68,15 @@ namespace Calretec.Imaging.BitmapSources
         }
 
         /// <summary>
-        /// If the start and end points coincide, dir has zero length and normalising it produces
-        /// NaN distances.
+        /// If the start and end points coincide, dir has zero length and the mask has no effect.
         /// </summary>
         public new double Evaluate(Point point)
         {
             var dir = EndPoint - StartPoint;
+            if (dir.LengthSquared == 0)
+            {
+                return !_invertMask ? 0d : 1d;
+            }
             dir.Normalize();
 
             // Vector parameters, naturally from zero to one,
@@ -146,8 +148,8 @@ namespace Calretec.Imaging.BitmapSources
                         // at the falloff radius and reaches 1 at the full-effect radius. Both
                         // pieces are linear. For example, with rmax of 100 and rmin of 50, a
                         // distance of 75 gives 0.75.
-                        var rmax = _fullEffectRadius;
-                        var rmin = _falloffRadius;
+                        var rmax = (float)StartPoint.Distance(EndPoint);
+                        var rmin = rmax * (float)_midPoint;
 
                         // An outward of the line ray
                         var initial = new Plane(dir, StartPoint).GetSignedDistanceFromPoint(point);
@@ -179,9 +181,9 @@ namespace Calretec.Imaging.BitmapSources
             return !_invertMask ? maskValue : 1 - maskValue;
         }
         /// <summary>
-        /// Reversed and Dual are never culled. The linear mask affects a rect only when some corner
-        /// lies on the positive side of the start plane, because the weight is 0 everywhere behind
-        /// it.
+        /// Reversed and Dual are never culled. Unless inverted, the linear mask affects a rect only
+        /// when some corner lies on the positive side of the start plane, because the weight is 0
+        /// everywhere behind it.
         /// </summary>
         public bool IntersectsWith(Rect bounds)
         {
@@ -193,6 +195,8 @@ namespace Calretec.Imaging.BitmapSources
                 case GraduatedFilterType.Dual:
                     return true;
                 default:
+                    if (_invertMask)
+                        return true;
                     var plane = new Plane(dir, StartPoint);
                     // Exists higher than zero
                     return plane.GetSignedDistanceFromPoint(bounds.TopLeft) > 0 ||
