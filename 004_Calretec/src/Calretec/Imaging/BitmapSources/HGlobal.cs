@@ -16,10 +16,10 @@ namespace Calretec.Imaging.BitmapSources
             : base(true)
         {
             // The extra alignment - 1 bytes allow for the handle being shifted forward. Note that
-            // an address that is already aligned gets shifted by a full alignment, which that
-            // slack does not cover.
+            // an address that is already aligned is not shifted at all, so that
+            // slack always covers the shift.
             _mem = Marshal.AllocHGlobal(cb + alignment - 1);
-            _offset = alignment - (int)(_mem.ToInt64() % alignment);
+            _offset = (alignment - (int)(_mem.ToInt64() % alignment)) % alignment;
             SetHandle(_mem + _offset);
             ByteLength = cb;
             // The pressure added here must match what ReleaseHandle removes. ByteLength is
