@@ -201,6 +201,7 @@ namespace Calretec.Controls
             if (newValue == ButtonsOrder.CancelNoYes)
             {
                 grid.Children.Add(btnCancel);
+                grid.Children.Add(btnMaybe);
                 grid.Children.Add(btnNo);
                 grid.Children.Add(btnYes);
             }
@@ -208,6 +209,7 @@ namespace Calretec.Controls
             {
                 grid.Children.Add(btnYes);
                 grid.Children.Add(btnNo);
+                grid.Children.Add(btnMaybe);
                 grid.Children.Add(btnCancel);
             }
         }
