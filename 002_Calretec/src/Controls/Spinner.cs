@@ -725,7 +725,7 @@ namespace Calretec.Controls
                         Conversions = {
                 {
                   "ms",
-                  1.0
+                  0.001
                 },
                 {
                   "s",
