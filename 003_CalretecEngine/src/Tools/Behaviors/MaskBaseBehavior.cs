@@ -392,7 +392,9 @@ namespace Calretec.Engine.Tools.Behaviors
 
                 case NotifyCollectionChangedAction.Move:
                     // A move assumes both lists already hold the same items at the same indices.
+                    _suppressSelfNotify = true;
                     _Masks.Move(e.OldStartingIndex, e.NewStartingIndex);
+                    _suppressSelfNotify = false;
                     break;
 
                 case NotifyCollectionChangedAction.Reset:
