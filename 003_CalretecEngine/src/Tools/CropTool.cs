@@ -25,7 +25,7 @@ public partial class CropTool : Tool
     protected override void OnActivate()
     {
         base.OnActivate();
-        DataContext = ActiveView.EventRouter.ActiveBehavior;
+        DataContext = ActiveView.EventRouter?.ActiveBehavior;
     }
 
     /// <summary>

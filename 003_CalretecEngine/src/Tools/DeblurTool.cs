@@ -18,7 +18,7 @@ public partial class DeblurTool : Tool
     protected override void OnActivate()
     {
         base.OnActivate();
-        DataContext = ActiveView.EventRouter.ActiveBehavior;
+        DataContext = ActiveView.EventRouter?.ActiveBehavior;
     }
 
     /// <summary>

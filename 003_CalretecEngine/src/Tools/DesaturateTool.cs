@@ -38,7 +38,7 @@ public partial class DesaturateTool : Tool
     protected override void OnActivate()
     {
         base.OnActivate();
-        DataContext = ActiveView.EventRouter.ActiveBehavior;
+        DataContext = ActiveView.EventRouter?.ActiveBehavior;
     }
 
     protected override void OnDeactivate()

@@ -29,7 +29,7 @@ public partial class DustTool : Tool
     protected override void OnActivate()
     {
         base.OnActivate();
-        DataContext = ActiveView.EventRouter.ActiveBehavior;
+        DataContext = ActiveView.EventRouter?.ActiveBehavior;
     }
 
     /// <summary>

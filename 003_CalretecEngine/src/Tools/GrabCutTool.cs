@@ -22,7 +22,7 @@ public partial class GrabCutTool : Tool
     protected override void OnActivate()
     {
         base.OnActivate();
-        DataContext = ActiveView.EventRouter.ActiveBehavior;
+        DataContext = ActiveView.EventRouter?.ActiveBehavior;
     }
 
     /// <summary>

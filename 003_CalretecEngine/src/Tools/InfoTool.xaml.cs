@@ -24,7 +24,7 @@ public partial class InfoTool : Tool
         base.OnActivate();
         // Runs after base.OnActivate, so the panel binds to whatever behaviour the view's event
         // router holds at that point.
-        DataContext = ActiveView.EventRouter.ActiveBehavior;
+        DataContext = ActiveView.EventRouter?.ActiveBehavior;
     }
 
     protected override void OnDeactivate()

@@ -34,7 +34,7 @@ namespace Calretec.Engine.Tools
             base.OnActivate();
             // Runs after base.OnActivate, so the panel binds to the event router's behaviour at
             // that point.
-            DataContext = ActiveView.EventRouter.ActiveBehavior;
+            DataContext = ActiveView.EventRouter?.ActiveBehavior;
         }
 
         protected override void OnDeactivate()

@@ -24,7 +24,7 @@ public partial class NoiseEstimationTool : Tool
         base.OnActivate();
         // Runs after base.OnActivate, so the panel binds to the behaviour the event router then
         // holds.
-        DataContext = ActiveView.EventRouter.ActiveBehavior;
+        DataContext = ActiveView.EventRouter?.ActiveBehavior;
     }
 
     protected override void OnDeactivate()

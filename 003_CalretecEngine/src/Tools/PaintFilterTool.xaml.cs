@@ -32,7 +32,7 @@ public partial class PaintFilterTool : Tool
     {
         base.OnActivate();
         // Runs after base.OnActivate, so bindings read the event router's behaviour at that point.
-        DataContext = ActiveView.EventRouter.ActiveBehavior;
+        DataContext = ActiveView.EventRouter?.ActiveBehavior;
     }
 
     protected override void OnDeactivate()

@@ -45,7 +45,7 @@ public partial class PhotoMontageTool : Tool
         }
 
         // Set after the view is wired up. It binds to the event router's current behaviour.
-        DataContext = ActiveView.EventRouter.ActiveBehavior;
+        DataContext = ActiveView.EventRouter?.ActiveBehavior;
     }
     /// <summary>
     /// Expects a PhotoMontageBehavior as DataContext, which is set only while the tool is active.

@@ -23,7 +23,7 @@ public partial class RadialFilterTool : Tool
         base.OnActivate();
         // Runs after base.OnActivate, so the panel binds to the behaviour the event router then
         // holds.
-        DataContext = ActiveView.EventRouter.ActiveBehavior;
+        DataContext = ActiveView.EventRouter?.ActiveBehavior;
     }
 
     protected override void OnDeactivate()

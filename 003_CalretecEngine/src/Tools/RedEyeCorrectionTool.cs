@@ -30,7 +30,7 @@ public partial class RedEyeCorrectionTool : Tool
         base.OnActivate();
         // Runs after base.OnActivate, so the panel binds to whatever behaviour the view's event
         // router holds at that point.
-        DataContext = ActiveView.EventRouter.ActiveBehavior;
+        DataContext = ActiveView.EventRouter?.ActiveBehavior;
     }
 
     protected override void OnDeactivate()

@@ -26,7 +26,7 @@ public partial class WhiteBalanceTool : Tool
         base.OnActivate();
         // The behaviour is taken from the active view at activation time, so bindings follow
         // whichever view is current.
-        DataContext = ActiveView.EventRouter.ActiveBehavior;
+        DataContext = ActiveView.EventRouter?.ActiveBehavior;
     }
 
     protected override void OnDeactivate()
