@@ -248,8 +248,8 @@ namespace Calretec.Imaging
                         "из-за разного смещения областей памяти и строк изображения, либо " +
                         "размера строки, либо ЦПУ не поддерживает необходимые наборы команд.");
 
-                // Bgr32 goes through the Bgra32 routine because the layout is identical. Its
-                // padding byte is then read as alpha.
+                // Bgr32 and Pbgra32 go through the Bgra32 routine because the layout is
+                // identical. The padding byte of Bgr32 is then read as alpha.
                 if (base.Format == PixelFormats.Bgra32)
                 {
                     // A Prgba128Float target asks for premultiplied output, which only the Bgra32
@@ -261,7 +261,7 @@ namespace Calretec.Imaging
                         SSE.ImageConvert_Bgra32_Rgba128F(ipp.Buffer, ipp.Stride, buffer,
                             stride, ref dsize);
                 }
-                else if (base.Format == PixelFormats.Bgr32)
+                else if ((base.Format == PixelFormats.Bgr32) || (base.Format == PixelFormats.Pbgra32))
                     SSE.ImageConvert_Bgra32_Rgba128F(ipp.Buffer, ipp.Stride, buffer,
                         stride, ref dsize);
                 else
@@ -282,7 +282,7 @@ namespace Calretec.Imaging
                         return;
                     }
                 }
-                else
+                else if (_format != PixelFormats.Pbgra32)
                 {
                     if (!SSE.CheckSupportAndAlignments(buffer.ToInt64(), stride))
                         throw new ArgumentException("Невозможна обработка графических данных " +
