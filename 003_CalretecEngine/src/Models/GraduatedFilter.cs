@@ -29,12 +29,14 @@ namespace Calretec.Engine.Models
         #region Methods
 
         /// <summary>
-        /// A start point equal to the end point gives a zero-length normal, which Normalize turns
-        /// into NaN.
+        /// A start point equal to the end point gives a zero-length normal, and the mask then has
+        /// no effect.
         /// </summary>
         public double Evaluate(Point point)
         {
             var normal = (EndPoint - StartPoint);
+            if (normal.LengthSquared == 0)
+                return InvertMask ? 1.0 : 0.0;
             normal.Normalize();
 
             double e;
