@@ -86,4 +86,15 @@ public class ColorizeRenderTests
         Assert.True(EngineAssembly.Feeds(radial, "callvirt RadialFilterInfo.get_RadiusY", "newobj Vector..ctor", "call float3x3.Transform"));
         Assert.True(EngineAssembly.Feeds(toModel.Single(s => s.Contains("newobj DustModel..ctor")), "callvirt DustInfo.get_Radius", "mul", "callvirt DustInfo.get_Radius", "mul", "ldarg.2", "mul"));
     }
+
+    [Fact]
+    public void TheFramesSidesAreDecodedFromTheirAbsolutePaths()
+    {
+        using var imaging = new EngineAssembly("Editor.Imaging.dll");
+        var side = imaging.Steps(imaging.Method("Calretec.Imaging.BitmapSources", "FrameCore", "GetSideByIndex"));
+
+        // A side's path is the Design folder's joined with it (FrameCore's constructor), so the
+        // side the frame step draws is decoded from an absolute URI (UriKind.Absolute is 1).
+        Assert.True(EngineAssembly.Feeds(side, "ldc.i4.1", "newobj Uri..ctor", "callvirt BitmapImage.set_UriSource"));
+    }
 }
