@@ -243,6 +243,7 @@ namespace Calretec.Controls
                 doubleRangeBase.OldMaximum = (double)b.OldValue;
                 doubleRangeBase.OldMinValue = doubleRangeBase.MinValue;
             }
+            double oldMaxValue = doubleRangeBase.MaxValue;
             DoubleRangeBase doubleRangeBase2 = doubleRangeBase;
             int num = doubleRangeBase2.updateDepth;
             doubleRangeBase2.updateDepth = num + 1;
@@ -250,6 +251,7 @@ namespace Calretec.Controls
             // Swapping the calls could clamp MinValue against a Maximum that is still below
             // Minimum.
             doubleRangeBase.CoerceMaximum();
+            doubleRangeBase.CoerceMaxValue();
             doubleRangeBase.CoerceMinValue();
             DoubleRangeBase doubleRangeBase3 = doubleRangeBase;
             num = doubleRangeBase3.updateDepth;
@@ -264,6 +266,12 @@ namespace Calretec.Controls
                 if (flag4)
                 {
                     doubleRangeBase.OnMaximumChanged(doubleRangeBase.OldMaximum, maximum);
+                }
+                double maxValue = doubleRangeBase.MaxValue;
+                bool flag6 = DoubleUtil.AreClose(oldMaxValue, maxValue);
+                if (!flag6)
+                {
+                    doubleRangeBase.OnMaxValueChanged(oldMaxValue, maxValue);
                 }
                 double minValue = doubleRangeBase.MinValue;
                 bool flag5 = DoubleUtil.AreClose(doubleRangeBase.OldMinValue, minValue);
@@ -553,7 +561,7 @@ namespace Calretec.Controls
 
         internal double PendingMinValue;
 
-        internal double PendingMaxValue;
+        internal double PendingMaxValue = 1.0;
 
         internal double PendingMinimum;
 
