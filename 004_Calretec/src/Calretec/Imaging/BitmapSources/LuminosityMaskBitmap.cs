@@ -32,7 +32,7 @@ public class LuminosityMaskBitmap : ChainedBitmap
     base.CopyPixelsCore(sourceRect, buffer, bufferSize, stride);
 
     Int32Rect rect = new Int32Rect(0, 0, sourceRect.Width, sourceRect.Height);
-    IppImage luminance = new IppImage(sourceRect.Width, sourceRect.Height, IppFormat.ippFormat_32f_C1, new Int32Thickness(), true);
+    using IppImage luminance = new IppImage(sourceRect.Width, sourceRect.Height, IppFormat.ippFormat_32f_C1, new Int32Thickness(), true);
 
     CopyChannel(_input, buffer, stride, luminance, luminance.Stride, rect);
 
