@@ -93,7 +93,7 @@ namespace Calretec.Imaging.BitmapSources
             if (!fgRect.HasArea) { return; }
 
             // A 1-pixel border gives the bilinear warp a neighbour at the patch edges.
-            IppImage src = new IppImage(this.Source, fgRect, 1);
+            using IppImage src = new IppImage(this.Source, fgRect, 1);
             IPP.WarpPerspectiveLinear_8u_C4R(
                 (IntPtr)src,
                 new Int32Size(this.Source.PixelWidth, this.Source.PixelHeight), src.Stride, fgRect,
