@@ -427,6 +427,8 @@ public class RedEyeCorrectedBitmap : ChainedBitmap
 					target++;
 				}
 			}
+			mask.Dispose();
+			sourceImage.Dispose();
 		}
 	}
 
