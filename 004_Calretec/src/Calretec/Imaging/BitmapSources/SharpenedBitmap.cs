@@ -70,14 +70,16 @@ public class SharpenedBitmap : MaskedBitmapEx {
         // Each pixel is 4 ushorts, which is 8 bytes.
         int bufferStride = region.Width * 8;
         int bufferSize2 = bufferStride * region.Height;
-        nint bufferMem = new AlignedMemory(bufferSize2, 16).DangerousGetHandle();
+        using var bufferMemory = new AlignedMemory(bufferSize2, 16);
+        nint bufferMem = bufferMemory.DangerousGetHandle();
         base.CopyPixelsCore(region, bufferMem, bufferSize2, bufferStride);
         // Points at the first pixel of sourceRect inside the inflated region, so negative row and
         // column offsets reach the border.
         nint cbuffer = bufferMem + kernelPointerY * bufferStride + kernelPointerX * 8;
         // Each cached row holds 3 floats (B, G, R) per pixel, 12 bytes. Alpha is not blurred.
         int verticalBufferStride = sourceRect.Width * 12;
-        nint verticalBuffer = new AlignedMemory(verticalBufferStride * kernel.Length, 16).DangerousGetHandle();
+        using var verticalMemory = new AlignedMemory(verticalBufferStride * kernel.Length, 16);
+        nint verticalBuffer = verticalMemory.DangerousGetHandle();
         float*[] verticalBufferPointers = new float*[kernel.Length];
         // Last usable row and column index relative to sourceRect, counting the available border.
         int sourceRectBottom = sourceRect.Height + kernelPointerBottom - 1;
@@ -172,11 +174,13 @@ public class SharpenedBitmap : MaskedBitmapEx {
         Int32Rect region = sourceRect.Inflate(kernelPointerX, kernelPointerY, kernelPointerRight, kernelPointerBottom);
         int bufferStride = region.Width * 16;
         int bufferSize2 = bufferStride * region.Height;
-        nint bufferMem = new AlignedMemory(bufferSize2, 16).DangerousGetHandle();
+        using var bufferMemory = new AlignedMemory(bufferSize2, 16);
+        nint bufferMem = bufferMemory.DangerousGetHandle();
         base.CopyPixelsCore(region, bufferMem, bufferSize2, bufferStride);
         nint cbuffer = bufferMem + kernelPointerY * bufferStride + kernelPointerX * 16;
         int verticalBufferStride = sourceRect.Width * 12;
-        nint verticalBuffer = new AlignedMemory(verticalBufferStride * kernel.Length, 16).DangerousGetHandle();
+        using var verticalMemory = new AlignedMemory(verticalBufferStride * kernel.Length, 16);
+        nint verticalBuffer = verticalMemory.DangerousGetHandle();
         float*[] verticalBufferPointers = new float*[kernel.Length];
         int sourceRectBottom = sourceRect.Height + kernelPointerBottom - 1;
         int sourceRectRight = sourceRect.Width + kernelPointerRight - 1;
