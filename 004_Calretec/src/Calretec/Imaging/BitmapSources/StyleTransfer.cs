@@ -285,6 +285,7 @@ namespace Calretec.Imaging.BitmapSources
 
             lab.Dispose();
             clone0.Dispose();
+            src.Dispose();
         }
 
         new public StyleTransferBitmap2 Clone()
@@ -355,6 +356,9 @@ namespace Calretec.Imaging.BitmapSources
             }
 
             mask.Dispose();
+            png.Dispose();
+            src.Dispose();
+            clone.Dispose();
         }
 
         new public StyleTransferBitmap3 Clone()
