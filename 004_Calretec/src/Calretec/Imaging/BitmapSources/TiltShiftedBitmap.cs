@@ -340,7 +340,8 @@ namespace Calretec.Imaging.BitmapSources
 
 			var srcStride = inflatedRect.Width * 8;
 			int inflatedBufferSize = srcStride * inflatedRect.Height;
-			var srcBuffer = new AlignedMemory(inflatedBufferSize).DangerousGetHandle();
+			using var srcMemory = new AlignedMemory(inflatedBufferSize);
+			var srcBuffer = srcMemory.DangerousGetHandle();
 			base.CopyPixelsCore(inflatedRect, srcBuffer, inflatedBufferSize, srcStride);
 
 			var startBuffer = srcBuffer + (yWidth * srcStride + xWidth * 8);
@@ -349,7 +350,8 @@ namespace Calretec.Imaging.BitmapSources
 			// pixel.
 			var lineBufferSize = sourceRect.Width * 12;
 
-			IntPtr rowBuffer = new AlignedMemory(lineBufferSize * kernelLength).DangerousGetHandle();
+			using var rowMemory = new AlignedMemory(lineBufferSize * kernelLength);
+			IntPtr rowBuffer = rowMemory.DangerousGetHandle();
 			float*[] srcData = new float*[kernelLength];
 
 			// The pointer advance here is three floats per pixel, which matches the filtered-row
