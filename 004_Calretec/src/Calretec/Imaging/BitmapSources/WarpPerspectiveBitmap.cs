@@ -56,7 +56,7 @@ public class WarpPerspectiveBitmap : ChainedBitmap
         }
 
         // Only the needed source region is loaded, with one pixel of extra margin.
-        var temp = new IppImage(Source, rect, 1);
+        using var temp = new IppImage(Source, rect, 1);
 
         var sourceSize = new Int32Size(Source.PixelWidth, Source.PixelHeight);
         var destSize = new Int32Size(PixelWidth, PixelHeight);
