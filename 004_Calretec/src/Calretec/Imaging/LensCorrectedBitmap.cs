@@ -153,7 +153,8 @@ namespace Calretec.Imaging
                         // width.
                         var inflatedStride = inflated.Width * 16;
                         var inflatedBufferSize = inflatedStride * inflated.Height;
-                        var inflatedBufferHandle = new AlignedMemory((int)inflatedBufferSize, 16, false).DangerousGetHandle();
+                        using var inflatedMemory = new AlignedMemory((int)inflatedBufferSize, 16, false);
+                        var inflatedBufferHandle = inflatedMemory.DangerousGetHandle();
 
                         // The inflated rect can extend past the image. Only the overlap is copied,
                         // at its offset within the inflated buffer, and margin areas outside the
