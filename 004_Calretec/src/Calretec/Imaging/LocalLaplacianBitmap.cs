@@ -248,7 +248,8 @@ namespace Calretec.Imaging
                 // 16 bytes per pixel is four 32-bit floats (RGBA128F).
                 int newStride = 16 * intersectRect.Width;
                 int newBufferSize = newStride * intersectRect.Height;
-                nint newBuffer = new AlignedMemory(newBufferSize).DangerousGetHandle();
+                using var newMemory = new AlignedMemory(newBufferSize);
+                nint newBuffer = newMemory.DangerousGetHandle();
                 base.CopyPixelsCore(intersectRect, newBuffer, newBufferSize, newStride);
                 int yy = sourceRect.X - intersectRect.X;
                 int xx = sourceRect.Y - intersectRect.Y;
