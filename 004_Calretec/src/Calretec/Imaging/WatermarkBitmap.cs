@@ -66,7 +66,7 @@ namespace Calretec.Imaging
 
             // The overlay is read at sourceRect in its own coordinates and converted to the same
             // format as the buffer. The buffer is then composed in place with this image.
-            IppImage image = new IppImage(_watermark, sourceRect, 0, IPP.GetIppFormat(_format), _format.IsRGB());
+            using IppImage image = new IppImage(_watermark, sourceRect, 0, IPP.GetIppFormat(_format), _format.IsRGB());
             int bytesPerChannel = this.Format.BytesPerChannel();
             // The buffer holds only the requested area, so the routines address it from origin 0,0
             // rather than from sourceRect's offset.
@@ -124,7 +124,7 @@ namespace Calretec.Imaging
                 watermark = new RepeatedBitmap(watermark, PixelWidth, PixelHeight);
             }
 
-            IppImage image = new IppImage(watermark, sourceRect, 0, IPP.GetIppFormat(_format), _format.IsRGB());
+            using IppImage image = new IppImage(watermark, sourceRect, 0, IPP.GetIppFormat(_format), _format.IsRGB());
             int bytesPerChannel = this.Format.BytesPerChannel();
             var type = _alphaType;
             Int32Rect rect = new Int32Rect(0, 0, sourceRect.Width, sourceRect.Height);
