@@ -124,7 +124,8 @@ namespace Calretec.Imaging.BitmapSources
                                 var dg = r[1] - gr;
                                 var db = r[2] - gr;
                                 // Neutral grey pixels have no hue. They skip the lookup and use no
-                                // rotation, saturation 1 and lightness 1.
+                                // rotation, saturation 1 and lightness offset 0, because with a
+                                // lightness mask the table holds offsets, not exponents.
                                 var eq = !dr.IsZero() || !dg.IsZero() || !db.IsZero();
 
                                 var hue = *hV++ * cnt;
@@ -134,7 +135,7 @@ namespace Calretec.Imaging.BitmapSources
 
                                 var dHue = eq ? MathHelper.Lerp(h[ci], h[ci + 1], f) : 0f;
                                 var dSat = eq ? MathHelper.Lerp(s[li], s[li + 1], f) : 1f;
-                                var dLum = eq ? MathHelper.Lerp(l[li], l[li + 1], f) : 1d;
+                                var dLum = eq ? MathHelper.Lerp(l[li], l[li + 1], f) : 0d;
 
                                 // Saturation plus the mask is clamped to [0,2]. Lightness plus the
                                 // mask is clamped to [-1,1] and mapped to the exponent 2^-x, so -1
@@ -255,7 +256,7 @@ namespace Calretec.Imaging.BitmapSources
 
                             var dHue = eq ? MathHelper.Lerp(h[ci], h[ci + 1], f) : 0f;
                             var dSat = eq ? MathHelper.Lerp(s[li], s[li + 1], f) : 1f;
-                            var dLum = eq ? MathHelper.Lerp(l[li], l[li + 1], f) : 1d;
+                            var dLum = eq ? MathHelper.Lerp(l[li], l[li + 1], f) : 0d;
 
                             var chrm = dSat;
                             // In this branch only the lightness mask exists, so saturation comes
