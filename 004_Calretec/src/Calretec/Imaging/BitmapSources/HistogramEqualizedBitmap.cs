@@ -32,7 +32,7 @@ namespace Calretec.Imaging.BitmapSources
                 for (i = 0; i < sourceRect.Width; i++)
                 {
                     // By 10bit L value
-                    var val = (int) (ac->L*1022.9999f + 0.5f);
+                    var val = System.Math.Clamp((int) (ac->L*1022.9999f + 0.5f), 0, 1023);
                     hist[val]++;
                     ac++;
                 }
@@ -55,7 +55,7 @@ namespace Calretec.Imaging.BitmapSources
                 for (i = 0; i < sourceRect.Width; i++)
                 {
                     // By 10bit L value
-                    yy = (int) (ac->L*1022.9999f + 0.5f);
+                    yy = System.Math.Clamp((int) (ac->L*1022.9999f + 0.5f), 0, 1023);
 
                     var v = rgba[yy];
                     ac->R = v;
