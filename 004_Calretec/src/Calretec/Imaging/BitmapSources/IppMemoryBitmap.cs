@@ -22,6 +22,11 @@ public class IppMemoryBitmap : CustomBitmap
   protected double _dpiX = 96;
   protected double _dpiY = 96;
 
+  // CreateInstanceCore makes the empty instance a clone is copied into.
+  protected IppMemoryBitmap()
+  {
+  }
+
   public IppMemoryBitmap(int pixelWidth, int pixelHeight, PixelFormat pixelFormat)
   {
     _image = new IppImage(pixelWidth, pixelHeight, IPP.GetIppFormat(pixelFormat), new Int32Thickness(), pixelFormat.IsRGB());
@@ -234,7 +239,18 @@ public class IppMemoryBitmap : CustomBitmap
   {
     IppMemoryBitmap source = (IppMemoryBitmap)sourceBitmap;
 
-    // Only the metadata is copied here; the pixel image and the sizes are left as they are.
+    // The sizes, format and resolution are copied, the pixel image is copied into a new image,
+    // and the metadata is cloned below.
+    _pixelWidth = source._pixelWidth;
+    _pixelHeight = source._pixelHeight;
+    _pixelFormat = source._pixelFormat;
+    _dpiX = source._dpiX;
+    _dpiY = source._dpiY;
+    _isDownloading = source._isDownloading;
+
+    if (source._image != null)
+      _image = new IppImage(source, source.Bounds(), 0);
+
     if (source._metadata == null)
       return;
 
