@@ -11,7 +11,7 @@ namespace Calretec.Imaging.BitmapSources;
 public class LinearBitmap : ChainedBitmap
 {
   /// <summary>
-  /// Fields stay default in a copy, because CopyCore only calls the base.
+  /// Fields are carried over to a copy by CopyCore.
   /// </summary>
   private Array _gammaToLinear;
   private ColorMatrix _colorTransform;
@@ -65,6 +65,12 @@ public class LinearBitmap : ChainedBitmap
   protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
   {
     base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
+
+    LinearBitmap linearBitmap = (LinearBitmap)sourceBitmap;
+    _gammaToLinear = linearBitmap._gammaToLinear;
+    _colorTransform = linearBitmap._colorTransform;
+    _destinationFormat = linearBitmap._destinationFormat;
+    _codePath = linearBitmap._codePath;
   }
 
   #endregion
