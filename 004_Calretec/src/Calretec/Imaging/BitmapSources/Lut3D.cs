@@ -54,7 +54,18 @@ public class Lut3D : DisposableObject {
     public Lut3D() {
         Init(2, true);
         title = "Identity";
-        buffer = new AlignedMemoryBuffer(plane * dim * 16, 16, 64);
+        unsafe {
+            float4* p = (float4*)buffer.Buffer;
+            float f = 1.0f / (Size - 1);
+            for (int b = 0; b < Size; b++) {
+                for (int g = 0; g < Size; g++) {
+                    for (int r = 0; r < Size; r++) {
+                        p[r + g * dim + b * plane] = new float4(r * f, g * f, b * f, 1);
+                    }
+                }
+            }
+        }
+        FireChanged();
     }
 
     protected override void DisposeUnmanagedResources() {
@@ -75,11 +86,11 @@ public class Lut3D : DisposableObject {
         // corner + 1 stays inside the axis.
         maxFloatIndex = dim - 2;
         maxByteIndex = dim - 1;
-        // The small offset keeps an input of exactly 1 scaled to just under size, so truncating it
-        // never reaches the padding slot as a lower corner. For size 8 an input of 1 scales to
-        // 7.9999 and gives corner 7.
-        sizeScale = size - 0.0001f;
-        // Maps a byte 0..255 onto 0..sizeScale. With size 8, the byte 255 becomes 7.9999.
+        // The small offset keeps an input of exactly 1 scaled to just under size - 1, so truncating
+        // it never reaches the padding slot as a lower corner. For size 8 an input of 1 scales to
+        // 6.9999 and gives corner 6.
+        sizeScale = size - 1 - 0.0001f;
+        // Maps a byte 0..255 onto 0..sizeScale. With size 8, the byte 255 becomes 6.9999.
         byteScale = sizeScale / 255f;
 
         buffer = new AlignedMemoryBuffer(plane * dim * 16, 16, 64);
@@ -103,10 +114,11 @@ public class Lut3D : DisposableObject {
     }
 
     public void Load(string path) {
-        if (cubeRegex.IsMatch(path)) {
+        string ext = Path.GetExtension(path);
+        if (string.Equals(ext, ".cube", StringComparison.OrdinalIgnoreCase)) {
             LoadCube(path);
         }
-        else if (imageRegex.IsMatch(path)) {
+        else if (!string.Equals(ext, ".3dl", StringComparison.OrdinalIgnoreCase)) {
             LoadImage(path);
         }
         else {
@@ -524,13 +536,13 @@ public class Lut3D : DisposableObject {
         Init(8, true);
         float4* q = (float4*)buffer.Buffer;
         int b, g, r;
-        float r1 = 0, g1 = 0, b1 = 0;
+        float f = 1.0f / (Size - 1);
         for (b = 0; b < Size; b++) {
             for (g = 0; g < Size; g++) {
                 for (r = 0; r < Size; r++) {
 
 
-                    RGB col = new RGB(r, g, b);
+                    RGB col = new RGB(r * f, g * f, b * f);
                     HSL t = new HSL();
                     ColorUtility.RgbToHls(col, ref t);
                     t.Hue = (t.Lightness <= 0.5
@@ -538,7 +550,7 @@ public class Lut3D : DisposableObject {
                         : MathHelper.Lerp(hue2, hue3, (float)((t.Lightness - 0.5) * 2)));
 
                     ColorUtility.HlsToRgb(t, ref col);
-                    q[r + g * dim + b * plane] = new float4(r1, g1, b1, 1);
+                    q[r + g * dim + b * plane] = new float4(col.Red, col.Green, col.Blue, 1);
                 }
             }
         }
