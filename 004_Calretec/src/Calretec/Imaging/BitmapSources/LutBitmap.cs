@@ -38,5 +38,6 @@ public class LutBitmap : ChainedBitmap {
 
     protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen) {
         base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
+        lut = ((LutBitmap)sourceBitmap).lut;
     }
 }
