@@ -99,7 +99,7 @@ public class MergedBitmap : CustomBitmap
 
         nint source1Buffer;
         int source1Stride;
-        if (!_source1.TryGetBuffer(out source1Buffer, out source1Stride))
+        if (!_source1.TryGetBuffer(sourceRect, out source1Buffer, out source1Stride))
         {
             // Sources without a direct buffer are copied out for just the requested rectangle, so
             // the copy's origin is the rectangle's origin.
@@ -110,7 +110,8 @@ public class MergedBitmap : CustomBitmap
 
         nint source2Buffer;
         int source2Stride;
-        if (!_source2.TryGetBuffer(out source2Buffer, out source2Stride))
+        bool sameSize = _source2.PixelWidth == _source1.PixelWidth && _source2.PixelHeight == _source1.PixelHeight;
+        if (!sameSize || !_source2.TryGetBuffer(sourceRect, out source2Buffer, out source2Stride))
         {
             tempSource2 = new IppImage(_source2, sourceRect);
 
