@@ -34,6 +34,11 @@ public class ResizedBitmap : ChainedBitmap
     private double flatness;
     private bool isSmila;
 
+    // CreateInstanceCore makes the empty instance a clone is copied into.
+    protected ResizedBitmap()
+    {
+    }
+
     public ResizedBitmap(
         BitmapSource source,
         int targetWidth,
@@ -869,8 +874,8 @@ public class ResizedBitmap : ChainedBitmap
     }
 
     /// <summary>
-    /// Copies only size and filter settings; tables, scales, crop and tuning values are not copied
-    /// here.
+    /// Copies size, scale, crop and filter settings and rebuilds the tables; tuning values are not
+    /// copied here.
     /// </summary>
     protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
     {
@@ -880,11 +885,15 @@ public class ResizedBitmap : ChainedBitmap
 
         targetWidth = t.targetWidth;
         targetHeight = t.targetHeight;
+        scaleX = t.scaleX;
+        scaleY = t.scaleY;
+        crop = t.crop;
         ResizeMethod = t.ResizeMethod;
         Radius = t.Radius;
         B = t.B;
         C = t.C;
         R = t.R;
+        InitTables();
     }
 
     private delegate double WeightFunction(double x);
