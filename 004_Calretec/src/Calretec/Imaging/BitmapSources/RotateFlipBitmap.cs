@@ -245,9 +245,9 @@ public class RotateFlipBitmap(BitmapSource source, int rotate, bool flipX, bool 
 		default:
 			if (_flipX || _flipY)
 			{
-				// Both the X and Y origins are reflected even when only one flag is set, so a
-				// single-axis flip reads the point-reflected rectangle.
-				var s = new Int32Rect(Source.PixelWidth - sourceRect.Right(), Source.PixelHeight - sourceRect.Bottom(), sourceRect.Width, sourceRect.Height);
+				// Each origin is reflected only when the mirror below reverses that direction:
+				// flipX mirrors about the horizontal axis (rows), flipY about the vertical axis (columns).
+				var s = new Int32Rect(_flipY ? Source.PixelWidth - sourceRect.Right() : sourceRect.X, _flipX ? Source.PixelHeight - sourceRect.Bottom() : sourceRect.Y, sourceRect.Width, sourceRect.Height);
 				var currRect = new Int32Rect(0, 0, s.Width, s.Height);
 				Source.CopyPixels(s, buffer, bufferSize, stride);
 				var bytesPerChannel = Format.BytesPerChannel();
