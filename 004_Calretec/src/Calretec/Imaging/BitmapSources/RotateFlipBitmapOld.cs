@@ -75,14 +75,14 @@ public class RotateFlipBitmapOld(BitmapSource source, int rotate, bool flipX, bo
 				if (!_flipY)
 				{
 					// 转置
-					var s = new Int32Rect(sourceRect.Y, Source.PixelHeight - sourceRect.Right(), sourceRect.Height, sourceRect.Width);
+					var s = new Int32Rect(sourceRect.Y, sourceRect.X, sourceRect.Height, sourceRect.Width);
 					image = new IppImage(Source, s, 0);
 					Transpose(image.Buffer, image.Stride, buffer, stride, image.Size);
 				}
 				else
 				{
 					// 转置 → 水平翻转
-					var s = new Int32Rect(sourceRect.Y, Source.PixelHeight - sourceRect.Right(), sourceRect.Height, sourceRect.Width);
+					var s = new Int32Rect(Source.PixelWidth - sourceRect.Bottom(), sourceRect.X, sourceRect.Height, sourceRect.Width);
 					image = new IppImage(Source, s, 0);
 					Transpose(image.Buffer, image.Stride, buffer, stride, image.Size);
 					// The mirror size swaps the staged width and height because the buffer now
@@ -103,7 +103,7 @@ public class RotateFlipBitmapOld(BitmapSource source, int rotate, bool flipX, bo
 				else
 				{
 					// 转置 → 水平垂直翻转
-					var s = new Int32Rect(sourceRect.Y, Source.PixelHeight - sourceRect.Right(), sourceRect.Height, sourceRect.Width);
+					var s = new Int32Rect(Source.PixelWidth - sourceRect.Bottom(), Source.PixelHeight - sourceRect.Right(), sourceRect.Height, sourceRect.Width);
 					image = new IppImage(Source, s, 0);
 					Transpose(image.Buffer, image.Stride, buffer, stride, image.Size);
 					Mirror(buffer, stride, new Int32Size(image.Height, image.Width), IppiAxis.ippAxsBoth);
