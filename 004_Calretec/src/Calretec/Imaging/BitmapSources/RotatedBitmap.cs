@@ -133,7 +133,7 @@ namespace Calretec.Imaging.BitmapSources
         /// Shifts one row by an integer dy plus a fractional offset. The fraction of each pixel
         /// carried into the next one (r) keeps the total intensity of the row.
         /// </summary>
-        unsafe private void Shear(IntPtr source, IntPtr source3, int sourceY1, int dy, double offset)
+        unsafe private void Shear(IntPtr source, IntPtr source3, int sourceY1, int dy, double offset, int width)
         {
             var bi = (Pixel*)source3;
             var bj = (Pixel*)source;
@@ -145,7 +145,7 @@ namespace Calretec.Imaging.BitmapSources
 
             var r = Pixel.Zero;
 
-            for (int x = 0; x < Source.PixelWidth; x++)
+            for (int x = 0; x < width; x++)
             {
                 var qq = bj[x];
                 var f1 = new Pixel((byte)(qq.R * offset), (byte)(qq.G * offset), (byte)(qq.B * offset), (byte)(qq.A * offset));
@@ -288,8 +288,8 @@ namespace Calretec.Imaging.BitmapSources
             int num7;
             int num8;
             var bitmap3 = this.Source as WriteableBitmap;
-            var source = bitmap3.BackBuffer;
-            var backBufferStride = bitmap3.BackBufferStride;
+            var source = bitmap3 != null ? bitmap3.BackBuffer : ((BufferedBitmap)this.Source).Buffer;
+            var backBufferStride = bitmap3 != null ? bitmap3.BackBufferStride : ((BufferedBitmap)this.Source).Stride;
             var source2PixelHeight = this.Source.PixelHeight;
 
             num6 = Math.Tan(_cosValue2 / 2);
@@ -307,12 +307,12 @@ namespace Calretec.Imaging.BitmapSources
                 // non-negative.
                 var num13 = num6 < 0 ? (num5 - (int)sourcePixelHeight + 0.5) * num6 : (num5 + 0.5) * num6;
                 var num14 = (int)Math.Floor((num13));
-                Shear(source + num5 * backBufferStride, (source5.Buffer + num5 * source5.Stride), num5, num14, num13 - num14);
+                Shear(source + num5 * backBufferStride, (source5.Buffer + num5 * source5.Stride), num5, num14, num13 - num14, this.Source.PixelWidth);
             }
 
             var num10 = num9;
-            // The height after the vertical shear is w·|sin θ| + h·cos θ, plus 1 for rounding.
-            var num11 = (int)(this.Source.PixelWidth * Math.Abs(num4) + this.Source.PixelHeight * Math.Cos(_cosValue2)) + 1;
+            // The height after the vertical shear is w·|sin θ| + h·|cos θ|, plus 1 for rounding.
+            var num11 = (int)(this.Source.PixelWidth * Math.Abs(num4) + this.Source.PixelHeight * Math.Abs(Math.Cos(_cosValue2))) + 1;
 
             var source3 = new Calretec.Imaging.Memory.BitmapBuffer(num10, num11, 4, 8);
 
@@ -334,7 +334,7 @@ namespace Calretec.Imaging.BitmapSources
             for (num8 = 0; num8 < num20; num8++)
             {
                 var num22 = (int)System.Math.Floor((num21));
-                Shear(source3.Buffer + num8 * source3.Stride, buffer + stride * num8, num8, num22, num21 - num22);
+                Shear(source3.Buffer + num8 * source3.Stride, buffer + stride * num8, num8, num22, num21 - num22, num10);
                 num21 += num6;
             }
 
