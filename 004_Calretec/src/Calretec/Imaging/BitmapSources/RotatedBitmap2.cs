@@ -61,12 +61,12 @@ public unsafe class RotatedBitmap2 : ChainedBitmap
         }
 
         var matrix = Matrix.Identity;
-        // PixelWidth and PixelHeight still report the source size here, because _pixelWidth and
-        // _pixelHeight are not assigned until after the crop rect is known.
-        matrix.RotateAt(angle, PixelWidth * 0.5, PixelHeight * 0.5);
+        // The source size is used here, because _pixelWidth and _pixelHeight are not assigned
+        // until after the crop rect is known.
+        matrix.RotateAt(angle, source.PixelWidth * 0.5, source.PixelHeight * 0.5);
         // Rounded-out bounds of the rotated image; a 100x50 image turned by 90 degrees gives a
         // 50x100 rect centred on the same point, so its X and Y are non-zero.
-        var rect = matrix.Transform(new Rect(0, 0, PixelWidth, PixelHeight)).AsInt32RectRoundOut();
+        var rect = matrix.Transform(new Rect(0, 0, source.PixelWidth, source.PixelHeight)).AsInt32RectRoundOut();
 
         // An empty crop means the whole rotated bounds, re-based to start at 0,0.
         if (cropRect == default)
@@ -154,7 +154,7 @@ public unsafe class RotatedBitmap2 : ChainedBitmap
                 var dy = sourceRect.X * m11 + sourceRect.Y * (-m12) + _offsetX - sr.X;
                 var dy2 = sourceRect.X * m12 + sourceRect.Y * m11 + _offsetY - sr.Y;
 
-                if (Interpolate == true)
+                if (Interpolate == true && Format != PixelFormats.Indexed8)
                 {
                     for (int j = 0; j < sourceRect.Height; j++)
                     {
@@ -170,8 +170,8 @@ public unsafe class RotatedBitmap2 : ChainedBitmap
                             int x = (int)row_dx;
                             int y = (int)row_dy;
 
-                            // The bounds check covers only the top-left sample; the +1 right and
-                            // bottom neighbours are read past it at the right and bottom edges.
+                            // The bounds check covers only the top-left sample; at the last column
+                            // or row of the back buffer the right and bottom neighbours fall back to it.
                             if (x >= 0 && x < sr.Width && y >= 0 && y < sr.Height)
                             {
                                 // get source pixels
@@ -180,9 +180,9 @@ public unsafe class RotatedBitmap2 : ChainedBitmap
                                 var ddy = row_dy - y;
 
                                 var c = (byte*)(backBufferStart + y * backBufferStride + x);
-                                var r = c + 1;
-                                var b = (byte*)(backBufferStart + (y + 1) * backBufferStride + x);
-                                var l = b + 1;
+                                var r = sr.X + x + 1 < wb.PixelWidth ? c + 1 : c;
+                                var b = sr.Y + y + 1 < wb.PixelHeight ? (byte*)(backBufferStart + (y + 1) * backBufferStride + x) : c;
+                                var l = b + (r - c);
 
                                 // Y = (1 - dx) * (1 - dy) * S00 + dx * (1 - dy) * S10 + dy * (1 - dx) * S01 + dx * dy * S11
 
@@ -287,9 +287,9 @@ public unsafe class RotatedBitmap2 : ChainedBitmap
                             var ddy = row_dy - y;
 
                             var c = (byte*)(backBufferStart + y * backBufferStride + x * 4);
-                            var r = c + 4;
-                            var b = (byte*)(backBufferStart + (y + 1) * backBufferStride + x * 4);
-                            var l = b + 4;
+                            var r = sr.X + x + 1 < wb2.PixelWidth ? c + 4 : c;
+                            var b = sr.Y + y + 1 < wb2.PixelHeight ? (byte*)(backBufferStart + (y + 1) * backBufferStride + x * 4) : c;
+                            var l = b + (r - c);
 
                             /*
                              * This is the normal lerp. Note that ScRgb values have different intensity, since sRGB is not linear!!
@@ -417,11 +417,11 @@ public unsafe class RotatedBitmap2 : ChainedBitmap
                         var y = y1 - initialOffsetY;
 
                         var c = (ushort*)(copiedBuffer + y * copiedBufferSize + x * pixelFormatSize);
-                        // A pointer step of 4 skips one four-channel pixel; for Rgb48 this assumes
-                        // four ushorts per pixel.
-                        var r = c + 4;
+                        // A pointer step of one pixel's ushorts reaches the right neighbour, for
+                        // both three- and four-channel pixels.
+                        var r = c + pixelFormatSize / 2;
                         var b = (ushort*)(copiedBuffer + (y + 1) * copiedBufferSize + x * pixelFormatSize);
-                        var l = b + 4;
+                        var l = b + pixelFormatSize / 2;
 
                         // R channel
 
@@ -449,16 +449,69 @@ public unsafe class RotatedBitmap2 : ChainedBitmap
                         var A1 = MathHelper.Lerp(*c, *r, dxx);
                         var A2 = MathHelper.Lerp(*b, *l, dxx);
 
-                        *bp++ = (ushort)MathHelper.Lerp(A1, A2, dyy);
+                        if (pixelFormatSize == 8) *bp++ = (ushort)MathHelper.Lerp(A1, A2, dyy);
                      }
                     else
                     {
                         *bp++ = 0;
                         *bp++ = 0;
                         *bp++ = 0;
-                        *bp++ = 65535;
+                        if (pixelFormatSize == 8) *bp++ = 65535;
                     }
                 }
+            }
+        }
+        else if (pixelFormatSize == 1 || pixelFormatSize == 4)
+        {
+            // 8-bit and 32-bit sources not read through a back buffer above are sampled per byte
+            // from the copied region; Indexed8 always takes the nearest pixel.
+            bool blend = Interpolate && Format != PixelFormats.Indexed8;
+            float m11 = _m11;
+            float m12 = _m12;
+            float dy = sourceRect.X * m11 + sourceRect.Y * (-m12) + _offsetX - sr.X;
+            float dy2 = sourceRect.X * m12 + sourceRect.Y * m11 + _offsetY - sr.Y;
+
+            for (int j = 0; j < sourceRect.Height; j++)
+            {
+                byte* bp = (byte*)(buffer + j * stride);
+
+                float row_dx = dy;
+                float row_dy = dy2;
+
+                for (int i = 0; i < sourceRect.Width; i++)
+                {
+                    int x = blend ? (int)row_dx : (int)(row_dx + 0.5);
+                    int y = blend ? (int)row_dy : (int)(row_dy + 0.5);
+
+                    if (x >= 0 && x < sr.Width && y >= 0 && y < sr.Height)
+                    {
+                        float dx = row_dx - x;
+                        float ddy = row_dy - y;
+
+                        var c = (byte*)(copiedBuffer + y * copiedBufferSize + x * pixelFormatSize);
+                        var r = x + 1 < sr.Width ? c + pixelFormatSize : c;
+                        var b = y + 1 < sr.Height ? c + copiedBufferSize : c;
+                        var l = b + (r - c);
+
+                        for (int k = 0; k < pixelFormatSize; k++)
+                        {
+                            *bp++ = blend ? (byte)(MathHelper.Lerp(MathHelper.Lerp(c[k], r[k], dx), MathHelper.Lerp(b[k], l[k], dx), ddy) + 0.5) : c[k];
+                        }
+                    }
+                    else
+                    {
+                        for (int k = 0; k < pixelFormatSize; k++)
+                        {
+                            *bp++ = (byte)(k == 3 ? 255 : 0);
+                        }
+                    }
+
+                    row_dx += m11;
+                    row_dy += m12;
+                }
+
+                dy -= m12;
+                dy2 += m11;
             }
         }
         else
