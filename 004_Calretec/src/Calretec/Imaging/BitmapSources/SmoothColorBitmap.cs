@@ -37,7 +37,7 @@ public class SmoothColorBitmap : MaskedBitmapEx {
         _ = IPP.GaussianBlurEst_32f_C4R((nint)border, border.Stride, (nint)spatialAndRangeFilteredImage, spatialAndRangeFilteredImage.Stride, region, sigma1);
         // Subtracts in place, so border now holds source minus blur.
         _ = IPP.Sub_32f_C4IR((nint)spatialAndRangeFilteredImage, spatialAndRangeFilteredImage.Stride, (nint)border, border.Stride, region);
-        _ = IPP.GaussianBlurEst_32f_C4R((nint)spatialAndRangeFilteredImage, spatialAndRangeFilteredImage.Stride, (nint)detail, detail.Stride, region, sigma1);
+        _ = IPP.GaussianBlurEst_32f_C4R((nint)spatialAndRangeFilteredImage, spatialAndRangeFilteredImage.Stride, (nint)detail, detail.Stride, region, sigma2);
         // Only the final add is confined to rect, and it writes straight into the caller's buffer.
         _ = IPP.Add_32f_C4R((nint)detail, detail.Stride, (nint)border, border.Stride, buffer, stride, rect);
         border.Dispose(); spatialAndRangeFilteredImage.Dispose(); detail.Dispose();
