@@ -63,7 +63,7 @@ public class SplitTonedBitmap : ChainedBitmap {
                 for (int i = 0; i < sourceRect.Width; i++) {
                     // The exponent 0.7/1.26 is about 0.556, lifting mid-tones before they pick
                     // between the shadow and highlight tints.
-                    float y = (float)Math.Pow(*pBuffer * gamma.Yr + pBuffer[1] * gamma.Yg + pBuffer[2] * gamma.Yb, 0.7 / 1.26);
+                    float y = (float)Math.Pow(Math.Pow(*pBuffer * gamma.Yr + pBuffer[1] * gamma.Yg + pBuffer[2] * gamma.Yb, 0.7 / 1.26), (power >= 0) ? 1d + power : 1d / (1d - power));
                     float r1 = MathHelper.Lerp(shadowRGB.Red, highlightRGB.Red, y);
                     float g1 = MathHelper.Lerp(shadowRGB.Green, highlightRGB.Green, y);
                     float b1 = MathHelper.Lerp(shadowRGB.Blue, highlightRGB.Blue, y);
@@ -93,12 +93,10 @@ public class SplitTonedBitmap : ChainedBitmap {
                 float r1 = MathHelper.Lerp(shadowRGB.Red, highlightRGB.Red, y);
                 float g1 = MathHelper.Lerp(shadowRGB.Green, highlightRGB.Green, y);
                 float b1 = MathHelper.Lerp(shadowRGB.Blue, highlightRGB.Blue, y);
-                if (i + sourceRect.X < (PixelWidth >> 1)) {
-                    float rk = (float)(1 / (r1 * 0.212500005960464 + g1 * 0.715399980545044 + b1 * 0.0720999985933304));
-                    r1 *= rk;
-                    g1 *= rk;
-                    b1 *= rk;
-                }
+                float rk = (float)(1 / (r1 * 0.212500005960464 + g1 * 0.715399980545044 + b1 * 0.0720999985933304));
+                r1 *= rk;
+                g1 *= rk;
+                b1 *= rk;
                 *pBuffer = (ushort)((*pBuffer * r1).Clamp(0, 65535) + 0.5);
                 pBuffer[1] = (ushort)((pBuffer[1] * g1).Clamp(0, 65535) + 0.5);
                 pBuffer[2] = (ushort)((pBuffer[2] * b1).Clamp(0, 65535) + 0.5);
