@@ -303,12 +303,12 @@ namespace Calretec.Imaging.BitmapSources
                 if (_FullPath != null)
                     return;
 
-                // Must be set before the size is read; any thread that sees _FullPath non-null
+                // Must be set only after the size is read; any thread that sees _FullPath non-null
                 // skips the lock. The file is opened with FileShare.ReadWrite so another process
                 // holding it open does not block the read.
-                _FullPath = System.IO.Path.Combine(System.IO.Path.Combine(AppUtil.AppDirectory, Pattern.PatternDirName), Path);
+                var fullPath = System.IO.Path.Combine(System.IO.Path.Combine(AppUtil.AppDirectory, Pattern.PatternDirName), Path);
 
-                using (var image = File.Open(_FullPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                using (var image = File.Open(fullPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     var decoder = BitmapDecoder.Create(
                         image,
@@ -317,6 +317,7 @@ namespace Calretec.Imaging.BitmapSources
                     _PixelWidth = decoder.Frames[0].PixelWidth;
                     _PixelHeight = decoder.Frames[0].PixelHeight;
                 }
+                _FullPath = fullPath;
             }
         }
 
@@ -344,7 +345,8 @@ namespace Calretec.Imaging.BitmapSources
             string key = $"{Id}|{level}|{(linear ? 1 : 0)}";
             var downRatio = Math.Pow(0.5, level);
             // Only one dimension is constrained so the decoder keeps the aspect ratio.
-            var decodeMax = (int)(GetMaxSizeByLevel(level).Width);
+            var maxSize = GetMaxSizeByLevel(level);
+            var decodeMax = (int)(Width > Height ? maxSize.Width : maxSize.Height);
 
             lock (_ImagePool)
             {
@@ -388,8 +390,8 @@ namespace Calretec.Imaging.BitmapSources
                         bitmap.CreateOptions = BitmapCreateOptions.PreservePixelFormat;
                         bitmap.StreamSource = image_file;
                         bitmap.CacheOption = BitmapCacheOption.OnLoad;
-                        // The decode limit goes on the longer side. decodeMax is always derived
-                        // from the width, so for portrait textures it is applied as the height.
+                        // The decode limit goes on the longer side. decodeMax is derived from
+                        // that same side, so for portrait textures it is the scaled height.
                         if (Width > Height)
                             bitmap.DecodePixelWidth = decodeMax;
                         else
