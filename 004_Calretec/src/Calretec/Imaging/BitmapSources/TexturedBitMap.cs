@@ -132,6 +132,17 @@ namespace Calretec.Imaging.BitmapSources
         protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
         {
             base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
+            if (sourceBitmap is TexturedBitmap source)
+            {
+                _Intensity = source._Intensity;
+                _TextureImage = source._TextureImage;
+                _OffsetX = source._OffsetX;
+                _OffsetY = source._OffsetY;
+                _Mode = source._Mode;
+                _Linear = source._Linear;
+                _Fill = source._Fill;
+                _CodePath = source._CodePath;
+            }
         }
 
         #endregion
