@@ -75,8 +75,8 @@ namespace Calretec.Imaging.BitmapSources
         {
             ThrowIfDisposed();
 
-            // Tiles cover the whole bitmap regardless of sourceRect, and buffer offsets assume the
-            // buffer starts at pixel (0,0). Callers must request the full image.
+            // Tiles cover the whole bitmap and are clipped to sourceRect; buffer offsets are relative
+            // to the top-left corner of sourceRect.
             var tileCount = _TileCountX * _TileCountY;
             var collectX = PixelWidth;
             var collectY = PixelHeight;
@@ -91,11 +91,12 @@ namespace Calretec.Imaging.BitmapSources
                     // desired tile size.
                     var subRect =
                         new Int32Rect((index % _TileCountX) * _DesiredTileWidth, (index / _TileCountX) * _DesiredTileHeight, _DesiredTileWidth, _DesiredTileHeight).Intersect(
-                            new Int32Rect(0, 0, collectX, collectY));
+                            sourceRect);
                     // Each tile writes into the shared buffer at its own offset with the full
                     // stride, so tiles never overlap.
-                    var subBuffer = buffer + (subRect.Y * stride + subRect.X * elementSize);
-                    base.CopyPixelsCore(subRect, subBuffer, subRect.Height * stride, stride);
+                    var subBuffer = buffer + ((subRect.Y - sourceRect.Y) * stride + (subRect.X - sourceRect.X) * elementSize);
+                    if (subRect.Width > 0 && subRect.Height > 0)
+                        base.CopyPixelsCore(subRect, subBuffer, subRect.Height * stride, stride);
 
                 });
             }
@@ -107,9 +108,10 @@ namespace Calretec.Imaging.BitmapSources
                     {
                         var subRect =
                             new Int32Rect((i % _TileCountX) * _DesiredTileWidth, (i / _TileCountX) * _DesiredTileHeight, _DesiredTileWidth, _DesiredTileHeight).Intersect(
-                                new Int32Rect(0, 0, collectX, collectY));
-                        var subBuffer = buffer + (subRect.Y * stride + subRect.X * elementSize);
-                        base.CopyPixelsCore(subRect, subBuffer, subRect.Height * stride, stride);
+                                sourceRect);
+                        var subBuffer = buffer + ((subRect.Y - sourceRect.Y) * stride + (subRect.X - sourceRect.X) * elementSize);
+                        if (subRect.Width > 0 && subRect.Height > 0)
+                            base.CopyPixelsCore(subRect, subBuffer, subRect.Height * stride, stride);
 
                         // Percent of tiles done, reported only when the value changes; a single
                         // tile is done at once.
@@ -123,6 +125,7 @@ namespace Calretec.Imaging.BitmapSources
                     }
                     catch (Exception ex)
                     {
+                        throw;
                     }
                 }
 
@@ -145,6 +148,12 @@ namespace Calretec.Imaging.BitmapSources
         protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
         {
             base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
+            var tiled = (TileCachedBitmap)sourceBitmap;
+            _TileCountX = tiled._TileCountX;
+            _TileCountY = tiled._TileCountY;
+            _DesiredTileWidth = tiled._DesiredTileWidth;
+            _DesiredTileHeight = tiled._DesiredTileHeight;
+            _IsParallel = tiled._IsParallel;
         }
         #endregion
     }
