@@ -83,13 +83,13 @@ public class TiltShiftedBitmap3 : MaskedBitmapEx
             var ippImage2 = new IppImage(ippImage.Width, ippImage.Height, ippImage.Format, ippImage.BorderInMem);
             if(!bokehBrightness.IsOne())
             {
-                // Only the inner rectangle is lifted, starting at buffer origin (0, 0). All four
+                // The inflated rectangle is lifted, border included. All four
                 // channels, alpha included, are saturated and raised to bokehBrightness.
-                for(int i = 0; i < rect.Height; i++)
+                for(int i = rect2.Y; i < rect2.Y + rect2.Height; i++)
                 {
-                    var ptr = (float*)ippImage.GetBuffer(0, i);
-                    var ptr2 = (float*)ippImage2.GetBuffer(0, i);
-                    for(int j = 0; j < rect.Width; j++)
+                    var ptr = (float*)ippImage.GetBuffer(rect2.X, i);
+                    var ptr2 = (float*)ippImage2.GetBuffer(rect2.X, i);
+                    for(int j = 0; j < rect2.Width; j++)
                     {
                         *ptr2++ = (float)Math.Pow(((float)(*ptr)).Saturate(), bokehBrightness);
                         ptr++;
