@@ -42,7 +42,7 @@ public class TopDownCachedBitmap : ChainedBitmap
 
             // The window advances by exactly one window height per refill, so a row more than one
             // window below the current one is reached only after repeated refills.
-            if (effectiveRect.Y >= currentLocation + this.buffer.PixelHeight)
+            while (effectiveRect.Y >= currentLocation + this.buffer.PixelHeight)
             {
                 currentLocation += this.buffer.PixelHeight;
                 var copyBounds = new Int32Rect(0, currentLocation, PixelWidth, this.buffer.PixelHeight);
@@ -98,5 +98,12 @@ public class TopDownCachedBitmap : ChainedBitmap
     protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
     {
         base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
+        var source = (TopDownCachedBitmap)sourceBitmap;
+        buffer = new MemoryBitmap
+            (source.buffer.PixelWidth, source.buffer.PixelHeight, 96, 96, source.buffer.Format, null, 64, new Int32Size(32, 32));
+        // The new buffer is empty, so the first request refills from row 0.
+        currentLocation = -buffer.PixelHeight;
+        buffer.Freeze();
+        previousProgress = source.previousProgress;
     }
 }
