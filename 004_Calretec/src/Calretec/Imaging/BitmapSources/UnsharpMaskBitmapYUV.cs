@@ -55,5 +55,12 @@ public class UnsharpMaskBitmapYUV : ChainedBitmap
     protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
     {
         base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
+        var source = (UnsharpMaskBitmapYUV)sourceBitmap;
+        edgeThreshold = source.edgeThreshold;
+        edgeBlurRadius = source.edgeBlurRadius;
+        unsharpMask = source.unsharpMask;
+        unsharpMask2DSize = source.unsharpMask2DSize;
+        flag = source.flag;
+        fadeAmount = source.fadeAmount;
     }
 }
