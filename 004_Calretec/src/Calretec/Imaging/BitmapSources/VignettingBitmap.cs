@@ -143,5 +143,8 @@ public class VignettingBitmap : ChainedBitmap
         base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
         var source = (VignettingBitmap)sourceBitmap;
         amount = source.amount;
+        midPoint = source.midPoint;
+        feather = source.feather;
+        codePath = source.codePath;
     }
 }
