@@ -109,7 +109,13 @@ public class WaveletDenoisedBitmap : ChainedBitmap
         for (int y = halfHeight - 1; y > -1; --y)
         {
             for (int x = halfWidth - 1; x > -1; --x)
-                lowPass[y][x] *= 0.25f;
+            {
+                // Each cell is divided by the number of pixels it holds; cells past the image
+                // repeat the nearest filled cell.
+                int sy = Math.Min(y, height - 1 >> 1);
+                int sx = Math.Min(x, width - 1 >> 1);
+                lowPass[y][x] = lowPass[sy][sx] * (1f / (Math.Min(2, height - 2 * sy) * Math.Min(2, width - 2 * sx)));
+            }
         }
         float4[][] strip = Upsample(lowPass, halfWidth, halfHeight);
         for (int y = height - 1; y > -1; --y)
@@ -161,10 +167,10 @@ public class WaveletDenoisedBitmap : ChainedBitmap
         float4[] current = new float4[2 * width];
         float4[] next = new float4[2 * width];
         UpsampleRow(rows, width, 0, current);
-        // Both buffers start with row 0. The loop runs downward, so the first rotation puts row 0
-        // in current.
+        // Both buffers start with row 0. The loop runs upward, so the first rotation puts row 0
+        // in previous and current.
         UpsampleRow(rows, width, 0, next);
-        for (int y = height - 1; y > -1; --y)
+        for (int y = 0; y < height; ++y)
         {
             strip[2 * y] = new float4[width * 2];
             float4[] upperLine = strip[2 * y];
