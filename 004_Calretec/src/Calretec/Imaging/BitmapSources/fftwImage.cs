@@ -65,8 +65,8 @@ public class fftwImage : fftwBuffer
     {
         // Starts at 0 and 1, so the result always includes the range 0 to 1 even when all data
         // lies inside it.
-        max = 0.0f;
-        min = 1f;
+        max = 1f;
+        min = 0.0f;
         float* pointer = Buffer;
         for (int index = 0; index < Width * Height; ++index)
         {
