@@ -52,7 +52,11 @@ public class fftwImageFFT : fftwBuffer
 
     public unsafe void FFTI(fftwImage result)
     {
-        IntPtr plan = fftwf.dft_c2r_2d(Height, spatialWidth, DangerousGetHandle(), result.DangerousGetHandle(), fftw_flags.Estimate);
+        // The complex-to-real transform overwrites its input, so it runs on a copy of the spectrum.
+        using fftwImageFFT spectrum = new fftwImageFFT(Width, Height);
+        long bytes = (long)Width * Height * 8;
+        System.Buffer.MemoryCopy((void*)DangerousGetHandle(), (void*)spectrum.DangerousGetHandle(), bytes, bytes);
+        IntPtr plan = fftwf.dft_c2r_2d(Height, spatialWidth, spectrum.DangerousGetHandle(), result.DangerousGetHandle(), fftw_flags.Estimate);
         fftwf.execute(plan);
         fftwf.destroy_plan(plan);
         float* pointer = (float*)result.DangerousGetHandle();
