@@ -615,13 +615,17 @@ namespace Calretec.Imaging.BitmapSources
                         }
                     }
                 }
+            }
 
-                lock (_maskMapSyncRoot)
+            lock (_maskMapSyncRoot)
+            {
+                if (!_maskMap.ContainsKey(sourceRect))
                 {
-                    if (!_maskMap.ContainsKey(sourceRect))
-                    {
-                        _maskMap.Add(sourceRect, maskedBitmaps);
-                    }
+                    _maskMap.Add(sourceRect, maskedBitmaps);
+                }
+                else
+                {
+                    foreach (MaskedBitmap unusedMask in maskedBitmaps.Values) { unusedMask.Dispose(); }
                 }
             }
 
