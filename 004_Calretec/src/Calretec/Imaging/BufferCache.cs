@@ -63,7 +63,7 @@ public class BufferCache : IDisposable
             // When no slots are free, the least recently used row is evicted and its buffer
             // reused; whatever that row held is lost.
             int key = recentSlots.Last();
-            slotsByLine.Remove(key);
+            slotsByLine.Remove(slotsByLine.First(pair => pair.Value == key).Key);
             recentSlots.Remove(key);
             freeSlots.Push(key);
         }
