@@ -444,13 +444,13 @@ namespace Calretec.Imaging
          )
         {
             // The last argument is the output depth; -1 in the other overloads keeps the source
-            // depth, while this one passes 3.
+            // depth, while this one passes CV_16U.
             GuidedFilter(
                 pGuide, guideStep, CV_8UC3,
                 pSrc, srcStep, CV_8UC1,
                 pDst, dstStep, CV_16UC1,
                 roiRect, radius, eps * (255.0 * 255.0),
-                3);
+                CV_16U);
         }
         public static void GuidedFilter_8u32f_C3C1R(
              IntPtr pGuide, int guideStep,
@@ -679,8 +679,8 @@ namespace Calretec.Imaging
             // must address a separate plane that lives at least until the call returns.
             FastGlobalSmootherFilters(
                 pGuide, guideStep, CV_8UC1,
-                pSrc, srcStep, CV_32FC4,
-                pDst, dstStep, CV_32FC4,
+                pSrc, srcStep, CV_32FC1,
+                pDst, dstStep, CV_32FC1,
                 3,
                 roiRect,
                 lambda, sigma_color,
