@@ -367,7 +367,7 @@ internal static partial class Lcms2
 
 	internal static readonly uint TYPE_BGRA_FLT = FLOAT_SH(1u) | COLORSPACE_SH(4u) | EXTRA_SH(1u) | CHANNELS_SH(3u) | BYTES_SH(4u) | DOSWAP_SH(1u) | SWAPFIRST_SH(1u);
 
-	internal static readonly uint TYPE_ABGR_FLT = FLOAT_SH(1u) | COLORSPACE_SH(4u) | CHANNELS_SH(3u) | BYTES_SH(4u) | DOSWAP_SH(1u);
+	internal static readonly uint TYPE_ABGR_FLT = FLOAT_SH(1u) | COLORSPACE_SH(4u) | EXTRA_SH(1u) | CHANNELS_SH(3u) | BYTES_SH(4u) | DOSWAP_SH(1u);
 
 	internal static readonly uint TYPE_CMYK_FLT = FLOAT_SH(1u) | COLORSPACE_SH(6u) | CHANNELS_SH(4u) | BYTES_SH(4u);
 
@@ -404,5 +404,5 @@ internal static partial class Lcms2
 
 	internal static readonly uint TYPE_BGRA_HALF_FLT = FLOAT_SH(1u) | COLORSPACE_SH(4u) | EXTRA_SH(1u) | CHANNELS_SH(3u) | BYTES_SH(2u) | DOSWAP_SH(1u) | SWAPFIRST_SH(1u);
 
-	internal static readonly uint TYPE_ABGR_HALF_FLT = FLOAT_SH(1u) | COLORSPACE_SH(4u) | CHANNELS_SH(3u) | BYTES_SH(2u) | DOSWAP_SH(1u);
+	internal static readonly uint TYPE_ABGR_HALF_FLT = FLOAT_SH(1u) | COLORSPACE_SH(4u) | EXTRA_SH(1u) | CHANNELS_SH(3u) | BYTES_SH(2u) | DOSWAP_SH(1u);
 }
