@@ -71,13 +71,14 @@ namespace Calretec.Imaging
 
       protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
       {
-         // The base copy runs first, then the matrix and code path are carried over to the new
-         // copy.
+         // The base copy runs first, then the matrix, code path and saturate flag are carried
+         // over to the new copy.
          base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
 
          var source = (ColorMatrixBitmap2)sourceBitmap;
          _transform = source._transform;
          _codePath = source._codePath;
+         _saturate = source._saturate;
       }
    }
 }
