@@ -36,15 +36,18 @@ namespace Calretec.Imaging.ContentAware
 		}
 
 		/// <summary>
-		/// clearMask is not read. Both Copy and CopyUnmasked therefore go through the same alpha
-		/// handling in Initialize().
+		/// When clearMask is true the alpha bytes are cleared in Initialize(); otherwise the
+		/// source alpha, and so its mask flags, is kept.
 		/// </summary>
 		public MaskedImageNew(BitmapSource image, int border, uint borderValue, bool clearMask = true)
 			: base(image, new Int32Rect { X = 0, Y = 0, Width = image.PixelWidth, Height = image.PixelHeight }, 16, new Int32Size(1, 1), new Int32Size(border, border))
 		{
 			this.padding = border;
 			this.borderColor = borderValue;
-			this.Initialize();
+			if (clearMask)
+			{
+				this.Initialize();
+			}
 			if (border <= 0)
 			{
 				return;
