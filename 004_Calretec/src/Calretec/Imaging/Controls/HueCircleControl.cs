@@ -798,11 +798,12 @@ public class HueCircleControl : Control
             // Each boundary may move at most 25 degrees either way from its default. For example,
             // RedYellow stays within 5..55.
             double num2 = 25.0;
-            if (num < 0.0)
+            double num3 = (mouseHandle * 60.0 + 330.0) % 360.0;
+            if (num < num3 - 180.0)
             {
                 num += 360.0;
             }
-            else if (num > 360.0)
+            else if (num > num3 + 180.0)
             {
                 num -= 360.0;
             }
