@@ -313,6 +313,10 @@ public class HueSaturationControl : Control
 	}
 	protected virtual void OnMaxSaturationChanged(double oldValue, double newValue)
 	{
+		if (_grid != null && _grid.ActualWidth > 0.0 && _grid.ActualHeight > 0.0)
+		{
+			RenderBackground();
+		}
 		UpdateSelector();
 	}
 }
