@@ -61,9 +61,11 @@ public class SelectiveColorControl : Control {
 			return 1;
 		if (b.Distance(f) < 5)
 			return 2;
-		// Only points on the same side as the start edge are tested, so the angle check below
-		// never matches the opposite half of the wheel.
-		if (i.Transform(d).Dot(b - center) > 0) {
+		var k = new Matrix();
+		k.Rotate(Hue);
+		// While the sector spans less than half a turn, only points on the same side as its middle
+		// are tested, so the angle check below never matches the opposite half of the wheel.
+		if (HueRadius >= 90 || k.Transform(d).Dot(b - center) > 0) {
 			double g = (Hue - HueRadius), c = GetAngle(b, center);
 			// Atan2 gives -180..180 while Hue is 0..360; the point's angle is shifted by a full
 			// turn when it is more than half a turn from Hue, e.g. Hue 350 and point -5 becomes
@@ -101,7 +103,7 @@ public class SelectiveColorControl : Control {
 				// and the half-width changes by the other half, so the opposite edge stays put.
 				// The clamp keeps the full sweep between -90 and 90 degrees from the starting
 				// width.
-				var a = (GetAngle(p, center) - GetAngle(start, center)).Clamp(-90 - startRadius, 90 - startRadius);
+				var a = WrapDelta(GetAngle(p, center) - GetAngle(start, center)).Clamp(-90 - startRadius, 90 - startRadius);
 				// C# % keeps the sign of the left operand, so negative results are wrapped into
 				// 0..360 below.
 				var ang = (startHue + a * 0.5) % 360;
@@ -110,7 +112,7 @@ public class SelectiveColorControl : Control {
 				Hue = ang;
 				HueRadius = startRadius - a * 0.5;
 			} else if (capturedIndex == 2) {
-				var a = (GetAngle(p, center) - GetAngle(start, center)).Clamp(-90 - startRadius, 90 - startRadius);
+				var a = WrapDelta(GetAngle(p, center) - GetAngle(start, center)).Clamp(-90 - startRadius, 90 - startRadius);
 				var ang = (startHue + a * 0.5) % 360;
 				if (ang < 0)
 					ang += 360;
@@ -150,6 +152,7 @@ public class SelectiveColorControl : Control {
 	/// Matrix.Rotate.
 	/// </summary>
 	public double GetAngle(Point point, Point center) => Math.Atan2(point.Y - center.Y, point.X - center.X) / (Math.PI / 180);
+	static double WrapDelta(double a) => a > 180 ? a - 360 : a < -180 ? a + 360 : a;
 	/// <summary>
 	/// Redraws the wheel bitmap for the current grid size: hue follows the pixel's angle and
 	/// saturation grows from the centre to the rim, scaled by MaxSaturation. Pixels outside the
@@ -160,6 +163,8 @@ public class SelectiveColorControl : Control {
 			return;
 		center = new(PART_Grid.ActualWidth * 0.5, PART_Grid.ActualHeight * 0.5);
 		radius = Math.Min(center.X, center.Y);
+		if (PART_Grid.ActualWidth <= 0 || PART_Grid.ActualHeight <= 0)
+			return;
 		bmp = new((int)Math.Ceiling(PART_Grid.ActualWidth), (int)Math.Ceiling(PART_Grid.ActualHeight), 96, 96, System.Windows.Media.PixelFormats.Bgra32, null);
 		bmp.Lock();
 		for (int i = 0; i < bmp.PixelHeight; i++) {
