@@ -1296,7 +1296,9 @@ namespace Calretec.Imaging.Crop
         /// </summary>
         public void Create(Point start, Point current)
         {
-            this.CropRect = ValidateInputCropRect(new Rect(start, current), Angle, true);
+            Rect rect = new Rect(start, current);
+            double rectAspect = rect.Aspect();
+            this.CropRect = ValidateInputCropRect(rect, Angle, !Double.IsNaN(rectAspect) && !rectAspect.IsZero());
         }
         
         /// <summary>
