@@ -87,7 +87,7 @@ public static class WaveletDenoiser
 		Float3[] next = new Float3[2 * width];
 		FilterRow(rows, width, 0, current);
 		FilterRow(rows, width, 0, next);
-		for (int row = height - 1; row > -1; row--)
+		for (int row = 0; row < height; row++)
 		{
 			Float3[] upper = (result[2 * row] = new Float3[width * 2]);
 			Float3[] lower = (result[2 * row + 1] = new Float3[width * 2]);
