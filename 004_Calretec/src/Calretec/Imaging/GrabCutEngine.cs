@@ -261,16 +261,21 @@ namespace Calretec.Imaging
 
 			if (!this.RaiseProgressNotification(GrabCutProgressOperation.GrabCut, totalProgressPasses))
 			{
-				// Optimal means alpha is already final, so the tile pass and edge pass are
-				// skipped. Cancelled stops all work.
-				if (ret == GrabCutStatus.Optimal || ret == GrabCutStatus.Cancelled)
+				// Optimal means the coarse result is already final, so it is only scaled up and the
+				// tile pass and edge pass are skipped. Cancelled stops all work.
+				if (ret == GrabCutStatus.Cancelled)
 				{
 					resizedMask?.Dispose();
 
 					return;
 				}
 
-				if (!this.RaiseProgressNotification(GrabCutProgressOperation.GrabCut, totalProgressPasses, 1d))
+				if (ret == GrabCutStatus.Optimal)
+				{
+					if (this.IsResized())
+						IPP.ResizeLinear_8u_C1R(resizedMask, resizedMask.Size, resizedMask.Stride, alpha, alpha.Size, alpha.Stride);
+				}
+				else if (!this.RaiseProgressNotification(GrabCutProgressOperation.GrabCut, totalProgressPasses, 1d))
 				{
 					if (!this.IsResized())
 					{
@@ -298,7 +303,7 @@ namespace Calretec.Imaging
 						int h = (bounds.Height + tileCountY - 1) / tileCountY;
 						int w = (bounds.Width + tileCountX - 1) / tileCountX;
 						int total = tileCountX * tileCountY;
-						Parallel.For(0, total, (index, state) =>
+						Parallel.For(0, total, new ParallelOptions { MaxDegreeOfParallelism = 1 }, (index, state) =>
 						{
 							if (token.IsCancellationRequested) { state.Stop(); return; }
 
@@ -310,7 +315,7 @@ namespace Calretec.Imaging
 							// Tiles overlap by an inflated margin, which reduces seams between
 							// regions solved apart.
 							rect = rect.Inflate(GrabCutEngine.EdgeInflation(TileSize)).Intersect(alpha.Bounds);
-							ret = GrabCut(token, _sourceResized, alpha, rect, gmmCount, 0d, 1d / (gmmCount - 1d));
+							ret = GrabCut(token, _source, alpha, rect, gmmCount, 0d, 1d / (gmmCount - 1d));
 							if (ret == GrabCutStatus.Cancelled) { state.Stop(); return; }
 
 							if (Radius > 0)
