@@ -18,9 +18,9 @@ namespace Calretec.Imaging.Helpers
 				float* pTempA = (float*)pA.ToPointer();
 				float* pTempB = (float*)pB.ToPointer();
 				
-				float yr = 0.3127f;
-				float yg = 0.3290f;
-				float yb = 0.3583f;
+				float yr = 0.95047f;
+				float yg = 1.0f;
+				float yb = 1.08883f;
 				
 				float rr = 3.240479f;
 				float gr = -1.537150f;
@@ -52,9 +52,9 @@ namespace Calretec.Imaging.Helpers
 					
 					// The byte casts do no clamping, so channel results outside 0..255 are not
 					// limited to that range.
-					pFinal[tempPos++] = (byte)(rb*var_R + gb*var_G + bb*var_B);
-					pFinal[tempPos++] = (byte)(rg*var_R + gg*var_G + bg*var_B);
-					pFinal[tempPos++] = (byte)(rr*var_R + gr*var_G + br*var_B);
+					pFinal[tempPos++] = (byte)(255f * (rb*var_R + gb*var_G + bb*var_B));
+					pFinal[tempPos++] = (byte)(255f * (rg*var_R + gg*var_G + bg*var_B));
+					pFinal[tempPos++] = (byte)(255f * (rr*var_R + gr*var_G + br*var_B));
 					
 					// Alpha is always opaque.
 					pFinal[tempPos++] = 255;
