@@ -126,8 +126,8 @@ namespace Calretec.Imaging.Helpers
 			
 			if (s == 0)
 			{
-				// Zero saturation gives white whatever the lightness.
-				red = green = blue = 1;
+				// Zero saturation gives a grey at the given lightness.
+				red = green = blue = l;
 			}
 			else
 			{
@@ -156,9 +156,9 @@ namespace Calretec.Imaging.Helpers
 				else if (h < 3)
 				{
 					blue = p1;
-					// This test always passes inside the h < 3 branch, so the else branch below
-					// never runs.
-					if (h < 3)
+					// Below h = 2 one channel falls from the high value; from h = 2 another rises
+					// from the low value.
+					if (h < 2)
 					{
 						red = p2;
 						green = red - (h - 2) * (p1 - p2);
@@ -199,7 +199,7 @@ namespace Calretec.Imaging.Helpers
 			
 			if (s == 0)
 			{
-				red = green = blue = 1;
+				red = green = blue = l;
 			}
 			else
 			{
@@ -227,7 +227,7 @@ namespace Calretec.Imaging.Helpers
 				else if (h < 3)
 				{
 					blue = p1;
-					if (h < 3)
+					if (h < 2)
 					{
 						red = p2;
 						green = red - (h - 2) * (p1 - p2);
