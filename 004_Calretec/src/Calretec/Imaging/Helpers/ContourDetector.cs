@@ -58,7 +58,7 @@ namespace Calretec.Imaging.Helpers
 				Int32Point point = curPoint + directions_[direction];
 				if (point.X < 0 || point.Y < 0 || point.X >= this.m_size.Width || point.Y >= this.m_size.Height) {
 					direction = (direction + 1) % 8;
-				} else if (this.Get8u(point.X, point.Y) <= 128) {
+				} else if (this.Get8u(point.X, point.Y) <= 127) {
 					Set16u(blobImage, point.X, point.Y, ushort.MaxValue);
 					direction = (direction + 1) % 8;
 				} else {
