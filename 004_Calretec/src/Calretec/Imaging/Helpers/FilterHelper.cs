@@ -19,17 +19,17 @@ namespace Calretec.Imaging.Helpers
         {
             Dictionary<string, HashSet<string>> fileTypeToExtensionsMap = new Dictionary<string, HashSet<string>>();
             if (bmp)
-                fileTypeToExtensionsMap.Add(string.Format(Properties.StringTable.Files, "Bitmap"), new HashSet<string> { ".bmp" });
+                fileTypeToExtensionsMap.Add(string.Format(Properties.StringTable.Files, "Bitmap"), new HashSet<string> { "*.bmp" });
             if (gif)
-                fileTypeToExtensionsMap.Add(string.Format(Properties.StringTable.Files, "Graphics Interchange Format"), new HashSet<string> { ".gif" });
+                fileTypeToExtensionsMap.Add(string.Format(Properties.StringTable.Files, "Graphics Interchange Format"), new HashSet<string> { "*.gif" });
             if (jpeg)
-                fileTypeToExtensionsMap.Add(string.Format(Properties.StringTable.Files, "Joint Photographic Experts Group"), new HashSet<string> { ".jpg", ".jpeg", ".jpe" });
+                fileTypeToExtensionsMap.Add(string.Format(Properties.StringTable.Files, "Joint Photographic Experts Group"), new HashSet<string> { "*.jpg", "*.jpeg", "*.jpe" });
             if (png)
-                fileTypeToExtensionsMap.Add(string.Format(Properties.StringTable.Files, "Portable Network Graphics"), new HashSet<string> { ".png" });
+                fileTypeToExtensionsMap.Add(string.Format(Properties.StringTable.Files, "Portable Network Graphics"), new HashSet<string> { "*.png" });
             if (tiff)
-                fileTypeToExtensionsMap.Add(string.Format(Properties.StringTable.Files, "Tagged Image File Format"), new HashSet<string> { ".tif", ".tiff" });
+                fileTypeToExtensionsMap.Add(string.Format(Properties.StringTable.Files, "Tagged Image File Format"), new HashSet<string> { "*.tif", "*.tiff" });
             if (wmp)
-                fileTypeToExtensionsMap.Add(string.Format(Properties.StringTable.Files, "Windows Media Photo"), new HashSet<string> { ".wmp" });
+                fileTypeToExtensionsMap.Add(string.Format(Properties.StringTable.Files, "Windows Media Photo"), new HashSet<string> { "*.wmp" });
 
             return GenerateFileFilter(fileTypeToExtensionsMap, Properties.StringTable.AllFormats, allfiles, out fileExtensionRegex);
         }
