@@ -34,10 +34,10 @@ public static class PaintHelper
 			result.Height -= -destinationY;
 			destinationY = 0;
 		}
-		// The right and bottom limits add the source offset to the destination position, so a
-		// nonzero source X or Y trims more than the destination overflow alone requires.
-		int num = destinationX + result.X + result.Width;
-		int num2 = destinationY + result.Y + result.Height;
+		// The right and bottom limits are measured from the destination position alone, so only
+		// the destination overflow is trimmed.
+		int num = destinationX + result.Width;
+		int num2 = destinationY + result.Height;
 		if (num > destinationPixelWidth)
 		{
 			result.Width -= num - destinationPixelWidth;
