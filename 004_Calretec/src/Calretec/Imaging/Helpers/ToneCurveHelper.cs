@@ -11,16 +11,19 @@ public class ToneCurveHelper
 	private static Dictionary<string, Array> cache = new Dictionary<string, Array>();
 
 	/// <summary>
-	/// Reads without taking cacheLock, unlike the add, remove and clear methods. Returns null when
+	/// Reads under cacheLock, like the add, remove and clear methods. Returns null when
 	/// the ID has no entry.
 	/// </summary>
 	public static Array GetFromCache(string cacheID)
 	{
-		if (cache.TryGetValue(cacheID, out var value2))
+		lock (cacheLock)
 		{
-			return value2;
+			if (cache.TryGetValue(cacheID, out var value2))
+			{
+				return value2;
+			}
+			return null;
 		}
-		return null;
 	}
 
 	public static void ClearCache()
