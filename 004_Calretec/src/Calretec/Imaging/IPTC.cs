@@ -20,12 +20,11 @@ namespace Calretec.Imaging
         private Dictionary<string, object> _queries = new Dictionary<string, object>();
 
         /// <summary>
-        /// This constructor never assigns _metadata, so every GetQuery call on an instance built
-        /// this way takes the catch path and returns the default.
+        /// This constructor reads queries from the given metadata object.
         /// </summary>
         public IPTC(BitmapMetadata metadata)
         {
-            new BitmapMetadata("/app1/ifd/exif/gps");
+            _metadata = metadata;
         }
 
         public IPTC(string containerFormat)
@@ -86,8 +85,8 @@ namespace Calretec.Imaging
         {
             get
             {
-                // This reads the same ByLine path as Author.
-                return (string)GetQuery("/app13/irb/iptc/subifd:{uint=0}/ByLine", string.Empty);
+                // This reads the Copyright path.
+                return (string)GetQuery("/app13/irb/iptc/subifd:{uint=0}/Copyright", string.Empty);
             }
         }
 
