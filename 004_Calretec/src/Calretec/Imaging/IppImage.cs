@@ -218,7 +218,7 @@ namespace Calretec.Imaging
         {
             // Pads only rows of the new image, so rows are copied one at a time to drop the source
             // stride padding and the borders.
-            IppImage img = new IppImage(Width * Height, 1, Format);
+            IppImage img = new IppImage(Width * Height, 1, Format, default(Int32Thickness), IsRGB);
             int rowLength = Width * BytesPerPixel;
             for (int h = 0; h < Height; h++)
             {
