@@ -43,33 +43,35 @@ namespace Calretec.Imaging
             // coordinates by it to return to pixels.
             this.originalShift = (float)((x - 1.0) * 0.5);
             // The centre is the image aspect offset (w/x) plus the calibrated optical-centre
-            // shift, in normalised units. lens is dereferenced here without the null check used
-            // above.
-            this.originalCenterX = w / x + lens.CenterX;
-            this.originalCenterY = h / x + lens.CenterY;
+            // shift, in normalised units. Without a lens, no shift is added.
+            this.originalCenterX = w / x + (lens != null ? lens.CenterX : 0);
+            this.originalCenterY = h / x + (lens != null ? lens.CenterY : 0);
 
             Lensfun.DistortionModel model;
             // If the focal length yields no recognised model, no case matches and no distortion
             // corrector is created. Rendering then takes the non-distortion branches.
-            lens.TryGetDistortionCorrection(focal, out model, out p);
-
-            switch (model)
+            if (lens != null)
             {
-                case Lensfun.DistortionModel.Poly3:
-                    this.originalPolyDistortionCorrector = new Lensfun.Poly3DistortionCorrector(p[0]);
-                    break;
+                lens.TryGetDistortionCorrection(focal, out model, out p);
 
-                case Lensfun.DistortionModel.Poly5:
-                    this.originalPolyDistortionCorrector = new Lensfun.Poly5DistortionCorrector(p[0], p[1]);
-                    break;
+                switch (model)
+                {
+                    case Lensfun.DistortionModel.Poly3:
+                        this.originalPolyDistortionCorrector = new Lensfun.Poly3DistortionCorrector(p[0]);
+                        break;
 
-                case Lensfun.DistortionModel.Fov1:
-                    this.originalPolyDistortionCorrector = new Lensfun.Fov1DistortionCorrector(p[0]);
-                    break;
+                    case Lensfun.DistortionModel.Poly5:
+                        this.originalPolyDistortionCorrector = new Lensfun.Poly5DistortionCorrector(p[0], p[1]);
+                        break;
 
-                case Lensfun.DistortionModel.PtLens:
-                    this.originalPolyDistortionCorrector = new Lensfun.PtLensDistortionCorrector(p[0], p[1], p[2]);
-                    break;
+                    case Lensfun.DistortionModel.Fov1:
+                        this.originalPolyDistortionCorrector = new Lensfun.Fov1DistortionCorrector(p[0]);
+                        break;
+
+                    case Lensfun.DistortionModel.PtLens:
+                        this.originalPolyDistortionCorrector = new Lensfun.PtLensDistortionCorrector(p[0], p[1], p[2]);
+                        break;
+                }
             }
 
             // This is the inverse of half the image diagonal, so 1.0 lands on the corner.
@@ -81,7 +83,7 @@ namespace Calretec.Imaging
             Lensfun.VignettingCalibration vignetting;
             // Only the PA vignetting model is supported. Other models leave vignettingCorrector
             // null, and no vignetting is applied.
-            if (lens.TryGetVignettingCorrection(focal, aperture, distance, out vignetting) == true && vignetting.Model == Lensfun.VignettingModel.PA)
+            if (lens != null && lens.TryGetVignettingCorrection(focal, aperture, distance, out vignetting) == true && vignetting.Model == Lensfun.VignettingModel.PA)
             {
                 this.vignettingCorrector = new Lensfun.PAVignettingCorrector(vignetting.Terms[0], vignetting.Terms[1], vignetting.Terms[2]);
             }
@@ -436,8 +438,8 @@ namespace Calretec.Imaging
 #region implements Changable
 
         /// <summary>
-        /// Only the manual-correction settings are copied. The derived matrix, centre and lens
-        /// correctors are not copied here.
+        /// The manual-correction settings, the derived matrix and centre, and the lens
+        /// correctors are copied.
         /// </summary>
         protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
         {
@@ -450,6 +452,22 @@ namespace Calretec.Imaging
             this.vertical = anyother.vertical;
             this.rotate = anyother.rotate;
             this.scale = anyother.scale;
+
+            this.matrix = anyother.matrix;
+            this.center = anyother.center;
+            this.invRadius = anyother.invRadius;
+            this.distortionCorrector = anyother.distortionCorrector;
+            this.distortionScale = anyother.distortionScale;
+            this.originalPolyDistortionCorrector = anyother.originalPolyDistortionCorrector;
+            this.originalScale = anyother.originalScale;
+            this.originalShift = anyother.originalShift;
+            this.originalCenterX = anyother.originalCenterX;
+            this.originalCenterY = anyother.originalCenterY;
+            this.normalizer = anyother.normalizer;
+            this.vignettingCorrector = anyother.vignettingCorrector;
+            this.vignettingScale = anyother.vignettingScale;
+            this.vignettingNormalizer = anyother.vignettingNormalizer;
+            this.codepath = anyother.codepath;
         }
 #endregion
 
