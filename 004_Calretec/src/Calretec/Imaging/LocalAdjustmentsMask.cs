@@ -58,6 +58,7 @@ namespace Calretec.Imaging
         public LocalAdjustmentsMask(BitmapSource bitmapSource, Channel channel) :
             base(bitmapSource.GetChannelImage(channel), 64, 1, 1, true)
         {
+            flags = Flags.IsMask;
             bitDepth = bitmapSource.Format.BitDepth();
             maxValue = (uint)(this.bitDepth == GrayBitDepth.EightBit ? 0xff : 0xffff);
             threshold = maxValue / 2;
@@ -185,12 +186,30 @@ namespace Calretec.Imaging
         }
 
 
+        private unsafe void CombineRows(nint other, Func<uint, uint, uint> op)
+        {
+            for (int y = 0; y < PixelHeight; y++)
+            {
+                byte* r1 = (byte*)GetRow(y);
+                byte* r2 = (byte*)(other + y * Stride);
+                for (int x = 0; x < PixelWidth; x++)
+                {
+                    if (bitDepth == GrayBitDepth.EightBit)
+                        r1[x] = (byte)op(r1[x], r2[x]);
+                    else
+                        ((ushort*)r1)[x] = (ushort)op(((ushort*)r1)[x], ((ushort*)r2)[x]);
+                }
+            }
+        }
+
+
         /// <summary>
         /// Invert the mask values
         /// </summary>
         public unsafe void Invert()
         {
             int x, y;
+            Lock();
 
             // The value is reflected around maxValue, so 0 becomes max and max becomes 0. A
             // constant mask stays constant; only the all-masked and all-unmasked states swap.
@@ -218,6 +237,9 @@ namespace Calretec.Imaging
                     }
                 }
             }
+
+            AddDirtyRect(new Int32Rect(0, 0, PixelWidth, PixelHeight));
+            Unlock();
 
             if (IsAllMasked)
             {
@@ -251,6 +273,8 @@ namespace Calretec.Imaging
                             Set(x + i, y + j, value);
                     }
                 }
+            flags = Flags.IsMask;
+            RaiseMaskContentChanged();
         }
 
 
@@ -344,21 +368,16 @@ namespace Calretec.Imaging
             this.Lock();
 
             bitmapSource.CopyChannelPixels(channel, other.Buffer, this.BufferSize(), this.BufferStride());
-            byte* p1 = (byte*)this.Buffer;
-            byte* p2 = (byte*)other.Buffer;
 
             bool all0 = true;
             bool all1 = true;
-            int n = this.PixelWidth * this.PixelHeight;
-            while (n-- > 0)
+            CombineRows(other.Buffer, (a, b) =>
             {
-                *p1 = (byte)Math.Max(0, *p1 - *p2);
-                all1 = all1 && *p1 == 255;
-                all0 = all0 && *p1 == 0;
-
-                p1++;
-                p2++;
-            }
+                uint r = a > b ? a - b : 0;
+                all1 = all1 && r == maxValue;
+                all0 = all0 && r == 0;
+                return r;
+            });
 
             this.AddDirtyRect(new Int32Rect(0, 0, PixelWidth, PixelHeight));
             other.Unlock(); 
@@ -370,8 +389,8 @@ namespace Calretec.Imaging
 
 
         /// <summary>
-        /// The result is the product of the two values scaled back to 0..255. For example, 255 *
-        /// 128 / 255 gives 128 and 128 * 128 / 255 gives 64.
+        /// The result is the product of the two values scaled back to the pixel range. For example,
+        /// at 8 bits 255 * 128 / 255 gives 128 and 128 * 128 / 255 gives 64.
         /// </summary>
         public unsafe void FillIntersect(BitmapSource bitmapSource, Channel channel)
         {
@@ -381,21 +400,16 @@ namespace Calretec.Imaging
             this.Lock();
 
             bitmapSource.CopyChannelPixels(channel, other.Buffer, this.BufferSize(), this.BufferStride());
-            byte* p1 = (byte*)this.Buffer;
-            byte* p2 = (byte*)other.Buffer;
 
             bool all0 = true;
             bool all1 = true;
-            int n = this.PixelWidth * this.PixelHeight;
-            while (n-- > 0)
+            CombineRows(other.Buffer, (a, b) =>
             {
-                *p1 = (byte)Math.Max(0, (double)*p1 * *p2 / 255);
-                all1 = all1 && *p1 == 255;
-                all0 = all0 && *p1 == 0;
-
-                p1++;
-                p2++;
-            }
+                uint r = (uint)((double)a * b / maxValue);
+                all1 = all1 && r == maxValue;
+                all0 = all0 && r == 0;
+                return r;
+            });
 
             this.AddDirtyRect(new Int32Rect(0, 0, PixelWidth, PixelHeight)); 
             other.Unlock();
