@@ -12,7 +12,7 @@ namespace Calretec.Imaging
 	{
 		private static long bytesAllocated = 0;
 		private static readonly object collectObject = new object();
-		private static Stopwatch sinceLastCollection = new Stopwatch();
+		private static Stopwatch sinceLastCollection = Stopwatch.StartNew();
 		private static Stopwatch sinceLastMemory = new Stopwatch();
 
 		public static void Add(long bytesAllocated)
