@@ -26,10 +26,10 @@ namespace Calretec.Imaging
 
 		public override string ToString()
 		{
-			// If Value is null this branch calls ToString on null and throws.
+			// If Value is null this branch returns an empty string.
 			if ((Value as string) == null)
 			{
-				return this.Value.ToString();
+				return this.Value == null ? string.Empty : this.Value.ToString();
 			}
 			else
 			{
