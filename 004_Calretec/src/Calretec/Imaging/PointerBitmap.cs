@@ -103,11 +103,39 @@ namespace Calretec.Imaging
         protected override void CloneCore(Freezable sourceFreezable)
         {
             base.CloneCore(sourceFreezable);
+            CopyBufferFrom(sourceFreezable);
         }
 
         protected override void CloneCurrentValueCore(Freezable sourceFreezable)
         {
             base.CloneCurrentValueCore(sourceFreezable);
+            CopyBufferFrom(sourceFreezable);
+        }
+
+        protected override void GetAsFrozenCore(Freezable sourceFreezable)
+        {
+            base.GetAsFrozenCore(sourceFreezable);
+            CopyBufferFrom(sourceFreezable);
+        }
+
+        protected override void GetCurrentValueAsFrozenCore(Freezable sourceFreezable)
+        {
+            base.GetCurrentValueAsFrozenCore(sourceFreezable);
+            CopyBufferFrom(sourceFreezable);
+        }
+
+        private void CopyBufferFrom(Freezable sourceFreezable)
+        {
+            var source = (PointerBitmap)sourceFreezable;
+            _memory = source._memory;
+            _handle = source._handle;
+            _bufferSize = source._bufferSize;
+            _stride = source._stride;
+            _pixelWidth = source._pixelWidth;
+            _pixelHeight = source._pixelHeight;
+            _format = source._format;
+            _dpiX = source._dpiX;
+            _dpiY = source._dpiY;
         }
 
         public override double Width => base.Width;
@@ -198,8 +226,8 @@ namespace Calretec.Imaging
         }
 
         /// <summary>
-        /// Freezable clones start from the protected constructor, so a clone has no buffer or size
-        /// until copied over.
+        /// Freezable clones start from the protected constructor; the buffer and size are copied
+        /// over from the source afterwards.
         /// </summary>
         protected override Freezable CreateInstanceCore()
         {
