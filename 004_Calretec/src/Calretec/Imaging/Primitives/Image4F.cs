@@ -47,7 +47,7 @@ public class Image4F
         // The buffer is wrapped as a WPF bitmap without copying and then converted into the target
         // format of the buffered bitmap.
         var bitmap = BitmapSource.Create(Width, Height, 96, 96,
-            PixelFormats.Rgb128Float, null, pinned.AddrOfPinnedObject(), BufferSize, Stride);
+            PixelFormats.Rgba128Float, null, pinned.AddrOfPinnedObject(), BufferSize, Stride);
         new FormatConvertedBitmap(bitmap, bs.Format, null, 0.5)
             .CopyPixels(new Int32Rect(0, 0, width, height), bs.Buffer, bs.BufferSize(2), bs.BufferStride());
         pinned.Free();
