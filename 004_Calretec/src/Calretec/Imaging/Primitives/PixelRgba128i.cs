@@ -15,7 +15,7 @@ namespace Calretec.Imaging.Primitives
         /// </summary>
         private static readonly PixelRgba128i _Black = new PixelRgba128i(0);
         
-        private static readonly PixelRgba128i _White = new PixelRgba128i(65536);
+        private static readonly PixelRgba128i _White = new PixelRgba128i(65535);
 
         /// <summary>
         /// The channels are signed 32-bit so that sums, differences and scaled values of 16-bit
