@@ -934,7 +934,7 @@ namespace Calretec.Imaging.Primitives
 
         /// <summary>
         /// Only taps on even positions hold a source pixel, but normal sums all weights inside the
-        /// rectangle, so the factor 4 restores the level away from edges.
+        /// destination, so the factor 4 restores the level away from edges.
         /// </summary>
         public static void PyramidUp(Image1F source, Image1F destination, Int32Rect destinationRect)
         {
@@ -959,7 +959,7 @@ namespace Calretec.Imaging.Primitives
                         {
                             continue;
                         }
-                        else if (jj >= destinationRect.Height)
+                        else if (jj >= destination.Height)
                         {
                             break;
                         }
@@ -972,7 +972,7 @@ namespace Calretec.Imaging.Primitives
                             {
                                 continue;
                             }
-                            else if (ii >= destinationRect.Width)
+                            else if (ii >= destination.Width)
                             {
                                 break;
                             }
