@@ -7,10 +7,6 @@ namespace Calretec.Imaging
     /// </summary>
     public class PtLensDistortion : Distortion
     {
-        double coefficientP;
-        double coefficientQ;
-        double coefficientR;
-
         public PtLensDistortion(Size imageSize, double a, double b, double c) : base(imageSize, a, b, c)
         {
         }
@@ -26,7 +22,7 @@ namespace Calretec.Imaging
             double ddd = dd * d;
             // Corrected radius is d·(p·d³ + q·d² + r·d + 1); with only r = 0.1 and d = 0.5 this
             // gives 0.525.
-            double d2 = d * (coefficientP * ddd + coefficientQ * dd + coefficientR * d + 1);
+            double d2 = d * (_a * ddd + _b * dd + _c * d + 1);
             // Scales the offset by d2/d and maps it back from normalized units to pixels.
             return _center + v * (d2 / d * _unnormScale);
         }
