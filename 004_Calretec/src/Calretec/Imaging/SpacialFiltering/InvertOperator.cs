@@ -24,8 +24,8 @@ namespace Calretec.Imaging.SpacialFiltering
 			// Assumes stride equals PixelWidth × bytesPerPixel; for example, a 100 px wide, 4-byte
 			// image with a 60 px region skips 160 bytes per row.
 			int rowPadding = (sourceData.PixelWidth - region.Width) * bytesPerPixel;
-			// The step per pixel comes from whether the format has alpha, not from BytesPerPixel.
-			int pixelSize = (sourceData.Format.HasAlpha() ? 4 : 3);
+			// The step per pixel comes from BytesPerPixel, so any unused fourth byte is stepped over.
+			int pixelSize = bytesPerPixel;
 			if (binaryMask != null)
 			{
 				for (int i = 0; i < region.Height; i++)
@@ -69,7 +69,7 @@ namespace Calretec.Imaging.SpacialFiltering
 			Int32Rect region = regionOfInterest.HasValue ? regionOfInterest.Value : new Int32Rect(0, 0, sourceData.PixelWidth, sourceData.PixelHeight);
 			byte* pixel = buffer + region.X * bytesPerPixel + region.Y * stride;
 			int rowPadding = (sourceData.PixelWidth - region.Width) * bytesPerPixel;
-			int pixelSize = (sourceData.Format.HasAlpha() ? 4 : 3);
+			int pixelSize = bytesPerPixel;
 			if (binaryMask != null)
 			{
 				for (int i = 0; i < region.Height; i++)
