@@ -48,9 +48,9 @@ namespace Calretec.Imaging.SpacialFiltering
 						byte maskValue = *maskPixel++;
 						if (maskValue != 0)
 						{
-							// Gray uses weights of 0.3, 0.59 and 0.11 on bytes 0, 1 and 2,
+							// Gray uses weights of 0.11, 0.59 and 0.3 on bytes 0, 1 and 2,
 							// truncated to a byte.
-							byte gray = (byte)((double)(int)(*pixel) * 0.3 + (double)pixel[1] * 0.59 + (double)pixel[2] * 0.11);
+							byte gray = (byte)((double)(int)(*pixel) * 0.11 + (double)pixel[1] * 0.59 + (double)pixel[2] * 0.3);
 							// For example, gray 100 and channel 200 with Intensity 0.25 give 225;
 							// values outside the range are clamped to 0..255.
 							float scaled0 = (float)(int)gray + ((float)(int)(*pixel) - (float)(int)gray) * (1f + Intensity);
@@ -73,7 +73,7 @@ namespace Calretec.Imaging.SpacialFiltering
 			{
 				for (int l = 0; l < region.Width; l++)
 				{
-					byte gray = (byte)((double)(int)(*pixel) * 0.3 + (double)pixel[1] * 0.59 + (double)pixel[2] * 0.11);
+					byte gray = (byte)((double)(int)(*pixel) * 0.11 + (double)pixel[1] * 0.59 + (double)pixel[2] * 0.3);
 					float scaled0 = (float)(int)gray + ((float)(int)(*pixel) - (float)(int)gray) * (1f + Intensity);
 					float channel0 = (float)Math.Min(255f, Math.Max(0f, scaled0));
 					float scaled1 = (float)(int)gray + ((float)(int)pixel[1] - (float)(int)gray) * (1f + Intensity);
@@ -108,7 +108,7 @@ namespace Calretec.Imaging.SpacialFiltering
 						byte maskValue = *maskPixel++;
 						if (maskValue != 0)
 						{
-							byte gray = (byte)((double)(int)(*pixel) * 0.3 + (double)pixel[1] * 0.59 + (double)pixel[2] * 0.11);
+							byte gray = (byte)((double)(int)(*pixel) * 0.11 + (double)pixel[1] * 0.59 + (double)pixel[2] * 0.3);
 							float scaled0 = (float)(int)gray + ((float)(int)(*pixel) - (float)(int)gray) * (1f + Intensity);
 							float channel0 = (float)Math.Min(255f, Math.Max(0f, scaled0));
 							float scaled1 = (float)(int)gray + ((float)(int)pixel[1] - (float)(int)gray) * (1f + Intensity);
@@ -129,7 +129,7 @@ namespace Calretec.Imaging.SpacialFiltering
 			{
 				for (int l = 0; l < region.Width; l++)
 				{
-					byte gray = (byte)((double)(int)(*pixel) * 0.3 + (double)pixel[1] * 0.59 + (double)pixel[2] * 0.11);
+					byte gray = (byte)((double)(int)(*pixel) * 0.11 + (double)pixel[1] * 0.59 + (double)pixel[2] * 0.3);
 					float scaled0 = (float)(int)gray + ((float)(int)(*pixel) - (float)(int)gray) * (1f + Intensity);
 					float channel0 = (float)Math.Min(255f, Math.Max(0f, scaled0));
 					float scaled1 = (float)(int)gray + ((float)(int)pixel[1] - (float)(int)gray) * (1f + Intensity);
