@@ -93,12 +93,14 @@ public class SplitToningFilter : OperatorBase
                 {
                     byte value = *pMask++;
                     // A zero mask value leaves the pixel untouched; otherwise each of the first
-                    // three channels is blended towards its inverse, weighted by the mask value.
+                    // three channels is blended towards the toned colour, weighted by the mask value.
                     if (value != 0)
                     {
-                        pSource[0] = DoBlend(pSource[0], (byte)(255 - pSource[0]), value);
-                        pSource[1] = DoBlend(pSource[1], (byte)(255 - pSource[1]), value);
-                        pSource[2] = DoBlend(pSource[2], (byte)(255 - pSource[2]), value);
+                        PixelBgra32 tone = lookupTable[((PixelBgra32*)pSource)->L];
+                        byte* pTone = (byte*)&tone;
+                        pSource[0] = DoBlend(pSource[0], pTone[0], value);
+                        pSource[1] = DoBlend(pSource[1], pTone[1], value);
+                        pSource[2] = DoBlend(pSource[2], pTone[2], value);
                     }
                     pSource += maskLineStep;
                 }
@@ -158,9 +160,11 @@ public class SplitToningFilter : OperatorBase
                     byte value = *pMask++;
                     if (value != 0)
                     {
-                        pSource[0] = DoBlend(pSource[0], (byte)(255 - pSource[0]), value);
-                        pSource[1] = DoBlend(pSource[1], (byte)(255 - pSource[1]), value);
-                        pSource[2] = DoBlend(pSource[2], (byte)(255 - pSource[2]), value);
+                        PixelBgra32 tone = lookupTable[((PixelBgra32*)pSource)->L];
+                        byte* pTone = (byte*)&tone;
+                        pSource[0] = DoBlend(pSource[0], pTone[0], value);
+                        pSource[1] = DoBlend(pSource[1], pTone[1], value);
+                        pSource[2] = DoBlend(pSource[2], pTone[2], value);
                     }
                     pSource += maskLineStep;
                 }
