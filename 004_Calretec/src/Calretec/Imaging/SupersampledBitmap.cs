@@ -146,11 +146,12 @@ public class SupersampledBitmap : ChainedBitmap
         base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
         // Copy other properties that are nor represented by dependency properties
         var source = (SupersampledBitmap)sourceBitmap;
-        // Only the size and ratio fields are copied here; the crop field is not copied.
+        // The size, ratio and crop fields are copied here.
         _pixelWidth = source._pixelWidth;
         _pixelHeight = source._pixelHeight;
         _ratioX = source._ratioX;
         _ratioY = source._ratioY;
+        _crop = source._crop;
     }
     #endregion
 }
