@@ -29,6 +29,10 @@ namespace Calretec.Imaging.WIC
             : base(true)
         {
             _wicBitmapDecoder = wicBitmapDecoder;
+            if (wicBitmapDecoder != null)
+            {
+                SetHandle(Marshal.GetIUnknownForObject(wicBitmapDecoder));
+            }
         }
 
         public Guid GetContainerFormat()
@@ -74,6 +78,7 @@ namespace Calretec.Imaging.WIC
 
         protected override bool ReleaseHandle()
         {
+            Marshal.Release(handle);
             WicHelper.ReleaseComObject(_wicBitmapDecoder);
             return true;
         }
