@@ -720,9 +720,10 @@ namespace Calretec.Imaging.Xmp
 								var rational = new System.Rational((int)(value & 0xFFFFFFFF), denominator == 0 ? 1 : denominator);
 
 								mi.SetValue(this, rational, null);
-								// continue still reaches the extractedDictionary step below,
-								// because that step sits outside the try. The raw value is
+								// continue skips the extractedDictionary step below, so the raw
+								// value is recorded here first. The raw value is
 								// therefore kept for Save.
+								extractedDictionary.Add(query, keys);
 								continue;
 							}
 							else
@@ -736,6 +737,7 @@ namespace Calretec.Imaging.Xmp
 								var rational = new System.Rational((int)(value & 0xFFFFFFFF), denominator == 0 ? 1 : denominator);
 
 								mi.SetValue(this, rational, null);
+								extractedDictionary.Add(query, keys);
 								continue;
 							}
 							else
