@@ -136,7 +136,7 @@ namespace Calretec.Imaging.Xmp
             if (GPSLongitude == null || (GPSLongitude.Length != 2 && GPSLongitude.Length != 3)) return null;
 
             double d = GetCoordinate(GPSLongitude);
-            if (!String.IsNullOrEmpty(GPSLongitudeRef) && GPSLongitudeRef != "N")
+            if (!String.IsNullOrEmpty(GPSLongitudeRef) && GPSLongitudeRef != "E")
                 d = -d;
             return d;
         }
@@ -150,7 +150,7 @@ namespace Calretec.Imaging.Xmp
             if (GPSLatitude == null || (GPSLatitude.Length != 2 && GPSLatitude.Length != 3)) return null;
 
             double d = GetCoordinate(GPSLatitude);
-            if (!String.IsNullOrEmpty(GPSLongitudeRef) && GPSLongitudeRef != "W")
+            if (!String.IsNullOrEmpty(GPSLatitudeRef) && GPSLatitudeRef != "N")
                 d = -d;
             return d;
         }
@@ -172,7 +172,7 @@ namespace Calretec.Imaging.Xmp
             }
             else
             {
-                return val[0].ToDouble() + val[1].ToDouble() / 100f;
+                return val[0].ToDouble() + val[1].ToDouble() / 60.0;
             }
         }
 
