@@ -201,12 +201,12 @@ namespace Calretec.Imaging.Xmp.Schemas
 
         /// <summary>
         /// Unlike its sibling structures, this constructor does not chain to the
-        /// XmpStructure(BitmapMetadata) base constructor. It calls InitFromMetadata itself with an
-        /// explicit query path.
+        /// XmpStructure(BitmapMetadata) base constructor. It calls InitFromMetadata itself with the
+        /// class namespace, the one CreateStruct writes the fields under.
         /// </summary>
         public XmpRegistryEntryDetails(BitmapMetadata metadata) 
         { 
-            this.InitFromMetadata(metadata, "/{wstr=xmpStructFieldRemainder}/{wstr=plus}:ImageCreatorDetail");
+            this.InitFromMetadata(metadata, GetNamespace());
         }
 
         private XmpText _RegItemId;
