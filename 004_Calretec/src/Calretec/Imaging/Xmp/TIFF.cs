@@ -168,7 +168,7 @@ namespace Calretec.Imaging.Xmp
                 metadata = null;
             }
 
-            if (metadata == null || metadata.Format != "tiff")
+            if (metadata == null)
                 return;
 
             foreach (string q in metadata)
