@@ -54,7 +54,7 @@ namespace Calretec.Imaging.Xmp
 
             foreach (KeyValuePair<string, T> item in this)
             {
-                bm.SetQueryIfNotNull(@"/li/" + item.Key, item.Value.GetValue());
+                bm.SetQueryIfNotNull(@"/" + item.Key, item.Value.GetValue());
             }
 
             // An empty result is returned as null so SetQueryIfNotNull writes nothing instead of
