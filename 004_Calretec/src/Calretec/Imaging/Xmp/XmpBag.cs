@@ -52,9 +52,9 @@ namespace Calretec.Imaging.Xmp
 
             for (int i = 0; i < Count; i++)
             {
-                // Items are written by index, for example "/li0/{ulong=0}", "/li1/{ulong=0}",
+                // Items are written by index, for example "/{ulong=0}", "/{ulong=1}",
                 // keeping the list order.
-                bm.SetQueryIfNotNull(@"/li" + i.ToString() + "/{ulong=0}", base[i].GetValue());
+                bm.SetQueryIfNotNull(@"/{ulong=" + i.ToString() + "}", base[i].GetValue());
             }
 
             // An empty bag gives null so the caller writes no query.
