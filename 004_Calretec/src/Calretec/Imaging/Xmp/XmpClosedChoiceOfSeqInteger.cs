@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace Calretec.Imaging.Xmp
 {
     /// <summary>
-    /// The items are kept in _value and not in the base list, so anything that reads this object as
-    /// a list sees it as empty.
+    /// The items are kept in _value and also in the base list, so anything that reads this object as
+    /// a list sees them.
     /// </summary>
     public class XmpClosedChoiceOfSeqInteger : XmpSeq<XmpInteger>
     {
@@ -12,6 +12,10 @@ namespace Calretec.Imaging.Xmp
         public XmpClosedChoiceOfSeqInteger(XmpSeq<XmpInteger> value)
         {
             _value = value;
+            foreach(XmpInteger item in value)
+            {
+                Add(item);
+            }
         }
 
         /// <summary>
@@ -23,7 +27,9 @@ namespace Calretec.Imaging.Xmp
             _value = new XmpSeq<XmpInteger>();
             foreach(int item in collection)
             {
-                _value.Add(new XmpInteger(item));
+                XmpInteger wrapped = new XmpInteger(item);
+                _value.Add(wrapped);
+                Add(wrapped);
             }
         }
     }
