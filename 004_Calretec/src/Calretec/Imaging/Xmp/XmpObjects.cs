@@ -658,7 +658,7 @@ public partial class XmpStructure : IXmpStructure, IXmpObject
     protected BitmapMetadata CreateStruct(string propertiesNamespace)
     {
         var ns = $"/{propertiesNamespace}:";
-        var metadata = new BitmapMetadata("<:stRef:>");
+        var metadata = new BitmapMetadata("xmpstruct");
         foreach (var propertyInfo in GetType().GetProperties())
         {
             var value = propertyInfo.GetValue(this, null);
