@@ -7,7 +7,7 @@ public class dng_easing_function : dng_1d_function {
 		fFunction = function;
 		_easingFunction = easingFunction;
 	}
-	public override bool IsIdentity() => fFunction.IsIdentity();
+	public override bool IsIdentity() => false;
 	/// <summary>
 	/// The inner result is clamped to [0, 1] first, because an IEasingFunction takes normalized
 	/// time in that range.
