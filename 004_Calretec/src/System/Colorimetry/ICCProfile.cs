@@ -594,9 +594,9 @@ namespace System.Colorimetry
                 || Math.Abs(Illuminant.Y - refWhite.Y) > 0.001
                 || Math.Abs(Illuminant.Z - refWhite.Z) > 0.001)
             {
-                // The source white passed here is WhitePoint, while the test above compares
-                // Illuminant.
-                orig2rgb.ChromaticAdaptation(WhitePoint, refWhite, AdaptationMethod.Bradford);
+                // The source white passed here is Illuminant, the white the matrix is relative
+                // to, matching the test above.
+                orig2rgb.ChromaticAdaptation(Illuminant, refWhite, AdaptationMethod.Bradford);
             }
 
             // Append chains the caller's XYZ-to-RGB matrix after this profile's RGB-to-XYZ step,
