@@ -82,7 +82,9 @@ namespace System
         {
             // Cross-multiplies, so 1/2 and 2/4 compare equal; the products can overflow int for
             // large parts.
-            return (Numerator * other.Denominator) - (Denominator * other.Numerator);
+            int thisDenominator = Denominator == 0 ? 1 : Denominator;
+            int otherDenominator = other.Denominator == 0 ? 1 : other.Denominator;
+            return (Numerator * otherDenominator) - (thisDenominator * other.Numerator);
         }
 
         public static bool operator ==(Rational a, Rational b)
@@ -333,8 +335,13 @@ namespace System
 
         public static Rational Divide(Rational a, Rational b)
         {
-            // Dividing by a zero-valued fraction with a non-zero numerator throws
-            // DivideByZeroException from the constructor.
+            // Dividing a non-zero value by a zero-valued fraction throws DivideByZeroException,
+            // also for Zero (0/0), which the constructor would let through.
+            if (b.Numerator == 0 && a.Numerator != 0)
+            {
+                throw new DivideByZeroException();
+            }
+
             return new Rational(
                 a.Numerator * b.Denominator,
                 a.Denominator * b.Numerator);
