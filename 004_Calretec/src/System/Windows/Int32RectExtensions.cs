@@ -47,14 +47,14 @@ namespace System.Windows
         /// <summary>
         /// Each value is at least 0, and the result is false when trimming leaves no width or
         /// height. Example: rect (2,0,10,10) with sourceRect (0,0,15,5) gives left 2, top 0, right
-        /// 5 and bottom 0, and is true because 15 &gt; 2 + 5 and 5 &gt; 0 + 0.
+        /// 3 and bottom 0, and is true because 15 &gt; 2 + 3 and 5 &gt; 0 + 0.
         /// </summary>
         public static bool GetClip(this Int32Rect rect, Int32Rect sourceRect, out int left, out int top, out int right, out int bottom)
         {
             left = Math.Max(0, rect.X - sourceRect.X);
             top = Math.Max(0, rect.Y - sourceRect.Y);
-            right = Math.Max(0, sourceRect.X + sourceRect.Width - rect.Width);
-            bottom = Math.Max(0, sourceRect.Y + sourceRect.Height - rect.Height);
+            right = Math.Max(0, sourceRect.X + sourceRect.Width - (rect.X + rect.Width));
+            bottom = Math.Max(0, sourceRect.Y + sourceRect.Height - (rect.Y + rect.Height));
             return sourceRect.Width > left + right && sourceRect.Height > top + bottom;
         }
 
