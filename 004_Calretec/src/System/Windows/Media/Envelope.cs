@@ -431,8 +431,8 @@ namespace System.Windows.Media
 			{
 				case EnvelopeShape.TCBSpline:
 					{
-						double a = (1 - k1.Tension) * (1 + k1.Continuity) * (1 + k1.Bias);
-						double b = (1 - k1.Tension) * (1 - k1.Continuity) * (1 - k1.Bias);
+						double a = (1 - k1.Tension) * (1 - k1.Continuity) * (1 + k1.Bias);
+						double b = (1 - k1.Tension) * (1 + k1.Continuity) * (1 - k1.Bias);
 						double Lin = k1.Value - k0.Value;
 						// The last key has no next key, so only the previous segment's slope is
 						// used.
@@ -486,7 +486,7 @@ namespace System.Windows.Media
 				case EnvelopeBehavior.Oscillate:
 					t = MathHelper.Range(t, StartTime, EndTime, out iter);
 					if ((iter % 2) != 0)
-						t = EndTime - StartTime - t;
+						t = EndTime - (t - StartTime);
 					break;
 				case EnvelopeBehavior.OffsetRepeat:
 					t = MathHelper.Range(t, StartTime, EndTime, out iter);
