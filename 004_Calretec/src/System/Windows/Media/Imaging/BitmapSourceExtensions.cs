@@ -63,6 +63,10 @@ namespace System.Windows.Media.Imaging
         {
             // The stride comes from the rectangle's width padded to 4 bytes. The buffer is sized
             // with the full PixelHeight, so it is at least as tall as the rectangle.
+            if (sourceRect.IsEmpty)
+            {
+                sourceRect = bitmapSource.Bounds();
+            }
             stride = PixelFormatExtensions.ByteWidth(bitmapSource.Format, sourceRect.Width, 4);
             byte[] pixels = new byte[stride * bitmapSource.PixelHeight];
             bitmapSource.CopyPixels(sourceRect, pixels, stride, 0);
@@ -831,6 +835,8 @@ namespace System.Windows.Media.Imaging
             try
             {
                 int srcStride;
+                if (sourceRect.Width <= 0) { sourceRect.Width = bitmapSource.PixelWidth; }
+                if (sourceRect.Height <= 0) { sourceRect.Height = bitmapSource.PixelHeight; }
                 // Uses the source's own memory when it is reachable. Otherwise the rectangle is
                 // copied into a temporary IPP buffer. srcBufferAllocated makes sure only that
                 // temporary buffer is freed.
@@ -1098,8 +1104,8 @@ namespace System.Windows.Media.Imaging
                         for (int x = 0; x < row.Length; x++)
                         {
                             // Inverts within the ushort range. The output buffer holds rowStride
-                            // elements per row.
-                            sBuffer[x + row.Index * rowStride] = (ushort)(ushort.MaxValue - row[x * channelCount + channelIndex]);
+                            // bytes per row.
+                            sBuffer[x + row.Index * (rowStride / 2)] = (ushort)(ushort.MaxValue - row[x * channelCount + channelIndex]);
                         }
                     },
                     BitmapRowAccess.Read);
@@ -1194,8 +1200,8 @@ namespace System.Windows.Media.Imaging
 
         public static Int32Rect CoerceCoords(int destinationWidth, int destinationHeight, ref int destinationX, ref int destinationY, int sourceWidth, int sourceHeight, ref Int32Rect sourceRect)
         {
-            int cropLeft = -Math.Max(0, Math.Min(sourceRect.X, destinationX));
-            int cropTop = -Math.Max(0, Math.Min(sourceRect.Y, destinationY));
+            int cropLeft = Math.Max(0, -Math.Min(sourceRect.X, destinationX));
+            int cropTop = Math.Max(0, -Math.Min(sourceRect.Y, destinationY));
             // The overhang past the right edge of either the destination or the source. For
             // example, destination width 100, destinationX 80 and a source width of 50 give 80 -
             // 50 = 30, leaving 20 pixels.
@@ -1719,7 +1725,10 @@ namespace System.Windows.Media.Imaging
                     if (isConverted)
                     {
                         Calretec.Imaging.Memory.MemoryUtil.CopyUnmanagedMemory(ptr, src2Buffer, stride);
-                        bmp2.CopyPixels(rect, src, bufferedBitmap.Stride, 0);
+                        bmp2 = new FormatConvertedBitmap(
+                            BitmapSource.Create(bufferedBitmap.PixelWidth, 1, 96, 96, destinationFormat, null, src2Buffer, stride + 64, stride + 64),
+                            bufferedBitmap.Format, null, 0.5);
+                        bmp2.CopyPixels(new Int32Rect(0, 0, rect.Width, 1), src, bufferedBitmap.Stride, bufferedBitmap.Stride);
                     }
                     else
                     {
@@ -1742,7 +1751,10 @@ namespace System.Windows.Media.Imaging
                     if (isConverted)
                     {
                         Calretec.Imaging.Memory.MemoryUtil.CopyUnmanagedMemory(ptr, src2Buffer, stride);
-                        bmp2.CopyPixels(rect, src, bufferedBitmap.Stride, 0);
+                        bmp2 = new FormatConvertedBitmap(
+                            BitmapSource.Create(bufferedBitmap.PixelWidth, 1, 96, 96, destinationFormat, null, src2Buffer, stride + 64, stride + 64),
+                            bufferedBitmap.Format, null, 0.5);
+                        bmp2.CopyPixels(new Int32Rect(0, 0, rect.Width, 1), src, bufferedBitmap.Stride, bufferedBitmap.Stride);
                     }
                     else
                     {
@@ -1764,6 +1776,7 @@ namespace System.Windows.Media.Imaging
             }
 
             handle.Free();
+            Marshal.FreeHGlobal(src2Buffer);
         }
 
         public static void ForEachRow(this BitmapSource bitmapSource, Action<BitmapRowData> action, BitmapRowAccess access = BitmapRowAccess.Read)
@@ -2325,14 +2338,17 @@ namespace System.Windows.Media.Imaging
                     if (predicate(buffer[x]))
                     {
                         d = 0;
-                        // Neighbours already visited are up-left, up and up-right. On the first
-                        // row only the left neighbour counts. Each found label is kept in
+                        // Neighbours already visited are left, up-left, up and up-right. On the
+                        // first row only the left neighbour counts. Each found label is kept in
                         // neighborLabels, and d counts them.
                         if (y > 0)
                         {
                             if (x > 0)
                             {
                                 neighborLabels[d] = labelArray[x - 1, y - 1];
+                                if (neighborLabels[d] != -1) { ++d; }
+
+                                neighborLabels[d] = labelArray[x - 1, y];
                                 if (neighborLabels[d] != -1) { ++d; }
                             }
 
@@ -2400,7 +2416,9 @@ namespace System.Windows.Media.Imaging
 
             public Label GetRoot()
             {
-                return _parent;
+                Label root = this;
+                while (root._parent != root) { root = root._parent; }
+                return root;
             }
 
             public void SetParent(Label parent)
