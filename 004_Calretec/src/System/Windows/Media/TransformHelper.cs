@@ -438,7 +438,7 @@ public static class TransformHelper
 
         // The applied change is a local matrix: scale on the diagonal, with skew tangents weighted
         // by the other axis's scale.
-        Matrix newMatrix = new Matrix(appliedScale.X, appliedSkew.X * appliedScale.Y, appliedSkew.Y * appliedScale.X, appliedScale.Y, 0, 0);
+        Matrix newMatrix = new Matrix(appliedScale.X, appliedSkew.Y * appliedScale.X, appliedSkew.X * appliedScale.Y, appliedScale.Y, 0, 0);
 
         Vector scaledVector = fixedPoint - origin;
         // The fixed point relative to origin is moved by the applied change, and the difference is
