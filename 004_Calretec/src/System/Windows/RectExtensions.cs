@@ -178,7 +178,7 @@ namespace System.Windows
             // Scaling is applied about rect's location before the translate, so the scaled rect's
             // top-left stays put and the shift then moves it.
             matrix.ScaleAt (scaleX, scaleY, rect.Location.X, rect.Location.Y);
-            matrix.Translate (shiftX, shiftY);
+            matrix.Translate (targetRect.X + shiftX, targetRect.Y + shiftY);
             return new Rect (targetRect.X + rect.X + shiftX, targetRect.Y + rect.Y + shiftY,
                 destSize.Width, destSize.Height);
         }
