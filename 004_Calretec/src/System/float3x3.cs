@@ -168,7 +168,7 @@ public partial struct float3x3 : IFormattable
         {
             // Detection of user-set identity matrix
             _type = MatrixTypes.None;
-            if (_m21 != 0 || _m12 != 0)
+            if (_m21 != 0 || _m12 != 0 || _m13 != 0 || _m23 != 0 || _m33 != 1)
             {
                 _type = MatrixTypes.Unknown;
                 return;
@@ -486,9 +486,6 @@ public partial struct float3x3 : IFormattable
             skewMatrix.Skew(skewX, skewY);
             skewMatrix.Translate(centerX, centerY);
             this = skewMatrix * this;
-
-            // Post matrix is just a simple translation, so it is cheaper to just do explicitly
-            Translate(centerX, centerY);
         }
 
 
@@ -1106,6 +1103,10 @@ public partial struct float3x3 : IFormattable
                 else
                 {
                     _m11 = value;
+                    if (_type != MatrixTypes.Unknown)
+                    {
+                        _type |= MatrixTypes.Scaling;
+                    }
                 }
             }
         }
@@ -1614,6 +1615,10 @@ public partial struct float3x3 : IFormattable
 
                 case MatrixTypes.Scaling:
                     {
+                        if (_m11 == 0 || _m22 == 0)
+                        {
+                            return false;
+                        }
                         _m11 = 1.0f / _m11;
                         _m22 = 1.0f / _m22;
                         break;
@@ -1621,6 +1626,10 @@ public partial struct float3x3 : IFormattable
 
                 case MatrixTypes.Scaling | MatrixTypes.Translate:
                     {
+                        if (_m11 == 0 || _m22 == 0)
+                        {
+                            return false;
+                        }
                         _m11 = 1.0f / _m11;
                         _m22 = 1.0f / _m22;
                         // _m11 and _m22 are already inverted at this point, so the offsets use the
