@@ -105,8 +105,8 @@ internal sealed class ExifTagTable : Hashtable
 		Add(37500, new ExifTag(0x927C, "MakerNote", Tags.MakerNote));
 		Add(37510, new ExifTag(0x9286, "UserComment", Tags.UserComment));
 		// The label key keeps its own spelling, and it must match the resource as it stands.
-		Add(42035, new ExifTag(0xA431, "LensManufacturer", Tags.LensManufactor));
-		Add(42036, new ExifTag(0xA432, "LensModel", Tags.LensModel));
+		Add(42035, new ExifTag(0xA433, "LensManufacturer", Tags.LensManufactor));
+		Add(42036, new ExifTag(0xA434, "LensModel", Tags.LensModel));
 		Add(18246, new ExifTag(0x4746, "Rating", Tags.Rating));
 		// These two ids have no named label, so the literal text is used instead of a translated
 		// one.
