@@ -59,11 +59,13 @@ namespace GraphicProcessor
             // The back buffer may only be written while locked. AddDirtyRect must come before
             // Unlock.
             bitmap.Lock();
-            System.Buffer.MemoryCopy(
-                (void*)raster.Pointer,
-                (void*)bitmap.BackBuffer,
-                bitmap.BackBufferStride * raster.Height,
-                raster.Stride * raster.Height);
+            int rowBytes = Math.Min(raster.Stride, bitmap.BackBufferStride);
+            for (int y = 0; y < raster.Height; y++)
+                System.Buffer.MemoryCopy(
+                    (byte*)raster.Pointer + (long)y * raster.Stride,
+                    (byte*)bitmap.BackBuffer + (long)y * bitmap.BackBufferStride,
+                    bitmap.BackBufferStride,
+                    rowBytes);
 
             bitmap.AddDirtyRect(new Int32Rect(0, 0, raster.Width, raster.Height));
             bitmap.Unlock();
