@@ -114,6 +114,7 @@ public sealed partial class WpfApplication : System.Windows.Application
     {
         if (e.Exception is OperationCanceledException)
         {
+            e.Handled = true;
             return;
         }
 
