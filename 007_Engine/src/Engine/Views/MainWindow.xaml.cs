@@ -988,6 +988,10 @@ namespace Engine.Views
                 {
                     executable = AppEnvironment.PhotoMaximizerPath;
                 }
+                else if ((String) e.Parameter == "PhotoDenoise")
+                {
+                    executable = AppEnvironment.PhotoDenoisePath;
+                }
                 else if (e.Parameter is String)
                 {
                     var toolName = (String) e.Parameter;
