@@ -7,7 +7,7 @@ namespace uStorage.Data.Albums
     public sealed class HDRAlbum : QueryAlbum, ITreeNodeItemsCount
     {
         /// <summary>
-        /// This hides AlbumType.Type from the base class, and the constructor sets only this copy.
+        /// This hides AlbumType.Type from the base class, and the constructor sets both copies.
         /// </summary>
         [ProtoMember(1)]
         public AlbumType Type;
@@ -15,6 +15,7 @@ namespace uStorage.Data.Albums
         public HDRAlbum()
         {
             Type = AlbumType.Camera;
+            base.Type = AlbumType.Camera;
         }
     }
 }
