@@ -9,7 +9,7 @@ namespace uStorage.Data
 {
     /// <summary>
     /// Because the constructor is skipped on load, FailedToImport stays null for records that never
-    /// stored it, while _Conditions is filled only from the stream.
+    /// stored it, while _Conditions is filled from the stream, or set to an empty list after load.
     /// </summary>
     [ProtoContract(SkipConstructor = true)]
     public sealed partial class LiveAlbum : Album, IDBObjectClonable, ITreeNode
@@ -61,6 +61,12 @@ namespace uStorage.Data
         internal void SetLastUpdateIncrease(int li)
         {
             _LastUpdateIncrease = li;
+        }
+
+        protected internal override void AfterLoad()
+        {
+            if (_Conditions == null)
+                _Conditions = new List<LiveAlbumCondition>();
         }
     }
 }
