@@ -15,7 +15,7 @@ namespace uStorage.Data
     {
         /// <summary>
         /// The constructor is skipped on load, so these initializers apply only to new albums. The
-        /// persisted conditions list therefore comes back null for an album that had no conditions.
+        /// persisted conditions list is recreated after load for an album that had no conditions.
         /// </summary>
         [ProtoBuf.ProtoMember(1)] internal int cashedFileCount = 0;
         public int CashedFileCount => cashedFileCount;
@@ -41,6 +41,12 @@ namespace uStorage.Data
         /// </summary>
         public IEnumerable<SmartAlbumCondition> Conditions => conditions;
 
+        protected internal override void AfterLoad()
+        {
+            if (conditions == null)
+                conditions = new List<SmartAlbumCondition>();
+        }
+
         internal void AddCondition(SmartAlbumCondition condition)
         {
             conditions.Add(condition);
@@ -52,8 +58,6 @@ namespace uStorage.Data
         /// </summary>
         internal void SetConditions(List<SmartAlbumCondition> newConditions)
         {
-            // An album loaded without conditions has no list (see above).
-            conditions ??= new List<SmartAlbumCondition>();
             conditions.Clear();
             conditions.AddRange(newConditions.ToArray());
         }
