@@ -340,7 +340,7 @@ namespace uStorage
         public TreeNodeNumber GetTreeNodeNumber(ITreeNodeItemsCount obj)
         {
             TreeNodeNumber number = null;
-            if (obj is EventSet)
+            if (obj is EventSet && !(obj is EventSet_LastImport))
             {
                 number = new TreeNodeNumber
                 {
@@ -489,7 +489,7 @@ namespace uStorage
                 // for "C:\", then "C:\A\", then "C:\A\B\".
                 path += a + @"\";
                 node = root.Nodes.Select(f => (VirtualFolderNode)f)
-                    .FirstOrDefault(a => a.Object.Equals(path));
+                    .FirstOrDefault(a => a.Object.Equals(path) || (IsUNC && a.Object.Equals(path.TrimEnd('\\'))));
 
                 if (node == null)
                 {
