@@ -102,7 +102,7 @@ namespace uStorage
                 IEnumerable<FirstPath> temp = Library.Index.IdsByName.Where(x =>
                 {
                     // A prefix match takes in the folder itself and every folder nested under it.
-                    return x.Key.StartsWith(searchText);
+                    return x.Key == searchText || x.Key.StartsWith(searchText + "\\");
                 }).Select(x => FirstPath_ID_In_FirstPathDict(x.Value));
                 return Folders_GetPicturesByFirstPath(temp.ToList()).Values.SelectMany(x => x).Cast<IThumbObject>().ToList();
             }
