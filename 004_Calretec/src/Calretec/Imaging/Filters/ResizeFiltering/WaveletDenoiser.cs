@@ -129,7 +129,7 @@ public static class WaveletDenoiser
 		{
 			for (int x = width - 1; x > -1; x--)
 			{
-				// Sums each 2x2 block; the later multiply by 0.25 turns the sum into a mean.
+				// Sums each 2x2 block; the later division by its pixel count turns the sum into a mean.
 				reduced[y >> 1][x >> 1] += pixels[y * width + x];
 			}
 		}
@@ -137,7 +137,10 @@ public static class WaveletDenoiser
 		{
 			for (int column = halfWidth - 1; column > -1; column--)
 			{
-				reduced[row][column] *= 0.25f;
+				// Cells past the image repeat the nearest filled cell.
+				int sy = Math.Min(row, height - 1 >> 1);
+				int sx = Math.Min(column, width - 1 >> 1);
+				reduced[row][column] = reduced[sy][sx] * (1f / (Math.Min(2, height - 2 * sy) * Math.Min(2, width - 2 * sx)));
 			}
 		}
 		// The upsampled grid is at least (width + 1) by (height + 1), so lowPass[y][x] is always
