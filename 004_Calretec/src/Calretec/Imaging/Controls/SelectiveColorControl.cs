@@ -190,8 +190,6 @@ public class SelectiveColorControl : Control {
 		}
 		bmp.AddDirtyRect(new(0, 0, bmp.PixelWidth, bmp.PixelHeight));
 		bmp.Unlock();
-		// The bitmap is rebuilt only on size changes, so setting MaxSaturation alone does not
-		// recolour the wheel.
 		Background = new ImageBrush(bmp);
 		OnPositionChanged(0, 0);
 	}
@@ -299,5 +297,8 @@ public class SelectiveColorControl : Control {
 		set => SetValue(MaxSaturationProperty, value);
 	}
 
-	protected virtual void OnMaxSaturationChanged(double oldValue, double newValue) => UpdateGeometry();
+	protected virtual void OnMaxSaturationChanged(double oldValue, double newValue) {
+		Update();
+		UpdateGeometry();
+	}
 }
