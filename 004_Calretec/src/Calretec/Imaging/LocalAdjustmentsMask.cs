@@ -318,8 +318,8 @@ namespace Calretec.Imaging
 
 
         /// <summary>
-        /// The result is a per-pixel sum capped at 255, with the other image's channel copied into
-        /// a clone-sized buffer. The loop treats each pixel as one byte.
+        /// The result is a per-pixel sum capped at the full value, with the other image's channel
+        /// copied into a clone-sized buffer.
         /// </summary>
         public unsafe void FillUnion(BitmapSource bitmapSource, Channel channel)
         {
@@ -331,21 +331,16 @@ namespace Calretec.Imaging
             // The clone gives a buffer with the same size and stride as this mask to hold the
             // channel copy.
             bitmapSource.CopyChannelPixels(channel, other.Buffer, this.BufferSize(), this.BufferStride());
-            byte* p1 = (byte*)this.Buffer;
-            byte* p2 = (byte*)other.Buffer;
 
             bool all0 = true;
             bool all1 = true;
-            int n = this.PixelWidth * this.PixelHeight;
-            while (n-- > 0)
+            CombineRows(other.Buffer, (a, b) =>
             {
-                *p1 = (byte)Math.Min(255, *p1 + *p2);
-                all1 = all1 && *p1 == 255;
-                all0 = all0 && *p1 == 0;
-
-                p1++;
-                p2++;
-            }
+                uint r = Math.Min(maxValue, a + b);
+                all1 = all1 && r == maxValue;
+                all0 = all0 && r == 0;
+                return r;
+            });
 
             this.flags = Flags.IsMask;
             this.AddDirtyRect(new Int32Rect(0, 0, PixelWidth, PixelHeight));
