@@ -37,7 +37,7 @@ namespace Calretec.Imaging.SpacialFiltering
 			Int32Rect region = regionOfInterest.HasValue ? regionOfInterest.Value : new Int32Rect(0, 0, sourceData.PixelWidth, sourceData.PixelHeight);
 			byte* pixel = buffer + region.X * bytesPerPixel + region.Y * stride;
 			int rowPadding = (sourceData.PixelWidth - region.Width) * bytesPerPixel;
-			int pixelSize = (sourceData.Format.HasAlpha() ? 4 : 3);
+			int pixelSize = bytesPerPixel;
 			if (binaryMask != null)
 			{
 				for (int i = 0; i < region.Height; i++)
@@ -97,7 +97,7 @@ namespace Calretec.Imaging.SpacialFiltering
 			Int32Rect region = regionOfInterest.HasValue ? regionOfInterest.Value : new Int32Rect(0, 0, sourceData.PixelWidth, sourceData.PixelHeight);
 			byte* pixel = buffer + region.X * bytesPerPixel + region.Y * stride;
 			int rowPadding = (sourceData.PixelWidth - region.Width) * bytesPerPixel;
-			int pixelSize = (sourceData.Format.HasAlpha() ? 4 : 3);
+			int pixelSize = bytesPerPixel;
 			if (binaryMask != null)
 			{
 				for (int i = 0; i < region.Height; i++)

@@ -65,8 +65,8 @@ public class SplitToningFilter : OperatorBase
         // 100, region width 60, 4-byte pixels gives 160. It ignores any stride padding beyond
         // PixelWidth * pixelSize.
         int step = (sourceData.PixelWidth - _roi.Width) * pixelSize;
-        // Bytes advanced per pixel in the masked loop: 4 with alpha, 3 without.
-        int maskLineStep = sourceData.Format.HasAlpha() ? 4 : 3;
+        // Bytes advanced per pixel in the masked loop, the format's bytes per pixel.
+        int maskLineStep = pixelSize;
 
         var lookupTable = new PixelBgra32[256];
         ColorHelper.RGBToHSL(240, 0, 0, out float hue, out float saturation, out float luminosity);
@@ -134,7 +134,7 @@ public class SplitToningFilter : OperatorBase
         Int32Rect _roi = regionOfInterest.HasValue ? regionOfInterest.Value : new(0, 0, sourceData.PixelWidth, sourceData.PixelHeight);
         byte* pSource = pBuffer + _roi.X * pixelSize + _roi.Y * bufferStride;
         int step = (sourceData.PixelWidth - _roi.Width) * pixelSize;
-        int maskLineStep = sourceData.Format.HasAlpha() ? 4 : 3;
+        int maskLineStep = pixelSize;
 
         var lookupTable = new PixelBgra32[256];
         ColorHelper.RGBToHSL(240, 0, 0, out float hue, out float saturation, out float luminosity);
