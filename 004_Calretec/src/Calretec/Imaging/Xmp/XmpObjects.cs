@@ -536,7 +536,7 @@ public class XmpSeq<T> : List<T>, IXmpObject where T : IXmpObject
     {
         var value = new BitmapMetadata(XmpStructure.XMP_NAMESPACE_Seq);
         for (var i = 0; i < Count; i++)
-            value.SetQueryIfNotNull("/rdf:li[" + i.ToString() + "]", this[i].GetValue());
+            value.SetQueryIfNotNull("/{ulong=" + i.ToString() + "}", this[i].GetValue());
 
         return !value.Any() ? null : value;
     }
