@@ -11,8 +11,9 @@ namespace uStorage.Data.Albums
 
         public PanoramasAlbum()
         {
-            // Sets only this class's own Type field, which hides the inherited one.
+            // Sets this class's own Type field, which hides the inherited one, and the inherited one.
             Type = AlbumType.Camera;
+            base.Type = AlbumType.Camera;
         }
     }
 }

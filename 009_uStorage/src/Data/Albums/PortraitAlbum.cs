@@ -11,8 +11,9 @@ namespace uStorage.Data.Albums
 
         public PortraitAlbum()
         {
-            // This hides the base Type field, so the base AlbumBase.Type stays unset here.
+            // This hides the base Type field, so the base AlbumBase.Type is set here as well.
             Type = AlbumType.Camera;
+            base.Type = AlbumType.Camera;
         }
     }
 }

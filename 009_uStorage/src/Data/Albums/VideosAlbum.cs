@@ -11,8 +11,9 @@ namespace uStorage.Data.Albums
 
         public VideosAlbum()
         {
-            // Only this hiding Type field is set. The base AlbumBase.Type stays unset.
+            // This hiding Type field is set, and the base AlbumBase.Type as well.
             Type = AlbumType.Camera;
+            base.Type = AlbumType.Camera;
         }
     }
 }
