@@ -23,7 +23,7 @@ namespace Calretec.Imaging.Xmp
         /// </summary>
         public XmpAlt(BitmapMetadata metadata)
         {
-            if (metadata.Format != @"Alt")
+            if (metadata.Format != @"xmpalt")
             {
                 throw new InvalidOperationException("metadata is not an Alt");
             }
@@ -50,7 +50,7 @@ namespace Calretec.Imaging.Xmp
 
         public object GetValue()
         {
-            BitmapMetadata bm = new BitmapMetadata(@"Alt");
+            BitmapMetadata bm = new BitmapMetadata(@"xmpalt");
 
             foreach (KeyValuePair<string, T> item in this)
             {

@@ -16,7 +16,7 @@ namespace Calretec.Imaging.Xmp
 
         public XmpBag(BitmapMetadata metadata)
         {
-            if (metadata.Format != @"Bag" && metadata.Format != @"Seq")
+            if (metadata.Format != @"xmpbag" && metadata.Format != @"xmpseq")
             {
                 throw new InvalidOperationException("metadata is not a Bag neither a Seq");
             }
@@ -48,7 +48,7 @@ namespace Calretec.Imaging.Xmp
 
         public object GetValue()
         {
-            BitmapMetadata bm = new BitmapMetadata(@"Bag");
+            BitmapMetadata bm = new BitmapMetadata(@"xmpbag");
 
             for (int i = 0; i < Count; i++)
             {
