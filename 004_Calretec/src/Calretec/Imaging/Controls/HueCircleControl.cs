@@ -659,6 +659,11 @@ public class HueCircleControl : Control
         center = new Point(grid.ActualWidth * 0.5, grid.ActualHeight * 0.5);
         // The smaller half-dimension is used, so the circle fits a non-square grid.
         radius = Math.Min(center.X, center.Y);
+        if (grid.ActualWidth <= 0.0 || grid.ActualHeight <= 0.0)
+        {
+            return;
+        }
+
         bitmap = new WriteableBitmap((int)Math.Ceiling(grid.ActualWidth), (int)Math.Ceiling(grid.ActualHeight), 96.0, 96.0, PixelFormats.Bgra32, null);
         bitmap.Lock();
         for (int i = 0; i < bitmap.PixelHeight; i++)

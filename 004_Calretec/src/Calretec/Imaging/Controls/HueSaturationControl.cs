@@ -159,6 +159,10 @@ public class HueSaturationControl : Control
 		// this must run before those give meaningful results.
 		_center = new Point(_grid.ActualWidth * 0.5, _grid.ActualHeight * 0.5);
 		_radius = Math.Min(_center.X, _center.Y);
+		if (_grid.ActualWidth <= 0.0 || _grid.ActualHeight <= 0.0)
+		{
+			return;
+		}
 		// The bitmap is a square sized to the shorter side, rounded up so the wheel fills the
 		// smaller dimension.
 		double size = Math.Ceiling(Math.Min(_grid.ActualWidth, _grid.ActualHeight));
@@ -313,7 +317,7 @@ public class HueSaturationControl : Control
 	}
 	protected virtual void OnMaxSaturationChanged(double oldValue, double newValue)
 	{
-		if (_grid != null && _grid.ActualWidth > 0.0 && _grid.ActualHeight > 0.0)
+		if (_grid != null)
 		{
 			RenderBackground();
 		}
