@@ -445,5 +445,15 @@ public class RedEyeCorrectedBitmap : ChainedBitmap
 	protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
 	{
 		base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
+		RedEyeCorrectedBitmap other = (RedEyeCorrectedBitmap)sourceBitmap;
+		_eyes = other._eyes;
+		_medianRadius = other._medianRadius;
+		_closeRadius = other._closeRadius;
+		_algo = other._algo;
+		_threshold = other._threshold;
+		_showRedness = other._showRedness;
+		_r_b_thresh = other._r_b_thresh;
+		_b_g_thresh = other._b_g_thresh;
+		_red_thresh = other._red_thresh;
 	}
 }
