@@ -165,9 +165,10 @@ namespace Calretec.Imaging.BitmapSources
         {
             base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
 
-            // Only the model reference is copied here; the histograms, sums and T are not.
+            // The model reference and T are copied here; the histograms and sums are not.
             StyleTransferBitmap sourceTransferBitmap = (StyleTransferBitmap)sourceBitmap;
             big = sourceTransferBitmap.big;
+            T = sourceTransferBitmap.T;
         }
     }
 
@@ -241,9 +242,9 @@ namespace Calretec.Imaging.BitmapSources
                         // Pixels with zero alpha keep their Lab values.
                         if (*mskb != 0)
                         {
-                            *lb = (byte)((float)((*lb - LValue) * (LStd / lStdBg)) + lMeanBg).Clamp(0f, 255f);
-                            *ab = (byte)((float)((*ab - aValue) * (aStd / aStdBg)) + aMeanBg).Clamp(0f, 255f);
-                            *bb = (byte)((float)((*bb - bValue) * (bStd / bStdBg)) + bMeanBg).Clamp(0f, 255f);
+                            *lb = (byte)((float)((*lb - LValue) * (lStdBg / LStd)) + lMeanBg).Clamp(0f, 255f);
+                            *ab = (byte)((float)((*ab - aValue) * (aStdBg / aStd)) + aMeanBg).Clamp(0f, 255f);
+                            *bb = (byte)((float)((*bb - bValue) * (bStdBg / bStd)) + bMeanBg).Clamp(0f, 255f);
                         }
                         mskb++;
                         lb++;
@@ -301,6 +302,15 @@ namespace Calretec.Imaging.BitmapSources
         protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
         {
             base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
+
+            StyleTransferBitmap2 sourceTransferBitmap = (StyleTransferBitmap2)sourceBitmap;
+            lStdBg = sourceTransferBitmap.lStdBg;
+            aStdBg = sourceTransferBitmap.aStdBg;
+            bStdBg = sourceTransferBitmap.bStdBg;
+            lMeanBg = sourceTransferBitmap.lMeanBg;
+            aMeanBg = sourceTransferBitmap.aMeanBg;
+            bMeanBg = sourceTransferBitmap.bMeanBg;
+            value = sourceTransferBitmap.value;
         }
     }
 
@@ -374,6 +384,10 @@ namespace Calretec.Imaging.BitmapSources
         protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
         {
             base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
+
+            StyleTransferBitmap3 sourceTransferBitmap = (StyleTransferBitmap3)sourceBitmap;
+            dest = sourceTransferBitmap.dest;
+            value = sourceTransferBitmap.value;
         }
     }
 
