@@ -518,6 +518,10 @@ namespace Calretec.Imaging.BitmapSources
 					SSE.HexaBlur_Rgba128F_SSE2(replication.Buffer, replication.Stride, buffer, stride, maskBuffer + col, maskStride, ref periphery, border, ref borderInImage);
 				}
 			}
+			else
+			{
+				base.CopyPixelsCore(sourceRect, buffer, bufferSize, stride);
+			}
 			replication.Dispose();
 		}
 
@@ -576,6 +580,12 @@ namespace Calretec.Imaging.BitmapSources
 			TiltShiftedBitmap strongBitmap = (TiltShiftedBitmap)sourceBitmap;
 
 			_sigma = strongBitmap._sigma;
+			_mask = strongBitmap._mask;
+			_codePath = strongBitmap._codePath;
+			_radius = strongBitmap._radius;
+			_graduatedFilters = strongBitmap._graduatedFilters == null ? null : new List<GraduatedFilterModel>(strongBitmap._graduatedFilters);
+			_radialFilters = strongBitmap._radialFilters == null ? null : new List<RadialFilterModel>(strongBitmap._radialFilters);
+			_paintFilters = strongBitmap._paintFilters == null ? null : new List<PaintFilterModel>(strongBitmap._paintFilters);
 
 			PrepareKernel();
 		}
