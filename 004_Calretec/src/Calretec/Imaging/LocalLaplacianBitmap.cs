@@ -239,7 +239,7 @@ namespace Calretec.Imaging
 
         protected unsafe override void CopyPixelsCore(Int32Rect sourceRect, nint buffer, int bufferSize, int stride)
         {
-            if (this.CodePath == CodePath.SSE)
+            if (this.CodePath == CodePath.SSE && this.Format.BitsPerPixel == 128)
             {
                 Int32Rect fullRect = new Int32Rect(0, 0, this.PixelWidth, this.PixelHeight);
                 // The region is enlarged by 128 pixels on each side, clipped to the image, so the
@@ -354,8 +354,8 @@ namespace Calretec.Imaging
                             {
                                 // The gray value is scaled to an interpolation index. k1 is
                                 // clamped to interpNum-2 so the table index stays in range.
-                                int t = (int)((double)*gray * (interpNum - 1));
-                                int k0 = t;
+                                float t = (float)((double)*gray * (interpNum - 1));
+                                int k0 = (int)t;
                                 float pos = t - k0;
                                 int k1 = IntHelper.Clamp(k0 + 1, 0, interpNum - 2);
 
@@ -377,8 +377,8 @@ namespace Calretec.Imaging
                             float* gray = (float*)(g[i].Buffer + y * g[i].Stride);
                             for (int x = 0; x < outPyr.PixelWidth; x++, gray++)
                             {
-                                int t = (int)((double)*gray * (interpNum - 1));
-                                int k0 = t;
+                                float t = (float)((double)*gray * (interpNum - 1));
+                                int k0 = (int)t;
                                 float pos = t - k0;
                                 int k1 = IntHelper.Clamp(k0 + 1, 0, interpNum - 2);
 
