@@ -144,5 +144,18 @@ namespace Storage.Tests
             Assert.Equal(new[] { before, imported }.OrderBy(p => p.ObjID), ex.PictureFileParent_FilesWithOutProtected(live).OrderBy(p => p.ObjID));
             Assert.DoesNotContain(elsewhere, ex.PictureFileParent_FilesWithOutProtected(live));
         }
+        [Fact]
+        public void LiveAlbumSavedWithNoConditions_StillTakesImportsAfterReopening()
+        {
+            var db = TestLibrary.CreateNew();
+            var live = db.ExecCommand(new LiveAlbum_CreateNew("Empty"));
+            db.ExecCommand(new LiveAlbum_SetConditions(live, new List<LiveAlbumCondition>()));
+            db.sSaveDB();
+            db = TestLibrary.Reopen();
+
+            var imported = TestPictures.Add(db, "new.jpg", new DateTime(2020, 8, 1));
+
+            Assert.True(db.Executor.IsPictureFileExists(imported.ObjID));
+        }
     }
 }
