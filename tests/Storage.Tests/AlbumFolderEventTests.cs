@@ -124,5 +124,31 @@ namespace Storage.Tests
             db.ExecCommand(new RebuildFoldersTree(true, false));
             Assert.Equal(new[] { "a", "c", "b" }, Shown());
         }
+
+        [Fact]
+        public void FolderContentWithNested_LeavesOutASiblingWhoseNameStartsTheSame()
+        {
+            var db = TestLibrary.CreateNew();
+            var inTrip = TestPictures.Add(db, "1.jpg", new DateTime(2020, 1, 1), folder: "trip");
+            TestPictures.Add(db, "2.jpg", new DateTime(2020, 1, 2), folder: "trip2");
+            db.ExecCommand(new RebuildFoldersTree(true, false));
+            var trip = ((VirtualFolderNode)db.Executor.VirtualFolders).Nodes.Cast<VirtualFolderNode>().Single(n => Path.GetFileName(n.Name) == "trip");
+
+            Assert.Equal(new[] { inTrip }, db.Executor.VirtualFolder_GetContent(trip, true).Cast<PictureFile>());
+        }
+
+        [Fact]
+        public void RemovingAFolderOnDisk_KeepsASiblingWhoseNameStartsTheSame()
+        {
+            var db = TestLibrary.CreateNew();
+            var gone = TestPictures.Add(db, "1.jpg", new DateTime(2020, 1, 1), folder: "trip");
+            var kept = TestPictures.Add(db, "2.jpg", new DateTime(2020, 1, 2), folder: "trip2");
+            db.ExecCommand(new RebuildFoldersTree(true, false));
+            var trip = ((VirtualFolderNode)db.Executor.VirtualFolders).Nodes.Cast<VirtualFolderNode>().Single(n => Path.GetFileName(n.Name) == "trip");
+
+            db.ExecCommand(new RemoveFirstPathCommand(((FirstPath)trip.Object).Path, trip));
+
+            Assert.Equal(new[] { kept }, db.Executor.GetAllFiles());
+        }
     }
 }
