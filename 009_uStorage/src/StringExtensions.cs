@@ -21,4 +21,14 @@ public static class StringExtensions
 
         return result;
     }
+
+    /// <summary>
+    /// Whether the path is the folder itself or lies below it: the match ends at a separator, so
+    /// C:\Pics\Older is not below C:\Pics\Old.
+    /// </summary>
+    public static bool IsFolderOrBelow(this string path, string folder, StringComparison comparison)
+    {
+        return path.StartsWith(folder, comparison)
+               && (folder.EndsWith('\\') || path.Length == folder.Length || path[folder.Length] == '\\');
+    }
 }

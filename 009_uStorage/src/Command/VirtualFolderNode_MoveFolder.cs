@@ -25,7 +25,7 @@ namespace uStorage.Command
 
             // Each FirstPath under the old prefix keeps its tail. Example: old C:\A, new D:\B\A,
             // so C:\A\x becomes D:\B\A\x.
-            foreach (var item in firstpaths.Where(a => a.Path.StartsWith(oldPath) && (a.Path.Length == oldPath.Length || a.Path[oldPath.Length] == '\\')).ToList())
+            foreach (var item in firstpaths.Where(a => a.Path.IsFolderOrBelow(oldPath, StringComparison.CurrentCulture)).ToList())
             {
                 if (item.Path.Length > oldPath.Length)
                 {
@@ -45,7 +45,7 @@ namespace uStorage.Command
                 // rewritten.
                 lock (j.Conditions)
                 {                    
-                    foreach (var router in (j.Conditions as List<LiveAlbumCondition>).Where(a => a.Path.StartsWith(oldPath) && (a.Path.Length == oldPath.Length || a.Path[oldPath.Length] == '\\')).ToList())
+                    foreach (var router in (j.Conditions as List<LiveAlbumCondition>).Where(a => a.Path.IsFolderOrBelow(oldPath, StringComparison.CurrentCulture)).ToList())
                     {
                         if (router.Path.Length > oldPath.Length)
                         {
@@ -62,7 +62,7 @@ namespace uStorage.Command
             string lowerTargetnewpath;
             // The lowered index is rekeyed: each key is rebuilt from the new prefix and lowered
             // again.
-            foreach (string item in executor.Library.Index.IdsByKey.Keys.Where(a => a.StartsWith(oldPath, StringComparison.OrdinalIgnoreCase) && (a.Length == oldPath.Length || a[oldPath.Length] == '\\')).ToList())
+            foreach (string item in executor.Library.Index.IdsByKey.Keys.Where(a => a.IsFolderOrBelow(oldPath, StringComparison.OrdinalIgnoreCase)).ToList())
             {
                 lowerTargetnewpath = item;
                 if (lowerTargetnewpath.Length > oldPath.Length)

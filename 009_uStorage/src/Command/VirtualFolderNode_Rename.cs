@@ -28,7 +28,7 @@ namespace uStorage.Command
             // renamed as well.
             foreach (FirstPath item in executor.Library.Index.ji())
             {
-                if (item.Path.StartsWith(path, StringComparison.OrdinalIgnoreCase) && (item.Path.Length == path.Length || item.Path[path.Length] == '\\'))
+                if (item.Path.IsFolderOrBelow(path, StringComparison.OrdinalIgnoreCase))
                 {
                     if (item.Path.Length > path.Length)
                     {
@@ -50,7 +50,7 @@ namespace uStorage.Command
                 {
                     foreach (LiveAlbumCondition item in obj1.Conditions as List<LiveAlbumCondition>)
                     {
-                        if (item.Path.StartsWith(path, StringComparison.OrdinalIgnoreCase) && (item.Path.Length == path.Length || item.Path[path.Length] == '\\'))
+                        if (item.Path.IsFolderOrBelow(path, StringComparison.OrdinalIgnoreCase))
                         {
                             if (item.Path.Length > path.Length)
                             {
@@ -71,7 +71,7 @@ namespace uStorage.Command
             // loop.
             foreach (string item in executor.Library.Index.IdsByKey.Keys.ToList())
             {
-                if (item.StartsWith(path, StringComparison.OrdinalIgnoreCase) && (item.Length == path.Length || item[path.Length] == '\\'))
+                if (item.IsFolderOrBelow(path, StringComparison.OrdinalIgnoreCase))
                 {
                     lowerpath = item;
                     if (lowerpath.Length > path.Length)
