@@ -332,15 +332,7 @@ namespace Calretec.Imaging
             // channel copy.
             bitmapSource.CopyChannelPixels(channel, other.Buffer, this.BufferSize(), this.BufferStride());
 
-            bool all0 = true;
-            bool all1 = true;
-            CombineRows(other.Buffer, (a, b) =>
-            {
-                uint r = Math.Min(maxValue, a + b);
-                all1 = all1 && r == maxValue;
-                all0 = all0 && r == 0;
-                return r;
-            });
+            CombineRows(other.Buffer, (a, b) => Math.Min(maxValue, a + b));
 
             this.flags = Flags.IsMask;
             this.AddDirtyRect(new Int32Rect(0, 0, PixelWidth, PixelHeight));
@@ -364,15 +356,7 @@ namespace Calretec.Imaging
 
             bitmapSource.CopyChannelPixels(channel, other.Buffer, this.BufferSize(), this.BufferStride());
 
-            bool all0 = true;
-            bool all1 = true;
-            CombineRows(other.Buffer, (a, b) =>
-            {
-                uint r = a > b ? a - b : 0;
-                all1 = all1 && r == maxValue;
-                all0 = all0 && r == 0;
-                return r;
-            });
+            CombineRows(other.Buffer, (a, b) => a > b ? a - b : 0);
 
             this.AddDirtyRect(new Int32Rect(0, 0, PixelWidth, PixelHeight));
             other.Unlock(); 
@@ -396,15 +380,7 @@ namespace Calretec.Imaging
 
             bitmapSource.CopyChannelPixels(channel, other.Buffer, this.BufferSize(), this.BufferStride());
 
-            bool all0 = true;
-            bool all1 = true;
-            CombineRows(other.Buffer, (a, b) =>
-            {
-                uint r = (uint)((double)a * b / maxValue);
-                all1 = all1 && r == maxValue;
-                all0 = all0 && r == 0;
-                return r;
-            });
+            CombineRows(other.Buffer, (a, b) => (uint)((double)a * b / maxValue));
 
             this.AddDirtyRect(new Int32Rect(0, 0, PixelWidth, PixelHeight)); 
             other.Unlock();
