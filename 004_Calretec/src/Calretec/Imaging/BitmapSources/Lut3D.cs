@@ -18,13 +18,11 @@ namespace Calretec.Imaging.BitmapSources;
 /// </summary>
 public class Lut3D : DisposableObject {
     readonly char[] separators = new char[] { ' ' };
-    readonly Regex cubeRegex = new(@"\s*TITLE\s+\x22?(.*)");
 
     readonly Regex lut3DSizeRegex = new(@"\s*LUT_3D_SIZE\s+(\d+)");
     readonly Regex lut1DInputRangeRegex = new(@"\s*LUT_1D_INPUT_RANGE\s+([0-9\.-]+)\s+([0-9\.-]+)");
 
     readonly Regex domainMinRegex = new(@"\s*DOMAIN_MIN\s+([0-9\.-]+)\s+([0-9\.-]+)\s+([0-9\.-]+)");
-    readonly Regex imageRegex = new(@"\s*#");
 
     float3 domainMin = new(0, 0, 0);
     float3 domainMax = new(1, 1, 1);
