@@ -41,7 +41,7 @@ namespace GraphicProcessor {
         }
         
         internal override void ExecuteCore() {
-            this.Result = ExcludedNames.dt(this);
+            this.Result = PictureDecoder.Decode(this);
         }
         
         /// <summary>

@@ -11,7 +11,7 @@ using uCoreServices.FAL;
 /// <summary>
 /// Decodes a picture for a thumbnail or for viewing, through the Windows imaging codecs (WPF).
 /// </summary>
-internal static class ExcludedNames
+internal static class PictureDecoder
 {
 	/// <summary>
 	/// Decodes the first frame (for RAW files the embedded preview unless a full decode is asked),
@@ -21,7 +21,7 @@ internal static class ExcludedNames
 	/// stream (OutputToStream) or as a frozen bitmap. The embedded colour profile goes to
 	/// Output.IccProfile.
 	/// </summary>
-	internal static ResultCode dt(GraphicCmd_PyramidDecode cmd)
+	internal static ResultCode Decode(GraphicCmd_PyramidDecode cmd)
 	{
 		GraphicCmd_PyramidDecode.InputParams input = cmd.Input;
 		if (input?.FilePath == null || !input.FilePath.Exists)
