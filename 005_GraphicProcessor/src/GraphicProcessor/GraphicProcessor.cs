@@ -162,7 +162,7 @@ namespace GraphicProcessor {
                     FilePath = fileInfoExt,
                     FileStream = stream
                 };
-                PredicateCache.bz(readCommand);
+                MetadataReads.Read(readCommand);
                 // A nonzero result from the inner read marks the command as failed. The outputs
                 // below are still copied, so they may hold partial data.
                 if ((readCommand.Result != 0)) {
@@ -237,7 +237,7 @@ namespace GraphicProcessor {
             // failure.
             this.Result = ResultCode.FailedToRead;
             this.Output.Metadata = new MetaData_GeneralItem();
-            MetaData_GeneralItem tmpItem = PredicateCache.pg(new FileInfoExt(this.Input.FilePath));
+            MetaData_GeneralItem tmpItem = MetadataReads.ReadSidecar(new FileInfoExt(this.Input.FilePath));
             if ((tmpItem != null)) {
                 // Only rating, keywords, description and caption are copied. Every other field of
                 // the returned item is dropped.
