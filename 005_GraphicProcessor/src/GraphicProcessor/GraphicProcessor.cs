@@ -291,8 +291,8 @@ namespace GraphicProcessor {
         public IEnumerable<MetadataExtractor.Directory> MakerNotes;
         
         public void Execute() {
-            FaceFilterCache handler = new FaceFilterCache();
-            handler.eu(this);
+            FileMetadata handler = new FileMetadata();
+            handler.Read(this);
         }
     }
 }
@@ -355,8 +355,8 @@ namespace GraphicProcessor {
                 c.Result = ResultCode.FailedToRead;
                 return;
             }
-            FaceFilterCache handler = new FaceFilterCache();
-            handler.eu(c);
+            FileMetadata handler = new FileMetadata();
+            handler.RotateFile(c);
         }
         
         public class InputParams {
@@ -580,8 +580,8 @@ namespace GraphicProcessor {
                 c.Result = GraphicProcessor.Commands.ResultCode.FailedToRead;
                 return;
             }
-            FaceFilterCache handler = new FaceFilterCache();
-            handler.eu(c);
+            FileMetadata handler = new FileMetadata();
+            handler.WriteDate(c);
         }
         
         public class InputParams {
@@ -782,8 +782,8 @@ namespace GraphicProcessor {
                 c.Result = GraphicProcessor.Commands.ResultCode.FailedToRead;
                 return;
             }
-            FaceFilterCache handler = new FaceFilterCache();
-            handler.eu(c);
+            FileMetadata handler = new FileMetadata();
+            handler.WriteKeywords(c);
         }
         
         public class InputParams {

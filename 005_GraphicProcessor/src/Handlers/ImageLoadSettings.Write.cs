@@ -28,7 +28,7 @@ internal sealed partial class ImageLoadSettings
 	{
 		bool hasPosition = gps != null && gps.Latitude != null && gps.Longitude != null;
 		FileInfoExt fi = new FileInfoExt(path);
-		if (!FaceFilterCache.IsJpegOrTiff(fi))
+		if (!FileMetadata.IsJpegOrTiff(fi))
 		{
 			XmlNodeCache.UpdateSidecar(fi, xmp =>
 			{
@@ -87,7 +87,7 @@ internal sealed partial class ImageLoadSettings
 	internal static void RemoveIptcAndGps(string path, bool iptc, bool gps)
 	{
 		FileInfoExt fi = new FileInfoExt(path);
-		if (FaceFilterCache.IsJpegOrTiff(fi))
+		if (FileMetadata.IsJpegOrTiff(fi))
 		{
 			Edit(path, (tag, xmp) =>
 			{

@@ -1,6 +1,6 @@
 using GraphicProcessor.Exif;
 
-internal sealed partial class FaceFilterCache
+internal sealed partial class FileMetadata
 {
 	private static readonly ExifTagTable Labels = new ExifTagTable();
 

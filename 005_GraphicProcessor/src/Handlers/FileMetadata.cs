@@ -22,14 +22,14 @@ using Directory = MetadataExtractor.Directory;
 /// Reads the metadata of a file (MetadataExtractor) and does the file-level metadata edits
 /// (rotation, date, keywords and faces).
 /// </summary>
-internal sealed partial class FaceFilterCache
+internal sealed partial class FileMetadata
 {
 	/// <summary>
 	/// Reads FileStream (or else the file at FilePath): the general item, the EXIF tags, the maker
 	/// note directories, and for a video the video item. A failed read sets FailedToRead and
 	/// Exception.
 	/// </summary>
-	internal void eu(GraphicCmd_ReadMetadata c)
+	internal void Read(GraphicCmd_ReadMetadata c)
 	{
 		Stream stream = c.FileStream;
 		bool ownStream = stream == null;
@@ -63,7 +63,7 @@ internal sealed partial class FaceFilterCache
 	/// Turns the picture by changing its orientation flag (the pixels stay as they are): in the
 	/// file for JPEG and TIFF, in the XMP sidecar for other formats.
 	/// </summary>
-	internal void eu(GraphicCmd_RotateFile c) =>
+	internal void RotateFile(GraphicCmd_RotateFile c) =>
 		Write(c, () => c.Input.FilePath,
 			file =>
 			{
@@ -81,7 +81,7 @@ internal sealed partial class FaceFilterCache
 	/// Writes Metadata.EXIF_TimeDigitized as the date taken (EXIF DateTimeOriginal and
 	/// DateTimeDigitized) for JPEG and TIFF, or into the XMP sidecar for other formats.
 	/// </summary>
-	internal void eu(GraphicCmd_WriteDate c) =>
+	internal void WriteDate(GraphicCmd_WriteDate c) =>
 		Write(c, () => c.Input.FilePath,
 			file =>
 			{
@@ -96,7 +96,7 @@ internal sealed partial class FaceFilterCache
 	/// Writes Metadata.IPTC_Keywords (and, with WriteFaces, Metadata.Faces) into a JPEG or TIFF, or
 	/// into the XMP sidecar for other formats.
 	/// </summary>
-	internal void eu(GraphicCmd_WriteKeywords c)
+	internal void WriteKeywords(GraphicCmd_WriteKeywords c)
 	{
 		MetaData_GeneralItem meta = c.Input.Metadata;
 		Write(c, () => c.Input.FilePath,
