@@ -534,7 +534,7 @@ namespace GraphicProcessor {
             }
             else {
                 try {
-                    XmlNodeCache.hd(new FileInfoExt(this.FilePath), this.Metadata, null, Size.Empty);
+                    XmpMetadata.WriteSidecar(new FileInfoExt(this.FilePath), this.Metadata, null, Size.Empty);
                 }
                 catch (Exception ex) {
                     this.Exception = ex;
@@ -637,7 +637,7 @@ namespace GraphicProcessor {
             }
             else {
                 try {
-                    XmlNodeCache.hd(new FileInfoExt(this.FilePath), this.Metadata, null, Size.Empty);
+                    XmpMetadata.WriteSidecar(new FileInfoExt(this.FilePath), this.Metadata, null, Size.Empty);
                 }
                 catch (Exception ex) {
                     this.Exception = ex;
@@ -681,7 +681,7 @@ namespace GraphicProcessor {
             // other supported formats leave Result unset here.
             if ((fileFormat == uCoreServices.Enumerations.BinaryFormat.JPG)) {
                 try {
-                    XmlNodeCache.hd(this.FilePath, this.Faces);
+                    XmpMetadata.WritePeopleTags(this.FilePath, this.Faces);
                 }
                 catch (Exception ex) {
                     this.Exception = ex;
@@ -692,7 +692,7 @@ namespace GraphicProcessor {
                 try {
                     // For video, Size is passed along with the faces. The general metadata
                     // argument is null on this path.
-                    XmlNodeCache.hd(fileInfoExt, null, this.Faces, this.Size);
+                    XmpMetadata.WriteSidecar(fileInfoExt, null, this.Faces, this.Size);
                 }
                 catch (Exception ex) {
                     this.Exception = ex;
@@ -843,7 +843,7 @@ namespace GraphicProcessor {
             }
             else {
                 try {
-                    XmlNodeCache.hd(new FileInfoExt(this.FilePath), this.Metadata, null, Size.Empty);
+                    XmpMetadata.WriteSidecar(new FileInfoExt(this.FilePath), this.Metadata, null, Size.Empty);
                 }
                 catch (Exception ex) {
                     this.Exception = ex;

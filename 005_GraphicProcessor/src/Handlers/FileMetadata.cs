@@ -108,14 +108,14 @@ internal sealed partial class FileMetadata
 			},
 			xmp =>
 			{
-				XmlNodeCache.WriteGeneral(xmp, meta);
+				XmpMetadata.WriteGeneral(xmp, meta);
 				if (c.Input.WriteFaces)
-					XmlNodeCache.WriteRegions(xmp, meta.Faces ?? new List<MetaData_Face>(), new Size(meta.Width, meta.Height));
+					XmpMetadata.WriteRegions(xmp, meta.Faces ?? new List<MetaData_Face>(), new Size(meta.Width, meta.Height));
 			},
 			fi =>
 			{
 				if (c.Input.WriteFaces && FAL.GetFileFormat(fi) == BinaryFormat.JPEG)
-					XmlNodeCache.hd(fi.FullName, meta.Faces);
+					XmpMetadata.WritePeopleTags(fi.FullName, meta.Faces);
 			});
 	}
 
@@ -139,7 +139,7 @@ internal sealed partial class FileMetadata
 				afterFile?.Invoke(fi);
 			}
 			else
-				XmlNodeCache.UpdateSidecar(fi, inSidecar);
+				XmpMetadata.UpdateSidecar(fi, inSidecar);
 			c.Result = ResultCode.Succesfull;
 		}
 		catch (Exception ex)
@@ -227,7 +227,7 @@ internal sealed partial class FileMetadata
 
 		if (xmp != null)
 		{
-			XmlNodeCache.ReadGeneral(xmp, item);
+			XmpMetadata.ReadGeneral(xmp, item);
 			item.EXIF.SoftwareUsed = xmp.GetPropertyString(XmpConstants.NsXmp, "CreatorTool") ?? string.Empty;
 			MetaData_IPTC place = new MetaData_IPTC
 			{
@@ -239,8 +239,8 @@ internal sealed partial class FileMetadata
 			};
 			if (!place.IsEmpty())
 				item.IPTC = place;
-			item.Faces = XmlNodeCache.ReadRegions(xmp);
-			item.Panorama = xmp.DoesPropertyExist(XmlNodeCache.NsGPano, "ProjectionType");
+			item.Faces = XmpMetadata.ReadRegions(xmp);
+			item.Panorama = xmp.DoesPropertyExist(XmpMetadata.NsGPano, "ProjectionType");
 		}
 		if (item.IPTC != null && item.IPTC.IsEmpty())
 			item.IPTC = null;

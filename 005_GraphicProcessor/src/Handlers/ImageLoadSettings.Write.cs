@@ -30,7 +30,7 @@ internal sealed partial class ImageLoadSettings
 		FileInfoExt fi = new FileInfoExt(path);
 		if (!FileMetadata.IsJpegOrTiff(fi))
 		{
-			XmlNodeCache.UpdateSidecar(fi, xmp =>
+			XmpMetadata.UpdateSidecar(fi, xmp =>
 			{
 				if (iptc != null)
 					SetPlace(xmp, iptc);
@@ -102,7 +102,7 @@ internal sealed partial class ImageLoadSettings
 			});
 			return;
 		}
-		XmlNodeCache.UpdateSidecar(fi, xmp =>
+		XmpMetadata.UpdateSidecar(fi, xmp =>
 		{
 			if (iptc)
 			{

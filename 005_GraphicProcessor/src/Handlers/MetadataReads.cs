@@ -10,5 +10,5 @@ internal static class MetadataReads
 	internal static void Read(GraphicCmd_ReadMetadata c) => new FileMetadata().Read(c);
 
 	/// <summary>The fields of the file's XMP sidecar, or null when it has none.</summary>
-	internal static MetaData_GeneralItem ReadSidecar(FileInfoExt fi) => XmlNodeCache.ReadSidecar(fi);
+	internal static MetaData_GeneralItem ReadSidecar(FileInfoExt fi) => XmpMetadata.ReadSidecar(fi);
 }

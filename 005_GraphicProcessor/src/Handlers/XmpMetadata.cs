@@ -13,7 +13,7 @@ using XmpCore.Options;
 /// general fields and face regions inside an XMP tree, and the People Tags of a JPEG (written
 /// through the Windows codecs).
 /// </summary>
-internal static class XmlNodeCache
+internal static class XmpMetadata
 {
 	internal const string NsMwgRs = "http://www.metadataworkinggroup.com/schemas/regions/";
 	internal const string NsStArea = "http://ns.adobe.com/xmp/sType/Area#";
@@ -23,7 +23,7 @@ internal static class XmlNodeCache
 	internal const string NsMPReg = "http://ns.microsoft.com/photo/1.2/t/Region#";
 	internal const string NsGPano = "http://ns.google.com/photos/1.0/panorama/";
 
-	static XmlNodeCache()
+	static XmpMetadata()
 	{
 		IXmpSchemaRegistry registry = XmpMetaFactory.SchemaRegistry;
 		registry.RegisterNamespace(NsMwgRs, "mwg-rs");
@@ -39,7 +39,7 @@ internal static class XmlNodeCache
 	/// Writes the general fields of meta (when given) and the face regions (when given, sized to
 	/// the frame size) into the XMP sidecar of the file, keeping what else the sidecar holds.
 	/// </summary>
-	internal static void hd(FileInfoExt fi, MetaData_GeneralItem meta, List<MetaData_Face> faces, Size size)
+	internal static void WriteSidecar(FileInfoExt fi, MetaData_GeneralItem meta, List<MetaData_Face> faces, Size size)
 	{
 		UpdateSidecar(fi, xmp =>
 		{
@@ -54,7 +54,7 @@ internal static class XmlNodeCache
 	/// Writes the faces as the People Tags (Microsoft Photo regions) of a JPEG, through the
 	/// Windows imaging codecs: in place when the file has room, else by a lossless re-save.
 	/// </summary>
-	internal static void hd(string path, List<MetaData_Face> faces)
+	internal static void WritePeopleTags(string path, List<MetaData_Face> faces)
 	{
 		MicrosoftImageRegionInfo info = new MicrosoftImageRegionInfo();
 		foreach (MetaData_Face face in faces ?? new List<MetaData_Face>())
