@@ -525,7 +525,7 @@ namespace GraphicProcessor {
             // Metadata are written, not only the caption.
             if (isJpegOrTiff) {
                 try {
-                    ImageLoadSettings.fq(this.FilePath, this.Metadata.Description, this.Metadata.Caption);
+                    ImageFileWriter.WriteDescriptionAndCaption(this.FilePath, this.Metadata.Description, this.Metadata.Caption);
                 }
                 catch (Exception ex) {
                     this.Exception = ex;
@@ -628,7 +628,7 @@ namespace GraphicProcessor {
                 try {
                     // Description and caption are passed together on the image path, so both
                     // values in Metadata are written, not only the description.
-                    ImageLoadSettings.fq(this.FilePath, this.Metadata.Description, this.Metadata.Caption);
+                    ImageFileWriter.WriteDescriptionAndCaption(this.FilePath, this.Metadata.Description, this.Metadata.Caption);
                 }
                 catch (Exception ex) {
                     this.Exception = ex;
@@ -733,7 +733,7 @@ namespace GraphicProcessor {
             // GPS and IPTC go into the file for JPEG and TIFF, into the XMP sidecar for the other
             // supported formats.
             try {
-                ImageLoadSettings.fq(this.FilePath, this.Metadata, this.GPS);
+                ImageFileWriter.WriteIptcAndGps(this.FilePath, this.Metadata, this.GPS);
             }
             catch (Exception ex) {
                 this.Exception = ex;
@@ -834,7 +834,7 @@ namespace GraphicProcessor {
             }
             if (isJpegOrTiff) {
                 try {
-                    ImageLoadSettings.fq(this.FilePath, this.Metadata.Rating);
+                    ImageFileWriter.WriteRating(this.FilePath, this.Metadata.Rating);
                 }
                 catch (Exception ex) {
                     this.Exception = ex;

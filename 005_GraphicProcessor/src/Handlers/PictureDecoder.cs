@@ -85,7 +85,7 @@ internal static class PictureDecoder
 
 			if (input.OutputToStream)
 			{
-				JpegBitmapEncoder encoder = new JpegBitmapEncoder { QualityLevel = ImageLoadSettings.QualityLevels[(int)input.Quality] };
+				JpegBitmapEncoder encoder = new JpegBitmapEncoder { QualityLevel = ImageFileWriter.QualityLevels[(int)input.Quality] };
 				encoder.Frames.Add(BitmapFrame.Create(source));
 				MemoryStream output = Manager.Instance.GetStream();
 				try

@@ -1,4 +1,4 @@
-internal sealed partial class ImageLoadSettings
+internal sealed partial class ImageFileWriter
 {
 	/// <summary>
 	/// Quality percentages offered, ordered from lowest to highest, with 1 as the minimum instead

@@ -7,13 +7,13 @@ using XmpCore;
 /// Writes metadata fields into JPEG and TIFF files (TagLib#: EXIF and XMP, in place); other formats
 /// keep them in their XMP sidecar.
 /// </summary>
-internal sealed partial class ImageLoadSettings
+internal sealed partial class ImageFileWriter
 {
 	/// <summary>Writes the star rating (0..5).</summary>
-	internal static void fq(string path, int rating) => Edit(path, (tag, xmp) => tag.Rating = (uint)Math.Clamp(rating, 0, 5));
+	internal static void WriteRating(string path, int rating) => Edit(path, (tag, xmp) => tag.Rating = (uint)Math.Clamp(rating, 0, 5));
 
 	/// <summary>Writes description (dc:description, EXIF comment) and caption (dc:title).</summary>
-	internal static void fq(string path, string description, string caption) => Edit(path, (tag, xmp) =>
+	internal static void WriteDescriptionAndCaption(string path, string description, string caption) => Edit(path, (tag, xmp) =>
 	{
 		tag.Comment = string.IsNullOrEmpty(description) ? null : description;
 		tag.Title = string.IsNullOrEmpty(caption) ? null : caption;
@@ -24,7 +24,7 @@ internal sealed partial class ImageLoadSettings
 	/// the GPS position (EXIF GPS): into the file for JPEG and TIFF, into the XMP sidecar (exif:GPS
 	/// coordinates) for other formats; a null argument leaves its fields as they are.
 	/// </summary>
-	internal static void fq(string path, MetaData_IPTC iptc, MetaData_GPS gps)
+	internal static void WriteIptcAndGps(string path, MetaData_IPTC iptc, MetaData_GPS gps)
 	{
 		bool hasPosition = gps != null && gps.Latitude != null && gps.Longitude != null;
 		FileInfoExt fi = new FileInfoExt(path);
