@@ -148,7 +148,7 @@ namespace GraphicProcessor {
         
         internal override void ExecuteCore() {
             FileInfoExt fileInfoExt = new FileInfoExt(this.Input.Filename);
-            if (((FileSystemInfoExt)(fileInfoExt)).Exists == false) {
+            if (fileInfoExt.Exists == false) {
                 this.Result = ResultCode.FailedToRead;
                 return;
             }
@@ -405,7 +405,7 @@ namespace GraphicProcessor {
             BitmapEncoder tmpEncoder;
             BitmapMetadata BitmapMetadataItem = null;
             FileInfoExt sourceFile = new FileInfoExt(c.SourceFilePath);
-            if ((((FileSystemInfoExt)(sourceFile)).Exists == false)) {
+            if ((sourceFile.Exists == false)) {
                 c.Result = ResultCode.FileNotFound;
                 return;
             }
