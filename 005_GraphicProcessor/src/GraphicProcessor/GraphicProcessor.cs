@@ -165,7 +165,7 @@ namespace GraphicProcessor {
                 MetadataReads.Read(readCommand);
                 // A nonzero result from the inner read marks the command as failed. The outputs
                 // below are still copied, so they may hold partial data.
-                if ((readCommand.Result != 0)) {
+                if ((readCommand.Result != ResultCode.Succesfull)) {
                     this.Result = ResultCode.FailedToRead;
                 }
                 this.Output.MakerNotes = readCommand.MakerNotes;
