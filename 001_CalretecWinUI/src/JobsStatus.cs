@@ -30,8 +30,8 @@ public sealed partial class JobsStatus
 
         // Add and delete messages are marshalled to the UI thread because the collection is bound
         // to the ItemsRepeater and must only change there.
-        Subscriptions.Add(ObservableExtensions.Subscribe(Messages.Instance.Observe<JobStatusAdd>().ObserveOnUI(), e => AddJob(e.o)));
-        Subscriptions.Add(ObservableExtensions.Subscribe(Messages.Instance.Observe<JobStatusDelete>().ObserveOnUI(), e => DeleteJob(e.o)));
+        Subscriptions.Add(ObservableExtensions.Subscribe(Messages.Instance.Observe<JobStatusAdd>().ObserveOnUI(), e => AddJob(e.job)));
+        Subscriptions.Add(ObservableExtensions.Subscribe(Messages.Instance.Observe<JobStatusDelete>().ObserveOnUI(), e => DeleteJob(e.job)));
         // Refresh messages are throttled so a burst within 20 ms produces a single pass over the
         // list, run on the UI thread.
         Subscriptions.Add(ObservableExtensions.Subscribe(Messages.Instance.Observe<JobStatusRefresh>()

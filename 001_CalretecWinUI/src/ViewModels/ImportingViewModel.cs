@@ -215,7 +215,7 @@ namespace Calretec.WinUI.ViewModels
 
         private void NavigationProgress(OnJobImportUpdate e)
         {
-            NavigationProgress(e.j as Job_Import);
+            NavigationProgress(e.job as Job_Import);
         }
     }
 }

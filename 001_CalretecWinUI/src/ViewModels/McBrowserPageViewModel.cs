@@ -28,7 +28,7 @@ namespace Calretec.WinUI.ViewModels
                 return false;
             }
             View.Browser.Mode = McBrowserView.ControlMode.Importing;
-            Messages.Instance.Observe<JobStatusDelete>().Where(e => e.o == DataContext.Instance.ImportJob).Take(1)
+            Messages.Instance.Observe<JobStatusDelete>().Where(e => e.job == DataContext.Instance.ImportJob).Take(1)
                 .Subscribe(_ => View.DispatcherQueue.TryEnqueue(View.Browser.ImportCompleted));
             return true;
         }

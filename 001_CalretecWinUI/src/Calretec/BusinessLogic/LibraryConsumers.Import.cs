@@ -27,7 +27,7 @@ namespace Calretec.BusinessLogic
             this.subscriptions.Add(this.tracker);
             // An import that ended (its folders and event are in the library) shows in the tree:
             // the folders are rebuilt in the layout and sort chosen, then the tree is shown again.
-            Add(bus.Observe<JobStatusDelete>().Where(e => e.o is Job_Import).ObserveOnUI(), _ =>
+            Add(bus.Observe<JobStatusDelete>().Where(e => e.job is Job_Import).ObserveOnUI(), _ =>
             {
                 this.exec(new RebuildFoldersTree(true, Settings.ProjectSettings.TreePanel.LayoutNested));
                 TreeChanged();

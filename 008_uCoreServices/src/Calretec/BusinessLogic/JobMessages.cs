@@ -4,20 +4,20 @@ namespace Calretec.BusinessLogic
 {
     public class JobStatusAdd
     {
-        public Job o;
-        public JobStatusAdd(Job o) { this.o = o; }
+        public Job job;
+        public JobStatusAdd(Job job) { this.job = job; }
     }
 
     public class JobStatusDelete
     {
-        public Job o;
-        public JobStatusDelete(Job o) { this.o = o; }
+        public Job job;
+        public JobStatusDelete(Job job) { this.job = job; }
     }
 
     /// <summary>Progress of an import job.</summary>
     public class OnJobImportUpdate
     {
-        public Job j;
-        public OnJobImportUpdate(Job j) { this.j = j; }
+        public Job job;
+        public OnJobImportUpdate(Job job) { this.job = job; }
     }
 }
