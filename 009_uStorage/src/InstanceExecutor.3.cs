@@ -569,7 +569,7 @@ namespace uStorage
             Library.GetRecords().OfType<LiveAlbum>().ForEach(p => { p.Columns = 4; });
 
             //удалить дубликаты с Hashvalue = 0 с focus=true            
-            foreach (var filter in Library.FilterSettings.Values.Where(p => p.yb == true && p.MediaType == CollectionType.Duplicates))
+            foreach (var filter in Library.FilterSettings.Values.Where(p => p.Focus == true && p.MediaType == CollectionType.Duplicates))
             {
                 filter.MediaType = CollectionType.Photos;
                 Library.bfx(filter);

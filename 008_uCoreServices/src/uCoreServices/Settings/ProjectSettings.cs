@@ -171,7 +171,7 @@ namespace uCoreServices
     [ProtoContract]
     public class SortFilter
     {
-        [ProtoMember(1)] public bool yb;
+        [ProtoMember(1)] public bool Focus;
         [ProtoMember(2)] public TreeView.CollectionType MediaType;
         [ProtoMember(3)] public uint TypeObject;
     }
