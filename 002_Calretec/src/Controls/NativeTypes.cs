@@ -54,24 +54,24 @@ namespace Calretec.Controls
     }
 
     /// <summary>
-    /// WINDOWCOMPOSITIONATTRIBDATA of SetWindowCompositionAttribute: the attribute (R), a pointer
-    /// to its data (F) and the data size (K).
+    /// WINDOWCOMPOSITIONATTRIBDATA of SetWindowCompositionAttribute: the attribute, a pointer
+    /// to its data and the data size.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal struct G
+    internal struct WindowCompositionAttributeData
     {
-        public C R;
-        public IntPtr F;
-        public int K;
+        public WindowCompositionAttribute Attribute;
+        public IntPtr Data;
+        public int SizeOfData;
     }
 
     /// <summary>
     /// ACCENT_POLICY: the accent state and its flags, colour and animation.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal struct R
+    internal struct AccentPolicy
     {
-        public F csr;
+        public AccentState AccentState;
         public int AccentFlags;
         public int GradientColor;
         public int AnimationId;
@@ -80,7 +80,7 @@ namespace Calretec.Controls
     /// <summary>
     /// The window composition attributes (WCA_*) used here.
     /// </summary>
-    internal enum C
+    internal enum WindowCompositionAttribute
     {
         AccentPolicy = 19,
     }
@@ -88,7 +88,7 @@ namespace Calretec.Controls
     /// <summary>
     /// The accent states (ACCENT_*) used here.
     /// </summary>
-    internal enum F
+    internal enum AccentState
     {
         Disabled = 0,
         EnableBlurBehind = 3,

@@ -8,7 +8,7 @@ namespace Calretec.Controls
 	public static class WindowExtensions
 	{
 		[DllImport("user32.dll", EntryPoint = "SetWindowCompositionAttribute")]
-		internal static extern int SetWindowCompositionAttribute(nint hwnd, ref G data);
+		internal static extern int SetWindowCompositionAttribute(nint hwnd, ref WindowCompositionAttributeData data);
 
 		/// <summary>
 		/// Asks the window manager to blur behind the window. This is a no-op when the OS major
@@ -22,8 +22,8 @@ namespace Calretec.Controls
 
 			var wih = new WindowInteropHelper(window);
 
-			var accent = new R();
-			accent.csr = F.EnableBlurBehind;
+			var accent = new AccentPolicy();
+			accent.AccentState = AccentState.EnableBlurBehind;
 			
 			var accentStructSize = Marshal.SizeOf(accent);
 			// The accent structure is passed by pointer inside the data block, so it is copied to
@@ -31,10 +31,10 @@ namespace Calretec.Controls
 			var accentPtr = Marshal.AllocHGlobal(accentStructSize);
 			Marshal.StructureToPtr(accent, accentPtr, false);
 
-			var data = new G();
-			data.R = C.AccentPolicy;
-			data.K = accentStructSize;
-			data.F = accentPtr;
+			var data = new WindowCompositionAttributeData();
+			data.Attribute = WindowCompositionAttribute.AccentPolicy;
+			data.SizeOfData = accentStructSize;
+			data.Data = accentPtr;
 
 			SetWindowCompositionAttribute(wih.Handle, ref data);
 
