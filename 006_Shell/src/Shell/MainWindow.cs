@@ -227,7 +227,7 @@ public sealed class XamlIslandHost : System.Windows.Interop.HwndHost
     private Microsoft.UI.Xaml.Hosting.DesktopWindowXamlSource xamlSource;
 
     [DllImport("user32.dll", EntryPoint = "FillRect")]
-    private static extern int FillRect(nint deviceContext, ref Point rect, nint brush);
+    private static extern int FillRect(nint deviceContext, ref NativeRect rect, nint brush);
 
     [DllImport("gdi32.dll", EntryPoint = "DeleteObject")]
     private static extern bool DeleteObject(nint gdiObject);
@@ -275,17 +275,17 @@ public sealed class XamlIslandHost : System.Windows.Interop.HwndHost
 
         if (msg == WM_ERASEBKGND)
         {
-            PaintBackground(hwnd, new Region(wParam));
+            PaintBackground(hwnd, new DeviceContextHandle(wParam));
             handled = true;
             return new System.IntPtr(1);
         }
 
         if (msg == WM_PAINT)
         {
-            Region hdc = NativeMethods.BeginPaint(new WindowHandle(hwnd), out Layout ps);
-            if (hdc != Region.Empty())
+            DeviceContextHandle hdc = NativeMethods.BeginPaint(new WindowHandle(hwnd), out PaintStruct ps);
+            if (hdc != DeviceContextHandle.Empty())
             {
-                Point rect = ps.Origin;
+                NativeRect rect = ps.rcPaint;
                 var brush = NativeMethods.CreateSolidBrush(new ColorRef(HighlightColor));
                 FillRect((nint)hdc, ref rect, (nint)brush);
                 NativeMethods.DeleteObject((GdiObjectHandle)brush);
@@ -299,17 +299,17 @@ public sealed class XamlIslandHost : System.Windows.Interop.HwndHost
     /// <summary>
     /// 设置窗口背景色并绘制：COLORREF 格式 0x00BBGGRR，与 HTML #RRGGBB 对应 BBGGRR．
     /// </summary>
-    private static unsafe void PaintBackground(nint hwnd, Region? deviceContext)
+    private static unsafe void PaintBackground(nint hwnd, DeviceContextHandle? deviceContext)
     {
         var uColor = HighlightColor;
 
-        Region hdc = deviceContext ?? NativeMethods.GetDC(new WindowHandle(hwnd));
+        DeviceContextHandle hdc = deviceContext ?? NativeMethods.GetDC(new WindowHandle(hwnd));
 
         // The DC is the window's own, so the rectangle to fill is in client coordinates (not screen ones).
-        NativeMethods.GetClientRect(new WindowHandle(hwnd), out Point rcPos);
+        NativeMethods.GetClientRect(new WindowHandle(hwnd), out NativeRect rcPos);
 
         var brush = NativeMethods.CreateSolidBrush(new ColorRef(uColor));
-        Point _rcPos = rcPos;
+        NativeRect _rcPos = rcPos;
         FillRect((nint)hdc.Value, ref _rcPos, (nint)brush.Value);
         DeleteObject((nint)brush.Value);
         if (deviceContext == null)
