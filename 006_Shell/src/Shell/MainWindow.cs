@@ -55,7 +55,7 @@ public sealed partial class MainWindow : System.Windows.Window, IMainWindow
         ApplicationModel.CurrentModel.WpfWindow = this;
         this.Closing += this.MainWindow_Closing;
         Background = new SolidColorBrush(Theme.Current.SolidBackgroundFillColorBaseBrush.WpfColor());
-        XamlIslandHost.HighlightColor = (Theme.IsDark ? new System.Windows.Media.Color() { A = 255, R = 32, G = 32, B = 32 } : new System.Windows.Media.Color() { A = 255, R = 250, G = 250, B = 250 }).ColorToWin32Uint();
+        XamlIslandHost.BackgroundColor = (Theme.IsDark ? new System.Windows.Media.Color() { A = 255, R = 32, G = 32, B = 32 } : new System.Windows.Media.Color() { A = 255, R = 250, G = 250, B = 250 }).ColorToWin32Uint();
     }
 
     private void MainWindow_Loaded(object sender, RoutedEventArgs e)
@@ -241,7 +241,7 @@ public sealed class XamlIslandHost : System.Windows.Interop.HwndHost
     /// <summary>
     /// 窗口背景色，用于 WM_ERASEBKGND 绘制。通过 <see cref="uPhoto.Controls.DrawConvertorsExtension.ColorToWin32Uint"/> 设置。
     /// </summary>
-    internal static uint HighlightColor = 0xFFFF00u; // 本机颜色格式：0x00BBGGRR（COLORREF）
+    internal static uint BackgroundColor = 0xFFFF00u; // 本机颜色格式：0x00BBGGRR（COLORREF）
 
     public Microsoft.UI.Xaml.Hosting.DesktopWindowXamlSource GetXamlSource()
     {
@@ -286,7 +286,7 @@ public sealed class XamlIslandHost : System.Windows.Interop.HwndHost
             if (hdc != DeviceContextHandle.Empty())
             {
                 NativeRect rect = ps.rcPaint;
-                var brush = NativeMethods.CreateSolidBrush(new ColorRef(HighlightColor));
+                var brush = NativeMethods.CreateSolidBrush(new ColorRef(BackgroundColor));
                 FillRect((nint)hdc, ref rect, (nint)brush);
                 NativeMethods.DeleteObject((GdiObjectHandle)brush);
             }
@@ -301,7 +301,7 @@ public sealed class XamlIslandHost : System.Windows.Interop.HwndHost
     /// </summary>
     private static unsafe void PaintBackground(nint hwnd, DeviceContextHandle? deviceContext)
     {
-        var uColor = HighlightColor;
+        var uColor = BackgroundColor;
 
         DeviceContextHandle hdc = deviceContext ?? NativeMethods.GetDC(new WindowHandle(hwnd));
 
