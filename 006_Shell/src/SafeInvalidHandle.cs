@@ -40,6 +40,6 @@ internal sealed class SafeInvalidHandle : SafeHandle
 
 	protected override bool ReleaseHandle()
 	{
-		return (bool)NativeMethods.DeleteObject((GdiObjectHandle)handle);
+		return NativeMethods.DeleteObject((GdiObjectHandle)handle);
 	}
 }

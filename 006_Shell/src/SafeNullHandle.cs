@@ -30,6 +30,6 @@ internal sealed class SafeNullHandle : SafeHandle
 
 	protected override bool ReleaseHandle()
 	{
-		return (bool)NativeMethods.FreeLibrary((LibraryHandle)handle);
+		return NativeMethods.FreeLibrary((LibraryHandle)handle);
 	}
 }

@@ -187,7 +187,7 @@ public sealed partial class MainWindow : System.Windows.Window, IMainWindow
 
     internal void ScheduleFocus()
     {
-        base.Dispatcher.BeginInvoke((Delegate)new System.Action(this.FocusContent), System.Windows.Threading.DispatcherPriority.Loaded, Array.Empty<object>());
+        base.Dispatcher.BeginInvoke(new System.Action(this.FocusContent), System.Windows.Threading.DispatcherPriority.Loaded, Array.Empty<object>());
     }
 
     protected override void OnSourceInitialized(EventArgs e)
@@ -250,7 +250,7 @@ public sealed class XamlIslandHost : System.Windows.Interop.HwndHost
 
     protected override unsafe HandleRef BuildWindowCore(HandleRef hwndParent)
     {
-        this.windowHandle = (nint)NativeMethods.CreateWindowEx(default(NativeWindowExStyle), "static", string.Empty, NativeWindowStyle.WS_CHILD | NativeWindowStyle.WS_VISIBLE, 0, 0, 100, 100, new WindowHandle(hwndParent.Handle), (SafeHandle)null, NativeMethods.GetModuleHandle((string)null), null);
+        this.windowHandle = (nint)NativeMethods.CreateWindowEx(default(NativeWindowExStyle), "static", string.Empty, NativeWindowStyle.WS_CHILD | NativeWindowStyle.WS_VISIBLE, 0, 0, 100, 100, new WindowHandle(hwndParent.Handle), null, NativeMethods.GetModuleHandle(null), null);
         this.xamlSource = new Microsoft.UI.Xaml.Hosting.DesktopWindowXamlSource();
         this.xamlSource.Initialize(Microsoft.UI.Win32Interop.GetWindowIdFromWindow(windowHandle));
         PaintBackground(windowHandle, null);
@@ -287,7 +287,7 @@ public sealed class XamlIslandHost : System.Windows.Interop.HwndHost
             {
                 NativeRect rect = ps.rcPaint;
                 var brush = NativeMethods.CreateSolidBrush(new ColorRef(BackgroundColor));
-                FillRect((nint)hdc, ref rect, (nint)brush);
+                FillRect((nint)hdc, ref rect, brush);
                 NativeMethods.DeleteObject((GdiObjectHandle)brush);
             }
             NativeMethods.EndPaint(new WindowHandle(hwnd), in ps);
@@ -301,17 +301,14 @@ public sealed class XamlIslandHost : System.Windows.Interop.HwndHost
     /// </summary>
     private static unsafe void PaintBackground(nint hwnd, DeviceContextHandle? deviceContext)
     {
-        var uColor = BackgroundColor;
-
         DeviceContextHandle hdc = deviceContext ?? NativeMethods.GetDC(new WindowHandle(hwnd));
 
         // The DC is the window's own, so the rectangle to fill is in client coordinates (not screen ones).
         NativeMethods.GetClientRect(new WindowHandle(hwnd), out NativeRect rcPos);
 
-        var brush = NativeMethods.CreateSolidBrush(new ColorRef(uColor));
-        NativeRect _rcPos = rcPos;
-        FillRect((nint)hdc.Value, ref _rcPos, (nint)brush.Value);
-        DeleteObject((nint)brush.Value);
+        var brush = NativeMethods.CreateSolidBrush(new ColorRef(BackgroundColor));
+        FillRect(hdc.Value, ref rcPos, brush.Value);
+        DeleteObject(brush.Value);
         if (deviceContext == null)
             NativeMethods.ReleaseDC(new WindowHandle(hwnd), hdc);
     }
