@@ -34,7 +34,7 @@ public class ListerDirectory : ListerEntry, IListerDirectory
     /// drives only.
     /// </summary>
     public ListerDirectory(Regex filter)
-        : base((string)null)
+        : base(null)
     {
         this.m_Filter = filter;
         this.m_Directories = new ListerDirectoryCollection();
@@ -44,9 +44,8 @@ public class ListerDirectory : ListerEntry, IListerDirectory
         foreach (DriveInfo drive in DriveInfo.GetDrives())
         {
             // Drives that are not ready, such as empty card readers, are left out.
-            bool isReady = drive.IsReady;
-            if (isReady)
-                this.m_Directories.Add(new ListerDirectory(drive.Name, this.m_Filter, (ListerDirectory)null));
+            if (drive.IsReady)
+                this.m_Directories.Add(new ListerDirectory(drive.Name, this.m_Filter, null));
         }
     }
 
@@ -66,8 +65,7 @@ public class ListerDirectory : ListerEntry, IListerDirectory
         this.m_Directories.Add(new ListerDirectory(Environment.SpecialFolder.MyVideos, this.m_Filter));
         foreach (DriveInfo driveInfo in DriveInfo.GetDrives())
         {
-            bool isReady = driveInfo.IsReady;
-            if (isReady)
+            if (driveInfo.IsReady)
                 this.m_Directories.Add(new ListerDirectory(driveInfo.Name, this.m_Filter, this));
         }
     }
@@ -78,9 +76,9 @@ public class ListerDirectory : ListerEntry, IListerDirectory
         this.m_Filter = filter;
         DirectoryInfo directoryInfo = new DirectoryInfo(path);
         if (parent != null)
-            this.m_Parent = (IListerDirectory)parent;
+            this.m_Parent = parent;
         else if (directoryInfo.Parent != null)
-            this.m_Parent = (IListerDirectory)new ListerDirectory(directoryInfo.Parent.FullName, this.m_Filter, (ListerDirectory)null);
+            this.m_Parent = new ListerDirectory(directoryInfo.Parent.FullName, this.m_Filter, null);
         // A path with no parent that looks like a drive root, such as "C:\", is parented to the
         // shared computer node; any other parentless path keeps a null parent.
         if (this.m_Parent != null || path.Length < 3 || (path[1] != ':' || path[2] != '\\'))
@@ -122,9 +120,9 @@ public class ListerDirectory : ListerEntry, IListerDirectory
                         if ((fileSystemInfo.Attributes & FileAttributes.System) == 0)
                         {
                             if ((fileSystemInfo.Attributes & FileAttributes.Directory) != 0)
-                                this.m_Entries.Add((IListerEntry)new ListerDirectory(fileSystemInfo.FullName, this.m_Filter, (ListerDirectory)null));
+                                this.m_Entries.Add(new ListerDirectory(fileSystemInfo.FullName, this.m_Filter, null));
                             else
-                                this.m_Entries.Add((IListerEntry)new ListerPhoto(fileSystemInfo.FullName));
+                                this.m_Entries.Add(new ListerPhoto(fileSystemInfo.FullName));
                         }
                     }
                 }
@@ -139,9 +137,9 @@ public class ListerDirectory : ListerEntry, IListerDirectory
     /// </summary>
     public void Refresh()
     {
-        this.m_Directories = (ListerDirectoryCollection)null;
-        this.m_Files = (ListerEntryCollection)null;
-        this.m_Entries = (ListerEntryCollection)null;
+        this.m_Directories = null;
+        this.m_Files = null;
+        this.m_Entries = null;
         this.RaisePropertyChanged(nameof(Directories));
         this.RaisePropertyChanged(nameof(Files));
         this.RaisePropertyChanged(nameof(Entries));
@@ -163,7 +161,7 @@ public class ListerDirectory : ListerEntry, IListerDirectory
                         foreach (DirectoryInfo directory in directoryInfo.GetDirectories())
                         {
                             if ((directory.Attributes & FileAttributes.System) == 0)
-                                this.m_Directories.Add((IListerDirectory)new ListerDirectory(directory.FullName, this.m_Filter, (ListerDirectory)null));
+                                this.m_Directories.Add(new ListerDirectory(directory.FullName, this.m_Filter, null));
                         }
                     }
                     catch (UnauthorizedAccessException ex)
@@ -179,9 +177,8 @@ public class ListerDirectory : ListerEntry, IListerDirectory
                     {
                         foreach (DriveInfo drive in DriveInfo.GetDrives())
                         {
-                            bool isReady = drive.IsReady;
-                            if (isReady)
-                                this.m_Directories.Add((IListerDirectory)new ListerDirectory(drive.Name, this.m_Filter, this));
+                            if (drive.IsReady)
+                                this.m_Directories.Add(new ListerDirectory(drive.Name, this.m_Filter, this));
                         }
                     }
                     catch (UnauthorizedAccessException ex)
@@ -213,7 +210,7 @@ public class ListerDirectory : ListerEntry, IListerDirectory
                             // Only file names matching the filter become photos; subfolders are
                             // not included.
                             if (this.m_Filter.IsMatch(f.Name))
-                                this.m_Files.Add((IListerEntry)new ListerPhoto(f.FullName));
+                                this.m_Files.Add(new ListerPhoto(f.FullName));
                         }
                     }
                     catch (UnauthorizedAccessException ex)
@@ -234,7 +231,6 @@ public class ListerDirectory : ListerEntry, IListerDirectory
 
     private void ReadFiles()
     {
-        ListerDirectory obj = this;
         // At most four photos feed the preview; a folder with no matching files gives an empty
         // drawing.
         int intMax1 = IntHelper.Min(this.Files.Count, 4);
@@ -255,10 +251,10 @@ public class ListerDirectory : ListerEntry, IListerDirectory
             DrawingGroup drawingGroup = new DrawingGroup();
             for (int index = 0; index < intMax1; ++index)
                 drawingGroup.Children.Add(new ImageDrawing(bitmapSourceList[index], new Rect(index % 2 * 64, index / 2 * 64, 64, 64)));
-            obj.m_Thumbnail = new DrawingImage(drawingGroup);
+            this.m_Thumbnail = new DrawingImage(drawingGroup);
             // Raised once the preview is set, so a listener reading Thumbnail finds it and does
             // not start another background load.
-            obj.RaisePropertyChanged(nameof(Thumbnail));
+            this.RaisePropertyChanged(nameof(Thumbnail));
         }), Array.Empty<object>());
     }
 
@@ -266,7 +262,6 @@ public class ListerDirectory : ListerEntry, IListerDirectory
     {
         get
         {
-            ListerDirectory obj = this;
             if (this.m_Thumbnail != null)
                 return this.m_Thumbnail;
             // The token is captured now, so a load already queued is skipped if s_Cancelation is
@@ -281,11 +276,11 @@ public class ListerDirectory : ListerEntry, IListerDirectory
             {
                 Thread.CurrentThread.CurrentCulture = currentCulture;
                 if (!cancelationToken.IsCancellationRequested)
-                    obj.ReadFiles();
+                    this.ReadFiles();
             }, cancelationToken, TaskCreationOptions.None, ListerDirectory.s_Scheduler);
             // The first read returns null; the preview appears after the background load sets
             // m_Thumbnail and Thumbnail changes are raised.
-            return (object)null;
+            return null;
         }
     }
 }
