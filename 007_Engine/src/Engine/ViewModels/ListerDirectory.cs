@@ -233,9 +233,9 @@ public class ListerDirectory : ListerEntry, IListerDirectory
     {
         // At most four photos feed the preview; a folder with no matching files gives an empty
         // drawing.
-        int intMax1 = IntHelper.Min(this.Files.Count, 4);
+        int count = IntHelper.Min(this.Files.Count, 4);
         List<BitmapSource> bitmapSourceList = new List<BitmapSource>();
-        for (int index = 0; index < intMax1; ++index)
+        for (int index = 0; index < count; ++index)
         {
             // The file's embedded thumbnail is taken when it has one.
             BitmapSource bitmapSource = ThumbnailHelper.LoadThumbnail(this.Files[index].FullName, 64, BitmapCreateOptions.None, true);
@@ -249,7 +249,7 @@ public class ListerDirectory : ListerEntry, IListerDirectory
             // Runs on the UI thread, so the DrawingGroup and DrawingImage are created there; the
             // bitmaps can be read here only because they were frozen on the worker.
             DrawingGroup drawingGroup = new DrawingGroup();
-            for (int index = 0; index < intMax1; ++index)
+            for (int index = 0; index < count; ++index)
                 drawingGroup.Children.Add(new ImageDrawing(bitmapSourceList[index], new Rect(index % 2 * 64, index / 2 * 64, 64, 64)));
             this.m_Thumbnail = new DrawingImage(drawingGroup);
             // Raised once the preview is set, so a listener reading Thumbnail finds it and does

@@ -100,12 +100,12 @@ public static class ApplicationCommandsEx
 		{
 			// ']' separates gestures. For example, "Ctrl+S]Ctrl+Shift+S" gives "Ctrl+S" on the
 			// first pass and "Ctrl+Shift+S" on the second.
-			int num = descriptions.IndexOf(']', StringComparison.Ordinal);
+			int descriptionEnd = descriptions.IndexOf(']', StringComparison.Ordinal);
 			string description;
-			if (num >= 0)
+			if (descriptionEnd >= 0)
 			{
-				description = descriptions.Substring(0, num);
-				descriptions = descriptions.Substring(num + 1);
+				description = descriptions.Substring(0, descriptionEnd);
+				descriptions = descriptions.Substring(descriptionEnd + 1);
 			}
 			else
 			{
@@ -116,12 +116,12 @@ public static class ApplicationCommandsEx
 			}
 			// Display texts are split in step with the descriptions, matched by position. If the
 			// display list runs out first, the later gestures get an empty display text.
-			int num2 = displayStrings.IndexOf(']', StringComparison.Ordinal);
+			int displayStringEnd = displayStrings.IndexOf(']', StringComparison.Ordinal);
 			string displayString;
-			if (num2 >= 0)
+			if (displayStringEnd >= 0)
 			{
-				displayString = displayStrings.Substring(0, num2);
-				displayStrings = displayStrings.Substring(num2 + 1);
+				displayString = displayStrings.Substring(0, displayStringEnd);
+				displayStrings = displayStrings.Substring(displayStringEnd + 1);
 			}
 			else
 			{
