@@ -61,9 +61,9 @@ namespace Engine.Views
         /// and the Tick handler re-enables it, so refresh and favorite changes reorder the list
         /// without animation.
         /// </summary>
-        private System.Windows.Threading.DispatcherTimer logTimerForPresets;
-        private System.Windows.Threading.DispatcherTimer logTimerForFrames;
-        private System.Windows.Threading.DispatcherTimer logTimerForTextures;
+        private System.Windows.Threading.DispatcherTimer presetAnimationTimer;
+        private System.Windows.Threading.DispatcherTimer frameAnimationTimer;
+        private System.Windows.Threading.DispatcherTimer textureAnimationTimer;
         /// <summary>
         /// Every palette that shows a tool's panel (the tool is its own panel), with its tool.
         /// </summary>
@@ -500,9 +500,9 @@ namespace Engine.Views
         /// </summary>
         private void StartPresetAnimationTimer(double interval)
         {
-            if (logTimerForPresets == null)
+            if (presetAnimationTimer == null)
             {
-                logTimerForPresets = new System.Windows.Threading.DispatcherTimer
+                presetAnimationTimer = new System.Windows.Threading.DispatcherTimer
                 {
                     Interval = TimeSpan.FromSeconds(interval),
                     IsEnabled = false
@@ -510,12 +510,12 @@ namespace Engine.Views
             }
             // Subscribes again on every call, so the Tick handler runs once per prior call; it
             // only sets flags, so repeats are harmless but accumulate.
-            logTimerForPresets.Tick += ResetClickStartedTimer;
-            if (logTimerForPresets.IsEnabled)
+            presetAnimationTimer.Tick += PresetAnimationTimer_Tick;
+            if (presetAnimationTimer.IsEnabled)
             {
-                logTimerForPresets.Stop();
+                presetAnimationTimer.Stop();
             }
-            logTimerForPresets.Start();
+            presetAnimationTimer.Start();
             if (PresetListBox == null)
             {
                 return;
@@ -525,20 +525,20 @@ namespace Engine.Views
 
         private void StartFrameAnimationTimer(double interval)
         {
-            if (logTimerForFrames == null)
+            if (frameAnimationTimer == null)
             {
-                logTimerForFrames = new System.Windows.Threading.DispatcherTimer
+                frameAnimationTimer = new System.Windows.Threading.DispatcherTimer
                 {
                     Interval = TimeSpan.FromSeconds(interval),
                     IsEnabled = false
                 };
             }
-            logTimerForFrames.Tick += ResetClickStartedTimerForFrames;
-            if (logTimerForFrames.IsEnabled)
+            frameAnimationTimer.Tick += FrameAnimationTimer_Tick;
+            if (frameAnimationTimer.IsEnabled)
             {
-                logTimerForFrames.Stop();
+                frameAnimationTimer.Stop();
             }
-            logTimerForFrames.Start();
+            frameAnimationTimer.Start();
             if (FrameListBox == null)
             {
                 return;
@@ -548,20 +548,20 @@ namespace Engine.Views
 
         private void StartTextureAnimationTimer(double interval)
         {
-            if (logTimerForTextures == null)
+            if (textureAnimationTimer == null)
             {
-                logTimerForTextures = new System.Windows.Threading.DispatcherTimer
+                textureAnimationTimer = new System.Windows.Threading.DispatcherTimer
                 {
                     Interval = TimeSpan.FromSeconds(interval),
                     IsEnabled = false
                 };
             }
-            logTimerForTextures.Tick += ResetClickStartedTimerForTextures;
-            if (logTimerForTextures.IsEnabled)
+            textureAnimationTimer.Tick += TextureAnimationTimer_Tick;
+            if (textureAnimationTimer.IsEnabled)
             {
-                logTimerForTextures.Stop();
+                textureAnimationTimer.Stop();
             }
-            logTimerForTextures.Start();
+            textureAnimationTimer.Start();
             if (TextureListBox == null)
             {
                 return;
@@ -1423,9 +1423,9 @@ namespace Engine.Views
         /// <summary>
         /// Tick handler: stops the one-shot timer and restores list animation.
         /// </summary>
-        private void ResetClickStartedTimer(object sender, EventArgs e)
+        private void PresetAnimationTimer_Tick(object sender, EventArgs e)
         {
-            logTimerForPresets.IsEnabled = false;
+            presetAnimationTimer.IsEnabled = false;
             if (PresetListBox == null)
             {
                 return;
@@ -1433,18 +1433,18 @@ namespace Engine.Views
             PresetListBox.IsAnimated = true;
         }
 
-        private void ResetClickStartedTimerForFrames(object sender, EventArgs e)
+        private void FrameAnimationTimer_Tick(object sender, EventArgs e)
         {
-            logTimerForFrames.IsEnabled = false;
+            frameAnimationTimer.IsEnabled = false;
             if (FrameListBox != null)
             {
                 FrameListBox.IsAnimated = true;
             }
         }
 
-        private void ResetClickStartedTimerForTextures(object sender, EventArgs e)
+        private void TextureAnimationTimer_Tick(object sender, EventArgs e)
         {
-            logTimerForTextures.IsEnabled = false;
+            textureAnimationTimer.IsEnabled = false;
             if (TextureListBox == null)
             {
                 return;
