@@ -55,7 +55,7 @@ namespace Engine.Views
         /// Palette_Collapsed can tell those programmatic collapses from user collapses and does not
         /// switch the active tool back to DummyTool in the middle of a tool change.
         /// </summary>
-        private bool isInitializing;
+        private bool isUpdatingPalettes;
         /// <summary>
         /// One lazily created DispatcherTimer per list. Each pause disables the list's IsAnimated,
         /// and the Tick handler re-enables it, so refresh and favorite changes reorder the list
@@ -745,7 +745,7 @@ namespace Engine.Views
             }
             // Setting IsExpanded to false raises Collapsed; the flag stops Palette_Collapsed from
             // switching to DummyTool while this method is choosing the new tool.
-            isInitializing = true;
+            isUpdatingPalettes = true;
             PrimaryEditsPalette.IsExpanded = e.Tool is CropTool;
             InfoPalette.IsExpanded = e.Tool is InfoTool;
             TiltShiftPalette.IsExpanded = e.Tool is TiltShiftTool;
@@ -756,7 +756,7 @@ namespace Engine.Views
             {
                 pair.Key.IsExpanded = pair.Value.IsInstanceOfType(e.Tool);
             }
-            isInitializing = false;
+            isUpdatingPalettes = false;
         }
 
         /// <summary>
@@ -765,10 +765,10 @@ namespace Engine.Views
         /// </summary>
         private void PresetManager_Add(object sender, EventArgs e)
         {
-            Preset buffer = (Preset)sender;
+            Preset preset = (Preset)sender;
             MainPivot.SelectedIndex = 0;
-            PresetListBox.ScrollIntoView(buffer);
-            PresetListBox.SelectedItem = buffer;
+            PresetListBox.ScrollIntoView(preset);
+            PresetListBox.SelectedItem = preset;
         }
 
         /// <summary>
@@ -950,7 +950,7 @@ namespace Engine.Views
         /// </summary>
         private void Palette_Collapsed(object sender, System.Windows.RoutedEventArgs e)
         {
-            if (isInitializing || freeEditorShellViewModel.ToolService.ActiveTool is DummyTool)
+            if (isUpdatingPalettes || freeEditorShellViewModel.ToolService.ActiveTool is DummyTool)
             {
                 return;
             }
@@ -981,10 +981,10 @@ namespace Engine.Views
 
         private void PresetListBox_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            Preset buffer = (sender as FrameworkElement).Tag as Preset;
+            Preset preset = (sender as FrameworkElement).Tag as Preset;
             freeEditorShellViewModel.ActiveView.ViewMode = BeforeAfterMode.After;
             freeEditorShellViewModel.ActiveView.Artboard.Fit();
-            freeEditorShellViewModel.ActiveViewModel.SetPreset(buffer);
+            freeEditorShellViewModel.ActiveViewModel.SetPreset(preset);
         }
 
         /// <summary>
@@ -1160,7 +1160,7 @@ namespace Engine.Views
             {
                 return;
             }
-            Preset buffer = e.AddedItems[0] as Preset;
+            Preset preset = e.AddedItems[0] as Preset;
             if (freeEditorShellViewModel == null)
             {
                 return;
@@ -1169,9 +1169,9 @@ namespace Engine.Views
             // still decides whether it is watermarked.
             if (freeEditorShellViewModel.ActiveViewModel != null)
             {
-                freeEditorShellViewModel.ActiveViewModel.SelectedPreset = buffer;
+                freeEditorShellViewModel.ActiveViewModel.SelectedPreset = preset;
             }
-            freeEditorShellViewModel.TryTrackEvent("Effect", "Preset selected", buffer.Name);
+            freeEditorShellViewModel.TryTrackEvent("Effect", "Preset selected", preset.Name);
         }
 
         private void frameListBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
