@@ -1022,9 +1022,9 @@ namespace Calretec.Boost.ViewModels
         /// user account.</li>
         /// <li>Answers true iff the account has read permission to the directory.</li>
         /// </ul>
-        /// <param name="me"></param>
+        /// <param name="directory"></param>
         /// <returns></returns>
-        public bool IsReadable(DirectoryInfo me)
+        public bool IsReadable(DirectoryInfo directory)
         {
             AuthorizationRuleCollection rules;
             WindowsIdentity identity;
@@ -1033,7 +1033,7 @@ namespace Calretec.Boost.ViewModels
             {
                 // Reading the ACL throws when the directory is missing or its permissions cannot
                 // be read. Both cases count as not readable.
-                rules = me.GetAccessControl().GetAccessRules(true, true, typeof(SecurityIdentifier));
+                rules = directory.GetAccessControl().GetAccessRules(true, true, typeof(SecurityIdentifier));
                 identity = WindowsIdentity.GetCurrent();
             }
             catch (Exception)
@@ -1089,16 +1089,16 @@ namespace Calretec.Boost.ViewModels
         /// user account.</li>
         /// <li>Answers true iff the account has write permission to the directory.</li>
         /// </ul>
-        /// <param name="me"></param>
+        /// <param name="directory"></param>
         /// <returns></returns>
-        public bool IsWriteable(DirectoryInfo me)
+        public bool IsWriteable(DirectoryInfo directory)
         {
             AuthorizationRuleCollection rules;
             WindowsIdentity identity;
 
             try
             {
-                rules = me.GetAccessControl().GetAccessRules(true, true, typeof(SecurityIdentifier));
+                rules = directory.GetAccessControl().GetAccessRules(true, true, typeof(SecurityIdentifier));
                 identity = WindowsIdentity.GetCurrent();
             }
             catch (Exception)
@@ -1139,7 +1139,7 @@ namespace Calretec.Boost.ViewModels
             }
 
             // A directory counts as writeable only if it is also readable.
-            return oResult && IsReadable(me);
+            return oResult && IsReadable(directory);
         }
 
         protected String GetDefaultSaveFileName()
