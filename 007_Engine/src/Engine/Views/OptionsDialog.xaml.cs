@@ -32,7 +32,6 @@ namespace Engine.Views
 
 		private void HandleOKClick(object sender, RoutedEventArgs e)
 		{
-			var defaultSettings = Settings.Default;
 			// A null (indeterminate) check state is stored as false.
 			Settings.Default.IsTelemetryEnabled = _telemetryCheckBox.IsChecked == null ? false : (bool)_telemetryCheckBox.IsChecked;
 			Settings.Default.IsProblemReportsEnabled = _problemReportsCheckBox.IsChecked == null ? false : (bool)_problemReportsCheckBox.IsChecked;
