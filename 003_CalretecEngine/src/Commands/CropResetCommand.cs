@@ -18,7 +18,7 @@ public class CropResetCommand : EngineBaseCommand
     {
         if (!base.CanExecute(parameter)) return false;
         if (this.ViewModel!.DesignerContext.ToolManager.ActiveTool is Tools.CropTool tool
-            && ((FrameworkElement)tool).DataContext is Tools.Behaviors.CropBehavior t)
+            && tool.DataContext is Tools.Behaviors.CropBehavior t)
             return t.ResetCommand.CanExecute(parameter);
         return false;
     }
@@ -27,7 +27,7 @@ public class CropResetCommand : EngineBaseCommand
     {
         if (this.ViewModel is null) return;
         if (this.ViewModel.DesignerContext.ToolManager.ActiveTool is not Tools.CropTool tool) return;
-        if (((FrameworkElement)tool).DataContext is not Tools.Behaviors.CropBehavior t) return;
+        if (tool.DataContext is not Tools.Behaviors.CropBehavior t) return;
         t.ResetCommand.Execute(parameter);
     }
 }

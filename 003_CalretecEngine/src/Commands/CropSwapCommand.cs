@@ -18,7 +18,7 @@ public class CropSwapCommand : EngineBaseCommand
     {
         if (!base.CanExecute(parameter)) return false;
         if (this.ViewModel!.DesignerContext.ToolManager.ActiveTool is Tools.CropTool tool
-            && ((FrameworkElement)tool).DataContext is Tools.Behaviors.CropBehavior t)
+            && tool.DataContext is Tools.Behaviors.CropBehavior t)
             return t.SwapCommand.CanExecute(parameter);
         return false;
     }
@@ -26,7 +26,7 @@ public class CropSwapCommand : EngineBaseCommand
     public override void Execute(object? parameter)
     {
         if (this.ViewModel!.DesignerContext.ToolManager.ActiveTool is not Tools.CropTool tool) return;
-        if (((FrameworkElement)tool).DataContext is not Tools.Behaviors.CropBehavior t) return;
+        if (tool.DataContext is not Tools.Behaviors.CropBehavior t) return;
         t.SwapCommand.Execute(parameter);
     }
 }

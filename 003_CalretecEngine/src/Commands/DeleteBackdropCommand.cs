@@ -22,7 +22,7 @@ public class DeleteBackdropCommand : EngineBaseCommand
     {
         if (!base.CanExecute(parameter)) return false;
         if (this.ViewModel!.DesignerContext.ToolManager.ActiveTool is PhotoMontageTool tool
-            && ((FrameworkElement)tool).DataContext is PhotoMontageBehavior t)
+            && tool.DataContext is PhotoMontageBehavior t)
             return t.DeleteBackdropCommand.CanExecute(parameter);
         return false;
     }
@@ -30,7 +30,7 @@ public class DeleteBackdropCommand : EngineBaseCommand
     public override void Execute(object? parameter)
     {
         if (this.ViewModel!.DesignerContext.ToolManager.ActiveTool is not PhotoMontageTool tool) return;
-        if (((FrameworkElement)tool).DataContext is not PhotoMontageBehavior t) return;
+        if (tool.DataContext is not PhotoMontageBehavior t) return;
         t.DeleteBackdropCommand.Execute(parameter);
     }
 }

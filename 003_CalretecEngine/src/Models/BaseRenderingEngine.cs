@@ -424,7 +424,7 @@ namespace Calretec.Engine.Models
 			{
 				// Tag 274 is the EXIF orientation. Any value that is not a ushort leaves
 				// Orientation at 0, which applies no transform.
-				var orientation = this.Metadata.GetQuery("/app1/ifd/{ushort=274}") as Object;
+				var orientation = this.Metadata.GetQuery("/app1/ifd/{ushort=274}");
 				if (orientation != null && orientation is ushort)
 				{
 					this.Orientation = (int)(ushort)orientation;

@@ -401,8 +401,8 @@ namespace Calretec.Engine.Models
                 keys.Add(hueStops[first] + smoothness);
                 // Saturation is stored as a 1 + s scale and luminance as 2^l, so 0 on every slider
                 // maps to the neutral scale 1.
-                values.Add(new float3((float)baseHueSat[last], (float)(1.0 + baseSaturation[last]), (float)Math.Pow(2, baseLuminance[last])));
-                values.Add(new float3((float)baseHueSat[first], (float)(1.0 + baseSaturation[first]), (float)Math.Pow(2, baseLuminance[first])));
+                values.Add(new float3(baseHueSat[last], (float)(1.0 + baseSaturation[last]), (float)Math.Pow(2, baseLuminance[last])));
+                values.Add(new float3(baseHueSat[first], (float)(1.0 + baseSaturation[first]), (float)Math.Pow(2, baseLuminance[first])));
             }
 
             // Closing key one turn past the first, with the first value repeated, lets RadialLerp

@@ -108,8 +108,8 @@ namespace Calretec.Engine.Tools
 			if (user == null) return false;
 			// Also matches the rotated ratio, so 3:2 finds an existing 2:3 entry.
 			Rational rot = new Rational(r.Denominator, r.Numerator);
-			var diff = Math.Abs(r.ToDouble() - (user as ConstrainedCropRatio).Aspect.ToDouble());
-			var diff2 = Math.Abs(rot.ToDouble() - (user as ConstrainedCropRatio).Aspect.ToDouble());
+			var diff = Math.Abs(r.ToDouble() - user.Aspect.ToDouble());
+			var diff2 = Math.Abs(rot.ToDouble() - user.Aspect.ToDouble());
 			// Tolerance of 0.005 on the decimal ratio; for example 16:9 (1.7778) matches 1.78 but
 			// not 1.77.
 			return diff < 0.005 || diff2 < 0.005;

@@ -659,7 +659,7 @@ namespace Calretec.Engine.ViewModels
 
             // The engine is assigned after Settings exists because its setter writes crop
             // dimensions into Settings.
-            RenderingEngine = new RenderingEngineEditorV2(((DocumentBase)document).Path, RenderingEngineReady);
+            RenderingEngine = new RenderingEngineEditorV2(document.Path, RenderingEngineReady);
 
             #region CreatePreset/UpdatePreset
             CreatePresetCommand = new RelayCommand<string>(OnCreatePresetCommandExecute, OnCreatePresetCommandCanExecute);
@@ -801,7 +801,7 @@ namespace Calretec.Engine.ViewModels
             // Outside a grouped change every single edit clears the selected preset; inside a
             // group this happens once in EndSettingsChanges.
             if (!this._isSettingsChanging)
-                this.SerializeSettingsToFile(PhotoFixHelper.GetSettingFileName(((DocumentBase)this.Document).Path, false), null);
+                this.SerializeSettingsToFile(PhotoFixHelper.GetSettingFileName(this.Document.Path, false), null);
 
             int indexDotHappened = e.PropertyName.IndexOf('.');
 
@@ -910,7 +910,7 @@ namespace Calretec.Engine.ViewModels
             this._currentTransaction = null;
             this._isSettingsChanging = false;
 
-            this.SerializeSettingsToFile(PhotoFixHelper.GetSettingFileName(((DocumentBase)this.Document).Path, false), null);
+            this.SerializeSettingsToFile(PhotoFixHelper.GetSettingFileName(this.Document.Path, false), null);
             // A committed change with callThrottleChangeProperty false skips the re-render; a
             // cancelled change always re-renders so the preview returns to the restored values.
             if (commit && !callThrottleChangeProperty)
@@ -957,7 +957,7 @@ namespace Calretec.Engine.ViewModels
             }
 
             if (!this._isSettingsChanging)
-                this.SerializeSettingsToFile(PhotoFixHelper.GetSettingFileName(((DocumentBase)this.Document).Path, false), null);
+                this.SerializeSettingsToFile(PhotoFixHelper.GetSettingFileName(this.Document.Path, false), null);
 
             if (!updateImage)
                 return;
@@ -1177,7 +1177,7 @@ namespace Calretec.Engine.ViewModels
         /// </summary>
         public void Export(string fileName)
         {
-            this.ExportToFile(fileName ?? ((DocumentBase)this.Document).Path, this.Settings, false);
+            this.ExportToFile(fileName ?? this.Document.Path, this.Settings, false);
         }
 
         /// <summary>
@@ -1186,7 +1186,7 @@ namespace Calretec.Engine.ViewModels
         public void ExportWithDialog()
         {
             var picker = Calretec.Controls.FilePicker.GetSaveFilePicker(Application.Current.MainWindow, Calretec.Engine.Properties.StringTable.Export,
-                "JPEG|*.jpg;*.jpeg|PNG|*.png|TIFF|*.tif;*.tiff|BMP|*.bmp", ((DocumentBase)this.Document).Path);
+                "JPEG|*.jpg;*.jpeg|PNG|*.png|TIFF|*.tif;*.tiff|BMP|*.bmp", this.Document.Path);
             if (picker.ShowDialog())
                 this.ExportToFile(picker.FileName, this.Settings, false);
         }

@@ -1212,68 +1212,68 @@ namespace Calretec.Engine.Views
 
             _IsAdornersInitialized = true;
 
-            TilesAdorner = new TilesAdorner(this, ((Artboard as ContentControl).Content as UIElement));
+            TilesAdorner = new TilesAdorner(this, (Artboard.Content as UIElement));
             // Each adorner's Visibility is bound to this view's matching Is…Visible property.
             // Toggling the property shows or hides the adorner without removing it from the layer.
             TilesAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsTilesAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
             this.GetAdornerLayer().Add(TilesAdorner);
 
-            CropAdorner = new CropAdorner(this, ((Artboard as ContentControl).Content as UIElement));
+            CropAdorner = new CropAdorner(this, (Artboard.Content as UIElement));
             CropAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsCropAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
             this.GetAdornerLayer().Add(CropAdorner);
 
-            TiltShiftAdorner = new TiltShiftAdorner(this, ((Artboard as ContentControl).Content as UIElement));
+            TiltShiftAdorner = new TiltShiftAdorner(this, (Artboard.Content as UIElement));
             TiltShiftAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsTiltShiftAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
             this.GetAdornerLayer().Add(TiltShiftAdorner);
 
-            WatermarkTextAdorner = new WatermarkTextAdorner(this, ((Artboard as ContentControl).Content as UIElement));
+            WatermarkTextAdorner = new WatermarkTextAdorner(this, (Artboard.Content as UIElement));
             // The watermark text and watermark adorners share IsWatermarkAdornerVisible, so they
             // always show together.
             WatermarkTextAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsWatermarkAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
             this.GetAdornerLayer().Add(WatermarkTextAdorner);
 
-            WatermarkAdorner = new WatermarkAdorner(this, ((Artboard as ContentControl).Content as UIElement));
+            WatermarkAdorner = new WatermarkAdorner(this, (Artboard.Content as UIElement));
             WatermarkAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsWatermarkAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
             this.GetAdornerLayer().Add(WatermarkAdorner);
 
-            FormattedTextAdorner = new FormattedTextAdorner(this, ((Artboard as ContentControl).Content as UIElement));
+            FormattedTextAdorner = new FormattedTextAdorner(this, (Artboard.Content as UIElement));
             FormattedTextAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsFormattedTextAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
             this.GetAdornerLayer().Add(FormattedTextAdorner);
 
             // The overlays of the other registered tools; each behaviour switches its adorner's
             // Is…Visible flag on while it is active.
-            GraduatedFilterAdorner = new GraduatedFilterAdorner(this, ((Artboard as ContentControl).Content as UIElement));
+            GraduatedFilterAdorner = new GraduatedFilterAdorner(this, (Artboard.Content as UIElement));
             GraduatedFilterAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsGraduatedFilterAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
             this.GetAdornerLayer().Add(GraduatedFilterAdorner);
-            RadialFilterAdorner = new RadialFilterAdorner(this, ((Artboard as ContentControl).Content as UIElement));
+            RadialFilterAdorner = new RadialFilterAdorner(this, (Artboard.Content as UIElement));
             RadialFilterAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsRadialFilterAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
             this.GetAdornerLayer().Add(RadialFilterAdorner);
-            PaintFilterAdorner = new PaintFilterAdorner(this, ((Artboard as ContentControl).Content as UIElement));
+            PaintFilterAdorner = new PaintFilterAdorner(this, (Artboard.Content as UIElement));
             PaintFilterAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsPaintFilterAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
             this.GetAdornerLayer().Add(PaintFilterAdorner);
-            MaskAdorner = new MaskAdorner(this, ((Artboard as ContentControl).Content as UIElement));
+            MaskAdorner = new MaskAdorner(this, (Artboard.Content as UIElement));
             MaskAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsMaskAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
             this.GetAdornerLayer().Add(MaskAdorner);
-            DustAdorner = new DustAdorner(this, ((Artboard as ContentControl).Content as UIElement));
+            DustAdorner = new DustAdorner(this, (Artboard.Content as UIElement));
             DustAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsDustAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
             this.GetAdornerLayer().Add(DustAdorner);
-            RedEyeCorrectionAdorner = new RedEyeCorrectionAdorner(this, ((Artboard as ContentControl).Content as UIElement));
+            RedEyeCorrectionAdorner = new RedEyeCorrectionAdorner(this, (Artboard.Content as UIElement));
             RedEyeCorrectionAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsRedEyeCorrectionAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
             this.GetAdornerLayer().Add(RedEyeCorrectionAdorner);
-            KeystoneAdorner = new KeystoneAdorner(this, ((Artboard as ContentControl).Content as UIElement));
+            KeystoneAdorner = new KeystoneAdorner(this, (Artboard.Content as UIElement));
             KeystoneAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsKeystoneAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
             this.GetAdornerLayer().Add(KeystoneAdorner);
-            DesaturateAdorner = new DesaturateAdorner(this, ((Artboard as ContentControl).Content as UIElement));
+            DesaturateAdorner = new DesaturateAdorner(this, (Artboard.Content as UIElement));
             DesaturateAdorner.SetBinding(UIElement.VisibilityProperty, new Binding("IsDesaturateAdornerVisible") { Source = this, Converter = new BooleanToVisibilityConverter() });
             this.GetAdornerLayer().Add(DesaturateAdorner);
-            ClusterMaskAdorner = AddToolAdorner(new ClusterMaskAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IsClusterMaskAdornerVisible));
-            ColorRangeFilterAdorner = AddToolAdorner(new ColorRangeFilterAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IsColorRangeFilterAdornerVisible));
-            GrabCutAdorner = AddToolAdorner(new GrabCutAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IsGrabCutAdornerVisible));
-            NoiseEstimationAdorner = AddToolAdorner(new NoiseEstimationAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IsNoiseEstimationAdornerVisible));
+            ClusterMaskAdorner = AddToolAdorner(new ClusterMaskAdorner(this, (Artboard.Content as UIElement)), nameof(IsClusterMaskAdornerVisible));
+            ColorRangeFilterAdorner = AddToolAdorner(new ColorRangeFilterAdorner(this, (Artboard.Content as UIElement)), nameof(IsColorRangeFilterAdornerVisible));
+            GrabCutAdorner = AddToolAdorner(new GrabCutAdorner(this, (Artboard.Content as UIElement)), nameof(IsGrabCutAdornerVisible));
+            NoiseEstimationAdorner = AddToolAdorner(new NoiseEstimationAdorner(this, (Artboard.Content as UIElement)), nameof(IsNoiseEstimationAdornerVisible));
             // The montage's backdrop and element visuals, under the montage's handles.
-            PhotoMontageVisualAdorner = AddToolAdorner(new PhotoMontageVisualAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IsPhotoMontageAdornerVisible));
-            PhotoMontageAdorner = AddToolAdorner(new PhotoMontageAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IsPhotoMontageAdornerVisible));
-            GeometryFilterAdorner = AddToolAdorner(new GeometryFilterAdorner(this, ((Artboard as ContentControl).Content as UIElement)), nameof(IsGeometryFilterAdornerVisible));
+            PhotoMontageVisualAdorner = AddToolAdorner(new PhotoMontageVisualAdorner(this, (Artboard.Content as UIElement)), nameof(IsPhotoMontageAdornerVisible));
+            PhotoMontageAdorner = AddToolAdorner(new PhotoMontageAdorner(this, (Artboard.Content as UIElement)), nameof(IsPhotoMontageAdornerVisible));
+            GeometryFilterAdorner = AddToolAdorner(new GeometryFilterAdorner(this, (Artboard.Content as UIElement)), nameof(IsGeometryFilterAdornerVisible));
             // The licence tier's overlays, above the tools' ones: the tiled logo while exports carry
             // the watermark, the activation panel while premium adjustments change the render
             // below the licence's tier.

@@ -173,7 +173,7 @@ namespace Calretec.Engine.Tools.Behaviors
         }
         private CropSettings crop()
         {
-            return (CropSettings)this.ActiveViewModel.Settings.Crop;
+            return this.ActiveViewModel.Settings.Crop;
         }
         protected override void OnAttach()
         {

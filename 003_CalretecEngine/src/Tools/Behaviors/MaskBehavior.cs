@@ -183,12 +183,12 @@ namespace Calretec.Engine.Tools.Behaviors
 
         void ExecuteReset(object parameter)
         {
-            ((RelayCommand<object>)GetMaskSettings().ResetCommand).Execute(parameter);
+            GetMaskSettings().ResetCommand.Execute(parameter);
         }
 
         bool CanExecuteReset(object parameter)
         {
-            return ((RelayCommand<object>)GetMaskSettings().ResetCommand).CanExecute(parameter);
+            return GetMaskSettings().ResetCommand.CanExecute(parameter);
         }
 
         void ExecuteDelete(object parameter)

@@ -312,7 +312,7 @@ namespace Calretec.Engine.Tools.Behaviors
             {
                 this.OnCreate(ShapeType.Foreground);
 
-                var mev = (MontageElementInfoViewModel)this.Masks.Last();
+                var mev = this.Masks.Last();
                 mev.Model.Width = 1;
                 mev.Model.Height = 1;
                 this.Select(mev);
@@ -485,8 +485,8 @@ namespace Calretec.Engine.Tools.Behaviors
                 this.Select(this.EditingItem = item);
                 Matrix mi = item.GetEffectiveRenderTransform();
                 mi.Invert();
-                TextPointer textPointer = ((System.Windows.Controls.RichTextBox)item.RichTextBox).GetPositionFromPoint(mi.Transform(pointerPosition), true);
-                ((TextRange)((System.Windows.Controls.RichTextBox)this.EditingItem.RichTextBox).Selection).Select(textPointer, textPointer);
+                TextPointer textPointer = item.RichTextBox.GetPositionFromPoint(mi.Transform(pointerPosition), true);
+                this.EditingItem.RichTextBox.Selection.Select(textPointer, textPointer);
 
                 return true;
             }
@@ -495,7 +495,7 @@ namespace Calretec.Engine.Tools.Behaviors
             {
                 // Selecting converts to Move, so the same press can start dragging the newly
                 // selected element without a second click.
-                this.Select((MontageElementInfoViewModel)item);
+                this.Select(item);
                 this.CurrentAction = Action.Move;
             } else if(this.CurrentAction == Action.Duplicate)
             {
@@ -516,7 +516,7 @@ namespace Calretec.Engine.Tools.Behaviors
             if(this.CurrentAction >= Action.MoveTopLeft && this.CurrentAction <= Action.MoveBottomRight)
             {
                 this.EditingItem = null;
-                ToolBehaviorBase task = new ResizeTask((PhotoMontageBehavior)this, this.SelectedItem, this._snappingEngine);
+                ToolBehaviorBase task = new ResizeTask(this, this.SelectedItem, this._snappingEngine);
                 switch(this.CurrentAction)
                 {
                     case Action.MoveTopLeft:
@@ -560,7 +560,7 @@ namespace Calretec.Engine.Tools.Behaviors
             } else if(this.CurrentAction == Action.Rotate)
             {
                 this.EditingItem = null;
-                RotateTask task = new RotateTask((PhotoMontageBehavior)this, this.SelectedItem, this._snappingEngine);
+                RotateTask task = new RotateTask(this, this.SelectedItem, this._snappingEngine);
                 this.ActiveViewModel.BeginSettingsChanges(StringTable.Action_RotatePhotoMontageElement);
                 this.PushBehavior(task);
             }
@@ -584,7 +584,7 @@ namespace Calretec.Engine.Tools.Behaviors
                 if(this._currentDraggedMev == null)
                 {
                     this.OnCreate(new object[] { this.ShapeType, this.ShapeType == ShapeType.Clipart ? this.SelectedClipart?.Url : String.Empty });
-                    this._currentDraggedMev = (MontageElementInfoViewModel)this.Masks.Last();
+                    this._currentDraggedMev = this.Masks.Last();
 
                     this._currentDraggedMev.TranslateX = x;
                     this._currentDraggedMev.TranslateY = y;
@@ -719,7 +719,7 @@ namespace Calretec.Engine.Tools.Behaviors
             // without committing. Anything larger is kept and enlarged to at least 10x10.
             if(this.CurrentAction == Action.CreateShape)
             {
-                MontageElementInfoViewModel planned = (MontageElementInfoViewModel)this.Masks.Last();
+                MontageElementInfoViewModel planned = this.Masks.Last();
                 if(planned.Width > 0 && planned.Height > 0)
                 {
                     planned.Width = Math.Max(planned.Width, 10);

@@ -156,7 +156,7 @@ namespace Calretec.Engine.Tools.Behaviors
             }
             else if (CurrentAction == Action.SelectGradient)
             {
-                Select(item as RadialFilterInfoViewModel);
+                Select(item);
             }
             else if (CurrentAction == Action.ResizeOuter)
             {

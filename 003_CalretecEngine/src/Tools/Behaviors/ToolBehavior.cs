@@ -37,8 +37,8 @@ namespace Calretec.Engine.Tools.Behaviors
         /// </summary>
         protected System.Windows.Input.Cursor Cursor
         {
-            get { return ((FrameworkElement)ActiveView.Artboard).Cursor; }
-            set { ((FrameworkElement)ActiveView.Artboard).Cursor = value; }
+            get { return ActiveView.Artboard.Cursor; }
+            set { ActiveView.Artboard.Cursor = value; }
         }
 
         public EngineDocument ActiveDocument

@@ -1189,7 +1189,7 @@ namespace Calretec.Engine.Tools.Behaviors
 			{
 				if (e.HitTest(pointerPosition) > 0)
 				{
-					elements.Add((IAldeTroElement)e);
+					elements.Add(e);
 				}
 			}
 			return elements;
