@@ -60,8 +60,7 @@ namespace Calretec.Engine
 
         public IDocument CreateDocument()
         {
-            var n = new EngineDocument(this.designerContext);
-            return n;
+            return new EngineDocument(this.designerContext);
         }
 
         public IDocument CreateDocumentWithFileName(string fileName, bool copy)

@@ -318,8 +318,7 @@ namespace Calretec.Engine.Models
 						(int)Math.Round(FinalWidth * resolution).Max(1.0),
 						(int)Math.Round(FinalHeight * resolution).Max(1.0));
 				default:
-					var size = new Int32Size((int)Math.Round(FinalWidth).Max(1.0), (int)Math.Round(FinalHeight).Max(1.0));
-					return size;
+					return new Int32Size((int)Math.Round(FinalWidth).Max(1.0), (int)Math.Round(FinalHeight).Max(1.0));
 			}
 		}
 

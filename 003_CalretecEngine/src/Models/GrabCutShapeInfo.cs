@@ -90,8 +90,7 @@ namespace Calretec.Engine.Models
             {
                 if (pathGeometry is null)
                     pathGeometry = GeometryHelper.ToGeometry(AbbreviatedGeometry);
-                var tranformedGeometry = pathGeometry.TransformGeometry(new MatrixTransform(pointTranform));
-                return tranformedGeometry;
+                return pathGeometry.TransformGeometry(new MatrixTransform(pointTranform));
             }
 
             if (Points is null)

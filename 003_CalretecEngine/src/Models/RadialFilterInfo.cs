@@ -84,9 +84,7 @@ namespace Calretec.Engine.Models
             Vector v = (point - this._center).Rotated(-this._angle);
             double dx = v.X / RadiusX;
             double dy = v.Y / RadiusY;
-            double distanceNorm = Math.Sqrt(dx * dx + dy * dy);
-
-            return distanceNorm;
+            return Math.Sqrt(dx * dx + dy * dy);
         }
 
         public double Evaluate(Point point)

@@ -82,8 +82,7 @@ namespace Calretec.Engine.Tools.Behaviors
             get
             {
                 // The thumbnail is a PNG next to the SVG with the same name.
-                var image = new BitmapImage(new Uri(FullName.Replace(".svg", ".png")));
-                return image;
+                return new BitmapImage(new Uri(FullName.Replace(".svg", ".png")));
             }
         }
         public override string ToString()

@@ -587,8 +587,7 @@ namespace Calretec.Engine.Tools.Behaviors
             {
                 // Outside every handle the cursor shows rotation, turned to point from the crop
                 // centre.
-                var r = OtherCursors.GetRotation(pointerPosition - this.cropHelper.CropRect.Center());
-                return r;
+                return OtherCursors.GetRotation(pointerPosition - this.cropHelper.CropRect.Center());
             }
             Cursor result;
             switch ((CropHandle)obj)

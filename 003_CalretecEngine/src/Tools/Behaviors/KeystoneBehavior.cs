@@ -47,8 +47,7 @@ public class KeystoneBehavior : MaskBaseBehavior<KeystoneLine, KeystoneLineViewM
 		// Folds the vector into one half-plane so a line gives the same angle whichever end was
 		// drawn first. Mostly horizontal vectors measure from the X axis, others from the Y axis
 		// less 90, so the result stays near zero. For example (0,10) and (0,-10) both give 0.
-		double angle = !(Math.Abs(vector.X) > Math.Abs(vector.Y)) ? (GetAngle((vector.Y < 0.0) ? (-vector) : vector) - 90.0) : GetAngle((vector.X < 0.0) ? (-vector) : vector);
-		return angle;
+		return !(Math.Abs(vector.X) > Math.Abs(vector.Y)) ? (GetAngle((vector.Y < 0.0) ? (-vector) : vector) - 90.0) : GetAngle((vector.X < 0.0) ? (-vector) : vector);
 	}
 
 	/// <summary>
