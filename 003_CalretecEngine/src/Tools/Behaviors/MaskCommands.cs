@@ -1,6 +1,0 @@
-using Calretec.Engine.Models;
-using System.Windows;
-
-namespace Calretec.Engine.Tools.Behaviors
-{
-}

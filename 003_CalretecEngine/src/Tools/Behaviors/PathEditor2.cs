@@ -1,6 +1,0 @@
-using Calretec.Engine.ViewModels;
-using System.Windows;
-
-namespace Calretec.Engine.Tools.Behaviors
-{
-}
