@@ -68,26 +68,26 @@ public class KeystoneBehavior : MaskBaseBehavior<KeystoneLine, KeystoneLineViewM
 		Rect r = new Rect(0.0, 0.0, width, height);
 		if (vertical.Length == 2 && horizontal.Length == 2)
 		{
-			Point p = GetSettings().InverseTransformPoint(vertical[0].Start, width, height);
-			Point point = GetSettings().InverseTransformPoint(vertical[0].End, width, height);
-			Point p2 = GetSettings().InverseTransformPoint(vertical[1].Start, width, height);
-			Point p3 = GetSettings().InverseTransformPoint(vertical[1].End, width, height);
-			Point p4 = GetSettings().InverseTransformPoint(horizontal[0].Start, width, height);
-			Point p5 = GetSettings().InverseTransformPoint(horizontal[0].End, width, height);
-			Point p6 = GetSettings().InverseTransformPoint(horizontal[1].Start, width, height);
-			Point p7 = GetSettings().InverseTransformPoint(horizontal[1].End, width, height);
-			Point it;
-			Point p13;
+			Point v0Start = GetSettings().InverseTransformPoint(vertical[0].Start, width, height);
+			Point v0End = GetSettings().InverseTransformPoint(vertical[0].End, width, height);
+			Point v1Start = GetSettings().InverseTransformPoint(vertical[1].Start, width, height);
+			Point v1End = GetSettings().InverseTransformPoint(vertical[1].End, width, height);
+			Point h0Start = GetSettings().InverseTransformPoint(horizontal[0].Start, width, height);
+			Point h0End = GetSettings().InverseTransformPoint(horizontal[0].End, width, height);
+			Point h1Start = GetSettings().InverseTransformPoint(horizontal[1].Start, width, height);
+			Point h1End = GetSettings().InverseTransformPoint(horizontal[1].End, width, height);
+			Point verticalVanishingPoint;
+			Point horizontalVanishingPoint;
 			// The non-short-circuit & runs both intersection tests, so both out values are always
 			// assigned before either is read.
-			if (!(CollisionHelper.LineLineIntersect(p, point, p2, p3, out it) & CollisionHelper.LineLineIntersect(p4, p5, p6, p7, out p13)))
+			if (!(CollisionHelper.LineLineIntersect(v0Start, v0End, v1Start, v1End, out verticalVanishingPoint) & CollisionHelper.LineLineIntersect(h0Start, h0End, h1Start, h1End, out horizontalVanishingPoint)))
 			{
 				return;
 			}
-			// Extends each vertical guide toward the vanishing point it and cuts it with the top
+			// Extends each vertical guide toward verticalVanishingPoint and cuts it with the top
 			// and bottom image edges. The ratio of the bottom gap to the top gap is the vertical
 			// keystone.
-			if (!CollisionHelper.LineLineIntersect(p, it, r.TopLeft, r.TopRight, out Point topStart) || !CollisionHelper.LineLineIntersect(p2, it, r.TopLeft, r.TopRight, out Point topEnd) || !CollisionHelper.LineLineIntersect(p, it, r.BottomLeft, r.BottomRight, out Point bottomStart) || !CollisionHelper.LineLineIntersect(p2, it, r.BottomLeft, r.BottomRight, out Point bottomEnd))
+			if (!CollisionHelper.LineLineIntersect(v0Start, verticalVanishingPoint, r.TopLeft, r.TopRight, out Point topStart) || !CollisionHelper.LineLineIntersect(v1Start, verticalVanishingPoint, r.TopLeft, r.TopRight, out Point topEnd) || !CollisionHelper.LineLineIntersect(v0Start, verticalVanishingPoint, r.BottomLeft, r.BottomRight, out Point bottomStart) || !CollisionHelper.LineLineIntersect(v1Start, verticalVanishingPoint, r.BottomLeft, r.BottomRight, out Point bottomEnd))
 			{
 				return;
 			}
@@ -97,53 +97,53 @@ public class KeystoneBehavior : MaskBaseBehavior<KeystoneLine, KeystoneLineViewM
 			double h = 0.0;
 			// The vertical correction is applied to every guide point first, so the horizontal
 			// ratio is measured on the image as it looks after that correction.
-			float3x3 pv = float3x3.CreatePerspectiveVertical((float)v, (float)width, (float)height);
-			Point loc = pv.Transform(p);
-			Point point2 = pv.Transform(point);
-			Point loc2 = pv.Transform(p2);
-			Point point3 = pv.Transform(p3);
-			Point loc3 = pv.Transform(p4);
-			Point loc4 = pv.Transform(p5);
-			Point loc5 = pv.Transform(p6);
-			Point loc6 = pv.Transform(p7);
+			float3x3 verticalCorrection = float3x3.CreatePerspectiveVertical((float)v, (float)width, (float)height);
+			Point v0StartAfterVertical = verticalCorrection.Transform(v0Start);
+			Point v0EndAfterVertical = verticalCorrection.Transform(v0End);
+			Point v1StartAfterVertical = verticalCorrection.Transform(v1Start);
+			Point v1EndAfterVertical = verticalCorrection.Transform(v1End);
+			Point h0StartAfterVertical = verticalCorrection.Transform(h0Start);
+			Point h0EndAfterVertical = verticalCorrection.Transform(h0End);
+			Point h1StartAfterVertical = verticalCorrection.Transform(h1Start);
+			Point h1EndAfterVertical = verticalCorrection.Transform(h1End);
 			// The horizontal ratio compares the gap at the right edge to the gap at the left edge,
 			// measured where the corrected horizontal guides meet both side edges.
-			if (CollisionHelper.LineLineIntersect(loc3, loc4, r.TopLeft, r.BottomLeft, out Point leftStart) && CollisionHelper.LineLineIntersect(loc5, loc6, r.TopLeft, r.BottomLeft, out Point leftEnd) && CollisionHelper.LineLineIntersect(loc3, loc4, r.TopRight, r.BottomRight, out Point rightStart) && CollisionHelper.LineLineIntersect(loc5, loc6, r.TopRight, r.BottomRight, out Point rightEnd))
+			if (CollisionHelper.LineLineIntersect(h0StartAfterVertical, h0EndAfterVertical, r.TopLeft, r.BottomLeft, out Point leftStart) && CollisionHelper.LineLineIntersect(h1StartAfterVertical, h1EndAfterVertical, r.TopLeft, r.BottomLeft, out Point leftEnd) && CollisionHelper.LineLineIntersect(h0StartAfterVertical, h0EndAfterVertical, r.TopRight, r.BottomRight, out Point rightStart) && CollisionHelper.LineLineIntersect(h1StartAfterVertical, h1EndAfterVertical, r.TopRight, r.BottomRight, out Point rightEnd))
 			{
 				h = rightStart.Distance(rightEnd) / leftStart.Distance(leftEnd);
 			}
 			// The horizontal correction is then applied on top of the vertical one. Both are
 			// needed before the shear is measured.
-			float3x3 ph = float3x3.CreatePerspectiveHorizontal((float)h, (float)width, (float)height);
-			Point point4 = ph.Transform(loc);
-			Point point5 = ph.Transform(point2);
-			Point point6 = ph.Transform(loc2);
-			Point loc7 = ph.Transform(point3);
-			Point point7 = ph.Transform(loc3);
-			Point loc8 = ph.Transform(loc4);
-			Point point8 = ph.Transform(loc5);
-			Point loc9 = ph.Transform(loc6);
-			Vector vector = point5 - point4;
-			Vector vector2 = loc8 - point7;
-			vector.Normalize();
-			vector2.Normalize();
+			float3x3 horizontalCorrection = float3x3.CreatePerspectiveHorizontal((float)h, (float)width, (float)height);
+			Point v0StartCorrected = horizontalCorrection.Transform(v0StartAfterVertical);
+			Point v0EndCorrected = horizontalCorrection.Transform(v0EndAfterVertical);
+			Point v1StartCorrected = horizontalCorrection.Transform(v1StartAfterVertical);
+			Point v1EndCorrected = horizontalCorrection.Transform(v1EndAfterVertical);
+			Point h0StartCorrected = horizontalCorrection.Transform(h0StartAfterVertical);
+			Point h0EndCorrected = horizontalCorrection.Transform(h0EndAfterVertical);
+			Point h1StartCorrected = horizontalCorrection.Transform(h1StartAfterVertical);
+			Point h1EndCorrected = horizontalCorrection.Transform(h1EndAfterVertical);
+			Vector verticalDirection = v0EndCorrected - v0StartCorrected;
+			Vector horizontalDirection = h0EndCorrected - h0StartCorrected;
+			verticalDirection.Normalize();
+			horizontalDirection.Normalize();
 			// Shear is the amount by which the corrected first vertical and first horizontal
 			// guides are not perpendicular. For example, an angle of 92 between them gives a shear
 			// of -2.
-			double shear = 0.0 - (Vector.AngleBetween(vector, vector2) - 90.0);
+			double shear = 0.0 - (Vector.AngleBetween(verticalDirection, horizontalDirection) - 90.0);
 			// Skew is centred on the image middle, so the centre pixel stays in place.
-			float3x3 pv2 = float3x3.CreateSkewRadians((float)shear, (float)shear, (float)width * 0.5f, (float)height * 0.5f);
-			Point loc10 = pv2.Transform(point4);
-			Point location = pv2.Transform(point5);
-			Point loc11 = pv2.Transform(point6);
-			Point loc12 = pv2.Transform(loc7);
-			Point loc13 = pv2.Transform(point7);
-			Point loc14 = pv2.Transform(loc8);
-			Point loc15 = pv2.Transform(point8);
-			Point loc16 = pv2.Transform(loc9);
-			vector = location - loc10;
-			vector.Normalize();
-			_ = Vector.AngleBetween(vector, new Vector(0.0, 1.0)) - 90.0;
+			float3x3 skew = float3x3.CreateSkewRadians((float)shear, (float)shear, (float)width * 0.5f, (float)height * 0.5f);
+			Point v0StartSkewed = skew.Transform(v0StartCorrected);
+			Point v0EndSkewed = skew.Transform(v0EndCorrected);
+			Point v1StartSkewed = skew.Transform(v1StartCorrected);
+			Point v1EndSkewed = skew.Transform(v1EndCorrected);
+			Point h0StartSkewed = skew.Transform(h0StartCorrected);
+			Point h0EndSkewed = skew.Transform(h0EndCorrected);
+			Point h1StartSkewed = skew.Transform(h1StartCorrected);
+			Point h1EndSkewed = skew.Transform(h1EndCorrected);
+			verticalDirection = v0EndSkewed - v0StartSkewed;
+			verticalDirection.Normalize();
+			_ = Vector.AngleBetween(verticalDirection, new Vector(0.0, 1.0)) - 90.0;
 			Vertical = v;
 			Horizontal = h;
 			Shear = shear;
@@ -153,30 +153,30 @@ public class KeystoneBehavior : MaskBaseBehavior<KeystoneLine, KeystoneLineViewM
 		}
 		else if (vertical.Length == 2)
 		{
-			Point p19 = GetSettings().InverseTransformPoint(vertical[0].Start, width, height);
-			Point p21 = GetSettings().InverseTransformPoint(vertical[0].End, width, height);
-			Point p23 = GetSettings().InverseTransformPoint(vertical[1].Start, width, height);
-			Point p25 = GetSettings().InverseTransformPoint(vertical[1].End, width, height);
-			if (!CollisionHelper.LineLineIntersect(p19, p21, p23, p25, out Point it2))
+			Point v0Start = GetSettings().InverseTransformPoint(vertical[0].Start, width, height);
+			Point v0End = GetSettings().InverseTransformPoint(vertical[0].End, width, height);
+			Point v1Start = GetSettings().InverseTransformPoint(vertical[1].Start, width, height);
+			Point v1End = GetSettings().InverseTransformPoint(vertical[1].End, width, height);
+			if (!CollisionHelper.LineLineIntersect(v0Start, v0End, v1Start, v1End, out Point verticalVanishingPoint))
 			{
 				return;
 			}
 			// The rotation points the line from the image centre to the vanishing point along the
 			// vertical axis. Adding 90 turns an angle measured from X into one measured from the
 			// downward Y axis.
-			double angle = (it2 - r.Center()).AngleInDegrees() + 90.0;
-			float3x3 pv3 = float3x3.CreateRotationRadians((float)(0.0 - angle.ToRadians()));
-			Point p20 = pv3.Transform(p19);
-			Point p22 = pv3.Transform(p23);
-			Point loc17 = pv3.Transform(p21);
-			Point loc18 = pv3.Transform(p25);
-			if (!CollisionHelper.LineLineIntersect(p20, it2, r.TopLeft, r.TopRight, out Point p24) || !CollisionHelper.LineLineIntersect(p22, it2, r.TopLeft, r.TopRight, out Point p26) || !CollisionHelper.LineLineIntersect(p20, it2, r.BottomLeft, r.BottomRight, out Point p28) || !CollisionHelper.LineLineIntersect(p22, it2, r.BottomLeft, r.BottomRight, out Point p30))
+			double angle = (verticalVanishingPoint - r.Center()).AngleInDegrees() + 90.0;
+			float3x3 rotationMatrix = float3x3.CreateRotationRadians((float)(0.0 - angle.ToRadians()));
+			Point v0StartRotated = rotationMatrix.Transform(v0Start);
+			Point v1StartRotated = rotationMatrix.Transform(v1Start);
+			Point v0EndRotated = rotationMatrix.Transform(v0End);
+			Point v1EndRotated = rotationMatrix.Transform(v1End);
+			if (!CollisionHelper.LineLineIntersect(v0StartRotated, verticalVanishingPoint, r.TopLeft, r.TopRight, out Point topStart) || !CollisionHelper.LineLineIntersect(v1StartRotated, verticalVanishingPoint, r.TopLeft, r.TopRight, out Point topEnd) || !CollisionHelper.LineLineIntersect(v0StartRotated, verticalVanishingPoint, r.BottomLeft, r.BottomRight, out Point bottomStart) || !CollisionHelper.LineLineIntersect(v1StartRotated, verticalVanishingPoint, r.BottomLeft, r.BottomRight, out Point bottomEnd))
 			{
 				return;
 			}
 			// Ratio of the bottom gap to the top gap of the two vertical guides, the same measure
 			// as in the four-line case.
-			double verticalRatio = p28.Distance(p30) / p24.Distance(p26);
+			double verticalRatio = bottomStart.Distance(bottomEnd) / topStart.Distance(topEnd);
 			Vertical = verticalRatio;
 			// Only the two-vertical case sets a rotation; the other cases reset it to 0.
 			Rotation = 0.0 - angle;
@@ -189,19 +189,19 @@ public class KeystoneBehavior : MaskBaseBehavior<KeystoneLine, KeystoneLineViewM
 		{
 			return;
 		}
-		Point q = GetSettings().InverseTransformPoint(horizontal[0].Start, width, height);
-		Point q1 = GetSettings().InverseTransformPoint(horizontal[0].End, width, height);
-		Point q2 = GetSettings().InverseTransformPoint(horizontal[1].Start, width, height);
-		Point q3 = GetSettings().InverseTransformPoint(horizontal[1].End, width, height);
-		if (!CollisionHelper.LineLineIntersect(q, q1, q2, q3, out Point it3) || !CollisionHelper.LineLineIntersect(q, it3, r.TopLeft, r.BottomLeft, out Point p27) || !CollisionHelper.LineLineIntersect(q2, it3, r.TopLeft, r.BottomLeft, out Point p29) || !CollisionHelper.LineLineIntersect(q, it3, r.TopRight, r.BottomRight, out Point p31) || !CollisionHelper.LineLineIntersect(q2, it3, r.TopRight, r.BottomRight, out Point p32))
+		Point guide0Start = GetSettings().InverseTransformPoint(horizontal[0].Start, width, height);
+		Point guide0End = GetSettings().InverseTransformPoint(horizontal[0].End, width, height);
+		Point guide1Start = GetSettings().InverseTransformPoint(horizontal[1].Start, width, height);
+		Point guide1End = GetSettings().InverseTransformPoint(horizontal[1].End, width, height);
+		if (!CollisionHelper.LineLineIntersect(guide0Start, guide0End, guide1Start, guide1End, out Point vanishingPoint) || !CollisionHelper.LineLineIntersect(guide0Start, vanishingPoint, r.TopLeft, r.BottomLeft, out Point left0) || !CollisionHelper.LineLineIntersect(guide1Start, vanishingPoint, r.TopLeft, r.BottomLeft, out Point left1) || !CollisionHelper.LineLineIntersect(guide0Start, vanishingPoint, r.TopRight, r.BottomRight, out Point right0) || !CollisionHelper.LineLineIntersect(guide1Start, vanishingPoint, r.TopRight, r.BottomRight, out Point right1))
 		{
 			return;
 		}
 		// Ratio of the right-edge gap to the left-edge gap of the two horizontal guides. With only
 		// horizontal guides, vertical is left at the identity value 1.
-		double horizontalRatio = p31.Distance(p32) / p27.Distance(p29);
-		float3x3 ph2 = default(float3x3);
-		ph2.PerspectiveHorizontal((float)horizontalRatio, (float)width, (float)height);
+		double horizontalRatio = right0.Distance(right1) / left0.Distance(left1);
+		float3x3 correction = default(float3x3);
+		correction.PerspectiveHorizontal((float)horizontalRatio, (float)width, (float)height);
 		Vertical = 1.0;
 		Rotation = 0.0;
 		Aspect = 1.0;
