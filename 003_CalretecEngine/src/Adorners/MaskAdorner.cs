@@ -686,14 +686,13 @@ namespace Calretec.Engine.Adorners
                         int num9 = 0;
                         foreach (PathSegment segment in pathFigure.Segments)
                         {
-                            bool flag2 = false;
+                            bool isSelected = false;
                             if (MaskBehavior.PathEditor.PathEditContext != null)
                             {
                                 // Only the segment being edited shows its curve outline and its
                                 // control handles.
-                                flag2 = flag && MaskBehavior.PathEditor.PathEditContext.SegmentIndex == num9;
+                                isSelected = flag && MaskBehavior.PathEditor.PathEditContext.SegmentIndex == num9;
                             }
-                            bool isSelected = flag2;
                             if (segment is LineSegment lineSegment)
                             {
                                 Point point7 = lineSegment.Point;
