@@ -407,11 +407,11 @@ namespace Calretec.Engine.Adorners
             // fixed on-screen size while the image zooms. For example, at 200% zoom InvZoomFactor
             // is 0.5 and a 7 px handle radius becomes 3.5 image units.
             double invZoomFactor = InvZoomFactor;
-            double num = 7.0 * InvZoomFactor;
-            double num2 = 8.0 * InvZoomFactor;
-            double num3 = 12.0 * InvZoomFactor;
-            double num4 = 3.0 * InvZoomFactor;
-            double num5 = 3.0 * InvZoomFactor;
+            double handleRadius = 7.0 * InvZoomFactor;
+            double hoverHandleRadius = 8.0 * InvZoomFactor;
+            double arrowSize = 12.0 * InvZoomFactor;
+            double anchorHalfSize = 3.0 * InvZoomFactor;
+            double controlPointRadius = 3.0 * InvZoomFactor;
             // Brushes.White is a shared frozen brush, so it can be used for every handle without a
             // copy.
             SolidColorBrush solidColorBrush = Brushes.White;
@@ -426,9 +426,9 @@ namespace Calretec.Engine.Adorners
                     // points. A length of 20000 each way makes them reach past the canvas edges at
                     // any practical zoom. If start and end coincide, the direction has no length
                     // and normalizing it gives no usable value.
-                    Vector vector3 = (startPoint - endPoint).Perpendicular();
-                    vector3.Normalize();
-                    Vector vector = vector3 * 20000.0;
+                    Vector guideDirection = (startPoint - endPoint).Perpendicular();
+                    guideDirection.Normalize();
+                    Vector vector = guideDirection * 20000.0;
                     // Each guide is drawn twice: first with the shadow pen underneath, then with
                     // the white pen on top, so it stays visible on both light and dark image
                     // areas. The same pairing is used for all handles below.
@@ -438,7 +438,7 @@ namespace Calretec.Engine.Adorners
                     // pen.
                     dc.DrawLine(currentAction == MaskBehavior.Action.Graduated_MoveGradientStartLine ? BoldWhitePen : WhitePen, startPoint - vector, startPoint + vector);
                     dc.DrawLine(currentAction == MaskBehavior.Action.Graduated_MoveGradientEndLine ? BoldWhiteDashedPen : WhiteDashedPen, endPoint - vector, endPoint + vector);
-                    DrawArrow(dc, Matrix.Identity, startPoint, endPoint, ShadowBrush, WhitePenShadow, num3, HorizontalAlignment.Center);
+                    DrawArrow(dc, Matrix.Identity, startPoint, endPoint, ShadowBrush, WhitePenShadow, arrowSize, HorizontalAlignment.Center);
                     if (graduatedFilter.FilterType == GraduatedFilterType.Linear)
                     {
                         if (showMask || isIdentity)
@@ -467,8 +467,8 @@ namespace Calretec.Engine.Adorners
                         // end. For example, with start (0,0), end (100,0) and MidPoint 0.3, the
                         // line passes through (30,0). The preview is strongest there and fades to
                         // 0 at both ends.
-                        Point point = PointExtensions.Lerp(startPoint, endPoint, graduatedFilter.MidPoint);
-                        dc.DrawLine(WhitePenShadow, point - vector, point + vector);
+                        Point midLinePoint = PointExtensions.Lerp(startPoint, endPoint, graduatedFilter.MidPoint);
+                        dc.DrawLine(WhitePenShadow, midLinePoint - vector, midLinePoint + vector);
                         if (showMask || isIdentity)
                         {
                             var brush = new LinearGradientBrush(new GradientStopCollection
@@ -484,16 +484,16 @@ namespace Calretec.Engine.Adorners
                             };
                             dc.DrawRectangle(brush, null, new Rect(base.RenderSize));
                         }
-                        dc.DrawLine(currentAction == MaskBehavior.Action.Graduated_RotateGradient ? BoldWhitePen : WhitePen, point - vector, point + vector);
+                        dc.DrawLine(currentAction == MaskBehavior.Action.Graduated_RotateGradient ? BoldWhitePen : WhitePen, midLinePoint - vector, midLinePoint + vector);
                     }
                     else if (graduatedFilter.FilterType == GraduatedFilterType.Color)
                     {
                         // Color type: two lines, each MidPoint of the way from the centre toward
                         // one end.
-                        Point point2 = PointExtensions.Lerp(center, startPoint, graduatedFilter.MidPoint);
-                        Point point3 = PointExtensions.Lerp(center, endPoint, graduatedFilter.MidPoint);
-                        dc.DrawLine(WhitePenShadow, point2 - vector, point2 + vector);
-                        dc.DrawLine(WhitePenShadow, point3 - vector, point3 + vector);
+                        Point startMidLinePoint = PointExtensions.Lerp(center, startPoint, graduatedFilter.MidPoint);
+                        Point endMidLinePoint = PointExtensions.Lerp(center, endPoint, graduatedFilter.MidPoint);
+                        dc.DrawLine(WhitePenShadow, startMidLinePoint - vector, startMidLinePoint + vector);
+                        dc.DrawLine(WhitePenShadow, endMidLinePoint - vector, endMidLinePoint + vector);
                         if (showMask || isIdentity)
                         {
                             // The opaque band is centred on 0.5 and is MidPoint wide. For example,
@@ -513,16 +513,16 @@ namespace Calretec.Engine.Adorners
                             };
                             dc.DrawRectangle(brush3, null, new Rect(base.RenderSize));
                         }
-                        dc.DrawLine(currentAction == MaskBehavior.Action.Graduated_RotateGradient ? BoldWhitePen : WhitePen, point2 - vector, point2 + vector);
-                        dc.DrawLine(currentAction == MaskBehavior.Action.Graduated_RotateGradient ? BoldWhitePen : WhitePen, point3 - vector, point3 + vector);
+                        dc.DrawLine(currentAction == MaskBehavior.Action.Graduated_RotateGradient ? BoldWhitePen : WhitePen, startMidLinePoint - vector, startMidLinePoint + vector);
+                        dc.DrawLine(currentAction == MaskBehavior.Action.Graduated_RotateGradient ? BoldWhitePen : WhitePen, endMidLinePoint - vector, endMidLinePoint + vector);
                     }
                     // The arrow is drawn as head, body and tail, so the start and end handles can
                     // each turn bold on their own.
-                    DrawArrowHead(dc, Matrix.Identity, startPoint, endPoint, null, currentAction == MaskBehavior.Action.Graduated_MoveGradientEndPoint ? BoldWhitePen : WhitePen, num3, HorizontalAlignment.Center);
-                    DrawArrowBody(dc, Matrix.Identity, startPoint, endPoint, WhitePen, num3, HorizontalAlignment.Center);
-                    DrawArrowTail(dc, Matrix.Identity, startPoint, endPoint, null, currentAction == MaskBehavior.Action.Graduated_MoveGradientStartPoint ? BoldWhitePen : WhitePen, num3, HorizontalAlignment.Center);
-                    dc.DrawEllipse(ShadowBrush, WhitePenShadow, center, num, num);
-                    dc.DrawEllipse(null, currentAction == MaskBehavior.Action.Graduated_MoveGradient ? BoldWhitePen : WhitePen, center, num, num);
+                    DrawArrowHead(dc, Matrix.Identity, startPoint, endPoint, null, currentAction == MaskBehavior.Action.Graduated_MoveGradientEndPoint ? BoldWhitePen : WhitePen, arrowSize, HorizontalAlignment.Center);
+                    DrawArrowBody(dc, Matrix.Identity, startPoint, endPoint, WhitePen, arrowSize, HorizontalAlignment.Center);
+                    DrawArrowTail(dc, Matrix.Identity, startPoint, endPoint, null, currentAction == MaskBehavior.Action.Graduated_MoveGradientStartPoint ? BoldWhitePen : WhitePen, arrowSize, HorizontalAlignment.Center);
+                    dc.DrawEllipse(ShadowBrush, WhitePenShadow, center, handleRadius, handleRadius);
+                    dc.DrawEllipse(null, currentAction == MaskBehavior.Action.Graduated_MoveGradient ? BoldWhitePen : WhitePen, center, handleRadius, handleRadius);
                 }
                 else if (hoverItem == graduatedFilter)
                 {
@@ -619,39 +619,39 @@ namespace Calretec.Engine.Adorners
             {
                 // The handle sits on the first point of the first stroke. A paint mask is expected
                 // to hold at least one stroke with at least one point, or the index throws.
-                Point point4 = paintFilter.Strokes[0].Points[0];
+                Point paintHandlePoint = paintFilter.Strokes[0].Points[0];
                 if (selectedItem == paintFilter)
                 {
-                    dc.DrawEllipse(null, WhitePenShadow, point4, num, num);
-                    dc.DrawEllipse(solidColorBrush, WhitePen, point4, num, num);
+                    dc.DrawEllipse(null, WhitePenShadow, paintHandlePoint, handleRadius, handleRadius);
+                    dc.DrawEllipse(solidColorBrush, WhitePen, paintHandlePoint, handleRadius, handleRadius);
                     if (showMask || isIdentity)
                     {
                         foreach (StrokeInfoViewModel stroke in paintFilter.Strokes)
                         {
-                            foreach (Point point6 in stroke.Points)
+                            foreach (Point strokePoint in stroke.Points)
                             {
                                 // Each stored point is stamped as a circle of the stroke radius at
                                 // alpha 64. Where stamps overlap, the red builds up.
                                 var brush9 = new SolidColorBrush(Color.FromArgb(64, byte.MaxValue, 0, 0));
-                                dc.DrawEllipse(brush9, null, point6, stroke.Radius, stroke.Radius);
+                                dc.DrawEllipse(brush9, null, strokePoint, stroke.Radius, stroke.Radius);
                             }
                         }
                     }
                 }
                 else if (hoverItem == paintFilter)
                 {
-                    dc.DrawEllipse(null, WhitePenShadow, point4, num, num);
-                    dc.DrawEllipse(solidColorBrush, WhitePen, point4, num, num);
+                    dc.DrawEllipse(null, WhitePenShadow, paintHandlePoint, handleRadius, handleRadius);
+                    dc.DrawEllipse(solidColorBrush, WhitePen, paintHandlePoint, handleRadius, handleRadius);
                 }
                 else
                 {
-                    dc.DrawEllipse(null, WhitePenShadow, point4, num, num);
-                    dc.DrawEllipse(solidColorBrush, WhitePen, point4, num, num);
+                    dc.DrawEllipse(null, WhitePenShadow, paintHandlePoint, handleRadius, handleRadius);
+                    dc.DrawEllipse(solidColorBrush, WhitePen, paintHandlePoint, handleRadius, handleRadius);
                 }
             }
             foreach (PathFilterInfoViewModel pathFilter in PathFilters)
             {
-                Point point5 = pathFilter.StartPoint;
+                Point pathHandlePoint = pathFilter.StartPoint;
                 if (selectedItem == pathFilter)
                 {
                     // The filled path shows the masked area. The handles for every figure are
@@ -669,21 +669,21 @@ namespace Calretec.Engine.Adorners
                     for (int i = 0; i < count; i++)
                     {
                         // True only for the figure that the path editor is currently editing.
-                        bool flag = MaskBehavior.PathEditor.PathEditContext != null && MaskBehavior.PathEditor.PathEditContext.FigureIndex == i;
+                        bool isEditedFigure = MaskBehavior.PathEditor.PathEditContext != null && MaskBehavior.PathEditor.PathEditContext.FigureIndex == i;
                         PathFigure pathFigure = pathGeometry.Figures[i];
-                        int num7 = 0;
+                        int startBitIndex = 0;
                         BitArray bitArray = list[i];
-                        Point startPoint2 = pathFigure.StartPoint;
-                        dc.DrawEllipse(null, WhitePenShadow, startPoint2, num5, num5);
+                        Point previousAnchor = pathFigure.StartPoint;
+                        dc.DrawEllipse(null, WhitePenShadow, previousAnchor, controlPointRadius, controlPointRadius);
                         // Anchor points are drawn as squares and control points as circles. The
                         // figure start gets both shapes, which sets it apart.
-                        dc.DrawRectangle(null, WhitePenShadow, new Rect(startPoint2.X - num4, startPoint2.Y - num4, 2 * num4, 2 * num4));
-                        dc.DrawEllipse(null, bitArray[num7] ? BoldWhitePen : WhitePen, startPoint2, num5, num5);
-                        dc.DrawRectangle(null, bitArray[num7] ? BoldWhitePen : WhitePen, new Rect(startPoint2.X - num4, startPoint2.Y - num4, 2 * num4, 2 * num4));
-                        // num8 is the bit index of the next segment's first point. It must advance
+                        dc.DrawRectangle(null, WhitePenShadow, new Rect(previousAnchor.X - anchorHalfSize, previousAnchor.Y - anchorHalfSize, 2 * anchorHalfSize, 2 * anchorHalfSize));
+                        dc.DrawEllipse(null, bitArray[startBitIndex] ? BoldWhitePen : WhitePen, previousAnchor, controlPointRadius, controlPointRadius);
+                        dc.DrawRectangle(null, bitArray[startBitIndex] ? BoldWhitePen : WhitePen, new Rect(previousAnchor.X - anchorHalfSize, previousAnchor.Y - anchorHalfSize, 2 * anchorHalfSize, 2 * anchorHalfSize));
+                        // bitIndex is the bit index of the next segment's first point. It must advance
                         // by exactly the number of points each segment uses.
-                        int num8 = num7 + 1;
-                        int num9 = 0;
+                        int bitIndex = startBitIndex + 1;
+                        int segmentIndex = 0;
                         foreach (PathSegment segment in pathFigure.Segments)
                         {
                             bool isSelected = false;
@@ -691,21 +691,21 @@ namespace Calretec.Engine.Adorners
                             {
                                 // Only the segment being edited shows its curve outline and its
                                 // control handles.
-                                isSelected = flag && MaskBehavior.PathEditor.PathEditContext.SegmentIndex == num9;
+                                isSelected = isEditedFigure && MaskBehavior.PathEditor.PathEditContext.SegmentIndex == segmentIndex;
                             }
                             if (segment is LineSegment lineSegment)
                             {
-                                Point point7 = lineSegment.Point;
+                                Point lineEnd = lineSegment.Point;
                                 if (isSelected)
                                 {
-                                    dc.DrawLine(WhitePenShadow, startPoint2, point7);
+                                    dc.DrawLine(WhitePenShadow, previousAnchor, lineEnd);
                                 }
-                                dc.DrawRectangle(null, WhitePenShadow, new Rect(point7.X - num4, point7.Y - num4, 2 * num4, 2 * num4));
-                                dc.DrawRectangle(null, bitArray[num8] ? BoldWhitePen : WhitePen, new Rect(point7.X - num4, point7.Y - num4, 2 * num4, 2 * num4));
-                                num8++;
-                                // startPoint2 always holds the previous anchor. It starts each
+                                dc.DrawRectangle(null, WhitePenShadow, new Rect(lineEnd.X - anchorHalfSize, lineEnd.Y - anchorHalfSize, 2 * anchorHalfSize, 2 * anchorHalfSize));
+                                dc.DrawRectangle(null, bitArray[bitIndex] ? BoldWhitePen : WhitePen, new Rect(lineEnd.X - anchorHalfSize, lineEnd.Y - anchorHalfSize, 2 * anchorHalfSize, 2 * anchorHalfSize));
+                                bitIndex++;
+                                // previousAnchor always holds the previous anchor. It starts each
                                 // segment and, after the loop, is the figure's last anchor.
-                                startPoint2 = point7;
+                                previousAnchor = lineEnd;
                             }
                             else
                             {
@@ -715,18 +715,18 @@ namespace Calretec.Engine.Adorners
                                     // other segment type stops rendering with an exception.
                                     throw new ArgumentException($"Unsupported segment type: {segment.GetType().FullName}", "segment");
                                 }
-                                Point point7 = bezierSegment.Point1;
-                                Point point8 = bezierSegment.Point2;
-                                Point point9 = bezierSegment.Point3;
-                                // Bit num8 + 2 belongs to Point3, the Bezier's end anchor.
-                                bool flag3 = bitArray[num8 + 2];
+                                Point control1 = bezierSegment.Point1;
+                                Point control2 = bezierSegment.Point2;
+                                Point bezierEnd = bezierSegment.Point3;
+                                // Bit bitIndex + 2 belongs to Point3, the Bezier's end anchor.
+                                bool isEndAnchorSelected = bitArray[bitIndex + 2];
                                 if (isSelected)
                                 {
                                     StreamGeometry streamGeometry = new StreamGeometry();
                                     using (StreamGeometryContext ctx = streamGeometry.Open())
                                     {
-                                        ctx.BeginFigure(startPoint2, isFilled: false, isClosed: false);
-                                        ctx.BezierTo(point7, point8, point9, isStroked: true, isSmoothJoin: false);
+                                        ctx.BeginFigure(previousAnchor, isFilled: false, isClosed: false);
+                                        ctx.BezierTo(control1, control2, bezierEnd, isStroked: true, isSmoothJoin: false);
                                     }
                                     dc.DrawGeometry(null, WhitePenShadow, streamGeometry);
                                 }
@@ -734,79 +734,79 @@ namespace Calretec.Engine.Adorners
                                 {
                                     // A control handle that sits on its anchor is skipped, because
                                     // a zero-length tangent line would only clutter the anchor.
-                                    if (!startPoint2.IsClose(point7))
+                                    if (!previousAnchor.IsClose(control1))
                                     {
-                                        dc.DrawEllipse(null, WhitePenShadow, point7, num5, num5);
-                                        dc.DrawLine(WhitePenShadow, startPoint2, point7);
-                                        dc.DrawEllipse(null, bitArray[num8] ? BoldWhitePen : WhitePen, point7, num5, num5);
-                                        dc.DrawLine(WhitePen, startPoint2, point7);
+                                        dc.DrawEllipse(null, WhitePenShadow, control1, controlPointRadius, controlPointRadius);
+                                        dc.DrawLine(WhitePenShadow, previousAnchor, control1);
+                                        dc.DrawEllipse(null, bitArray[bitIndex] ? BoldWhitePen : WhitePen, control1, controlPointRadius, controlPointRadius);
+                                        dc.DrawLine(WhitePen, previousAnchor, control1);
                                     }
-                                    if (!point8.IsClose(point9))
+                                    if (!control2.IsClose(bezierEnd))
                                     {
-                                        dc.DrawLine(WhitePenShadow, point8, point9);
-                                        dc.DrawEllipse(null, WhitePenShadow, point8, num5, num5);
-                                        dc.DrawLine(WhitePen, point8, point9);
-                                        dc.DrawEllipse(null, bitArray[num8 + 1] ? BoldWhitePen : WhitePen, point8, num5, num5);
+                                        dc.DrawLine(WhitePenShadow, control2, bezierEnd);
+                                        dc.DrawEllipse(null, WhitePenShadow, control2, controlPointRadius, controlPointRadius);
+                                        dc.DrawLine(WhitePen, control2, bezierEnd);
+                                        dc.DrawEllipse(null, bitArray[bitIndex + 1] ? BoldWhitePen : WhitePen, control2, controlPointRadius, controlPointRadius);
                                     }
                                 }
-                                dc.DrawRectangle(null, WhitePenShadow, new Rect(point9.X - num4, point9.Y - num4, 2 * num4, 2 * num4));
-                                dc.DrawRectangle(null, flag3 ? BoldWhitePen : WhitePen, new Rect(point9.X - num4, point9.Y - num4, 2 * num4, 2 * num4));
+                                dc.DrawRectangle(null, WhitePenShadow, new Rect(bezierEnd.X - anchorHalfSize, bezierEnd.Y - anchorHalfSize, 2 * anchorHalfSize, 2 * anchorHalfSize));
+                                dc.DrawRectangle(null, isEndAnchorSelected ? BoldWhitePen : WhitePen, new Rect(bezierEnd.X - anchorHalfSize, bezierEnd.Y - anchorHalfSize, 2 * anchorHalfSize, 2 * anchorHalfSize));
                                 // When the end anchor is picked and the next segment is also a
                                 // Bezier, its outgoing control point is shown too, so both
                                 // tangents at the shared anchor are visible.
-                                if (flag3)
+                                if (isEndAnchorSelected)
                                 {
-                                    int num10 = pathFigure.Segments.IndexOf(segment);
-                                    if (num10 + 1 < pathFigure.Segments.Count && pathFigure.Segments[num10 + 1] is BezierSegment bezierSegment2)
+                                    int indexInFigure = pathFigure.Segments.IndexOf(segment);
+                                    if (indexInFigure + 1 < pathFigure.Segments.Count && pathFigure.Segments[indexInFigure + 1] is BezierSegment bezierSegment2)
                                     {
-                                        Point point10 = bezierSegment2.Point1;
-                                        dc.DrawLine(WhitePenShadow, point9, point10);
-                                        dc.DrawEllipse(null, WhitePenShadow, point10, num5, num5);
-                                        dc.DrawLine(WhitePen, point9, point10);
-                                        dc.DrawEllipse(null, bitArray[num8] ? BoldWhitePen : WhitePen, point10, num5, num5);
+                                        Point nextControl1 = bezierSegment2.Point1;
+                                        dc.DrawLine(WhitePenShadow, bezierEnd, nextControl1);
+                                        dc.DrawEllipse(null, WhitePenShadow, nextControl1, controlPointRadius, controlPointRadius);
+                                        dc.DrawLine(WhitePen, bezierEnd, nextControl1);
+                                        dc.DrawEllipse(null, bitArray[bitIndex] ? BoldWhitePen : WhitePen, nextControl1, controlPointRadius, controlPointRadius);
                                     }
                                 }
-                                num8 += 3;
-                                startPoint2 = point9;
+                                bitIndex += 3;
+                                previousAnchor = bezierEnd;
                             }
-                            num9++;
+                            segmentIndex++;
                         }
                         // While a figure is being edited, the pending tangent is drawn from its
                         // last anchor. This shows the direction the next segment will take.
-                        if (flag && !MaskBehavior.PathEditor.LastTangent.IsZero())
+                        if (isEditedFigure && !MaskBehavior.PathEditor.LastTangent.IsZero())
                         {
-                            Point point11 = startPoint2 + MaskBehavior.PathEditor.LastTangent;
-                            dc.DrawLine(WhitePenShadow, startPoint2, point11);
-                            dc.DrawEllipse(null, WhitePenShadow, point11, num5, num5);
-                            dc.DrawLine(WhitePen, startPoint2, point11);
-                            dc.DrawEllipse(null, WhitePen, point11, num5, num5);
+                            Point tangentEnd = previousAnchor + MaskBehavior.PathEditor.LastTangent;
+                            dc.DrawLine(WhitePenShadow, previousAnchor, tangentEnd);
+                            dc.DrawEllipse(null, WhitePenShadow, tangentEnd, controlPointRadius, controlPointRadius);
+                            dc.DrawLine(WhitePen, previousAnchor, tangentEnd);
+                            dc.DrawEllipse(null, WhitePen, tangentEnd, controlPointRadius, controlPointRadius);
                         }
                     }
                 }
                 else if (pathFilter == hoverItem)
                 {
                     // Hovered paths get a larger handle: 8 screen pixels instead of 7.
-                    dc.DrawEllipse(null, WhitePenShadow, point5, num2, num2);
-                    dc.DrawEllipse(solidColorBrush, WhitePen, point5, num2, num2);
+                    dc.DrawEllipse(null, WhitePenShadow, pathHandlePoint, hoverHandleRadius, hoverHandleRadius);
+                    dc.DrawEllipse(solidColorBrush, WhitePen, pathHandlePoint, hoverHandleRadius, hoverHandleRadius);
                 }
                 else
                 {
-                    dc.DrawEllipse(null, WhitePenShadow, point5, num, num);
-                    dc.DrawEllipse(solidColorBrush, WhitePen, point5, num, num);
+                    dc.DrawEllipse(null, WhitePenShadow, pathHandlePoint, handleRadius, handleRadius);
+                    dc.DrawEllipse(solidColorBrush, WhitePen, pathHandlePoint, handleRadius, handleRadius);
                 }
             }
             foreach (RadialFilterInfoViewModel radialFilter in RadialFilters)
             {
-                Point point12 = radialFilter.Center;
+                Point radialCenter = radialFilter.Center;
                 if (selectedItem == radialFilter)
                 {
                     // One rotation around the centre is shared by the outer ellipse, the inner
                     // ellipse and the preview brush, so all three stay aligned.
-                    var rotateTransform = new RotateTransform(radialFilter.Angle, point12.X, point12.Y);
-                    var geometry = new EllipseGeometry(point12, radialFilter.RadiusX, radialFilter.RadiusY, rotateTransform);
+                    var rotateTransform = new RotateTransform(radialFilter.Angle, radialCenter.X, radialCenter.Y);
+                    var geometry = new EllipseGeometry(radialCenter, radialFilter.RadiusX, radialFilter.RadiusY, rotateTransform);
                     // The inner ellipse marks where the feather begins. For example, RadiusX 100
                     // with Feather 0.25 gives an inner radius of 75.
-                    var geometry2 = new EllipseGeometry(point12, radialFilter.RadiusX * (1.0 - radialFilter.Feather), radialFilter.RadiusY * (1.0 - radialFilter.Feather), rotateTransform);
+                    var geometry2 = new EllipseGeometry(radialCenter, radialFilter.RadiusX * (1.0 - radialFilter.Feather), radialFilter.RadiusY * (1.0 - radialFilter.Feather), rotateTransform);
                     if (showMask || isIdentity)
                     {
                         // Solid red up to 1 - Feather of the radius, then fading to clear at the
@@ -822,8 +822,8 @@ namespace Calretec.Engine.Adorners
                                 new GradientStop(Color.FromArgb((byte)(radialFilter.InvertMask ? 128 : 0), byte.MaxValue, 0, 0), 1.0)
                             },
                             MappingMode = BrushMappingMode.Absolute,
-                            Center = point12,
-                            GradientOrigin = point12,
+                            Center = radialCenter,
+                            GradientOrigin = radialCenter,
                             RadiusX = radialFilter.RadiusX,
                             RadiusY = radialFilter.RadiusY,
                             Transform = rotateTransform
@@ -848,20 +848,20 @@ namespace Calretec.Engine.Adorners
                     }
                     // All five handle shadows are drawn before any white outline, so no shadow
                     // covers a neighbouring handle's outline.
-                    dc.DrawEllipse(ShadowBrush, WhitePenShadow, point12, num, num);
-                    dc.DrawEllipse(ShadowBrush, WhitePenShadow, radialFilter.LeftPoint, num, num);
-                    dc.DrawEllipse(ShadowBrush, WhitePenShadow, radialFilter.TopPoint, num, num);
-                    dc.DrawEllipse(ShadowBrush, WhitePenShadow, radialFilter.RightPoint, num, num);
-                    dc.DrawEllipse(ShadowBrush, WhitePenShadow, radialFilter.BottomPoint, num, num);
-                    dc.DrawEllipse(null, currentAction == MaskBehavior.Action.Radial_MoveGradient ? BoldWhitePen : WhitePen, point12, num, num);
-                    dc.DrawEllipse(null, currentAction == MaskBehavior.Action.Radial_MoveGradientLeftPoint ? BoldWhitePen : WhitePen, radialFilter.LeftPoint, num, num);
-                    dc.DrawEllipse(null, currentAction == MaskBehavior.Action.Radial_MoveGradientTopPoint ? BoldWhitePen : WhitePen, radialFilter.TopPoint, num, num);
-                    dc.DrawEllipse(null, currentAction == MaskBehavior.Action.Radial_MoveGradientRightPoint ? BoldWhitePen : WhitePen, radialFilter.RightPoint, num, num);
-                    dc.DrawEllipse(null, currentAction == MaskBehavior.Action.Radial_MoveGradientBottomPoint ? BoldWhitePen : WhitePen, radialFilter.BottomPoint, num, num);
+                    dc.DrawEllipse(ShadowBrush, WhitePenShadow, radialCenter, handleRadius, handleRadius);
+                    dc.DrawEllipse(ShadowBrush, WhitePenShadow, radialFilter.LeftPoint, handleRadius, handleRadius);
+                    dc.DrawEllipse(ShadowBrush, WhitePenShadow, radialFilter.TopPoint, handleRadius, handleRadius);
+                    dc.DrawEllipse(ShadowBrush, WhitePenShadow, radialFilter.RightPoint, handleRadius, handleRadius);
+                    dc.DrawEllipse(ShadowBrush, WhitePenShadow, radialFilter.BottomPoint, handleRadius, handleRadius);
+                    dc.DrawEllipse(null, currentAction == MaskBehavior.Action.Radial_MoveGradient ? BoldWhitePen : WhitePen, radialCenter, handleRadius, handleRadius);
+                    dc.DrawEllipse(null, currentAction == MaskBehavior.Action.Radial_MoveGradientLeftPoint ? BoldWhitePen : WhitePen, radialFilter.LeftPoint, handleRadius, handleRadius);
+                    dc.DrawEllipse(null, currentAction == MaskBehavior.Action.Radial_MoveGradientTopPoint ? BoldWhitePen : WhitePen, radialFilter.TopPoint, handleRadius, handleRadius);
+                    dc.DrawEllipse(null, currentAction == MaskBehavior.Action.Radial_MoveGradientRightPoint ? BoldWhitePen : WhitePen, radialFilter.RightPoint, handleRadius, handleRadius);
+                    dc.DrawEllipse(null, currentAction == MaskBehavior.Action.Radial_MoveGradientBottomPoint ? BoldWhitePen : WhitePen, radialFilter.BottomPoint, handleRadius, handleRadius);
                 }
                 else if (radialFilter == hoverItem)
                 {
-                    var rotateTransform2 = new RotateTransform(radialFilter.Angle, point12.X, point12.Y);
+                    var rotateTransform2 = new RotateTransform(radialFilter.Angle, radialCenter.X, radialCenter.Y);
                     var brush11 = new RadialGradientBrush
                     {
                         GradientStops = new GradientStopCollection
@@ -871,8 +871,8 @@ namespace Calretec.Engine.Adorners
                             new GradientStop(Color.FromArgb((byte)(radialFilter.InvertMask ? 128 : 0), byte.MaxValue, 0, 0), 1.0)
                         },
                         MappingMode = BrushMappingMode.Absolute,
-                        Center = point12,
-                        GradientOrigin = point12,
+                        Center = radialCenter,
+                        GradientOrigin = radialCenter,
                         RadiusX = radialFilter.RadiusX,
                         RadiusY = radialFilter.RadiusY,
                         Transform = rotateTransform2
@@ -882,14 +882,14 @@ namespace Calretec.Engine.Adorners
                     // direction of the mask. InvertMask swaps the colours.
                     var brush12 = new RadialGradientBrush(radialFilter.InvertMask ? Colors.Black : Colors.White, radialFilter.InvertMask ? Colors.White : Colors.Black)
                     {
-                        Center = point12,
-                        GradientOrigin = point12,
+                        Center = radialCenter,
+                        GradientOrigin = radialCenter,
                         RadiusX = 8.0 * InvZoomFactor,
                         RadiusY = 8.0 * InvZoomFactor,
                         MappingMode = BrushMappingMode.Absolute
                     };
-                    DrawPushpin(dc, ShadowBrush, WhitePenShadow, point12, InvZoomFactor, MaskType.Radial);
-                    DrawPushpin(dc, brush12, BoldWhitePen, point12, InvZoomFactor, MaskType.Radial);
+                    DrawPushpin(dc, ShadowBrush, WhitePenShadow, radialCenter, InvZoomFactor, MaskType.Radial);
+                    DrawPushpin(dc, brush12, BoldWhitePen, radialCenter, InvZoomFactor, MaskType.Radial);
                 }
                 else
                 {
@@ -897,14 +897,14 @@ namespace Calretec.Engine.Adorners
                     dc.PushOpacity(0.5);
                     var brush13 = new RadialGradientBrush(radialFilter.InvertMask ? Colors.Black : Colors.White, radialFilter.InvertMask ? Colors.White : Colors.Black)
                     {
-                        Center = point12,
-                        GradientOrigin = point12,
+                        Center = radialCenter,
+                        GradientOrigin = radialCenter,
                         RadiusX = 8.0 * InvZoomFactor,
                         RadiusY = 8.0 * InvZoomFactor,
                         MappingMode = BrushMappingMode.Absolute
                     };
-                    DrawPushpin(dc, ShadowBrush, WhitePenShadow, point12, InvZoomFactor, MaskType.Radial);
-                    DrawPushpin(dc, brush13, WhitePen, point12, InvZoomFactor, MaskType.Radial);
+                    DrawPushpin(dc, ShadowBrush, WhitePenShadow, radialCenter, InvZoomFactor, MaskType.Radial);
+                    DrawPushpin(dc, brush13, WhitePen, radialCenter, InvZoomFactor, MaskType.Radial);
                     dc.Pop();
                 }
             }
