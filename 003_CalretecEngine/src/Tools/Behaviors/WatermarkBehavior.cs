@@ -803,15 +803,15 @@ namespace Calretec.Engine.Tools.Behaviors
 
 		private void ExecuteBringForwardCommand(object parameter)
 		{
-			int num = this.TextBoxes.IndexOf(this.SelectedItem);
+			int index = this.TextBoxes.IndexOf(this.SelectedItem);
 			// Only valid when the item is not last; the shared front check makes sure of this.
-			this.TextBoxes.Move(num, num + 1);
+			this.TextBoxes.Move(index, index + 1);
 		}
 
 		private void ExecuteSendBackwardCommand(object parameter)
 		{
-			int num = this.TextBoxes.IndexOf(this.SelectedItem);
-			this.TextBoxes.Move(num, num - 1);
+			int index = this.TextBoxes.IndexOf(this.SelectedItem);
+			this.TextBoxes.Move(index, index - 1);
 		}
 
 		private void ExecuteSendToBackCommand(object parameter)
@@ -949,11 +949,11 @@ namespace Calretec.Engine.Tools.Behaviors
 			{
 				// The Settings start index lines up with TextBoxes because both lists are kept in
 				// the same order.
-				int num = e.NewStartingIndex;
+				int index = e.NewStartingIndex;
 				foreach (object obj in e.NewItems)
 				{
 					TextBoxInfoViewModel textBoxInfoViewModel = new TextBoxInfoViewModel(this, (TextBoxInfo)obj);
-					this.TextBoxes.Insert(num++, textBoxInfoViewModel);
+					this.TextBoxes.Insert(index++, textBoxInfoViewModel);
 					this.SelectedItem = textBoxInfoViewModel;
 				}
 				break;
@@ -1220,11 +1220,11 @@ namespace Calretec.Engine.Tools.Behaviors
 			{
 				if (textBoxInfoViewModel != this.SelectedItem)
 				{
-					int num2 = textBoxInfoViewModel.HitTest(pointerPosition);
-					if (num2 > 0)
+					int hitResult = textBoxInfoViewModel.HitTest(pointerPosition);
+					if (hitResult > 0)
 					{
 						underlyingTextBox = textBoxInfoViewModel;
-						return (num2 > 1) ? global::Calretec.Engine.Tools.Behaviors.WatermarkBehavior.Action.Edit : global::Calretec.Engine.Tools.Behaviors.WatermarkBehavior.Action.Select;
+						return (hitResult > 1) ? global::Calretec.Engine.Tools.Behaviors.WatermarkBehavior.Action.Edit : global::Calretec.Engine.Tools.Behaviors.WatermarkBehavior.Action.Select;
 					}
 				}
 			}
@@ -1358,21 +1358,21 @@ namespace Calretec.Engine.Tools.Behaviors
 		{
 			// One page unit, or ten with Shift, divided by zoom, so the step is the same on
 			// screen. It is never less than 1 unit.
-			double num = Math.Max(1.0, (base.IsShiftDown ? 10.0 : 1.0) / this.ActiveView.ZoomFactor);
+			double step = Math.Max(1.0, (base.IsShiftDown ? 10.0 : 1.0) / this.ActiveView.ZoomFactor);
 			Vector vector = default(Vector);
 			switch (key)
 			{
 			case Key.Left:
-				vector = new Vector(-num, 0.0);
+				vector = new Vector(-step, 0.0);
 				break;
 			case Key.Up:
-				vector = new Vector(0.0, -num);
+				vector = new Vector(0.0, -step);
 				break;
 			case Key.Right:
-				vector = new Vector(num, 0.0);
+				vector = new Vector(step, 0.0);
 				break;
 			case Key.Down:
-				vector = new Vector(0.0, num);
+				vector = new Vector(0.0, step);
 				break;
 			default:
 				// Only arrow keys are accepted. The throw happens before the null check, so a
