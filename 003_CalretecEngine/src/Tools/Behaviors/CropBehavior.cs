@@ -146,9 +146,9 @@ namespace Calretec.Engine.Tools.Behaviors
             bool reference = false;
             // Fits against the oriented original size, as the setter does.
             Size size = new System.Windows.Size(this.ActiveViewModel.OriginalPixelWidthWithOrientation, this.ActiveViewModel.OriginalPixelHeightWithOrientation);
-            Size size2 = this.SelectedCropRatio.Model.Constrain(size, reference);
+            Size constrainedSize = this.SelectedCropRatio.Model.Constrain(size, reference);
             double angle = this.cropHelper.Angle;
-            this.cropHelper.CropRect = this.cropHelper.ValidateInputCropRect(new Rect(size).Constrain(size2, reference), angle, true);
+            this.cropHelper.CropRect = this.cropHelper.ValidateInputCropRect(new Rect(size).Constrain(constrainedSize, reference), angle, true);
             this.Angle = this.cropHelper.Angle;
             this.CropRect = this.cropHelper.CropRect;
             this.Constrained = true;
@@ -413,9 +413,9 @@ namespace Calretec.Engine.Tools.Behaviors
                 {
                     bool reference = false;
                     Size size = new System.Windows.Size(this.ActiveViewModel.OriginalPixelWidthWithOrientation, this.ActiveViewModel.OriginalPixelHeightWithOrientation);
-                    Size value2 = this.SelectedCropRatio.Model.Constrain(size, reference);
+                    Size constrainedSize = this.SelectedCropRatio.Model.Constrain(size, reference);
                     double angle = this.cropHelper.Angle;
-                    this.cropHelper.CropRect = this.cropHelper.ValidateInputCropRect(new Rect(size).Constrain(value2, reference), angle, true);
+                    this.cropHelper.CropRect = this.cropHelper.ValidateInputCropRect(new Rect(size).Constrain(constrainedSize, reference), angle, true);
                     this.Angle = this.cropHelper.Angle;
                     this.CropRect = this.cropHelper.CropRect;
                     this.Constrained = true;
@@ -528,12 +528,12 @@ namespace Calretec.Engine.Tools.Behaviors
                 if (this.IsCropping && this.cropHelper.Constrained)
                 {
                     double aspect = this.cropHelper.CropRect.Aspect();
-                    Vector vector = dragCurrentPosition - dragStartPosition;
-                    Vector vector2 = new Vector((vector.X < 0) ? -1 : 1, (vector.Y < 0) ? -1 : 1);
-                    Vector vector3 = new Vector(Math.Abs(vector.X), Math.Abs(vector.Y));
-                    var constrained = new Size(vector3.X, vector3.Y).Constrain(aspect, true, false);
-                    dragCurrentPosition.X = dragStartPosition.X + vector2.X * constrained.Width;
-                    dragCurrentPosition.Y = dragStartPosition.Y + vector2.Y * constrained.Height;
+                    Vector drag = dragCurrentPosition - dragStartPosition;
+                    Vector direction = new Vector((drag.X < 0) ? -1 : 1, (drag.Y < 0) ? -1 : 1);
+                    Vector extent = new Vector(Math.Abs(drag.X), Math.Abs(drag.Y));
+                    var constrained = new Size(extent.X, extent.Y).Constrain(aspect, true, false);
+                    dragCurrentPosition.X = dragStartPosition.X + direction.X * constrained.Width;
+                    dragCurrentPosition.Y = dragStartPosition.Y + direction.Y * constrained.Height;
                 }
                 this.DragStartPosition = new Point?(dragStartPosition);
                 this.DragCurrentPosition = new Point?(dragCurrentPosition);
