@@ -379,22 +379,22 @@ namespace Calretec.Engine.ViewModels
             // and perspective correction are excluded here. Orientation is then copied back below
             // because the crop view must still show rotation and flips.
             List<PropertyToSerialize> propertiesToSerialize = this.GetSettingsProperties(CreatePresetMode.Partial);
-            var pts1 = propertiesToSerialize.FirstOrDefault(e => e.PropertyName == "Resize");
-            var pts2 = propertiesToSerialize.FirstOrDefault(e => e.PropertyName == "Normalization");
-            var pts3 = propertiesToSerialize.FirstOrDefault(e => e.PropertyName == "Orientation");
-            var pts4 = propertiesToSerialize.FirstOrDefault(e => e.PropertyName == "LensCorrection");
-            var pts5 = propertiesToSerialize.FirstOrDefault(e => e.PropertyName == "PerspectiveCorrection");
+            var resizeProperty = propertiesToSerialize.FirstOrDefault(e => e.PropertyName == "Resize");
+            var normalizationProperty = propertiesToSerialize.FirstOrDefault(e => e.PropertyName == "Normalization");
+            var orientationProperty = propertiesToSerialize.FirstOrDefault(e => e.PropertyName == "Orientation");
+            var lensCorrectionProperty = propertiesToSerialize.FirstOrDefault(e => e.PropertyName == "LensCorrection");
+            var perspectiveCorrectionProperty = propertiesToSerialize.FirstOrDefault(e => e.PropertyName == "PerspectiveCorrection");
 
-            if (pts1 != null)
-                pts1.IsSerialized = false;
-            if (pts2 != null)
-                pts2.IsSerialized = false;
-            if (pts3 != null)
-                pts3.IsSerialized = false;
-            if (pts4 != null)
-                pts4.IsSerialized = false;
-            if (pts5 != null)
-                pts5.IsSerialized = false;
+            if (resizeProperty != null)
+                resizeProperty.IsSerialized = false;
+            if (normalizationProperty != null)
+                normalizationProperty.IsSerialized = false;
+            if (orientationProperty != null)
+                orientationProperty.IsSerialized = false;
+            if (lensCorrectionProperty != null)
+                lensCorrectionProperty.IsSerialized = false;
+            if (perspectiveCorrectionProperty != null)
+                perspectiveCorrectionProperty.IsSerialized = false;
 
             var resolver = new DynamicContractResolver(propertiesToSerialize);
             Settings renderingEngineSettings = JsonConvert.DeserializeObject<Settings>(JsonConvert.SerializeObject(this.Settings, new JsonSerializerSettings { ContractResolver = resolver }));
