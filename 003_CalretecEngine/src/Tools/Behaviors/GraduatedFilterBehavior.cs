@@ -85,7 +85,7 @@ namespace Calretec.Engine.Tools.Behaviors
         /// masks' centres, so a handle wins over an overlapping line. Returns CreateGradient only
         /// when the pointer is inside the image pixel bounds.
         /// </summary>
-        private Action HitTestt(Point pointerPosition, out GraduatedFilterInfoViewModel hitItem)
+        private Action HitTest(Point pointerPosition, out GraduatedFilterInfoViewModel hitItem)
         {
             // Hit radius is 9 screen pixels converted to image units, e.g. at zoom 2 a point
             // within 4.5 units counts as a hit.
@@ -152,7 +152,7 @@ namespace Calretec.Engine.Tools.Behaviors
         protected override bool OnButtonDown(Point pointerPosition, int clickCount)
         {
             PointerPosition = pointerPosition;
-            CurrentAction = HitTestt(pointerPosition, out var maskInfo);
+            CurrentAction = HitTest(pointerPosition, out var maskInfo);
             if (CurrentAction == Action.CreateGradient)
             {
                 // A new mask starts with start and end at the same point; drag end discards it if
@@ -400,7 +400,7 @@ namespace Calretec.Engine.Tools.Behaviors
         protected override bool OnHover(Point pointerPosition)
         {
             PointerPosition = pointerPosition;
-            var action = HitTestt(pointerPosition, out var maskItem);
+            var action = HitTest(pointerPosition, out var maskItem);
 
             HoverItem = maskItem;
             if (maskItem != null)
