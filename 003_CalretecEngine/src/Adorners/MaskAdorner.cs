@@ -447,7 +447,7 @@ namespace Calretec.Engine.Adorners
                             // end line and passes 64 at MidPoint. Absolute mapping puts the stops
                             // at real canvas coordinates, so filling the whole render size shows
                             // the gradient across the full image.
-                            var brush5 = new LinearGradientBrush(new GradientStopCollection
+                            var previewBrush = new LinearGradientBrush(new GradientStopCollection
                             {
                                 new GradientStop(Color.FromArgb(0, byte.MaxValue, 0, 0), 0.0),
                                 new GradientStop(Color.FromArgb(64, byte.MaxValue, 0, 0), graduatedFilter.MidPoint),
@@ -458,7 +458,7 @@ namespace Calretec.Engine.Adorners
                                 EndPoint = endPoint,
                                 MappingMode = BrushMappingMode.Absolute
                             };
-                            dc.DrawRectangle(brush5, null, new Rect(base.RenderSize));
+                            dc.DrawRectangle(previewBrush, null, new Rect(base.RenderSize));
                         }
                     }
                     else if (graduatedFilter.FilterType == GraduatedFilterType.Radial)
@@ -471,7 +471,7 @@ namespace Calretec.Engine.Adorners
                         dc.DrawLine(WhitePenShadow, midLinePoint - vector, midLinePoint + vector);
                         if (showMask || isIdentity)
                         {
-                            var brush = new LinearGradientBrush(new GradientStopCollection
+                            var previewBrush = new LinearGradientBrush(new GradientStopCollection
                             {
                                 new GradientStop(Color.FromArgb(0, byte.MaxValue, 0, 0), 0.0),
                                 new GradientStop(Color.FromArgb(128, byte.MaxValue, 0, 0), graduatedFilter.MidPoint),
@@ -482,7 +482,7 @@ namespace Calretec.Engine.Adorners
                                 EndPoint = endPoint,
                                 MappingMode = BrushMappingMode.Absolute
                             };
-                            dc.DrawRectangle(brush, null, new Rect(base.RenderSize));
+                            dc.DrawRectangle(previewBrush, null, new Rect(base.RenderSize));
                         }
                         dc.DrawLine(currentAction == MaskBehavior.Action.Graduated_RotateGradient ? BoldWhitePen : WhitePen, midLinePoint - vector, midLinePoint + vector);
                     }
@@ -499,7 +499,7 @@ namespace Calretec.Engine.Adorners
                             // The opaque band is centred on 0.5 and is MidPoint wide. For example,
                             // MidPoint 0.4 gives solid stops at 0.3 and 0.7, fading to 0 at 0 and
                             // 1.
-                            var brush3 = new LinearGradientBrush(new GradientStopCollection
+                            var previewBrush = new LinearGradientBrush(new GradientStopCollection
                             {
                                 new GradientStop(Color.FromArgb(0, byte.MaxValue, 0, 0), 0.0),
                                 new GradientStop(Color.FromArgb(128, byte.MaxValue, 0, 0), 0.5 - graduatedFilter.MidPoint * 0.5),
@@ -511,7 +511,7 @@ namespace Calretec.Engine.Adorners
                                 EndPoint = endPoint,
                                 MappingMode = BrushMappingMode.Absolute
                             };
-                            dc.DrawRectangle(brush3, null, new Rect(base.RenderSize));
+                            dc.DrawRectangle(previewBrush, null, new Rect(base.RenderSize));
                         }
                         dc.DrawLine(currentAction == MaskBehavior.Action.Graduated_RotateGradient ? BoldWhitePen : WhitePen, startMidLinePoint - vector, startMidLinePoint + vector);
                         dc.DrawLine(currentAction == MaskBehavior.Action.Graduated_RotateGradient ? BoldWhitePen : WhitePen, endMidLinePoint - vector, endMidLinePoint + vector);
@@ -530,7 +530,7 @@ namespace Calretec.Engine.Adorners
                     // isIdentity, using the same gradients as the selected style.
                     if (graduatedFilter.FilterType == GraduatedFilterType.Linear)
                     {
-                        var brush6 = new LinearGradientBrush(new GradientStopCollection
+                        var previewBrush = new LinearGradientBrush(new GradientStopCollection
                         {
                             new GradientStop(Color.FromArgb(0, byte.MaxValue, 0, 0), 0.0),
                             new GradientStop(Color.FromArgb(64, byte.MaxValue, 0, 0), graduatedFilter.MidPoint),
@@ -541,11 +541,11 @@ namespace Calretec.Engine.Adorners
                             EndPoint = endPoint,
                             MappingMode = BrushMappingMode.Absolute
                         };
-                        dc.DrawRectangle(brush6, null, new Rect(base.RenderSize));
+                        dc.DrawRectangle(previewBrush, null, new Rect(base.RenderSize));
                     }
                     else if (graduatedFilter.FilterType == GraduatedFilterType.Radial)
                     {
-                        var brush2 = new LinearGradientBrush(new GradientStopCollection
+                        var previewBrush = new LinearGradientBrush(new GradientStopCollection
                         {
                             new GradientStop(Color.FromArgb(0, byte.MaxValue, 0, 0), 0.0),
                             new GradientStop(Color.FromArgb(128, byte.MaxValue, 0, 0), graduatedFilter.MidPoint),
@@ -556,11 +556,11 @@ namespace Calretec.Engine.Adorners
                             EndPoint = endPoint,
                             MappingMode = BrushMappingMode.Absolute
                         };
-                        dc.DrawRectangle(brush2, null, new Rect(base.RenderSize));
+                        dc.DrawRectangle(previewBrush, null, new Rect(base.RenderSize));
                     }
                     else if (graduatedFilter.FilterType == GraduatedFilterType.Color)
                     {
-                        var brush4 = new LinearGradientBrush(new GradientStopCollection
+                        var previewBrush = new LinearGradientBrush(new GradientStopCollection
                         {
                             new GradientStop(Color.FromArgb(0, byte.MaxValue, 0, 0), 0.0),
                             new GradientStop(Color.FromArgb(128, byte.MaxValue, 0, 0), 0.5 - graduatedFilter.MidPoint * 0.5),
@@ -572,14 +572,14 @@ namespace Calretec.Engine.Adorners
                             EndPoint = endPoint,
                             MappingMode = BrushMappingMode.Absolute
                         };
-                        dc.DrawRectangle(brush4, null, new Rect(base.RenderSize));
+                        dc.DrawRectangle(previewBrush, null, new Rect(base.RenderSize));
                     }
                     // The pin is aligned against the gradient direction, and its fill runs from
                     // black to white across 9 screen pixels on each side of the centre, so the pin
                     // shows which way the gradient goes.
                     Vector vector = (endPoint - startPoint).Normalized();
                     vector = -vector;
-                    var brush7 = new LinearGradientBrush(new GradientStopCollection
+                    var pinBrush = new LinearGradientBrush(new GradientStopCollection
                     {
                         new GradientStop(Color.FromArgb(byte.MaxValue, 0, 0, 0), 0.0),
                         new GradientStop(Color.FromArgb(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue), 1.0)
@@ -591,27 +591,27 @@ namespace Calretec.Engine.Adorners
                     };
                     // Shadow first, then the filled pin on top. The hovered pin uses the bold pen.
                     DrawPushpin(dc, ShadowBrush, WhitePenShadow, center, invZoomFactor, MaskType.Graduated, vector.Perpendicular(), vector);
-                    DrawPushpin(dc, brush7, BoldWhitePen, center, invZoomFactor, MaskType.Graduated, vector.Perpendicular(), vector);
+                    DrawPushpin(dc, pinBrush, BoldWhitePen, center, invZoomFactor, MaskType.Graduated, vector.Perpendicular(), vector);
                 }
                 else
                 {
-                    Vector vector2 = (endPoint - startPoint).Normalized();
-                    vector2 = -vector2;
-                    var brush8 = new LinearGradientBrush(new GradientStopCollection
+                    Vector vector = (endPoint - startPoint).Normalized();
+                    vector = -vector;
+                    var pinBrush = new LinearGradientBrush(new GradientStopCollection
                     {
                         new GradientStop(Color.FromArgb(byte.MaxValue, 0, 0, 0), 0.0),
                         new GradientStop(Color.FromArgb(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue), 1.0)
                     })
                     {
-                        StartPoint = new Point(center.X + vector2.X * 9.0 * invZoomFactor, center.Y + vector2.Y * 9.0 * invZoomFactor),
-                        EndPoint = new Point(center.X - vector2.X * 9.0 * invZoomFactor, center.Y - vector2.Y * 9.0 * invZoomFactor),
+                        StartPoint = new Point(center.X + vector.X * 9.0 * invZoomFactor, center.Y + vector.Y * 9.0 * invZoomFactor),
+                        EndPoint = new Point(center.X - vector.X * 9.0 * invZoomFactor, center.Y - vector.Y * 9.0 * invZoomFactor),
                         MappingMode = BrushMappingMode.Absolute
                     };
                     // Idle pins are drawn at half opacity. PushOpacity must be matched by the Pop
                     // below, or every later drawing stays faded.
                     dc.PushOpacity(0.5);
-                    DrawPushpin(dc, ShadowBrush, WhitePenShadow, center, invZoomFactor, MaskType.Graduated, vector2.Perpendicular(), vector2);
-                    DrawPushpin(dc, brush8, WhitePen, center, invZoomFactor, MaskType.Graduated, vector2.Perpendicular(), vector2);
+                    DrawPushpin(dc, ShadowBrush, WhitePenShadow, center, invZoomFactor, MaskType.Graduated, vector.Perpendicular(), vector);
+                    DrawPushpin(dc, pinBrush, WhitePen, center, invZoomFactor, MaskType.Graduated, vector.Perpendicular(), vector);
                     dc.Pop();
                 }
             }
@@ -632,8 +632,8 @@ namespace Calretec.Engine.Adorners
                             {
                                 // Each stored point is stamped as a circle of the stroke radius at
                                 // alpha 64. Where stamps overlap, the red builds up.
-                                var brush9 = new SolidColorBrush(Color.FromArgb(64, byte.MaxValue, 0, 0));
-                                dc.DrawEllipse(brush9, null, strokePoint, stroke.Radius, stroke.Radius);
+                                var stampBrush = new SolidColorBrush(Color.FromArgb(64, byte.MaxValue, 0, 0));
+                                dc.DrawEllipse(stampBrush, null, strokePoint, stroke.Radius, stroke.Radius);
                             }
                         }
                     }
@@ -803,17 +803,17 @@ namespace Calretec.Engine.Adorners
                     // One rotation around the centre is shared by the outer ellipse, the inner
                     // ellipse and the preview brush, so all three stay aligned.
                     var rotateTransform = new RotateTransform(radialFilter.Angle, radialCenter.X, radialCenter.Y);
-                    var geometry = new EllipseGeometry(radialCenter, radialFilter.RadiusX, radialFilter.RadiusY, rotateTransform);
+                    var outerEllipse = new EllipseGeometry(radialCenter, radialFilter.RadiusX, radialFilter.RadiusY, rotateTransform);
                     // The inner ellipse marks where the feather begins. For example, RadiusX 100
                     // with Feather 0.25 gives an inner radius of 75.
-                    var geometry2 = new EllipseGeometry(radialCenter, radialFilter.RadiusX * (1.0 - radialFilter.Feather), radialFilter.RadiusY * (1.0 - radialFilter.Feather), rotateTransform);
+                    var innerEllipse = new EllipseGeometry(radialCenter, radialFilter.RadiusX * (1.0 - radialFilter.Feather), radialFilter.RadiusY * (1.0 - radialFilter.Feather), rotateTransform);
                     if (showMask || isIdentity)
                     {
                         // Solid red up to 1 - Feather of the radius, then fading to clear at the
                         // edge. InvertMask swaps this, so the inside is clear and the red grows
                         // toward and beyond the edge. Past radius 1 the last stop colour fills the
                         // rest of the canvas.
-                        var brush10 = new RadialGradientBrush
+                        var previewBrush = new RadialGradientBrush
                         {
                             GradientStops = new GradientStopCollection
                             {
@@ -828,23 +828,23 @@ namespace Calretec.Engine.Adorners
                             RadiusY = radialFilter.RadiusY,
                             Transform = rotateTransform
                         };
-                        dc.DrawRectangle(brush10, null, new Rect(0.0, 0.0, base.RenderSize.Width, base.RenderSize.Height));
+                        dc.DrawRectangle(previewBrush, null, new Rect(0.0, 0.0, base.RenderSize.Width, base.RenderSize.Height));
                     }
                     // The solid line marks the side that is fully affected. With an inverted mask
                     // that is the outer ellipse, otherwise the inner one.
                     if (radialFilter.InvertMask)
                     {
-                        dc.DrawGeometry(null, WhitePenShadow, geometry);
-                        dc.DrawGeometry(null, WhiteDashedPenShadow, geometry2);
-                        dc.DrawGeometry(null, currentAction == MaskBehavior.Action.Radial_ResizeOuter ? BoldWhitePen : WhitePen, geometry);
-                        dc.DrawGeometry(null, currentAction == MaskBehavior.Action.Radial_ResizeInner ? BoldWhiteDashedPen : WhiteDashedPen, geometry2);
+                        dc.DrawGeometry(null, WhitePenShadow, outerEllipse);
+                        dc.DrawGeometry(null, WhiteDashedPenShadow, innerEllipse);
+                        dc.DrawGeometry(null, currentAction == MaskBehavior.Action.Radial_ResizeOuter ? BoldWhitePen : WhitePen, outerEllipse);
+                        dc.DrawGeometry(null, currentAction == MaskBehavior.Action.Radial_ResizeInner ? BoldWhiteDashedPen : WhiteDashedPen, innerEllipse);
                     }
                     else
                     {
-                        dc.DrawGeometry(null, WhiteDashedPenShadow, geometry);
-                        dc.DrawGeometry(null, WhitePenShadow, geometry2);
-                        dc.DrawGeometry(null, currentAction == MaskBehavior.Action.Radial_ResizeOuter ? BoldWhiteDashedPen : WhiteDashedPen, geometry);
-                        dc.DrawGeometry(null, currentAction == MaskBehavior.Action.Radial_ResizeInner ? BoldWhitePen : WhitePen, geometry2);
+                        dc.DrawGeometry(null, WhiteDashedPenShadow, outerEllipse);
+                        dc.DrawGeometry(null, WhitePenShadow, innerEllipse);
+                        dc.DrawGeometry(null, currentAction == MaskBehavior.Action.Radial_ResizeOuter ? BoldWhiteDashedPen : WhiteDashedPen, outerEllipse);
+                        dc.DrawGeometry(null, currentAction == MaskBehavior.Action.Radial_ResizeInner ? BoldWhitePen : WhitePen, innerEllipse);
                     }
                     // All five handle shadows are drawn before any white outline, so no shadow
                     // covers a neighbouring handle's outline.
@@ -861,8 +861,8 @@ namespace Calretec.Engine.Adorners
                 }
                 else if (radialFilter == hoverItem)
                 {
-                    var rotateTransform2 = new RotateTransform(radialFilter.Angle, radialCenter.X, radialCenter.Y);
-                    var brush11 = new RadialGradientBrush
+                    var rotateTransform = new RotateTransform(radialFilter.Angle, radialCenter.X, radialCenter.Y);
+                    var previewBrush = new RadialGradientBrush
                     {
                         GradientStops = new GradientStopCollection
                         {
@@ -875,12 +875,12 @@ namespace Calretec.Engine.Adorners
                         GradientOrigin = radialCenter,
                         RadiusX = radialFilter.RadiusX,
                         RadiusY = radialFilter.RadiusY,
-                        Transform = rotateTransform2
+                        Transform = rotateTransform
                     };
-                    dc.DrawRectangle(brush11, null, new Rect(0.0, 0.0, base.RenderSize.Width, base.RenderSize.Height));
+                    dc.DrawRectangle(previewBrush, null, new Rect(0.0, 0.0, base.RenderSize.Width, base.RenderSize.Height));
                     // The pin's white-to-black radial fill over 8 screen pixels shows the
                     // direction of the mask. InvertMask swaps the colours.
-                    var brush12 = new RadialGradientBrush(radialFilter.InvertMask ? Colors.Black : Colors.White, radialFilter.InvertMask ? Colors.White : Colors.Black)
+                    var pinBrush = new RadialGradientBrush(radialFilter.InvertMask ? Colors.Black : Colors.White, radialFilter.InvertMask ? Colors.White : Colors.Black)
                     {
                         Center = radialCenter,
                         GradientOrigin = radialCenter,
@@ -889,13 +889,13 @@ namespace Calretec.Engine.Adorners
                         MappingMode = BrushMappingMode.Absolute
                     };
                     DrawPushpin(dc, ShadowBrush, WhitePenShadow, radialCenter, InvZoomFactor, MaskType.Radial);
-                    DrawPushpin(dc, brush12, BoldWhitePen, radialCenter, InvZoomFactor, MaskType.Radial);
+                    DrawPushpin(dc, pinBrush, BoldWhitePen, radialCenter, InvZoomFactor, MaskType.Radial);
                 }
                 else
                 {
                     // Must be matched by the Pop below, so that later masks are not drawn faded.
                     dc.PushOpacity(0.5);
-                    var brush13 = new RadialGradientBrush(radialFilter.InvertMask ? Colors.Black : Colors.White, radialFilter.InvertMask ? Colors.White : Colors.Black)
+                    var pinBrush = new RadialGradientBrush(radialFilter.InvertMask ? Colors.Black : Colors.White, radialFilter.InvertMask ? Colors.White : Colors.Black)
                     {
                         Center = radialCenter,
                         GradientOrigin = radialCenter,
@@ -904,7 +904,7 @@ namespace Calretec.Engine.Adorners
                         MappingMode = BrushMappingMode.Absolute
                     };
                     DrawPushpin(dc, ShadowBrush, WhitePenShadow, radialCenter, InvZoomFactor, MaskType.Radial);
-                    DrawPushpin(dc, brush13, WhitePen, radialCenter, InvZoomFactor, MaskType.Radial);
+                    DrawPushpin(dc, pinBrush, WhitePen, radialCenter, InvZoomFactor, MaskType.Radial);
                     dc.Pop();
                 }
             }
