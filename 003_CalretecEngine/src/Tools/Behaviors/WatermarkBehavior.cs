@@ -959,15 +959,15 @@ namespace Calretec.Engine.Tools.Behaviors
 				break;
 			}
 			case NotifyCollectionChangedAction.Remove:
-				foreach (object obj2 in e.OldItems)
+				foreach (object oldItem in e.OldItems)
 				{
-					TextBoxInfo oldTextBoxInfo = (TextBoxInfo)obj2;
+					TextBoxInfo oldTextBoxInfo = (TextBoxInfo)oldItem;
 					// First throws if no view model wraps the removed model. That would mean the
 					// two lists are out of step.
-					TextBoxInfoViewModel textBoxInfoViewModel2 = this.TextBoxes.First((TextBoxInfoViewModel m) => m.Model == oldTextBoxInfo);
-					this.TextBoxes.Remove(textBoxInfoViewModel2);
-					textBoxInfoViewModel2.Dispose(true);
-					if (this.SelectedItem == textBoxInfoViewModel2)
+					TextBoxInfoViewModel removedTextBox = this.TextBoxes.First((TextBoxInfoViewModel m) => m.Model == oldTextBoxInfo);
+					this.TextBoxes.Remove(removedTextBox);
+					removedTextBox.Dispose(true);
+					if (this.SelectedItem == removedTextBox)
 					{
 						this.SelectedItem = this.TextBoxes.LastOrDefault<TextBoxInfoViewModel>();
 					}
@@ -1046,12 +1046,12 @@ namespace Calretec.Engine.Tools.Behaviors
 				break;
 			}
 			case NotifyCollectionChangedAction.Remove:
-				foreach (object obj2 in e.OldItems)
+				foreach (object oldItem in e.OldItems)
 				{
-					TextBoxInfoViewModel textBoxInfoViewModel2 = (TextBoxInfoViewModel)obj2;
-					textBoxInfoViewModel2.Dispose(true);
-					this.Settings.TextBoxes.Remove(textBoxInfoViewModel2.Model);
-					if (this.SelectedItem == textBoxInfoViewModel2)
+					TextBoxInfoViewModel removedTextBox = (TextBoxInfoViewModel)oldItem;
+					removedTextBox.Dispose(true);
+					this.Settings.TextBoxes.Remove(removedTextBox.Model);
+					if (this.SelectedItem == removedTextBox)
 					{
 						this.SelectedItem = this.TextBoxes.LastOrDefault<TextBoxInfoViewModel>();
 					}
@@ -1061,9 +1061,9 @@ namespace Calretec.Engine.Tools.Behaviors
 				this.Settings.TextBoxes.Move(e.OldStartingIndex, e.NewStartingIndex);
 				break;
 			case NotifyCollectionChangedAction.Reset:
-				foreach (TextBoxInfoViewModel textBoxInfoViewModel3 in this.TextBoxes)
+				foreach (TextBoxInfoViewModel textBox in this.TextBoxes)
 				{
-					textBoxInfoViewModel3.Dispose(true);
+					textBox.Dispose(true);
 				}
 				// Clearing Settings sends a Reset to its handler, but the ignore flag keeps it
 				// from doing anything.
@@ -1326,9 +1326,9 @@ namespace Calretec.Engine.Tools.Behaviors
 			else if (this.CurrentAction == global::Calretec.Engine.Tools.Behaviors.WatermarkBehavior.Action.Rotate)
 			{
 				this.EditingItem = null;
-				RotateTask behavior2 = new RotateTask(this, this.SelectedItem, this.m_snappingEngine);
+				RotateTask rotateTask = new RotateTask(this, this.SelectedItem, this.m_snappingEngine);
 				this.ActiveViewModel.BeginSettingsChanges("Change Rotating Selected Watermark");
-				base.PushBehavior(behavior2);
+				base.PushBehavior(rotateTask);
 			}
 			return true;
 		}
@@ -1500,14 +1500,14 @@ namespace Calretec.Engine.Tools.Behaviors
 			}
 			else if (this.CurrentAction == global::Calretec.Engine.Tools.Behaviors.WatermarkBehavior.Action.Create)
 			{
-				TextBoxInfoViewModel textBoxInfoViewModel2 = this.TextBoxes.Last<TextBoxInfoViewModel>();
+				TextBoxInfoViewModel createdTextBox = this.TextBoxes.Last<TextBoxInfoViewModel>();
 				// A drag that leaves width or height at zero cancels the whole undo group, and the
 				// empty box is dropped with it. Any box that is kept is at least 10 by 10 units.
-				if (textBoxInfoViewModel2.Width > 0.0 && textBoxInfoViewModel2.Height > 0.0)
+				if (createdTextBox.Width > 0.0 && createdTextBox.Height > 0.0)
 				{
-					textBoxInfoViewModel2.Width = Math.Max(textBoxInfoViewModel2.Width, 10.0);
-					textBoxInfoViewModel2.Height = Math.Max(textBoxInfoViewModel2.Height, 10.0);
-					this.EditingItem = (this.SelectedItem = textBoxInfoViewModel2);
+					createdTextBox.Width = Math.Max(createdTextBox.Width, 10.0);
+					createdTextBox.Height = Math.Max(createdTextBox.Height, 10.0);
+					this.EditingItem = (this.SelectedItem = createdTextBox);
 					this.ActiveViewModel.EndSettingsChanges(true, false);
 				}
 				else
