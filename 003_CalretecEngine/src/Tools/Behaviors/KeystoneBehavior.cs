@@ -295,25 +295,25 @@ public class KeystoneBehavior : MaskBaseBehavior<KeystoneLine, KeystoneLineViewM
 				return Action.Move;
 			}
 		}
-		foreach (KeystoneLineViewModel model2 in base.Masks)
+		foreach (KeystoneLineViewModel other in base.Masks)
 		{
-			if (model2 == SelectedItem)
+			if (other == SelectedItem)
 			{
 				continue;
 			}
-			if (point.Distance(model2.Start) < tolerance)
+			if (point.Distance(other.Start) < tolerance)
 			{
-				item = model2;
+				item = other;
 				return Action.MoveStart;
 			}
-			if (point.Distance(model2.End) < tolerance)
+			if (point.Distance(other.End) < tolerance)
 			{
-				item = model2;
+				item = other;
 				return Action.MoveEnd;
 			}
-			if (model2.Segment.GetDistanceFromPoint(point) < tolerance)
+			if (other.Segment.GetDistanceFromPoint(point) < tolerance)
 			{
-				item = model2;
+				item = other;
 				return Action.Move;
 			}
 		}

@@ -186,9 +186,9 @@ public class PaintFilterBehavior : AdjustmentsMaskBaseBehavior<PaintFilterInfo, 
             OnCreate(null);
 
             // This relies on OnCreate appending the new mask at the end of Masks.
-            var item1 = Masks.Last();
+            var newMask = Masks.Last();
 
-            item1.Strokes.Add(new(this, stroke));
+            newMask.Strokes.Add(new(this, stroke));
             _BrushOverlapStroker = new(brushRadius, 1.0 - Hardness, spacing: 0.25);
             _BrushOverlapStroker.Begin(pointerPosition);
 

@@ -1208,9 +1208,9 @@ namespace Calretec.Engine.Tools.Behaviors
                 EventHandler<MontageEditTransactionEventArgs> transactionCompleted = this.EditTransactionCompleted;
                 if(transactionCompleted != null)
                     transactionCompleted(this, new MontageEditTransactionEventArgs(transaction, designSurfaceAware));
-                EventHandler<MontageEditTransactionEventArgs> transactionCompleted1 = this.PostEditTransactionCompleted;
-                if(transactionCompleted1 != null)
-                    transactionCompleted1(this, new MontageEditTransactionEventArgs(transaction, designSurfaceAware));
+                EventHandler<MontageEditTransactionEventArgs> postTransactionCompleted = this.PostEditTransactionCompleted;
+                if(postTransactionCompleted != null)
+                    postTransactionCompleted(this, new MontageEditTransactionEventArgs(transaction, designSurfaceAware));
             }
             this.PopMontageEditTransactionTransactionStack();
         }
@@ -1231,10 +1231,10 @@ namespace Calretec.Engine.Tools.Behaviors
             EventHandler transactionUndoRedo = this.EditTransactionUndoRedo;
             if(transactionUndoRedo != null)
                 transactionUndoRedo(this, EventArgs.Empty);
-            EventHandler transactionUndoRedo1 = this.PostEditTransactionUndoRedo;
-            if(transactionUndoRedo1 == null)
+            EventHandler postTransactionUndoRedo = this.PostEditTransactionUndoRedo;
+            if(postTransactionUndoRedo == null)
                 return;
-            transactionUndoRedo1(this, EventArgs.Empty);
+            postTransactionUndoRedo(this, EventArgs.Empty);
         }
 
         public void OnCanceledEditTransaction(bool notifyListeners, MontageEditTransaction transaction)
