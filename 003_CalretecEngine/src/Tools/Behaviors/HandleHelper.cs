@@ -319,12 +319,12 @@ namespace Calretec.Engine.Tools.Behaviors
                 double rr = r * r;
                 Point p1 = new Point(elementRect.X + RelativePosition1.X * elementRect.Width, elementRect.Y + RelativePosition1.Y * elementRect.Height) + (PixelDistance / viewZoom * Direction.X * new Vector(1, 0) + PixelDistance / viewZoom * Direction.Y * new Vector(0, 1));
                 Point p2 = new Point(elementRect.X + RelativePosition2.X * elementRect.Width, elementRect.Y + RelativePosition2.Y * elementRect.Height) + (PixelDistance / viewZoom * Direction.X * new Vector(1, 0) + PixelDistance / viewZoom * Direction.Y * new Vector(0, 1));
-                double num1 = 0;
+                double parameter = 0;
                 Point closestPoint = new Point();
-                double num3 = 0;
+                double distanceSquared = 0;
                 // The helper takes the squared radius and decides the hit. The out values it fills
                 // are not used here.
-                return CollisionHelper.GetClosestPointOnLineSegment(hitPoint, p1, p2, rr, out num1, out closestPoint, out num3);
+                return CollisionHelper.GetClosestPointOnLineSegment(hitPoint, p1, p2, rr, out parameter, out closestPoint, out distanceSquared);
             }
 
             public override bool HitTest(Point hitPoint, Rect bounds, Matrix matrix, double zoom)
