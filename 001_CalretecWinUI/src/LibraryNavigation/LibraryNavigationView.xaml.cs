@@ -594,7 +594,7 @@ public sealed partial class LibraryNavigationView : UserControl, ITreeView
         FoldersContextSeparator.Visibility = VirtualFolderItem1.Visibility = VirtualFolderItem2.Visibility = BoolToVisibility(isVirtualFolder);
         FolderItem1.Visibility = FolderItem2.Visibility = FolderItem3.Visibility = FolderItem4.Visibility = BoolToVisibility(isFolder);
 
-        FlyoutBinder.axd(FoldersLayoutMenu, ResourceLookup.aey(1826985710));
+        FlyoutBinder.BindTreeMenu(FoldersLayoutMenu, ResourceLookup.aey(1826985710));
         FoldersLayoutMenu.ShowAt(fe, e.GetPosition(fe));
         e.Handled = true;
     }
@@ -803,7 +803,7 @@ public sealed partial class LibraryNavigationView : UserControl, ITreeView
     {
         // The header's items create in "My albums", not in the row last right-clicked.
         _contextNode = null;
-        FlyoutBinder.axd(CreateAlbumFlyout, ResourceLookup.aey(1826985710));
+        FlyoutBinder.BindTreeMenu(CreateAlbumFlyout, ResourceLookup.aey(1826985710));
         CreateAlbumFlyout.ShowAt((FrameworkElement)sender);
     }
 

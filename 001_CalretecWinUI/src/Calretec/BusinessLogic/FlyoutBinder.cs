@@ -22,7 +22,7 @@ namespace Calretec.BusinessLogic
         /// Binds a tree's flyout under a hidden key: kept like any named flyout, and its items, which
         /// carry their actions by their tags, get their captions by tag from MenuDescription.TreeMenu.
         /// </summary>
-        public static void axd(MenuFlyout flyout, string key)
+        public static void BindTreeMenu(MenuFlyout flyout, string key)
         {
             Bind(flyout, key);
             foreach (MenuFlyoutItem item in flyout.Items.OfType<MenuFlyoutItem>())

@@ -55,7 +55,7 @@ namespace Calretec.BusinessLogic
 
         /// <summary>
         /// The tree's row menu and the albums header's "+" menu: each item's caption by its tag (the
-        /// Delete item's tag is set for the row, as DeleteAlbum or RemoveFolder); FlyoutBinder.axd sets them.
+        /// Delete item's tag is set for the row, as DeleteAlbum or RemoveFolder); FlyoutBinder.BindTreeMenu sets them.
         /// </summary>
         public static Dictionary<string, string> TreeMenu => new Dictionary<string, string>
         {
