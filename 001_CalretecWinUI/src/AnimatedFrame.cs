@@ -159,8 +159,8 @@ public sealed class AnimatedFrame : ContentControl, IMainFrame
 			instance.ToPage = ((newElement == null) ? null : newElement.GetType().ToString());
 			instance.State = navigationAction.toState;
 			CentralCollectSink.Instance.Dispatch(
-				I: 1391,
-				t: navigationAction);
+				eventCode: 1391,
+				data: navigationAction);
 		});
 	}
 

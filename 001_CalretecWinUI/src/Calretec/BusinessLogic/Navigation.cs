@@ -47,7 +47,7 @@ namespace Calretec.BusinessLogic
     {
         public static CentralCollectSink Instance { get; } = new CentralCollectSink();
 
-        public void Dispatch(int I, object t)
+        public void Dispatch(int eventCode, object data)
         {
         }
     }
