@@ -148,10 +148,3 @@ public sealed partial class TrashItemsDialog : Window
         public int Bottom;
     }
 }
-
-public enum TrashItemsResult
-{
-    Cancel,
-    AlbumsOnly,
-    FilesAlso,
-}
