@@ -263,14 +263,14 @@ public partial class InfoPanelViewModel : ContextViewModel
     internal void ApplyCaption(string e)
     {
         // Trimming first means a caption of only spaces becomes empty and hides the caption.
-        var TT = e.Trim();
-        Model.Caption = TT;
-        CaptionText = TT;
+        var caption = e.Trim();
+        Model.Caption = caption;
+        CaptionText = caption;
 
         VisualStateManager.GoToState(InfoPanel.filePadSection, string.IsNullOrEmpty(CaptionText) ? "CaptionHideState" : "CaptionDisplayState", false);
         if (Model.Model != null)
         {
-            Calretec.BusinessLogic.Messages.Instance.Publish(new InfoPanelSetCaption(Model.Model, TT));
+            Calretec.BusinessLogic.Messages.Instance.Publish(new InfoPanelSetCaption(Model.Model, caption));
         }
     }
 
