@@ -73,8 +73,7 @@ namespace Calretec.WinUI.Keywords
         public void InitToSearch(List<KeywordInfo> keywords)
         {
             SetControlMode(ControlModes.Search);
-            var textBlockKeywordsCaption = TextBlockKeywordsCaption;
-            textBlockKeywordsCaption.Text = ResourceStrings.Keyword.Keywords__Search;
+            TextBlockKeywordsCaption.Text = ResourceStrings.Keyword.Keywords__Search;
             TextBlockShiftModifier.Visibility = Visibility.Visible;
             GridActionRow.Visibility = Visibility.Collapsed;
             SearchView.SetKeywords(keywords);

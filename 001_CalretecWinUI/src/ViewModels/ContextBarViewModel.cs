@@ -318,9 +318,9 @@ namespace Calretec.WinUI.ViewModels
             switch (e)
             {
                 case FirstPath fp:
-                    return (fp as FirstPath).Path;
+                    return fp.Path;
                 case Node_WebAlbums nwa:
-                    return (nwa as Node_WebAlbums).Name;
+                    return nwa.Name;
                 default:
                     return string.Empty;
             }
