@@ -42,12 +42,12 @@ namespace Calretec.WinUI
         /// The job is read from the shared data context on each click rather than cached, so the
         /// button always acts on the current import.
         /// </summary>
-        private void Control_Stop(object e, RoutedEventArgs m)
+        private void Control_Stop(object sender, RoutedEventArgs e)
         {
             StopImport(uCoreServices.DataContext.Instance?.ImportJob);
         }
 
-        private void Control_Cancel(object e, RoutedEventArgs m)
+        private void Control_Cancel(object sender, RoutedEventArgs e)
         {
             CancelImport(uCoreServices.DataContext.Instance?.ImportJob);
         }
@@ -55,12 +55,12 @@ namespace Calretec.WinUI
         /// <summary>
         /// Both pending-import buttons do nothing when there is no data context or no import job.
         /// </summary>
-        private void Discard_Import(object e, RoutedEventArgs m)
+        private void Discard_Import(object sender, RoutedEventArgs e)
         {
             uCoreServices.DataContext.Instance?.ImportJob?.Discard();
         }
 
-        private void Confirm_Import(object e, RoutedEventArgs m)
+        private void Confirm_Import(object sender, RoutedEventArgs e)
         {
             uCoreServices.DataContext.Instance?.ImportJob?.Confirm();
         }

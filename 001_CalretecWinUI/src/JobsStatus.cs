@@ -47,7 +47,7 @@ public sealed partial class JobsStatus
     /// <summary>
     /// Update control visibility and height.
     /// </summary>
-    private void OnSessionsChanged(object? e, NotifyCollectionChangedEventArgs? m)
+    private void OnSessionsChanged(object? sender, NotifyCollectionChangedEventArgs? e)
     {
         // Only jobs whose OutputInfo is null are counted, so entries with output do not add height
         // and cannot keep the panel visible on their own.

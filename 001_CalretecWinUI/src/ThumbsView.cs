@@ -129,17 +129,17 @@ public partial class ThumbsView: ThumbsViewProxy, IInteractionTrackerOwner, IThu
 
     #region On view changed
 
-    private void ctrl_ViewChanged(object e, ScrollEventArgs m)
+    private void ctrl_ViewChanged(object sender, ScrollEventArgs e)
     {
         // The scroll bar value is used directly as a pixel offset, with no coefficient scaling.
-        OnScrollViewChanged((int)Math.Round(m.NewValue));
+        OnScrollViewChanged((int)Math.Round(e.NewValue));
     }
 
     #endregion
 
     #region On size changed
 
-    private void ctrl_SizeChanged(object e, SizeChangedEventArgs m)
+    private void ctrl_SizeChanged(object sender, SizeChangedEventArgs e)
     {
         if (_swapChain == null || _device == null || _recreating)
         {
@@ -186,7 +186,7 @@ public partial class ThumbsView: ThumbsViewProxy, IInteractionTrackerOwner, IThu
 
     #region Handlers
 
-    private void ctrl_Loaded(object e, RoutedEventArgs m)
+    private void ctrl_Loaded(object sender, RoutedEventArgs e)
     {
         // Loaded can fire more than once, for example when the control is re-parented. This guard
         // makes sure setup runs only the first time.
@@ -200,7 +200,7 @@ public partial class ThumbsView: ThumbsViewProxy, IInteractionTrackerOwner, IThu
         // has run.
         _rasterizationScaleNullable = XamlRoot.RasterizationScale;
         CanvasSwapChainPanelOnReCreateResources();
-        OnLoad(m);
+        OnLoad(e);
     }
 
     #endregion

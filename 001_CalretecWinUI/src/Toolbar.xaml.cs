@@ -84,7 +84,7 @@ public sealed partial class Toolbar : UserControl
 
     public ToolbarViewModel ViewModel => _viewModel;
 
-    private void OnLoaded(object e, RoutedEventArgs m)
+    private void OnLoaded(object sender, RoutedEventArgs e)
     {
         // Deferring the icon loading onto the dispatcher queue lets the Loaded handler return
         // first. The parameterless OnLoaded overload then runs on the UI thread, where the
@@ -137,22 +137,22 @@ public sealed partial class Toolbar : UserControl
     /// ContextItem is published, so adding a menu action only needs a new Tag and a new enum
     /// member.
     /// </summary>
-    private void OnPartClicked(object e, RoutedEventArgs m)
+    private void OnPartClicked(object sender, RoutedEventArgs e)
     {
         // The Tag of each MenuFlyoutItem has to match a ContextItem member name exactly, because
         // Enum.Parse is case-sensitive. An item with no Tag makes Tag.ToString() throw, and a
         // misspelt Tag makes Enum.Parse throw, so every item wired to this handler needs a valid
         // Tag.
-        ContextItem enumName = (ContextItem)Enum.Parse(typeof(ContextItem), (e as MenuFlyoutItem).Tag.ToString());
+        ContextItem enumName = (ContextItem)Enum.Parse(typeof(ContextItem), (sender as MenuFlyoutItem).Tag.ToString());
         Messages.Instance.Publish(new ToolbarClickHandler(enumName));
     }
 
-    private void OnPartClicked_Rotate(object e, RoutedEventArgs m)
+    private void OnPartClicked_Rotate(object sender, RoutedEventArgs e)
     {
         Messages.Instance.Publish(new ToolbarClickHandler(ContextItem.RotateClockwise));
     }
 
-    private void OnPartClicked_Flip(object e, RoutedEventArgs m)
+    private void OnPartClicked_Flip(object sender, RoutedEventArgs e)
     {
         Messages.Instance.Publish(new ToolbarClickHandler(ContextItem.FlipHorizontal));
     }

@@ -71,9 +71,9 @@ public sealed partial class ExifTagsPad : UserControl
 	/// <summary>
 	/// Handle the animation setting.
 	/// </summary>
-	private static void OnIsAnimationEnabledChanged(DependencyObject e, DependencyPropertyChangedEventArgs m)
+	private static void OnIsAnimationEnabledChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 	{
-		((ExifTagsPad) e).HandleIsAnimationEnabled();
+		((ExifTagsPad) d).HandleIsAnimationEnabled();
 	}
 
 	/// <summary>
@@ -214,7 +214,7 @@ public sealed partial class ExifTagsPad : UserControl
 	/// <summary>
 	/// Shows the EXIF tags or the maker notes, as selected.
 	/// </summary>
-	private void TagsToListChange(object e, SelectionChangedEventArgs m)
+	private void TagsToListChange(object sender, SelectionChangedEventArgs e)
 	{
 		// Selection can change before Init has assigned a view model, so nothing is loaded until
 		// then.
