@@ -241,29 +241,29 @@ public partial class InfoPanelViewModel : ContextViewModel
     /// The description is stored untrimmed, unlike the caption, so leading and trailing whitespace
     /// reaches the message bus as typed.
     /// </summary>
-    internal void ApplyDescription(string e)
+    internal void ApplyDescription(string description)
     {
-        DescriptionText = e;
+        DescriptionText = description;
         // The section switches to its "NoField" state for both null and empty text; whitespace-only
         // text counts as "FullView".
         VisualStateManager.GoToState(InfoPanel.descriptionSection, string.IsNullOrEmpty(DescriptionText) ? "NoField" : "FullView", false);
-        Model.Description = e;
+        Model.Description = description;
 
         // With nothing selected, local fields and the visual state still update, but no edit is
         // published.
         if (Model.Model != null)
         {
-            Calretec.BusinessLogic.Messages.Instance.Publish(new InfoPanelSetDescription(Model.Model, e));
+            Calretec.BusinessLogic.Messages.Instance.Publish(new InfoPanelSetDescription(Model.Model, description));
         }
     }
 
     /// <summary>
     /// Throws on null input because Trim is called before any check; callers must pass a string.
     /// </summary>
-    internal void ApplyCaption(string e)
+    internal void ApplyCaption(string text)
     {
         // Trimming first means a caption of only spaces becomes empty and hides the caption.
-        var caption = e.Trim();
+        var caption = text.Trim();
         Model.Caption = caption;
         CaptionText = caption;
 
@@ -274,14 +274,14 @@ public partial class InfoPanelViewModel : ContextViewModel
         }
     }
 
-    internal void ApplyRating(double e)
+    internal void ApplyRating(double value)
     {
         if (Model.Model != null)
         {
             // The slider value is rounded to the nearest star and clamped to 0..5, so 3.6 becomes
             // 4, 7.2 becomes 5 and -1 becomes 0. Math.Round uses banker's rounding, so 2.5 becomes
             // 2.
-            Calretec.BusinessLogic.Messages.Instance.Publish(new InfoPanelSetRating(Model.Model, Math.Clamp((int)Math.Round(e), 0, 5)));
+            Calretec.BusinessLogic.Messages.Instance.Publish(new InfoPanelSetRating(Model.Model, Math.Clamp((int)Math.Round(value), 0, 5)));
         }
     }
 
@@ -289,19 +289,19 @@ public partial class InfoPanelViewModel : ContextViewModel
     /// Keyword edits carry only the text and publish even when no item is selected; the receiving
     /// side decides which items they apply to.
     /// </summary>
-    internal void AddKeyword(string e)
+    internal void AddKeyword(string keyword)
     {
-        Calretec.BusinessLogic.Messages.Instance.Publish(new InfoPanelKeywordAdd(e));
+        Calretec.BusinessLogic.Messages.Instance.Publish(new InfoPanelKeywordAdd(keyword));
     }
 
-    internal void ChangeKeyword(string e)
+    internal void ChangeKeyword(string keyword)
     {
-        Calretec.BusinessLogic.Messages.Instance.Publish(new InfoPanelKeywordChange(e));
+        Calretec.BusinessLogic.Messages.Instance.Publish(new InfoPanelKeywordChange(keyword));
     }
 
-    internal void DeleteKeyword(string e)
+    internal void DeleteKeyword(string keyword)
     {
-        Calretec.BusinessLogic.Messages.Instance.Publish(new InfoPanelKeywordDelete(e));
+        Calretec.BusinessLogic.Messages.Instance.Publish(new InfoPanelKeywordDelete(keyword));
     }
 
     #region Faces
