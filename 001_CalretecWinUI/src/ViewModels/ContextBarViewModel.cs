@@ -386,11 +386,11 @@ namespace Calretec.WinUI.ViewModels
         /// <summary>
         /// Count subtitle for a selected folder, album or photo node.
         /// </summary>
-        private static string GetDateTextFor(Node_Base e, IThumbObject m, GroupInfo group,
+        private static string GetDateTextFor(Node_Base node, IThumbObject thumb, GroupInfo group,
                                               List<ThumbInfo> selection, List<ThumbInfo> visible, List<ThumbInfo> thumbs)
         {
             // Selected node is a folder → count of its children.
-            if (m is Folder)
+            if (thumb is Folder)
             {
                 // Picture files are counted only when visible, while folders and first paths are
                 // counted whether or not they are visible.
@@ -400,14 +400,14 @@ namespace Calretec.WinUI.ViewModels
             }
 
             // Album → count of contained files.
-            if (m is PictureFileParent)
+            if (thumb is PictureFileParent)
             {
                 int videos = thumbs.Count(t => t.Thumb is VideoFile);
                 int photos = thumbs.Count(t => t.Thumb is PictureFile);
                 return uCoreServices.Text.TextFormatter.FormatThumbs(photos, videos, 0, 0);
             }
 
-            if (e is Node_Photos || m is uStorage.Data.Person)
+            if (node is Node_Photos || thumb is uStorage.Data.Person)
             {
                 return uPhoto.ResourceStrings.Count.Photos + " " + uCoreServices.Text.TextFormatter.FormatItems(thumbs.Count);
             }
@@ -418,18 +418,18 @@ namespace Calretec.WinUI.ViewModels
         /// <summary>
         /// Date-range subtitle for an album, a files node or an event.
         /// </summary>
-        private static string GetDateTextWebsite(Node_Base e, IThumbObject m, GroupInfo group,
+        private static string GetDateTextWebsite(Node_Base node, IThumbObject thumb, GroupInfo group,
                                                   List<ThumbInfo> selection, List<ThumbInfo> visible, List<ThumbInfo> thumbs)
         {
-            if (m is Folder) return string.Empty;
+            if (thumb is Folder) return string.Empty;
 
             // Album or files node: date range of contained photos.
-            if (m is PictureFileParent || e is Node_FilesBase)
+            if (thumb is PictureFileParent || node is Node_FilesBase)
             {
                 // For an album, dates come from all of its visible thumbnails; for a files node,
                 // only from those in the viewport. Undated items, carrying MinValue, are dropped
                 // so they do not pull the range back.
-                var dates = ((m is PictureFileParent) ? thumbs.Where(z => z.IsVisible == true)
+                var dates = ((thumb is PictureFileParent) ? thumbs.Where(z => z.IsVisible == true)
                              : visible.Where(z => z.IsVisible == true))
                             .Select(z => z.GetDate())
                             .Where(z => z > DateTime.MinValue)
@@ -442,7 +442,7 @@ namespace Calretec.WinUI.ViewModels
             }
 
             // Single event: date range of event window.
-            if (e is Node_Events)
+            if (node is Node_Events)
             {
                 // Unlike the album branch, MinValue dates are not filtered out here. One undated
                 // thumbnail makes min equal to MinValue, and then no range is shown.
@@ -461,11 +461,11 @@ namespace Calretec.WinUI.ViewModels
         /// <summary>
         /// Location subtitle: folder path or web-album name.
         /// </summary>
-        private static string GetLocationTextWebsite(Node_Base e, IThumbObject thumb, GroupInfo group,
+        private static string GetLocationTextWebsite(Node_Base node, IThumbObject thumb, GroupInfo group,
                                                       List<ThumbInfo> selection, List<ThumbInfo> visible, List<ThumbInfo> thumbs, object nodeState)
         {
             if (nodeState is FirstPath fp2) return fp2.Path;
-            if (e is Node_WebAlbums nwa) return nwa.Name;
+            if (node is Node_WebAlbums nwa) return nwa.Name;
             return string.Empty;
         }
 
