@@ -157,15 +157,15 @@ public class OrthoState : IDisposable
 		}
 	}
 
-	void MissingHighLevels(OrthoState e, ConcurrentBag<OrthoTile> m, int n, ImageView v)
+	void MissingHighLevels(OrthoState state, ConcurrentBag<OrthoTile> tiles, int tileWidth, ImageView view)
 	{
-		m.ToList().ForEach(p =>
+		tiles.ToList().ForEach(p =>
 		{
 			// The coordinate divided by the tile size restores the column and row index.
-			e.moImageArray[p.Coordinate.X / n, p.Coordinate.Y / n] = p;
+			state.moImageArray[p.Coordinate.X / tileWidth, p.Coordinate.Y / tileWidth] = p;
 			// A state disposed while tiles were being built still stores each tile, but disposes
 			// it at once.
-			if (e.isDisposed)
+			if (state.isDisposed)
 			{
 				p.Dispose();
 				return;
@@ -173,10 +173,10 @@ public class OrthoState : IDisposable
 		});
 
 		// Disposal resets the phase to OrthoInit instead of marking the work complete.
-		e.OrthoScaleMode = e.isDisposed ? OrthoScaleMode.OrthoBgCache : OrthoScaleMode.OrthoHiRes;
-		e.OrthoPhase = e.isDisposed ? OrthoPhase.OrthoInit : OrthoPhase.OrthoComplete;
-		if (!e.isDisposed)
-			v?.RefreshIfSkipped();
+		state.OrthoScaleMode = state.isDisposed ? OrthoScaleMode.OrthoBgCache : OrthoScaleMode.OrthoHiRes;
+		state.OrthoPhase = state.isDisposed ? OrthoPhase.OrthoInit : OrthoPhase.OrthoComplete;
+		if (!state.isDisposed)
+			view?.RefreshIfSkipped();
 	}
 
 	public void Ortho_DecodeAndTexture(OrthoState state, ImageView View, bool skipTexturing = false)
