@@ -204,13 +204,13 @@ namespace Calretec.WinUI.ViewModels
                 // 15).
                 double wA = DataContext.Instance.GetVirtualRect()!.Value.Width * 0.9;
                 double hA = 40;
-                Rect atr = new Rect(0, 0, wA, hA);
+                Rect labelRect = new Rect(0, 0, wA, hA);
 
                 // The selected object is read again here instead of taken from e, so if the
                 // selection changed before this task ran, the current selection is the one laid
                 // out.
                 if (DataContext.Instance.CurrentState.SelectedObject is AtAssetsList atal)
-                    DataContext.Instance.GetListRectOnVirtual(atal, thumbs, atr, 0, hA - 15, 8);
+                    DataContext.Instance.GetListRectOnVirtual(atal, thumbs, labelRect, 0, hA - 15, 8);
             });
 
             #region TopbarText
@@ -266,12 +266,12 @@ namespace Calretec.WinUI.ViewModels
             #endregion
             // The snapshot must be taken here, on the calling thread, before the task starts,
             // because Startup reads the thumbnail view's lists.
-            ViewPortState bt = Startup(e);
+            ViewPortState snapshot = Startup(e);
 
             _ = Task.Run(() =>
             {
                 if (id != latestRefresh) return;
-                Reveal(bt);
+                Reveal(snapshot);
             });
 
             // A null property name tells bindings that every property may have changed. This
