@@ -17,9 +17,9 @@ namespace Calretec.WinUI
             ViewModel.View = this;
             var vm = ViewModel;
             var panel = new StackPanel().Bind(VisibilityProperty, nameof(vm.BarVisibility));
-            panel.Children.Add(BarBuilder.Row(BarBuilder.Button(vm.emptyTrashLabel, vm.CommandTrashCan1))
+            panel.Children.Add(BarBuilder.Row(BarBuilder.Button(vm.emptyTrashLabel, vm.CommandTrashCan))
                 .Bind(VisibilityProperty, nameof(vm.TrashcanBarVisibility)));
-            panel.Children.Add(BarBuilder.Row(BarBuilder.Button(vm.closeSafeLabel, vm.CommandSafebox1))
+            panel.Children.Add(BarBuilder.Row(BarBuilder.Button(vm.closeSafeLabel, vm.CommandSafebox))
                 .Bind(VisibilityProperty, nameof(vm.SafeboxBarVisibility)));
             panel.Children.Add(BarBuilder.Row(
                     BarBuilder.Button(vm.addSafeLabel, vm.CommandProtectedAddSafe),

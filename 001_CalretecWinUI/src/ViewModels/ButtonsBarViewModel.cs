@@ -25,9 +25,9 @@ public partial class ButtonsBarViewModel : ContextViewModel
     [ObservableProperty]
     private Visibility barVisibility = Visibility.Collapsed;
 
-    public ICommand CommandTrashCan1;
+    public ICommand CommandTrashCan;
 
-    public ICommand CommandSafebox1;
+    public ICommand CommandSafebox;
 
     [ObservableProperty]
     private Visibility safeboxBarVisibility =  Visibility.Collapsed;
@@ -78,8 +78,8 @@ public partial class ButtonsBarViewModel : ContextViewModel
 
     public ButtonsBarViewModel()
     {
-        this.CommandTrashCan1 = new RelayCommand(OnTrashCan);
-        this.CommandSafebox1 = new RelayCommand(OnSafebox);
+        this.CommandTrashCan = new RelayCommand(OnTrashCan);
+        this.CommandSafebox = new RelayCommand(OnSafebox);
         this.CommandProtectedAddSafe = new RelayCommand(OnProtectedAddSafe);
         this.CommandProtectedOpen = new RelayCommand(OnProtectedOpen);
         this.CommandProtectedClose = new RelayCommand(OnProtectedClose);
