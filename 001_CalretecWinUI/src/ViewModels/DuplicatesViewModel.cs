@@ -6,7 +6,7 @@ using Calretec.BusinessLogic;
 using uCoreServices;
 using uPhoto;
 using WinRT;
-using Ban = uPhoto.ResourceStrings.Duplicates;
+using DuplicatesTexts = uPhoto.ResourceStrings.Duplicates;
 
 namespace Calretec.WinUI.ViewModels;
 
@@ -23,7 +23,7 @@ public partial class DuplicatesViewModel : BaseViewModel<UserControl, Duplicates
         // The banner is split on newlines with blank pieces dropped and each piece trimmed, so
         // four or more pieces become two lines of two pieces each; any pieces past the fourth are
         // ignored.
-        string[] parts = Ban.Banner.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+        string[] parts = DuplicatesTexts.Banner.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
         if (parts.Length >= 4)
         {
             WelcomeMessageLine1 = parts[0] + " " + parts[1];
