@@ -30,7 +30,7 @@ namespace Calretec.WinUI
 		private string _noFile = ResourceStrings.ImageView.No_File;
 		private string _fileIsCorrupted = ResourceStrings.ImageView.File_is_corrupted;
 		private string _videoDurationLabel = ResourceStrings.ImageView.Video_duration;
-		private readonly ManualResetEventSlim _slim = new(false);
+		private readonly ManualResetEventSlim _drawing = new(false);
 		public ImageView(ImageViewModel m) : base(m)
 		{
 			InitializeComponent();
@@ -250,11 +250,11 @@ namespace Calretec.WinUI
 			if (_isDeviceBusy) return;
 			// The event works as a reentrancy guard: a Refresh that arrives while another is
 			// drawing returns without drawing and without setting _refreshNeeded.
-			if (!_slim.IsSet)
+			if (!_drawing.IsSet)
 			{
 				try
 				{
-					_slim.Set();
+					_drawing.Set();
 					if (ViewModel.CurrentFrame.OrthoPhase != OrthoView.OrthoPhase.Idle)
 					{
 						_refreshNeeded = false;
@@ -285,7 +285,7 @@ namespace Calretec.WinUI
 				}
 				finally
 				{
-					_slim.Reset();
+					_drawing.Reset();
 				}
 			}
 		}
