@@ -1,6 +1,0 @@
-namespace uStorage
-{
-    public partial class InstanceExecutor
-    {
-    }
-}
