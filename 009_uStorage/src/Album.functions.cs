@@ -80,7 +80,7 @@ namespace uStorage
       {
         // The cover is rebuilt only when pictures exist and the stored cover is unset, no longer
         // in the base, or no longer among the album's unprotected pictures.
-        should_rebuild_thumbnail = ((album.CoverFileId == 0 || !yr.Index.PictureFiles.ContainsKey(album.CoverFileId) || !photos.Contains(yr.Index.PictureFiles[album.CoverFileId])) && photos.Any());
+        should_rebuild_thumbnail = ((album.CoverFileId == 0 || !_library.Index.PictureFiles.ContainsKey(album.CoverFileId) || !photos.Contains(_library.Index.PictureFiles[album.CoverFileId])) && photos.Any());
       }
       if (should_rebuild_thumbnail)
       {
@@ -290,7 +290,7 @@ namespace uStorage
     {
       foreach (var file in PictureFileParent_GetPictures(owner))
       {
-        var owners = yr.Index.PictureFileLinks.Where(value => value.Key.A == file.ObjID).ToList();
+        var owners = _library.Index.PictureFileLinks.Where(value => value.Key.A == file.ObjID).ToList();
         // Same ownership rule as above, but here sole-owned pictures go to the trash instead of
         // being deleted for good.
         if (owners.Count == 1)
@@ -371,7 +371,7 @@ namespace uStorage
       {
         // Only the link from the album's parent folder is removed; the trash entry keeps that
         // folder ID so the album can be restored there, or 0 when there is no parent folder.
-        yr.Links.RemoveAll(l => l.Type == LinkType.Album_To_Folder && l.B == link.ObjID && l.A == album.ObjID);
+        _library.Links.RemoveAll(l => l.Type == LinkType.Album_To_Folder && l.B == link.ObjID && l.A == album.ObjID);
       }
       var trash = Fabric.ConstructTrashObject();
       trash.DeletedObjectID = album.ObjID;
@@ -383,7 +383,7 @@ namespace uStorage
       var link = Folder_GetParentFolderOfAlbum(album);
 
       if (link != null)
-        yr.Links.RemoveAll(l => l.Type == LinkType.Album_To_Folder && l.B == link.ObjID && l.A == album.ObjID);
+        _library.Links.RemoveAll(l => l.Type == LinkType.Album_To_Folder && l.B == link.ObjID && l.A == album.ObjID);
 
       var trash = Fabric.ConstructTrashObject();
       trash.DeletedObjectID = album.ObjID;
@@ -445,10 +445,10 @@ namespace uStorage
       {
         // Only files that still exist in the base are purged; an ID whose file is already gone is
         // skipped even if it was in the trash.
-        var base_objects_ids = new HashSet<int>(yr.Index.PictureFiles.Keys);
-        var trash_counters = yr.Records.Values.OfType<TrashObject>().GroupBy(t => t.DeletedObjectID).Select(g => new KeyValuePair<int, int>(g.Key, g.Count())).ToDictionary(k => k.Key, v => v.Value);
+        var base_objects_ids = new HashSet<int>(_library.Index.PictureFiles.Keys);
+        var trash_counters = _library.Records.Values.OfType<TrashObject>().GroupBy(t => t.DeletedObjectID).Select(g => new KeyValuePair<int, int>(g.Key, g.Count())).ToDictionary(k => k.Key, v => v.Value);
 
-        foreach (var pair in yr.Index.PictureFileLinks.Where(kvp => files_counters.Keys.Contains(kvp.Key.A)).ToList())
+        foreach (var pair in _library.Index.PictureFileLinks.Where(kvp => files_counters.Keys.Contains(kvp.Key.A)).ToList())
         {
           // Each link from a selected file to any parent adds one to that file's count; files with
           // no links stay at 0 and always pass the comparison below.
@@ -465,31 +465,31 @@ namespace uStorage
 
       // Drops every vessel entry whose ParentID is one of the purged deleted objects, so children
       // of a purged parent do not stay behind.
-      yr.Records.RemoveAll(
+      _library.Records.RemoveAll(
           f =>
           {
             return f is TrashObject t && objs.ToList().Exists(o => o.DeletedObjectID == t.Parent);
           }
           );
       // The trash records passed in go as well, whether or not their file was purged.
-      objs.ToList().ForEach(t => yr.Records.Remove(t.ObjID));
+      objs.ToList().ForEach(t => _library.Records.Remove(t.ObjID));
     }
 
     internal void InstanceExecutor_PictureFileParent_MarkDeletedPermanently(PictureFileParent parent)
     {
       // Links are removed before the orphan sweep so that the sweep sees the files as unowned; the
       // parent itself is removed last.
-      yr.Index.PictureFileLinks.Where(link => link.Key.B == parent.ObjID).ToList().ForEach(link => yr.Index.PictureFileLinks.TryRemove(link.Key, out _));
+      _library.Index.PictureFileLinks.Where(link => link.Key.B == parent.ObjID).ToList().ForEach(link => _library.Index.PictureFileLinks.TryRemove(link.Key, out _));
       Executer_DeleteOrphanedFiles();
-      yr.Records.Remove(parent.ObjID);
+      _library.Records.Remove(parent.ObjID);
     }
 
     internal void InstanceExecutor_TrashObjects_MarkDeletedPermanently(TrashObject trash)
     {
-      yr.Records.Remove(trash.ObjID);
+      _library.Records.Remove(trash.ObjID);
       // The trash entry is removed first; if the object it pointed at is already gone from both
       // stores, nothing else is left to clean.
-      if (!yr.Records.ContainsKey(trash.DeletedObjectID) && !yr.Index.PictureFiles.ContainsKey(trash.DeletedObjectID))
+      if (!_library.Records.ContainsKey(trash.DeletedObjectID) && !_library.Index.PictureFiles.ContainsKey(trash.DeletedObjectID))
         return;
 
       var obj = Obj(trash.DeletedObjectID);
@@ -497,14 +497,14 @@ namespace uStorage
       {
         // A trashed file is deleted for good only when no parent still links to it; otherwise it
         // stays for the owners that keep it.
-        if (yr.Index.PictureFileLinks.Where(link => link.Key.A == obj.ObjID).Select(link => ObjectNullable(link.Key.B) as PictureFileParent).ToList().Count == 0)
+        if (_library.Index.PictureFileLinks.Where(link => link.Key.A == obj.ObjID).Select(link => ObjectNullable(link.Key.B) as PictureFileParent).ToList().Count == 0)
           yv(new List<PictureFile> { obj as PictureFile }, false, false);
       }
       else if (obj is PictureFileParent)
       {
         // Unlinking every file from the parent first means the orphan sweep below can pick up
         // files that belonged only to this parent.
-        yr.Index.PictureFileLinks.Where(link => link.Key.B == obj.ObjID).ToList().ForEach(link => yr.Index.PictureFileLinks.TryRemove(link.Key, out _));
+        _library.Index.PictureFileLinks.Where(link => link.Key.B == obj.ObjID).ToList().ForEach(link => _library.Index.PictureFileLinks.TryRemove(link.Key, out _));
         Executer_DeleteOrphanedFiles();
       }
       else if (obj is Folder)
@@ -516,13 +516,13 @@ namespace uStorage
 
     private void Executer_DeleteOrphanedFiles()
     {
-      var linked_files = yr.Index.PictureFileLinks.Select(link => Obj(link.Key.A) as PictureFile).Distinct().ToList();
-      var trashed_files = yr.Records.Values.Where(o => o is TrashObject trash && Obj(trash.DeletedObjectID) is PictureFile).Select(o => Obj(((TrashObject)o).DeletedObjectID)).Cast<PictureFile>().ToList();
+      var linked_files = _library.Index.PictureFileLinks.Select(link => Obj(link.Key.A) as PictureFile).Distinct().ToList();
+      var trashed_files = _library.Records.Values.Where(o => o is TrashObject trash && Obj(trash.DeletedObjectID) is PictureFile).Select(o => Obj(((TrashObject)o).DeletedObjectID)).Cast<PictureFile>().ToList();
       IEnumerable<PictureFile> protected_files = Safe_GetAllProtected().Where(p => p is PictureFile).Select(p => (PictureFile)p).ToList();
 
       // An orphan is a picture with no parent link, no trash entry and no protected status; all
       // three sets are removed before the permanent delete.
-      IEnumerable<PictureFile> orphans = yr.Index.PictureFiles.Values.Except(linked_files).ToList();
+      IEnumerable<PictureFile> orphans = _library.Index.PictureFiles.Values.Except(linked_files).ToList();
       orphans = orphans.Except(trashed_files).ToList();
       orphans = orphans.Except(protected_files).ToList();
 
@@ -536,10 +536,10 @@ namespace uStorage
       {
         // Only PictureFileParent albums own file links; other albums are just removed from the
         // vessel and from folder links.
-        yr.Index.PictureFileLinks.Where(link => link.Key.B == album.ObjID).ToList().ForEach(link => yr.Index.PictureFileLinks.TryRemove(link.Key, out _));
+        _library.Index.PictureFileLinks.Where(link => link.Key.B == album.ObjID).ToList().ForEach(link => _library.Index.PictureFileLinks.TryRemove(link.Key, out _));
       }
-      yr.Records.Remove(album.ObjID);
-      yr.Links.RemoveAll(l => l.A == album.ObjID);
+      _library.Records.Remove(album.ObjID);
+      _library.Links.RemoveAll(l => l.A == album.ObjID);
     }
   }
 }

@@ -34,7 +34,7 @@ namespace uStorage
 
             //ищем кому будем прицеплять
 
-            var person = yr.Index.Persons.Values.FirstOrDefault(p => p.Faces.Contains(face.ObjID));
+            var person = _library.Index.Persons.Values.FirstOrDefault(p => p.Faces.Contains(face.ObjID));
 
             if (person == null)
             {
@@ -82,7 +82,7 @@ namespace uStorage
 
         public Tuple<bool, bool> Faces_RenamePerson(Person person, string newName, bool allowMerge = true)
         {
-            var targetPerson = yr.Index.Persons.Values.FirstOrDefault(o => o.Name == newName);
+            var targetPerson = _library.Index.Persons.Values.FirstOrDefault(o => o.Name == newName);
             // No other person has this name, so this is a plain rename. Returns (merged=false,
             // typeMismatch=false).
             if (targetPerson == null || targetPerson == person)
@@ -118,13 +118,13 @@ namespace uStorage
 
         internal void GroupPeopleByTheirHues()
         {
-            yr.Index.Persons.Values.Where(p => p.Faces.Count == 0).ForEach(yw);
-            yr.Index.Persons.Values.Where(p => p.Faces.Count > 0).ForEach(yx);
+            _library.Index.Persons.Values.Where(p => p.Faces.Count == 0).ForEach(yw);
+            _library.Index.Persons.Values.Where(p => p.Faces.Count > 0).ForEach(yx);
         }
 
         public List<Person> GetPeople(string query)
         {
-            return yr.Index.Persons.Values.Where(p => p.Name.Contains(query))
+            return _library.Index.Persons.Values.Where(p => p.Name.Contains(query))
                                 .OrderBy(p => p.Name).ToList();
 
         }
@@ -224,7 +224,7 @@ namespace uStorage
 
             // SingleOrDefault throws if a face id is listed under two people, so a face must
             // belong to at most one person.
-            currentPerson = yr.Index.Persons.Values.SingleOrDefault(p => p.Faces.Contains(face.ObjID));
+            currentPerson = _library.Index.Persons.Values.SingleOrDefault(p => p.Faces.Contains(face.ObjID));
             if (currentPerson != null)
             {
                 currentPerson.Faces.Remove(face.ID);
@@ -384,17 +384,17 @@ namespace uStorage
         {
             // Clears the face metadata and the compare queue before the face and person maps are
             // replaced below.
-            yr.GetPictures().ForEach(f => f.MetaDataArray.Faces = new List<MetaData_Face>());
-            var allPictureFiles = new List<Face>(yr.Records.Values.OfType<Face>());
-            var allPersons = new List<Person>(yr.Records.Values.OfType<Person>());
+            _library.GetPictures().ForEach(f => f.MetaDataArray.Faces = new List<MetaData_Face>());
+            var allPictureFiles = new List<Face>(_library.Records.Values.OfType<Face>());
+            var allPersons = new List<Person>(_library.Records.Values.OfType<Person>());
             allPictureFiles.ForEach(p => _faceCompareTask.RemoveFromCompareQueue(p.ObjID));
             allPersons.ForEach(yy);
 
-            yr.Index.Faces = new ConcurrentDictionary<int, Face>();
-            yr.Index.Persons = new Dictionary<int, Person>();
+            _library.Index.Faces = new ConcurrentDictionary<int, Face>();
+            _library.Index.Persons = new Dictionary<int, Person>();
 
             DB.DBInstance.ResetSearchIndex();
-            yr.GetPictures().ForEach(f =>
+            _library.GetPictures().ForEach(f =>
             {
                 f.DomImage = null;
                 f.ThumbnailAvailable = false;
@@ -406,7 +406,7 @@ namespace uStorage
         {
             var changedPictureFiles = new List<int>();
 
-            foreach (var file in yr.Index.PictureFiles.Values)
+            foreach (var file in _library.Index.PictureFiles.Values)
             {
                 var nestedFaces = new List<MetaData_Face>();
                 
@@ -425,16 +425,16 @@ namespace uStorage
                 foreach (var nestedFace in nestedFaces)
                 {
                     Face dbFace;
-                    if (yr.Index.Faces.TryGetValue(nestedFace.FaceObjectId, out dbFace))
+                    if (_library.Index.Faces.TryGetValue(nestedFace.FaceObjectId, out dbFace))
                     {
                         Person person;
                         Face_GetClusterAndPerson(dbFace, out person);
                         // Removes the face from its file, its person, the face map and the search
                         // index so that no dangling id is left behind.
-                        yr.Index.PictureFiles[dbFace.FileId].Faces.Remove(dbFace.ID);
+                        _library.Index.PictureFiles[dbFace.FileId].Faces.Remove(dbFace.ID);
                         if (person != null)
                             person.Faces.Remove(dbFace.ID);
-                        yr.Index.Faces.TryRemove(dbFace.ObjID, out Face _);
+                        _library.Index.Faces.TryRemove(dbFace.ObjID, out Face _);
                         DB.DBInstance.SearchIndex.Remove((ulong)dbFace.ObjID);
                     }
                     file.MetaDataArray.Faces.Remove(nestedFace);

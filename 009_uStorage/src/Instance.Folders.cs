@@ -48,7 +48,7 @@ namespace uStorage
         public IEnumerable<Folder> Folder_FoldersAll(Folder obj)
         {
             // Folder-in-folder links have the parent in B and the child in A.
-            return yr.Links.Where(l => l.Type == LinkType.FolderA_Inside_FolderB && l.B == obj.ID)
+            return _library.Links.Where(l => l.Type == LinkType.FolderA_Inside_FolderB && l.B == obj.ID)
                 .Select(l => l.GetA).Cast<Folder>().ToList();
         }
 
@@ -61,7 +61,7 @@ namespace uStorage
         public IEnumerable<AlbumBase> Folder_AlbumsAll(Folder obj)
         {
             // Album-to-folder links have the folder in B and the album in A.
-            return yr.Links.Where(l => l.Type == LinkType.Album_To_Folder && l.B == obj.ID)
+            return _library.Links.Where(l => l.Type == LinkType.Album_To_Folder && l.B == obj.ID)
                 .Select(l => l.GetA).Cast<AlbumBase>().ToList();
         }
 
@@ -73,12 +73,12 @@ namespace uStorage
         public Folder Folder_GetParent(Folder folder)
         {
             // First throws when the folder has no parent link.
-            return (Folder)yr.Links.First(l => l.Type == LinkType.FolderA_Inside_FolderB && l.A == folder.ID).GetB;
+            return (Folder)_library.Links.First(l => l.Type == LinkType.FolderA_Inside_FolderB && l.A == folder.ID).GetB;
         }
 
         public Folder Folder_GetParentFolderOfAlbum(AlbumBase a)
         {
-            var link = yr.Links.FirstOrDefault(l => l.Type == LinkType.Album_To_Folder && l.A == a.ID);
+            var link = _library.Links.FirstOrDefault(l => l.Type == LinkType.Album_To_Folder && l.A == a.ID);
             return link?.GetB as Folder;
         }
 

@@ -38,9 +38,9 @@ namespace uStorage {
             // The window is the configured month count back from midnight today. With a count of
             // 12 on a day in mid-March, it starts at the same day one year earlier.
             DateTime dtimeFilter = DateTime.Today.AddMonths(-1 * uCoreServices.Settings.ProjectSettings.TreePanel.GetMonthsCount());            
-            // Keys of yr.Index.DateIndex are compared as dates, and every picture id under each matching key
+            // Keys of _library.Index.DateIndex are compared as dates, and every picture id under each matching key
             // is collected.
-            var picturesIds = yr.Index.DateIndex.Where(x => x.Key >= dtimeFilter).SelectMany(x => x.Value.Keys).ToList();
+            var picturesIds = _library.Index.DateIndex.Where(x => x.Key >= dtimeFilter).SelectMany(x => x.Value.Keys).ToList();
             // Each id is cast with "as", so an object that is not a PictureFile becomes null
             // before the filters run.
             return getList_WithoutClosedFocused(getList_Filtered(picturesIds.Select(x => DB.DBInstance.Executor.ObjectNullable(x) as PictureFile).ToList()))
@@ -48,12 +48,12 @@ namespace uStorage {
         }
 
         public List<PictureFile> GetContentOfTaggedAlbum() {
-            return getList_WithoutClosedFocused(getList_Filtered(yr.Index.FlaggedIds.Select(x => DB.DBInstance.Executor.ObjectNullable(x)).Where(y => y is PictureFile p && !p.IsRemoved).Cast<PictureFile>()))
+            return getList_WithoutClosedFocused(getList_Filtered(_library.Index.FlaggedIds.Select(x => DB.DBInstance.Executor.ObjectNullable(x)).Where(y => y is PictureFile p && !p.IsRemoved).Cast<PictureFile>()))
                 .ToList();
         }
 
         public List<PictureFile> GetContentOfFavouritesAlbum() {
-            return getList_WithoutClosedFocused(getList_Filtered(yr.Index.ExcludedIds.Select(x => DB.DBInstance.Executor.ObjectNullable(x)).
+            return getList_WithoutClosedFocused(getList_Filtered(_library.Index.ExcludedIds.Select(x => DB.DBInstance.Executor.ObjectNullable(x)).
                 Where(x => x is PictureFile p && !p.IsRemoved).Cast<PictureFile>()))
                 .ToList();
         }
@@ -61,7 +61,7 @@ namespace uStorage {
         public List<PictureFile> GetContentOfGPSTaggedAlbum() {
             // Both coordinates must be strictly greater than 0. A picture at latitude 0 or
             // longitude 0, or with negative values, is excluded.
-            return getList_WithoutClosedFocused(getList_Filtered(yr.Index.PictureFiles.Values.Where(x => x.Latitude > 0 && x.Longitude > 0 && !x.IsRemoved)))
+            return getList_WithoutClosedFocused(getList_Filtered(_library.Index.PictureFiles.Values.Where(x => x.Latitude > 0 && x.Longitude > 0 && !x.IsRemoved)))
                 .ToList();
         }
 
@@ -85,17 +85,17 @@ namespace uStorage {
         }
 
         public List<WebAlbum> Flickr_GetAlbums() {
-            return yr.GetRecords().OfType<FlickrAlbum>().Cast<WebAlbum>().ToList();
+            return _library.GetRecords().OfType<FlickrAlbum>().Cast<WebAlbum>().ToList();
         }
 
         public void WebAlbum_AddToSet(WebAlbum album) {}
 
         public List<WebAlbum> Smugmug_GetAlbums() {
-            return yr.GetRecords().OfType<SmugMugAlbum>().Cast<WebAlbum>().ToList();
+            return _library.GetRecords().OfType<SmugMugAlbum>().Cast<WebAlbum>().ToList();
         }
 
         public List<WebAlbum> Google_GetAlbums() {
-            return yr.GetRecords().OfType<GoogleAlbum>().Cast<WebAlbum>().ToList();
+            return _library.GetRecords().OfType<GoogleAlbum>().Cast<WebAlbum>().ToList();
         }
 
         public List<PictureFile> Builtin_HDR() {
@@ -105,7 +105,7 @@ namespace uStorage {
             HashSet<PictureFile> notProtected = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
             // A picture counts as HDR when its timestamp group has more than 3 members, so a burst
             // of exactly 3 shots is left out.
-            return Filter_RemovedTrashedFiles(yr.Index.PictureFiles.Values.Where(x => x.GetSizeOfTimestampGroup() > 3 && notProtected.Contains(x) && !x.IsRemoved)).
+            return Filter_RemovedTrashedFiles(_library.Index.PictureFiles.Values.Where(x => x.GetSizeOfTimestampGroup() > 3 && notProtected.Contains(x) && !x.IsRemoved)).
                 ToList();
         }
 
@@ -113,7 +113,7 @@ namespace uStorage {
             HashSet<PictureFile> notProtected = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
             // Both dimensions must be positive so the ratio never divides by zero. The ratio must
             // be at most 0.3, so 3000x900 qualifies and 3000x1000 (0.33) does not.
-            return Filter_RemovedTrashedFiles(yr.Index.PictureFiles.Values.Where(x => x.MetaDataArray.Height > 0 && x.MetaDataArray.Width > 0 && (double)x.MetaDataArray.Height / (double)x.MetaDataArray.Width <= 0.3 && notProtected.Contains(x) && !x.IsRemoved)).
+            return Filter_RemovedTrashedFiles(_library.Index.PictureFiles.Values.Where(x => x.MetaDataArray.Height > 0 && x.MetaDataArray.Width > 0 && (double)x.MetaDataArray.Height / (double)x.MetaDataArray.Width <= 0.3 && notProtected.Contains(x) && !x.IsRemoved)).
                 ToList();
         }
 
@@ -121,8 +121,8 @@ namespace uStorage {
             HashSet<PictureFile> notProtected = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
             // Both sides must be at most 1080 and positive, so 1080x720 qualifies and 1920x1080
             // does not. Ids listed in is_Videos are excluded afterwards.
-            return Filter_RemovedTrashedFiles(yr.Index.PictureFiles.Values.Where(x => x.MetaDataArray.Height > 0 && x.MetaDataArray.Width > 0 && x.MetaDataArray.Height <= 1080 && x.MetaDataArray.Width <= 1080 && notProtected.Contains(x) && !x.IsRemoved)).
-                Where(x => !yr.Index.is_Videos.Contains(x.ID)).
+            return Filter_RemovedTrashedFiles(_library.Index.PictureFiles.Values.Where(x => x.MetaDataArray.Height > 0 && x.MetaDataArray.Width > 0 && x.MetaDataArray.Height <= 1080 && x.MetaDataArray.Width <= 1080 && notProtected.Contains(x) && !x.IsRemoved)).
+                Where(x => !_library.Index.is_Videos.Contains(x.ID)).
                 ToList();
         }
 
@@ -131,14 +131,14 @@ namespace uStorage {
             // An item needs both a listed extension and an id in is_Videos to be returned. The
             // comparison lowercases the extension. Contains does exact string matching, so ".m?v"
             // only matches that literal text.
-            return Filter_RemovedTrashedFiles(yr.Index.PictureFiles.Values.Where(x => new[] {
+            return Filter_RemovedTrashedFiles(_library.Index.PictureFiles.Values.Where(x => new[] {
                     ".webm", ".mkv", ".flv", ".f4v", ".f4p", ".f4a", ".f4b",
                     ".vob", ".gif", ".gifv", ".mng", ".avi", ".mov", ".qt", ".wmv", ".yuv", ".rm", ".rmvb", ".asf", ".amv", ".mp4",
                     ".m4v", ".mp", ".m?v", ".mpg", ".mpeg", ".m2v", ".svi", ".3gp", ".3g2", ".mxf", ".roq", ".nsv", ".flv", ".f4v",
                     ".f4p", ".f4a", ".f4b"
                 }.Contains(x.ExtensionWithDot.ToLower())
                 && !x.IsRemoved && notProtected.Contains(x))).
-                Where(x => !x.IsRemoved && yr.Index.is_Videos.Contains(x.ID)).
+                Where(x => !x.IsRemoved && _library.Index.is_Videos.Contains(x.ID)).
                 ToList();
         }
         
@@ -146,7 +146,7 @@ namespace uStorage {
             HashSet<PictureFile> notProtected = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
             // SelfieResult is compared as a string. Null or empty values are skipped before the
             // comparison with SelfieResult.Yes.
-            IEnumerable<PictureFile> temp =  yr.Index.PictureFiles.Values.Where(x => !string.IsNullOrEmpty(x.SelfieResult) && notProtected.Contains(x));
+            IEnumerable<PictureFile> temp =  _library.Index.PictureFiles.Values.Where(x => !string.IsNullOrEmpty(x.SelfieResult) && notProtected.Contains(x));
             temp = temp.Where(x => x.SelfieResult == SelfieResult.Yes);
             temp = Filter_RemovedTrashedFiles(temp);
             return temp.ToList();
@@ -154,14 +154,14 @@ namespace uStorage {
 
         public List<PictureFile> Builtin_LongExposure() {
             HashSet<PictureFile> notProtected = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
-            IEnumerable<PictureFile> temp =  yr.Index.PictureFiles.Values.Where(x => x.IsLongExposure && notProtected.Contains(x));
+            IEnumerable<PictureFile> temp =  _library.Index.PictureFiles.Values.Where(x => x.IsLongExposure && notProtected.Contains(x));
             temp = Filter_RemovedTrashedFiles(temp.Where(x => !x.IsRemoved));
             return temp.ToList();
         }
 
         public List<PictureFile> Builtin_Screenshots() {
             HashSet<PictureFile> notProtected = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
-            IEnumerable<PictureFile> temp =  yr.Index.PictureFiles.Values.Where(x => x.IsScreenshot && notProtected.Contains(x));
+            IEnumerable<PictureFile> temp =  _library.Index.PictureFiles.Values.Where(x => x.IsScreenshot && notProtected.Contains(x));
             temp = temp.Where(x => !x.IsRemoved);
             temp = Filter_RemovedTrashedFiles(temp);
             return temp.ToList();
@@ -169,7 +169,7 @@ namespace uStorage {
 
         public List<PictureFile> Builtin_Instagram() {
             HashSet<PictureFile> notProtected = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
-            IEnumerable<PictureFile> temp =  yr.Index.PictureFiles.Values.Where(x => (x.IsInstagramCropped || x.IsInstagramSquared) && notProtected.Contains(x));
+            IEnumerable<PictureFile> temp =  _library.Index.PictureFiles.Values.Where(x => (x.IsInstagramCropped || x.IsInstagramSquared) && notProtected.Contains(x));
             temp = temp.Where(x => !x.IsRemoved);
             temp = Filter_RemovedTrashedFiles(temp);
             return temp.ToList();
@@ -177,7 +177,7 @@ namespace uStorage {
 
         public List<PictureFile> Builtin_RAW() {
             HashSet<PictureFile> notProtected = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
-            var temp1 = yr.Index.PictureFiles.Values.Where(x => x.IsRaw && notProtected.Contains(x));
+            var temp1 = _library.Index.PictureFiles.Values.Where(x => x.IsRaw && notProtected.Contains(x));
             IEnumerable<PictureFile> temp = temp1.Where(x => !x.IsRemoved);
             temp = Filter_RemovedTrashedFiles(temp);
             return temp.ToList();
@@ -216,7 +216,7 @@ namespace uStorage {
         public IEnumerable<Data.Safe> Safes => GetSafes().AsEnumerable();
 
         internal IEnumerable<Data.Safe> GetSafes() {
-            return yr.GetRecords().Where(x => x is Data.Safe).Cast<Data.Safe>();
+            return _library.GetRecords().Where(x => x is Data.Safe).Cast<Data.Safe>();
         }
         
         internal Data.Safe CreateSafe(string path, string tag) {
@@ -226,7 +226,7 @@ namespace uStorage {
         }
 
         internal void Safe_Unregister(Data.Safe safe) {
-            yr.Records.Remove(safe.ID);
+            _library.Records.Remove(safe.ID);
         }
 
         internal void Safes_ProcessTag(string tag) {
@@ -284,13 +284,13 @@ namespace uStorage {
             ConcurrentDictionary<int, string> parents = new ConcurrentDictionary<int, string>();
             groups.Union(albums).ForEach(x => parents[x] = null);
             // Both sets stay empty when no closed vault holds a picture, event or album, so the
-            // pass over yr.Index.PictureFileLinks is skipped.
+            // pass over _library.Index.PictureFileLinks is skipped.
             if (result.Count > 0 || parents.Count > 0) {
                 // The body only reads the parents set and removes from result, so
                 // ConcurrentDictionary is what lets parallel workers remove entries at the same
-                // time. A picture is removed when an entry in yr.Index.PictureFileLinks pairs its id with an id in
+                // time. A picture is removed when an entry in _library.Index.PictureFileLinks pairs its id with an id in
                 // parents.
-                Parallel.ForEach(yr.Index.PictureFileLinks, x => {
+                Parallel.ForEach(_library.Index.PictureFileLinks, x => {
                     if (result.ContainsKey(x.Key.A) && parents.ContainsKey(x.Value))
                         result.TryRemove(x.Key.A, out _);
                 });

@@ -129,8 +129,8 @@ namespace uStorage
 
                     // The old link is removed before the new one is added, so the file does not
                     // stay linked to both events.
-                    yr.Index.PictureFileLinks.TryRemove(pictureFileLink, out _);
-                    yr.Index.PictureFileLinks.TryAdd(new Link_PictureFile_To_Parent(pictureFileLink.A, actualEvetn.ID), 0);
+                    _library.Index.PictureFileLinks.TryRemove(pictureFileLink, out _);
+                    _library.Index.PictureFileLinks.TryAdd(new Link_PictureFile_To_Parent(pictureFileLink.A, actualEvetn.ID), 0);
                 }
             }
 
@@ -159,12 +159,12 @@ namespace uStorage
 
             // A snapshot with ToList is needed because the loop below removes and adds entries in
             // the same dictionary.
-            var links = yr.Index.PictureFileLinks.Where(p => eventsIds.Contains(p.Key.B)).ToList();
+            var links = _library.Index.PictureFileLinks.Where(p => eventsIds.Contains(p.Key.B)).ToList();
 
             foreach (var link in links)
             {
-                yr.Index.PictureFileLinks.TryRemove(link);
-                yr.Index.PictureFileLinks.TryAdd(new Link_PictureFile_To_Parent(link.Key.A, newEvent.ID), 0);
+                _library.Index.PictureFileLinks.TryRemove(link);
+                _library.Index.PictureFileLinks.TryAdd(new Link_PictureFile_To_Parent(link.Key.A, newEvent.ID), 0);
             }
 
             // Merged events are taken out of both EventsSet and LastImport, so no list keeps
@@ -189,12 +189,12 @@ namespace uStorage
         {
             // Collects every link whose parent is newEvent. The links are then re-parented to the
             // album, and the event is dropped from both sets.
-            var links = yr.Index.PictureFileLinks.Where(p =>( (Obj(p.Key.B) as Event)==newEvent)).ToList();            
+            var links = _library.Index.PictureFileLinks.Where(p =>( (Obj(p.Key.B) as Event)==newEvent)).ToList();            
 
             foreach (var link in links)
             {
-                yr.Index.PictureFileLinks.TryRemove(link);
-                yr.Index.PictureFileLinks.TryAdd(new Link_PictureFile_To_Parent(link.Key.A, album.ID), 0);
+                _library.Index.PictureFileLinks.TryRemove(link);
+                _library.Index.PictureFileLinks.TryAdd(new Link_PictureFile_To_Parent(link.Key.A, album.ID), 0);
             }            
 
             ys.Game_Remove(newEvent, EventsSet);
@@ -270,16 +270,16 @@ namespace uStorage
         /// <summary>
         /// True when the stored library was written by a newer schema than this build knows.
         /// </summary>
-        public bool IsDBVersionGraterThenAppVersion() => yr.SchemaAge > InstanceExecutor.SchemaVersion();
+        public bool IsDBVersionGraterThenAppVersion() => _library.SchemaAge > InstanceExecutor.SchemaVersion();
         internal void UpgradeSchema()
         {
             // SchemaAge is raised before each step, so step n performs the upgrade into version n.
             // A library at age 17 runs steps 18 through 90 in order. Each version number is
             // applied exactly once.
-            while (yr.SchemaAge < InstanceExecutor.SchemaVersion())
+            while (_library.SchemaAge < InstanceExecutor.SchemaVersion())
             {
-                yr.SchemaAge++;
-                UpgradeSchemaStep(yr.SchemaAge);
+                _library.SchemaAge++;
+                UpgradeSchemaStep(_library.SchemaAge);
             }
             // These cleanups and defaults run on every call, even when no schema step was needed.
             Trash_RemoveOrphans();
@@ -291,13 +291,13 @@ namespace uStorage
         void UpgradeSchemaStep(int i)
         {
             if (i == 3)
-                yr.Settings = new uCoreServices.ProjectSettings();
+                _library.Settings = new uCoreServices.ProjectSettings();
 
             if (i == 4)
-                yr.Settings = new uCoreServices.ProjectSettings();
+                _library.Settings = new uCoreServices.ProjectSettings();
 
             if (i == 9)
-                yr.Records = new();
+                _library.Records = new();
 
             //удаляет объекты из удаленных файлов
             if (i == 14)
@@ -305,15 +305,15 @@ namespace uStorage
 
             if (i == 18)
             {
-                yr.Index.RemovableFiles = new();
-                yr.Settings2 = new ProjectSettings2();
-                yr.Settings2.TrackingFolders = null; //  перенесен для Tracking
+                _library.Index.RemovableFiles = new();
+                _library.Settings2 = new ProjectSettings2();
+                _library.Settings2.TrackingFolders = null; //  перенесен для Tracking
 
                 //сохраняет схему локальных файлов для дальнейшего перемещения на диск                
                 if (DB.DBInstance.uInstance.Settings.DB.LocalPhotoStorePath != null)
                 {
                     var path = DB.DBInstance.uInstance.Settings.DB.LocalPhotoStorePath;
-                    foreach (var file in yr.Index.PictureFiles.Values)
+                    foreach (var file in _library.Index.PictureFiles.Values)
                     {
                         if (file.GetFirstPath().Path.StartsWith(path) || file.GetFirstPath().Path.Contains(BasicConstant.Path_LocalStoreDefault))
                             if (System.IO.File.Exists(file.FullFilePath))
@@ -330,18 +330,18 @@ namespace uStorage
                 }
 
                 //чистит мертвые ссылки 
-                yr.Index.IdsByKey = new ConcurrentDictionary<string, int>();
+                _library.Index.IdsByKey = new ConcurrentDictionary<string, int>();
                 // The map has just been replaced by an empty one, so this loop has no entries to
                 // visit.
-                foreach (var file in yr.Index.IdsByKey.Keys)
-                    yr.Index.IdsByKey.TryAdd(file, yr.Index.IdsByKey[file]);
-                yr.Index.IdsByKey.Clear();
+                foreach (var file in _library.Index.IdsByKey.Keys)
+                    _library.Index.IdsByKey.TryAdd(file, _library.Index.IdsByKey[file]);
+                _library.Index.IdsByKey.Clear();
 
             }
 
             if (i == 19)
             {
-                foreach (var file in yr.Index.PictureFiles.Values)
+                foreach (var file in _library.Index.PictureFiles.Values)
                 {
                     // Only files still present on disk get their times and length refreshed.
                     // Missing files keep their stored values.
@@ -355,12 +355,12 @@ namespace uStorage
                 }
             }
             if (i == 20)
-                yr.Settings.Keywords = new Settings_Keywords();
+                _library.Settings.Keywords = new Settings_Keywords();
             if (i == 21)
             {
-                yr.Settings.ApplicationsToEdit = new Settings_ApplicationsToEdit();
-                yr.Settings.ApplicationsToEdit.ApplicationPaths = new List<string>();
-                yr.Settings2.LibraryBackup = new Settings_LibraryBackup();
+                _library.Settings.ApplicationsToEdit = new Settings_ApplicationsToEdit();
+                _library.Settings.ApplicationsToEdit.ApplicationPaths = new List<string>();
+                _library.Settings2.LibraryBackup = new Settings_LibraryBackup();
             }
             //Чистит файлы без ссылок в dictonary
             if (i == 23)
@@ -368,34 +368,34 @@ namespace uStorage
                 var delFiles = new List<string>();
 
                 // Drops path entries that point to a file id no longer held in ir.
-                foreach (var filepath in yr.Index.IdsByKey.Keys)
+                foreach (var filepath in _library.Index.IdsByKey.Keys)
                 {
-                    if (!yr.Index.PictureFiles.ContainsKey(yr.Index.IdsByKey[filepath]))
+                    if (!_library.Index.PictureFiles.ContainsKey(_library.Index.IdsByKey[filepath]))
                         delFiles.Add(filepath);
                 }
-                delFiles.ForEach(p => yr.Index.IdsByKey.TryRemove(p, out _));
+                delFiles.ForEach(p => _library.Index.IdsByKey.TryRemove(p, out _));
             }
 
             if (i == 25)
             {
-                foreach (var dbObject in yr.GetRecords().Where(p => p is Album))
+                foreach (var dbObject in _library.GetRecords().Where(p => p is Album))
                 {
                     var album = (Album)dbObject;
-                    if (yr.Index.PictureFiles.ContainsKey(album.CoverFileId))
+                    if (_library.Index.PictureFiles.ContainsKey(album.CoverFileId))
                     {
-                        var file = yr.Index.PictureFiles[album.CoverFileId];
+                        var file = _library.Index.PictureFiles[album.CoverFileId];
                     }
                 }
-                yr.Settings.ViewAndSorting.HideRemovedFiles = false;
+                _library.Settings.ViewAndSorting.HideRemovedFiles = false;
             }
 
             if (i == 26)
-                yr.Settings.ImageProcessing = new uCoreServices.Settings_ImageProcessing();
+                _library.Settings.ImageProcessing = new uCoreServices.Settings_ImageProcessing();
 
             if (i == 27)
             {
-                yr.TaskQueue = new Queue<DBTask>();
-                yr.WebAccounts = new List<WebAccount>();
+                _library.TaskQueue = new Queue<DBTask>();
+                _library.WebAccounts = new List<WebAccount>();
                 Fabric.ConstructFlickrAlbumsSet(uPhoto.TR.Tree.Flickr);
             }
 
@@ -403,70 +403,70 @@ namespace uStorage
                 Fabric.ConstructGoogleAlbumsSet(uPhoto.TR.Tree.Google);
 
             if (i == 30)
-                yr.Settings.TreePanel.ShowNode_WEB = true;
+                _library.Settings.TreePanel.ShowNode_WEB = true;
 
             if (i == 33)
             {
-                yr.Records.RemoveAll(p => p is DBProjectSettingsTreeView);
+                _library.Records.RemoveAll(p => p is DBProjectSettingsTreeView);
 
                 // Keeps set membership entries only when their target object still exists in
                 // either store.
-                yr.Links.RemoveAll(p => Library.Records.ContainsKey(p.B) == false && yr.Index.PictureFiles.ContainsKey(p.B) == false);
+                _library.Links.RemoveAll(p => Library.Records.ContainsKey(p.B) == false && _library.Index.PictureFiles.ContainsKey(p.B) == false);
             }
 
             if (i == 34)
             {
                 // Null entries are removed first, so the UserName check below never dereferences
                 // null.
-                yr.WebAccounts.RemoveAll(p => p == null);
-                yr.WebAccounts.RemoveAll(p => string.IsNullOrEmpty(p.UserName));
+                _library.WebAccounts.RemoveAll(p => p == null);
+                _library.WebAccounts.RemoveAll(p => string.IsNullOrEmpty(p.UserName));
             }
 
             if (i == 37)
-                yr.Settings.ApplicationsToEdit.DefaultEditProgram = new Dictionary<string, string>();
+                _library.Settings.ApplicationsToEdit.DefaultEditProgram = new Dictionary<string, string>();
 
             if (i == 38)
-                yr.GetRecords().Where(p => p is LiveAlbum || p is Album).ForEach(p => yr.bfx(p)); //пересчет рейтинга
+                _library.GetRecords().Where(p => p is LiveAlbum || p is Album).ForEach(p => _library.bfx(p)); //пересчет рейтинга
 
             if (i == 39)
-                foreach (var album in yr.GetRecords().Where(p => p is SmartAlbum).Select(p => (SmartAlbum)p).ToList())
+                foreach (var album in _library.GetRecords().Where(p => p is SmartAlbum).Select(p => (SmartAlbum)p).ToList())
                     album.conditions.RemoveAll(p => p == null || string.IsNullOrEmpty(p.FullConditionText));
 
             if (i == 40)
             {
-                yr.Settings.ThumbViewer.Thumbnails_ShowBadges = true;
+                _library.Settings.ThumbViewer.Thumbnails_ShowBadges = true;
                 // Only web accounts tagged Google are kept.
-                yr.WebAccounts.RemoveAll(p => p.BeTag != Enum.GetName(typeof(Enum_BeTag), Enum_BeTag.Google));
+                _library.WebAccounts.RemoveAll(p => p.BeTag != Enum.GetName(typeof(Enum_BeTag), Enum_BeTag.Google));
                 yw();
             }
 
             if (i == 41)
-                foreach (var file in yr.GetPictures().Where(p => p.MetaDataArray.Description.Contains("<Smart_Cimkoztso=\\")))
+                foreach (var file in _library.GetPictures().Where(p => p.MetaDataArray.Description.Contains("<Smart_Cimkoztso=\\")))
                     file.MetaDataArray.Description = string.Empty;
 
             if (i == 42)
-                yr.Settings.Hints = new uCoreServices.Settings_Hints();
+                _library.Settings.Hints = new uCoreServices.Settings_Hints();
 
             if (i == 43)
             {
                 ze();
-                foreach (var file in yr.GetPictures().Where(p => !string.IsNullOrEmpty(p.MetaDataArray.BelongExif.EXIF.SoftwareShotOn)))
+                foreach (var file in _library.GetPictures().Where(p => !string.IsNullOrEmpty(p.MetaDataArray.BelongExif.EXIF.SoftwareShotOn)))
                     file.MetaDataArray.EXIF.SoftwareUsed = string.Empty;
             }
 
             if (i == 47)
             {
-                yr.Index.Faces = new();
-                yr.Index.Persons = new();
+                _library.Index.Faces = new();
+                _library.Index.Persons = new();
             }
 
 
 
             if (i == 49)
             {
-                yr.Settings.InfoPanel.Basic = Library.Settings.InfoPanel.Metadata = Library.Settings.InfoPanel.Faces = Library.Settings.InfoPanel.Keywords = Library.Settings.InfoPanel.LCD = true;
-                yr.Settings.TreePanel.ShowMediaTypes = yr.Settings.TreePanel.ShowTimeline = yr.Settings.TreePanel.ShowRecent = true;
-                yr.Settings.ViewAndSorting.Description = yr.Settings.ViewAndSorting.Ratings = yr.Settings.ViewAndSorting.Timestamp = true;
+                _library.Settings.InfoPanel.Basic = Library.Settings.InfoPanel.Metadata = Library.Settings.InfoPanel.Faces = Library.Settings.InfoPanel.Keywords = Library.Settings.InfoPanel.LCD = true;
+                _library.Settings.TreePanel.ShowMediaTypes = _library.Settings.TreePanel.ShowTimeline = _library.Settings.TreePanel.ShowRecent = true;
+                _library.Settings.ViewAndSorting.Description = _library.Settings.ViewAndSorting.Ratings = _library.Settings.ViewAndSorting.Timestamp = true;
             }
 
             if (i == 51)
@@ -481,12 +481,12 @@ namespace uStorage
             if (i == 80)
             {
                 // Incremented once per album, in a single pass.
-                yr.GetRecords().OfType<AlbumBase>().ForEach(p => p.tz++);
+                _library.GetRecords().OfType<AlbumBase>().ForEach(p => p.tz++);
                 Library.Settings.ThumbViewer.TitleTextSize = uCoreServices.Enumerations.TitleTextSize.Normal;
             }
 
             if (i == 90)
-                yr.Index.PictureFiles.Values.Where(p => p.OcveIssues != file_OCVEIssues.None).ForEach(p => p.OcveIssues = file_OCVEIssues.None);
+                _library.Index.PictureFiles.Values.Where(p => p.OcveIssues != file_OCVEIssues.None).ForEach(p => p.OcveIssues = file_OCVEIssues.None);
         }
 
         void Trash_RemoveOrphans()
@@ -496,32 +496,32 @@ namespace uStorage
             {
                 // A trash entry is dropped when its deleted object exists in neither the object
                 // store nor the file store.
-                if (!yr.Records.ContainsKey(trashCan.DeletedObjectID) && !yr.Index.PictureFiles.ContainsKey(trashCan.DeletedObjectID))
-                    yr.Records.Remove(trashCan.ID);
+                if (!_library.Records.ContainsKey(trashCan.DeletedObjectID) && !_library.Index.PictureFiles.ContainsKey(trashCan.DeletedObjectID))
+                    _library.Records.Remove(trashCan.ID);
             }
         }
 
         void Cleanup_Indexes()
         {
-            if (yr.Index.FlaggedIds == null)
-                yr.Index.FlaggedIds = new HashSet<int>();
+            if (_library.Index.FlaggedIds == null)
+                _library.Index.FlaggedIds = new HashSet<int>();
 
             // Drops the DateTime.MinValue key, the default for a date that was never set.
-            yr.Index.DateIndex.Keys.Where(p => p == new DateTime(1, 1, 1)).ToList().ForEach(p => yr.Index.DateIndex.TryRemove(p, out _));
+            _library.Index.DateIndex.Keys.Where(p => p == new DateTime(1, 1, 1)).ToList().ForEach(p => _library.Index.DateIndex.TryRemove(p, out _));
             // Index keys none of whose pictures is in the library any more are removed. Each list
             // is copied before removal so the dictionary is not changed while it is being enumerated.
-            yr.Index.KeywordIndex.Keys.Where(p => !yr.Index.KeywordIndex[p].Keys.Any(Library.Index.PictureFiles.ContainsKey)).ToList().ForEach(p =>Library.Index.KeywordIndex.TryRemove(p, out _));
-            yr.Index.NameIndex.Keys.Where(p => !yr.Index.NameIndex[p].Keys.Any(Library.Index.PictureFiles.ContainsKey)).ToList().ForEach(p => Library.Index.NameIndex.TryRemove(p, out _));
-            yr.Index.TextIndex.Keys.Where(p => !yr.Index.TextIndex[p].Keys.Any(Library.Index.PictureFiles.ContainsKey)).ToList().ForEach(p => Library.Index.TextIndex.TryRemove(p, out _));
+            _library.Index.KeywordIndex.Keys.Where(p => !_library.Index.KeywordIndex[p].Keys.Any(Library.Index.PictureFiles.ContainsKey)).ToList().ForEach(p =>Library.Index.KeywordIndex.TryRemove(p, out _));
+            _library.Index.NameIndex.Keys.Where(p => !_library.Index.NameIndex[p].Keys.Any(Library.Index.PictureFiles.ContainsKey)).ToList().ForEach(p => Library.Index.NameIndex.TryRemove(p, out _));
+            _library.Index.TextIndex.Keys.Where(p => !_library.Index.TextIndex[p].Keys.Any(Library.Index.PictureFiles.ContainsKey)).ToList().ForEach(p => Library.Index.TextIndex.TryRemove(p, out _));
 
-            if (yr.Index.ExcludedIds == null)
-                yr.Index.ExcludedIds = new HashSet<int>();
+            if (_library.Index.ExcludedIds == null)
+                _library.Index.ExcludedIds = new HashSet<int>();
 
             // Place groups left without a set get an empty one rather than being removed, so the
             // key stays present (a place with a single picture keeps it).
-            foreach (var keyword in yr.Index.IdGroups.Where(p => p.Value == null).ToList())
+            foreach (var keyword in _library.Index.IdGroups.Where(p => p.Value == null).ToList())
             {
-                yr.Index.IdGroups[keyword.Key] = new HashSet<int>();
+                _library.Index.IdGroups[keyword.Key] = new HashSet<int>();
             }
         }
         /// <summary>
@@ -595,25 +595,25 @@ namespace uStorage
                 Library.Index.IdGroups = new();
             if (Library.Settings2.GpxTracks == null)
                 Library.Settings2.GpxTracks = new Settings_GpxTracks();
-            if (this.yr.Settings.Family == null)
-                this.yr.Settings.Family = new Settings_Family();
-            if (this.yr.Settings.Family.HolidayFilter == null)
-                this.yr.Settings.Family.HolidayFilter = new HolidayFilter();
+            if (this._library.Settings.Family == null)
+                this._library.Settings.Family = new Settings_Family();
+            if (this._library.Settings.Family.HolidayFilter == null)
+                this._library.Settings.Family.HolidayFilter = new HolidayFilter();
 
 
             zg();
 
 
-            new PictureFile_ScoreRebuild(yr.Index.PictureFiles.Values.ToList()).Redo();
+            new PictureFile_ScoreRebuild(_library.Index.PictureFiles.Values.ToList()).Redo();
 
 
             // Zero means the size was never set, so it gets the default of 210.
-            if (this.yr.Settings.ThumbViewer.PeopleSize == 0)
-                this.yr.Settings.ThumbViewer.PeopleSize = 210;
+            if (this._library.Settings.ThumbViewer.PeopleSize == 0)
+                this._library.Settings.ThumbViewer.PeopleSize = 210;
 
             // An empty format, or one not in the known list, falls back to the second template.
-            if (string.IsNullOrEmpty(this.yr.Settings.InfoPanel.DateFormat) || !TemplateVariables.Dates.Contains(this.yr.Settings.InfoPanel.DateFormat))
-                this.yr.Settings.InfoPanel.DateFormat = TemplateVariables.Dates[1];//{d:dddd, dd MMMM yyyy}
+            if (string.IsNullOrEmpty(this._library.Settings.InfoPanel.DateFormat) || !TemplateVariables.Dates.Contains(this._library.Settings.InfoPanel.DateFormat))
+                this._library.Settings.InfoPanel.DateFormat = TemplateVariables.Dates[1];//{d:dddd, dd MMMM yyyy}
         }
     }
 }

@@ -45,7 +45,7 @@ public partial class InstanceExecutor
         }
     }
 
-    public Location Geo_FindLocation(GPSDecimal gps) => yr.Index.Locations.Values.FirstOrDefault(@as => @as.GPS == gps);
+    public Location Geo_FindLocation(GPSDecimal gps) => _library.Index.Locations.Values.FirstOrDefault(@as => @as.GPS == gps);
 
     /// <summary>
     /// Precondition: PicturesLocations must already hold a set for loc.UniqueID, and for any
@@ -56,9 +56,9 @@ public partial class InstanceExecutor
     public void Geo_BindLocationFile(Location loc, PictureFile pic)
     {
         if (pic.LocationId > 0 && pic.LocationId != loc.ID)
-            yr.Index.IdGroups[pic.LocationId].Remove(pic.ID);
+            _library.Index.IdGroups[pic.LocationId].Remove(pic.ID);
 
-        yr.Index.IdGroups[loc.ID].Add(pic.ID);
+        _library.Index.IdGroups[loc.ID].Add(pic.ID);
         pic.LocationId = loc.ID;
 
         // The location's place fields overwrite the file's. When the location has none, the file's
@@ -80,7 +80,7 @@ public partial class InstanceExecutor
         }
     }
 
-    public List<Location> Geo_GetLocations() => yr.Index.Locations.Values.ToList();
+    public List<Location> Geo_GetLocations() => _library.Index.Locations.Values.ToList();
 
     /// <summary>
     /// Each location is filed under the calendar day of the newest CreationTime among its
@@ -90,12 +90,12 @@ public partial class InstanceExecutor
     public Dictionary<DateTime, List<Location>> Geo_GetLocationsByDays()
     {
         var dict = new Dictionary<DateTime, List<Location>>();
-        var locations = yr.Index.Locations.Values.Where(a => IObj_IsDeleted(a) == false).ToList();
+        var locations = _library.Index.Locations.Values.Where(a => IObj_IsDeleted(a) == false).ToList();
         foreach (var l in locations)
         {
             // Every id in the set must resolve to a PictureFile; a null from the cast would throw
             // at the Delete check.
-            var files = yr.Index.IdGroups[l.ID].Select(a => GetDbPhysicalByIDP(a) as PictureFile).Where(a => !a.IsRemoved);
+            var files = _library.Index.IdGroups[l.ID].Select(a => GetDbPhysicalByIDP(a) as PictureFile).Where(a => !a.IsRemoved);
             if (files.Any())
             {
                 var maxDate = files.Max(a => a.CreationTime);
@@ -116,7 +116,7 @@ public partial class InstanceExecutor
     public List<Location> Geo_GetLocations(string filter)
     {
         filter = filter.ToLower();
-        return yr.Index.Locations.Values.Where(a =>
+        return _library.Index.Locations.Values.Where(a =>
         {
             if (a.IPTC is null) return false;
             if (a.IPTC.City != null && a.IPTC.City.ToLower().Contains(filter)) return true;
@@ -130,7 +130,7 @@ public partial class InstanceExecutor
     /// <summary>
     /// Unlike the filtered search, this compares whole strings with exact, case-sensitive equality.
     /// </summary>
-    public List<Location> Geo_GetLocationsExact(string filter) => yr.Index.Locations.Values.Where(a =>
+    public List<Location> Geo_GetLocationsExact(string filter) => _library.Index.Locations.Values.Where(a =>
                                                                   {
                                                                       if(a.IPTC is null)
                                                                           return false;
@@ -149,7 +149,7 @@ public partial class InstanceExecutor
     public List<PictureFile> Geo_GetFilesByLocations(List<Location> places)
     {
         var uniqueLocationIds = new HashSet<int>(places.Select(u => u.ID));
-        return yr.Index.IdGroups.Where(a => uniqueLocationIds.Contains(a.Key))
+        return _library.Index.IdGroups.Where(a => uniqueLocationIds.Contains(a.Key))
                  .SelectMany(a => a.Value)
                  .Distinct()
                  .Select(a => GetDbPhysicalByIDP(a) as PictureFile)
@@ -163,9 +163,9 @@ public partial class InstanceExecutor
     /// </summary>
     public void Geo_Drop()
     {
-        yr.Index.Locations.Clear();
-        yr.Index.IdGroups.Clear();
-        yr.Index.PictureFiles.ForEach(a => a.Value.LocationId = 0);
+        _library.Index.Locations.Clear();
+        _library.Index.IdGroups.Clear();
+        _library.Index.PictureFiles.ForEach(a => a.Value.LocationId = 0);
     }
 
     public List<Location> Geo_Get(PictureFile file) => Geo_Get(new List<PictureFile> { file });
@@ -175,7 +175,7 @@ public partial class InstanceExecutor
         var obj = new HashSet<int>();
         // On a missing key TryGetValue sets obj to null, so the empty HashSet created above is
         // never returned.
-        yr.Index.IdGroups.TryGetValue(loc.ID, out obj);
+        _library.Index.IdGroups.TryGetValue(loc.ID, out obj);
         if(obj == null)
             return new List<PictureFile>();
         return obj.Select(a => GetDbPhysicalByIDP(a) as PictureFile).Where(a=>a.IsRemoved == false).ToList();
@@ -193,7 +193,7 @@ public partial class InstanceExecutor
                                                                            // A LocationId above zero must exist in Locations,
                                                                            // or the indexer throws.
                                                                            if(a.LocationId > 0)
-                                                                               return yr.Index.Locations[a.LocationId] as DbBase;
+                                                                               return _library.Index.Locations[a.LocationId] as DbBase;
                                                                        }
 
                                                                        return null;
@@ -212,9 +212,9 @@ public partial class InstanceExecutor
         foreach(var p in files)
             if(p.LocationId > 0)
             {
-                if(yr.Index.IdGroups.ContainsKey(p.LocationId))
-                    if(yr.Index.IdGroups[p.LocationId] != null)
-                        yr.Index.IdGroups[p.LocationId].Remove(p.ID);
+                if(_library.Index.IdGroups.ContainsKey(p.LocationId))
+                    if(_library.Index.IdGroups[p.LocationId] != null)
+                        _library.Index.IdGroups[p.LocationId].Remove(p.ID);
                 p.LocationId = 0; 
             }
     }
@@ -229,7 +229,7 @@ public partial class InstanceExecutor
         if (str == null)
             return;
 
-        yr.Index.LocationKeywords.Values.ForEach(a => a.TryRemove(loc.ObjID, out _));
+        _library.Index.LocationKeywords.Values.ForEach(a => a.TryRemove(loc.ObjID, out _));
     }
 
     /// <summary>
@@ -255,10 +255,10 @@ public partial class InstanceExecutor
             // The key check outside the lock is only a fast path. TryAdd inside the lock means a
             // racing second creator leaves the first bucket in place. The uint value is always 0;
             // the inner dictionary serves as a concurrent set of ids.
-            if(!yr.Index.LocationKeywords.ContainsKey(s))
-                lock(yr.Index.LocationKeywords)
-                    yr.Index.LocationKeywords.TryAdd(s, new ConcurrentDictionary<int, uint>());
-            yr.Index.LocationKeywords[s].TryAdd(loc.ObjID, 0);
+            if(!_library.Index.LocationKeywords.ContainsKey(s))
+                lock(_library.Index.LocationKeywords)
+                    _library.Index.LocationKeywords.TryAdd(s, new ConcurrentDictionary<int, uint>());
+            _library.Index.LocationKeywords[s].TryAdd(loc.ObjID, 0);
         }
     }
 
@@ -270,12 +270,12 @@ public partial class InstanceExecutor
 
         // The id is removed first; the bucket is then dropped under the lock only if it is empty,
         // so a concurrent add under the same key is not lost between the check and the removal.
-        if (yr.Index.TextIndex.ContainsKey(key))
+        if (_library.Index.TextIndex.ContainsKey(key))
         {
-            yr.Index.TextIndex[key].TryRemove(file.ObjID, out var val);
-            lock (yr.Index.TextIndex)
-                if (yr.Index.TextIndex[key].Count == 0)
-                    yr.Index.TextIndex.TryRemove(key, out var keyval);
+            _library.Index.TextIndex[key].TryRemove(file.ObjID, out var val);
+            lock (_library.Index.TextIndex)
+                if (_library.Index.TextIndex[key].Count == 0)
+                    _library.Index.TextIndex.TryRemove(key, out var keyval);
         }
     }
 
@@ -285,10 +285,10 @@ public partial class InstanceExecutor
         if (string.IsNullOrEmpty(key))
             return;
 
-        if (!yr.Index.TextIndex.ContainsKey(key))
-            lock (yr.Index.TextIndex)
-                yr.Index.TextIndex.TryAdd(key, new ConcurrentDictionary<int, uint>());
-        yr.Index.TextIndex[key].TryAdd(file.ObjID, 0);
+        if (!_library.Index.TextIndex.ContainsKey(key))
+            lock (_library.Index.TextIndex)
+                _library.Index.TextIndex.TryAdd(key, new ConcurrentDictionary<int, uint>());
+        _library.Index.TextIndex[key].TryAdd(file.ObjID, 0);
     }
 
     /// <summary>
@@ -301,12 +301,12 @@ public partial class InstanceExecutor
 
         oldStr = oldStr.Trim();
 
-        if (yr.Index.KeywordIndex.ContainsKey(oldStr))
+        if (_library.Index.KeywordIndex.ContainsKey(oldStr))
         {
-            yr.Index.KeywordIndex[oldStr].TryRemove(file.ObjID, out var val);
-            lock (yr.Index.KeywordIndex)
-                if (yr.Index.KeywordIndex[oldStr].Count == 0)
-                    yr.Index.KeywordIndex.Remove(oldStr, out var keyval);
+            _library.Index.KeywordIndex[oldStr].TryRemove(file.ObjID, out var val);
+            lock (_library.Index.KeywordIndex)
+                if (_library.Index.KeywordIndex[oldStr].Count == 0)
+                    _library.Index.KeywordIndex.Remove(oldStr, out var keyval);
         }
     }
 
@@ -322,10 +322,10 @@ public partial class InstanceExecutor
         if (string.IsNullOrEmpty(newStr)) return;
 
         newStr = newStr.Trim();
-        if (!yr.Index.KeywordIndex.ContainsKey(newStr))
-            lock (yr.Index.KeywordIndex) yr.Index.KeywordIndex.TryAdd(newStr, new ConcurrentDictionary<int, uint>());
+        if (!_library.Index.KeywordIndex.ContainsKey(newStr))
+            lock (_library.Index.KeywordIndex) _library.Index.KeywordIndex.TryAdd(newStr, new ConcurrentDictionary<int, uint>());
 
-        yr.Index.KeywordIndex[newStr].TryAdd(file.ObjID, 0);
+        _library.Index.KeywordIndex[newStr].TryAdd(file.ObjID, 0);
     }
 
     public void Add_Ndx_KeyWordsToPictureFile(PictureFile file)
@@ -340,22 +340,22 @@ public partial class InstanceExecutor
     internal void Del_Ndx_PictureFileDate(PictureFile file, DateTime date)
     {
         date = date.Date;
-        if (yr.Index.DateIndex.ContainsKey(date))
+        if (_library.Index.DateIndex.ContainsKey(date))
         {
-            yr.Index.DateIndex[date].TryRemove(file.ObjID, out var val);
-            lock (yr.Index.DateIndex)
-                if (yr.Index.DateIndex[date].Count == 0)
-                    yr.Index.DateIndex.TryRemove(date, out var keyval);
+            _library.Index.DateIndex[date].TryRemove(file.ObjID, out var val);
+            lock (_library.Index.DateIndex)
+                if (_library.Index.DateIndex[date].Count == 0)
+                    _library.Index.DateIndex.TryRemove(date, out var keyval);
         }
     }
 
     internal void Add_Ndx_PictureFileDate(PictureFile file, DateTime date)
     {
         date = date.Date;
-        if (!yr.Index.DateIndex.ContainsKey(date))
-            lock (yr.Index.DateIndex) yr.Index.DateIndex.TryAdd(date, new ConcurrentDictionary<int, uint>());
+        if (!_library.Index.DateIndex.ContainsKey(date))
+            lock (_library.Index.DateIndex) _library.Index.DateIndex.TryAdd(date, new ConcurrentDictionary<int, uint>());
 
-        yr.Index.DateIndex[date].TryAdd(file.ObjID, 0);
+        _library.Index.DateIndex[date].TryAdd(file.ObjID, 0);
     }
 
     /// <summary>
@@ -375,16 +375,16 @@ public partial class InstanceExecutor
         Del_Ndx_PictureFileDate(file, file.CreationTime);
         Del_Ndx_KeyWordsToPictureFile(file);
         Del_Ndx_CameraModelToPictureFile(file);
-        yr.Index.FlaggedIds.Remove(file.ObjID);
-        yr.Index.RenderChecked.Remove(file.ObjID);
+        _library.Index.FlaggedIds.Remove(file.ObjID);
+        _library.Index.RenderChecked.Remove(file.ObjID);
     }
 
     internal void Upd_Ndx_TaggedObject(PictureFile file)
     {
         if(file.Tagged)
-            yr.Index.FlaggedIds.Add(file.ObjID);
+            _library.Index.FlaggedIds.Add(file.ObjID);
         else
-            yr.Index.FlaggedIds.Remove(file.ObjID);
+            _library.Index.FlaggedIds.Remove(file.ObjID);
     }
 
     /// <summary>
@@ -394,12 +394,12 @@ public partial class InstanceExecutor
     {
         if (value)
         {
-            if(!yr.Index.RenderChecked.Contains(file.ObjID))
-                yr.Index.RenderChecked.Add(file.ObjID);
+            if(!_library.Index.RenderChecked.Contains(file.ObjID))
+                _library.Index.RenderChecked.Add(file.ObjID);
         }
         else
         {
-            yr.Index.RenderChecked.Remove(file.ObjID);
+            _library.Index.RenderChecked.Remove(file.ObjID);
         }
         file.IsRendererChecked = value;
     }
@@ -450,8 +450,8 @@ public partial class InstanceExecutor
         var diffs = CreateCheckFileFaces(file);
         foreach (var add in diffs.Added)
         {
-            var found = yr.Index.Persons.Values.Where(a => a.ID == add.PersonId).FirstOrDefault()
-                        ?? (string.IsNullOrEmpty(add.Name) ? null : yr.Index.Persons.Values.FirstOrDefault(a => a.Name == add.Name));
+            var found = _library.Index.Persons.Values.Where(a => a.ID == add.PersonId).FirstOrDefault()
+                        ?? (string.IsNullOrEmpty(add.Name) ? null : _library.Index.Persons.Values.FirstOrDefault(a => a.Name == add.Name));
             if (found == null)
             {
                 Face_CreatePerson(add, file, out var person, out var face);
@@ -480,10 +480,10 @@ public partial class InstanceExecutor
         List<Location> locationsGPS = null;
         List<Location> locationsIPTC = null;
         if (hasGPS)
-            locationsGPS = yr.Index.Locations.Values.Where(a => a.GPS == file.MetaDataArray.GPS)
+            locationsGPS = _library.Index.Locations.Values.Where(a => a.GPS == file.MetaDataArray.GPS)
                              .ToList();
         if (hasIPTC)
-            locationsIPTC = yr.Index.Locations.Values.Where(a => a.IPTC == file.MetaDataArray.IPTC).ToList();
+            locationsIPTC = _library.Index.Locations.Values.Where(a => a.IPTC == file.MetaDataArray.IPTC).ToList();
 
         // Each branch reuses the matching location with the highest UniqueID, or builds a new one
         // from the file's data. For example, matches with ids 3, 8 and 5 bind to 8.

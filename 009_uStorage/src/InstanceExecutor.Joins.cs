@@ -28,7 +28,7 @@ public partial class InstanceExecutor
     /// </summary>
     public void Build()
     {
-        yr.Index ??= new LibraryData();
+        _library.Index ??= new LibraryData();
         UpgradeSchema();
         RebuildCachedInfo();
     }
@@ -83,11 +83,11 @@ public partial class InstanceExecutor
 
     /// <summary>The ids of all objects that have a trash record.</summary>
     internal HashSet<int> TrashedIds() =>
-        new HashSet<int>(yr.Records.Values.OfType<TrashObject>().Select(t => t.DeletedObjectID));
+        new HashSet<int>(_library.Records.Values.OfType<TrashObject>().Select(t => t.DeletedObjectID));
 
     /// <summary>Whether the object is in the trash.</summary>
     internal bool IObj_IsDeleted(DbBase obj) =>
-        obj != null && yr.Records.Values.OfType<TrashObject>().Any(t => t.DeletedObjectID == obj.ID);
+        obj != null && _library.Records.Values.OfType<TrashObject>().Any(t => t.DeletedObjectID == obj.ID);
 
     /// <summary>The pictures without those kept in closed safes.</summary>
     internal IEnumerable<PictureFile> bfi(IEnumerable<PictureFile> files)
@@ -149,16 +149,16 @@ public partial class InstanceExecutor
     internal void PictureFileParent_BulkDeletePictureFile(List<PictureFile> files)
     {
         var ids = new HashSet<int>(files.Select(f => f.ID));
-        foreach (var link in yr.Index.PictureFileLinks.Keys.Where(l => ids.Contains(l.A)).ToList())
-            yr.Index.PictureFileLinks.TryRemove(link, out _);
+        foreach (var link in _library.Index.PictureFileLinks.Keys.Where(l => ids.Contains(l.A)).ToList())
+            _library.Index.PictureFileLinks.TryRemove(link, out _);
         DeleteFiles(files);
     }
 
     /// <summary>Rebuilds the flagged and favourite indexes from the pictures' marks.</summary>
     internal void PictureFile_TagUpdate()
     {
-        yr.Index.FlaggedIds = new HashSet<int>(yr.Index.PictureFiles.Values.Where(p => p.Tagged).Select(p => p.ID));
-        yr.Index.ExcludedIds = new HashSet<int>(yr.Index.PictureFiles.Values.Where(p => p.Favorite).Select(p => p.ID));
+        _library.Index.FlaggedIds = new HashSet<int>(_library.Index.PictureFiles.Values.Where(p => p.Tagged).Select(p => p.ID));
+        _library.Index.ExcludedIds = new HashSet<int>(_library.Index.PictureFiles.Values.Where(p => p.Favorite).Select(p => p.ID));
     }
 
     /// <summary>Marks the picture as a favourite or not; PictureFile_TagUpdate brings the index up to date.</summary>
@@ -191,11 +191,11 @@ public partial class InstanceExecutor
     /// <summary>The live album holds the pictures under the paths of its conditions, and only those.</summary>
     internal void LiveAlbum_Refresh(LiveAlbum album)
     {
-        foreach (var file in yr.Index.PictureFiles.Values)
+        foreach (var file in _library.Index.PictureFiles.Values)
             if (album.Conditions.Any(c => c.Path != null && IsUnderPath(file, c.Path)))
                 ys.lq(file, album);
             else
-                yr.Index.PictureFileLinks.TryRemove(new Link_PictureFile_To_Parent(file.ID, album.ID), out _);
+                _library.Index.PictureFileLinks.TryRemove(new Link_PictureFile_To_Parent(file.ID, album.ID), out _);
     }
 
     /// <summary>A picture added to the library joins the live albums whose paths it lies under.</summary>
@@ -211,8 +211,8 @@ public partial class InstanceExecutor
     /// <summary>Drops the trash records of an object that came back from the trash.</summary>
     internal void RemoveFromStorage_ObjCollection_DbSet(DbBase obj)
     {
-        foreach (var id in yr.Records.Values.OfType<TrashObject>().Where(t => t.DeletedObjectID == obj.ID).Select(t => t.ID).ToList())
-            yr.Records.Remove(id);
+        foreach (var id in _library.Records.Values.OfType<TrashObject>().Where(t => t.DeletedObjectID == obj.ID).Select(t => t.ID).ToList())
+            _library.Records.Remove(id);
     }
 
     internal void Trash_Restore(TrashObject item) => RestoreTrashObjectFromDB(new List<TrashObject> { item });
@@ -255,7 +255,7 @@ public partial class InstanceExecutor
     /// <summary>Deletes the safe; what it held is kept and no longer protected.</summary>
     internal void Safe_Delete(Safe safe)
     {
-        yr.Links.RemoveAll(l => l.Type == LinkType.Safe_To_DbBase && l.A == safe.ID);
+        _library.Links.RemoveAll(l => l.Type == LinkType.Safe_To_DbBase && l.A == safe.ID);
         Safe_Unregister(safe);
     }
 
@@ -281,7 +281,7 @@ public partial class InstanceExecutor
     /// </summary>
     internal void Safe_Open_Requierd()
     {
-        foreach (var safe in GetSafes().Where(s => !yr.Links.Any(l => l.Type == LinkType.Safe_To_DbBase && l.A == s.ID)))
+        foreach (var safe in GetSafes().Where(s => !_library.Links.Any(l => l.Type == LinkType.Safe_To_DbBase && l.A == s.ID)))
             safe.Status = Safe.SafeStatus.Open;
     }
 
@@ -291,7 +291,7 @@ public partial class InstanceExecutor
     internal void yw(Person person)
     {
         if (person.Faces == null || person.Faces.Count == 0)
-            yr.Index.Persons.Remove(person.ObjID);
+            _library.Index.Persons.Remove(person.ObjID);
     }
 
     /// <summary>Makes sure a person with faces has a cover.</summary>
@@ -356,7 +356,7 @@ public static class SafesExtensions
 public partial class InstanceExecutor
 {
     /// <summary>Drops a trash record once its item is back.</summary>
-    internal void RemoveFromStorage_ObjCollection_DbSet(TrashObject trash) => yr.Records.Remove(trash.ID);
+    internal void RemoveFromStorage_ObjCollection_DbSet(TrashObject trash) => _library.Records.Remove(trash.ID);
 
     /// <summary>A restored live or smart album counts its pictures again.</summary>
     internal void UpdateLiveSmartFilterCollectionTrashObject(DbBase album)
@@ -380,10 +380,10 @@ public partial class InstanceExecutor
     /// <summary>Removes an album with its folder link and its picture links.</summary>
     internal void RemoveAlbumFromDB(AlbumBase album)
     {
-        yr.Links.RemoveAll(l => l.A == album.ID || l.B == album.ID);
-        foreach (var link in yr.Index.PictureFileLinks.Keys.Where(l => l.B == album.ID).ToList())
-            yr.Index.PictureFileLinks.TryRemove(link, out _);
-        yr.Records.Remove(album.ID);
+        _library.Links.RemoveAll(l => l.A == album.ID || l.B == album.ID);
+        foreach (var link in _library.Index.PictureFileLinks.Keys.Where(l => l.B == album.ID).ToList())
+            _library.Index.PictureFileLinks.TryRemove(link, out _);
+        _library.Records.Remove(album.ID);
     }
 }
 
@@ -422,7 +422,7 @@ public partial class InstanceExecutor
     internal void Update_IndexAssociations(PictureFile file)
     {
         if (file.FullFilePath != null)
-            yr.Index.IdsByKey[file.FullFilePath.ToLowerInvariant()] = file.ID;
+            _library.Index.IdsByKey[file.FullFilePath.ToLowerInvariant()] = file.ID;
         Add_Ndx_PictureFileDate(file, file.CreationTime);
         Add_Ndx_KeyWordsToPictureFile(file);
         Add_Ndx_CameraModelToPictureFile(file);
@@ -435,7 +435,7 @@ public partial class InstanceExecutor
     {
         if (file.FullFilePath == null) return;
         var key = file.FullFilePath.ToLowerInvariant();
-        yr.Index.NameIndex.GetOrAdd(key, _ => new ConcurrentDictionary<int, uint>()).TryAdd(file.ID, (uint)groupId);
+        _library.Index.NameIndex.GetOrAdd(key, _ => new ConcurrentDictionary<int, uint>()).TryAdd(file.ID, (uint)groupId);
     }
 }
 
@@ -444,10 +444,10 @@ public partial class InstanceExecutor
     /// <summary>Takes the face out of its person; a person left without faces goes.</summary>
     internal void ChangeFaceCluster(Face face)
     {
-        foreach (var person in yr.Index.Persons.Values.Where(p => p.Faces.Contains(face.ID)).ToList())
+        foreach (var person in _library.Index.Persons.Values.Where(p => p.Faces.Contains(face.ID)).ToList())
         {
             person.Faces.Remove(face.ID);
-            if (person.Faces.Count == 0) yr.Index.Persons.Remove(person.ObjID);
+            if (person.Faces.Count == 0) _library.Index.Persons.Remove(person.ObjID);
         }
         face.PersonId = 0;
     }
@@ -472,12 +472,12 @@ public partial class InstanceExecutor
     }
 
     /// <summary>Drops a picture-to-parent link.</summary>
-    internal void DeleteLink(Link_PictureFile_To_Parent link) => yr.Index.PictureFileLinks.TryRemove(link, out _);
+    internal void DeleteLink(Link_PictureFile_To_Parent link) => _library.Index.PictureFileLinks.TryRemove(link, out _);
 
     /// <summary>Drops the picture with the id from the library (an invalid leftover).</summary>
     internal void DeleteDependence(int pictureId)
     {
-        if (yr.Index.PictureFiles.TryGetValue(pictureId, out var file))
+        if (_library.Index.PictureFiles.TryGetValue(pictureId, out var file))
             yv(new List<PictureFile> { file }, false, true);
     }
 }
@@ -489,7 +489,7 @@ public partial class InstanceExecutor
 
     /// <summary>The pictures with the ids, leaving out ids that are no pictures.</summary>
     internal List<PictureFile> PictureFiles_OnlyByID(IEnumerable<int> ids) =>
-        ids.Where(yr.Index.PictureFiles.ContainsKey).Select(id => yr.Index.PictureFiles[id]).ToList();
+        ids.Where(_library.Index.PictureFiles.ContainsKey).Select(id => _library.Index.PictureFiles[id]).ToList();
 
     /// <summary>The thumbnail objects among the found objects.</summary>
     internal static IEnumerable<IThumbObject> yv(IEnumerable<object> found) => found.OfType<IThumbObject>().ToList();
@@ -505,7 +505,7 @@ public partial class InstanceExecutor
 
     /// <summary>The pictures taken between the two moments (both included).</summary>
     internal List<PictureFile> GetPicturesFromDateRange(DateTime start, DateTime end) =>
-        yr.Index.PictureFiles.Values.Where(p => p.CreationTime >= start && p.CreationTime <= end).ToList();
+        _library.Index.PictureFiles.Values.Where(p => p.CreationTime >= start && p.CreationTime <= end).ToList();
 
     /// <summary>The pictures shared in the web albums.</summary>
     internal IEnumerable<PictureFile> GetFilesOfSource(List<WebAlbum> albums) =>
@@ -552,17 +552,17 @@ public partial class InstanceExecutor
     internal void yv(Person person)
     {
         foreach (var faceId in person.Faces.ToList())
-            if (yr.Index.Faces.TryGetValue(faceId, out var face))
+            if (_library.Index.Faces.TryGetValue(faceId, out var face))
                 face.PersonId = 0;
-        yr.Index.Persons.Remove(person.ObjID);
+        _library.Index.Persons.Remove(person.ObjID);
         yy(person);
     }
 
     /// <summary>Takes every picture out of the album or event.</summary>
     internal void PictureFileParent_DeletePictureFile(PictureFileParent parent)
     {
-        foreach (var link in yr.Index.PictureFileLinks.Keys.Where(l => l.B == parent.ID).ToList())
-            yr.Index.PictureFileLinks.TryRemove(link, out _);
+        foreach (var link in _library.Index.PictureFileLinks.Keys.Where(l => l.B == parent.ID).ToList())
+            _library.Index.PictureFileLinks.TryRemove(link, out _);
         if (parent is Event ev) Event_RecalcDates(ev);
     }
 }
@@ -572,13 +572,13 @@ public partial class InstanceExecutor
     /// <summary>Forgets the first path when none of the remaining pictures lies in it.</summary>
     internal void FirstPath_DeleteIfAffected(FirstPath path, HashSet<int> existing)
     {
-        if (!existing.Any(id => yr.Index.PictureFiles.TryGetValue(id, out var p) && p.FirstpathId == path.ID))
-            yr.Index.RemoveFirstPath(path);
+        if (!existing.Any(id => _library.Index.PictureFiles.TryGetValue(id, out var p) && p.FirstpathId == path.ID))
+            _library.Index.RemoveFirstPath(path);
     }
 }
 
 public partial class InstanceExecutor
 {
     /// <summary>Keeps the album or event among the library records (adds it when new).</summary>
-    internal void AppendOrUpdatePictureFileParent(PictureFileParent parent) => yr.Records[parent.ID] = parent;
+    internal void AppendOrUpdatePictureFileParent(PictureFileParent parent) => _library.Records[parent.ID] = parent;
 }

@@ -28,16 +28,16 @@ namespace uStorage
 				// Words with no index entries are skipped, so an unknown include word never
 				// empties the result. It also means the result is empty when no include word
 				// matched at all.
-				if (this.yr.Index.AllEqual(word).Count > 0)
+				if (this._library.Index.AllEqual(word).Count > 0)
 
 					if (!firstcall)
 					{
-						ints = this.yr.Index.GetAllEquals(word);
+						ints = this._library.Index.GetAllEquals(word);
 						firstcall = true;
 					}
 					else
 					{
-						ints = ints.Intersect(this.yr.Index.GetAllEquals(word));
+						ints = ints.Intersect(this._library.Index.GetAllEquals(word));
 
 						// Once the intersection is empty, no later word can add to it, so the loop
 						// stops early.
@@ -49,13 +49,13 @@ namespace uStorage
 			// the result is empty.
 			if (include.Count == 0 && exclude.Count > 0)
 			{
-				ints = yr.Index.PictureFiles.Select(x => x.Key);
+				ints = _library.Index.PictureFiles.Select(x => x.Key);
 			}
 
 			foreach (var item in exclude)
-				ints = ints.Except(this.yr.Index.GetAllEquals(item));
+				ints = ints.Except(this._library.Index.GetAllEquals(item));
 
-			var result = ints.Select(x => this.yr.Index.PictureFiles[x]);
+			var result = ints.Select(x => this._library.Index.PictureFiles[x]);
 			return  Strip_Protected(Strip_DeletedContent(result)).ToList();
 
 
@@ -320,7 +320,7 @@ namespace uStorage
 		public List<IThumbObject> PictureFile_GetParents(PictureFile obj)
 		{
 			return (
-					from i in yr.Index.PictureFileLinks
+					from i in _library.Index.PictureFileLinks
 					 where i.Key.A.Equals(obj.ObjID)
 					 select ObjectNullable(i.Key.B)
 
@@ -330,7 +330,7 @@ namespace uStorage
 		public List<IThumbObject> PictureFile_GetParents_NoDeleted(PictureFile obj)
 		{
 			return (
-					from i in yr.Index.PictureFileLinks
+					from i in _library.Index.PictureFileLinks
 					where i.Key.A.Equals(obj.ObjID)
 					select ObjectNullable(i.Key.B)
 
@@ -345,7 +345,7 @@ namespace uStorage
 		public List<PictureFile> PictureFileParent_Files(PictureFileParent obj)
 		{
 			return (
-				from i in yr.Index.PictureFileLinks
+				from i in _library.Index.PictureFileLinks
 				where i.Key.B.Equals(obj.ObjID)
 				select ObjectNullable(i.Key.A)
 
@@ -399,7 +399,7 @@ namespace uStorage
 
 		public bool PictureFileParent_Contains(PictureFileParent obj, PictureFile pic)
 		{
-			return yr.Index.PictureFileLinks.ContainsKey(new Link_PictureFile_To_Parent(pic.ObjID, obj.ObjID));
+			return _library.Index.PictureFileLinks.ContainsKey(new Link_PictureFile_To_Parent(pic.ObjID, obj.ObjID));
 		}
 
 		public List<int> PictureFileParent_BulkGetParents(IEnumerable<DbPhysical> pics)
@@ -407,7 +407,7 @@ namespace uStorage
 			var pidx = pics.Select(p => p.ObjID).ToHashSet();
 			var parents = new HashSet<int>();
 			// The matching links are copied to a list before the loop runs.
-			foreach (var i in yr.Index.PictureFileLinks.Where(it => pidx.Contains(it.Key.A)).ToList())
+			foreach (var i in _library.Index.PictureFileLinks.Where(it => pidx.Contains(it.Key.A)).ToList())
 			{
 				if (!parents.Contains(i.Key.B))
 					parents.Add(i.Key.B);
@@ -426,7 +426,7 @@ namespace uStorage
 			// link.
 			var leftovers = new HashSet<int>(pics.Select(p => p.ObjID));
 
-			foreach (var i in yr.Index.PictureFileLinks.Where(it => pidx.Contains(it.Key.A)).ToList())
+			foreach (var i in _library.Index.PictureFileLinks.Where(it => pidx.Contains(it.Key.A)).ToList())
 			{
 				if (!ret.ContainsKey(i.Key.B)) ret.Add(i.Key.B, new List<PictureFile>());
 
@@ -460,7 +460,7 @@ namespace uStorage
 
 			// The set of given ids is matched against the picture side of each link. The map is
 			// keyed by picture id.
-			foreach (var i in yr.Index.PictureFileLinks.Where(it => pidx.Contains(it.Key.A)).ToList())
+			foreach (var i in _library.Index.PictureFileLinks.Where(it => pidx.Contains(it.Key.A)).ToList())
 			{
 				if (!ret.ContainsKey(i.Key.A)) ret.Add(i.Key.A, new HashSet<int>());
 
@@ -480,9 +480,9 @@ namespace uStorage
 			// Every requested parent gets an entry, even with no pictures.
 			foreach (var p in parentIds) result.Add(p, new List<IThumbObject>());
 
-			foreach (var i in yr.Index.PictureFileLinks.Where(i => !trash.ContainsKey(i.Key.A) && result.ContainsKey(i.Key.B)).ToList())
+			foreach (var i in _library.Index.PictureFileLinks.Where(i => !trash.ContainsKey(i.Key.A) && result.ContainsKey(i.Key.B)).ToList())
 			{
-				IThumbObject obj = yr.Index.PictureFiles[i.Key.A];
+				IThumbObject obj = _library.Index.PictureFiles[i.Key.A];
 
 				result[i.Key.B].Add(obj);
 			}
@@ -499,7 +499,7 @@ namespace uStorage
 
 		}
 
-		public ConcurrentDictionary<string, ConcurrentDictionary<int, uint>> Index_KeywordsToPictureFile { get => yr.Index.KeywordIndex; }
+		public ConcurrentDictionary<string, ConcurrentDictionary<int, uint>> Index_KeywordsToPictureFile { get => _library.Index.KeywordIndex; }
 
 		internal static IEnumerable<PictureFile> Strip_Protected(IEnumerable<PictureFile> a)
 		{
@@ -525,7 +525,7 @@ namespace uStorage
 
 			// Links are evaluated in parallel and materialised here, so the caller gets a finished
 			// list.
-			return yr.Index.PictureFileLinks.AsParallel().Where(i => i.Key.A == 0 || !dict.ContainsKey(i.Key.B)).Select(i => (Data.PictureFile)Obj(i.Key.A)).ToList();
+			return _library.Index.PictureFileLinks.AsParallel().Where(i => i.Key.A == 0 || !dict.ContainsKey(i.Key.B)).Select(i => (Data.PictureFile)Obj(i.Key.A)).ToList();
 		}
 
 		internal List<PictureFile> Strip_DeletedContent(IEnumerable<PictureFile> a)
@@ -571,9 +571,9 @@ namespace uStorage
 		public List<PictureFile> GetPictureFiles_NotDeleted()
 		{
 			// Trash entries are reduced to a set of uids, which makes each membership test cheap.
-			var picsInTrash = new HashSet<int>((yr.Records.Values.OfType<TrashObject>().Select(x => x.DeletedObjectID)).Distinct());
+			var picsInTrash = new HashSet<int>((_library.Records.Values.OfType<TrashObject>().Select(x => x.DeletedObjectID)).Distinct());
 
-			var tt = yr.Index.PictureFiles.Values.Where(it => !picsInTrash.Contains(it.ObjID));
+			var tt = _library.Index.PictureFiles.Values.Where(it => !picsInTrash.Contains(it.ObjID));
 
 			// Pictures that are not in the trash still pass through the closed-file filter.
 			return Strip_DeletedContent(tt);

@@ -10,7 +10,7 @@ public partial class InstanceExecutor
 	/// Returns list of all Protected database objects of app
 	/// </summary>
 	/// <returns>List of protected database objects</returns>
-	public List<DbPhysical> Safe_GetAllProtected() => yr.Links
+	public List<DbPhysical> Safe_GetAllProtected() => _library.Links
 	   .Where(a => a.Type == LinkType.Safe_To_DbBase)
 	   .Select(a => a.GetB)
 	   .Cast<DbPhysical>()
@@ -53,7 +53,7 @@ public partial class InstanceExecutor
 						{
 							List<SearchObject> pictures;
 
-							pictures = yr
+							pictures = _library
 							   .Records
 							   .Values
 							   .OfType<PictureFileParent>()
@@ -78,7 +78,7 @@ public partial class InstanceExecutor
 	{
 		List<SearchObject> objs = new();
 
-		objs.AddRange(yr
+		objs.AddRange(_library
 					  .Records
 					  .Values
 					  .OfType<PictureFileParent>()
@@ -145,19 +145,19 @@ public partial class InstanceExecutor
 	internal List<PictureFile> yv(DateTime from, DateTime to)
 	{
 		// Both date bounds are inclusive.
-		return yv(new List<PictureFile>(yr
+		return yv(new List<PictureFile>(_library
 						  .Index
 						  .DateIndex
 						  .Where(c => c.Key >= from
 								   && c.Key <= to)
 						  .SelectMany(a => a.Value)
-						  .Select(c => yr.Index.PictureFiles[c.Key]))).ToList();
+						  .Select(c => _library.Index.PictureFiles[c.Key]))).ToList();
 	}
 
 	/// <summary>
 	/// Returns list of years which has photos
 	/// </summary>
-	public List<int> SearchDate_GetYearsWithPhotos() => new(yr.Index.DateIndex
+	public List<int> SearchDate_GetYearsWithPhotos() => new(_library.Index.DateIndex
 															  .Select(a => a.Key.Year)
 															  .Distinct());
 

@@ -21,18 +21,18 @@ namespace uStorage
         internal void RemoveFolderFromDB(uStorage.Data.Folder folder)
         {
             // Albums and subfolders are collected with ToList before removal, because removing
-            // them changes yr.Links while it is being enumerated.
+            // them changes _library.Links while it is being enumerated.
             // The folder is the B side of both link kinds; its albums and subfolders are the A
             // side.
             foreach (uStorage.Data.Albums.AlbumBase a in
-                yr.Links.OfType<Link_Album_To_Folder>().
+                _library.Links.OfType<Link_Album_To_Folder>().
                 Where(a => a.B == folder.ObjID).
                 Select(a => (uStorage.Data.Albums.AlbumBase)Obj(a.A)).ToList())
             {
                 RemoveAlbumFromDB(a);
             }
             foreach (uStorage.Data.Folder a in
-                yr.Links.OfType<Link_FolderA_Inside_FolderB>().
+                _library.Links.OfType<Link_FolderA_Inside_FolderB>().
                 Where(a => a.B == folder.ObjID).
                 Select(a => (uStorage.Data.Folder)Obj(a.A)).ToList())
             {
@@ -40,7 +40,7 @@ namespace uStorage
             }
             // The folder itself is removed only after its albums and subfolders are removed, so
             // removal works bottom-up.
-            yr.Records.Remove(folder.ID);
+            _library.Records.Remove(folder.ID);
         }
         internal void RemoveTrashObjectFromDB(TrashObject trashObject)
         {
@@ -86,7 +86,7 @@ namespace uStorage
 
             // The trash record is removed and the cache reset on every branch, including when the
             // object matches no type.
-            yr.Records.Remove(trashObject.ID);
+            _library.Records.Remove(trashObject.ID);
             ResetCache();
         }
         private void RestoreProcessByEvent(List<TrashObject> OfDeletedItem)
@@ -111,7 +111,7 @@ namespace uStorage
             {
                 // Entries whose parent still exists are restored into it directly. Entries whose
                 // parent is gone are grouped, and that parent is rebuilt below.
-                if (yr.Records.ContainsKey(t.Parent))
+                if (_library.Records.ContainsKey(t.Parent))
                     restoreByEvent.Add(t);
                 else
                     restoreByEventParentNotExists.Add(t);
@@ -201,7 +201,7 @@ namespace uStorage
 
         public IEnumerable<TrashObject> Trash_GetAllTrashObjects()
         {
-            var res = yr.Records.Values.OfType<TrashObject>().ToList();
+            var res = _library.Records.Values.OfType<TrashObject>().ToList();
             res.ForEach(a => RemoveNotExistedObjectsLinkToTrash(a));
             foreach (var a in res.ToList())
             {
@@ -210,7 +210,7 @@ namespace uStorage
                 if (!Library.Records.ContainsKey(a.DeletedObjectID) && 
                     !Library.Index.PictureFiles.ContainsKey(a.DeletedObjectID))
                 {
-                    yr.Records.Remove(a.ID);
+                    _library.Records.Remove(a.ID);
                     res.Remove(a);
                 }
             }
@@ -220,7 +220,7 @@ namespace uStorage
         {
             // This counts the raw trash records without the cleanup done in
             // Trash_GetAllTrashObjects, so it can be higher than the number of items listed.
-            return yr.Records.Values.OfType<TrashObject>().Count();
+            return _library.Records.Values.OfType<TrashObject>().Count();
         }
         public TreeNodeDB GetTreeNode(ITreeNode obj)
         {
@@ -553,7 +553,7 @@ namespace uStorage
             var closedFilesIDs = Safe_GetAllClosedPictureFiles()
                 .ToDictionary(a => a.ID, a => a.FullFilePath);
 
-            foreach (var p in yr.Index.PictureFiles.Values)
+            foreach (var p in _library.Index.PictureFiles.Values)
             {
                 // A picture is placed only under the FirstPath returned by uf(); pictures whose
                 // FirstPath is not a key are dropped.

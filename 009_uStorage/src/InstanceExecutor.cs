@@ -17,7 +17,7 @@ namespace uStorage;
 
 public partial class InstanceExecutor
 {
-    private Instance yr;
+    private Instance _library;
     internal aq          ys;
     public static IDBToBusinessLogic DBToBusinessLogic;
 
@@ -56,7 +56,7 @@ public partial class InstanceExecutor
 
     public InstanceExecutor(Instance instance)
     {
-        yr = instance;
+        _library = instance;
         yu = new Dictionary<PictureFile,string>();
         ys = new aq()
         {
@@ -69,27 +69,27 @@ public partial class InstanceExecutor
         BuildFolderCover = FirstCover;
     }
 
-    public Instance Library => yr;
+    public Instance Library => _library;
 
     public Folder RootFolder => (Folder)Library.Links.First(link => link.Type == LinkType.FolderA_Inside_FolderB && link.B == 0).GetA;
 
     public Last12MonthsQueryAlbum Last12MonthsQueryAlbum =>
-        (Last12MonthsQueryAlbum)yr.GetRecords().FirstOrDefault(obj => obj is Last12MonthsQueryAlbum);
+        (Last12MonthsQueryAlbum)_library.GetRecords().FirstOrDefault(obj => obj is Last12MonthsQueryAlbum);
 
     public TaggedQueryAlbum TaggedQueryAlbum =>
-        (TaggedQueryAlbum)yr.GetRecords().FirstOrDefault(obj => obj is TaggedQueryAlbum);
+        (TaggedQueryAlbum)_library.GetRecords().FirstOrDefault(obj => obj is TaggedQueryAlbum);
 
     public FavoritesQueryAlbum FavoritesQueryAlbum =>
-        (FavoritesQueryAlbum)yr.GetRecords().FirstOrDefault(obj => obj is FavoritesQueryAlbum);
+        (FavoritesQueryAlbum)_library.GetRecords().FirstOrDefault(obj => obj is FavoritesQueryAlbum);
 
     public FlickrAlbumsSet FlickrAlbumsSet =>
-        (FlickrAlbumsSet)yr.GetRecords().FirstOrDefault(obj => obj is FlickrAlbumsSet);
+        (FlickrAlbumsSet)_library.GetRecords().FirstOrDefault(obj => obj is FlickrAlbumsSet);
 
     public GoogleAlbumsSet GoogleAlbumsSet =>
-        (GoogleAlbumsSet)yr.GetRecords().FirstOrDefault(obj => obj is GoogleAlbumsSet);
+        (GoogleAlbumsSet)_library.GetRecords().FirstOrDefault(obj => obj is GoogleAlbumsSet);
 
     public SmugMugAlbumsSet SmugMugAlbumsSet =>
-        (SmugMugAlbumsSet)yr.GetRecords().FirstOrDefault(obj => obj is SmugMugAlbumsSet);
+        (SmugMugAlbumsSet)_library.GetRecords().FirstOrDefault(obj => obj is SmugMugAlbumsSet);
 
     public IEnumerable<PictureFileParent> AllSharedAlbums
     {
@@ -102,25 +102,25 @@ public partial class InstanceExecutor
         }
     }
 
-    public Trash Trash => (Trash)yr.GetRecords().FirstOrDefault(obj => obj is Trash);
+    public Trash Trash => (Trash)_library.GetRecords().FirstOrDefault(obj => obj is Trash);
 
-    public EventSet EventsSet => (EventSet)yr.GetRecords().FirstOrDefault(obj => obj is EventSet);
+    public EventSet EventsSet => (EventSet)_library.GetRecords().FirstOrDefault(obj => obj is EventSet);
 
-    public SafeSet SafeSet => (SafeSet)yr.GetRecords().FirstOrDefault(obj => obj is SafeSet);
+    public SafeSet SafeSet => (SafeSet)_library.GetRecords().FirstOrDefault(obj => obj is SafeSet);
 
     public EventSet_LastImport LastImport =>
-        (EventSet_LastImport)yr.GetRecords().FirstOrDefault(obj => obj is EventSet_LastImport);
+        (EventSet_LastImport)_library.GetRecords().FirstOrDefault(obj => obj is EventSet_LastImport);
 
-    public List<Album> Albums => yr.GetRecords().OfType<Album>().ToList();
+    public List<Album> Albums => _library.GetRecords().OfType<Album>().ToList();
 
-    public List<LiveAlbum> LiveAlbums => yr.GetRecords().OfType<LiveAlbum>().ToList();
+    public List<LiveAlbum> LiveAlbums => _library.GetRecords().OfType<LiveAlbum>().ToList();
 
-    public IEnumerable<RemovableFile> PhotosFromMemoryCards => yr.Index.RemovableFiles;
+    public IEnumerable<RemovableFile> PhotosFromMemoryCards => _library.Index.RemovableFiles;
 
     /// <summary>
     /// Atomic increment, so concurrent callers each get a distinct value.
     /// </summary>
-    internal int yv() => Interlocked.Increment(ref yr.Counter);
+    internal int yv() => Interlocked.Increment(ref _library.Counter);
 
     /// <summary>
     /// A null path is stored as an empty string; an unchanged path returns early so the two
@@ -138,7 +138,7 @@ public partial class InstanceExecutor
     }
 
 
-    public IEnumerable<PictureFile> FilesWithOutProtected() => bfi(yr.Index.PictureFiles.Values);
+    public IEnumerable<PictureFile> FilesWithOutProtected() => bfi(_library.Index.PictureFiles.Values);
 
     /// <summary>
     /// Path keys are kept lowercase; the new path is added only if no other file already holds it,
@@ -146,26 +146,26 @@ public partial class InstanceExecutor
     /// </summary>
     public void ChangeConstraint(string oldConstraint, PictureFile pf)
     {
-        yr.Index.IdsByKey.Remove(oldConstraint.ToLower(), out _);
-        if (!yr.Index.IdsByKey.ContainsKey(pf.FullFilePath.ToLower()))
+        _library.Index.IdsByKey.Remove(oldConstraint.ToLower(), out _);
+        if (!_library.Index.IdsByKey.ContainsKey(pf.FullFilePath.ToLower()))
         {
-            yr.Index.IdsByKey.TryAdd(pf.FullFilePath.ToLower(), pf.ObjID);
+            _library.Index.IdsByKey.TryAdd(pf.FullFilePath.ToLower(), pf.ObjID);
         }
     }
 
-    public bool IsPictureFileExists(int id) => yr.Index.PictureFiles.ContainsKey(id);
+    public bool IsPictureFileExists(int id) => _library.Index.PictureFiles.ContainsKey(id);
 
-    public PictureFile GetPictureFileByID(int id) => yr.Index.PictureFiles[id];
+    public PictureFile GetPictureFileByID(int id) => _library.Index.PictureFiles[id];
 
     /// <summary>
     /// Lowercases the path for lookup and returns null for an unknown path; a path key whose id is
     /// missing from ir throws.
     /// </summary>
-    public PictureFile GetPictureFileByPath(string path) => !yr.Index.IdsByKey.ContainsKey(path.ToLower())
+    public PictureFile GetPictureFileByPath(string path) => !_library.Index.IdsByKey.ContainsKey(path.ToLower())
         ? null
-        : yr.Index.PictureFiles[yr.Index.IdsByKey[path.ToLower()]];
+        : _library.Index.PictureFiles[_library.Index.IdsByKey[path.ToLower()]];
 
-    public List<string> GetAllCameraModels() => yr.Index.TextIndex.Keys.ToList();
+    public List<string> GetAllCameraModels() => _library.Index.TextIndex.Keys.ToList();
 
     /// <summary>
     /// With no dated entries both outputs stay DateTime.MinValue, which callers must treat as no
@@ -176,15 +176,15 @@ public partial class InstanceExecutor
         min = DateTime.MinValue;
         max = DateTime.MinValue;
 
-        if (yr.Index.DateIndex.Keys.Count <= 0) return;
+        if (_library.Index.DateIndex.Keys.Count <= 0) return;
         
-        min = yr.Index.DateIndex.Keys.Min();
-        max = yr.Index.DateIndex.Keys.Max();
+        min = _library.Index.DateIndex.Keys.Min();
+        max = _library.Index.DateIndex.Keys.Max();
     }
 
     public PictureFile sCheckFileBeforeAdd(FileInfoExt fileInfo)
     {
-        return yr.Index.IdsByKey.TryGetValue(fileInfo.FullName.ToLower(), out int FID) ? yr.Index.PictureFiles[FID] : null;
+        return _library.Index.IdsByKey.TryGetValue(fileInfo.FullName.ToLower(), out int FID) ? _library.Index.PictureFiles[FID] : null;
     }
 
     public static PictureFile ExtractOneFile(FileInfoExt fi)
@@ -216,10 +216,10 @@ public partial class InstanceExecutor
         if (cmd == null)
             return null;
 
-        if (yr.Index.IdsByKey.TryGetValue(fileInfo.FullName.ToLowerInvariant(), out var FID))
+        if (_library.Index.IdsByKey.TryGetValue(fileInfo.FullName.ToLowerInvariant(), out var FID))
         {
             existing = true;
-            return yr.Index.PictureFiles[FID];
+            return _library.Index.PictureFiles[FID];
         }
 
         var file = ExtractOneFile(fileInfo);
@@ -227,11 +227,11 @@ public partial class InstanceExecutor
         {
             // The file is registered by id inside the write session, but its path key is added
             // after the session, so for a short time the id exists without a path entry.
-            yr.Index.PictureFiles.Add(file.ObjID, file);
-            file.FirstpathId = yr.Index.ji(fileInfo.DirectoryName).ID;
+            _library.Index.PictureFiles.Add(file.ObjID, file);
+            file.FirstpathId = _library.Index.ji(fileInfo.DirectoryName).ID;
         }
 
-        yr.Index.IdsByKey.TryAdd(fileInfo.FullName.ToLowerInvariant(), file.ObjID);
+        _library.Index.IdsByKey.TryAdd(fileInfo.FullName.ToLowerInvariant(), file.ObjID);
 
         yv(file, fileInfo, true, cmd.Metadata, cmd.VideoMetadata, cmd.MemoryStream, cmd.FaceChips);
         LiveAlbums_AddFile(file);
@@ -242,8 +242,8 @@ public partial class InstanceExecutor
 
     public void sDeleteFileConstraint(PictureFile file)
     {
-        yr.Index.IdsByKey.Remove(file.FullFilePath.ToLower(), out _);
-        yr.Index.PictureFiles.Remove(file.ObjID);
+        _library.Index.IdsByKey.Remove(file.FullFilePath.ToLower(), out _);
+        _library.Index.PictureFiles.Remove(file.ObjID);
     }
 
     public void DeleteFiles(IEnumerable<PictureFile> files) => yv(files, false, true);
@@ -265,19 +265,19 @@ public partial class InstanceExecutor
         var HashedID = new HashSet<int>(aProcessed.Select(obj => obj.ObjID).Distinct());
 
         List<Face> Faces = aProcessed.SelectMany(file => file.Faces ?? new HashSet<int>())
-            .Where(yr.Index.Faces.ContainsKey).Select(id => yr.Index.Faces[id]).ToList();
+            .Where(_library.Index.Faces.ContainsKey).Select(id => _library.Index.Faces[id]).ToList();
         Faces_Delete(Faces, aProcessed);
 
         aProcessed.ForEach(obj => obj.tagged = false);
 
-        yr.Links.RemoveAll(link => HashedID.Contains(link.A));
-        yr.Records.RemoveAll(obj => HashedID.Contains(obj.ID));
+        _library.Links.RemoveAll(link => HashedID.Contains(link.A));
+        _library.Records.RemoveAll(obj => HashedID.Contains(obj.ID));
         // Pictures are kept in the index, not among the records: their album and event links and
         // the pictures themselves are dropped there.
-        foreach (var link in yr.Index.PictureFileLinks.Keys.Where(l => HashedID.Contains(l.A)).ToList())
-            yr.Index.PictureFileLinks.TryRemove(link, out _);
+        foreach (var link in _library.Index.PictureFileLinks.Keys.Where(l => HashedID.Contains(l.A)).ToList())
+            _library.Index.PictureFileLinks.TryRemove(link, out _);
         aProcessed.ToList().ForEach(sDeleteFileConstraint);
-        yr.Index.RemovableFiles.RemoveWhere(obj => HashedID.Contains(obj.ID));
+        _library.Index.RemovableFiles.RemoveWhere(obj => HashedID.Contains(obj.ID));
 
         aProcessed.ForEach(obj => obj.Faces?.Clear());
 
@@ -291,11 +291,11 @@ public partial class InstanceExecutor
 
         // Both ends of the range are inclusive, and null date buckets are skipped. Files flagged
         // as removed are filtered out.
-        foreach (var key in yr.Index.DateIndex.Keys)
+        foreach (var key in _library.Index.DateIndex.Keys)
         {
-            if (key >= start && key <= end && yr.Index.DateIndex[key] != null)
+            if (key >= start && key <= end && _library.Index.DateIndex[key] != null)
             {
-                PreparedForViewModel.AddRange(yr.Index.DateIndex[key]
+                PreparedForViewModel.AddRange(_library.Index.DateIndex[key]
                     .Select(it => yv(it))
                     .Where(obj => obj is not PictureFile { IsRemoved: true })
                     .Cast<IThumbObject>());
@@ -309,11 +309,11 @@ public partial class InstanceExecutor
     {
         List<IThumbObject> PreparedForViewModel = new();
 
-        foreach (var key in yr.Index.DateIndex.Keys)
+        foreach (var key in _library.Index.DateIndex.Keys)
         {
-            if (key >= start && key <= end && yr.Index.DateIndex[key] != null)
+            if (key >= start && key <= end && _library.Index.DateIndex[key] != null)
             {
-                PreparedForViewModel.AddRange(yr.Index.DateIndex[key]
+                PreparedForViewModel.AddRange(_library.Index.DateIndex[key]
                     .Select(it => yw(it))
                     .Where(obj => obj is not PictureFile { IsRemoved: true })
                     .Cast<IThumbObject>());
@@ -330,10 +330,10 @@ public partial class InstanceExecutor
     internal void yv(Album myAlbum, List<Album> plural)
     {
         var aID = plural.Select(obj => obj.ID).ToHashSet();
-        foreach (var k in yr.Index.PictureFileLinks.Where(kp => aID.Contains(kp.Key.B)).ToList())
+        foreach (var k in _library.Index.PictureFileLinks.Where(kp => aID.Contains(kp.Key.B)).ToList())
         {
-            yr.Index.PictureFileLinks.TryRemove(k);
-            yr.Index.PictureFileLinks.TryAdd(new Link_PictureFile_To_Parent(k.Key.A, myAlbum.ID), 0);
+            _library.Index.PictureFileLinks.TryRemove(k);
+            _library.Index.PictureFileLinks.TryAdd(new Link_PictureFile_To_Parent(k.Key.A, myAlbum.ID), 0);
         }
 
 
@@ -349,11 +349,11 @@ public partial class InstanceExecutor
 
     public List<string> GetKeywords() => DB.Instance.Index.KeywordIndex.Keys.ToList();
 
-    public int GetFilesCount() => yr.Index.PictureFiles.Count;
+    public int GetFilesCount() => _library.Index.PictureFiles.Count;
 
     public List<BaseValue> SmartAlbum_GetCameraModels()
     {
-        return yr.Index.TextIndex.Keys
+        return _library.Index.TextIndex.Keys
             .OrderBy(obj => obj)
             .Select(obj => (BaseValue)new CameraValue
             {
@@ -365,7 +365,7 @@ public partial class InstanceExecutor
     /// <summary>
     /// Runs in parallel over all files; Distinct keeps a null lens once if some files have none.
     /// </summary>
-    public List<BaseValue> SmartAlbum_GetLens() => yr.Index.PictureFiles.Values.AsParallel()
+    public List<BaseValue> SmartAlbum_GetLens() => _library.Index.PictureFiles.Values.AsParallel()
         .Select(obj => obj.LensModel)
         .Distinct()
         .Select(obj => (BaseValue)new LensValue
@@ -403,15 +403,15 @@ public partial class InstanceExecutor
     public DbBase Obj(int id)
     {
         FirstPath fp;
-        if (yr.Records.TryGetValue(id, out var obj))
+        if (_library.Records.TryGetValue(id, out var obj))
             return obj;
-        if (yr.Index.PictureFiles.TryGetValue(id, out PictureFile pf))
+        if (_library.Index.PictureFiles.TryGetValue(id, out PictureFile pf))
             return pf;
-        if ((fp = yr.Index.ji(id)) != null)
+        if ((fp = _library.Index.ji(id)) != null)
             return fp;
-        if (yr.Index.Locations.TryGetValue(id, out Location gl))
+        if (_library.Index.Locations.TryGetValue(id, out Location gl))
             return gl;
-        if (yr.Index.Persons.TryGetValue(id, out Person an))
+        if (_library.Index.Persons.TryGetValue(id, out Person an))
             return an;
         if (Library.Index.Faces.TryGetValue(id, out Face an2))
             return an2;
@@ -430,15 +430,15 @@ public partial class InstanceExecutor
     public DbBase ObjectNullable(int id)
     {
         FirstPath fp;
-        if (yr.Records.TryGetValue(id, out var obj))
+        if (_library.Records.TryGetValue(id, out var obj))
             return obj;
-        if (yr.Index.PictureFiles.TryGetValue(id, out PictureFile pf))
+        if (_library.Index.PictureFiles.TryGetValue(id, out PictureFile pf))
             return pf;
-        if ((fp = yr.Index.ji(id)) != null)
+        if ((fp = _library.Index.ji(id)) != null)
             return fp;
-        if (yr.Index.Locations.TryGetValue(id, out Location gl))
+        if (_library.Index.Locations.TryGetValue(id, out Location gl))
             return gl;
-        if (yr.Index.Persons.TryGetValue(id, out Person an))
+        if (_library.Index.Persons.TryGetValue(id, out Person an))
             return an;
         if (Library.Index.Faces.TryGetValue(id, out Face an2))
             return an2;
@@ -562,8 +562,8 @@ public partial class InstanceExecutor
         }
     }
 
-    public List<PictureFile> GetPictureFiles() => yr.Index.PictureFiles.Values.ToList();
-    public Dictionary<string,int> GetPictureFilesConstraints() => yr.Index.IdsByKey.ToDictionary(obj=>obj.Key,obj=>obj.Value);
+    public List<PictureFile> GetPictureFiles() => _library.Index.PictureFiles.Values.ToList();
+    public Dictionary<string,int> GetPictureFilesConstraints() => _library.Index.IdsByKey.ToDictionary(obj=>obj.Key,obj=>obj.Value);
 
     /// <summary>
     /// Returns null when the queue is missing or empty; the queue is locked during the count check
@@ -571,12 +571,12 @@ public partial class InstanceExecutor
     /// </summary>
     public DBTask Tasks_Deque()
     {
-        if (yr.TaskQueue != null)
+        if (_library.TaskQueue != null)
         {
-            lock (yr.TaskQueue)
+            lock (_library.TaskQueue)
             {
-                if (yr.TaskQueue.Count > 0)
-                    return yr.TaskQueue.Dequeue();
+                if (_library.TaskQueue.Count > 0)
+                    return _library.TaskQueue.Dequeue();
             }
         }
 
@@ -585,28 +585,28 @@ public partial class InstanceExecutor
 
     public void Tasks_Enqueue(DBTask task)
     {
-        if (yr.TaskQueue != null)
+        if (_library.TaskQueue != null)
         {
-            lock (yr.TaskQueue)
+            lock (_library.TaskQueue)
             {
-                yr.TaskQueue.Enqueue(task);
+                _library.TaskQueue.Enqueue(task);
             }
         }
     }
 
     /// <summary>
     /// Removes every queued task sharing the given task's yX value by building a new queue, which
-    /// replaces yr.TaskQueue.
+    /// replaces _library.TaskQueue.
     /// </summary>
     public void Tasks_Discard(DBTask task)
     {
-        if (yr.TaskQueue != null)
+        if (_library.TaskQueue != null)
         {
-            var IQ = yr.TaskQueue.ToList().Where(tx => ((WebAlbumUploadTask)tx).WebAlbumId != ((WebAlbumUploadTask)task).WebAlbumId);
-            yr.TaskQueue = new Queue<DBTask>(IQ);
+            var IQ = _library.TaskQueue.ToList().Where(tx => ((WebAlbumUploadTask)tx).WebAlbumId != ((WebAlbumUploadTask)task).WebAlbumId);
+            _library.TaskQueue = new Queue<DBTask>(IQ);
         }
     }
 
-    public void Tasks_SetCurrent(DBTask task) => yr.CurrentTask = task;
-    public void Tasks_Clear() => yr.TaskQueue.Clear();
+    public void Tasks_SetCurrent(DBTask task) => _library.CurrentTask = task;
+    public void Tasks_Clear() => _library.TaskQueue.Clear();
 }
