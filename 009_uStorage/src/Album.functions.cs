@@ -311,7 +311,7 @@ namespace uStorage
     {
       // Links are cut for the whole list at once, then one trash object per file records the
       // parent it came from, or 0 when there was none.
-      ys.PictureFiles_RemoveLinks(files, parent);
+      linkManager.PictureFiles_RemoveLinks(files, parent);
       foreach (var file in files)
       {
         var trash = Fabric.ConstructTrashObject();
@@ -356,8 +356,8 @@ namespace uStorage
     {
       // A deleted event leaves the events set and the last import; its trash entry points to the
       // events set as parent.
-      ys.EntityVessel_Add(@event, EventsSet);
-      ys.EntityVessel_Add(@event, LastImport);
+      linkManager.EntityVessel_Add(@event, EventsSet);
+      linkManager.EntityVessel_Add(@event, LastImport);
 
       var trash = Fabric.ConstructTrashObject();
       trash.DeletedObjectID = @event.ObjID;
@@ -393,7 +393,7 @@ namespace uStorage
     private void InstanceExecutor_MarkDeletedFolder(Folder folder)
     {
       var parent = Folder_GetParent(folder);
-      ys.EntityVessel_Add(folder);
+      linkManager.EntityVessel_Add(folder);
 
       var trash = Fabric.ConstructTrashObject();
       trash.DeletedObjectID = folder.ObjID;

@@ -483,7 +483,7 @@ public partial class InstanceExecutor
         var newalbum = (Album)Fabric.ConstructAlbum().SetName(source.Name);
         newalbum.CoverFileId = source.CoverFileId;
         newalbum.GroupAlbumID = source.GroupAlbumID;
-        PictureFileParent_Files(source).ForEach(x => ys.lq(x, newalbum));
+        PictureFileParent_Files(source).ForEach(x => linkManager.AddToParent(x, newalbum));
         // The source thumbnail bytes are copied under the new album's id, so the clone does not
         // share the stored image.
         MemoryStream stream = new MemoryStream(ThumbnailsEngine.GetThumbnailBytes(source.ObjID));
@@ -505,7 +505,7 @@ public partial class InstanceExecutor
         var newalbum = (LiveAlbum)Fabric.ConstructLiveAlbum().SetName(source.Name);
         newalbum.CoverFileId = source.CoverFileId;
         newalbum.GroupAlbumID = source.GroupAlbumID;
-        PictureFileParent_Files(source).ForEach(x => ys.lq(x, newalbum));
+        PictureFileParent_Files(source).ForEach(x => linkManager.AddToParent(x, newalbum));
         MemoryStream stream = new MemoryStream(ThumbnailsEngine.GetThumbnailBytes(source.ObjID));
         try
         {
@@ -529,14 +529,14 @@ public partial class InstanceExecutor
         foreach (var subfolder in Folder_FoldersWithOutProtected(source))
         {
             var albOfFold = Clone_Folder(subfolder);
-            ys.Add(albOfFold, newFolder);
+            linkManager.Add(albOfFold, newFolder);
         }
         foreach (var album in Folder_AlbumsWithOutProtected(source))
         {
             if (album is IDBObjectClonable)
             {
                 var alb2 = (AlbumBase)Clone(album);
-                ys.Add(alb2, newFolder);
+                linkManager.Add(alb2, newFolder);
             }
 
         }

@@ -102,7 +102,7 @@ namespace uStorage
         {
             // Builds a map from each file id to that file's parent links. It is read before any
             // link is moved below.
-            var dict = ys.Parent_Link_All(files);        
+            var dict = linkManager.Parent_Link_All(files);        
 
             //  переменная евента, т.к. поиск уже будет идти в открытых объектах 
             Event actualEvetn = Fabric.ConstructEvent();
@@ -142,7 +142,7 @@ namespace uStorage
             eventsForRemove.ForEach(p => Event_RecalcDates(p));
 
             // The event is added to EventsSet only after its dates are set.
-            ys.Game_Add(actualEvetn, EventsSet);
+            linkManager.Game_Add(actualEvetn, EventsSet);
 
             yv(actualEvetn);
 
@@ -171,8 +171,8 @@ namespace uStorage
             // pointing at them.
             foreach (var delEvenet in events)
             {
-                ys.Game_Remove(delEvenet, EventsSet);
-                ys.Game_Remove(delEvenet, LastImport);
+                linkManager.Game_Remove(delEvenet, EventsSet);
+                linkManager.Game_Remove(delEvenet, LastImport);
             }
 
             // Recalculating after the merge gives newEvent the combined date range and file
@@ -197,8 +197,8 @@ namespace uStorage
                 _library.Index.PictureFileLinks.TryAdd(new Link_PictureFile_To_Parent(link.Key.A, album.ID), 0);
             }            
 
-            ys.Game_Remove(newEvent, EventsSet);
-            ys.Game_Remove(newEvent, LastImport);
+            linkManager.Game_Remove(newEvent, EventsSet);
+            linkManager.Game_Remove(newEvent, LastImport);
         }
         /// <summary>
         /// возвращает события из множеств EventSet

@@ -111,20 +111,20 @@ public partial class InstanceExecutor
 
     // ---- album and event membership ----
 
-    internal void PictureFileParent_AttachPictureFile(PictureFile file, PictureFileParent parent) => ys.lq(file, parent);
+    internal void PictureFileParent_AttachPictureFile(PictureFile file, PictureFileParent parent) => linkManager.AddToParent(file, parent);
 
-    internal void PictureFileParent_AttachPictureFile(List<PictureFile> files, PictureFileParent parent) => ys.lq(files, parent);
+    internal void PictureFileParent_AttachPictureFile(List<PictureFile> files, PictureFileParent parent) => linkManager.AddToParent(files, parent);
 
     /// <summary>Puts the picture into the album or event; an event's dates follow its pictures.</summary>
     internal void PictureFileParent_AddPictureFile(PictureFile file, PictureFileParent parent)
     {
-        ys.lq(file, parent);
+        linkManager.AddToParent(file, parent);
         if (parent is Event ev) Event_RecalcDates(ev);
     }
 
     internal void PictureFileParent_AddPictureFiles(List<PictureFile> files, PictureFileParent parent)
     {
-        ys.lq(files, parent);
+        linkManager.AddToParent(files, parent);
         if (parent is Event ev) Event_RecalcDates(ev);
     }
 
@@ -134,7 +134,7 @@ public partial class InstanceExecutor
 
     internal void PictureFileParent_DeletePictureFiles(List<PictureFile> files, PictureFileParent parent)
     {
-        ys.lr(files, parent);
+        linkManager.RemoveFromParent(files, parent);
         if (parent is Event ev) Event_RecalcDates(ev);
     }
 
@@ -193,7 +193,7 @@ public partial class InstanceExecutor
     {
         foreach (var file in _library.Index.PictureFiles.Values)
             if (album.Conditions.Any(c => c.Path != null && IsUnderPath(file, c.Path)))
-                ys.lq(file, album);
+                linkManager.AddToParent(file, album);
             else
                 _library.Index.PictureFileLinks.TryRemove(new Link_PictureFile_To_Parent(file.ID, album.ID), out _);
     }
@@ -203,7 +203,7 @@ public partial class InstanceExecutor
     {
         foreach (var album in LiveAlbums)
             if (album.Conditions.Any(c => c.Path != null && IsUnderPath(file, c.Path)))
-                ys.lq(file, album);
+                linkManager.AddToParent(file, album);
     }
 
     // ---- trash ----

@@ -61,14 +61,14 @@ namespace uStorage
             }
             else if (o is Event)
             {
-                ys.lr(o as Event, Obj(trashObject.Parent) as EventSet);
+                linkManager.AddToSet(o as Event, Obj(trashObject.Parent) as EventSet);
                 RemoveFromStorage_ObjCollection_DbSet((Event)o);
             }
             else if (o is Folder)
             {
                 // If the original parent folder is itself in the trash, the folder is put back
                 // under the root instead.
-                ys.lq((Folder)o, FindFolderOrParentOrRoot((Folder)Obj(trashObject.Parent)));
+                linkManager.MoveToFolder((Folder)o, FindFolderOrParentOrRoot((Folder)Obj(trashObject.Parent)));
                 RemoveFromStorage_ObjCollection_DbSet((Folder)o);
             }
             else if (o is PictureFileParent)
@@ -76,12 +76,12 @@ namespace uStorage
                 // Web albums are not re-linked to any folder; their storage entry is still
                 // removed.
                 if (!(o is WebAlbum))
-                    ys.lq((AlbumBase)o, FindFolderOrParentOrRoot(Obj(trashObject.Parent) as Folder));
+                    linkManager.MoveToFolder((AlbumBase)o, FindFolderOrParentOrRoot(Obj(trashObject.Parent) as Folder));
 
                 RemoveFromStorage_ObjCollection_DbSet((PictureFileParent)o);
             }
             else if (o is SmartAlbum)
-                ys.lq((AlbumBase)o, FindFolderOrParentOrRoot(Obj(trashObject.Parent) as Folder));
+                linkManager.MoveToFolder((AlbumBase)o, FindFolderOrParentOrRoot(Obj(trashObject.Parent) as Folder));
 
 
             // The trash record is removed and the cache reset on every branch, including when the
@@ -101,7 +101,7 @@ namespace uStorage
                 dr[(PictureFileParent)Obj(t.Parent)].Add((PictureFile)Obj(t.DeletedObjectID));
             }
             foreach (PictureFileParent e in dr.Keys)
-                ys.lq(dr[e], e);
+                linkManager.AddToParent(dr[e], e);
         }
         internal void RestoreTrashObjectFromDB(List<TrashObject> OfDeletedItem)
         {
@@ -141,24 +141,24 @@ namespace uStorage
                 {
                     // A copy of the missing parent is built with the same name and extension data.
                     // Only Event and Album parents are rebuilt; for any other type, parent stays
-                    // null and the pictures are passed to ys.lq with a null parent.
+                    // null and the pictures are passed to linkManager.AddToParent with a null parent.
                     var @event = Fabric.ConstructEvent();
                     @event.SetNameInternal(e.Name);
                     this.ObjExtendTo_(@event, e.getObjExtendTo());
-                    ys.lr(@event, EventsSet);
+                    linkManager.AddToSet(@event, EventsSet);
                     parent = @event;
                 }
                 else if (e is Album @aaa)
                 {
                     // A rebuilt album is always placed under the root folder, whatever folder it
                     // was in before.
-                    Album @album = ys.lq(e.Name, RootFolder);
+                    Album @album = linkManager.CreateAlbumInFolder(e.Name, RootFolder);
                     this.ObjExtendTo_(@album, e.getObjExtendTo());
                     parent = @album;
                 }
                 foreach (var es in dr[e])
                 {
-                    ys.lq(es, parent);
+                    linkManager.AddToParent(es, parent);
                 }
                 if (parent is Event restoredEvent)
                 {

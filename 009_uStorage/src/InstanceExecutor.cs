@@ -18,7 +18,7 @@ namespace uStorage;
 public partial class InstanceExecutor
 {
     private Instance _library;
-    internal aq          ys;
+    internal LinkManager          linkManager;
     public static IDBToBusinessLogic DBToBusinessLogic;
 
     public Func<List<DbBase>, byte[]> BuildFolderCover;
@@ -58,10 +58,10 @@ public partial class InstanceExecutor
     {
         _library = instance;
         yu = new Dictionary<PictureFile,string>();
-        ys = new aq()
+        linkManager = new LinkManager()
         {
-            lo = instance,
-            lp = this
+            library = instance,
+            executor = this
         };
         Fabric.Executor = this;
         // Covers come from the stored thumbnails until the program registers its own renderer.
@@ -446,7 +446,7 @@ public partial class InstanceExecutor
         return null;
     }
 
-    public IEnumerable<Event> TimelineEvents_GetExcluded() => ys.lq();
+    public IEnumerable<Event> TimelineEvents_GetExcluded() => linkManager.ExcludedFromTimeline();
 
     internal bool yv(
         PictureFile  file,

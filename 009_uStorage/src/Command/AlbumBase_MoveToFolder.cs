@@ -4,6 +4,6 @@ namespace uStorage.Command{
 /// keep the indexes paired when editing.
 /// </summary>
 public class AlbumBase_MoveToFolder:BaseCommand{internal override void ExecuteCore(){
-executor.ys.lq(GetAlbumBase(args[1]), GetFolder(args[0]));
+executor.linkManager.MoveToFolder(GetAlbumBase(args[1]), GetFolder(args[0]));
 }public AlbumBase_MoveToFolder(Data.Folder folder, Data.Albums.AlbumBase album):base(null){args=new System.Collections.Generic.List<object>(){folder.ObjID,album.ObjID};}}
 }

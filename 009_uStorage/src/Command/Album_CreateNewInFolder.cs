@@ -4,6 +4,6 @@ namespace uStorage.Command{
 /// place of an album.
 /// </summary>
 public class Album_CreateNewInFolder:CommandWithReturnValue<Data.Album>{internal override void ExecuteCore(){
-returnValue=executor.ys.lq((string)args[1], GetFolder(args[0]));
+returnValue=executor.linkManager.CreateAlbumInFolder((string)args[1], GetFolder(args[0]));
 }public Album_CreateNewInFolder(Data.Folder target, string newAlbumName):base(null){args=new System.Collections.Generic.List<object>(){target.ObjID,newAlbumName};}}
 }

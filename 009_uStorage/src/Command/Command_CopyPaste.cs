@@ -35,14 +35,14 @@ namespace uStorage.Command
                     if (item is IDBObjectClonable)
                     {
                         copy = (AlbumBase)executor.Clone(item);
-                        executor.ys.lq((AlbumBase)copy, folder);
+                        executor.linkManager.MoveToFolder((AlbumBase)copy, folder);
                     }
                 }
                 else if (item is Folder)
                 {
                     // Folders use their own clone path, separate from the generic Clone.
                     copy = executor.Clone_Folder(item as Folder);
-                    executor.ys.lq((Folder)copy, folder);
+                    executor.linkManager.MoveToFolder((Folder)copy, folder);
                 }
                 else
                 {

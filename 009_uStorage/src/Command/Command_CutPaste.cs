@@ -27,11 +27,11 @@ namespace uStorage.Command
                 // Items of other kinds are ignored silently, unlike copy-paste, which throws.
                 if (item is AlbumBase)
                 {
-                    executor.ys.lq((AlbumBase)item, folder);
+                    executor.linkManager.MoveToFolder((AlbumBase)item, folder);
                 }
                 else if (item is Folder)
                 {
-                    executor.ys.lq((Folder)item, folder);
+                    executor.linkManager.MoveToFolder((Folder)item, folder);
                 }
             }
         }

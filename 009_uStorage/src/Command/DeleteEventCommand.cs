@@ -16,7 +16,7 @@ namespace uStorage.Command
         internal override void ExecuteCore()
         {
             var o1 = executor.Obj((int)args[0]) as Event;
-            executor.ys.lq(o1, executor.EventsSet);
+            executor.linkManager.RemoveFromSet(o1, executor.EventsSet);
         }
     }
 }

@@ -14,7 +14,7 @@ namespace uStorage.Command
         internal override void ExecuteCore()
         {
             var b = (List<Event>)args[1];
-            executor.ys.lq(b, (EventSet)args[0]);
+            executor.linkManager.AddToSet(b, (EventSet)args[0]);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace uStorage.Command
         internal override void ExecuteCore()
         {
             var event1 = (Event)args[0];
-            executor.ys.lq(event1, (EventSet)args[1]);
+            executor.linkManager.RemoveFromSet(event1, (EventSet)args[1]);
         }
     }
 }

@@ -14,7 +14,7 @@ namespace uStorage.Command
         /// </summary>
         internal override void ExecuteCore() // Real execution
         {
-            executor.ys.lr(dbObject as Event, executor.EventsSet);
+            executor.linkManager.AddToSet(dbObject as Event, executor.EventsSet);
         }
     }
 }

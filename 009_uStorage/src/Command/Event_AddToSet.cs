@@ -13,7 +13,7 @@ namespace uStorage.Command
         internal override void ExecuteCore()
         {
             // The set is hard-cast, so an ID that is not an EventSet throws.
-            executor.ys.lr(GetEvent(args[0]), (EventSet)executor.Obj((int)args[1]));
+            executor.linkManager.AddToSet(GetEvent(args[0]), (EventSet)executor.Obj((int)args[1]));
         }
     }
 }

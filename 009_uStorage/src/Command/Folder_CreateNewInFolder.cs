@@ -13,7 +13,7 @@ namespace uStorage.Command
         internal override void ExecuteCore()
         {
             // Returns the folder created inside the target.
-            returnValue = (executor.ys.bcw((string)args[1], GetFolder(args[0])));
+            returnValue = (executor.linkManager.CreateFolderInFolder((string)args[1], GetFolder(args[0])));
         }
     }
 }

@@ -12,7 +12,7 @@ namespace uStorage.Command
         internal override void ExecuteCore()
         {
             // Moves the child folder under the new parent.
-            executor.ys.lq(GetFolder(args[0]), GetFolder(args[1]));
+            executor.linkManager.MoveToFolder(GetFolder(args[0]), GetFolder(args[1]));
         }
     }
 }

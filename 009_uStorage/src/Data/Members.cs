@@ -425,7 +425,7 @@ namespace uStorage.Data
             if (conditions == null || conditions.Count == 0)
                 AddDefaultCondition();
             var executor = DB.DBInstance.Executor;
-            executor.ys.Add(this, executor.RootFolder);
+            executor.linkManager.Add(this, executor.RootFolder);
         }
     }
 }
