@@ -460,7 +460,7 @@ namespace uStorage
         // 3 links and 2 trash objects keeps it.
         var files_to_trash = files_counters.Keys.Where(id => base_objects_ids.Contains(id) && trash_counters.ContainsKey(id) && files_counters[id] <= trash_counters[id]).Select(id => { PictureFile file; DB.Instance.Index.PictureFiles.TryGetValue(id, out file); return file; }).ToList();
 
-        yv(files_to_trash, false, true);
+        DeleteFiles(files_to_trash, false, true);
       }
 
       // Drops every vessel entry whose ParentID is one of the purged deleted objects, so children
@@ -498,7 +498,7 @@ namespace uStorage
         // A trashed file is deleted for good only when no parent still links to it; otherwise it
         // stays for the owners that keep it.
         if (_library.Index.PictureFileLinks.Where(link => link.Key.A == obj.ObjID).Select(link => ObjectNullable(link.Key.B) as PictureFileParent).ToList().Count == 0)
-          yv(new List<PictureFile> { obj as PictureFile }, false, false);
+          DeleteFiles(new List<PictureFile> { obj as PictureFile }, false, false);
       }
       else if (obj is PictureFileParent)
       {
@@ -526,7 +526,7 @@ namespace uStorage
       orphans = orphans.Except(trashed_files).ToList();
       orphans = orphans.Except(protected_files).ToList();
 
-      yv(orphans, false, false);
+      DeleteFiles(orphans, false, false);
       ResetCache();
     }
 

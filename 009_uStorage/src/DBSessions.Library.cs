@@ -27,10 +27,10 @@ namespace uStorage
         /// <summary>Takes a folder tree built in the background as the tree of the library's folders.</summary>
         public void Folders_ApplyRebuiltTree(uCoreServices.TreeView.ITreeNode tree)
         {
-            if (tree is VirtualFolderNode root && !ReferenceEquals(root, yt))
+            if (tree is VirtualFolderNode root && !ReferenceEquals(root, foldersNode))
             {
-                yt.Nodes = root.Nodes;
-                yt.Nodes.OfType<VirtualFolderNode>().ToList().ForEach(n => n.Parent = yt);
+                foldersNode.Nodes = root.Nodes;
+                foldersNode.Nodes.OfType<VirtualFolderNode>().ToList().ForEach(n => n.Parent = foldersNode);
             }
         }
     }

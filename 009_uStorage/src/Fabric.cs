@@ -22,7 +22,7 @@ namespace uStorage
         /// </summary>
         public static DbBase Init(DbBase obj)
         {
-            obj.ID = Executor.yv();
+            obj.ID = Executor.NewObjectId();
             obj.ObjectDate = DateTime.Now;
             // if the object is a photo its registered during import no need here to re-register
             if (!(obj is PictureFile))
@@ -58,7 +58,7 @@ namespace uStorage
         /// </summary>
         public static DbBase InitNoAdd(DbBase obj)
         {
-            obj.ID = Executor.yv();
+            obj.ID = Executor.NewObjectId();
             DeleteStaleThumbnail(obj.ObjID);
             return obj;
         }

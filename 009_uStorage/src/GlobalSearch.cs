@@ -50,7 +50,7 @@ namespace uStorage
 
             // Several matches can point at the same thumb object, so duplicates are dropped before
             // the list is built.
-            return new List<IThumbObject>(InstanceExecutor.yv(collection.Select(n => n.og).Distinct()));
+            return new List<IThumbObject>(InstanceExecutor.ThumbObjectsOf(collection.Select(n => n.og).Distinct()));
         }
 
 
@@ -246,7 +246,7 @@ namespace uStorage
                     var start = new DateTime(year, 1, 1);
                     var end = new DateTime(year + 1, 1, 1)
                         .AddMinutes(-1);
-                    ts.AddRange(executor.yv(start, end).Select(n => new ag(n)));
+                    ts.AddRange(executor.PicturesBetweenDates(start, end).Select(n => new ag(n)));
                     ts.AddRange(executor.EventSet_GetEventsByDates(executor.EventsSet, start, end).Select(n => new ag(n)));
                 }
             }

@@ -118,8 +118,8 @@ namespace uStorage
 
         internal void GroupPeopleByTheirHues()
         {
-            _library.Index.Persons.Values.Where(p => p.Faces.Count == 0).ForEach(yw);
-            _library.Index.Persons.Values.Where(p => p.Faces.Count > 0).ForEach(yx);
+            _library.Index.Persons.Values.Where(p => p.Faces.Count == 0).ForEach(RemovePersonWithoutFaces);
+            _library.Index.Persons.Values.Where(p => p.Faces.Count > 0).ForEach(EnsurePersonCover);
         }
 
         public List<Person> GetPeople(string query)
@@ -388,7 +388,7 @@ namespace uStorage
             var allPictureFiles = new List<Face>(_library.Records.Values.OfType<Face>());
             var allPersons = new List<Person>(_library.Records.Values.OfType<Person>());
             allPictureFiles.ForEach(p => _faceCompareTask.RemoveFromCompareQueue(p.ObjID));
-            allPersons.ForEach(yy);
+            allPersons.ForEach(DeletePersonCover);
 
             _library.Index.Faces = new ConcurrentDictionary<int, Face>();
             _library.Index.Persons = new Dictionary<int, Person>();

@@ -295,7 +295,7 @@ namespace uStorage {
                         result.TryRemove(x.Key.A, out _);
                 });
 
-                // Each remaining id is resolved through DB.Instance.bet, and only PictureFile
+                // Each remaining id is resolved through DB.DBInstance.Executor.ObjectNullable, and only PictureFile
                 // results are kept, so an id that no longer resolves to a picture is dropped.
                 return result.Keys.Select(x => DB.DBInstance.Executor.ObjectNullable(x)).Where(x => x is PictureFile).Cast<PictureFile>().ToList();
             }

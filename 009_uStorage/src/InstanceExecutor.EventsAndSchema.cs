@@ -144,7 +144,7 @@ namespace uStorage
             // The event is added to EventsSet only after its dates are set.
             linkManager.Game_Add(actualEvetn, EventsSet);
 
-            yv(actualEvetn);
+            Event_RebuildCoverAndDates(actualEvetn);
 
             return actualEvetn;
         }
@@ -284,8 +284,8 @@ namespace uStorage
             // These cleanups and defaults run on every call, even when no schema step was needed.
             Trash_RemoveOrphans();
             Cleanup_Indexes();
-            bet();
-            zf();
+            PruneIndexes();
+            RefillIndexes();
             Initialize_Settings();
         }
         void UpgradeSchemaStep(int i)
@@ -437,7 +437,7 @@ namespace uStorage
                 _library.Settings.ThumbViewer.Thumbnails_ShowBadges = true;
                 // Only web accounts tagged Google are kept.
                 _library.WebAccounts.RemoveAll(p => p.BeTag != Enum.GetName(typeof(Enum_BeTag), Enum_BeTag.Google));
-                yw();
+                ClearCacheForRemovedWebAccounts();
             }
 
             if (i == 41)
@@ -449,7 +449,7 @@ namespace uStorage
 
             if (i == 43)
             {
-                ze();
+                RefillIndexesBeforeExifFix();
                 foreach (var file in _library.GetPictures().Where(p => !string.IsNullOrEmpty(p.MetaDataArray.BelongExif.EXIF.SoftwareShotOn)))
                     file.MetaDataArray.EXIF.SoftwareUsed = string.Empty;
             }
@@ -601,7 +601,7 @@ namespace uStorage
                 this._library.Settings.Family.HolidayFilter = new HolidayFilter();
 
 
-            zg();
+            RecountPictures();
 
 
             new PictureFile_ScoreRebuild(_library.Index.PictureFiles.Values.ToList()).Redo();

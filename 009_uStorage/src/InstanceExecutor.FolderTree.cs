@@ -19,11 +19,11 @@ namespace uStorage
     public partial class InstanceExecutor
     {
         /// <summary>
-        /// Заполняет Nodes узла yt папками, расширяя его
+        /// Заполняет Nodes узла foldersNode папками, расширяя его
         /// </summary>
         internal void TreeView_BuildFolders(bool showFolders)
         {
-            yt.Nodes.Clear();
+            foldersNode.Nodes.Clear();
             // Collects the distinct FirstPath objects referenced by existing folders once, so the
             // membership test in the loop below is a set lookup.
             var first_paths = Library.Index.PictureFiles.AsParallel().Select(x => x.Value.FirstpathId).ToHashSet().Select(FirstPath_ID_In_FirstPathDict).ToHashSet();
@@ -41,7 +41,7 @@ namespace uStorage
                         Nodes = new List<ITreeNode>(),
                         Object = first_path,
                         Tag = null,
-                        Parent = yt
+                        Parent = foldersNode
                     };
                     new_node.CollectionType = CollectionType.Image;
                     try
@@ -56,32 +56,32 @@ namespace uStorage
                         // kept and still sorts among the others.
                         new_node.DateChanged = new_node.DateCreated = new DateTime(2000, 1, 1);
                     }
-                    yt.Nodes.Add(new_node);
+                    foldersNode.Nodes.Add(new_node);
                 }
             }
             if (DB.Instance.Settings.TreePanel.FoldersSort == Tree_SortAlbums.Date)
             {
                 // Newest change first.
-                yt.Nodes.Sort((a, b) => ((VirtualFolderNode)b).DateChanged.CompareTo(((VirtualFolderNode)a).DateChanged));
+                foldersNode.Nodes.Sort((a, b) => ((VirtualFolderNode)b).DateChanged.CompareTo(((VirtualFolderNode)a).DateChanged));
             }
             else if (DB.Instance.Settings.TreePanel.FoldersSort == Tree_SortAlbums.DateInv)
             {
                 // Oldest change first.
-                yt.Nodes.Sort((a, b) => ((VirtualFolderNode)a).DateChanged.CompareTo(((VirtualFolderNode)b).DateChanged));
+                foldersNode.Nodes.Sort((a, b) => ((VirtualFolderNode)a).DateChanged.CompareTo(((VirtualFolderNode)b).DateChanged));
             }
             else if (DB.Instance.Settings.TreePanel.FoldersSort == Tree_SortAlbums.ByName)
             {
-                yt.Nodes.Sort((a, b) => string.Compare(((VirtualFolderNode)a).Name, ((VirtualFolderNode)b).Name, StringComparison.CurrentCultureIgnoreCase));
+                foldersNode.Nodes.Sort((a, b) => string.Compare(((VirtualFolderNode)a).Name, ((VirtualFolderNode)b).Name, StringComparison.CurrentCultureIgnoreCase));
             }
             else
             {
                 // Any other setting sorts by creation date, newest first.
-                yt.Nodes.Sort((a, b) => ((VirtualFolderNode)b).DateCreated.CompareTo(((VirtualFolderNode)a).DateCreated));
+                foldersNode.Nodes.Sort((a, b) => ((VirtualFolderNode)b).DateCreated.CompareTo(((VirtualFolderNode)a).DateCreated));
             }
 
             // RemoveAll keeps the relative order, so the sort above still holds after filtering.
-            yt.Nodes.RemoveAll(x => ((VirtualFolderNode)x).NodeKind == uTreeNodeKind.Data);
-            yt.Nodes.RemoveAll(x => ((VirtualFolderNode)x).DateCreated == uCoreServices.Data.DefaultDateTime);
+            foldersNode.Nodes.RemoveAll(x => ((VirtualFolderNode)x).NodeKind == uTreeNodeKind.Data);
+            foldersNode.Nodes.RemoveAll(x => ((VirtualFolderNode)x).DateCreated == uCoreServices.Data.DefaultDateTime);
         }
 
 

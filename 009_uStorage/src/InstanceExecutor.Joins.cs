@@ -77,9 +77,9 @@ public partial class InstanceExecutor
     /// <summary>The picture or record with the id, as a physical object, or null.</summary>
     internal DbPhysical GetDbPhysicalByIDP(int id) => ObjectNullable(id) as DbPhysical;
 
-    internal DbBase yv(KeyValuePair<int, uint> entry) => ObjectNullable(entry.Key);
+    internal DbBase DateIndexEntryObject(KeyValuePair<int, uint> entry) => ObjectNullable(entry.Key);
 
-    internal DbBase yw(KeyValuePair<int, uint> entry) => ObjectNullable(entry.Key);
+    internal DbBase DateIndexEntryObject_New(KeyValuePair<int, uint> entry) => ObjectNullable(entry.Key);
 
     /// <summary>The ids of all objects that have a trash record.</summary>
     internal HashSet<int> TrashedIds() =>
@@ -90,13 +90,13 @@ public partial class InstanceExecutor
         obj != null && _library.Records.Values.OfType<TrashObject>().Any(t => t.DeletedObjectID == obj.ID);
 
     /// <summary>The pictures without those kept in closed safes.</summary>
-    internal IEnumerable<PictureFile> bfi(IEnumerable<PictureFile> files)
+    internal IEnumerable<PictureFile> WithoutClosedSafes(IEnumerable<PictureFile> files)
     {
         var closed = new HashSet<int>(Safe_GetAllClosedPictureFiles().Select(p => p.ID));
         return files.Where(f => f != null && !closed.Contains(f.ID)).ToList();
     }
 
-    internal IEnumerable<PictureFile> yv(IEnumerable<PictureFile> files) => bfi(files);
+    internal IEnumerable<PictureFile> FilesOutsideClosedSafes(IEnumerable<PictureFile> files) => WithoutClosedSafes(files);
 
     /// <summary>The existing pictures of the list that are not in the trash.</summary>
     internal IEnumerable<PictureFile> getList_Filtered(IEnumerable<PictureFile> files)
@@ -105,7 +105,7 @@ public partial class InstanceExecutor
         return files.Where(f => f != null && !trashed.Contains(f.ID)).ToList();
     }
 
-    internal IEnumerable<PictureFile> getList_WithoutClosedFocused(IEnumerable<PictureFile> files) => bfi(files);
+    internal IEnumerable<PictureFile> getList_WithoutClosedFocused(IEnumerable<PictureFile> files) => WithoutClosedSafes(files);
 
     internal bool Filter_ObjectsOnly(DbBase obj) => obj is DbPhysical;
 
@@ -225,7 +225,7 @@ public partial class InstanceExecutor
 
     /// <summary>Deletes the pictures from the library for good.</summary>
     internal void InstanceExecutor_PictureFile_DeleteFilePermanently(PictureFile file) =>
-        yv(new List<PictureFile> { file }, false, true);
+        DeleteFiles(new List<PictureFile> { file }, false, true);
 
     /// <summary>Moves the picture to the trash.</summary>
     internal void InstanceExecutor_PictureFile_MarkDeleted(PictureFile file) =>
@@ -288,17 +288,17 @@ public partial class InstanceExecutor
     // ---- faces ----
 
     /// <summary>Removes a person without faces.</summary>
-    internal void yw(Person person)
+    internal void RemovePersonWithoutFaces(Person person)
     {
         if (person.Faces == null || person.Faces.Count == 0)
             _library.Index.Persons.Remove(person.ObjID);
     }
 
     /// <summary>Makes sure a person with faces has a cover.</summary>
-    internal void yx(Person person) => Faces_PersonEnsureCover(person);
+    internal void EnsurePersonCover(Person person) => Faces_PersonEnsureCover(person);
 
     /// <summary>Removes the stored cover of a person that is dropped.</summary>
-    internal void yy(Person person)
+    internal void DeletePersonCover(Person person)
     {
         string file = Path.Combine(ThumbnailsEngine.PathPerson, $"{person.ObjID}.jpg");
         if (File.Exists(file)) File.Delete(file);
@@ -397,26 +397,26 @@ public partial class InstanceExecutor
     }
 
     /// <summary>Prunes the indexes of ids that are gone (run on every open).</summary>
-    internal void bet() => Integrity_Report();
+    internal void PruneIndexes() => Integrity_Report();
 
     /// <summary>Refills the indexes from the pictures (run on every open).</summary>
-    internal void zf() => Integrity_Rebuild();
+    internal void RefillIndexes() => Integrity_Rebuild();
 
     /// <summary>Schema step 43: the indexes are refilled before the EXIF texts are corrected.</summary>
-    internal void ze() => Integrity_Rebuild();
+    internal void RefillIndexesBeforeExifFix() => Integrity_Rebuild();
 
     /// <summary>Counts the pictures again once the settings are in place.</summary>
-    internal void zg() => RebuildCachedPictureFilesInfo();
+    internal void RecountPictures() => RebuildCachedPictureFilesInfo();
 
     /// <summary>Schema step 40: the counts follow the removed web accounts.</summary>
-    internal void yw() => ClearCache();
+    internal void ClearCacheForRemovedWebAccounts() => ClearCache();
 
     /// <summary>Rebuilds an event's cover and dates from its pictures.</summary>
-    internal void yv(Event ev) => Thumbnails_EventCoverAndDates(ev);
+    internal void Event_RebuildCoverAndDates(Event ev) => Thumbnails_EventCoverAndDates(ev);
 
     internal IEnumerable<PictureFile> OnlyPictures(IEnumerable<PictureFile> files) => files.Where(f => f != null && !f.IsVideo);
 
-    internal IEnumerable<PictureFile> FilterOutSafed(IEnumerable<PictureFile> files) => bfi(files);
+    internal IEnumerable<PictureFile> FilterOutSafed(IEnumerable<PictureFile> files) => WithoutClosedSafes(files);
 
     /// <summary>Files the picture again under its path, date, keywords and camera model.</summary>
     internal void Update_IndexAssociations(PictureFile file)
@@ -478,7 +478,7 @@ public partial class InstanceExecutor
     internal void DeleteDependence(int pictureId)
     {
         if (_library.Index.PictureFiles.TryGetValue(pictureId, out var file))
-            yv(new List<PictureFile> { file }, false, true);
+            DeleteFiles(new List<PictureFile> { file }, false, true);
     }
 }
 
@@ -492,10 +492,10 @@ public partial class InstanceExecutor
         ids.Where(_library.Index.PictureFiles.ContainsKey).Select(id => _library.Index.PictureFiles[id]).ToList();
 
     /// <summary>The thumbnail objects among the found objects.</summary>
-    internal static IEnumerable<IThumbObject> yv(IEnumerable<object> found) => found.OfType<IThumbObject>().ToList();
+    internal static IEnumerable<IThumbObject> ThumbObjectsOf(IEnumerable<object> found) => found.OfType<IThumbObject>().ToList();
 
     /// <summary>The pictures of the smart album.</summary>
-    internal IEnumerable<PictureFile> bfl(SmartAlbum album) => ExecSmartAlbum(album);
+    internal IEnumerable<PictureFile> SmartAlbumPictures(SmartAlbum album) => ExecSmartAlbum(album);
 }
 
 public partial class InstanceExecutor
@@ -531,31 +531,31 @@ public partial class InstanceExecutor
 public partial class InstanceExecutor
 {
     /// <summary>Splits the pictures off into a new event with the name.</summary>
-    internal Event yv(List<PictureFile> files, string newEventName) => StartBlockForAutomorfic(files, newEventName);
+    internal Event SplitIntoNewEvent(List<PictureFile> files, string newEventName) => StartBlockForAutomorfic(files, newEventName);
 
     /// <summary>Merges the events into the target event.</summary>
-    internal void yv(Event target, List<Event> sources) => EndBlockForAutomorfic(target, sources);
+    internal void MergeEvents(Event target, List<Event> sources) => EndBlockForAutomorfic(target, sources);
 
     /// <summary>Turns the event into the album.</summary>
-    internal void yv(Event source, Album album) => EndBlockForAutomorfic(source, album);
+    internal void ConvertEventToAlbum(Event source, Album album) => EndBlockForAutomorfic(source, album);
 
     /// <summary>Moves the object to the trash.</summary>
-    internal void yv(DbBase obj) => InstanceExecutor_DeleteDbSingleObject(obj);
+    internal void MoveToTrash(DbBase obj) => InstanceExecutor_DeleteDbSingleObject(obj);
 
     /// <summary>Moves the pictures to the trash (out of the parent, or out of the library view).</summary>
-    internal void yw(List<PictureFile> files, PictureFileParent parent) => InstanceExecutor_PictureFile_DeleteFile(files, parent);
+    internal void MoveFilesToTrash(List<PictureFile> files, PictureFileParent parent) => InstanceExecutor_PictureFile_DeleteFile(files, parent);
 
     /// <summary>Merges the other persons into the person.</summary>
-    internal void yv(Person person, List<Person> others) => Face_RenamePerson_MetaDataFaces(person, others);
+    internal void MergePersons(Person person, List<Person> others) => Face_RenamePerson_MetaDataFaces(person, others);
 
     /// <summary>Deletes the person; its faces stay, without a person.</summary>
-    internal void yv(Person person)
+    internal void DeletePerson(Person person)
     {
         foreach (var faceId in person.Faces.ToList())
             if (_library.Index.Faces.TryGetValue(faceId, out var face))
                 face.PersonId = 0;
         _library.Index.Persons.Remove(person.ObjID);
-        yy(person);
+        DeletePersonCover(person);
     }
 
     /// <summary>Takes every picture out of the album or event.</summary>

@@ -261,7 +261,7 @@ namespace uStorage
 			word = word.Trim();
 			word = word.Replace(',', ';');
 
-			// An empty word with no extra list returns before the yu entry is touched.
+			// An empty word with no extra list returns before the keywordsTextCache entry is touched.
 			if (word == string.Empty)
 				if (multiple == null || multiple.Count == 0)
 					return;
@@ -284,9 +284,9 @@ namespace uStorage
 					doWrite = true;
 				}
 
-			// The yu entry for this picture is dropped after a keyword change.
-			if (yu.ContainsKey(obj))
-				yu.Remove(obj);
+			// The keywordsTextCache entry for this picture is dropped after a keyword change.
+			if (keywordsTextCache.ContainsKey(obj))
+				keywordsTextCache.Remove(obj);
 		}
 
 		internal void XetKeyword(PictureFile obj, string value)
@@ -296,8 +296,8 @@ namespace uStorage
 				obj.MetaDataArray.IPTC_Keywords.Remove(value);
 				Del_Ndx_KeyWordsToPictureFile(obj, value);
 
-				if (yu.ContainsKey(obj))
-					yu.Remove(obj);
+				if (keywordsTextCache.ContainsKey(obj))
+					keywordsTextCache.Remove(obj);
 			}
 		}
 
@@ -312,9 +312,9 @@ namespace uStorage
 				AddKeyword(obj, newValue, out var hl);
 			}
 
-			// The yu entry is dropped even when oldvalue was not present.
-			if (yu.ContainsKey(obj))
-				yu.Remove(obj);
+			// The keywordsTextCache entry is dropped even when oldvalue was not present.
+			if (keywordsTextCache.ContainsKey(obj))
+				keywordsTextCache.Remove(obj);
 		}
 
 		public List<IThumbObject> PictureFile_GetParents(PictureFile obj)

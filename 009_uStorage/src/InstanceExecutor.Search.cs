@@ -16,7 +16,7 @@ public partial class InstanceExecutor
 	   .Cast<DbPhysical>()
 	   .ToList();
 
-	internal void yv(Safe safe, string value) => safe.SetPass(value);
+	internal void Safe_SetPass(Safe safe, string value) => safe.SetPass(value);
 
 	/// <summary>
 	/// Hides any thumb whose object is in the trash, so trashed pictures never show up in text
@@ -142,10 +142,10 @@ public partial class InstanceExecutor
 		return objs;
 	}
 
-	internal List<PictureFile> yv(DateTime from, DateTime to)
+	internal List<PictureFile> PicturesBetweenDates(DateTime from, DateTime to)
 	{
 		// Both date bounds are inclusive.
-		return yv(new List<PictureFile>(_library
+		return FilesOutsideClosedSafes(new List<PictureFile>(_library
 						  .Index
 						  .DateIndex
 						  .Where(c => c.Key >= from
@@ -163,12 +163,12 @@ public partial class InstanceExecutor
 
 	public List<PictureFile> SmartAlbum_GetPictures(SmartAlbum obj)
 	{
-		IEnumerable<PictureFile> pictures = yv(bfl(obj));
+		IEnumerable<PictureFile> pictures = FilesOutsideClosedSafes(SmartAlbumPictures(obj));
 		// The count is stored on the album before the list is returned.
 		obj.cashedFileCount = pictures.Count();
 
 		return pictures.ToList();
 	}
 
-	internal SmartAlbum yv(SmartAlbum album) => Clone_SmartAlbum(album);
+	internal SmartAlbum DuplicateSmartAlbum(SmartAlbum album) => Clone_SmartAlbum(album);
 }

@@ -427,19 +427,19 @@ namespace uStorage
         }
 
 
-        public ITreeNode VirtualFolders { get => yt; }
+        public ITreeNode VirtualFolders { get => foldersNode; }
 
         internal void Folders_UpdateVirtualFolders(bool clear)
         {
             // Without clear, new paths are merged into the existing tree, since existing nodes are
             // matched by path.
             if (clear)
-                yt.Nodes.Clear();
+                foldersNode.Nodes.Clear();
 
             GetActualFirstPaths().ForEach(a =>
-                Folders_UpdateVirtualSubFolders(yt, a));
+                Folders_UpdateVirtualSubFolders(foldersNode, a));
 
-            Folders_SortVirtualFolders(yt);
+            Folders_SortVirtualFolders(foldersNode);
         }
 
         private void Folders_SortVirtualFolders(VirtualFolderNode node)

@@ -25,7 +25,7 @@ public partial class InstanceExecutor
 
     public object _syncRoot = new object();
 
-    private VirtualFolderNode yt = new VirtualFolderNode()
+    private VirtualFolderNode foldersNode = new VirtualFolderNode()
     {
         Nodes = new List<ITreeNode>(),
         Name = TR.Tree.FOLDERS,
@@ -33,7 +33,7 @@ public partial class InstanceExecutor
         Customizable = true
     };
 
-    internal Dictionary<PictureFile, string> yu = new Dictionary<PictureFile, string>();
+    internal Dictionary<PictureFile, string> keywordsTextCache = new Dictionary<PictureFile, string>();
 
     public Dictionary<CollectionType, int> MediaTypesCache = new Dictionary<CollectionType, int>()
     {
@@ -57,7 +57,7 @@ public partial class InstanceExecutor
     public InstanceExecutor(Instance instance)
     {
         _library = instance;
-        yu = new Dictionary<PictureFile,string>();
+        keywordsTextCache = new Dictionary<PictureFile,string>();
         linkManager = new LinkManager()
         {
             library = instance,
@@ -120,13 +120,13 @@ public partial class InstanceExecutor
     /// <summary>
     /// Atomic increment, so concurrent callers each get a distinct value.
     /// </summary>
-    internal int yv() => Interlocked.Increment(ref _library.Counter);
+    internal int NewObjectId() => Interlocked.Increment(ref _library.Counter);
 
     /// <summary>
     /// A null path is stored as an empty string; an unchanged path returns early so the two
     /// follow-up updates run only on a real change.
     /// </summary>
-    internal void yv(DbPhysical physic, string newPath)
+    internal void DbPhysical_SetDescription(DbPhysical physic, string newPath)
     {
         newPath ??= string.Empty;
 
@@ -138,7 +138,7 @@ public partial class InstanceExecutor
     }
 
 
-    public IEnumerable<PictureFile> FilesWithOutProtected() => bfi(_library.Index.PictureFiles.Values);
+    public IEnumerable<PictureFile> FilesWithOutProtected() => WithoutClosedSafes(_library.Index.PictureFiles.Values);
 
     /// <summary>
     /// Path keys are kept lowercase; the new path is added only if no other file already holds it,
@@ -233,7 +233,7 @@ public partial class InstanceExecutor
 
         _library.Index.IdsByKey.TryAdd(fileInfo.FullName.ToLowerInvariant(), file.ObjID);
 
-        yv(file, fileInfo, true, cmd.Metadata, cmd.VideoMetadata, cmd.MemoryStream, cmd.FaceChips);
+        PictureFile_WriteThumbAndMetadata(file, fileInfo, true, cmd.Metadata, cmd.VideoMetadata, cmd.MemoryStream, cmd.FaceChips);
         LiveAlbums_AddFile(file);
         // The added file is no command: the log counts it, so the library knows it has it to save.
         DB.DBInstance.DbLog.Put();
@@ -246,14 +246,14 @@ public partial class InstanceExecutor
         _library.Index.PictureFiles.Remove(file.ObjID);
     }
 
-    public void DeleteFiles(IEnumerable<PictureFile> files) => yv(files, false, true);
+    public void DeleteFiles(IEnumerable<PictureFile> files) => DeleteFiles(files, false, true);
 
     /// <summary>
     /// Order matters: faces are deleted while each file still lists them, then the files are
     /// unflagged, their links and objects dropped, and only then their vq collections cleared. With
-    /// needDrop each file is first passed to the single-file yv overload.
+    /// needDrop each file is first passed to Del_Ndx_PictureFileObject.
     /// </summary>
-    internal void yv(IEnumerable<PictureFile> aProcessed, bool softMode, bool needDrop)
+    internal void DeleteFiles(IEnumerable<PictureFile> aProcessed, bool softMode, bool needDrop)
     {
         if (needDrop)
         {
@@ -296,7 +296,7 @@ public partial class InstanceExecutor
             if (key >= start && key <= end && _library.Index.DateIndex[key] != null)
             {
                 PreparedForViewModel.AddRange(_library.Index.DateIndex[key]
-                    .Select(it => yv(it))
+                    .Select(it => DateIndexEntryObject(it))
                     .Where(obj => obj is not PictureFile { IsRemoved: true })
                     .Cast<IThumbObject>());
             }
@@ -314,7 +314,7 @@ public partial class InstanceExecutor
             if (key >= start && key <= end && _library.Index.DateIndex[key] != null)
             {
                 PreparedForViewModel.AddRange(_library.Index.DateIndex[key]
-                    .Select(it => yw(it))
+                    .Select(it => DateIndexEntryObject_New(it))
                     .Where(obj => obj is not PictureFile { IsRemoved: true })
                     .Cast<IThumbObject>());
             }
@@ -327,7 +327,7 @@ public partial class InstanceExecutor
     /// Moves every file link from the albums in plural onto myAlbum, then removes those albums.
     /// Each link is removed and re-added because its key holds the parent id.
     /// </summary>
-    internal void yv(Album myAlbum, List<Album> plural)
+    internal void MergeAlbums(Album myAlbum, List<Album> plural)
     {
         var aID = plural.Select(obj => obj.ID).ToHashSet();
         foreach (var k in _library.Index.PictureFileLinks.Where(kp => aID.Contains(kp.Key.B)).ToList())
@@ -448,7 +448,7 @@ public partial class InstanceExecutor
 
     public IEnumerable<Event> TimelineEvents_GetExcluded() => linkManager.ExcludedFromTimeline();
 
-    internal bool yv(
+    internal bool PictureFile_WriteThumbAndMetadata(
         PictureFile  file,
         FileInfoExt  fileInfo,
         bool         rewrite,
@@ -540,7 +540,7 @@ public partial class InstanceExecutor
     /// Refreshes only caption, description, keywords and rating from the new metadata, and only
     /// when an XMP sidecar object is returned; file.MetaDataArray must already be non-null here.
     /// </summary>
-    internal void yv(PictureFile file, FileInfoExt fileInfo, GraphicProcessor.MetaData_GeneralItem metadataItem)
+    internal void PictureFile_UpdateFromSidecar(PictureFile file, FileInfoExt fileInfo, GraphicProcessor.MetaData_GeneralItem metadataItem)
     {
         var XMP = FileInfoExt.GetXMPSidecar(fileInfo);
         if (XMP != null)

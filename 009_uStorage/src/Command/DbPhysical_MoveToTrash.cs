@@ -16,7 +16,7 @@ namespace uStorage.Command
         internal override void ExecuteCore()
         {
             DbBase obj = GetDbPhysical(args[0]);
-            executor.yv(obj);
+            executor.MoveToTrash(obj);
             executor.ResetCache();
         }
     }

@@ -15,13 +15,13 @@ namespace uStorage.Command
             if ((bool)args[2])
             {
                 // Picture files take a dedicated description path; other physical objects go
-                // through the generic yv overload.
+                // through the generic DbPhysical_SetDescription.
                 executor.PictureFile_SetDescription(GetPictureFile(args[0]), args[1] as string);
             }
             else
             {
                 var obj = GetDbPhysical(args[0]);
-                executor.yv(obj, args[1] as string);
+                executor.DbPhysical_SetDescription(obj, args[1] as string);
             }
         }
     }

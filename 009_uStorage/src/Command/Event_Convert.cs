@@ -17,7 +17,7 @@ namespace uStorage.Command
 
         internal override void ExecuteCore() // Real execution
         {
-            executor.yv(GetEvent(args[0]), this.GetAlbum((int)this.args[1]));
+            executor.ConvertEventToAlbum(GetEvent(args[0]), this.GetAlbum((int)this.args[1]));
         }
     }
 }

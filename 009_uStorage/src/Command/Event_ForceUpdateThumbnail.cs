@@ -11,8 +11,7 @@ namespace uStorage.Command
 
         internal override void ExecuteCore()
         {
-            // Uses the single-event yv overload.
-            executor.yv(GetEvent(args[0]));
+            executor.Event_RebuildCoverAndDates(GetEvent(args[0]));
         }
     }
 }

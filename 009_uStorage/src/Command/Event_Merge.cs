@@ -19,7 +19,7 @@ namespace uStorage.Command
         internal override void ExecuteCore()
         {
             // The target event is passed first and the source events are resolved into a list.
-            executor.yv(GetEvent(args[0]), ToEvents(args[1] as List<int>));
+            executor.MergeEvents(GetEvent(args[0]), ToEvents(args[1] as List<int>));
         }
     }
 }

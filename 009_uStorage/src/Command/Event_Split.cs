@@ -13,7 +13,7 @@ namespace uStorage.Command
         internal override void ExecuteCore() // Real execution
         {
             // Returns the new event created from the given files and name.
-            returnValue = executor.yv(ToPictureFiles(args[0] as List<int>), args[1] as string);
+            returnValue = executor.SplitIntoNewEvent(ToPictureFiles(args[0] as List<int>), args[1] as string);
         }
     }
 }

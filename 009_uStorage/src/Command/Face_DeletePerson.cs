@@ -13,7 +13,7 @@ namespace uStorage.Command
         {
             var a = args[0] as Person;
             // Deletes the person passed by reference.
-            executor.yv(a);
+            executor.DeletePerson(a);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace uStorage.Command
             var person1 = executor.Obj((int)args[0]) as Person;
             // A non-Person ID becomes null in the list instead of throwing.
             var others = (args[1] as List<int>).Select(IDToPerson).ToList();
-            executor.yv(person1, others);
+            executor.MergePersons(person1, others);
         }
 
         Person IDToPerson(int id)

@@ -9,9 +9,8 @@ namespace uStorage.Command
 
         internal override void ExecuteCore()
         {
-            // bet runs first, then zf.
-            executor.bet();
-            executor.zf();
+            executor.PruneIndexes();
+            executor.RefillIndexes();
         }
     }
 }

@@ -21,7 +21,7 @@ namespace uStorage.Command
 			// If the file cannot be resolved, the exception is swallowed and nothing is updated.
 			try { file = GetPictureFile(args[0]); } catch { }
 			if (file != null)
-				executor.yv(file, (FileInfoExt)args[1], true, import.Metadata, import.VideoMetadata, import.MemoryStream,import.FaceChips);
+				executor.PictureFile_WriteThumbAndMetadata(file, (FileInfoExt)args[1], true, import.Metadata, import.VideoMetadata, import.MemoryStream,import.FaceChips);
 		}
 	}
 }

@@ -16,7 +16,7 @@ namespace uStorage.Command
 		{
 			// Builds fresh file info from the current path so the index uses the file as it is on
 			// disk.
-			executor.yv(GetPictureFile(args[0]),new FileInfoExt(GetPictureFile(args[0]).FullFilePath),args[1] as MetaData_GeneralItem);
+			executor.PictureFile_UpdateFromSidecar(GetPictureFile(args[0]),new FileInfoExt(GetPictureFile(args[0]).FullFilePath),args[1] as MetaData_GeneralItem);
 		}
 	}
 }
