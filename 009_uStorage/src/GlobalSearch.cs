@@ -194,7 +194,7 @@ namespace uStorage
 
             // Index ids are kept only if the picture still exists in the library, since First
             // below would throw otherwise.
-            ts.AddRange(executor.Library.Index.bct(str, true)
+            ts.AddRange(executor.Library.Index.KeywordPictureIds(str, true)
                 .Where(n => executor.Library.GetPictures().FirstOrDefault(m => m.ID == n) != null)
                 .Select(n => new ag(executor.Library.GetPictures().First(m => m.ID == n), 50)));
 
@@ -234,7 +234,7 @@ namespace uStorage
                 Logger.Append(ex.ToString());
             }
             
-            ts.AddRange(executor.Library.Index.bcu(str).Select(n => new ag(n)));
+            ts.AddRange(executor.Library.Index.CameraModelPictures(str).Select(n => new ag(n)));
 
             // Only a four-digit-range year between 1901 and 2099 is treated as a date; the range
             // ends one minute before the next New Year, e.g. 2015 covers 2015-01-01 00:00 to

@@ -146,7 +146,7 @@ public partial class InstanceExecutor
 
     public FirstPath EnsureFirstPath(string path)
     {
-        return Library.Index.ji(path);
+        return Library.Index.EnsureFirstPath(path);
     }
 
     public void UpdateFirstPath(FirstPath obj, string value)

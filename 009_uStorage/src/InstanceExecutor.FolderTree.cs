@@ -27,7 +27,7 @@ namespace uStorage
             // Collects the distinct FirstPath objects referenced by existing folders once, so the
             // membership test in the loop below is a set lookup.
             var first_paths = Library.Index.PictureFiles.AsParallel().Select(x => x.Value.FirstpathId).ToHashSet().Select(FirstPath_ID_In_FirstPathDict).ToHashSet();
-            foreach (var first_path in Library.Index.ji())
+            foreach (var first_path in Library.Index.GetFirstPaths())
             {
                 if (first_paths.Contains(first_path))
                 {

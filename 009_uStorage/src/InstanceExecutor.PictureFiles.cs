@@ -565,7 +565,7 @@ namespace uStorage
 		public List<FirstPath> GetActualFirstPaths()
 		{
 			// The first paths the pictures point at, each once.
-			return Library.Index.PictureFiles.Values.Select(p => p.FirstpathId).Distinct().Select(Library.Index.ji).Where(p => p != null).ToList();
+			return Library.Index.PictureFiles.Values.Select(p => p.FirstpathId).Distinct().Select(Library.Index.GetFirstPath).Where(p => p != null).ToList();
 		}
 
 		public List<PictureFile> GetPictureFiles_NotDeleted()

@@ -228,7 +228,7 @@ public partial class InstanceExecutor
             // The file is registered by id inside the write session, but its path key is added
             // after the session, so for a short time the id exists without a path entry.
             _library.Index.PictureFiles.Add(file.ObjID, file);
-            file.FirstpathId = _library.Index.ji(fileInfo.DirectoryName).ID;
+            file.FirstpathId = _library.Index.EnsureFirstPath(fileInfo.DirectoryName).ID;
         }
 
         _library.Index.IdsByKey.TryAdd(fileInfo.FullName.ToLowerInvariant(), file.ObjID);
@@ -407,7 +407,7 @@ public partial class InstanceExecutor
             return obj;
         if (_library.Index.PictureFiles.TryGetValue(id, out PictureFile pf))
             return pf;
-        if ((fp = _library.Index.ji(id)) != null)
+        if ((fp = _library.Index.GetFirstPath(id)) != null)
             return fp;
         if (_library.Index.Locations.TryGetValue(id, out Location gl))
             return gl;
@@ -434,7 +434,7 @@ public partial class InstanceExecutor
             return obj;
         if (_library.Index.PictureFiles.TryGetValue(id, out PictureFile pf))
             return pf;
-        if ((fp = _library.Index.ji(id)) != null)
+        if ((fp = _library.Index.GetFirstPath(id)) != null)
             return fp;
         if (_library.Index.Locations.TryGetValue(id, out Location gl))
             return gl;

@@ -8,7 +8,7 @@ using uStorage.Data;
 internal sealed partial class LibraryData
 {
     /// <summary>The first path with the id, or null.</summary>
-    internal FirstPath ji(int id)
+    internal FirstPath GetFirstPath(int id)
     {
         lock (syncRoot)
             return FirstPaths.TryGetValue(id, out var path) ? path : null;
@@ -18,7 +18,7 @@ internal sealed partial class LibraryData
     /// The first path of the folder (compared without case and trailing separators); a new one is
     /// made and kept when the folder has none.
     /// </summary>
-    internal FirstPath ji(string directory)
+    internal FirstPath EnsureFirstPath(string directory)
     {
         string key = Key(directory);
         lock (syncRoot)
@@ -34,7 +34,7 @@ internal sealed partial class LibraryData
     }
 
     /// <summary>Every first path of the library.</summary>
-    internal IEnumerable<FirstPath> ji()
+    internal IEnumerable<FirstPath> GetFirstPaths()
     {
         lock (syncRoot)
             return FirstPaths.Values.ToList();
@@ -91,14 +91,14 @@ internal sealed partial class LibraryData
     /// Ids of the pictures filed under a keyword that contains the text (or, when not partial,
     /// equals it), ignoring case.
     /// </summary>
-    internal IEnumerable<int> bct(string text, bool partial) =>
+    internal IEnumerable<int> KeywordPictureIds(string text, bool partial) =>
         KeywordIndex.Where(k => partial
                 ? k.Key.Contains(text, StringComparison.CurrentCultureIgnoreCase)
                 : string.Equals(k.Key, text, StringComparison.CurrentCultureIgnoreCase))
             .SelectMany(k => k.Value.Keys).Distinct().ToList();
 
     /// <summary>The pictures taken with a camera whose model contains the text.</summary>
-    internal IEnumerable<PictureFile> bcu(string text) =>
+    internal IEnumerable<PictureFile> CameraModelPictures(string text) =>
         TextIndex.Where(k => k.Key.Contains(text, StringComparison.CurrentCultureIgnoreCase))
             .SelectMany(k => k.Value.Keys).Distinct()
             .Where(PictureFiles.ContainsKey).Select(id => PictureFiles[id]).ToList();

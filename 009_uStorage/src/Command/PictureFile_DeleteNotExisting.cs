@@ -46,7 +46,7 @@ namespace uStorage.Command
 			// Keys of the files left after the purge; first paths whose file is no longer present
 			// are dropped.
 			var existing=executor.Library.Index.PictureFiles.AsParallel().Select(a=>a.Key).ToHashSet();
-			executor.Library.Index.ji().ForEach(a=>executor.FirstPath_DeleteIfAffected(a, existing));
+			executor.Library.Index.GetFirstPaths().ForEach(a=>executor.FirstPath_DeleteIfAffected(a, existing));
 		}
 	}
 }

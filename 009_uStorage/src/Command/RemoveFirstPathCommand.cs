@@ -20,7 +20,7 @@ namespace uStorage.Command
 
             // Every index path under the prefix matches, so a folder takes all of its subfolders
             // with it.
-            List<int> ids = executor.Library.Index.ji().Where(a => a.Path.IsFolderOrBelow(path, StringComparison.OrdinalIgnoreCase)).Select(a => a.ID).ToList();
+            List<int> ids = executor.Library.Index.GetFirstPaths().Where(a => a.Path.IsFolderOrBelow(path, StringComparison.OrdinalIgnoreCase)).Select(a => a.ID).ToList();
 
             HashSet<int> associateFilesId = new HashSet<int>(ids);
 

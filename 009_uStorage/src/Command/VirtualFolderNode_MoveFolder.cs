@@ -21,7 +21,7 @@ namespace uStorage.Command
             string targetnewpath = System.IO.Path.Combine(new DirectoryInfoExt((target.Object as FirstPath).Path).FullName, source.Name);
             string oldPath = (source.Object as FirstPath).Path;
 
-            List<FirstPath> firstpaths = executor.Library.Index.ji().ToList();
+            List<FirstPath> firstpaths = executor.Library.Index.GetFirstPaths().ToList();
 
             // Each FirstPath under the old prefix keeps its tail. Example: old C:\A, new D:\B\A,
             // so C:\A\x becomes D:\B\A\x.

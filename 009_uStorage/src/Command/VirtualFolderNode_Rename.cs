@@ -26,7 +26,7 @@ namespace uStorage.Command
             string oldpath;
             // The prefix match ignores case, so a FirstPath whose path differs only in case is
             // renamed as well.
-            foreach (FirstPath item in executor.Library.Index.ji())
+            foreach (FirstPath item in executor.Library.Index.GetFirstPaths())
             {
                 if (item.Path.IsFolderOrBelow(path, StringComparison.OrdinalIgnoreCase))
                 {

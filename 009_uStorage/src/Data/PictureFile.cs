@@ -78,7 +78,7 @@ namespace uStorage.Data
         /// Every call looks the folder up again in the shared database. Paths are built from this
         /// folder plus StringFileSecondPath, which holds only the file name.
         /// </summary>
-        internal FirstPath GetFirstPath() => DBInstance.uInstance.Index.ji(FirstpathId);
+        internal FirstPath GetFirstPath() => DBInstance.uInstance.Index.GetFirstPath(FirstpathId);
         public string FileFirstPathString => GetFirstPath().Path;
 
         /// <summary>
