@@ -230,7 +230,7 @@ namespace uStorage {
         }
 
         internal void Safes_ProcessTag(string tag) {
-            GetSafes().ForEach(x => x.ujn(tag));
+            GetSafes().ForEach(x => x.OpenIfPassword(tag));
         }
 
         internal void Safes_RemoveTag(Data.Safe safe) {
@@ -251,8 +251,8 @@ namespace uStorage {
         public IEnumerable<T> Safe_GetClosedObjectByType<T>() {
             List<DbPhysical> result = new List<DbPhysical>();
             // Only vaults that are currently closed contribute objects. Results are copies made
-            // through the DB.Instance.bex filter.
-            GetSafes().Where(x => !x.IsOpened()).ToList().ForEach(x => { result.AddRange(x.GetObjectCopyByFilter(DB.Instance.bex)); });
+            // through the DB.Instance.IsSafeContent filter.
+            GetSafes().Where(x => !x.IsOpened()).ToList().ForEach(x => { result.AddRange(x.GetObjectCopyByFilter(DB.Instance.IsSafeContent)); });
             return result.OfType<T>();
         }
 

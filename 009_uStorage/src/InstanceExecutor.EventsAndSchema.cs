@@ -426,7 +426,7 @@ namespace uStorage
                 _library.Settings.ApplicationsToEdit.DefaultEditProgram = new Dictionary<string, string>();
 
             if (i == 38)
-                _library.GetRecords().Where(p => p is LiveAlbum || p is Album).ForEach(p => _library.bfx(p)); //пересчет рейтинга
+                _library.GetRecords().Where(p => p is LiveAlbum || p is Album).ForEach(p => _library.MarkChanged(p)); //пересчет рейтинга
 
             if (i == 39)
                 foreach (var album in _library.GetRecords().Where(p => p is SmartAlbum).Select(p => (SmartAlbum)p).ToList())
@@ -481,7 +481,7 @@ namespace uStorage
             if (i == 80)
             {
                 // Incremented once per album, in a single pass.
-                _library.GetRecords().OfType<AlbumBase>().ForEach(p => p.tz++);
+                _library.GetRecords().OfType<AlbumBase>().ForEach(p => p.CoverVersion++);
                 Library.Settings.ThumbViewer.TitleTextSize = uCoreServices.Enumerations.TitleTextSize.Normal;
             }
 
@@ -572,7 +572,7 @@ namespace uStorage
             foreach (var filter in Library.FilterSettings.Values.Where(p => p.Focus == true && p.MediaType == CollectionType.Duplicates))
             {
                 filter.MediaType = CollectionType.Photos;
-                Library.bfx(filter);
+                Library.MarkChanged(filter);
             }
 
             foreach (var filter in Library.Index.KeywordIndex.Keys.Where(p => !Library.Index.KeywordIndex[p].Keys.Any(Library.Index.PictureFiles.ContainsKey)).ToList())

@@ -216,7 +216,7 @@ namespace uStorage.Data.Albums
     public abstract partial class AlbumBase
     {
         /// <summary>Version of the album's cover; raised to make covers be drawn again.</summary>
-        [ProtoMember(11)] public int tz;
+        [ProtoMember(11)] public int CoverVersion;
     }
 }
 
@@ -229,7 +229,7 @@ namespace uStorage
         /// event has the rating (score) of its pictures recounted; the library is saved as a
         /// whole, so nothing more is kept (a changed filter is saved as it is).
         /// </summary>
-        internal void bfx(object changed)
+        internal void MarkChanged(object changed)
         {
             if (changed is not Data.PictureFileParent parent) return;
             foreach (var link in Index.PictureFileLinks.Keys.Where(l => l.B == parent.ID).ToList())
@@ -283,7 +283,7 @@ namespace uStorage.Data
                 .Where(o => o != null && filter(o)).ToList();
 
         /// <summary>Opens the safe when the tag is its password.</summary>
-        internal void ujn(string tag)
+        internal void OpenIfPassword(string tag)
         {
             if (pass != null && tag != null && Pass == tag) Status = SafeStatus.Open;
         }
@@ -315,7 +315,7 @@ namespace uStorage
     public partial class Instance
     {
         /// <summary>Filter for safe contents: library objects that are not in the trash.</summary>
-        internal bool bex(Data.DbBase obj) =>
+        internal bool IsSafeContent(Data.DbBase obj) =>
             obj is Data.DbPhysical && !Records.Values.OfType<Data.TrashObject>().Any(t => t.DeletedObjectID == obj.ID);
     }
 
