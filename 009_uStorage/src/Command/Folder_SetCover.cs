@@ -15,7 +15,7 @@ namespace uStorage.Command
 
         internal override void ExecuteCore()
         {
-            // Stores the picture's sh as the cover; it runs directly on the held references.
+            // Stores the picture's ID as the cover; it runs directly on the held references.
             targetFolder._CoverFileId = coverImage.ID;
         }
 
