@@ -50,13 +50,13 @@ namespace uStorage
 
             // Several matches can point at the same thumb object, so duplicates are dropped before
             // the list is built.
-            return new List<IThumbObject>(InstanceExecutor.ThumbObjectsOf(collection.Select(n => n.og).Distinct()));
+            return new List<IThumbObject>(InstanceExecutor.ThumbObjectsOf(collection.Select(n => n.Found).Distinct()));
         }
 
 
-        private IEnumerable<ag> Search(string str)
+        private IEnumerable<SearchHit> Search(string str)
         {
-            IEnumerable<ag> collection = new List<ag>();
+            IEnumerable<SearchHit> collection = new List<SearchHit>();
 
             // The length check keeps the Substring below from running on strings too short to
             // strip one character from each end.
@@ -76,11 +76,11 @@ namespace uStorage
                 // Drops one leading character before the term is searched.
                 first = first.Substring(1, first.Length - 1);
                 var excluded = SearchTerm(first);
-                collection = executor.Library.GetPictures().Select(n => new ag(n))
-                    .Concat(executor.EventSet_Events(executor.EventsSet).Select(n => new ag(n)))
+                collection = executor.Library.GetPictures().Select(n => new SearchHit(n))
+                    .Concat(executor.EventSet_Events(executor.EventsSet).Select(n => new SearchHit(n)))
                     .Concat(SearchFolders(executor.Folder_FoldersWithOutProtected(executor.RootFolder).ToArray(), first))
                     .Concat(SearchAlbums(new[] { executor.RootFolder }, first));
-                collection = collection.Except(excluded, new l());
+                collection = collection.Except(excluded, new SearchHitEqualityComparer());
             }
             else
             {
@@ -93,26 +93,26 @@ namespace uStorage
             {
                 if (parts[i].StartsWith("EXCLUDE_PREFIX"))
                 {
-                    collection = collection.Except(SearchTerm(parts[i].Substring(1, parts[i].Length - 1)), new l());
+                    collection = collection.Except(SearchTerm(parts[i].Substring(1, parts[i].Length - 1)), new SearchHitEqualityComparer());
                 }
                 else
                 {
                     var found = SearchTerm(parts[i]);
                     if (isUnion)
                     {
-                        // Before merging, each item already present has its ko count raised, so
+                        // Before merging, each item already present has its Weight raised, so
                         // items matched by more alternatives rank higher.
                         foreach (var item in found)
                         {
-                            var existing = collection.FirstOrDefault(n => n.og == item.og);
+                            var existing = collection.FirstOrDefault(n => n.Found == item.Found);
                             if (existing != null)
-                                existing.ko++;
+                                existing.Weight++;
                         }
-                        collection = collection.Union(found, new l());
+                        collection = collection.Union(found, new SearchHitEqualityComparer());
                     }
                     else
                     {
-                        collection = collection.Intersect(found, new l());
+                        collection = collection.Intersect(found, new SearchHitEqualityComparer());
                     }
                 }
             }
@@ -124,10 +124,10 @@ namespace uStorage
             // Hits matched by more alternatives come first; the hit order breaks ties.
             if (isUnion)
                 collection = collection
-                    .OrderByDescending(n => n.ko)
-                    .ThenBy(n => n, new ai());
+                    .OrderByDescending(n => n.Weight)
+                    .ThenBy(n => n, new SearchHitWeightComparer());
             else
-                collection = collection.OrderBy(n => n, new ai());
+                collection = collection.OrderBy(n => n, new SearchHitWeightComparer());
 
             return collection;
         }
@@ -136,10 +136,10 @@ namespace uStorage
         /// Lower-cases and trims the term, then collects hits from every source; the same item can
         /// appear several times with different weights.
         /// </summary>
-        private List<ag> SearchTerm(string str)
+        private List<SearchHit> SearchTerm(string str)
         {
             // finalizing string
-            var ts = new List<ag>();
+            var ts = new List<SearchHit>();
             str = str
                 .ToLower()
                 .Trim();
@@ -154,19 +154,19 @@ namespace uStorage
                 {
                     ts.AddRange(executor.Library.GetPictures()
                         .Where(ps => ps.SingleTags.Count >= count)
-                        .Select(n => new ag(n)));
+                        .Select(n => new SearchHit(n)));
                 }
                 else if (str[0] == '<')
                 {
                     ts.AddRange(executor.Library.GetPictures()
                         .Where(n => n.Persons.Count >= count)
-                        .Select(n => new ag(n)));
+                        .Select(n => new SearchHit(n)));
                 }
                 else
                 {
                     ts.AddRange(executor.Library.GetPictures()
                         .Where(n => n.MetaDataArray.IPTC_Keywords.Count >= count)
-                        .Select(n => new ag(n)));
+                        .Select(n => new SearchHit(n)));
                 }
             }
 
@@ -176,7 +176,7 @@ namespace uStorage
                     n.Name.ToLower().Contains(str)
                     || n.Description.ToLower().Contains(str)
                     || n.Comment.ToLower().Contains(str))
-                .Select(n => new ag(n)));
+                .Select(n => new SearchHit(n)));
 
             // folders
             ts.AddRange(SearchFolders(executor.Folder_FoldersWithOutProtected(executor.RootFolder).ToArray(), str));
@@ -186,17 +186,17 @@ namespace uStorage
             // weight stored with the index entry.
             ts.AddRange(executor.Library.GetPictures().Where(n =>
                     n.Name.ToLower().Contains(str))
-                .Select(n => new ag(n, 100)));
+                .Select(n => new SearchHit(n, 100)));
 
             ts.AddRange(executor.Library.GetPictures().Where(n =>
                     n.Description.ToLower().Contains(str))
-                .Select(n => new ag(n, 50)));
+                .Select(n => new SearchHit(n, 50)));
 
             // Index ids are kept only if the picture still exists in the library, since First
             // below would throw otherwise.
             ts.AddRange(executor.Library.Index.KeywordPictureIds(str, true)
                 .Where(n => executor.Library.GetPictures().FirstOrDefault(m => m.ID == n) != null)
-                .Select(n => new ag(executor.Library.GetPictures().First(m => m.ID == n), 50)));
+                .Select(n => new SearchHit(executor.Library.GetPictures().First(m => m.ID == n), 50)));
 
 
             var dates = executor.Library.Index.NameIndex.Where(ps => ps.Key.ToLower().IndexOf(str) != -1)
@@ -204,7 +204,7 @@ namespace uStorage
                 .Where(n => executor.Library.GetPictures().FirstOrDefault(m => m.ID == n.Key) != null)
                 .ToList();
             ts.AddRange(dates
-                .Select(n => new ag(executor.Library.GetPictures().First(m => m.ID == n.Key), (int)n.Value)));
+                .Select(n => new SearchHit(executor.Library.GetPictures().First(m => m.ID == n.Key), (int)n.Value)));
 
             // Camera model matching is guarded separately so a failure here logs and lets the
             // remaining sources still contribute.
@@ -212,7 +212,7 @@ namespace uStorage
             {
                 ts.AddRange(executor.Library.GetPictures()
                     .Where(n => n.MetaDataArray.EXIF_CameraModel == str)
-                    .Select(n => new ag(n)));
+                    .Select(n => new SearchHit(n)));
             }
             catch (Exception ex)
             {
@@ -226,7 +226,7 @@ namespace uStorage
                     .Where(n => n.MetaDataArray.EXIF_CameraModel != null &&
                         n.MetaDataArray.EXIF_CameraModel
                         .ToLower().IndexOf(str) != -1)
-                    .Select(n => new ag(n)));
+                    .Select(n => new SearchHit(n)));
             }
             catch (Exception ex)
             {
@@ -234,7 +234,7 @@ namespace uStorage
                 Logger.Append(ex.ToString());
             }
             
-            ts.AddRange(executor.Library.Index.CameraModelPictures(str).Select(n => new ag(n)));
+            ts.AddRange(executor.Library.Index.CameraModelPictures(str).Select(n => new SearchHit(n)));
 
             // Only a four-digit-range year between 1901 and 2099 is treated as a date; the range
             // ends one minute before the next New Year, e.g. 2015 covers 2015-01-01 00:00 to
@@ -246,8 +246,8 @@ namespace uStorage
                     var start = new DateTime(year, 1, 1);
                     var end = new DateTime(year + 1, 1, 1)
                         .AddMinutes(-1);
-                    ts.AddRange(executor.PicturesBetweenDates(start, end).Select(n => new ag(n)));
-                    ts.AddRange(executor.EventSet_GetEventsByDates(executor.EventsSet, start, end).Select(n => new ag(n)));
+                    ts.AddRange(executor.PicturesBetweenDates(start, end).Select(n => new SearchHit(n)));
+                    ts.AddRange(executor.EventSet_GetEventsByDates(executor.EventsSet, start, end).Select(n => new SearchHit(n)));
                 }
             }
             
@@ -262,7 +262,7 @@ namespace uStorage
                     .Where(n => executor.Library.GetPictures().FirstOrDefault(m => m.ID == n) != null)
                     .ToList();
                 ts.AddRange(ids
-                    .Select(n => new ag(executor.Library.GetPictures().First(m => m.ID == n))));
+                    .Select(n => new SearchHit(executor.Library.GetPictures().First(m => m.ID == n))));
             }
 
             // Persons with a null name are skipped; each matching person adds every picture that
@@ -274,7 +274,7 @@ namespace uStorage
                     .ForEach(n =>
                     ts.AddRange(executor.Library.GetPictures()
                     .Where(m => m.SinglePersons != null && m.SinglePersons.Contains(n.ID))
-                    .Select(m => new ag(m)))
+                    .Select(m => new SearchHit(m)))
                     );
             }
             catch (Exception ex)
@@ -296,7 +296,7 @@ namespace uStorage
         /// Terms shorter than five characters return nothing, avoiding holiday lookups for short
         /// fragments.
         /// </summary>
-        private List<ag> SearchHolidays(string sd)
+        private List<SearchHit> SearchHolidays(string sd)
         {
             if (sd.Length >= 5)
             {
@@ -318,24 +318,24 @@ namespace uStorage
                             .Map(years[i], uCoreServices.Settings.ProjectSettings.Family.HolidayFilter, sd);
                         holidayGroups.AddRange(holidays.Values);
                     }
-                    return holidayGroups.SelectMany(n => n).Select(n => new ag(n)).ToList();
+                    return holidayGroups.SelectMany(n => n).Select(n => new SearchHit(n)).ToList();
                 }
             }
-            return new List<ag>();
+            return new List<SearchHit>();
         }
 
         /// <summary>
         /// Walks the folder tree recursively, visiting only children that
         /// Folder_FoldersWithOutProtected returns.
         /// </summary>
-        private List<ag> SearchFolders(IEnumerable<Folder> folders, string str)
+        private List<SearchHit> SearchFolders(IEnumerable<Folder> folders, string str)
         {
-            var collection = new List<ag>();
+            var collection = new List<SearchHit>();
 
             collection.AddRange(folders.Where(n =>
                 n.Name.ToLower().Contains(str) ||
                 n.Name.Contains(str))
-                .Select(n => new ag(n)));
+                .Select(n => new SearchHit(n)));
 
 
             collection.AddRange(folders.SelectMany(n =>
@@ -349,9 +349,9 @@ namespace uStorage
         /// Collects matching albums inside each folder, then recurses into child folders the same
         /// way as SearchFolders.
         /// </summary>
-        private List<ag> SearchAlbums(IEnumerable<Folder> albums, string search)
+        private List<SearchHit> SearchAlbums(IEnumerable<Folder> albums, string search)
         {
-            var collection = new List<ag>();
+            var collection = new List<SearchHit>();
             albums.ForEach(oneAlbum =>
             {
                 Func<AlbumBase, bool> condition = (n) =>
@@ -362,7 +362,7 @@ namespace uStorage
                 // тут поиск по дочерним
                 collection.AddRange(executor.Folder_AlbumsWithOutProtected(oneAlbum)
                     .Where(condition)
-                    .Select(n => new ag(n)));
+                    .Select(n => new SearchHit(n)));
             });
 
             collection.AddRange(albums.SelectMany(n =>
