@@ -1,5 +1,5 @@
 /// <summary>State of a thumbnail entry (ThumbEntry.State).</summary>
-internal enum n
+internal enum ThumbEntryState
 {
     None
 }
