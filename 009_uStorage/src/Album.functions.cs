@@ -42,17 +42,17 @@ namespace uStorage
       Stream ret;
       switch (obj)
       {
-        case Album album: ret = Thumbnails_AlbumGet(album as Album); break;
-        case WebAlbum web_album: ret = Thumbnails_AlbumGet(web_album as WebAlbum); break;
-        case SmartAlbum smart_album: ret = Thumbnails_AlbumGet(smart_album as SmartAlbum); break;
+        case Album album: ret = Thumbnails_AlbumGet(album); break;
+        case WebAlbum web_album: ret = Thumbnails_AlbumGet(web_album); break;
+        case SmartAlbum smart_album: ret = Thumbnails_AlbumGet(smart_album); break;
         case CalendarYearQueryAlbum year: ret = Thumbnails_CalendarGet(year); break;
         case CalendarMonthQueryAlbum month: ret = Thumbnails_CalendarGet(month); break;
-        case Event event_object: ret = Thumbnails_EventGet(event_object as Event); break;
+        case Event event_object: ret = Thumbnails_EventGet(event_object); break;
         case PictureFile photo_file: ret = Thumbnails_FileGet(photo_file.ObjID); break;
-        case TrashObject trash_object: ret = Thumbnails_TrashObjectGet(trash_object as TrashObject); break;
-        case Folder fold: ret = Thumbnails_FolderGet(fold as Folder); break;
+        case TrashObject trash_object: ret = Thumbnails_TrashObjectGet(trash_object); break;
+        case Folder fold: ret = Thumbnails_FolderGet(fold); break;
         case Face faceFile: ret = Thumbnails_FaceGet(faceFile.ObjID); break;
-        case Person person: ret = Thumbnails_PersonGet(person as Person); break;
+        case Person person: ret = Thumbnails_PersonGet(person); break;
         case FaceViewModel markedFace: ret = Thumbnails_FaceGet(markedFace.Face.ObjID); break;
         case HolidayAlbum album: ret = Thumbnails_FileGet(album.CoverFileId); break;
         default: ret = null; break;
@@ -277,7 +277,7 @@ namespace uStorage
           InstanceExecutor_PictureFile_DeleteFilePermanently(super_file);
       }
 
-      Executor_RemoveHolidayEventThumbAlbum((DbPhysical)owner);
+      Executor_RemoveHolidayEventThumbAlbum(owner);
     }
 
     private void Executer_RemoveHolidayEntity(Folder folder)
@@ -298,7 +298,7 @@ namespace uStorage
             InstanceExecutor_PictureFile_MarkDeleted(file);
       }
 
-      Executor_RemoveHolidayEventThumbAlbum((DbPhysical)owner, owner.Type);
+      Executor_RemoveHolidayEventThumbAlbum(owner, owner.Type);
     }
 
     private void Executer_RemoveHolidayFolderThumbAlbum(Folder folder)

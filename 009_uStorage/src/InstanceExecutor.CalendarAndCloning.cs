@@ -202,7 +202,7 @@ public partial class InstanceExecutor
         var dbWithoutTrash = Filter_RemovedTrashedFiles(Library.Index.PictureFiles.Values.Where(x => !closedPictures.Contains(x)));
         {
             // The cast throws if an element is not a PictureFile.
-            var onlyPictures = dbWithoutTrash.Where(x => !((PictureFile)x).IsVideo).ToList();
+            var onlyPictures = dbWithoutTrash.Where(x => !x.IsVideo).ToList();
             MediaTypesCache[CollectionType.OwnPictures] = dbWithoutTrash.Count(x => !closedPictures.Contains(x));
             MediaTypesCache[CollectionType.Movies] = dbWithoutTrash.Count(x => closedPictures.Contains(x));
             MediaTypesCache[CollectionType.OwnPicturesFlash] = dbWithoutTrash.Count(x => !closedPictures.Contains(x));

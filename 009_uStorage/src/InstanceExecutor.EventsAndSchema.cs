@@ -232,7 +232,7 @@ namespace uStorage
         /// </summary>
         public Event EventSet_GetEventOfFile(PictureFile file)
              => Library.Index.PictureFileLinks.Where(p => p.Key.A == file.ID)
-                    .Select(p => (DbBase)Obj(p.Key.B))
+                    .Select(p => Obj(p.Key.B))
                     .Where(p => p is Event)
                     .FirstOrDefault() as Event;
 

@@ -57,34 +57,34 @@ namespace uStorage
                             // The Album branch uses ordinal, case-sensitive matching on the raw
                             // argument, unlike the Title or Filename branch, which lower-cases
                             // both sides.
-                            result = sourceList.Where(b => b.name != null && b.name.Contains((string)condition.argument1.Value));
+                            result = sourceList.Where(b => b.name != null && b.name.Contains(condition.argument1.Value));
                         }
 
                         if (condition.operation == SAOperation.DoesNotContain)
                         {
                             // A null album name counts as not containing the text, so unnamed
                             // albums join the DoesNotContain and IsNot results.
-                            result = sourceList.Where(b => b.name == null ? true : !b.name.Contains((string)condition.argument1.Value));
+                            result = sourceList.Where(b => b.name == null ? true : !b.name.Contains(condition.argument1.Value));
                         }
 
                         if (condition.operation == SAOperation.EndsWith)
                         {
-                            result = sourceList.Where(b => b.name == null ? false : b.name.EndsWith((string)condition.argument1.Value));
+                            result = sourceList.Where(b => b.name == null ? false : b.name.EndsWith(condition.argument1.Value));
                         }
 
                         if (condition.operation == SAOperation.StartsWith)
                         {
-                            result = sourceList.Where(b => b.name == null ? false : b.name.StartsWith((string)condition.argument1.Value));
+                            result = sourceList.Where(b => b.name == null ? false : b.name.StartsWith(condition.argument1.Value));
                         }
 
                         if (condition.operation == SAOperation.Is)
                         {
-                            result = sourceList.Where(b => b.name == null ? false : b.name == (string)condition.argument1.Value);
+                            result = sourceList.Where(b => b.name == null ? false : b.name == condition.argument1.Value);
                         }
 
                         if (condition.operation == SAOperation.IsNot)
                         {
-                            result = sourceList.Where(b => b.name == null ? true : b.name != (string)condition.argument1.Value);
+                            result = sourceList.Where(b => b.name == null ? true : b.name != condition.argument1.Value);
                         }
 
                         if (result is not null)
@@ -106,9 +106,9 @@ namespace uStorage
                             // case-sensitively. Tags are matched only as a whole entry against the
                             // lower-cased text, and person names by a case-insensitive substring.
                             // A picture qualifies if any one of these fields matches.
-                            content = FilesWithOutProtected().Where(b => (b.Name != null && ((string)b.Name).Contains(value) ||
-                                                        b.Description != null && ((string)b.Description).Contains(value) ||
-                                                        b.StringFileSecondPath != null && ((string)b.StringFileSecondPath).Contains(value) ||
+                            content = FilesWithOutProtected().Where(b => (b.Name != null && b.Name.Contains(value) ||
+                                                        b.Description != null && b.Description.Contains(value) ||
+                                                        b.StringFileSecondPath != null && b.StringFileSecondPath.Contains(value) ||
                                                         (b.FullFilePath?.ToString() != null && b.FullFilePath.ToString().Contains(value))||
                                                         b.MetaDataArray.IPTC_Keywords.Contains(value.ToLower())||
                                                         b.PersonTags.Any(c=>c!=null && c.Name.ToLower().Contains(value.ToLower()))
@@ -119,9 +119,9 @@ namespace uStorage
                         {
                             // Tags and person names are tested the same way as in the Contains
                             // branch, and a null path is guarded the same way.
-                            content = FilesWithOutProtected().Where(b => (b.Name is null || ((string)b.Name).Contains(value) == false) &&
-                                                        (b.Description is null || ((string)b.Description).Contains(value) == false )&&
-                                                        (b.StringFileSecondPath is null || ((string)b.StringFileSecondPath).Contains(value) == false) &&
+                            content = FilesWithOutProtected().Where(b => (b.Name is null || b.Name.Contains(value) == false) &&
+                                                        (b.Description is null || b.Description.Contains(value) == false )&&
+                                                        (b.StringFileSecondPath is null || b.StringFileSecondPath.Contains(value) == false) &&
                                                         (b.FullFilePath?.ToString() is null || b.FullFilePath.ToString().Contains(value) == false)&&
                                                         ! b.MetaDataArray.IPTC_Keywords.Contains(value.ToLower())&&
                                                         b.PersonTags.All(c=>c is null || c.Name.ToLower().Contains(value.ToLower()) == false)
@@ -133,7 +133,7 @@ namespace uStorage
                         // Both the search text and each field are lower-cased, so all six
                         // operations here are case-insensitive. Is and IsNot compare whole
                         // lower-cased strings.
-                        string value = ((string)condition.argument1.Value).ToLower();
+                        string value = condition.argument1.Value.ToLower();
 
                         IEnumerable<KeyValuePair<PictureFile, string>> sourceList = null;
                         // A null field becomes an empty string. So DoesNotContain and IsNot match
@@ -146,7 +146,7 @@ namespace uStorage
                         if (condition.attribute == SAAttribute.FilePath)
                             sourceList = DB.Instance.GetPictures().Select(a => new KeyValuePair<PictureFile, string>(a, a.FullFilePath.ToString() is not null ? a.FullFilePath.ToString().ToLower() : string.Empty));
                         if (condition.attribute == SAAttribute.Title)
-                            sourceList = DB.Instance.GetPictures().Select(a => new KeyValuePair<PictureFile, string>(a, a.Name is null ? string.Empty : ((string)a.Name).ToLower()));
+                            sourceList = DB.Instance.GetPictures().Select(a => new KeyValuePair<PictureFile, string>(a, a.Name is null ? string.Empty : a.Name.ToLower()));
 
                         if (condition.operation == SAOperation.Contains)
                         {
@@ -592,32 +592,32 @@ namespace uStorage
 
                         if (condition.operation == SAOperation.Contains)
                         {
-                            targetList = EventSet_Events(EventsSet).Where(b => b.name is not null && ((string)b.name).Contains((string)condition.argument1.Value)).ToList();
+                            targetList = EventSet_Events(EventsSet).Where(b => b.name is not null && b.name.Contains(condition.argument1.Value)).ToList();
                         }
 
                         if (condition.operation == SAOperation.DoesNotContain)
                         {
-                            targetList = EventSet_Events(EventsSet).Where(b => b.name is null || ((string)b.name).Contains((string)condition.argument1.Value) == false).ToList();
+                            targetList = EventSet_Events(EventsSet).Where(b => b.name is null || b.name.Contains(condition.argument1.Value) == false).ToList();
                         }
 
                         if (condition.operation == SAOperation.EndsWith)
                         {
-                            targetList = EventSet_Events(EventsSet).Where(b => b.name is not null && ((string)b.name).EndsWith((string)condition.argument1.Value)).ToList();
+                            targetList = EventSet_Events(EventsSet).Where(b => b.name is not null && b.name.EndsWith(condition.argument1.Value)).ToList();
                         }
 
                         if (condition.operation == SAOperation.StartsWith)
                         {
-                            targetList = EventSet_Events(EventsSet).Where(b => b.name is not null && ((string)b.name).StartsWith((string)condition.argument1.Value)).ToList();
+                            targetList = EventSet_Events(EventsSet).Where(b => b.name is not null && b.name.StartsWith(condition.argument1.Value)).ToList();
                         }
 
                         if (condition.operation == SAOperation.Is)
                         {
-                            targetList = EventSet_Events(EventsSet).Where(b => b.name is not null && ((string)b.name).Equals((string)condition.argument1.Value)).ToList();
+                            targetList = EventSet_Events(EventsSet).Where(b => b.name is not null && b.name.Equals(condition.argument1.Value)).ToList();
                         }
 
                         if (condition.operation == SAOperation.IsNot)
                         {
-                            targetList = EventSet_Events(EventsSet).Where(b => b.name is null || ((string)b.name).Equals((string)condition.argument1.Value) == false).ToList();
+                            targetList = EventSet_Events(EventsSet).Where(b => b.name is null || b.name.Equals(condition.argument1.Value) == false).ToList();
                         }
 
                         // Matching events are treated as albums and their pictures are flattened.
@@ -636,7 +636,7 @@ namespace uStorage
                                 // With no keyword given, Is selects index entries whose keyword
                                 // list is null or empty. It reads DB.Instance.Index.Pictures, not
                                 // the keyword index.
-                                targetList = DB.Instance.Index.PictureFiles.Values.Where(a => a.MetaDataArray.IPTC_Keywords == null || ((List<string>)a.MetaDataArray.IPTC_Keywords).Count == 0).Select(c => c.ID);
+                                targetList = DB.Instance.Index.PictureFiles.Values.Where(a => a.MetaDataArray.IPTC_Keywords == null || a.MetaDataArray.IPTC_Keywords.Count == 0).Select(c => c.ID);
                             }
                             else
                             {
@@ -727,7 +727,7 @@ namespace uStorage
                             {
                                 // Person names are compared case-sensitively for Is and IsNot, but
                                 // lower-cased for Contains, StartsWith and EndsWith.
-                                picFilesId = PersonTags.Where(a => a is not null && a.Name == (string)condition.argument1.Value);
+                                picFilesId = PersonTags.Where(a => a is not null && a.Name == condition.argument1.Value);
                             }
                         }
 
@@ -739,19 +739,19 @@ namespace uStorage
                             }
                             else
                             {
-                                picFilesId = PersonTags.Where(a => a is not null && a.Name != (string)condition.argument1.Value);
+                                picFilesId = PersonTags.Where(a => a is not null && a.Name != condition.argument1.Value);
                             }
                         }
 
                         if (condition.operation == SAOperation.Contains)
                         {
-                            var strVal = ((string)condition.argument1.Value).ToLower();
+                            var strVal = condition.argument1.Value.ToLower();
                             picFilesId = PersonTags.Where(a => a.Name is not null && a.Name.ToLower().Contains(strVal));
                         }
 
                         if (condition.operation == SAOperation.DoesNotContain)
                         {
-                            var strVal = ((string)condition.argument1.Value).ToLower();
+                            var strVal = condition.argument1.Value.ToLower();
                             // This starts with no persons, so the face loop adds nothing. The
                             // later RemoveAll then works on an empty list and the result is always
                             // empty.
@@ -760,13 +760,13 @@ namespace uStorage
 
                         if (condition.operation == SAOperation.EndsWith)
                         {
-                            var strVal = ((string)condition.argument1.Value).ToLower();
+                            var strVal = condition.argument1.Value.ToLower();
                             picFilesId = PersonTags.Where(a => a.Name is not null && a.Name.ToLower().EndsWith(strVal));
                         }
 
                         if (condition.operation == SAOperation.StartsWith)
                         {
-                            var strVal = ((string)condition.argument1.Value).ToLower();
+                            var strVal = condition.argument1.Value.ToLower();
                             picFilesId = PersonTags.Where(a => a.Name is not null && a.Name.ToLower().StartsWith(strVal));
                         }
 
@@ -781,13 +781,13 @@ namespace uStorage
                         if (condition.operation == SAOperation.IsNot)
                         {
                             if(condition.argument1 is not FaceUnnamedValue)
-                                ids.RemoveAll(picture => picture.PersonTags.Any(c => c is not null && c.Name == (string)condition.argument1.Value)
+                                ids.RemoveAll(picture => picture.PersonTags.Any(c => c is not null && c.Name == condition.argument1.Value)
                                 );
                         }
 
                         if (condition.operation == SAOperation.DoesNotContain)
                         {
-                            var strVal = ((string)condition.argument1.Value).ToLower();
+                            var strVal = condition.argument1.Value.ToLower();
                             ids.RemoveAll(a =>
                                 a.PersonTags.Any(c => c is not null && c.Name is not null
                                 && c.Name.ToLower().Contains(strVal))

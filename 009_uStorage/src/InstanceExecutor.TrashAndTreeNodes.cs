@@ -169,7 +169,7 @@ namespace uStorage
             }
             // Live and smart albums in the restored set have their filter collections updated.
             // Distinct keeps each album from being processed twice.
-            restoreByEvent.Select(t => (DbBase)Obj(t.DeletedObjectID)).Where(t => t is LiveAlbum || t is SmartAlbum)
+            restoreByEvent.Select(t => Obj(t.DeletedObjectID)).Where(t => t is LiveAlbum || t is SmartAlbum)
                 .Distinct().ForEach(t => UpdateLiveSmartFilterCollectionTrashObject(t));
             // Every trash record passed in is deleted once its item is restored, whatever path it
             // took.
@@ -178,7 +178,7 @@ namespace uStorage
         }
         private uStorage.Data.Folder FindFolderOrParentOrRoot(uStorage.Data.Folder folder)
         {
-            if (GetDelObjects().Contains((IThumbObject)folder))
+            if (GetDelObjects().Contains(folder))
                 return RootFolder;
             else
                 return folder;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 sealed class ThumbEntryComparer:System.Collections.Generic.IEqualityComparer<ThumbEntry>{public ThumbEntryComparer(){}
   public bool Equals(ThumbEntry x, ThumbEntry y) {
-if ((object)x==(object)y) {
+if (x==y) {
 return true; 
 }
 if (x==null||y==null) {

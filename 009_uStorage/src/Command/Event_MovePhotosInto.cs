@@ -30,12 +30,12 @@ namespace uStorage.Command
                     if(parent is Event)
                     {
                         // Removes only this photo from the old event, one file at a time.
-                        executor.linkManager.RemoveFromParent(new List<PictureFile>() { item }, (PictureFileParent)(Event)parent);
+                        executor.linkManager.RemoveFromParent(new List<PictureFile>() { item }, (Event)parent);
                         executor.Event_RecalcDates((Event)parent);
                     }
                 }
                 executor.PictureFile_SetTag(item, false);
-                executor.linkManager.AddToParent(item, (PictureFileParent)GetEvent(args[0]));
+                executor.linkManager.AddToParent(item, GetEvent(args[0]));
             }
             executor.Event_RecalcDates(GetEvent(args[0]));
         }

@@ -14,7 +14,7 @@ namespace uStorage.Command
             var a = executor.Obj((int)args[0]) as Person;
             var cover = executor.Obj((int)args[1]) as Face;
             // Passes the face's ID as the chosen cover.
-            executor.Faces_PersonEnsureCover(a, (int)cover.ID);
+            executor.Faces_PersonEnsureCover(a, cover.ID);
         }
     }
 }

@@ -402,7 +402,7 @@ namespace uStorage.Data
             // grows with the face count (capped at 5), plus terms per face. With no faces it gives
             // 0^0.5+0+0=0.
             return Math.Pow(MetaDataArray.Faces.OrderByDescending(b => b.Width * 3 + b.Height).Take(5).Sum(b => (0.5 + (b.Width + b.Height) * 0.8) * 20) * 17d, 0.5 + Math.Pow(Math.Min(5 , MetaDataArray.Faces.Count) * 0.85, 1.6))
-                   + Math.Pow(Math.Min((float)MetaDataArray.Faces.Count, 6f), 1.5) * 6d
+                   + Math.Pow(Math.Min(MetaDataArray.Faces.Count, 6f), 1.5) * 6d
                    + MetaDataArray.Faces.Count * 35;
         }
 
