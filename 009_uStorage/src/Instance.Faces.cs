@@ -17,14 +17,12 @@ namespace uStorage
             // Picks the cover candidate: lowest face state first, then the larger side, then the
             // smaller stored width (height if width is null, else 1), then higher confidence, then
             // face type. Returns null when the person has no faces.
-            var longestFace = Faces_PersonGetAllFaces(model, false).OrderBy(x => x.DB_FaceState)
+            return Faces_PersonGetAllFaces(model, false).OrderBy(x => x.DB_FaceState)
                 .ThenByDescending(y => Math.Max(y.Width, y.Height))
                 .ThenBy(y => y.W?? y.H ?? 1)
                 .ThenByDescending(z => z.RecognitionConfidence)
                 .ThenBy(z => z.FaceType)
                 .FirstOrDefault<FaceViewModel>();
-
-            return longestFace;
         }
 
         public bool Faces_RenameFaceToNew(Face face, string newName)

@@ -15,8 +15,7 @@ namespace uStorage.Command
 		internal override void ExecuteCore()
 		{
 			// Builds a new file from the file info and returns it.
-			var t=Fabric.ConstructPictureFile().Init(args[0] as FileInfoExt);
-			returnValue=t;
+			returnValue=Fabric.ConstructPictureFile().Init(args[0] as FileInfoExt);
 		}
 	}
 }

@@ -14,8 +14,7 @@ namespace uStorage.Command
         internal override void ExecuteCore()
         {
             // Builds the video object from the file info; the result is returned.
-            VideoFile file = (VideoFile)Fabric.ConstructVideoFile().Init(args[0] as FileInfoExt);
-            returnValue = file;
+            returnValue = (VideoFile)Fabric.ConstructVideoFile().Init(args[0] as FileInfoExt);
         }
     }
 }
