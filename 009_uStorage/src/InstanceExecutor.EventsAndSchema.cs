@@ -367,7 +367,7 @@ namespace uStorage
             {
                 var delFiles = new List<string>();
 
-                // Drops path entries that point to a file id no longer held in ir.
+                // Drops path entries that point to a file id no longer held in PictureFiles.
                 foreach (var filepath in _library.Index.IdsByKey.Keys)
                 {
                     if (!_library.Index.PictureFiles.ContainsKey(_library.Index.IdsByKey[filepath]))
@@ -491,7 +491,7 @@ namespace uStorage
 
         void Trash_RemoveOrphans()
         {
-            // ToList takes a snapshot, because trash entries are removed from yf during the loop.
+            // ToList takes a snapshot, because trash entries are removed from _library.Records during the loop.
             foreach (var trashCan in Trash_GetAllTrashObjects().ToList())
             {
                 // A trash entry is dropped when its deleted object exists in neither the object

@@ -97,7 +97,7 @@ namespace uStorage
             if (nested)
             {
                 // The key is lowercased and stripped of surrounding backslashes to match the form
-                // of the keys in je.
+                // of the keys in IdsByName.
                 string searchText = node.Object.ToString().ToLowerInvariant().Trim('\\');
                 IEnumerable<FirstPath> temp = Library.Index.IdsByName.Where(x =>
                 {

@@ -555,7 +555,7 @@ namespace uStorage
 
             foreach (var p in _library.Index.PictureFiles.Values)
             {
-                // A picture is placed only under the FirstPath returned by uf(); pictures whose
+                // A picture is placed only under the FirstPath returned by GetFirstPath(); pictures whose
                 // FirstPath is not a key are dropped.
                 if (!closedFilesIDs.ContainsKey(p.ID) && pics_paths.ContainsKey(p.GetFirstPath()))
                     pics_paths[p.GetFirstPath()].Add(p);

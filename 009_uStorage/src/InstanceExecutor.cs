@@ -159,7 +159,7 @@ public partial class InstanceExecutor
 
     /// <summary>
     /// Lowercases the path for lookup and returns null for an unknown path; a path key whose id is
-    /// missing from ir throws.
+    /// missing from PictureFiles throws.
     /// </summary>
     public PictureFile GetPictureFileByPath(string path) => !_library.Index.IdsByKey.ContainsKey(path.ToLower())
         ? null
@@ -250,7 +250,7 @@ public partial class InstanceExecutor
 
     /// <summary>
     /// Order matters: faces are deleted while each file still lists them, then the files are
-    /// unflagged, their links and objects dropped, and only then their vq collections cleared. With
+    /// unflagged, their links and objects dropped, and only then their Faces collections cleared. With
     /// needDrop each file is first passed to Del_Ndx_PictureFileObject.
     /// </summary>
     internal void DeleteFiles(IEnumerable<PictureFile> aProcessed, bool softMode, bool needDrop)

@@ -70,7 +70,7 @@ public partial class InstanceExecutor
         foreach (var person in Library.Index.Persons.Values)
             person.Faces.RemoveWhere(i => !Library.Index.Faces.ContainsKey(i));
 
-        // Drops entries of ja whose value is a known picture that is still unprocessed.
+        // Drops entries of IdsByKey whose value is a known picture that is still unprocessed.
         // Faces_GetAllNotProcessedFiles is called again for each entry, so the cost grows with
         // both counts.
         Library.Index.IdsByKey

@@ -12,7 +12,7 @@ namespace uStorage.Command
 
         internal override void ExecuteCore()
         {
-            // The int overload of tk takes the increase value.
+            // The int overload of SetLastUpdateIncrease takes the increase value.
             GetLiveAlbum(args[0]).SetLastUpdateIncrease((int)args[1]);
         }
     }
