@@ -356,8 +356,8 @@ namespace uStorage
     {
       // A deleted event leaves the events set and the last import; its trash entry points to the
       // events set as parent.
-      linkManager.EntityVessel_Add(@event, EventsSet);
-      linkManager.EntityVessel_Add(@event, LastImport);
+      linkManager.RemoveFromContainers(@event, EventsSet);
+      linkManager.RemoveFromContainers(@event, LastImport);
 
       var trash = Fabric.ConstructTrashObject();
       trash.DeletedObjectID = @event.ObjID;
@@ -393,7 +393,7 @@ namespace uStorage
     private void InstanceExecutor_MarkDeletedFolder(Folder folder)
     {
       var parent = Folder_GetParent(folder);
-      linkManager.EntityVessel_Add(folder);
+      linkManager.RemoveFromContainers(folder);
 
       var trash = Fabric.ConstructTrashObject();
       trash.DeletedObjectID = folder.ObjID;

@@ -142,7 +142,7 @@ namespace uStorage
             eventsForRemove.ForEach(p => Event_RecalcDates(p));
 
             // The event is added to EventsSet only after its dates are set.
-            linkManager.Game_Add(actualEvetn, EventsSet);
+            linkManager.LinkEventToSet(actualEvetn, EventsSet);
 
             Event_RebuildCoverAndDates(actualEvetn);
 
@@ -171,8 +171,8 @@ namespace uStorage
             // pointing at them.
             foreach (var delEvenet in events)
             {
-                linkManager.Game_Remove(delEvenet, EventsSet);
-                linkManager.Game_Remove(delEvenet, LastImport);
+                linkManager.UnlinkEventFromSet(delEvenet, EventsSet);
+                linkManager.UnlinkEventFromSet(delEvenet, LastImport);
             }
 
             // Recalculating after the merge gives newEvent the combined date range and file
@@ -197,8 +197,8 @@ namespace uStorage
                 _library.Index.PictureFileLinks.TryAdd(new Link_PictureFile_To_Parent(link.Key.A, album.ID), 0);
             }            
 
-            linkManager.Game_Remove(newEvent, EventsSet);
-            linkManager.Game_Remove(newEvent, LastImport);
+            linkManager.UnlinkEventFromSet(newEvent, EventsSet);
+            linkManager.UnlinkEventFromSet(newEvent, LastImport);
         }
         /// <summary>
         /// возвращает события из множеств EventSet

@@ -55,23 +55,23 @@ namespace uStorage
         }
 
         /// <summary>Takes the event out of the set.</summary>
-        internal void RemoveFromSet(Event ev, EventSet set) => Game_Remove(ev, set);
+        internal void RemoveFromSet(Event ev, EventSet set) => UnlinkEventFromSet(ev, set);
 
         /// <summary>Puts the events into the set.</summary>
-        internal void AddToSet(List<Event> events, EventSet set) => events.ForEach(e => Game_Add(e, set));
+        internal void AddToSet(List<Event> events, EventSet set) => events.ForEach(e => LinkEventToSet(e, set));
 
         /// <summary>Puts the event into the set.</summary>
-        internal void AddToSet(Event ev, EventSet set) => Game_Add(ev, set);
+        internal void AddToSet(Event ev, EventSet set) => LinkEventToSet(ev, set);
 
         /// <summary>Links the event to the set, once.</summary>
-        internal void Game_Add(Event ev, EventSet set)
+        internal void LinkEventToSet(Event ev, EventSet set)
         {
             if (ev == null || set == null) return;
             if (!library.Links.Any(l => l.Type == LinkType.Event_To_EventSet && l.A == ev.ID && l.B == set.ID))
                 library.Links.Add(new Link_Event_To_EventSet(ev, set));
         }
 
-        internal void Game_Remove(Event ev, EventSet set)
+        internal void UnlinkEventFromSet(Event ev, EventSet set)
         {
             if (ev == null || set == null) return;
             library.Links.RemoveAll(l => l.Type == LinkType.Event_To_EventSet && l.A == ev.ID && l.B == set.ID);
@@ -120,9 +120,9 @@ namespace uStorage
         /// Takes a deleted object out of the containers that list it: an event out of the set, a
         /// folder out of its parent folder. The trash record keeps where it was.
         /// </summary>
-        internal void EntityVessel_Add(Event ev, EventSet set) => Game_Remove(ev, set);
+        internal void RemoveFromContainers(Event ev, EventSet set) => UnlinkEventFromSet(ev, set);
 
-        internal void EntityVessel_Add(Folder folder) =>
+        internal void RemoveFromContainers(Folder folder) =>
             library.Links.RemoveAll(l => l.Type == LinkType.FolderA_Inside_FolderB && l.A == folder.ID);
     }
 }
