@@ -530,7 +530,7 @@ namespace uStorage
       ResetCache();
     }
 
-    internal void InstanceExecutor_EntityVessel_MarkDeletedPermanently(AlbumBase album)
+    internal void InstanceExecutor_Album_MarkDeletedPermanently(AlbumBase album)
     {
       if (album is PictureFileParent)
       {
