@@ -463,7 +463,7 @@ namespace uStorage
         DeleteFiles(files_to_trash, false, true);
       }
 
-      // Drops every vessel entry whose ParentID is one of the purged deleted objects, so children
+      // Drops every trash entry whose ParentID is one of the purged deleted objects, so children
       // of a purged parent do not stay behind.
       _library.Records.RemoveAll(
           f =>
@@ -535,7 +535,7 @@ namespace uStorage
       if (album is PictureFileParent)
       {
         // Only PictureFileParent albums own file links; other albums are just removed from the
-        // vessel and from folder links.
+        // records and from folder links.
         _library.Index.PictureFileLinks.Where(link => link.Key.B == album.ObjID).ToList().ForEach(link => _library.Index.PictureFileLinks.TryRemove(link.Key, out _));
       }
       _library.Records.Remove(album.ObjID);
