@@ -289,7 +289,7 @@ namespace uStorage
 				keywordsTextCache.Remove(obj);
 		}
 
-		internal void XetKeyword(PictureFile obj, string value)
+		internal void RemoveKeyword(PictureFile obj, string value)
 		{
 			if (obj.MetaDataArray.IPTC_Keywords.Contains(value))
 			{
@@ -307,9 +307,9 @@ namespace uStorage
 			{
 				// The old keyword is removed from the list and the index first. The new value may
 				// then split into several keywords.
-				XetKeyword(obj, oldvalue);
+				RemoveKeyword(obj, oldvalue);
 
-				AddKeyword(obj, newValue, out var hl);
+				AddKeyword(obj, newValue, out var doWrite);
 			}
 
 			// The keywordsTextCache entry is dropped even when oldvalue was not present.

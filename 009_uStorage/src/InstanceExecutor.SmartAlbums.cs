@@ -802,47 +802,47 @@ namespace uStorage
                         {
                             // Each flag kind tests argument1 with its own is check, so exactly one
                             // of these blocks applies for a given value type.
-                            var bbb = GetContentOfTaggedAlbum();
+                            var taggedFiles = GetContentOfTaggedAlbum();
                             if (condition.operation == SAOperation.Is)
                             {
-                                content = bbb;
+                                content = taggedFiles;
                             }
 
                             if (condition.operation == SAOperation.IsNot)
                             {
                                 // The complement is taken against all pictures, so IsNot includes
                                 // pictures the flagged album does not hold.
-                                content = DB.Instance.GetPictures().Except(bbb);
+                                content = DB.Instance.GetPictures().Except(taggedFiles);
                             }
 
                         }
 
                         if (condition.argument1 is PhotoGPSTaggedValue)
                         {
-                            var bbb = GetContentOfGPSTaggedAlbum();
+                            var gpsTaggedFiles = GetContentOfGPSTaggedAlbum();
                             if (condition.operation == SAOperation.Is)
                             {
-                                content = bbb;
+                                content = gpsTaggedFiles;
                             }
 
                             if (condition.operation == SAOperation.IsNot)
                             {
-                                content = DB.Instance.GetPictures().Except(bbb);
+                                content = DB.Instance.GetPictures().Except(gpsTaggedFiles);
                             }
                         }
 
                         // FAVORITED
                         if (condition.argument1 is PhotoFavoritedValue)
                         {
-                            var bbb = GetContentOfFavouritesAlbum();
+                            var favouriteFiles = GetContentOfFavouritesAlbum();
                             if (condition.operation == SAOperation.Is)
                             {
-                                content = bbb;
+                                content = favouriteFiles;
                             }
 
                             if (condition.operation == SAOperation.IsNot)
                             {
-                                content = DB.Instance.GetPictures().Except(bbb);
+                                content = DB.Instance.GetPictures().Except(favouriteFiles);
                             }
                         }
 

@@ -13,7 +13,7 @@ namespace uStorage.Command
         }
         internal override void ExecuteCore()
         {
-            executor.XetKeyword(executor.Obj((int)args[0]) as PictureFile, (string)args[1]);
+            executor.RemoveKeyword(executor.Obj((int)args[0]) as PictureFile, (string)args[1]);
         }
     }
 }
