@@ -9,7 +9,7 @@ public partial class Derivatives2
 	/// <summary>
 	/// The single-channel base intensity built by XMImageCalcBuffers (its pBaseIntensity).
 	/// </summary>
-	internal IppImage amu => mSrcDeriv2!;
+	internal IppImage BaseIntensity => mSrcDeriv2!;
 
 	/// <summary>
 	/// Second SolneVo pass over the convolved output: refines it from the derivative buffers, the

@@ -669,7 +669,7 @@ public class ResizedBitmap : ChainedBitmap
             // Copies the single-channel output of Derivatives2 into channel 3 (the fourth float,
             // byte offset 12) of each pixel across the bordered image, so the later passes see it
             // alongside the colour.
-            IPP.Copy_32f_C1C4R(pipe.amu.Buffer, pipe.amu.Stride, imgIn.Buffer + 3 * 4, imgIn.Stride, bmpBounds);
+            IPP.Copy_32f_C1C4R(pipe.BaseIntensity.Buffer, pipe.BaseIntensity.Stride, imgIn.Buffer + 3 * 4, imgIn.Stride, bmpBounds);
 
             SSE.XMImageResizeConvFilter_Rgb128F_SSE2(imgIn.Buffer, imgIn.Stride, buffer, stride,
                                                      ref srcRect1, ref sourceRect, borderU, borderCount,
