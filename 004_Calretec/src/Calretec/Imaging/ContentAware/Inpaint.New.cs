@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 using System.Windows;
-using ab = Calretec.Imaging.ContentAware.Optimizer.ImageOperationsNew;
+using Calretec.Imaging.ContentAware.Optimizer;
 
 namespace Calretec.Imaging.ContentAware
 {
@@ -91,13 +91,13 @@ namespace Calretec.Imaging.ContentAware
 			// The coarsest level starts as an unmasked copy, so every pixel can serve as a
 			// starting match.
 			MaskedImageNew current = source.CopyUnmasked();
-			ab validation = null;
+			ImageOperationsNew validation = null;
 			int done = 0;
 			for (i = this.pyramid.Count - 1; i > 0; i--)
 			{
 				Stopwatch stopwatch2 = new Stopwatch();
 				stopwatch2.Start();
-				ab levelValidation = new ab(current, this.pyramid[i], size);
+				ImageOperationsNew levelValidation = new ImageOperationsNew(current, this.pyramid[i], size);
 				// The first level is set up from scratch; each later level is built from the
 				// previous level's result.
 				validation = ((validation == null) ? levelValidation.Calculate() : levelValidation.Calculate(validation));
@@ -131,7 +131,7 @@ namespace Calretec.Imaging.ContentAware
 		/// resizes the result to the next finer level's size; the earlier passes refine a copy at
 		/// the same size.
 		/// </summary>
-		private MaskedImageNew Upscale(int i, ab validation)
+		private MaskedImageNew Upscale(int i, ImageOperationsNew validation)
 		{
 			int size = Math.Min(2 * i, 4);
 			int level = Math.Min(5, i);
