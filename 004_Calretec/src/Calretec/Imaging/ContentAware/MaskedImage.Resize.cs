@@ -6,12 +6,12 @@ namespace Calretec.Imaging.ContentAware
 	/// <summary>
 	/// Resampling of the managed pixel arrays of the content-aware fill (called by MaskedImage.Resize).
 	/// </summary>
-	internal static class af
+	internal static class PixelArray
 	{
-		internal static class im
+		internal static class Bilinear
 		{
 			/// <summary>Bilinear resize of an [x, y] pixel array to width x height.</summary>
-			internal static Bgra8[,] ip(Bgra8[,] image, int width, int height)
+			internal static Bgra8[,] Resize(Bgra8[,] image, int width, int height)
 			{
 				int srcWidth = image.GetLength(0);
 				int srcHeight = image.GetLength(1);

@@ -161,7 +161,7 @@ namespace Calretec.Imaging.ContentAware
 
 		internal MaskedImage Resize(int width, int height)
 		{
-			return new MaskedImage(af.im.ip(this.Image, width, height), new bool[width, height]);
+			return new MaskedImage(PixelArray.Bilinear.Resize(this.Image, width, height), new bool[width, height]);
 		}
 	}
 }
