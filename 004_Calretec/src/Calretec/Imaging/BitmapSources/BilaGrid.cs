@@ -49,9 +49,9 @@ namespace Calretec.Imaging.BitmapSources
 
             // The larger of the two ratios keeps both axes inside the grid. For example a 1001 by
             // 501 image on 10 by 10 cells gives max(50, 100) = 100.
-            SigmaS = Math.Max((float)(Height - 1) / (float)SizeY, (float)(Width - 1) / (float)SizeX);
+            SigmaS = Math.Max((Height - 1) / (float)SizeY, (Width - 1) / (float)SizeX);
             // With SizeZ = 10, each intensity cell spans 0.1.
-            SigmaR = 1.0f / (float)SizeZ; // we use normalized range [0, 1]
+            SigmaR = 1.0f / SizeZ; // we use normalized range [0, 1]
 
             // A binomial 1-4-6-4-1 kernel. Its radius must match the kernel length: length = 2 *
             // radius + 1.
@@ -66,7 +66,7 @@ namespace Calretec.Imaging.BitmapSources
 
             // Counted in bytes, at 4 per float. The padding is zero here, so StartOffset is 0 and
             // the data starts at the holder start.
-            BufferSize = (int)SlicePitch * (int)(SizeZ + PaddingZ * 2) * 4;
+            BufferSize = SlicePitch * (SizeZ + PaddingZ * 2) * 4;
             _phantomValueHolder = new AlignedMemory(BufferSize, 16);
             _phantomWeightHolder = new AlignedMemory(BufferSize, 16);
             _phantomValueData = _phantomValueHolder.DangerousGetHandle() + StartOffset;
@@ -167,7 +167,7 @@ namespace Calretec.Imaging.BitmapSources
         {
             // A byte offset to the first non-padding cell. It is multiplied by 4 because cells are
             // floats.
-            get { return (int)((PaddingXY + PaddingXY * Pitch + PaddingZ * SlicePitch) * 4); }
+            get { return (PaddingXY + PaddingXY * Pitch + PaddingZ * SlicePitch) * 4; }
         }
 
         public unsafe float* Values
@@ -411,7 +411,7 @@ namespace Calretec.Imaging.BitmapSources
 
         public float Trilinear(int i, int j, float L)
         {
-            return Trilinear((float)i / SigmaS, (float)j / SigmaS, L / SigmaR);
+            return Trilinear(i / SigmaS, j / SigmaS, L / SigmaR);
         }
 
         /// <summary>

@@ -41,7 +41,7 @@ namespace Calretec.Imaging.BitmapSources
         /// Log mapping with an offset, so that 0 maps to 0 and 1 maps to 1: ToLogScale(1) = (ln 1.1
         /// - ln 0.1) / s_logSpeed.
         /// </summary>
-        private static readonly float s_logEpsilon = (float)Math.Log((double)s_epsilon);
+        private static readonly float s_logEpsilon = (float)Math.Log(s_epsilon);
         private static readonly float s_logSpeed = (float)Math.Log(1.0 + s_epsilon) - s_logEpsilon;
 
         private CodePath m_codePath;
@@ -53,12 +53,12 @@ namespace Calretec.Imaging.BitmapSources
 
         private float ToLogScale(float value)
         {
-            return ((float)Math.Log((double)value + (double)s_epsilon) - s_logEpsilon) / s_logSpeed;
+            return ((float)Math.Log((double)value + s_epsilon) - s_logEpsilon) / s_logSpeed;
         }
 
         private float FromLogScale(float value)
         {
-            return (float)Math.Exp((double)value * (double)s_logSpeed + s_logEpsilon) - s_epsilon;
+            return (float)Math.Exp((double)value * s_logSpeed + s_logEpsilon) - s_epsilon;
         }
 
         protected override unsafe void CopyPixelsCore(Int32Rect sourceRect, nint buffer, int bufferSize, int stride)

@@ -405,9 +405,9 @@ namespace Calretec.Imaging.BitmapSources
                         // The mask weight w is sampled at image coordinates: 0 keeps the source
                         // and 1 takes the full blur.
                         var w = mask.Evaluate(x + sourceRect.X, y + sourceRect.Y);
-                        *d++ = (ushort)MathHelper.Lerp((float)s[0], r * t, w).Clamp(0f, ushort.MaxValue);
-                        *d++ = (ushort)MathHelper.Lerp((float)s[1], g * t, w).Clamp(0f, ushort.MaxValue);
-                        *d++ = (ushort)MathHelper.Lerp((float)s[2], b * t, w).Clamp(0f, ushort.MaxValue);
+                        *d++ = (ushort)MathHelper.Lerp(s[0], r * t, w).Clamp(0f, ushort.MaxValue);
+                        *d++ = (ushort)MathHelper.Lerp(s[1], g * t, w).Clamp(0f, ushort.MaxValue);
+                        *d++ = (ushort)MathHelper.Lerp(s[2], b * t, w).Clamp(0f, ushort.MaxValue);
                     }
 
                     // alpha is taken from the source

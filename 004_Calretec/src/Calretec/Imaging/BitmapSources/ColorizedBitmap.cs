@@ -158,9 +158,9 @@ namespace Calretec.Imaging.BitmapSources
 
                             for (int i = 0; i < sourceRect.Width; i ++)
                             {
-                                var r = (float)p[0] * rgbColor.Red;
-                                var g = (float)p[1] * rgbColor.Green;
-                                var b = (float)p[2] * rgbColor.Blue;
+                                var r = p[0] * rgbColor.Red;
+                                var g = p[1] * rgbColor.Green;
+                                var b = p[2] * rgbColor.Blue;
 
                                 p[0] = (ushort)(FloatExtensions.Clamp(r, 0, ushort.MaxValue) + 0.5f);
                                 p[1] = (ushort)(FloatExtensions.Clamp(g, 0, ushort.MaxValue) + 0.5f);

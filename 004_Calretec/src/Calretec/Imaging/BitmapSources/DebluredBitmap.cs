@@ -93,7 +93,7 @@ namespace Calretec.Imaging.BitmapSources
 
             base.CopyPixelsCore(intersectRect, tempMemory1.DangerousGetHandle() + 0 * 4, inSize, inSizeX);
 
-            var ptr1 = new MemoryBitmap(intersectRect.Width, intersectRect.Height, 96, 96, PixelFormats.Gray32Float, (BitmapPalette)null, 4);
+            var ptr1 = new MemoryBitmap(intersectRect.Width, intersectRect.Height, 96, 96, PixelFormats.Gray32Float, null, 4);
 
             var luma = new float4(0.28804f, 0.711874f, 0.000086f, 0);
 

@@ -143,7 +143,7 @@ namespace Calretec.Imaging.BitmapSources
             for (int i = 0; i < NoClipCountBins; i++)
             {
                 // Bin i covers input i/1000, so the last bin is 0.999 and input never reaches 1.
-                var input = (float)i / (float)(NoClipCountBins);
+                var input = i / (float)(NoClipCountBins);
                 var oneMinusInput = 1.0f - input;
                 if (oneMinusInput < 0)
                     oneMinusInput = 0.0f;

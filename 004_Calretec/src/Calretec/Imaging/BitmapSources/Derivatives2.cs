@@ -116,7 +116,7 @@ public partial class Derivatives2 : IDisposable
         var a  =  t - (int) t;
         // At sharpness 0, t is exactly 6; b is capped at 6 and a is 0, so the last knot is used
         // alone.
-        var b  = (int)Math.Min((int) t + 1, 6);
+        var b  = Math.Min((int) t + 1, 6);
 
         mSharpness     = 1.0f - flatness;
 

@@ -53,7 +53,7 @@ public class ExposureBitmap : ChainedBitmap
         var roi = new Int32Rect(0, 0, sourceRect.Width, sourceRect.Height);
         // The table is applied in linear space, between the inverse and forward gamma; alpha is
         // left untouched.
-        IPP.GammaInv_32f_AC4IR((nint)buffer, stride, roi, 0f, 1f);
+        IPP.GammaInv_32f_AC4IR(buffer, stride, roi, 0f, 1f);
 
         for (int i = 0; i < sourceRect.Height; i++)
         {
@@ -68,7 +68,7 @@ public class ExposureBitmap : ChainedBitmap
             }
         }
 
-        IPP.GammaFwd_32f_AC4IR((nint)buffer, stride, roi, 0f, 1f);
+        IPP.GammaFwd_32f_AC4IR(buffer, stride, roi, 0f, 1f);
     }
 
     public new ExposureBitmap Clone()

@@ -79,7 +79,7 @@ namespace Calretec.Imaging.BitmapSources
                 img, img.Stride, CV.CV_8UC3,
                 img2, img2.Stride, CV.CV_8UC3,
                 srcRect,
-                _lambda, _sigmaColor, _sigmaSpace, (int)_iter);
+                _lambda, _sigmaColor, _sigmaSpace, _iter);
 
             // The source copy is no longer needed once the smoothed result is in img2.
             img.Dispose();

@@ -136,7 +136,7 @@ public partial class MultiScaleBitmap : ChainedBitmap, IMultiScaleTileSource
     {
         // Each doubling of the zoom moves one level up, e.g. zoom 0.25 at top level 10 gives level
         // 8, clamped to the pyramid.
-        return (int)IntHelper.Clamp(_maximumLevel + (int)Math.Log(zoomFactor, 2), 0, ZoomLimitLevel);
+        return IntHelper.Clamp(_maximumLevel + (int)Math.Log(zoomFactor, 2), 0, ZoomLimitLevel);
     }
 
     /// <summary>
@@ -361,10 +361,10 @@ public partial class MultiScaleBitmap : ChainedBitmap, IMultiScaleTileSource
         var scale = 1.0 / ScaleAtLevel(tileLevel);
 
         // Create the tile area
-        var uncheckedRect = new Int32Rect((int)(tilePositionX * TileWidth),
-                                (int)(tilePositionY * TileHeight),
-                                (int)TileWidth,
-                                (int)TileHeight);
+        var uncheckedRect = new Int32Rect(tilePositionX * TileWidth,
+                                tilePositionY * TileHeight,
+                                TileWidth,
+                                TileHeight);
         if (!ignoreOverlap)
         {
             uncheckedRect = uncheckedRect.Inflate(TileOverlapX, TileOverlapY, TileOverlapX, TileOverlapY);

@@ -53,8 +53,8 @@ public class ResizedBitmap : ChainedBitmap
         this.targetWidth = targetWidth;
         this.targetHeight = targetHeight;
         // Divides by the source size; a source with zero width or height gives an infinite scale.
-        scaleX = (float)this.targetWidth / (float)source.PixelWidth;
-        scaleY = (float)this.targetHeight / (float)source.PixelHeight;
+        scaleX = this.targetWidth / (float)source.PixelWidth;
+        scaleY = this.targetHeight / (float)source.PixelHeight;
 
         B = b;
         C = c;
@@ -106,8 +106,8 @@ public class ResizedBitmap : ChainedBitmap
         // 51, and scaleX becomes 51/101, not 0.5.
         targetWidth = (int)Math.Ceiling(source.PixelWidth * scalingFactor);
         targetHeight = (int)Math.Ceiling(source.PixelHeight * scalingFactor);
-        scaleX = (float)targetWidth / (float)source.PixelWidth;
-        scaleY = (float)targetHeight / (float)source.PixelHeight;
+        scaleX = targetWidth / (float)source.PixelWidth;
+        scaleY = targetHeight / (float)source.PixelHeight;
 
         ResizeMethod = method;
         B = b;

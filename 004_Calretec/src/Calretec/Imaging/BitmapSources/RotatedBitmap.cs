@@ -299,13 +299,13 @@ namespace Calretec.Imaging.BitmapSources
             var num9 = this.Source.PixelWidth + (int)(this.Source.PixelHeight * Math.Abs(num6));
             var sourcePixelHeight = this.Source.PixelHeight;
 
-            var source5 = new Calretec.Imaging.Memory.BitmapBuffer(num9, (int)sourcePixelHeight, 4, 8);
+            var source5 = new Calretec.Imaging.Memory.BitmapBuffer(num9, sourcePixelHeight, 4, 8);
 
             for (num5 = 0; num5 < source2PixelHeight; num5++)
             {
                 // For negative angles, counting rows from the bottom keeps every shift
                 // non-negative.
-                var num13 = num6 < 0 ? (num5 - (int)sourcePixelHeight + 0.5) * num6 : (num5 + 0.5) * num6;
+                var num13 = num6 < 0 ? (num5 - sourcePixelHeight + 0.5) * num6 : (num5 + 0.5) * num6;
                 var num14 = (int)Math.Floor((num13));
                 Shear(source + num5 * backBufferStride, (source5.Buffer + num5 * source5.Stride), num5, num14, num13 - num14, this.Source.PixelWidth);
             }

@@ -428,28 +428,28 @@ public unsafe class RotatedBitmap2 : ChainedBitmap
                         var R1 = MathHelper.Lerp(*c++, *r++, dxx);
                         var R2 = MathHelper.Lerp(*b++, *l++, dxx);
 
-                        *bp++ = (ushort)MathHelper.Lerp(R1, R2, dyy);
+                        *bp++ = MathHelper.Lerp(R1, R2, dyy);
 
                         // G channel
 
                         var G1 = MathHelper.Lerp(*c++, *r++, dxx);
                         var G2 = MathHelper.Lerp(*b++, *l++, dxx);
 
-                        *bp++ = (ushort)MathHelper.Lerp(G1, G2, dyy);
+                        *bp++ = MathHelper.Lerp(G1, G2, dyy);
 
                         // B channel
 
                         var B1 = MathHelper.Lerp(*c++, *r++, dxx);
                         var B2 = MathHelper.Lerp(*b++, *l++, dxx);
                             
-                        *bp++ = (ushort)MathHelper.Lerp(B1, B2, dyy);
+                        *bp++ = MathHelper.Lerp(B1, B2, dyy);
 
                         // A channel
 
                         var A1 = MathHelper.Lerp(*c, *r, dxx);
                         var A2 = MathHelper.Lerp(*b, *l, dxx);
 
-                        if (pixelFormatSize == 8) *bp++ = (ushort)MathHelper.Lerp(A1, A2, dyy);
+                        if (pixelFormatSize == 8) *bp++ = MathHelper.Lerp(A1, A2, dyy);
                      }
                     else
                     {

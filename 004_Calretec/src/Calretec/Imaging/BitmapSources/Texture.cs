@@ -152,7 +152,7 @@ namespace Calretec.Imaging.BitmapSources
             // Example: a 1000x1000 sample with a 4000x4000 texture gives ratio 0.25, so level
             // becomes 2 and a 1000x1000 copy is used. A ratio of zero or above 0.5 leaves level at
             // 0.
-            for (downScaleRatio = Math.Max((double)srcWidth / (double)width, (double)srcHeight / (double)height); !downScaleRatio.IsZero() && downScaleRatio * 2.0 <= 1.000001; downScaleRatio *= 2.0)
+            for (downScaleRatio = Math.Max(srcWidth / (double)width, srcHeight / (double)height); !downScaleRatio.IsZero() && downScaleRatio * 2.0 <= 1.000001; downScaleRatio *= 2.0)
             {
                 level++;
             }

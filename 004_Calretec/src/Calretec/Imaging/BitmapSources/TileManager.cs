@@ -144,7 +144,7 @@ public partial class TileManager
         // Size is rounded up so that no edge pixels are lost, e.g. 3000 at scale 0.25 gives 750
         // and 3001 gives 751.
         double num = ScaleAtLevel(level);
-        return new((int)Math.Ceiling((double)Width * num), (int)Math.Ceiling((double)Height * num));
+        return new((int)Math.Ceiling(Width * num), (int)Math.Ceiling(Height * num));
     }
 
     public double ScaleAtLevel(int level)
@@ -162,7 +162,7 @@ public partial class TileManager
         {
             return columnsPerLevel[level];
         }
-        return (int)Math.Ceiling((double)ImageSizeAtLevel(level).Width / (double)TileWidth);
+        return (int)Math.Ceiling(ImageSizeAtLevel(level).Width / (double)TileWidth);
     }
 
     public int RowsAtLevel(int level)
@@ -171,7 +171,7 @@ public partial class TileManager
         {
             return rowsPerLevel[level];
         }
-        return (int)Math.Ceiling((double)ImageSizeAtLevel(level).Height / (double)TileHeight);
+        return (int)Math.Ceiling(ImageSizeAtLevel(level).Height / (double)TileHeight);
     }
 
     public int TilesAtLevel(int level)
@@ -355,9 +355,9 @@ public partial class TileManager
     /// </summary>
     public IEnumerable<Tile> VisibleTiles(int level, Int32Rect area)
     {
-        foreach (Point item in imageTilesFromBounds(new((double)area.X / ScaleAtLevel(level), (double)area.Y / ScaleAtLevel(level), (double)area.Width / ScaleAtLevel(level), (double)area.Height / ScaleAtLevel(level))))
+        foreach (Point item in imageTilesFromBounds(new(area.X / ScaleAtLevel(level), area.Y / ScaleAtLevel(level), area.Width / ScaleAtLevel(level), area.Height / ScaleAtLevel(level))))
         {
-            Tile tile = new(level, (int)(item.X / (double)TileWidth), (int)(item.Y / (double)TileHeight));
+            Tile tile = new(level, (int)(item.X / TileWidth), (int)(item.Y / TileHeight));
             if (tile.Row < RowsAtLevel(level) && tile.Column < ColumnsAtLevel(level))
             {
                 yield return tile;

@@ -164,7 +164,7 @@ namespace Calretec.Imaging.BitmapSources
 						*weightSumLine++ = ((float)(gSum * oneDivWeightSum));
 						*weightSumLine++ = ((float)(rSum * oneDivWeightSum));
 						*weightSumLine++ = ((float)(aSum * oneDivWeightSum));
-						pLine = (ushort*)(pLine + 4);
+						pLine = pLine + 4;
 					}
 				}
 				for (row = 0; row < sourceRect.Width; row++)

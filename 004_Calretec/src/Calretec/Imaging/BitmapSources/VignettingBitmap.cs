@@ -49,9 +49,9 @@ public class VignettingBitmap : ChainedBitmap
                     // so tiles line up. The distance is doubled and capped at 1, so an edge
                     // midpoint gets full effect.
                     var a = (float)Math.Min(new Point((double)(rect.X + j) * oneOverWidth, (double)(rect.Y + i) * oneOverHeight).Distance(new Point(0.5, 0.5)) * 2, 1);
-                    pixelPtr->R = (ushort)MathHelper.Lerp((float)pixelPtr->R, pixelPtr->R * env, a).Clamp(0, ushort.MaxValue);
-                    pixelPtr->G = (ushort)MathHelper.Lerp((float)pixelPtr->G, pixelPtr->G * env, a).Clamp(0, ushort.MaxValue);
-                    pixelPtr->B = (ushort)MathHelper.Lerp((float)pixelPtr->B, pixelPtr->B * env, a).Clamp(0, ushort.MaxValue);
+                    pixelPtr->R = (ushort)MathHelper.Lerp(pixelPtr->R, pixelPtr->R * env, a).Clamp(0, ushort.MaxValue);
+                    pixelPtr->G = (ushort)MathHelper.Lerp(pixelPtr->G, pixelPtr->G * env, a).Clamp(0, ushort.MaxValue);
+                    pixelPtr->B = (ushort)MathHelper.Lerp(pixelPtr->B, pixelPtr->B * env, a).Clamp(0, ushort.MaxValue);
                     ++pixelPtr;
                 }
             }
@@ -72,9 +72,9 @@ public class VignettingBitmap : ChainedBitmap
             for (var j = 0; j < rect.Width; ++j)
             {
                 var a = (float)Math.Min(new Point((double)(rect.X + j) * oneOverWidth, (double)(rect.Y + i) * oneOverHeight).Distance(centerPoint) * 2, 1);
-                pixelPtr->R = (ushort)MathHelper.Lerp((float)pixelPtr->R, pixelPtr->R * env, a).Clamp(0, ushort.MaxValue);
-                pixelPtr->G = (ushort)MathHelper.Lerp((float)pixelPtr->G, pixelPtr->G * env, a).Clamp(0, ushort.MaxValue);
-                pixelPtr->B = (ushort)MathHelper.Lerp((float)pixelPtr->B, pixelPtr->B * env, a).Clamp(0, ushort.MaxValue);
+                pixelPtr->R = (ushort)MathHelper.Lerp(pixelPtr->R, pixelPtr->R * env, a).Clamp(0, ushort.MaxValue);
+                pixelPtr->G = (ushort)MathHelper.Lerp(pixelPtr->G, pixelPtr->G * env, a).Clamp(0, ushort.MaxValue);
+                pixelPtr->B = (ushort)MathHelper.Lerp(pixelPtr->B, pixelPtr->B * env, a).Clamp(0, ushort.MaxValue);
                 ++pixelPtr;
             }
         }
@@ -103,9 +103,9 @@ public class VignettingBitmap : ChainedBitmap
                 for (var k = 0; k < rect.Width; ++k)
                 {
                     var a = (float)Math.Min(new Point((double)(rect.X + k) * oneOverWidth, (double)(rect.Y + i) * oneOverHeight).Distance(centerPoint) * 2, 1);
-                    pixelPtr->R = (ushort)MathHelper.Lerp((float)pixelPtr->R, pixelPtr->R * env, a).Clamp(0, ushort.MaxValue);
-                    pixelPtr->G = (ushort)MathHelper.Lerp((float)pixelPtr->G, pixelPtr->G * env, a).Clamp(0, ushort.MaxValue);
-                    pixelPtr->B = (ushort)MathHelper.Lerp((float)pixelPtr->B, pixelPtr->B * env, a).Clamp(0, ushort.MaxValue);
+                    pixelPtr->R = (ushort)MathHelper.Lerp(pixelPtr->R, pixelPtr->R * env, a).Clamp(0, ushort.MaxValue);
+                    pixelPtr->G = (ushort)MathHelper.Lerp(pixelPtr->G, pixelPtr->G * env, a).Clamp(0, ushort.MaxValue);
+                    pixelPtr->B = (ushort)MathHelper.Lerp(pixelPtr->B, pixelPtr->B * env, a).Clamp(0, ushort.MaxValue);
                     ++pixelPtr;
                 }
             }

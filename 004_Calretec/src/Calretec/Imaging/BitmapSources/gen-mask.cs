@@ -224,7 +224,7 @@ namespace Calretec.Imaging.BitmapSources
                 }
             }
 
-            maskRoi = (IntPtr)0;
+            maskRoi = 0;
             maskStride = 0;
             return false;
         }

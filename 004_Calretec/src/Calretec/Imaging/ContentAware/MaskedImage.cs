@@ -122,11 +122,11 @@ namespace Calretec.Imaging.ContentAware
 										// colours do not blend with unknown ones.
 										int weight = MaskedImage.kernel[k] * MaskedImage.kernel[j];
 										Bgra8 pixel = this.Image[sourceX, sourceY];
-										sumR += (long)(weight * (int)pixel.R);
-										sumG += (long)(weight * (int)pixel.G);
-										sumB += (long)(weight * (int)pixel.B);
-										sumA += (long)(weight * (int)pixel.A);
-										weightSum += (long)weight;
+										sumR += weight * pixel.R;
+										sumG += weight * pixel.G;
+										sumB += weight * pixel.B;
+										sumA += weight * pixel.A;
+										weightSum += weight;
 									}
 								}
 							}
@@ -135,19 +135,19 @@ namespace Calretec.Imaging.ContentAware
 					// The output pixel is marked as masked when no unmasked pixel was seen, or
 					// when more than 75% of the in-bounds pixels were masked. With 16 samples, 13
 					// masked gives masked and 12 masked does not.
-					if (weightSum == 0L || maskedCount > (long)(0.75 * (double)totalCount))
+					if (weightSum == 0L || maskedCount > (long)(0.75 * totalCount))
 					{
 						array2[destX, destY] = true;
 					}
 					else
 					{
-						double total = (double)weightSum;
+						double total = weightSum;
 						Bgra8 average;
 						// Adding 0.5 rounds to the nearest value instead of truncating.
-						average.R = (byte)((double)sumR / total + 0.5);
-						average.G = (byte)((double)sumG / total + 0.5);
-						average.B = (byte)((double)sumB / total + 0.5);
-						average.A = (byte)((double)sumA / total + 0.5);
+						average.R = (byte)(sumR / total + 0.5);
+						average.G = (byte)(sumG / total + 0.5);
+						average.B = (byte)(sumB / total + 0.5);
+						average.A = (byte)(sumA / total + 0.5);
 						array[destX, destY] = average;
 					}
 					x += 2;

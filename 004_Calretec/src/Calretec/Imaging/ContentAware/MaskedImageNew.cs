@@ -136,7 +136,7 @@ namespace Calretec.Imaging.ContentAware
 				uint* ptr = (uint*)(this.Buffer + i * this.Stride);
 				for (int j = 0; j < base.PixelWidth; j++)
 				{
-					if ((long)((ulong)((*ptr & 4278190080u) >> 24)) > (long)threshold)
+					if ((long)((ulong)((*ptr & 4278190080u) >> 24)) > threshold)
 					{
 						*(ptr++) = 4278255360u;
 						continue;
