@@ -81,8 +81,8 @@ public class GrabCutBitmap : ChainedBitmap
       int sum = roi.Width * roi.Height;
       if (hist.Sum() != sum) {
         // No sure labels at all gives a fully foreground result.
-        if      (hist[0] == 0 && hist[1] == 0) { IPP.Set_8u_C1R(255, image, image.Stride, roi); return; }
-        else if (hist[0] >  hist[1])           MapPixels(image, SecondMask, roi);
+        if      (hist[GC_BGD] == 0 && hist[GC_FGD] == 0) { IPP.Set_8u_C1R(255, image, image.Stride, roi); return; }
+        else if (hist[GC_BGD] >  hist[GC_FGD])           MapPixels(image, SecondMask, roi);
         else                                   MapPixels(image, FinMask, roi);
 
         hist = new int[4];

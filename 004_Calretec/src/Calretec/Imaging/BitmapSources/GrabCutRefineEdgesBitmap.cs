@@ -105,7 +105,7 @@ namespace Calretec.Imaging.BitmapSources
             // equals the area and this branch does not run.
             if (mh.Sum() != rectangleArea)
             {
-                if (mh[0] == 0 && mh[1] == 0)
+                if (mh[GC_BGD] == 0 && mh[GC_FGD] == 0)
                 {
                     // No foreground or outsides, then don't need to process
                     checkAlgorithm = false;
@@ -113,7 +113,7 @@ namespace Calretec.Imaging.BitmapSources
                 else
                 {
                     // Check if exists more background pixels
-                    if (mh[0] > mh[1])
+                    if (mh[GC_BGD] > mh[GC_FGD])
                     {
                         // Pixels outside 0..3 take the probable label of whichever definite class
                         // is larger. The histogram is then gathered again so the checks below see
@@ -133,11 +133,11 @@ namespace Calretec.Imaging.BitmapSources
             }
 
             // Receives only background pixels
-            if (mh[0] + mh[2] >= rectangleArea - 5)
+            if (mh[GC_BGD] + mh[GC_PR_BGD] >= rectangleArea - 5)
             {
                 // If every pixel is already definite background (BGD), alpha is left unchanged. It
                 // is only written when some pixels are probable.
-                if (mh[2] != 0 || mh[3] != 0)
+                if (mh[GC_PR_BGD] != 0 || mh[GC_PR_FGD] != 0)
                 {
                     switch (bytesPerChannel)
                     {
@@ -155,7 +155,7 @@ namespace Calretec.Imaging.BitmapSources
                 checkAlgorithm = false;
             }
             // Receives only foreground pixels
-            else if (mh[1] + mh[3] >= rectangleArea - 5)
+            else if (mh[GC_FGD] + mh[GC_PR_FGD] >= rectangleArea - 5)
             {
                 switch (bytesPerChannel)
                 {
@@ -172,7 +172,7 @@ namespace Calretec.Imaging.BitmapSources
                 checkAlgorithm = false;
             }
             // Nothing to do
-            else if (mh[0] + mh[1] == rectangleArea)
+            else if (mh[GC_BGD] + mh[GC_FGD] == rectangleArea)
             {
                 checkAlgorithm = false;
             }
