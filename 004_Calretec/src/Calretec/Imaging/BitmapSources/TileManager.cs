@@ -77,18 +77,18 @@ public partial class TileManager
     /// </summary>
     private void Initialize()
     {
-        int num = 0;
+        int offset = 0;
         for (int i = 0; i <= MaxLevel; i++)
         {
             // Offset of the first tile of level i, e.g. levels with 1, 4 and 12 tiles start at 0,
             // 1 and 5.
-            levelOffsets.Add(num);
+            levelOffsets.Add(offset);
             scalesPerLevel.Add(ScaleAtLevel(i));
             rowsPerLevel.Add(RowsAtLevel(i));
             columnsPerLevel.Add(ColumnsAtLevel(i));
-            num += TilesAtLevel(i);
+            offset += TilesAtLevel(i);
         }
-        tileCount = num;
+        tileCount = offset;
     }
 
     public TileManager(int width, int height, int tileWidth, int tileHeight = 0, int tileOverlapX = 0, int tileOverlapY = 0)
@@ -143,8 +143,8 @@ public partial class TileManager
         }
         // Size is rounded up so that no edge pixels are lost, e.g. 3000 at scale 0.25 gives 750
         // and 3001 gives 751.
-        double num = ScaleAtLevel(level);
-        return new((int)Math.Ceiling(Width * num), (int)Math.Ceiling(Height * num));
+        double scale = ScaleAtLevel(level);
+        return new((int)Math.Ceiling(Width * scale), (int)Math.Ceiling(Height * scale));
     }
 
     public double ScaleAtLevel(int level)
@@ -197,11 +197,11 @@ public partial class TileManager
     /// </summary>
     public int LevelFromIndex(int index)
     {
-        int num;
-        for (num = levelOffsets.Count - 1; num > 0 && levelOffsets[num] > index; num--)
+        int level;
+        for (level = levelOffsets.Count - 1; level > 0 && levelOffsets[level] > index; level--)
         {
         }
-        return num;
+        return level;
     }
 
     public static int GetMaximumLevel(int pixelWidth, int pixelHeight)
@@ -269,24 +269,24 @@ public partial class TileManager
     /// </summary>
     public Tile TileFromIndex(int index)
     {
-        int num = index;
-        int num2 = LevelFromIndex(index);
-        int num3 = LevelOffset(num2);
-        int noOfRows = RowsAtLevel(num2);
-        int num4 = ColumnsAtLevel(num2);
-        index -= num3;
+        int tileIndex = index;
+        int level = LevelFromIndex(index);
+        int levelOffset = LevelOffset(level);
+        int noOfRows = RowsAtLevel(level);
+        int noOfColumns = ColumnsAtLevel(level);
+        index -= levelOffset;
         int row, column;
-        if (num4 > noOfRows)
+        if (noOfColumns > noOfRows)
         {
-            row = index / num4;
-            column = index - row * num4;
+            row = index / noOfColumns;
+            column = index - row * noOfColumns;
         }
         else
         {
             column = index / noOfRows;
             row = index - column * noOfRows;
         }
-        return new Tile(num2, column, row, num);
+        return new Tile(level, column, row, tileIndex);
     }
 
     public int LevelOffset(int level)
@@ -300,10 +300,10 @@ public partial class TileManager
     public int IndexFromTile(int level, int column, int row)
     {
         int noOfRows = RowsAtLevel(level);
-        int num = ColumnsAtLevel(level);
-        if (num > noOfRows)
+        int noOfColumns = ColumnsAtLevel(level);
+        if (noOfColumns > noOfRows)
         {
-            return LevelOffset(level) + row * num + column;
+            return LevelOffset(level) + row * noOfColumns + column;
         }
         return LevelOffset(level) + column * noOfRows + row;
     }

@@ -78,13 +78,13 @@ public class TiledBitmap<Tile, TileFactory> : ChainedBitmap where Tile : IBitmap
     {
         // Range of tile columns and rows the rectangle touches; the minus one keeps an edge that
         // ends exactly on a tile boundary out of the next tile.
-        int num = sourceRect.X / TileWidth;
-        int num2 = (sourceRect.Right() - 1) / TileWidth;
-        int num3 = sourceRect.Y / TileHeight;
-        int num4 = (sourceRect.Bottom() - 1) / TileHeight;
-        for (int i = num3; i <= num4; i++)
+        int firstColumn = sourceRect.X / TileWidth;
+        int lastColumn = (sourceRect.Right() - 1) / TileWidth;
+        int firstRow = sourceRect.Y / TileHeight;
+        int lastRow = (sourceRect.Bottom() - 1) / TileHeight;
+        for (int i = firstRow; i <= lastRow; i++)
         {
-            for (int j = num; j <= num2; j++)
+            for (int j = firstColumn; j <= lastColumn; j++)
             {
                 Tile tile = GetTile(j, i);
                 if (!tile.IsLoaded)
@@ -108,13 +108,13 @@ public class TiledBitmap<Tile, TileFactory> : ChainedBitmap where Tile : IBitmap
     /// </summary>
     protected override void CopyPixelsCore(Int32Rect sourceRect, nint buffer, int bufferSize, int stride)
     {
-        int num = sourceRect.X / TileWidth;
-        int num2 = (sourceRect.Right() - 1) / TileWidth;
-        int num3 = sourceRect.Y / TileHeight;
-        int num4 = (sourceRect.Bottom() - 1) / TileHeight;
-        for (int i = num3; i <= num4; i++)
+        int firstColumn = sourceRect.X / TileWidth;
+        int lastColumn = (sourceRect.Right() - 1) / TileWidth;
+        int firstRow = sourceRect.Y / TileHeight;
+        int lastRow = (sourceRect.Bottom() - 1) / TileHeight;
+        for (int i = firstRow; i <= lastRow; i++)
         {
-            for (int j = num; j <= num2; j++)
+            for (int j = firstColumn; j <= lastColumn; j++)
             {
                 Tile tile = GetTile(j, i);
                 Int32Rect intersection = Int32RectExtensions.Intersect(sourceRect, tile.SourceRect);
@@ -153,13 +153,13 @@ public class TiledBitmap<Tile, TileFactory> : ChainedBitmap where Tile : IBitmap
     public void WritePixels(Int32Rect sourceRect, nint sourceBuffer, int sourceBufferSize, int sourceBufferStride, int destinationX, int destinationY)
     {
         Int32Rect destinationRect = new(destinationX, destinationY, sourceRect.Width, sourceRect.Height);
-        int num = destinationRect.X / TileWidth;
-        int num2 = (destinationRect.Right() - 1) / TileWidth;
-        int num3 = destinationRect.Y / TileHeight;
-        int num4 = (destinationRect.Bottom() - 1) / TileHeight;
-        for (int i = num3; i <= num4; i++)
+        int firstColumn = destinationRect.X / TileWidth;
+        int lastColumn = (destinationRect.Right() - 1) / TileWidth;
+        int firstRow = destinationRect.Y / TileHeight;
+        int lastRow = (destinationRect.Bottom() - 1) / TileHeight;
+        for (int i = firstRow; i <= lastRow; i++)
         {
-            for (int j = num; j <= num2; j++)
+            for (int j = firstColumn; j <= lastColumn; j++)
             {
                 Tile tile = GetTile(j, i);
                 Int32Rect sourceRect2 = Int32RectExtensions.Intersect(destinationRect, tile.SourceRect);
@@ -311,13 +311,13 @@ public class TiledBitmap<Tile, TileFactory> : ChainedBitmap where Tile : IBitmap
     public List<Int32Rect> GetClippedTileRects(Int32Rect sourceRect)
     {
         List<Int32Rect> list = new();
-        int num = sourceRect.X / TileWidth;
-        int num2 = (sourceRect.Right() - 1) / TileWidth;
-        int num3 = sourceRect.Y / TileHeight;
-        int num4 = (sourceRect.Bottom() - 1) / TileHeight;
-        for (int i = num3; i <= num4; i++)
+        int firstColumn = sourceRect.X / TileWidth;
+        int lastColumn = (sourceRect.Right() - 1) / TileWidth;
+        int firstRow = sourceRect.Y / TileHeight;
+        int lastRow = (sourceRect.Bottom() - 1) / TileHeight;
+        for (int i = firstRow; i <= lastRow; i++)
         {
-            for (int j = num; j <= num2; j++)
+            for (int j = firstColumn; j <= lastColumn; j++)
             {
                 Tile tile = GetTile(j, i);
                 if (tile.IsLoaded)
