@@ -9,7 +9,7 @@ namespace Calretec.Imaging.BitmapSources
     public class RotatedBitmap:
         ChainedBitmap
     {
-        private double _cosValue2;
+        private double _angleRadians;
         private float _reverseMatrixM11;
         private float _reverseMatrixM12;
         private float _reverseMatrixM21;
@@ -24,7 +24,7 @@ namespace Calretec.Imaging.BitmapSources
             base(source)
         {
             // Stored in radians for the shear path, which needs tan(θ/2) and sin(θ).
-            _cosValue2 = angle.ToRadians();
+            _angleRadians = angle.ToRadians();
             
             var rotation = new RotateTransform(angle, source.PixelWidth * 0.5, source.PixelHeight * 0.5);
             double minX = 0, minY = 0;
@@ -195,7 +195,7 @@ namespace Calretec.Imaging.BitmapSources
             int bufferSize,
             int stride)
         {
-            float value2, value3, value4, value5;
+            float srcX, fracX, srcY, fracY;
             // Only WriteableBitmap and BufferedBitmap sources are read; any other source type
             // fails on the cast.
             var source = this.Source is WriteableBitmap ? ((WriteableBitmap)this.Source).BackBuffer : ((BufferedBitmap)this.Source).Buffer;
@@ -219,53 +219,53 @@ namespace Calretec.Imaging.BitmapSources
                     // the source at its own top-left corner under the inverse rotation.
                     var newPos = _reverseMatrix.Transform(new Point(x, y));
 
-                    value2 = (float) newPos.X;
-                    value4 = (float) newPos.Y;
+                    srcX = (float) newPos.X;
+                    srcY = (float) newPos.Y;
 
                     // Points that map outside the source are skipped without writing, so those
                     // buffer bytes keep whatever the caller put there; the pointer still advances
                     // so columns stay aligned.
-                    if (value2 >= 0 && value2 < width && value4 >= 0 && value4 < height)
+                    if (srcX >= 0 && srcX < width && srcY >= 0 && srcY < height)
                     {
                         // Each pixel is taken as 4 bytes, so the source must be a 32-bit format;
                         // the stride handles row padding.
-                        var pointer = (Pixel*) (source + (int) Math.Floor(value2)*4 + (int) Math.Floor(value4)*sourceStride);
+                        var pointer = (Pixel*) (source + (int) Math.Floor(srcX)*4 + (int) Math.Floor(srcY)*sourceStride);
                         // Ceiling is clamped to the last column and row, so on the right and
                         // bottom edges the four taps fold onto the edge pixels instead of reading
                         // past the buffer.
-                        var pointer2 = (Pixel*) (source + Math.Min((int) Math.Ceiling(value2), width - 1)*4 + (int) Math.Floor(value4)*sourceStride);
-                        var pointer3 = (Pixel*) (source + (int) Math.Floor(value2)*4 + Math.Min((int) Math.Ceiling(value4), height - 1)*sourceStride);
-                        var pointer4 = (Pixel*) (source + Math.Min((int) Math.Ceiling(value2), width - 1)*4 + Math.Min((int) Math.Ceiling(value4), height - 1)*sourceStride);
+                        var pointer2 = (Pixel*) (source + Math.Min((int) Math.Ceiling(srcX), width - 1)*4 + (int) Math.Floor(srcY)*sourceStride);
+                        var pointer3 = (Pixel*) (source + (int) Math.Floor(srcX)*4 + Math.Min((int) Math.Ceiling(srcY), height - 1)*sourceStride);
+                        var pointer4 = (Pixel*) (source + Math.Min((int) Math.Ceiling(srcX), width - 1)*4 + Math.Min((int) Math.Ceiling(srcY), height - 1)*sourceStride);
 
-                        // Truncation equals floor here because value2 and value4 are already known
+                        // Truncation equals floor here because srcX and srcY are already known
                         // to be non-negative. For example, 3.25 gives a weight of 0.25 toward the
                         // right neighbour.
-                        value3 = value2 - (int) value2;
-                        value5 = value4 - (int) value4;
+                        fracX = srcX - (int) srcX;
+                        fracY = srcY - (int) srcY;
 
                         // Each channel is blended along x on the top and bottom rows, then along
                         // y; adding 0.5 before the byte cast rounds to the nearest value.
-                        var value6 = (*pointer).R*(1d - value3) + (*pointer2).R*value3;
-                        var value7 = (float) ((*pointer3).R*(1d - value3) + (*pointer4).R*value3);
-                        var value8 = 1d - value5;
-                        var num4 = (float) (value6*value8 + value7*value5);
+                        var topR = (*pointer).R*(1d - fracX) + (*pointer2).R*fracX;
+                        var bottomR = (float) ((*pointer3).R*(1d - fracX) + (*pointer4).R*fracX);
+                        var weightTopR = 1d - fracY;
+                        var red = (float) (topR*weightTopR + bottomR*fracY);
 
-                        var value6_1 = (*pointer).G*(1d - value3) + (*pointer2).G*value3;
-                        var value7_1 = (float) ((*pointer3).G*(1d - value3) + (*pointer4).G*value3);
-                        var value8_1 = 1d - value5;
-                        var num4_1 = (float) (value6_1*value8_1 + value7_1*value5);
+                        var topG = (*pointer).G*(1d - fracX) + (*pointer2).G*fracX;
+                        var bottomG = (float) ((*pointer3).G*(1d - fracX) + (*pointer4).G*fracX);
+                        var weightTopG = 1d - fracY;
+                        var green = (float) (topG*weightTopG + bottomG*fracY);
 
-                        var value6_2 = (*pointer).B*(1d - value3) + (*pointer2).B*value3;
-                        var value7_2 = (float) ((*pointer3).B*(1d - value3) + (*pointer4).B*value3);
-                        var value8_2 = 1d - value5;
-                        var num4_2 = (float) (value6_2*value8_2 + value7_2*value5);
+                        var topB = (*pointer).B*(1d - fracX) + (*pointer2).B*fracX;
+                        var bottomB = (float) ((*pointer3).B*(1d - fracX) + (*pointer4).B*fracX);
+                        var weightTopB = 1d - fracY;
+                        var blue = (float) (topB*weightTopB + bottomB*fracY);
 
-                        var value6_3 = (*pointer).A*(1d - value3) + (*pointer2).A*value3;
-                        var value7_3 = (float) ((*pointer3).A*(1d - value3) + (*pointer4).A*value3);
-                        var value8_3 = 1d - value5;
-                        var num4_3 = (float) (value6_3*value8_3 + value7_3*value5);
+                        var topA = (*pointer).A*(1d - fracX) + (*pointer2).A*fracX;
+                        var bottomA = (float) ((*pointer3).A*(1d - fracX) + (*pointer4).A*fracX);
+                        var weightTopA = 1d - fracY;
+                        var alpha = (float) (topA*weightTopA + bottomA*fracY);
 
-                        *bufferPixelPointer++ = new Pixel((byte) (num4 + 0.5), (byte) (num4_1 + 0.5), (byte) (num4_2 + 0.5), (byte) (num4_3 + 0.5));
+                        *bufferPixelPointer++ = new Pixel((byte) (red + 0.5), (byte) (green + 0.5), (byte) (blue + 0.5), (byte) (alpha + 0.5));
                     }
                     else
                     {
@@ -282,60 +282,60 @@ namespace Calretec.Imaging.BitmapSources
         /// </summary>
         protected void CopyPixelsCore2(Int32Rect sourceRect, IntPtr buffer, int bufferSize, int stride)
         {
-            double num4;
-            int num5;
-            double num6;
-            int num7;
-            int num8;
+            double sinAngle;
+            int row;
+            double tanHalfAngle;
+            int column;
+            int outputRow;
             var bitmap3 = this.Source as WriteableBitmap;
             var source = bitmap3 != null ? bitmap3.BackBuffer : ((BufferedBitmap)this.Source).Buffer;
             var backBufferStride = bitmap3 != null ? bitmap3.BackBufferStride : ((BufferedBitmap)this.Source).Stride;
             var source2PixelHeight = this.Source.PixelHeight;
 
-            num6 = Math.Tan(_cosValue2 / 2);
-            num4 = Math.Sin(_cosValue2);
+            tanHalfAngle = Math.Tan(_angleRadians / 2);
+            sinAngle = Math.Sin(_angleRadians);
 
             // The first shear widens each row by at most height·|tan(θ/2)|.
-            var num9 = this.Source.PixelWidth + (int)(this.Source.PixelHeight * Math.Abs(num6));
+            var shearedWidth = this.Source.PixelWidth + (int)(this.Source.PixelHeight * Math.Abs(tanHalfAngle));
             var sourcePixelHeight = this.Source.PixelHeight;
 
-            var source5 = new Calretec.Imaging.Memory.BitmapBuffer(num9, sourcePixelHeight, 4, 8);
+            var source5 = new Calretec.Imaging.Memory.BitmapBuffer(shearedWidth, sourcePixelHeight, 4, 8);
 
-            for (num5 = 0; num5 < source2PixelHeight; num5++)
+            for (row = 0; row < source2PixelHeight; row++)
             {
                 // For negative angles, counting rows from the bottom keeps every shift
                 // non-negative.
-                var num13 = num6 < 0 ? (num5 - sourcePixelHeight + 0.5) * num6 : (num5 + 0.5) * num6;
-                var num14 = (int)Math.Floor((num13));
-                Shear(source + num5 * backBufferStride, (source5.Buffer + num5 * source5.Stride), num5, num14, num13 - num14, this.Source.PixelWidth);
+                var rowShift = tanHalfAngle < 0 ? (row - sourcePixelHeight + 0.5) * tanHalfAngle : (row + 0.5) * tanHalfAngle;
+                var wholeRowShift = (int)Math.Floor((rowShift));
+                Shear(source + row * backBufferStride, (source5.Buffer + row * source5.Stride), row, wholeRowShift, rowShift - wholeRowShift, this.Source.PixelWidth);
             }
 
-            var num10 = num9;
+            var shearedWidth2 = shearedWidth;
             // The height after the vertical shear is w·|sin θ| + h·|cos θ|, plus 1 for rounding.
-            var num11 = (int)(this.Source.PixelWidth * Math.Abs(num4) + this.Source.PixelHeight * Math.Abs(Math.Cos(_cosValue2))) + 1;
+            var shearedHeight = (int)(this.Source.PixelWidth * Math.Abs(sinAngle) + this.Source.PixelHeight * Math.Abs(Math.Cos(_angleRadians))) + 1;
 
-            var source3 = new Calretec.Imaging.Memory.BitmapBuffer(num10, num11, 4, 8);
+            var source3 = new Calretec.Imaging.Memory.BitmapBuffer(shearedWidth2, shearedHeight, 4, 8);
 
-            var num12 = num4 <= 0 ? -num4 * (this.Source.PixelWidth - num10) : (this.Source.PixelWidth - 1) * num4;
+            var columnShift = sinAngle <= 0 ? -sinAngle * (this.Source.PixelWidth - shearedWidth2) : (this.Source.PixelWidth - 1) * sinAngle;
 
-            for (num7 = 0; num7 < num10; num7++)
+            for (column = 0; column < shearedWidth2; column++)
             {
-                var num15 = (int)Math.Floor(num12);
-                Shear(source5.Buffer + 4 * num7, source5.Stride, source3.Buffer + 4 * num7, source3.Stride, num7, num15, num12 - num15);
-                num12 -= num4;
+                var wholeColumnShift = (int)Math.Floor(columnShift);
+                Shear(source5.Buffer + 4 * column, source5.Stride, source3.Buffer + 4 * column, source3.Stride, column, wholeColumnShift, columnShift - wholeColumnShift);
+                columnShift -= sinAngle;
             }
 
             // The intermediate buffer is released once the vertical pass has read it.
             source5.Dispose();
 
-            var num20 = num11;
-            var num21 = num4 < 0 ? num6 * ((this.Source.PixelWidth - 1) * -num4 + (1 - num20)) : (this.Source.PixelWidth - 1) * num4 * -num6;
+            var shearedHeight2 = shearedHeight;
+            var outputRowShift = sinAngle < 0 ? tanHalfAngle * ((this.Source.PixelWidth - 1) * -sinAngle + (1 - shearedHeight2)) : (this.Source.PixelWidth - 1) * sinAngle * -tanHalfAngle;
 
-            for (num8 = 0; num8 < num20; num8++)
+            for (outputRow = 0; outputRow < shearedHeight2; outputRow++)
             {
-                var num22 = (int)System.Math.Floor((num21));
-                Shear(source3.Buffer + num8 * source3.Stride, buffer + stride * num8, num8, num22, num21 - num22, num10);
-                num21 += num6;
+                var wholeOutputRowShift = (int)System.Math.Floor((outputRowShift));
+                Shear(source3.Buffer + outputRow * source3.Stride, buffer + stride * outputRow, outputRow, wholeOutputRowShift, outputRowShift - wholeOutputRowShift, shearedWidth2);
+                outputRowShift += tanHalfAngle;
             }
 
             source3.Dispose();
