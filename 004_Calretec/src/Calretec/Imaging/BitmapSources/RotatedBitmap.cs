@@ -310,15 +310,14 @@ namespace Calretec.Imaging.BitmapSources
                 Shear(source + row * backBufferStride, (source5.Buffer + row * source5.Stride), row, wholeRowShift, rowShift - wholeRowShift, this.Source.PixelWidth);
             }
 
-            var shearedWidth2 = shearedWidth;
             // The height after the vertical shear is w·|sin θ| + h·|cos θ|, plus 1 for rounding.
             var shearedHeight = (int)(this.Source.PixelWidth * Math.Abs(sinAngle) + this.Source.PixelHeight * Math.Abs(Math.Cos(_angleRadians))) + 1;
 
-            var source3 = new Calretec.Imaging.Memory.BitmapBuffer(shearedWidth2, shearedHeight, 4, 8);
+            var source3 = new Calretec.Imaging.Memory.BitmapBuffer(shearedWidth, shearedHeight, 4, 8);
 
-            var columnShift = sinAngle <= 0 ? -sinAngle * (this.Source.PixelWidth - shearedWidth2) : (this.Source.PixelWidth - 1) * sinAngle;
+            var columnShift = sinAngle <= 0 ? -sinAngle * (this.Source.PixelWidth - shearedWidth) : (this.Source.PixelWidth - 1) * sinAngle;
 
-            for (column = 0; column < shearedWidth2; column++)
+            for (column = 0; column < shearedWidth; column++)
             {
                 var wholeColumnShift = (int)Math.Floor(columnShift);
                 Shear(source5.Buffer + 4 * column, source5.Stride, source3.Buffer + 4 * column, source3.Stride, column, wholeColumnShift, columnShift - wholeColumnShift);
@@ -328,13 +327,12 @@ namespace Calretec.Imaging.BitmapSources
             // The intermediate buffer is released once the vertical pass has read it.
             source5.Dispose();
 
-            var shearedHeight2 = shearedHeight;
-            var outputRowShift = sinAngle < 0 ? tanHalfAngle * ((this.Source.PixelWidth - 1) * -sinAngle + (1 - shearedHeight2)) : (this.Source.PixelWidth - 1) * sinAngle * -tanHalfAngle;
+            var outputRowShift = sinAngle < 0 ? tanHalfAngle * ((this.Source.PixelWidth - 1) * -sinAngle + (1 - shearedHeight)) : (this.Source.PixelWidth - 1) * sinAngle * -tanHalfAngle;
 
-            for (outputRow = 0; outputRow < shearedHeight2; outputRow++)
+            for (outputRow = 0; outputRow < shearedHeight; outputRow++)
             {
                 var wholeOutputRowShift = (int)System.Math.Floor((outputRowShift));
-                Shear(source3.Buffer + outputRow * source3.Stride, buffer + stride * outputRow, outputRow, wholeOutputRowShift, outputRowShift - wholeOutputRowShift, shearedWidth2);
+                Shear(source3.Buffer + outputRow * source3.Stride, buffer + stride * outputRow, outputRow, wholeOutputRowShift, outputRowShift - wholeOutputRowShift, shearedWidth);
                 outputRowShift += tanHalfAngle;
             }
 
