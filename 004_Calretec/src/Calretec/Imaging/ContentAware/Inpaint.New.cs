@@ -95,19 +95,19 @@ namespace Calretec.Imaging.ContentAware
 			int done = 0;
 			for (i = this.pyramid.Count - 1; i > 0; i--)
 			{
-				Stopwatch stopwatch2 = new Stopwatch();
-				stopwatch2.Start();
+				Stopwatch validationStopwatch = new Stopwatch();
+				validationStopwatch.Start();
 				ImageOperationsNew levelValidation = new ImageOperationsNew(current, this.pyramid[i], size);
 				// The first level is set up from scratch; each later level is built from the
 				// previous level's result.
 				validation = ((validation == null) ? levelValidation.Calculate() : levelValidation.Calculate(validation));
-				stopwatch2.Stop();
-				validationSeconds += stopwatch2.Elapsed.TotalSeconds;
-				Stopwatch stopwatch3 = new Stopwatch();
-				stopwatch3.Start();
+				validationStopwatch.Stop();
+				validationSeconds += validationStopwatch.Elapsed.TotalSeconds;
+				Stopwatch upscaleStopwatch = new Stopwatch();
+				upscaleStopwatch.Start();
 				current = this.Upscale(i, validation);
-				stopwatch3.Stop();
-				upscaleSeconds += stopwatch3.Elapsed.TotalSeconds;
+				upscaleStopwatch.Stop();
+				upscaleSeconds += upscaleStopwatch.Elapsed.TotalSeconds;
 				this.Target = current;
 				done++;
 				// The loop runs Count - 1 times, so the value stays below 100. With 4 levels it

@@ -48,30 +48,30 @@ namespace Calretec.Imaging.ContentAware
 
 		internal MaskedImage Clone()
 		{
-			Bgra8[,] array = new Bgra8[this.Width, this.Height];
-			bool[,] array2 = new bool[this.Width, this.Height];
+			Bgra8[,] image = new Bgra8[this.Width, this.Height];
+			bool[,] mask = new bool[this.Width, this.Height];
 			for (int i = this.Width - 1; i > -1; i--)
 			{
 				for (int j = this.Height - 1; j > -1; j--)
 				{
-					array[i, j] = this.Image[i, j];
-					array2[i, j] = this.Mask[i, j];
+					image[i, j] = this.Image[i, j];
+					mask[i, j] = this.Mask[i, j];
 				}
 			}
-			return new MaskedImage(array, array2);
+			return new MaskedImage(image, mask);
 		}
 
 		internal MaskedImage CopyWithoutMask()
 		{
-			Bgra8[,] array = new Bgra8[this.Width, this.Height];
+			Bgra8[,] image = new Bgra8[this.Width, this.Height];
 			for (int i = this.Height - 1; i > -1; i--)
 			{
 				for (int j = this.Width - 1; j > -1; j--)
 				{
-					array[j, i] = this.Image[j, i];
+					image[j, i] = this.Image[j, i];
 				}
 			}
-			return new MaskedImage(array, new bool[this.Width, this.Height]);
+			return new MaskedImage(image, new bool[this.Width, this.Height]);
 		}
 
 		/// <summary>
@@ -81,8 +81,8 @@ namespace Calretec.Imaging.ContentAware
 		{
 			int halfWidth = this.Width / 2;
 			int halfHeight = this.Height / 2;
-			Bgra8[,] array = new Bgra8[halfWidth, halfHeight];
-			bool[,] array2 = new bool[halfWidth, halfHeight];
+			Bgra8[,] image = new Bgra8[halfWidth, halfHeight];
+			bool[,] mask = new bool[halfWidth, halfHeight];
 			int y = 0;
 			int destY = 0;
 			// Each output pixel averages a 4x4 window that runs from 2 before to 1 after the even
@@ -137,7 +137,7 @@ namespace Calretec.Imaging.ContentAware
 					// masked gives masked and 12 masked does not.
 					if (weightSum == 0L || maskedCount > (long)(0.75 * totalCount))
 					{
-						array2[destX, destY] = true;
+						mask[destX, destY] = true;
 					}
 					else
 					{
@@ -148,7 +148,7 @@ namespace Calretec.Imaging.ContentAware
 						average.G = (byte)(sumG / total + 0.5);
 						average.B = (byte)(sumB / total + 0.5);
 						average.A = (byte)(sumA / total + 0.5);
-						array[destX, destY] = average;
+						image[destX, destY] = average;
 					}
 					x += 2;
 					destX++;
@@ -156,7 +156,7 @@ namespace Calretec.Imaging.ContentAware
 				y += 2;
 				destY++;
 			}
-			return new MaskedImage(array, array2);
+			return new MaskedImage(image, mask);
 		}
 
 		internal MaskedImage Resize(int width, int height)
