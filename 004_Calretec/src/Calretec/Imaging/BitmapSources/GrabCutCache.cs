@@ -413,11 +413,9 @@ public partial class GrabCutCache
     public IEnumerable<Tile> VisibleTiles(Int32Rect rect, int level)
     {
         // The rect is already in pixels of this level; origin, width and height are kept.
-        var r2 = rect;
-        foreach (var p in GetTiles(new Rect(r2.X, r2.Y, r2.Width, r2.Height)))
+        foreach (var p in GetTiles(new Rect(rect.X, rect.Y, rect.Width, rect.Height)))
         {
-            var tile = new Tile(level, (int)p.X, (int)p.Y);
-            yield return(tile);
+            yield return new Tile(level, (int)p.X, (int)p.Y);
         }
     }
 
