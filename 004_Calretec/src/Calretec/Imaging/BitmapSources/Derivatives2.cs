@@ -120,20 +120,20 @@ public partial class Derivatives2 : IDisposable
 
         mSharpness     = 1.0f - flatness;
 
-        var og = (float) (WeightFirstStageData[(int) t] * (1.0 - a) + (double) WeightFirstStageData[b] * a);
+        var firstStageValue = (float) (WeightFirstStageData[(int) t] * (1.0 - a) + (double) WeightFirstStageData[b] * a);
         mFlatness      = (float) (Weight1Data[(int) t] * (1.0 - a) + (double) Weight1Data[b] * a);
         // flatness 1 keeps the Weight1Data value and flatness 0 keeps the first-stage value;
         // values between blend the two.
-        mFlatness      = (float) ((double) mFlatness * flatness + og * (1.0 - flatness));
+        mFlatness      = (float) ((double) mFlatness * flatness + firstStageValue * (1.0 - flatness));
         
-        var gg = (float) (WeightSecondStageData[(int) t] * (1.0 - a) + (double) WeightSecondStageData[b] * a);
-        var og1        = (float) ((Weight2Data[(int) t] * (1.0 - a) + (double) Weight2Data[b] * a) * flatness + gg * (1.0 - flatness));
+        var secondStageValue = (float) (WeightSecondStageData[(int) t] * (1.0 - a) + (double) WeightSecondStageData[b] * a);
+        var secondStageGain = (float) ((Weight2Data[(int) t] * (1.0 - a) + (double) Weight2Data[b] * a) * flatness + secondStageValue * (1.0 - flatness));
 
-        var gg2 = (float) (WeightThirdStageData[(int) t] * (1.0 - a) + (double) WeightThirdStageData[b] * a);
-        var og2        = (float) ((Weight3Data[(int) t] * (1.0 - a) + (double) Weight3Data[b] * a) * flatness + gg2 * (1.0 - flatness));
+        var thirdStageValue = (float) (WeightThirdStageData[(int) t] * (1.0 - a) + (double) WeightThirdStageData[b] * a);
+        var secondStageExponent = (float) ((Weight3Data[(int) t] * (1.0 - a) + (double) Weight3Data[b] * a) * flatness + thirdStageValue * (1.0 - flatness));
 
-        var gg3 = (float) (WeightFourthStageData[(int) t] * (1.0 - a) + (double) WeightFourthStageData[b] * a);
-        var og3        = (float) ((Weight4Data[(int) t] * (1.0 - a) + (double) Weight4Data[b] * a) * flatness + gg3 * (1.0 - flatness));
+        var fourthStageValue = (float) (WeightFourthStageData[(int) t] * (1.0 - a) + (double) WeightFourthStageData[b] * a);
+        var firstStageExponent = (float) ((Weight4Data[(int) t] * (1.0 - a) + (double) Weight4Data[b] * a) * flatness + fourthStageValue * (1.0 - flatness));
         
         // Builds 1000-entry lookup tables over te = i / 1000, from 0 up to 0.999.
         for (var i = 0; i < 1000; i++)
@@ -145,14 +145,14 @@ public partial class Derivatives2 : IDisposable
                 n = 0.0f;
 
             // n * n * (3 - 2n) is the smoothstep curve, falling from 1 at te = 0 towards 0, then
-            // shaped by the exponent og3.
-            var ogOut = (float) Math.Pow((double) n * n * (3.0 - 2.0 * n), og3);
-            mFirstStageWeights[i] = ogOut;
+            // shaped by the exponent firstStageExponent.
+            var firstStageWeight = (float) Math.Pow((double) n * n * (3.0 - 2.0 * n), firstStageExponent);
+            mFirstStageWeights[i] = firstStageWeight;
 
-            var og2Out = (float) Math.Pow(te, og2);
-            // The second-stage weight starts at 1 at te = 0 and rises by og1 * te^og2.
-            var og3Out = (float) (1.0 + (double) og1 * og2Out);
-            mSecondStageWeights[i] = og3Out;
+            var tePower = (float) Math.Pow(te, secondStageExponent);
+            // The second-stage weight starts at 1 at te = 0 and rises by secondStageGain * te^secondStageExponent.
+            var secondStageWeight = (float) (1.0 + (double) secondStageGain * tePower);
+            mSecondStageWeights[i] = secondStageWeight;
         }
     }
 
