@@ -133,9 +133,9 @@ namespace Calretec.Imaging.BitmapSources
         /// Shifts one row by an integer dy plus a fractional offset. The fraction of each pixel
         /// carried into the next one (r) keeps the total intensity of the row.
         /// </summary>
-        unsafe private void Shear(IntPtr source, IntPtr source3, int sourceY1, int dy, double offset, int width)
+        unsafe private void Shear(IntPtr source, IntPtr destination, int sourceY1, int dy, double offset, int width)
         {
-            var bi = (Pixel*)source3;
+            var bi = (Pixel*)destination;
             var bj = (Pixel*)source;
 
             for (int y = 0; y < dy; y++)
@@ -287,9 +287,9 @@ namespace Calretec.Imaging.BitmapSources
             double tanHalfAngle;
             int column;
             int outputRow;
-            var bitmap3 = this.Source as WriteableBitmap;
-            var source = bitmap3 != null ? bitmap3.BackBuffer : ((BufferedBitmap)this.Source).Buffer;
-            var backBufferStride = bitmap3 != null ? bitmap3.BackBufferStride : ((BufferedBitmap)this.Source).Stride;
+            var writeableSource = this.Source as WriteableBitmap;
+            var source = writeableSource != null ? writeableSource.BackBuffer : ((BufferedBitmap)this.Source).Buffer;
+            var backBufferStride = writeableSource != null ? writeableSource.BackBufferStride : ((BufferedBitmap)this.Source).Stride;
             var source2PixelHeight = this.Source.PixelHeight;
 
             tanHalfAngle = Math.Tan(_angleRadians / 2);
@@ -299,7 +299,7 @@ namespace Calretec.Imaging.BitmapSources
             var shearedWidth = this.Source.PixelWidth + (int)(this.Source.PixelHeight * Math.Abs(tanHalfAngle));
             var sourcePixelHeight = this.Source.PixelHeight;
 
-            var source5 = new Calretec.Imaging.Memory.BitmapBuffer(shearedWidth, sourcePixelHeight, 4, 8);
+            var rowShearBuffer = new Calretec.Imaging.Memory.BitmapBuffer(shearedWidth, sourcePixelHeight, 4, 8);
 
             for (row = 0; row < source2PixelHeight; row++)
             {
@@ -307,36 +307,36 @@ namespace Calretec.Imaging.BitmapSources
                 // non-negative.
                 var rowShift = tanHalfAngle < 0 ? (row - sourcePixelHeight + 0.5) * tanHalfAngle : (row + 0.5) * tanHalfAngle;
                 var wholeRowShift = (int)Math.Floor((rowShift));
-                Shear(source + row * backBufferStride, (source5.Buffer + row * source5.Stride), row, wholeRowShift, rowShift - wholeRowShift, this.Source.PixelWidth);
+                Shear(source + row * backBufferStride, (rowShearBuffer.Buffer + row * rowShearBuffer.Stride), row, wholeRowShift, rowShift - wholeRowShift, this.Source.PixelWidth);
             }
 
             // The height after the vertical shear is w·|sin θ| + h·|cos θ|, plus 1 for rounding.
             var shearedHeight = (int)(this.Source.PixelWidth * Math.Abs(sinAngle) + this.Source.PixelHeight * Math.Abs(Math.Cos(_angleRadians))) + 1;
 
-            var source3 = new Calretec.Imaging.Memory.BitmapBuffer(shearedWidth, shearedHeight, 4, 8);
+            var columnShearBuffer = new Calretec.Imaging.Memory.BitmapBuffer(shearedWidth, shearedHeight, 4, 8);
 
             var columnShift = sinAngle <= 0 ? -sinAngle * (this.Source.PixelWidth - shearedWidth) : (this.Source.PixelWidth - 1) * sinAngle;
 
             for (column = 0; column < shearedWidth; column++)
             {
                 var wholeColumnShift = (int)Math.Floor(columnShift);
-                Shear(source5.Buffer + 4 * column, source5.Stride, source3.Buffer + 4 * column, source3.Stride, column, wholeColumnShift, columnShift - wholeColumnShift);
+                Shear(rowShearBuffer.Buffer + 4 * column, rowShearBuffer.Stride, columnShearBuffer.Buffer + 4 * column, columnShearBuffer.Stride, column, wholeColumnShift, columnShift - wholeColumnShift);
                 columnShift -= sinAngle;
             }
 
             // The intermediate buffer is released once the vertical pass has read it.
-            source5.Dispose();
+            rowShearBuffer.Dispose();
 
             var outputRowShift = sinAngle < 0 ? tanHalfAngle * ((this.Source.PixelWidth - 1) * -sinAngle + (1 - shearedHeight)) : (this.Source.PixelWidth - 1) * sinAngle * -tanHalfAngle;
 
             for (outputRow = 0; outputRow < shearedHeight; outputRow++)
             {
                 var wholeOutputRowShift = (int)System.Math.Floor((outputRowShift));
-                Shear(source3.Buffer + outputRow * source3.Stride, buffer + stride * outputRow, outputRow, wholeOutputRowShift, outputRowShift - wholeOutputRowShift, shearedWidth);
+                Shear(columnShearBuffer.Buffer + outputRow * columnShearBuffer.Stride, buffer + stride * outputRow, outputRow, wholeOutputRowShift, outputRowShift - wholeOutputRowShift, shearedWidth);
                 outputRowShift += tanHalfAngle;
             }
 
-            source3.Dispose();
+            columnShearBuffer.Dispose();
         }
     }
 }
