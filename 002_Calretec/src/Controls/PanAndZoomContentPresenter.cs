@@ -187,7 +187,7 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
     {
         if (!IsScrolling) return;
         offset = ValidateOffset(offset, StringDecoder.mb(411684654));
-        if (ai.kq(GetState().scrollOffset.X, offset)) return;
+        if (DoubleUtil.AreClose(GetState().scrollOffset.X, offset)) return;
         this.state!.scrollOffset.X = offset;
         // An explicit offset drops fit, fill and centre modes, so the next arrange keeps this
         // offset instead of recomputing it.
@@ -201,7 +201,7 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
     {
         if (!IsScrolling) return;
         offset = ValidateOffset(offset, StringDecoder.mb(411684693));
-        if (ai.kq(GetState().scrollOffset.Y, offset)) return;
+        if (DoubleUtil.AreClose(GetState().scrollOffset.Y, offset)) return;
         this.state!.scrollOffset.Y = offset;
         this.fitness = false;
         this.fillness = false;
@@ -213,7 +213,7 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
     {
         if (!IsScrolling) return;
         factor = ValidateZoom(factor, StringDecoder.mb(411684669));
-        if (ai.kq(GetState().zoomTarget, factor)) return;
+        if (DoubleUtil.AreClose(GetState().zoomTarget, factor)) return;
         this.state!.zoomTarget = factor;
         this.fitness = false;
         this.fillness = false;
@@ -383,8 +383,8 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
         ref bool alignedToStart,
         ref bool alignedToEnd)
     {
-        bool beforeView = ai.kr(targetStart, viewStart) && ai.kr(targetEnd, viewEnd);
-        bool afterView = ai.ks(targetEnd, viewEnd) && ai.ks(targetStart, viewStart);
+        bool beforeView = DoubleUtil.LessThan(targetStart, viewStart) && DoubleUtil.LessThan(targetEnd, viewEnd);
+        bool afterView = DoubleUtil.GreaterThan(targetEnd, viewEnd) && DoubleUtil.GreaterThan(targetStart, viewStart);
         bool targetLarger = targetEnd - targetStart > viewEnd - viewStart;
         if ((beforeView && !targetLarger) || (afterView && targetLarger) || alignedToStart)
         {
@@ -403,14 +403,14 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
     /// </summary>
     internal static double ValidateOffset(double value, string parameterName)
     {
-        if (ai.kt(value))
+        if (DoubleUtil.IsNaN(value))
             throw new ArgumentOutOfRangeException(parameterName, string.Format(StringDecoder.mb(411683432), parameterName));
         return value;
     }
 
     internal static double ValidateZoom(double value, string parameterName)
     {
-        if (ai.kt(value))
+        if (DoubleUtil.IsNaN(value))
             throw new ArgumentOutOfRangeException(parameterName, string.Format(StringDecoder.mb(411683432), parameterName));
         return value;
     }
@@ -505,7 +505,7 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
             viewport.Width = extent.Width;
         if (double.IsInfinity(viewport.Height))
             viewport.Height = extent.Height;
-        bool sizesUnchanged = ai.kq(viewport, this.state!.viewportSize) && ai.kq(extent, this.state.extentSize);
+        bool sizesUnchanged = DoubleUtil.AreClose(viewport, this.state!.viewportSize) && DoubleUtil.AreClose(extent, this.state.extentSize);
         this.state.viewportSize = viewport;
         this.state.extentSize = extent;
         bool offsetUnchanged = this.CoerceOffset();
@@ -540,7 +540,7 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
             ClampOffset(this.state!.scrollOffset.X, this.state.extentSize.Width, this.state.viewportSize.Width, this.fillness),
             ClampOffset(this.state.scrollOffset.Y, this.state.extentSize.Height, this.state.viewportSize.Height, this.fillness));
 
-        bool unchanged = ai.kq(this.state.reportedOffset, vector);
+        bool unchanged = DoubleUtil.AreClose(this.state.reportedOffset, vector);
         this.state.reportedOffset = vector;
         return unchanged;
     }
@@ -549,7 +549,7 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
     private bool CoerceZoom()
     {
         double zoom = ClampZoom(this.state!.zoomTarget);
-        bool unchanged = ai.kq(this.state.appliedZoom, zoom);
+        bool unchanged = DoubleUtil.AreClose(this.state.appliedZoom, zoom);
         this.state.appliedZoom = zoom;
         return unchanged;
     }
@@ -777,21 +777,21 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
         {
             bool flag = false;
             double num1 = PanAndZoomContentPresenter.ValidateOffset(offset.X, StringDecoder.mb(411684654));
-            if (!ai.kq(this.GetState().scrollOffset.X, num1))
+            if (!DoubleUtil.AreClose(this.GetState().scrollOffset.X, num1))
             {
                 this.state!.scrollOffset.X = num1;
                 flag = true;
             }
 
             double num2 = PanAndZoomContentPresenter.ValidateOffset(offset.Y, StringDecoder.mb(411684693));
-            if (!ai.kq(this.GetState().scrollOffset.Y, num2))
+            if (!DoubleUtil.AreClose(this.GetState().scrollOffset.Y, num2))
             {
                 this.state!.scrollOffset.Y = num2;
                 flag = true;
             }
 
             double num3 = PanAndZoomContentPresenter.ValidateZoom(zoom, StringDecoder.mb(411684669));
-            if (!ai.kq(this.GetState().zoomTarget, num3))
+            if (!DoubleUtil.AreClose(this.GetState().zoomTarget, num3))
             {
                 this.state!.zoomTarget = num3;
                 flag = true;
