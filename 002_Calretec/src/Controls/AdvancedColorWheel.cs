@@ -78,7 +78,7 @@ namespace Calretec.Controls
                 nameof(MaxHue),
                 typeof(double),
                 typeof(AdvancedColorWheel),
-                new FrameworkPropertyMetadata((double)20.0, FrameworkPropertyMetadataOptions.AffectsRender | FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, delegate (DependencyObject d, DependencyPropertyChangedEventArgs e) { ((AdvancedColorWheel)d).OnMaxHueChanged((double)e.OldValue, (double)e.NewValue); }));
+                new FrameworkPropertyMetadata(20.0, FrameworkPropertyMetadataOptions.AffectsRender | FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, delegate (DependencyObject d, DependencyPropertyChangedEventArgs e) { ((AdvancedColorWheel)d).OnMaxHueChanged((double)e.OldValue, (double)e.NewValue); }));
 
         public static readonly DependencyProperty MinSaturationProperty =
             DependencyProperty.Register(
@@ -92,7 +92,7 @@ namespace Calretec.Controls
                 nameof(MaxSaturation),
                 typeof(double),
                 typeof(AdvancedColorWheel),
-                new FrameworkPropertyMetadata((double)0.5, FrameworkPropertyMetadataOptions.AffectsRender | FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, delegate (DependencyObject d, DependencyPropertyChangedEventArgs e) { ((AdvancedColorWheel)d).OnMaxSaturationChanged((double)e.OldValue, (double)e.NewValue); }));
+                new FrameworkPropertyMetadata(0.5, FrameworkPropertyMetadataOptions.AffectsRender | FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, delegate (DependencyObject d, DependencyPropertyChangedEventArgs e) { ((AdvancedColorWheel)d).OnMaxSaturationChanged((double)e.OldValue, (double)e.NewValue); }));
 
         public static readonly DependencyProperty CurrentActionProperty =
             DependencyProperty.Register(
@@ -209,7 +209,7 @@ namespace Calretec.Controls
                 nameof(Hue),
                 typeof(double),
                 typeof(AdvancedColorWheel),
-                new FrameworkPropertyMetadata((double)0.0, FrameworkPropertyMetadataOptions.None));
+                new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.None));
 
         public static readonly DependencyProperty HueProperty = AdvancedColorWheel.HuePropertyKey.DependencyProperty;
 
@@ -218,7 +218,7 @@ namespace Calretec.Controls
                 nameof(Saturation),
                 typeof(double),
                 typeof(AdvancedColorWheel),
-                new FrameworkPropertyMetadata((double)1.0, FrameworkPropertyMetadataOptions.None));
+                new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.None));
 
         public static readonly DependencyProperty SaturationProperty = AdvancedColorWheel.SaturationPropertyKey.DependencyProperty;
 
@@ -1023,16 +1023,16 @@ namespace Calretec.Controls
                 }
             }
 
-            rgb.R = (float)Math.Min(1.0f, Math.Max(0.0f, rgb.R));
-            rgb.G = (float)Math.Min(1.0f, Math.Max(0.0f, rgb.G));
-            rgb.B = (float)Math.Min(1.0f, Math.Max(0.0f, rgb.B));
+            rgb.R = Math.Min(1.0f, Math.Max(0.0f, rgb.R));
+            rgb.G = Math.Min(1.0f, Math.Max(0.0f, rgb.G));
+            rgb.B = Math.Min(1.0f, Math.Max(0.0f, rgb.B));
         }
 
         private void HSLtoRGB(HSLColor hsl, ref RGBColor rgb)
         {
-            hsl.H = (float)Math.Min(1.0f, Math.Max(0.0f, hsl.H));
-            hsl.S = (float)Math.Min(1.0f, Math.Max(0.0f, hsl.S));
-            hsl.L = (float)Math.Min(1.0f, Math.Max(0.0f, hsl.L));
+            hsl.H = Math.Min(1.0f, Math.Max(0.0f, hsl.H));
+            hsl.S = Math.Min(1.0f, Math.Max(0.0f, hsl.S));
+            hsl.L = Math.Min(1.0f, Math.Max(0.0f, hsl.L));
 
             if (hsl.S == 0)
             {
@@ -1046,23 +1046,23 @@ namespace Calretec.Controls
                 v2 = hsl.L < 0.5 ? (float)(hsl.L * (1 + hsl.S)) : (float)((hsl.L + hsl.S) - (hsl.L * hsl.S));
                 v1 = 2 * hsl.L - v2;
 
-                rgb.R = (float)(Hue_2_RGB(v1, v2, hue + 2));
-                rgb.G = (float)(Hue_2_RGB(v1, v2, hue));
-                rgb.B = (float)(Hue_2_RGB(v1, v2, hue - 2));
+                rgb.R = Hue_2_RGB(v1, v2, hue + 2);
+                rgb.G = Hue_2_RGB(v1, v2, hue);
+                rgb.B = Hue_2_RGB(v1, v2, hue - 2);
             }
 
-            rgb.R = (float)Math.Min(1.0f, Math.Max(0.0f, rgb.R));
-            rgb.G = (float)Math.Min(1.0f, Math.Max(0.0f, rgb.G));
-            rgb.B = (float)Math.Min(1.0f, Math.Max(0.0f, rgb.B));
+            rgb.R = Math.Min(1.0f, Math.Max(0.0f, rgb.R));
+            rgb.G = Math.Min(1.0f, Math.Max(0.0f, rgb.G));
+            rgb.B = Math.Min(1.0f, Math.Max(0.0f, rgb.B));
         }
 
         private void RGBtoHSV(RGBColor rgb, ref HSVColor hsv)
         {
             float min, max, delta;
 
-            rgb.R = (float)Math.Min(1.0f, Math.Max(0.0f, rgb.R));
-            rgb.G = (float)Math.Min(1.0f, Math.Max(0.0f, rgb.G));
-            rgb.B = (float)Math.Min(1.0f, Math.Max(0.0f, rgb.B));
+            rgb.R = Math.Min(1.0f, Math.Max(0.0f, rgb.R));
+            rgb.G = Math.Min(1.0f, Math.Max(0.0f, rgb.G));
+            rgb.B = Math.Min(1.0f, Math.Max(0.0f, rgb.B));
 
             min = Math.Min(rgb.R, Math.Min(rgb.G, rgb.B));
             max = Math.Max(rgb.R, Math.Max(rgb.G, rgb.B));
@@ -1084,11 +1084,11 @@ namespace Calretec.Controls
 
                 hsv.S = delta / max;
 
-                if ((float)rgb.R == max)
+                if (rgb.R == max)
                 {
                     hsv.H = (float)(rgb.G - rgb.B) / delta;
                 }
-                else if ((float)rgb.G == max)
+                else if (rgb.G == max)
                 {
                     hsv.H = 2f + ((float)(rgb.B - rgb.R)) / delta;
                 }
@@ -1591,7 +1591,7 @@ namespace Calretec.Controls
             {
                 // Each row starts at its own stride offset, because the stride can be wider than
                 // the row's pixels.
-                byte* q = (byte*)(result.BackBuffer + (int)y * (int)result.BackBufferStride);
+                byte* q = (byte*)(result.BackBuffer + y * result.BackBufferStride);
                 for (int x = 0; x < result.PixelWidth; ++x)
                 {
                     Vector dt = new Point(x + offset, y + offset) - rowOffset_a;

@@ -27,13 +27,13 @@ namespace Calretec.Controls
 
         public object ExpandedHeader
         {
-            get { return (object)GetValue(ExpandedHeaderProperty); }
+            get { return GetValue(ExpandedHeaderProperty); }
             set { SetValue(ExpandedHeaderProperty, value);}
         }
          
         public object ExpandedContent
         {
-            get { return (object)GetValue(ExpandedContentProperty); }
+            get { return GetValue(ExpandedContentProperty); }
             set { SetValue(ExpandedContentProperty, value); }
         }
     }

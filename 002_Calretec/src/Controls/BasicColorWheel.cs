@@ -612,7 +612,7 @@ namespace Calretec.Controls
             {
                 // i picks one of six hue sextants and diff is the position inside it. The clamped
                 // hue 1.0 becomes 0 after subtracting its floor, so i stays in 0..5.
-                float h = (float)((hsvColor.hue - Math.Floor((double)hsvColor.hue)) * 6.0);
+                float h = (float)((hsvColor.hue - Math.Floor(hsvColor.hue)) * 6.0);
                 int i = (int)h;
                 float diff = h - i;
                 float w = (float)(hsvColor.value * (1.0 - hsvColor.saturation));
@@ -621,12 +621,12 @@ namespace Calretec.Controls
 
                 switch (i % 6)
                 {
-                    case 0: result.red = (float)(hsvColor.value); result.green = (float)(t); result.blue = (float)(w); break;
-                    case 1: result.red = (float)(q); result.green = (float)(hsvColor.value); result.blue = (float)(w); break;
-                    case 2: result.red = (float)(w); result.green = (float)(hsvColor.value); result.blue = (float)(t); break;
-                    case 3: result.red = (float)(w); result.green = (float)(q); result.blue = (float)(hsvColor.value); break;
-                    case 4: result.red = (float)(t); result.green = (float)(w); result.blue = (float)(hsvColor.value); break;
-                    case 5: default: result.red = (float)(hsvColor.value); result.green = (float)(w); result.blue = (float)(q); break;
+                    case 0: result.red = hsvColor.value; result.green = t; result.blue = w; break;
+                    case 1: result.red = q; result.green = hsvColor.value; result.blue = w; break;
+                    case 2: result.red = w; result.green = hsvColor.value; result.blue = t; break;
+                    case 3: result.red = w; result.green = q; result.blue = hsvColor.value; break;
+                    case 4: result.red = t; result.green = w; result.blue = hsvColor.value; break;
+                    case 5: default: result.red = hsvColor.value; result.green = w; result.blue = q; break;
                 }
             }
 

@@ -139,7 +139,7 @@ namespace Calretec.Controls
         /// </summary>
         private static int DecodeHex(char hex)
         {
-            int val = (int)hex;
+            int val = hex;
             //. 0-9
             if (val >= 0x30 && val <= 0x39) return val - 0x30;
             //. A-F

@@ -16,7 +16,7 @@ public partial class ColorPicker : Control
     /// </summary>
     public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(nameof (Value), typeof (Color?), typeof (ColorPicker), new FrameworkPropertyMetadata (null, ValueChangedCallback));
     public static readonly DependencyProperty DropDownStyleProperty = DependencyProperty.Register(nameof(DropDownStyle), typeof(Style), typeof(ColorPicker), new PropertyMetadata(null));
-    public static readonly DependencyProperty ModeProperty = DependencyProperty.Register(nameof (Mode), typeof (ColorPickerMode), typeof (ColorPicker), new PropertyMetadata ((object) ColorPickerMode.Full));
+    public static readonly DependencyProperty ModeProperty = DependencyProperty.Register(nameof (Mode), typeof (ColorPickerMode), typeof (ColorPicker), new PropertyMetadata (ColorPickerMode.Full));
     public static readonly DependencyProperty HeaderTemplateProperty = DependencyProperty.Register(nameof(HeaderTemplate), typeof(DataTemplate), typeof(ColorPicker), new PropertyMetadata(null, HeaderTemplateChangedCallback));
 
 

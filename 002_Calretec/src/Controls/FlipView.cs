@@ -213,7 +213,7 @@ namespace Calretec.Controls
         public event RoutedPropertyChangedEventHandler<object> SelectedItemChanged;
 
         public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register(
-              "SelectedItem", typeof(object), typeof(FlipView), new PropertyMetadata((object)null, (sender, args) => ((FlipView)sender).OnSelectedItemChanged(args.OldValue, args.NewValue)));
+              "SelectedItem", typeof(object), typeof(FlipView), new PropertyMetadata(null, (sender, args) => ((FlipView)sender).OnSelectedItemChanged(args.OldValue, args.NewValue)));
 
         public object SelectedItem
         {

@@ -352,7 +352,7 @@ namespace Calretec.Controls
                 Mouse.Capture(button, CaptureMode.SubTree);
                 // Invoke CoerceValue on the IsEnabled property.  
                 // This will cause the IsEnabledProperty.CoerceValueCallback to be invoked.
-                button.Dispatcher.BeginInvoke(DispatcherPriority.Send, (Action)(() => button.CoerceValue(ToolTipService.IsEnabledProperty)), button);
+                button.Dispatcher.BeginInvoke(DispatcherPriority.Send, () => button.CoerceValue(ToolTipService.IsEnabledProperty), button);
                 button.OnFlyoutOpened();
             }
             else

@@ -179,7 +179,7 @@ public class FontSizeComboBox : HoverComboBox
 			internalChange = true;
 			// Hovering over an item previews that size; leaving the items restores the selected
 			// size or null.
-			Value = ((newValue != null) ? new double?((double)newValue) : ((base.SelectedItem != null) ? new double?((double)base.SelectedItem) : ((double?)null)));
+			Value = ((newValue != null) ? new double?((double)newValue) : ((base.SelectedItem != null) ? new double?((double)base.SelectedItem) : null));
 			internalChange = false;
 		}
 	}

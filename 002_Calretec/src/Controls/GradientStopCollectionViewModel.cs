@@ -79,7 +79,7 @@ public class GradientStopCollectionViewModel : ObservableCollection<GradientStop
 			Color color = gradientStop.Color;
 			Color color2 = gradientStop2.Color;
 			// Channels are truncated, not rounded.
-			return Color.FromArgb((byte)((1.0 - num) * (double)(int)color.A + num * (double)(int)color2.A), (byte)((1.0 - num) * (double)(int)color.R + num * (double)(int)color2.R), (byte)((1.0 - num) * (double)(int)color.G + num * (double)(int)color2.G), (byte)((1.0 - num) * (double)(int)color.B + num * (double)(int)color2.B));
+			return Color.FromArgb((byte)((1.0 - num) * color.A + num * color2.A), (byte)((1.0 - num) * color.R + num * color2.R), (byte)((1.0 - num) * color.G + num * color2.G), (byte)((1.0 - num) * color.B + num * color2.B));
 		}
 		if (gradientStop2 != null)
 		{

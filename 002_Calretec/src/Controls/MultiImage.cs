@@ -12,13 +12,13 @@ public partial class MultiImage : Control
     /// Setting Source rebuilds SourceCollection; a null Source clears it and the items control's
     /// ItemsSource.
     /// </summary>
-    public static readonly DependencyProperty SourceProperty = DependencyProperty.Register(nameof (Source), typeof (ITileSource2), typeof (MultiImage), new PropertyMetadata((object)null, new PropertyChangedCallback(MultiImage.OnSourceChanged)));
+    public static readonly DependencyProperty SourceProperty = DependencyProperty.Register(nameof (Source), typeof (ITileSource2), typeof (MultiImage), new PropertyMetadata(null, new PropertyChangedCallback(MultiImage.OnSourceChanged)));
     private ItemsControl itemsControl;
     private Canvas itemsLayoutWrapper;
 
     static MultiImage()
     {
-        FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof (MultiImage), (PropertyMetadata) new FrameworkPropertyMetadata((object) typeof (MultiImage)));
+        FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof (MultiImage), new FrameworkPropertyMetadata(typeof (MultiImage)));
     }
 
     /// <summary>
@@ -35,11 +35,11 @@ public partial class MultiImage : Control
         // The items panel is built in code so its Loaded handler can capture the Canvas instance;
         // the template itself never exposes it.
         FrameworkElementFactory element = new FrameworkElementFactory(typeof (Canvas));
-        element.AddHandler(FrameworkElement.LoadedEvent, (System.Delegate) new RoutedEventHandler(this.OnItemsControlLoaded));
+        element.AddHandler(FrameworkElement.LoadedEvent, new RoutedEventHandler(this.OnItemsControlLoaded));
         this.itemsControl.ItemsPanel = new ItemsPanelTemplate(element);
         if (this.SourceCollection == null)
             return;
-        this.itemsControl.ItemsSource = (System.Collections.IEnumerable) this.SourceCollection;
+        this.itemsControl.ItemsSource = this.SourceCollection;
     }
 
     /// <summary>
@@ -56,7 +56,7 @@ public partial class MultiImage : Control
     public ITileSource2 Source
     {
         get => (ITileSource2) this.GetValue(MultiImage.SourceProperty);
-        set => this.SetValue(MultiImage.SourceProperty, (object) value);
+        set => this.SetValue(MultiImage.SourceProperty, value);
     }
 
     private static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -78,7 +78,7 @@ public partial class MultiImage : Control
             // object is set again.
             this.SourceCollection = new ImageTiler.TileLoader(newValue);
             if (this.itemsControl != null)
-                this.itemsControl.ItemsSource = (System.Collections.IEnumerable) this.SourceCollection;
+                this.itemsControl.ItemsSource = this.SourceCollection;
             if (this.itemsLayoutWrapper == null)
                 return;
             this.SetViewRect();
@@ -93,7 +93,7 @@ public partial class MultiImage : Control
     {
         if (this.Source == null)
             return;
-        this.itemsLayoutWrapper.Clip = (Geometry) new RectangleGeometry(new Rect(0.0, 0.0, (double) this.Source.PixelWidth, (double) this.Source.PixelHeight));
+        this.itemsLayoutWrapper.Clip = new RectangleGeometry(new Rect(0.0, 0.0, this.Source.PixelWidth, this.Source.PixelHeight));
         this.SourceCollection.RefreshVisibleItems();
     }
 }

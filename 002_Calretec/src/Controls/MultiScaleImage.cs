@@ -18,9 +18,9 @@ namespace Calretec.Controls;
 /// </summary>
 public class MultiScaleImage : Control
 {
-    public static readonly DependencyProperty UseOpacityMaskProperty = DependencyProperty.Register(nameof (UseOpacityMask), typeof (bool), typeof (MultiScaleImage), new PropertyMetadata((object) true, new PropertyChangedCallback(MultiScaleImage.OnUseOpacityMaskChanged)));
-    public static readonly DependencyProperty ThumbSourceProperty = DependencyProperty.Register(nameof (ThumbSource), typeof (BitmapSource), typeof (MultiScaleImage), new PropertyMetadata((object) null, new PropertyChangedCallback(MultiScaleImage.OnThumbSourceChanged)));
-    public static readonly DependencyProperty SourceProperty = DependencyProperty.Register(nameof (Source), typeof (IMultiScaleTileSource), typeof (MultiScaleImage), new PropertyMetadata((object) null, new PropertyChangedCallback(MultiScaleImage.OnSourceChanged)));
+    public static readonly DependencyProperty UseOpacityMaskProperty = DependencyProperty.Register(nameof (UseOpacityMask), typeof (bool), typeof (MultiScaleImage), new PropertyMetadata(true, new PropertyChangedCallback(MultiScaleImage.OnUseOpacityMaskChanged)));
+    public static readonly DependencyProperty ThumbSourceProperty = DependencyProperty.Register(nameof (ThumbSource), typeof (BitmapSource), typeof (MultiScaleImage), new PropertyMetadata(null, new PropertyChangedCallback(MultiScaleImage.OnThumbSourceChanged)));
+    public static readonly DependencyProperty SourceProperty = DependencyProperty.Register(nameof (Source), typeof (IMultiScaleTileSource), typeof (MultiScaleImage), new PropertyMetadata(null, new PropertyChangedCallback(MultiScaleImage.OnSourceChanged)));
     private TaskScheduler scheduler;
     private int viewLevel;
     private Rect viewRect;
@@ -35,7 +35,7 @@ public class MultiScaleImage : Control
 
     static MultiScaleImage()
     {
-        FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof (MultiScaleImage), (PropertyMetadata) new FrameworkPropertyMetadata((object) typeof (MultiScaleImage)));
+        FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof (MultiScaleImage), new FrameworkPropertyMetadata(typeof (MultiScaleImage)));
     }
 
     /// <summary>
@@ -46,7 +46,7 @@ public class MultiScaleImage : Control
     {
         if (maxDegreeOfParallelism == 0)
             maxDegreeOfParallelism = Environment.ProcessorCount;
-        this.scheduler = (TaskScheduler) new LimitedConcurrencyLevelTaskScheduler(maxDegreeOfParallelism);
+        this.scheduler = new LimitedConcurrencyLevelTaskScheduler(maxDegreeOfParallelism);
         this.isBusyDelayTimer = new DispatcherTimer()
         {
             Interval = TimeSpan.FromMilliseconds(50.0),
@@ -62,7 +62,7 @@ public class MultiScaleImage : Control
     public bool UseOpacityMask
     {
         get => (bool) this.GetValue(MultiScaleImage.UseOpacityMaskProperty);
-        set => this.SetValue(MultiScaleImage.UseOpacityMaskProperty, (object) value);
+        set => this.SetValue(MultiScaleImage.UseOpacityMaskProperty, value);
     }
 
     private static void OnUseOpacityMaskChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -100,7 +100,7 @@ public class MultiScaleImage : Control
         // A VirtualizingCanvas is created per template application, and its Loaded handler hands
         // this control the panel instance.
         FrameworkElementFactory element = new FrameworkElementFactory(typeof (VirtualizingCanvas));
-        element.AddHandler(FrameworkElement.LoadedEvent, (System.Delegate) new RoutedEventHandler(this.OnItemsControlLoaded));
+        element.AddHandler(FrameworkElement.LoadedEvent, new RoutedEventHandler(this.OnItemsControlLoaded));
         this.itemsControl.ItemsPanel = new ItemsPanelTemplate(element);
     }
 
@@ -125,7 +125,7 @@ public class MultiScaleImage : Control
             // A transparent background makes the whole panel area hit-testable, not only the tiles
             // drawn on it.
             this.itemsLayoutWrapper.Background = Brushes.Transparent;
-            this.itemsControl.ItemsSource = (System.Collections.IEnumerable) this.itemsCollection;
+            this.itemsControl.ItemsSource = this.itemsCollection;
             // The current level is capped at the new source's zoom limit so visible items are
             // never requested for a level the source cannot supply.
             this.viewLevel = Math.Min(this.viewLevel, this.itemsCollection.Source.ZoomLimitLevel);
@@ -137,7 +137,7 @@ public class MultiScaleImage : Control
     public BitmapSource ThumbSource
     {
         get => (BitmapSource) this.GetValue(MultiScaleImage.ThumbSourceProperty);
-        set => this.SetValue(MultiScaleImage.ThumbSourceProperty, (object) value);
+        set => this.SetValue(MultiScaleImage.ThumbSourceProperty, value);
     }
 
     private static void OnThumbSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -152,7 +152,7 @@ public class MultiScaleImage : Control
     public IMultiScaleTileSource Source
     {
         get => (IMultiScaleTileSource) this.GetValue(MultiScaleImage.SourceProperty);
-        set => this.SetValue(MultiScaleImage.SourceProperty, (object) value);
+        set => this.SetValue(MultiScaleImage.SourceProperty, value);
     }
 
     private static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -180,7 +180,7 @@ public class MultiScaleImage : Control
             if (this.itemsCollection != null && this.itemsCollection.Source.ImageSize == newValue.ImageSize)
             {
                 this.viewLevel = Math.Min(this.viewLevel, newValue.ZoomLimitLevel);
-                this.itemsCollection.SetSource(newValue, (IEnumerable<int>) this.itemsCollection.GetVisibleItems(this.viewRect, this.viewLevel).ToList<int>());
+                this.itemsCollection.SetSource(newValue, this.itemsCollection.GetVisibleItems(this.viewRect, this.viewLevel).ToList<int>());
             }
             else
             {
@@ -189,14 +189,14 @@ public class MultiScaleImage : Control
                 this.itemsCollection = new TileCollection(newValue, this.scheduler);
                 this.itemsCollection.CollectionChanged += new EventHandler(this.OnItemsCollectionChanged);
                 if (this.itemsControl != null)
-                    this.itemsControl.ItemsSource = (System.Collections.IEnumerable) this.itemsCollection;
+                    this.itemsControl.ItemsSource = this.itemsCollection;
                 this.viewLevel = Math.Min(this.viewLevel, this.itemsCollection.Source.ZoomLimitLevel);
                 if (this.itemsLayoutWrapper != null)
                     this.itemsLayoutWrapper.SetVisibleItems(this.itemsCollection.GetVisibleItems(this.viewRect, this.viewLevel).ToList<int>());
             }
             if (this.itemsLayoutWrapper == null)
                 return;
-            this.itemsLayoutWrapper.Clip = (Geometry) new RectangleGeometry(new Rect(0.0, 0.0, newValue.ImageSize.Width, newValue.ImageSize.Height));
+            this.itemsLayoutWrapper.Clip = new RectangleGeometry(new Rect(0.0, 0.0, newValue.ImageSize.Width, newValue.ImageSize.Height));
         }
     }
 
@@ -204,7 +204,7 @@ public class MultiScaleImage : Control
     {
         if (this.isBusyChangedEventHandler == null)
             return;
-        this.isBusyChangedEventHandler((object) this, EventArgs.Empty);
+        this.isBusyChangedEventHandler(this, EventArgs.Empty);
     }
 
     /// <summary>
@@ -225,7 +225,7 @@ public class MultiScaleImage : Control
             do
             {
                 eventHandler = comparand;
-                EventHandler location1 = (EventHandler) System.Delegate.Combine((System.Delegate) eventHandler, (System.Delegate) value);
+                EventHandler location1 = (EventHandler) System.Delegate.Combine(eventHandler, value);
                 comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.isBusyChangedEventHandler, location1, eventHandler);
             }
             while (comparand != eventHandler);
@@ -237,7 +237,7 @@ public class MultiScaleImage : Control
             do
             {
                 eventHandler = comparand;
-                EventHandler location1 = (EventHandler) System.Delegate.Remove((System.Delegate) eventHandler, (System.Delegate) value);
+                EventHandler location1 = (EventHandler) System.Delegate.Remove(eventHandler, value);
                 comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.isBusyChangedEventHandler, location1, eventHandler);
             }
             while (comparand != eventHandler);
@@ -253,7 +253,7 @@ public class MultiScaleImage : Control
         // Fit-to-view scale, the smaller of the two axis ratios; for example, a 400x300 view over
         // a 2000x1000 image gives min(0.2, 0.3) = 0.2.
         this.itemsScale = Math.Min(this.itemsControl.ActualWidth / imageSize.Width, this.itemsControl.ActualHeight / imageSize.Height);
-        this.itemsLayoutWrapper.Clip = (Geometry) new RectangleGeometry(new Rect(0.0, 0.0, imageSize.Width, imageSize.Height));
+        this.itemsLayoutWrapper.Clip = new RectangleGeometry(new Rect(0.0, 0.0, imageSize.Width, imageSize.Height));
     }
 
     private void OnIsBusyDelayTimerTick(object sender, EventArgs e)

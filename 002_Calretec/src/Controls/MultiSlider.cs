@@ -15,9 +15,9 @@ namespace Calretec.Controls;
 /// </summary>
 public class MultiSlider : ListBox
 {
-    public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register(nameof (Minimum), typeof (double), typeof (MultiSlider), new PropertyMetadata((object) 0.0));
-    public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register(nameof (Maximum), typeof (double), typeof (MultiSlider), new PropertyMetadata((object) 1.0));
-    public static readonly DependencyProperty MinimumItemCountProperty = DependencyProperty.Register(nameof (MinimumItemCount), typeof (int), typeof (MultiSlider), new PropertyMetadata((object) 2));
+    public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register(nameof (Minimum), typeof (double), typeof (MultiSlider), new PropertyMetadata(0.0));
+    public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register(nameof (Maximum), typeof (double), typeof (MultiSlider), new PropertyMetadata(1.0));
+    public static readonly DependencyProperty MinimumItemCountProperty = DependencyProperty.Register(nameof (MinimumItemCount), typeof (int), typeof (MultiSlider), new PropertyMetadata(2));
     public static readonly DependencyProperty ValueMemberPathProperty = DependencyProperty.Register(nameof (ValueMemberPath), typeof (string), typeof (MultiSlider), new PropertyMetadata((object) null));
     private bool isInternalMouseCapture;
     private bool dragOffEventRaised;
@@ -29,7 +29,7 @@ public class MultiSlider : ListBox
 
     static MultiSlider()
     {
-        FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof (MultiSlider), (PropertyMetadata) new FrameworkPropertyMetadata((object) typeof (MultiSlider)));
+        FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof (MultiSlider), new FrameworkPropertyMetadata(typeof (MultiSlider)));
     }
 
     public MultiSlider()
@@ -49,7 +49,7 @@ public class MultiSlider : ListBox
             do
             {
                 eventHandler = comparand;
-                EventHandler location1 = (EventHandler) System.Delegate.Combine((System.Delegate) eventHandler, (System.Delegate) value);
+                EventHandler location1 = (EventHandler) System.Delegate.Combine(eventHandler, value);
                 comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.dragOffEventHandler, location1, eventHandler);
             }
             while (comparand != eventHandler);
@@ -61,7 +61,7 @@ public class MultiSlider : ListBox
             do
             {
                 eventHandler = comparand;
-                EventHandler location1 = (EventHandler) System.Delegate.Remove((System.Delegate) eventHandler, (System.Delegate) value);
+                EventHandler location1 = (EventHandler) System.Delegate.Remove(eventHandler, value);
                 comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.dragOffEventHandler, location1, eventHandler);
             }
             while (comparand != eventHandler);
@@ -77,7 +77,7 @@ public class MultiSlider : ListBox
             do
             {
                 eventHandler = comparand;
-                EventHandler location1 = (EventHandler) System.Delegate.Combine((System.Delegate) eventHandler, (System.Delegate) value);
+                EventHandler location1 = (EventHandler) System.Delegate.Combine(eventHandler, value);
                 comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.dragOnEventHandler, location1, eventHandler);
             }
             while (comparand != eventHandler);
@@ -89,7 +89,7 @@ public class MultiSlider : ListBox
             do
             {
                 eventHandler = comparand;
-                EventHandler location1 = (EventHandler) System.Delegate.Remove((System.Delegate) eventHandler, (System.Delegate) value);
+                EventHandler location1 = (EventHandler) System.Delegate.Remove(eventHandler, value);
                 comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.dragOnEventHandler, location1, eventHandler);
             }
             while (comparand != eventHandler);
@@ -105,7 +105,7 @@ public class MultiSlider : ListBox
             do
             {
                 clickEventHandler = comparand;
-                ClickEventHandler location1 = (ClickEventHandler) System.Delegate.Combine((System.Delegate) clickEventHandler, (System.Delegate) value);
+                ClickEventHandler location1 = (ClickEventHandler) System.Delegate.Combine(clickEventHandler, value);
                 comparand = System.Threading.Interlocked.CompareExchange<ClickEventHandler>(ref this.clickEventHandler, location1, clickEventHandler);
             }
             while (comparand != clickEventHandler);
@@ -117,7 +117,7 @@ public class MultiSlider : ListBox
             do
             {
                 clickEventHandler = comparand;
-                ClickEventHandler location1 = (ClickEventHandler) System.Delegate.Remove((System.Delegate) clickEventHandler, (System.Delegate) value);
+                ClickEventHandler location1 = (ClickEventHandler) System.Delegate.Remove(clickEventHandler, value);
                 comparand = System.Threading.Interlocked.CompareExchange<ClickEventHandler>(ref this.clickEventHandler, location1, clickEventHandler);
             }
             while (comparand != clickEventHandler);
@@ -133,7 +133,7 @@ public class MultiSlider : ListBox
             do
             {
                 eventHandler = comparand;
-                EventHandler location1 = (EventHandler) System.Delegate.Combine((System.Delegate) eventHandler, (System.Delegate) value);
+                EventHandler location1 = (EventHandler) System.Delegate.Combine(eventHandler, value);
                 comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.valueChangedHandler, location1, eventHandler);
             }
             while (comparand != eventHandler);
@@ -145,7 +145,7 @@ public class MultiSlider : ListBox
             do
             {
                 eventHandler = comparand;
-                EventHandler location1 = (EventHandler) System.Delegate.Remove((System.Delegate) eventHandler, (System.Delegate) value);
+                EventHandler location1 = (EventHandler) System.Delegate.Remove(eventHandler, value);
                 comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.valueChangedHandler, location1, eventHandler);
             }
             while (comparand != eventHandler);
@@ -164,7 +164,7 @@ public class MultiSlider : ListBox
 
     protected override DependencyObject GetContainerForItemOverride()
     {
-        return (DependencyObject) new MultiSliderThumb();
+        return new MultiSliderThumb();
     }
 
     protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
@@ -176,7 +176,7 @@ public class MultiSlider : ListBox
             throw new InvalidOperationException("MultiSliderは初期化時にValueMemberPathが必ず設定されていなければなりません。");
         // The binding is two-way so a value set during a drag flows back to the bound item's
         // ValueMemberPath property.
-        element1.SetBinding(MultiSliderThumb.ValueProperty, (BindingBase) new Binding(this.ValueMemberPath)
+        element1.SetBinding(MultiSliderThumb.ValueProperty, new Binding(this.ValueMemberPath)
         {
             Source = item,
             Mode = BindingMode.TwoWay
@@ -193,9 +193,9 @@ public class MultiSlider : ListBox
     {
         MultiSliderThumb multiSliderThumb = (MultiSliderThumb) sender;
         multiSliderThumb.Focus();
-        this.previousPoint = e.GetPosition((IInputElement) this);
+        this.previousPoint = e.GetPosition(this);
         this.dragOffEventRaised = false;
-        this.SelectedIndex = this.ItemContainerGenerator.IndexFromContainer((DependencyObject) multiSliderThumb);
+        this.SelectedIndex = this.ItemContainerGenerator.IndexFromContainer(multiSliderThumb);
         this.isInternalMouseCapture = true;
         this.CaptureMouse();
         e.Handled = true;
@@ -207,7 +207,7 @@ public class MultiSlider : ListBox
     /// </summary>
     protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
     {
-        this.previousPoint = e.GetPosition((IInputElement) this);
+        this.previousPoint = e.GetPosition(this);
         if (this.CheckPosition(this.previousPoint, true))
         {
             this.isInternalMouseCapture = true;
@@ -222,7 +222,7 @@ public class MultiSlider : ListBox
     {
         if (this.isInternalMouseCapture)
         {
-            Point position = e.GetPosition((IInputElement) this);
+            Point position = e.GetPosition(this);
             if (position != this.previousPoint)
             {
                 this.previousPoint = position;
@@ -288,7 +288,7 @@ public class MultiSlider : ListBox
         {
             multiSliderThumb.Value = num2;
             if (this.valueChangedHandler != null)
-                this.valueChangedHandler((object) this, EventArgs.Empty);
+                this.valueChangedHandler(this, EventArgs.Empty);
         }
         return true;
     }
@@ -297,44 +297,44 @@ public class MultiSlider : ListBox
     {
         if (this.dragOffEventHandler == null)
             return;
-        this.dragOffEventHandler((object) this, EventArgs.Empty);
+        this.dragOffEventHandler(this, EventArgs.Empty);
     }
 
     private void OnDragOnEvent()
     {
         if (this.dragOnEventHandler == null)
             return;
-        this.dragOnEventHandler((object) this, EventArgs.Empty);
+        this.dragOnEventHandler(this, EventArgs.Empty);
     }
 
     private void OnClickEvent(double value)
     {
         if (this.clickEventHandler == null)
             return;
-        this.clickEventHandler((object) this, new ClickEventArgs(value));
+        this.clickEventHandler(this, new ClickEventArgs(value));
     }
 
     public double Minimum
     {
         get => (double) this.GetValue(MultiSlider.MinimumProperty);
-        set => this.SetValue(MultiSlider.MinimumProperty, (object) value);
+        set => this.SetValue(MultiSlider.MinimumProperty, value);
     }
 
     public double Maximum
     {
         get => (double) this.GetValue(MultiSlider.MaximumProperty);
-        set => this.SetValue(MultiSlider.MaximumProperty, (object) value);
+        set => this.SetValue(MultiSlider.MaximumProperty, value);
     }
 
     public int MinimumItemCount
     {
         get => (int) this.GetValue(MultiSlider.MinimumItemCountProperty);
-        set => this.SetValue(MultiSlider.MinimumItemCountProperty, (object) value);
+        set => this.SetValue(MultiSlider.MinimumItemCountProperty, value);
     }
 
     public string ValueMemberPath
     {
         get => (string) this.GetValue(MultiSlider.ValueMemberPathProperty);
-        set => this.SetValue(MultiSlider.ValueMemberPathProperty, (object) value);
+        set => this.SetValue(MultiSlider.ValueMemberPathProperty, value);
     }
 }

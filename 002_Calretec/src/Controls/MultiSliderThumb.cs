@@ -9,11 +9,11 @@ namespace Calretec.Controls;
 /// </summary>
 public class MultiSliderThumb : ListBoxItem
 {
-    public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(nameof (Value), typeof (double), typeof (MultiSliderThumb), new PropertyMetadata((object) 0.0, new PropertyChangedCallback(MultiSliderThumb.OnValueChanged)));
+    public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(nameof (Value), typeof (double), typeof (MultiSliderThumb), new PropertyMetadata(0.0, new PropertyChangedCallback(MultiSliderThumb.OnValueChanged)));
 
     static MultiSliderThumb()
     {
-        FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof (MultiSliderThumb), (PropertyMetadata) new FrameworkPropertyMetadata((object) typeof (MultiSliderThumb)));
+        FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof (MultiSliderThumb), new FrameworkPropertyMetadata(typeof (MultiSliderThumb)));
     }
 
     public MultiSliderThumb()
@@ -31,7 +31,7 @@ public class MultiSliderThumb : ListBoxItem
     public double Value
     {
         get => (double) this.GetValue(MultiSliderThumb.ValueProperty);
-        set => this.SetValue(MultiSliderThumb.ValueProperty, (object) value);
+        set => this.SetValue(MultiSliderThumb.ValueProperty, value);
     }
 
     private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -45,6 +45,6 @@ public class MultiSliderThumb : ListBoxItem
     /// </summary>
     protected virtual void OnValueChanged(double oldValue, double newValue)
     {
-        RelativeCanvas.SetHorizontalOffset((UIElement) this, newValue);
+        RelativeCanvas.SetHorizontalOffset(this, newValue);
     }
 }

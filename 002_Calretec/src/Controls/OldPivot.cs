@@ -28,7 +28,7 @@ namespace Calretec.Controls
 			m_HeaderClickedCommand = new RoutedCommand("HeaderClickedCommand", typeof(OldPivot));
 			TitleProperty = DependencyProperty.Register(nameof(Title), typeof(object), typeof(OldPivot), new PropertyMetadata(null, OnTitleChanged));
 			TitleTemplateProperty = DependencyProperty.Register(nameof(TitleTemplate), typeof(DataTemplate), typeof(OldPivot), new PropertyMetadata(null, OnTitleTemplateChanged));
-			SelectedItemProperty = DependencyProperty.Register(nameof(SelectedItem), typeof(object), typeof(OldPivot), new PropertyMetadata((object)null, OnSelectedItemChanged));
+			SelectedItemProperty = DependencyProperty.Register(nameof(SelectedItem), typeof(object), typeof(OldPivot), new PropertyMetadata(null, OnSelectedItemChanged));
 			SelectedIndexProperty = DependencyProperty.Register(nameof(SelectedIndex), typeof(int), typeof(OldPivot), new PropertyMetadata(0, OnSelectedIndexChanged));
 			DefaultStyleKeyProperty.OverrideMetadata(typeof(OldPivot), new FrameworkPropertyMetadata(typeof(OldPivot)));
 
@@ -152,7 +152,7 @@ namespace Calretec.Controls
 			}
 			// Both public properties are updated from the container, so SelectedItem holds the
 			// page Content, not the item it was bound from.
-			SelectedItem = m_SelectedItem == null ? (object)null : m_SelectedItem.Content;
+			SelectedItem = m_SelectedItem == null ? null : m_SelectedItem.Content;
 			SelectedIndex = (m_SelectedItem == null) ? -1 : ItemContainerGenerator.IndexFromContainer(m_SelectedItem);
 			UpdateVisibility();
 		}
@@ -200,7 +200,7 @@ namespace Calretec.Controls
 
 		public object Title
 		{
-			get { return (object)GetValue(TitleProperty); }
+			get { return GetValue(TitleProperty); }
 			set { SetValue(TitleProperty, value); }
 		}
 
@@ -246,7 +246,7 @@ namespace Calretec.Controls
 
 		public object SelectedItem
 		{
-			get { return (object)GetValue(SelectedItemProperty); }
+			get { return GetValue(SelectedItemProperty); }
 			set { SetValue(SelectedItemProperty, value); }
 		}
 
@@ -264,7 +264,7 @@ namespace Calretec.Controls
 			// previous page stays selected.
 			if(newValue == null)
 			{
-				SetSelectedItem((OldPivotItem)null);
+				SetSelectedItem(null);
 				return;
 			}
 
@@ -304,7 +304,7 @@ namespace Calretec.Controls
 			// stays selected.
 			if(newValue == -1)
 			{
-				SetSelectedItem((OldPivotItem)null);
+				SetSelectedItem(null);
 				return;
 			}
 

@@ -63,7 +63,7 @@ namespace Calretec.Controls
 			"AnimationDuration",
 			typeof(double),
 			typeof(PanAndZoomViewer),
-			new PropertyMetadata((double)0.25)
+			new PropertyMetadata(0.25)
 			);
 
 		public static readonly DependencyProperty IsAnimatedProperty =
@@ -283,7 +283,7 @@ namespace Calretec.Controls
 			"ViewportHeight",
 			typeof(double),
 			typeof(PanAndZoomViewer),
-			new FrameworkPropertyMetadata(defaultValue: (double)0.0)
+			new FrameworkPropertyMetadata(defaultValue: 0.0)
 		);
 
 		public static readonly DependencyProperty ViewportHeightProperty = ViewportHeightPropertyKey.DependencyProperty;

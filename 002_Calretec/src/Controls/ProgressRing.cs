@@ -15,7 +15,7 @@ namespace Calretec.Controls
     {
         public static readonly System.Windows.DependencyProperty IsActiveProperty = System.Windows.DependencyProperty.Register(ap.mb(411681953), typeof(bool), typeof(ProgressRing), new System.Windows.PropertyMetadata(false, IsActiveChanged));
         public static readonly System.Windows.DependencyProperty TemplateSettingsProperty
-            = System.Windows.DependencyProperty.Register(nameof(TemplateSettings), typeof(ProgressRingTemplateSettings), typeof(ProgressRing), new PropertyMetadata((PropertyChangedCallback)null));
+            = System.Windows.DependencyProperty.Register(nameof(TemplateSettings), typeof(ProgressRingTemplateSettings), typeof(ProgressRing), new PropertyMetadata(null));
         public static readonly System.Windows.DependencyProperty ContentPlacementProperty
             = System.Windows.DependencyProperty.Register(nameof(ContentPlacement), typeof(PlacementMode), typeof(ProgressRing), new PropertyMetadata(PlacementMode.Bottom));
 

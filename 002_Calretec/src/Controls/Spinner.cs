@@ -58,39 +58,39 @@ namespace Calretec.Controls
         static Spinner()
         {
             ScaledBrushSizeProperty = DependencyProperty.Register(nameof(ScaledBrushSize), typeof(double), typeof(Spinner), new PropertyMetadata(0.0, new PropertyChangedCallback((obj, args) => ((Spinner) obj).OnScaledBrushSizeChanged((double) args.OldValue, (double) args.NewValue))));
-            HasBrushAdornerProperty = DependencyProperty.Register(nameof (HasBrushAdorner), typeof (bool), typeof (Spinner), (PropertyMetadata) new PropertyMetadata((object) false));
+            HasBrushAdornerProperty = DependencyProperty.Register(nameof (HasBrushAdorner), typeof (bool), typeof (Spinner), new PropertyMetadata(false));
             TextProperty = DependencyProperty.Register(nameof (Text), typeof (string), typeof (Spinner), new PropertyMetadata((object) null));
-            EnableAltDraggingProperty = DependencyProperty.Register(nameof (EnableAltDragging), typeof (bool), typeof (Spinner), new PropertyMetadata((object) false,
-                (PropertyChangedCallback) ((obj, args) => ((Spinner) obj).OnEnableAltDraggingChanged((bool) args.OldValue, (bool) args.NewValue))));
-            IsEditingProperty = DependencyProperty.Register(nameof (IsEditing), typeof (bool), typeof (Spinner), new PropertyMetadata((object) false,
-                (PropertyChangedCallback) ((obj, args) => ((Spinner) obj).OnIsEditingChanged((bool) args.OldValue, (bool) args.NewValue))));
-            IsDraggingProperty = DependencyProperty.Register(nameof (IsDragging), typeof (bool), typeof (Spinner), (PropertyMetadata) new FrameworkPropertyMetadata((object) false,
+            EnableAltDraggingProperty = DependencyProperty.Register(nameof (EnableAltDragging), typeof (bool), typeof (Spinner), new PropertyMetadata(false,
+                (obj, args) => ((Spinner) obj).OnEnableAltDraggingChanged((bool) args.OldValue, (bool) args.NewValue)));
+            IsEditingProperty = DependencyProperty.Register(nameof (IsEditing), typeof (bool), typeof (Spinner), new PropertyMetadata(false,
+                (obj, args) => ((Spinner) obj).OnIsEditingChanged((bool) args.OldValue, (bool) args.NewValue)));
+            IsDraggingProperty = DependencyProperty.Register(nameof (IsDragging), typeof (bool), typeof (Spinner), new FrameworkPropertyMetadata(false,
                 new PropertyChangedCallback((obj, args) => ((Spinner) obj).OnIsDraggingChanged((bool) args.OldValue, (bool) args.NewValue)))
             {
                 BindsTwoWayByDefault = false
             });
             RangeBrushProperty = DependencyProperty.Register(nameof (RangeBrush), typeof (Brush), typeof (Spinner), new PropertyMetadata((object) null));
-            ConverterProperty = DependencyProperty.Register(nameof (Converter), typeof (IValueConverter), typeof (Spinner), new PropertyMetadata((object) null,
-                (PropertyChangedCallback) ((obj, args) => ((Spinner) obj).OnConverterChanged((IValueConverter) args.OldValue, (IValueConverter) args.NewValue))));
-            ValueFormatProperty = DependencyProperty.Register(nameof (ValueFormat), typeof (string), typeof (Spinner), new PropertyMetadata((object) "0.########;-0.########",
-                (PropertyChangedCallback) ((obj, args) => ((Spinner) obj).OnValueFormatChanged((string) args.OldValue, (string) args.NewValue))));
-            ValueBarVisibilityProperty = DependencyProperty.Register(nameof (ValueBarVisibility), typeof (Visibility), typeof (Spinner), new PropertyMetadata((object) Visibility.Visible,
-                (PropertyChangedCallback) ((obj, args) => ((Spinner) obj).OnValueBarVisibilityChanged((Visibility) args.OldValue, (Visibility) args.NewValue))));
+            ConverterProperty = DependencyProperty.Register(nameof (Converter), typeof (IValueConverter), typeof (Spinner), new PropertyMetadata(null,
+                (obj, args) => ((Spinner) obj).OnConverterChanged((IValueConverter) args.OldValue, (IValueConverter) args.NewValue)));
+            ValueFormatProperty = DependencyProperty.Register(nameof (ValueFormat), typeof (string), typeof (Spinner), new PropertyMetadata("0.########;-0.########",
+                (obj, args) => ((Spinner) obj).OnValueFormatChanged((string) args.OldValue, (string) args.NewValue)));
+            ValueBarVisibilityProperty = DependencyProperty.Register(nameof (ValueBarVisibility), typeof (Visibility), typeof (Spinner), new PropertyMetadata(Visibility.Visible,
+                (obj, args) => ((Spinner) obj).OnValueBarVisibilityChanged((Visibility) args.OldValue, (Visibility) args.NewValue)));
             ValueBarBrushProperty = DependencyProperty.Register(nameof (ValueBarBrush), typeof (Brush), typeof (Spinner), new PropertyMetadata((object) null));
-            HasSliderProperty = DependencyProperty.Register(nameof (HasSlider), typeof (bool), typeof (Spinner), new PropertyMetadata((object) false));
-            TextAlignmentProperty = DependencyProperty.Register(nameof (TextAlignment), typeof (TextAlignment), typeof (Spinner), new PropertyMetadata((object) TextAlignment.Right));
-            DragOrientationProperty = DependencyProperty.Register(nameof (DragOrientation), typeof (Orientation), typeof (Spinner), new PropertyMetadata((object) Orientation.Horizontal));
-            SelectAllOnGotFocusProperty = DependencyProperty.Register(nameof (SelectAllOnGotFocus), typeof (bool), typeof (Spinner), new PropertyMetadata((object) true));
-            AlwaysShowSignProperty = DependencyProperty.Register(nameof (AlwaysShowSign), typeof (bool), typeof (Spinner), new PropertyMetadata((object) false,
-                (PropertyChangedCallback) ((obj, args) => ((Spinner) obj).OnAlwaysShowSignChanged((bool) args.OldValue, (bool) args.NewValue))));
-            UnitScopeProperty = DependencyProperty.Register(nameof (UnitScope), typeof (SpinnerUnitScope), typeof (Spinner), new PropertyMetadata((object) SpinnerUnitScope.Default,
-                (PropertyChangedCallback) ((obj, args) => ((Spinner) obj).OnInputScopeChanged((SpinnerUnitScope) args.OldValue, (SpinnerUnitScope) args.NewValue))));
+            HasSliderProperty = DependencyProperty.Register(nameof (HasSlider), typeof (bool), typeof (Spinner), new PropertyMetadata(false));
+            TextAlignmentProperty = DependencyProperty.Register(nameof (TextAlignment), typeof (TextAlignment), typeof (Spinner), new PropertyMetadata(TextAlignment.Right));
+            DragOrientationProperty = DependencyProperty.Register(nameof (DragOrientation), typeof (Orientation), typeof (Spinner), new PropertyMetadata(Orientation.Horizontal));
+            SelectAllOnGotFocusProperty = DependencyProperty.Register(nameof (SelectAllOnGotFocus), typeof (bool), typeof (Spinner), new PropertyMetadata(true));
+            AlwaysShowSignProperty = DependencyProperty.Register(nameof (AlwaysShowSign), typeof (bool), typeof (Spinner), new PropertyMetadata(false,
+                (obj, args) => ((Spinner) obj).OnAlwaysShowSignChanged((bool) args.OldValue, (bool) args.NewValue)));
+            UnitScopeProperty = DependencyProperty.Register(nameof (UnitScope), typeof (SpinnerUnitScope), typeof (Spinner), new PropertyMetadata(SpinnerUnitScope.Default,
+                (obj, args) => ((Spinner) obj).OnInputScopeChanged((SpinnerUnitScope) args.OldValue, (SpinnerUnitScope) args.NewValue)));
             SliderStyleProperty = DependencyProperty.Register(nameof (SliderStyle), typeof (Style), typeof (Spinner), new PropertyMetadata((object) null));
             UpDownStyleProperty = DependencyProperty.Register(nameof (UpDownStyle), typeof (Style), typeof (Spinner), new PropertyMetadata((object) null));
-            TextBoxMinWidthProperty = DependencyProperty.Register(nameof (TextBoxMinWidth), typeof (int), typeof (Spinner), new PropertyMetadata((object) 60));
-            SliderMinWidthProperty = DependencyProperty.Register(nameof (SliderMinWidth), typeof (int), typeof (Spinner), new PropertyMetadata((object) 100));
-            DefaultValueProperty = DependencyProperty.Register(nameof (DefaultValue), typeof (double), typeof (Spinner), new PropertyMetadata((object) 0.0));
-            DefaultStyleKeyProperty.OverrideMetadata(typeof (Spinner), new FrameworkPropertyMetadata((object) typeof (Spinner)));
+            TextBoxMinWidthProperty = DependencyProperty.Register(nameof (TextBoxMinWidth), typeof (int), typeof (Spinner), new PropertyMetadata(60));
+            SliderMinWidthProperty = DependencyProperty.Register(nameof (SliderMinWidth), typeof (int), typeof (Spinner), new PropertyMetadata(100));
+            DefaultValueProperty = DependencyProperty.Register(nameof (DefaultValue), typeof (double), typeof (Spinner), new PropertyMetadata(0.0));
+            DefaultStyleKeyProperty.OverrideMetadata(typeof (Spinner), new FrameworkPropertyMetadata(typeof (Spinner)));
         }
 
         public override void OnApplyTemplate()
@@ -173,7 +173,7 @@ namespace Calretec.Controls
         public double ScaledBrushSize
         {
             get => (double) this.GetValue(Spinner.ScaledBrushSizeProperty);
-            set => this.SetValue(ScaledBrushSizeProperty, (object) value);
+            set => this.SetValue(ScaledBrushSizeProperty, value);
         }
 
         protected virtual void OnScaledBrushSizeChanged(double oldValue, double newValue)
@@ -183,13 +183,13 @@ namespace Calretec.Controls
         public bool HasBrushAdorner
         {
             get => (bool) this.GetValue(Spinner.HasBrushAdornerProperty);
-            set => this.SetValue(Spinner.HasBrushAdornerProperty, (object) value);
+            set => this.SetValue(Spinner.HasBrushAdornerProperty, value);
         }
 
         public string Text
         {
             get => (string) this.GetValue(TextProperty);
-            set => this.SetValue(TextProperty, (object) value);
+            set => this.SetValue(TextProperty, value);
         }
 
         /// <summary>
@@ -235,7 +235,7 @@ namespace Calretec.Controls
         public bool EnableAltDragging
         {
             get => (bool) this.GetValue(EnableAltDraggingProperty);
-            set => this.SetValue(EnableAltDraggingProperty, (object) value);
+            set => this.SetValue(EnableAltDraggingProperty, value);
         }
 
         /// <summary>
@@ -270,7 +270,7 @@ namespace Calretec.Controls
             double smallChange = SmallChange;
             // SmallChange is run through the converter as an invariant string, so the step is
             // taken in the same units the converter parses.
-            if (Converter != null) smallChange = Converter.ConvertFromInvariantString<double>(smallChange.ToString((IFormatProvider) CultureInfo.InvariantCulture));
+            if (Converter != null) smallChange = Converter.ConvertFromInvariantString<double>(smallChange.ToString(CultureInfo.InvariantCulture));
             Value = Math.Max(Math.Min(Value + deltaValue * smallChange, Maximum), Minimum);
         }
 
@@ -397,13 +397,13 @@ namespace Calretec.Controls
                 {
                     // For log converters, ConvertBack is expected to return the exponent, which is
                     // what Value stores. Both branches therefore clamp it the same way.
-                    if (this.Converter.ConvertBack((object) this.inputTextBox.Text, typeof (double), (object) null, CultureInfo.CurrentUICulture) is double number)
+                    if (this.Converter.ConvertBack(this.inputTextBox.Text, typeof (double), null, CultureInfo.CurrentUICulture) is double number)
                         Value = Math.Max(Math.Min(number, Maximum), Minimum);
                 }
-                else if (this.Converter.ConvertBack((object) this.inputTextBox.Text, typeof (double), (object) null, CultureInfo.CurrentUICulture) is double number)
+                else if (this.Converter.ConvertBack(this.inputTextBox.Text, typeof (double), null, CultureInfo.CurrentUICulture) is double number)
                     Value = Math.Max(Math.Min(number, Maximum), Minimum);
             }
-            else if (double.TryParse(this.inputTextBox.Text, NumberStyles.Any, (IFormatProvider) CultureInfo.CurrentCulture, out double result))
+            else if (double.TryParse(this.inputTextBox.Text, NumberStyles.Any, CultureInfo.CurrentCulture, out double result))
                 Value = Math.Max(Math.Min(result, Maximum), Minimum);
             UpdateEditText();
         }
@@ -464,7 +464,7 @@ namespace Calretec.Controls
                 }
                 // The step is sent through ConvertBack as an invariant string, so a step of 1 in
                 // percent units becomes the stored-value step.
-                values = (double) Converter.ConvertBack((object) values.ToString((IFormatProvider) CultureInfo.InvariantCulture), typeof (double), (object) null, CultureInfo.CurrentUICulture);
+                values = (double) Converter.ConvertBack(values.ToString(CultureInfo.InvariantCulture), typeof (double), null, CultureInfo.CurrentUICulture);
             }
 
             // The original step is kept in v and checked for NaN alongside the converted one. A
@@ -505,7 +505,7 @@ namespace Calretec.Controls
             // The converter decides units and precision for the text. Without one, ValueFormat is
             // used with the current culture.
             if (this.Converter != null)
-                this.inputTextBox.Text = (string) this.Converter.Convert((object) Value, typeof (string), (object) null, CultureInfo.CurrentUICulture);
+                this.inputTextBox.Text = (string) this.Converter.Convert(Value, typeof (string), null, CultureInfo.CurrentUICulture);
             else
                 this.inputTextBox.Text = Value.ToString(ValueFormat);
         }
@@ -526,7 +526,7 @@ namespace Calretec.Controls
         public bool IsEditing
         {
             get => (bool) this.GetValue(Spinner.IsEditingProperty);
-            set => this.SetValue(Spinner.IsEditingProperty, (object) value);
+            set => this.SetValue(Spinner.IsEditingProperty, value);
         }
 
         protected virtual void OnIsEditingChanged(bool oldValue, bool newValue)
@@ -538,7 +538,7 @@ namespace Calretec.Controls
         public bool IsDragging
         {
             get => (bool) this.GetValue(Spinner.IsDraggingProperty);
-            set => this.SetValue(Spinner.IsDraggingProperty, (object) value);
+            set => this.SetValue(Spinner.IsDraggingProperty, value);
         }
 
         /// <summary>
@@ -548,19 +548,19 @@ namespace Calretec.Controls
         protected virtual void OnIsDraggingChanged(bool oldValue, bool newValue)
         {
             if (this.IsDraggingChanged == null) return;
-            this.IsDraggingChanged((object) this, new RoutedPropertyChangedEventArgs<bool>(oldValue, newValue));
+            this.IsDraggingChanged(this, new RoutedPropertyChangedEventArgs<bool>(oldValue, newValue));
         }
 
         public Brush RangeBrush
         {
             get => (Brush) this.GetValue(Spinner.RangeBrushProperty);
-            set => this.SetValue(Spinner.RangeBrushProperty, (object) value);
+            set => this.SetValue(Spinner.RangeBrushProperty, value);
         }
 
         public IValueConverter Converter
         {
             get => (IValueConverter) this.GetValue(Spinner.ConverterProperty);
-            set => this.SetValue(Spinner.ConverterProperty, (object) value);
+            set => this.SetValue(Spinner.ConverterProperty, value);
         }
 
         /// <summary>
@@ -580,7 +580,7 @@ namespace Calretec.Controls
         public string ValueFormat
         {
             get => (string) this.GetValue(Spinner.ValueFormatProperty);
-            set => this.SetValue(ValueFormatProperty, (object) value);
+            set => this.SetValue(ValueFormatProperty, value);
         }
 
         protected virtual void OnValueFormatChanged(string oldValue, string newValue) => this.UpdateEditText();
@@ -588,7 +588,7 @@ namespace Calretec.Controls
         public Visibility ValueBarVisibility
         {
             get => (Visibility) this.GetValue(Spinner.ValueBarVisibilityProperty);
-            set => this.SetValue(Spinner.ValueBarVisibilityProperty, (object) value);
+            set => this.SetValue(Spinner.ValueBarVisibilityProperty, value);
         }
 
         protected virtual void OnValueBarVisibilityChanged(Visibility oldValue, Visibility newValue) => this.UpdateIndicatorUI();
@@ -596,37 +596,37 @@ namespace Calretec.Controls
         public Brush ValueBarBrush
         {
             get => (Brush) this.GetValue(ValueBarBrushProperty);
-            set => this.SetValue(ValueBarBrushProperty, (object) value);
+            set => this.SetValue(ValueBarBrushProperty, value);
         }
 
         public bool HasSlider
         {
             get => (bool) this.GetValue(HasSliderProperty);
-            set => this.SetValue(Spinner.HasSliderProperty, (object) value);
+            set => this.SetValue(Spinner.HasSliderProperty, value);
         }
 
         public TextAlignment TextAlignment
         {
             get => (TextAlignment) this.GetValue(TextAlignmentProperty);
-            set => this.SetValue(Spinner.TextAlignmentProperty, (object) value);
+            set => this.SetValue(Spinner.TextAlignmentProperty, value);
         }
 
         public Orientation DragOrientation
         {
             get => (Orientation) this.GetValue(DragOrientationProperty);
-            set => this.SetValue(Spinner.DragOrientationProperty, (object) value);
+            set => this.SetValue(Spinner.DragOrientationProperty, value);
         }
 
         public bool SelectAllOnGotFocus
         {
             get => (bool) this.GetValue(SelectAllOnGotFocusProperty);
-            set => this.SetValue(Spinner.SelectAllOnGotFocusProperty, (object) value);
+            set => this.SetValue(Spinner.SelectAllOnGotFocusProperty, value);
         }
 
         public bool AlwaysShowSign
         {
             get => (bool) this.GetValue(AlwaysShowSignProperty);
-            set => this.SetValue(Spinner.AlwaysShowSignProperty, (object) value);
+            set => this.SetValue(Spinner.AlwaysShowSignProperty, value);
         }
 
         /// <summary>
@@ -641,7 +641,7 @@ namespace Calretec.Controls
         public SpinnerUnitScope UnitScope
         {
             get => (SpinnerUnitScope) this.GetValue(UnitScopeProperty);
-            set => this.SetValue(UnitScopeProperty, (object) value);
+            set => this.SetValue(UnitScopeProperty, value);
         }
 
         /// <summary>
@@ -654,10 +654,10 @@ namespace Calretec.Controls
             switch (newValue)
             {
                 case SpinnerUnitScope.Default:
-                    this.Converter = (IValueConverter) null;
+                    this.Converter = null;
                     break;
                 case SpinnerUnitScope.Percent:
-                    this.Converter = (IValueConverter) new UnitConverter("%", "F3")
+                    this.Converter = new UnitConverter("%", "F3")
                     {
                         // Factors convert a typed unit into the stored value. For example, typing
                         // 50% stores 0.5.
@@ -671,7 +671,7 @@ namespace Calretec.Controls
                     this.SmallChange = 1.0;
                     break;
                 case SpinnerUnitScope.Angle:
-                    this.Converter = (IValueConverter) new UnitConverter("deg", "F2")
+                    this.Converter = new UnitConverter("deg", "F2")
                     {
                         Conversions = {
                 {
@@ -692,7 +692,7 @@ namespace Calretec.Controls
                     this.LargeChange = 15.0;
                     break;
                 case SpinnerUnitScope.TimeSeconds:
-                    this.Converter = (IValueConverter) new UnitConverter("s", "T")
+                    this.Converter = new UnitConverter("s", "T")
                     {
                         Conversions = {
                 {
@@ -720,7 +720,7 @@ namespace Calretec.Controls
                     this.SmallChange = 0.1;
                     break;
                 case SpinnerUnitScope.TimeMinutes:
-                    this.Converter = (IValueConverter) new UnitConverter("min", "T")
+                    this.Converter = new UnitConverter("min", "T")
                     {
                         Conversions = {
                 {
@@ -748,7 +748,7 @@ namespace Calretec.Controls
                     this.SmallChange = 1.0;
                     break;
                 case SpinnerUnitScope.TimeFrames:
-                    this.Converter = (IValueConverter) new UnitConverter("fr", "T")
+                    this.Converter = new UnitConverter("fr", "T")
                     {
                         Conversions = {
                 {
@@ -780,7 +780,7 @@ namespace Calretec.Controls
                     this.SmallChange = 1.0;
                     break;
                 case SpinnerUnitScope.Length:
-                    this.Converter = (IValueConverter) new UnitConverter("px", "T")
+                    this.Converter = new UnitConverter("px", "T")
                     {
                         Conversions = {
                 {
@@ -812,7 +812,7 @@ namespace Calretec.Controls
                     // conversion table is the same in both cases.
                     if (RegionInfo.CurrentRegion.IsMetric)
                     {
-                        this.Converter = (IValueConverter) new UnitConverter("cm", "T")
+                        this.Converter = new UnitConverter("cm", "T")
                         {
                             Conversions = {
                   {
@@ -840,7 +840,7 @@ namespace Calretec.Controls
                         this.SmallChange = 1.0;
                         break;
                     }
-                    this.Converter = (IValueConverter) new UnitConverter("pt", "T")
+                    this.Converter = new UnitConverter("pt", "T")
                     {
                         Conversions = {
                 {
@@ -868,7 +868,7 @@ namespace Calretec.Controls
                     this.SmallChange = 1.0;
                     break;
                 case SpinnerUnitScope.LengthCm:
-                    this.Converter = (IValueConverter) new UnitConverter("cm", "T")
+                    this.Converter = new UnitConverter("cm", "T")
                     {
                         Conversions = {
                 {
@@ -888,7 +888,7 @@ namespace Calretec.Controls
                     this.SmallChange = 0.5;
                     break;
                 case SpinnerUnitScope.LengthInch:
-                    this.Converter = (IValueConverter) new UnitConverter("pt", "T")
+                    this.Converter = new UnitConverter("pt", "T")
                     {
                         Conversions = {
                 {
@@ -908,7 +908,7 @@ namespace Calretec.Controls
                     this.SmallChange = 0.25;
                     break;
                 case SpinnerUnitScope.Pixels:
-                    this.Converter = (IValueConverter) new UnitConverter("px", "I")
+                    this.Converter = new UnitConverter("px", "I")
                     {
                         Conversions = {
                 {
@@ -920,7 +920,7 @@ namespace Calretec.Controls
                     this.SmallChange = 1.0;
                     break;
                 case SpinnerUnitScope.PixelsFraction:
-                    this.Converter = (IValueConverter) new UnitConverter("px", "F3")
+                    this.Converter = new UnitConverter("px", "F3")
                     {
                         Conversions = {
                 {
@@ -932,7 +932,7 @@ namespace Calretec.Controls
                     this.SmallChange = 0.1;
                     break;
                 case SpinnerUnitScope.Exposure:
-                    this.Converter = (IValueConverter) new UnitConverter("ev", "F2")
+                    this.Converter = new UnitConverter("ev", "F2")
                     {
                         Conversions = {
                 {
@@ -944,7 +944,7 @@ namespace Calretec.Controls
                     this.SmallChange = 0.1;
                     break;
                 case SpinnerUnitScope.TemperatureKelvin:
-                    this.Converter = (IValueConverter) new UnitConverter("K", "I")
+                    this.Converter = new UnitConverter("K", "I")
                     {
                         Conversions = {
                 {
@@ -960,19 +960,19 @@ namespace Calretec.Controls
                     this.Maximum = 50000.0;
                     break;
                 case SpinnerUnitScope.Float1:
-                    this.Converter = (IValueConverter) new UnitConverter((string) null, "F3");
+                    this.Converter = new UnitConverter(null, "F3");
                     this.SmallChange = 0.1;
                     break;
                 case SpinnerUnitScope.Float2:
-                    this.Converter = (IValueConverter) new UnitConverter((string) null, "F2");
+                    this.Converter = new UnitConverter(null, "F2");
                     this.SmallChange = 0.1;
                     break;
                 case SpinnerUnitScope.Int:
-                    this.Converter = (IValueConverter) new UnitConverter((string) null, "I");
+                    this.Converter = new UnitConverter(null, "I");
                     this.SmallChange = 1.0;
                     break;
                 case SpinnerUnitScope.PercentInt:
-                    this.Converter = (IValueConverter) new UnitConverter("%", "I")
+                    this.Converter = new UnitConverter("%", "I")
                     {
                         Conversions = {
                 {
@@ -984,7 +984,7 @@ namespace Calretec.Controls
                     this.SmallChange = 1.0;
                     break;
                 case SpinnerUnitScope.AngleInt:
-                    this.Converter = (IValueConverter) new UnitConverter("deg", "I")
+                    this.Converter = new UnitConverter("deg", "I")
                     {
                         Conversions = {
                 {
@@ -1005,7 +1005,7 @@ namespace Calretec.Controls
                     this.LargeChange = 15.0;
                     break;
                 case SpinnerUnitScope.ResolutionPpi:
-                    this.Converter = (IValueConverter) new UnitConverter("ppi", "I")
+                    this.Converter = new UnitConverter("ppi", "I")
                     {
                         Conversions = {
                 {
@@ -1029,7 +1029,7 @@ namespace Calretec.Controls
                     this.SmallChange = 1.0;
                     break;
                 case SpinnerUnitScope.ResolutionPpc:
-                    this.Converter = (IValueConverter) new UnitConverter("dpi", "I")
+                    this.Converter = new UnitConverter("dpi", "I")
                     {
                         Conversions = {
                 {
@@ -1053,7 +1053,7 @@ namespace Calretec.Controls
                     this.SmallChange = 1.0;
                     break;
                 case SpinnerUnitScope.Megapixels:
-                    this.Converter = (IValueConverter) new UnitConverter("mpix", "I")
+                    this.Converter = new UnitConverter("mpix", "I")
                     {
                         Conversions = {
                 {
@@ -1065,7 +1065,7 @@ namespace Calretec.Controls
                     this.SmallChange = 1.0;
                     break;
                 case SpinnerUnitScope.Decibel:
-                    this.Converter = (IValueConverter) new UnitConverter("dB", "F2")
+                    this.Converter = new UnitConverter("dB", "F2")
                     {
                         Conversions = {
                 {
@@ -1086,7 +1086,7 @@ namespace Calretec.Controls
                     SmallChange = 1;
                     break;
                 case SpinnerUnitScope.AlphaChannel:
-                    this.Converter = (IValueConverter) new UnitConverter("%", "I")
+                    this.Converter = new UnitConverter("%", "I")
                     {
                         Conversions = {
                 {
@@ -1099,7 +1099,7 @@ namespace Calretec.Controls
                     this.Maximum = 255.0;
                     break;
                 case SpinnerUnitScope.ColorChannel:
-                    this.Converter = (IValueConverter) new UnitConverter((string) null, "I");
+                    this.Converter = new UnitConverter(null, "I");
                     this.SmallChange = 1.0;
                     this.Maximum = 255.0;
                     break;
@@ -1135,31 +1135,31 @@ namespace Calretec.Controls
         public Style SliderStyle
         {
             get => (Style) this.GetValue(SliderStyleProperty);
-            set => this.SetValue(SliderStyleProperty, (object) value);
+            set => this.SetValue(SliderStyleProperty, value);
         }
 
         public Style UpDownStyle
         {
             get => (Style) this.GetValue(UpDownStyleProperty);
-            set => this.SetValue(UpDownStyleProperty, (object) value);
+            set => this.SetValue(UpDownStyleProperty, value);
         }
 
         public int TextBoxMinWidth
         {
             get => (int) this.GetValue(TextBoxMinWidthProperty);
-            set => this.SetValue(Spinner.TextBoxMinWidthProperty, (object) value);
+            set => this.SetValue(Spinner.TextBoxMinWidthProperty, value);
         }
 
         public int SliderMinWidth
         {
             get => (int) this.GetValue(SliderMinWidthProperty);
-            set => this.SetValue(Spinner.SliderMinWidthProperty, (object) value);
+            set => this.SetValue(Spinner.SliderMinWidthProperty, value);
         }
 
         public double DefaultValue
         {
             get => (double) this.GetValue(Spinner.DefaultValueProperty);
-            set => this.SetValue(Spinner.DefaultValueProperty, (object) value);
+            set => this.SetValue(Spinner.DefaultValueProperty, value);
         }
     }
 }

@@ -131,7 +131,7 @@ namespace Calretec.Controls
 
         public static object GetAlternateIcon(DependencyObject obj)
         {
-            return (object)obj.GetValue(AlternateIconProperty);
+            return obj.GetValue(AlternateIconProperty);
         }
 
         public static void SetAlternateIcon(DependencyObject obj, object value)

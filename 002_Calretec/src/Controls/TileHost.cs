@@ -33,12 +33,12 @@ namespace Calretec.Controls
         /// <summary>
         /// SourceProperty 字段
         /// </summary>
-        public static readonly DependencyProperty SourceProperty = DependencyProperty.Register("Source", typeof(ImageSource), typeof(TileHost), new FrameworkPropertyMetadata((ImageSource)null, new PropertyChangedCallback(OnRenderPropertyChanged)));
+        public static readonly DependencyProperty SourceProperty = DependencyProperty.Register("Source", typeof(ImageSource), typeof(TileHost), new FrameworkPropertyMetadata(null, new PropertyChangedCallback(OnRenderPropertyChanged)));
 
         /// <summary>
         /// ScaleProperty 字段
         /// </summary>
-        public static readonly DependencyProperty ScaleProperty = DependencyProperty.Register("Scale", typeof(Double), typeof(TileHost), new FrameworkPropertyMetadata((Object)1d, new PropertyChangedCallback(OnRenderPropertyChanged)));
+        public static readonly DependencyProperty ScaleProperty = DependencyProperty.Register("Scale", typeof(Double), typeof(TileHost), new FrameworkPropertyMetadata(1d, new PropertyChangedCallback(OnRenderPropertyChanged)));
 
         /// <summary>
         /// Source 属性
@@ -124,7 +124,7 @@ namespace Calretec.Controls
         /// <summary>
         /// SourceProperty 字段
         /// </summary>
-        public static readonly DependencyProperty SourceProperty = DependencyProperty.Register("Source", typeof(BitmapSource), typeof(TileHost2), new FrameworkPropertyMetadata((BitmapSource)null, new PropertyChangedCallback(OnSourceChanged)));
+        public static readonly DependencyProperty SourceProperty = DependencyProperty.Register("Source", typeof(BitmapSource), typeof(TileHost2), new FrameworkPropertyMetadata(null, new PropertyChangedCallback(OnSourceChanged)));
 
         /// <summary>
         /// Source 属性

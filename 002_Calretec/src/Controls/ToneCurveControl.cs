@@ -275,7 +275,7 @@ namespace Calretec.Controls
         private int FindActivePointIndex(Point point)
         {
             var w = 5 * (255.0 / _element.ActualWidth);
-            var min = (int)-1;
+            var min = -1;
             var dist = w;
             for (int ii = 0; ii < _points.Count; ii++)
             {

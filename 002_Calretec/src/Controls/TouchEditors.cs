@@ -229,7 +229,7 @@ namespace Calretec.Controls
 				// the top edge instead of overshooting. Power then reshapes the curve: a power
 				// below 1 lifts low counts. If peak is 0, the division gives Infinity or NaN, not
 				// an exception; Infinity clamps to 1 but NaN propagates into the point.
-				var v = Math.Pow(Math.Min((double)s / (double)d / (double)peak, 1), power);
+				var v = Math.Pow(Math.Min(s / (double)d / peak, 1), power);
 
 				// Bin 0 maps to x = 0 and bin 255 to the full width. The y axis is inverted
 				// because WPF's origin is top-left; v = 1 lands at y = 0.

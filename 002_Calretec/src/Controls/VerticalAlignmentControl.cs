@@ -33,7 +33,7 @@ namespace Calretec.Controls
                 "Value",
                 typeof(VerticalAlignment?),
                 typeof(VerticalAlignmentControl),
-                new FrameworkPropertyMetadata((VerticalAlignment)VerticalAlignment.Top, OnValueChanged));
+                new FrameworkPropertyMetadata(VerticalAlignment.Top, OnValueChanged));
 
             DefaultStyleKeyProperty.OverrideMetadata(
                 typeof(VerticalAlignmentControl),

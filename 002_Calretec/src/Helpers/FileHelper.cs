@@ -59,8 +59,8 @@ namespace Calretec.Helpers
         {
             for (int i = 0; i < path.Length; i++)
             {
-                int num = (int)path[i];
-                if (num == (int)'"' || num == (int)'<' || (num == (int)'>' || num == (int)'|') || (num < 32 || checkAdditional && (num == (int)'?' || num == (int)'*')))
+                int num = path[i];
+                if (num == '"' || num == '<' || (num == '>' || num == '|') || (num < 32 || checkAdditional && (num == '?' || num == '*')))
                     return true;
             }
             return false;

@@ -33,7 +33,7 @@ namespace Calretec.Controls.Converters
             if (value == null || value == DependencyProperty.UnsetValue)
                 return null;
             var color = (Color)value;
-            var RGB = new RGBColor((float)color.R / 255.0f, (float)color.G / 255.0f, (float)color.B / 255.0f);
+            var RGB = new RGBColor(color.R / 255.0f, color.G / 255.0f, color.B / 255.0f);
             HSL hSLColor = default(HSL);
             ColorSpaceConverter.Convert(RGB, ref hSLColor);
 

@@ -41,7 +41,7 @@ public class HueToColorConverter : IValueConverter
     {
         var c = (Color)value;
         // Transparent maps back to null, mirroring the null input of Convert.
-        return c == Colors.Transparent ? null : (object)ColorHelper.ColorToHSV(c).H;
+        return c == Colors.Transparent ? null : ColorHelper.ColorToHSV(c).H;
     }
 
     public double S

@@ -40,7 +40,7 @@ public sealed class MenuScrollingAlphaConverter : IMultiValueConverter
             return 0.0;
         }
         
-        var f = !(parameter is string) ? (double)parameter : double.Parse((string)parameter, (IFormatProvider)NumberFormatInfo.InvariantInfo);
+        var f = !(parameter is string) ? (double)parameter : double.Parse((string)parameter, NumberFormatInfo.InvariantInfo);
         bool reverse = false;
         // A negative parameter measures from the far end instead of the start.
         if (f < 0.0)

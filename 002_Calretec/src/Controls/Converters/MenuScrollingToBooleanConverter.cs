@@ -37,7 +37,7 @@ public sealed class MenuScrollingToBooleanConverter : IMultiValueConverter
             return false;
         }
         
-        var d1 = !(parameter is string) ? (double)parameter : double.Parse((string)parameter, (IFormatProvider)NumberFormatInfo.InvariantInfo);
+        var d1 = !(parameter is string) ? (double)parameter : double.Parse((string)parameter, NumberFormatInfo.InvariantInfo);
         var d2 = (double)values[1];
         var d3 = (double)values[2];
         var x = (double)values[3];

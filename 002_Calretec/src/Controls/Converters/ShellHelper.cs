@@ -114,7 +114,7 @@ namespace Calretec.Controls.Converters
 			}
 			else
 			{
-				SHGetFileInfo(path, 0, ref shinfo, (int)Marshal.SizeOf(shinfo), AttributesIcon | size);
+				SHGetFileInfo(path, 0, ref shinfo, Marshal.SizeOf(shinfo), AttributesIcon | size);
 			}
 			try
 			{

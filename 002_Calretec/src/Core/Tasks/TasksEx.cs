@@ -21,8 +21,8 @@ public static class TasksEx
         }
         index1 = -1;
         // Starting at -1, Increment hands the first finisher slot 0.
-        Action<Task<T>> inProgress = (Action<Task<T>>)(r =>
-            completionSourceArray[System.Threading.Interlocked.Increment(ref index1)].TrySetResult(r));
+        Action<Task<T>> inProgress = r =>
+            completionSourceArray[System.Threading.Interlocked.Increment(ref index1)].TrySetResult(r);
         foreach (Task<T> task in tasks)
             task.ContinueWith(inProgress,
                 System.Threading.CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously,

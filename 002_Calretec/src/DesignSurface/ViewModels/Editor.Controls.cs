@@ -215,7 +215,7 @@ namespace Calretec
             get {
                 if (key == null)
                     throw new ArgumentNullException("key");
-                string str = (string)null;
+                string str = null;
                 this._dictionary.TryGetValue(key, out str);
                 return str;
             }
@@ -226,7 +226,7 @@ namespace Calretec
                 // that the key is absent.
                 if (value == null)
                     throw new ArgumentNullException("value");
-                string str = (string)null;
+                string str = null;
                 this._dictionary.TryGetValue(key, out str);
                 // Writing a value equal to the stored one raises no event, so bindings are not
                 // refreshed for no-op sets.
@@ -247,14 +247,14 @@ namespace Calretec
         public ICollection<string> Keys
         {
             get {
-                return (ICollection<string>)this._dictionary.Keys;
+                return this._dictionary.Keys;
             }
         }
 
         public ICollection<string> Values
         {
             get {
-                return (ICollection<string>)this._dictionary.Values;
+                return this._dictionary.Values;
             }
         }
 
@@ -299,7 +299,7 @@ namespace Calretec
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return (IEnumerator)((IDictionary<string, string>)this._dictionary).GetEnumerator();
+            return ((IDictionary<string, string>)this._dictionary).GetEnumerator();
         }
 
         public IEnumerator<KeyValuePair<string, string>> GetEnumerator()
@@ -357,7 +357,7 @@ namespace Calretec
         {
             if (this.PropertyChanged == null)
                 return;
-            this.PropertyChanged((object)this, new PropertyChangedEventArgs((string)null));
+            this.PropertyChanged(this, new PropertyChangedEventArgs(null));
         }
     }
 }

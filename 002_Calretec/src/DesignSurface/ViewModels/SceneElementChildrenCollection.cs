@@ -127,7 +127,7 @@ namespace Calretec.DesignSurface.ViewModels
         {
             // Skips indices whose node has no scene element, so enumeration can yield fewer items
             // than Count.
-            return new NonNullItemEnumerator<SceneElement>((IList<SceneElement>)this);
+            return new NonNullItemEnumerator<SceneElement>(this);
         }
         IEnumerator IEnumerable.GetEnumerator()
         {

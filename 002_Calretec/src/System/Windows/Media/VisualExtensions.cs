@@ -18,7 +18,7 @@ namespace System.Windows.Media
             if (element is FrameworkElement) (element as FrameworkElement).ApplyTemplate();
 
             var parent = VisualTreeHelper.GetParent(element) as Visual;
-            return GetAncestorByType<T>(parent) as T;
+            return GetAncestorByType<T>(parent);
         }
     }
 }
