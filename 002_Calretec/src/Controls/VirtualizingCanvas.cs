@@ -284,8 +284,7 @@ typeof(UIElement), new FrameworkPropertyMetadata(OnCanvasDimensionChanged));
         {
             if (ClipToBounds)
             {
-                var clip = new RectangleGeometry(new Rect(RenderSize));
-                return clip;
+                return new RectangleGeometry(new Rect(RenderSize));
             }
             return null;
         }

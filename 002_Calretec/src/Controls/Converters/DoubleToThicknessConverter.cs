@@ -20,8 +20,7 @@ namespace Calretec.Controls.Converters
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Only Left is read, so uneven thicknesses lose their other sides.
-            var value1 = ((Thickness)value).Left;
-            return value1;
+            return ((Thickness)value).Left;
         }
 
         public override object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
