@@ -93,15 +93,13 @@ namespace Calretec.Controls
             // example, Maximum set to 5 while Minimum is 10 is stored as 10, but PendingMaximum
             // stays 5. Lowering Minimum to 2 later restores Maximum to 5 instead of leaving it at
             // 10.
-            bool flag = !DoubleUtil.AreClose(this.PendingMaximum, maximum) && this.PendingMaximum >= minimum;
-            if (flag)
+            if (!DoubleUtil.AreClose(this.PendingMaximum, maximum) && this.PendingMaximum >= minimum)
             {
                 base.SetValue(DoubleRangeBase.MaximumProperty, this.PendingMaximum);
             }
             else
             {
-                bool flag2 = maximum >= minimum;
-                if (!flag2)
+                if (!(maximum >= minimum))
                 {
                     base.SetValue(DoubleRangeBase.MaximumProperty, minimum);
                 }
@@ -114,12 +112,10 @@ namespace Calretec.Controls
             double maximum = this.Maximum;
             double maxValue = this.MaxValue;
             double minValue = this.MinValue;
-            bool flag = this.PendingMinValue >= minimum && this.PendingMinValue <= maximum && this.PendingMinValue <= maxValue;
-            if (flag)
+            if (this.PendingMinValue >= minimum && this.PendingMinValue <= maximum && this.PendingMinValue <= maxValue)
             {
                 double num = this.PendingMinValue;
-                bool flag2 = this.FrameRate != 0.0;
-                if (flag2)
+                if (this.FrameRate != 0.0)
                 {
                     // Snaps to the nearest multiple of FrameRate. For example, with FrameRate 0.04
                     // and 1.23 requested, 1.23 / 0.04 = 30.75, which rounds to 31, giving 1.24. A
@@ -133,18 +129,15 @@ namespace Calretec.Controls
                 // Each test reads the value captured before any of these writes, so more than one
                 // branch can fire. The last write wins: with MinValue above both Maximum and
                 // MaxValue, it ends at MaxValue. Reordering these checks changes the result.
-                bool flag3 = minValue < minimum;
-                if (flag3)
+                if (minValue < minimum)
                 {
                     base.SetValue(DoubleRangeBase.MinValueProperty, minimum);
                 }
-                bool flag4 = minValue > maximum;
-                if (flag4)
+                if (minValue > maximum)
                 {
                     base.SetValue(DoubleRangeBase.MinValueProperty, maximum);
                 }
-                bool flag5 = minValue > maxValue;
-                if (flag5)
+                if (minValue > maxValue)
                 {
                     base.SetValue(DoubleRangeBase.MinValueProperty, maxValue);
                 }
@@ -157,12 +150,10 @@ namespace Calretec.Controls
             double maximum = this.Maximum;
             double minValue = this.MinValue;
             double maxValue = this.MaxValue;
-            bool flag = this.PendingMaxValue >= minimum && this.PendingMaxValue <= maximum && this.PendingMaxValue >= minValue;
-            if (flag)
+            if (this.PendingMaxValue >= minimum && this.PendingMaxValue <= maximum && this.PendingMaxValue >= minValue)
             {
                 double num = this.PendingMaxValue;
-                bool flag2 = this.FrameRate != 0.0;
-                if (flag2)
+                if (this.FrameRate != 0.0)
                 {
                     num = Math.Round(num / this.FrameRate) * this.FrameRate;
                 }
@@ -170,18 +161,15 @@ namespace Calretec.Controls
             }
             else
             {
-                bool flag3 = maxValue < minimum;
-                if (flag3)
+                if (maxValue < minimum)
                 {
                     base.SetValue(DoubleRangeBase.MaxValueProperty, minimum);
                 }
-                bool flag4 = maxValue < minValue;
-                if (flag4)
+                if (maxValue < minValue)
                 {
                     base.SetValue(DoubleRangeBase.MaxValueProperty, minValue);
                 }
-                bool flag5 = maxValue > maximum;
-                if (flag5)
+                if (maxValue > maximum)
                 {
                     base.SetValue(DoubleRangeBase.MaxValueProperty, maximum);
                 }
@@ -203,8 +191,7 @@ namespace Calretec.Controls
 
         private static void OnLargeChangePropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
         {
-            bool flag = !DoubleRangeBase.IsValidChange(b.NewValue);
-            if (flag)
+            if (!DoubleRangeBase.IsValidChange(b.NewValue))
             {
                 // This check runs in the changed callback, after the property system has already
                 // stored the new value.
@@ -222,8 +209,7 @@ namespace Calretec.Controls
 
         private static void OnMaximumPropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
         {
-            bool flag = !DoubleRangeBase.IsValidDoubleValue(b.NewValue);
-            if (flag)
+            if (!DoubleRangeBase.IsValidDoubleValue(b.NewValue))
             {
                 throw new ArgumentException("", DoubleRangeBase.MaximumProperty.ToString());
             }
@@ -233,8 +219,7 @@ namespace Calretec.Controls
             // from overwriting the pending request and the old-value snapshots. It also holds back
             // notifications until the outermost call unwinds, so a burst of nested changes raises
             // at most one event per property, reporting the net old and new values.
-            bool flag2 = doubleRangeBase.updateDepth == 0;
-            if (flag2)
+            if (doubleRangeBase.updateDepth == 0)
             {
                 // The request and both snapshots are taken only here at depth zero, before
                 // coercion can change Maximum or MinValue. The notifications below compare against
@@ -256,26 +241,22 @@ namespace Calretec.Controls
             DoubleRangeBase doubleRangeBase3 = doubleRangeBase;
             num = doubleRangeBase3.updateDepth;
             doubleRangeBase3.updateDepth = num - 1;
-            bool flag3 = doubleRangeBase.updateDepth != 0;
-            if (!flag3)
+            if (doubleRangeBase.updateDepth == 0)
             {
                 double maximum = doubleRangeBase.Maximum;
                 // The event is raised only if coercion left Maximum different from the snapshot. A
                 // request that was clamped back to the old value produces no notification.
-                bool flag4 = !DoubleUtil.AreClose(doubleRangeBase.OldMaximum, maximum);
-                if (flag4)
+                if (!DoubleUtil.AreClose(doubleRangeBase.OldMaximum, maximum))
                 {
                     doubleRangeBase.OnMaximumChanged(doubleRangeBase.OldMaximum, maximum);
                 }
                 double maxValue = doubleRangeBase.MaxValue;
-                bool flag6 = DoubleUtil.AreClose(oldMaxValue, maxValue);
-                if (!flag6)
+                if (!DoubleUtil.AreClose(oldMaxValue, maxValue))
                 {
                     doubleRangeBase.OnMaxValueChanged(oldMaxValue, maxValue);
                 }
                 double minValue = doubleRangeBase.MinValue;
-                bool flag5 = DoubleUtil.AreClose(doubleRangeBase.OldMinValue, minValue);
-                if (!flag5)
+                if (!DoubleUtil.AreClose(doubleRangeBase.OldMinValue, minValue))
                 {
                     doubleRangeBase.OnMinValueChanged(doubleRangeBase.OldMinValue, minValue);
                 }
@@ -288,14 +269,12 @@ namespace Calretec.Controls
 
         private static void OnMinimumPropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
         {
-            bool flag = !DoubleRangeBase.IsValidDoubleValue(b.NewValue);
-            if (flag)
+            if (!DoubleRangeBase.IsValidDoubleValue(b.NewValue))
             {
                 throw new ArgumentException("", DoubleRangeBase.MinimumProperty.ToString());
             }
             DoubleRangeBase doubleRangeBase = a as DoubleRangeBase;
-            bool flag2 = doubleRangeBase.updateDepth == 0;
-            if (flag2)
+            if (doubleRangeBase.updateDepth == 0)
             {
                 doubleRangeBase.OldMaximum = doubleRangeBase.Maximum;
                 doubleRangeBase.OldMinValue = doubleRangeBase.MinValue;
@@ -308,21 +287,18 @@ namespace Calretec.Controls
             DoubleRangeBase doubleRangeBase3 = doubleRangeBase;
             num = doubleRangeBase3.updateDepth;
             doubleRangeBase3.updateDepth = num - 1;
-            bool flag3 = doubleRangeBase.updateDepth != 0;
-            if (!flag3)
+            if (doubleRangeBase.updateDepth == 0)
             {
                 // Minimum is never written during coercion, so its old and new values come
                 // straight from the event args and it is always reported.
                 doubleRangeBase.OnMinimumChanged((double)b.OldValue, (double)b.NewValue);
                 double maximum = doubleRangeBase.Maximum;
-                bool flag4 = !DoubleUtil.AreClose(doubleRangeBase.OldMaximum, maximum);
-                if (flag4)
+                if (!DoubleUtil.AreClose(doubleRangeBase.OldMaximum, maximum))
                 {
                     doubleRangeBase.OnMaximumChanged(doubleRangeBase.OldMaximum, maximum);
                 }
                 double minValue = doubleRangeBase.MinValue;
-                bool flag5 = DoubleUtil.AreClose(doubleRangeBase.OldMinValue, minValue);
-                if (!flag5)
+                if (!DoubleUtil.AreClose(doubleRangeBase.OldMinValue, minValue))
                 {
                     doubleRangeBase.OnMinValueChanged(doubleRangeBase.OldMinValue, minValue);
                 }
@@ -331,8 +307,7 @@ namespace Calretec.Controls
 
         private static void OnSmallChangePropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
         {
-            bool flag = !DoubleRangeBase.IsValidChange(b.NewValue);
-            if (flag)
+            if (!DoubleRangeBase.IsValidChange(b.NewValue))
             {
                 throw new ArgumentException("", DoubleRangeBase.SmallChangeProperty.ToString());
             }
@@ -344,8 +319,7 @@ namespace Calretec.Controls
             // null check and the call cannot leave a null to invoke. Handlers are called directly
             // on this instance rather than routed through the element tree.
             RoutedPropertyChangedEventHandler<double> routedPropertyChangedEventHandler = this.minValueChanged;
-            bool flag = routedPropertyChangedEventHandler != null;
-            if (flag)
+            if (routedPropertyChangedEventHandler != null)
             {
                 routedPropertyChangedEventHandler(this, new RoutedPropertyChangedEventArgs<double>(oldValue, newValue));
             }
@@ -353,14 +327,12 @@ namespace Calretec.Controls
 
         private static void OnMinValuePropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
         {
-            bool flag = !DoubleRangeBase.IsValidDoubleValue(b.NewValue);
-            if (flag)
+            if (!DoubleRangeBase.IsValidDoubleValue(b.NewValue))
             {
                 throw new ArgumentException("", DoubleRangeBase.MinValueProperty.ToString());
             }
             DoubleRangeBase doubleRangeBase = a as DoubleRangeBase;
-            bool flag2 = doubleRangeBase.updateDepth == 0;
-            if (flag2)
+            if (doubleRangeBase.updateDepth == 0)
             {
                 doubleRangeBase.PendingMinValue = (double)b.NewValue;
                 doubleRangeBase.OldMinValue = (double)b.OldValue;
@@ -373,12 +345,10 @@ namespace Calretec.Controls
             DoubleRangeBase doubleRangeBase3 = doubleRangeBase;
             num = doubleRangeBase3.updateDepth;
             doubleRangeBase3.updateDepth = num - 1;
-            bool flag3 = doubleRangeBase.updateDepth != 0;
-            if (!flag3)
+            if (doubleRangeBase.updateDepth == 0)
             {
                 double minValue = doubleRangeBase.MinValue;
-                bool flag4 = DoubleUtil.AreClose(doubleRangeBase.OldMinValue, minValue);
-                if (!flag4)
+                if (!DoubleUtil.AreClose(doubleRangeBase.OldMinValue, minValue))
                 {
                     doubleRangeBase.OnMinValueChanged(doubleRangeBase.OldMinValue, minValue);
                 }
@@ -388,8 +358,7 @@ namespace Calretec.Controls
         protected virtual void OnMaxValueChanged(double oldValue, double newValue)
         {
             RoutedPropertyChangedEventHandler<double> routedPropertyChangedEventHandler = this.maxValueChanged;
-            bool flag = routedPropertyChangedEventHandler != null;
-            if (flag)
+            if (routedPropertyChangedEventHandler != null)
             {
                 routedPropertyChangedEventHandler(this, new RoutedPropertyChangedEventArgs<double>(oldValue, newValue));
             }
@@ -397,14 +366,12 @@ namespace Calretec.Controls
 
         private static void OnMaxValuePropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
         {
-            bool flag = !DoubleRangeBase.IsValidDoubleValue(b.NewValue);
-            if (flag)
+            if (!DoubleRangeBase.IsValidDoubleValue(b.NewValue))
             {
                 throw new ArgumentException("", DoubleRangeBase.MaxValueProperty.ToString());
             }
             DoubleRangeBase doubleRangeBase = a as DoubleRangeBase;
-            bool flag2 = doubleRangeBase.updateDepth == 0;
-            if (flag2)
+            if (doubleRangeBase.updateDepth == 0)
             {
                 doubleRangeBase.PendingMaxValue = (double)b.NewValue;
                 doubleRangeBase.OldMinValue = (double)b.OldValue;
@@ -416,12 +383,10 @@ namespace Calretec.Controls
             DoubleRangeBase doubleRangeBase3 = doubleRangeBase;
             num = doubleRangeBase3.updateDepth;
             doubleRangeBase3.updateDepth = num - 1;
-            bool flag3 = doubleRangeBase.updateDepth != 0;
-            if (!flag3)
+            if (doubleRangeBase.updateDepth == 0)
             {
                 double maxValue = doubleRangeBase.MaxValue;
-                bool flag4 = DoubleUtil.AreClose(doubleRangeBase.OldMinValue, maxValue);
-                if (!flag4)
+                if (!DoubleUtil.AreClose(doubleRangeBase.OldMinValue, maxValue))
                 {
                     doubleRangeBase.OnMaxValueChanged(doubleRangeBase.OldMinValue, maxValue);
                 }
@@ -436,8 +401,7 @@ namespace Calretec.Controls
             }
             set
             {
-                bool flag = this.updateDepth == 0;
-                if (flag)
+                if (this.updateDepth == 0)
                 {
                     // The setter records the request even when it equals the current value. In
                     // that case the property system raises no change callback, and without this
@@ -470,8 +434,7 @@ namespace Calretec.Controls
             }
             set
             {
-                bool flag = this.updateDepth == 0;
-                if (flag)
+                if (this.updateDepth == 0)
                 {
                     this.PendingMinimum = value;
                 }
@@ -499,8 +462,7 @@ namespace Calretec.Controls
             }
             set
             {
-                bool flag = this.updateDepth == 0;
-                if (flag)
+                if (this.updateDepth == 0)
                 {
                     this.PendingMinValue = value;
                 }
@@ -516,8 +478,7 @@ namespace Calretec.Controls
             }
             set
             {
-                bool flag = this.updateDepth == 0;
-                if (flag)
+                if (this.updateDepth == 0)
                 {
                     this.PendingMaxValue = value;
                 }
