@@ -229,18 +229,14 @@ namespace Calretec.Controls
                 doubleRangeBase.OldMinValue = doubleRangeBase.MinValue;
             }
             double oldMaxValue = doubleRangeBase.MaxValue;
-            DoubleRangeBase doubleRangeBase2 = doubleRangeBase;
-            int num = doubleRangeBase2.updateDepth;
-            doubleRangeBase2.updateDepth = num + 1;
+            doubleRangeBase.updateDepth++;
             // Maximum is coerced before MinValue because MinValue's upper clamp reads Maximum.
             // Swapping the calls could clamp MinValue against a Maximum that is still below
             // Minimum.
             doubleRangeBase.CoerceMaximum();
             doubleRangeBase.CoerceMaxValue();
             doubleRangeBase.CoerceMinValue();
-            DoubleRangeBase doubleRangeBase3 = doubleRangeBase;
-            num = doubleRangeBase3.updateDepth;
-            doubleRangeBase3.updateDepth = num - 1;
+            doubleRangeBase.updateDepth--;
             if (doubleRangeBase.updateDepth == 0)
             {
                 double maximum = doubleRangeBase.Maximum;
@@ -279,14 +275,10 @@ namespace Calretec.Controls
                 doubleRangeBase.OldMaximum = doubleRangeBase.Maximum;
                 doubleRangeBase.OldMinValue = doubleRangeBase.MinValue;
             }
-            DoubleRangeBase doubleRangeBase2 = doubleRangeBase;
-            int num = doubleRangeBase2.updateDepth;
-            doubleRangeBase2.updateDepth = num + 1;
+            doubleRangeBase.updateDepth++;
             doubleRangeBase.CoerceMaximum();
             doubleRangeBase.CoerceMinValue();
-            DoubleRangeBase doubleRangeBase3 = doubleRangeBase;
-            num = doubleRangeBase3.updateDepth;
-            doubleRangeBase3.updateDepth = num - 1;
+            doubleRangeBase.updateDepth--;
             if (doubleRangeBase.updateDepth == 0)
             {
                 // Minimum is never written during coercion, so its old and new values come
@@ -337,14 +329,10 @@ namespace Calretec.Controls
                 doubleRangeBase.PendingMinValue = (double)b.NewValue;
                 doubleRangeBase.OldMinValue = (double)b.OldValue;
             }
-            DoubleRangeBase doubleRangeBase2 = doubleRangeBase;
-            int num = doubleRangeBase2.updateDepth;
-            doubleRangeBase2.updateDepth = num + 1;
+            doubleRangeBase.updateDepth++;
             // Only MinValue is coerced here. The bounds and MaxValue are read, never written.
             doubleRangeBase.CoerceMinValue();
-            DoubleRangeBase doubleRangeBase3 = doubleRangeBase;
-            num = doubleRangeBase3.updateDepth;
-            doubleRangeBase3.updateDepth = num - 1;
+            doubleRangeBase.updateDepth--;
             if (doubleRangeBase.updateDepth == 0)
             {
                 double minValue = doubleRangeBase.MinValue;
@@ -376,13 +364,9 @@ namespace Calretec.Controls
                 doubleRangeBase.PendingMaxValue = (double)b.NewValue;
                 doubleRangeBase.OldMinValue = (double)b.OldValue;
             }
-            DoubleRangeBase doubleRangeBase2 = doubleRangeBase;
-            int num = doubleRangeBase2.updateDepth;
-            doubleRangeBase2.updateDepth = num + 1;
+            doubleRangeBase.updateDepth++;
             doubleRangeBase.CoerceMaxValue();
-            DoubleRangeBase doubleRangeBase3 = doubleRangeBase;
-            num = doubleRangeBase3.updateDepth;
-            doubleRangeBase3.updateDepth = num - 1;
+            doubleRangeBase.updateDepth--;
             if (doubleRangeBase.updateDepth == 0)
             {
                 double maxValue = doubleRangeBase.MaxValue;
