@@ -114,15 +114,15 @@ namespace Calretec.Controls
             double minValue = this.MinValue;
             if (this.PendingMinValue >= minimum && this.PendingMinValue <= maximum && this.PendingMinValue <= maxValue)
             {
-                double num = this.PendingMinValue;
+                double newMinValue = this.PendingMinValue;
                 if (this.FrameRate != 0.0)
                 {
                     // Snaps to the nearest multiple of FrameRate. For example, with FrameRate 0.04
                     // and 1.23 requested, 1.23 / 0.04 = 30.75, which rounds to 31, giving 1.24. A
                     // FrameRate of 0, the default, leaves the value unsnapped.
-                    num = Math.Round(num / this.FrameRate) * this.FrameRate;
+                    newMinValue = Math.Round(newMinValue / this.FrameRate) * this.FrameRate;
                 }
-                base.SetValue(DoubleRangeBase.MinValueProperty, num);
+                base.SetValue(DoubleRangeBase.MinValueProperty, newMinValue);
             }
             else
             {
@@ -152,12 +152,12 @@ namespace Calretec.Controls
             double maxValue = this.MaxValue;
             if (this.PendingMaxValue >= minimum && this.PendingMaxValue <= maximum && this.PendingMaxValue >= minValue)
             {
-                double num = this.PendingMaxValue;
+                double newMaxValue = this.PendingMaxValue;
                 if (this.FrameRate != 0.0)
                 {
-                    num = Math.Round(num / this.FrameRate) * this.FrameRate;
+                    newMaxValue = Math.Round(newMaxValue / this.FrameRate) * this.FrameRate;
                 }
-                base.SetValue(DoubleRangeBase.MaxValueProperty, num);
+                base.SetValue(DoubleRangeBase.MaxValueProperty, newMaxValue);
             }
             else
             {
@@ -185,8 +185,8 @@ namespace Calretec.Controls
         private static bool IsValidDoubleValue(object a)
         {
             // The cast holds because every property validated here is registered with type double.
-            double num = (double)a;
-            return !double.IsNaN(num) && !double.IsInfinity(num);
+            double value = (double)a;
+            return !double.IsNaN(value) && !double.IsInfinity(value);
         }
 
         private static void OnLargeChangePropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
