@@ -208,10 +208,10 @@ namespace Calretec.Controls
 
         private static bool IsValidTickFrequency(object value)
         {
-            double num = (double)value;
+            double frequency = (double)value;
             // NaN and infinities are rejected. Zero and negative frequencies pass validation, but
             // the snapping code only uses a frequency greater than zero.
-            return !double.IsNaN(num) && !double.IsInfinity(num);
+            return !double.IsNaN(frequency) && !double.IsInfinity(frequency);
         }
 
         private static bool IsValidTickPlacement(object value)
@@ -237,14 +237,14 @@ namespace Calretec.Controls
                 return;
             }
             double newValue;
-            bool flag = sign > 0;
-            double value = flag ? (isInnerThumb ? InnerMaxValue : OuterMaxValue) : (isInnerThumb ? InnerMinValue : OuterMinValue);
+            bool increasing = sign > 0;
+            double value = increasing ? (isInnerThumb ? InnerMaxValue : OuterMaxValue) : (isInnerThumb ? InnerMinValue : OuterMinValue);
             // The new value is clamped to Minimum..Maximum before snapping.
             newValue = Round(Math.Max(Minimum, Math.Min(Maximum, value + sign)));
             // Snapping can pull a small step back to where it started. When that happens and the
             // handle is not already at the limit it is moving toward, the code jumps to a
             // neighbouring tick instead.
-            if (newValue == value && (!flag || value != Maximum) && (flag || value != Minimum))
+            if (newValue == value && (!increasing || value != Maximum) && (increasing || value != Minimum))
             {
                 DoubleCollection ticks = Ticks;
                 double tick;
@@ -256,7 +256,7 @@ namespace Calretec.Controls
                         // A tick is accepted only if it lies strictly beyond the current value in
                         // the step direction and is closer than any candidate found so far. The
                         // first tick found is taken without comparison.
-                        if (flag && MathHelpers.AreReallyGreaterThan(tick, value) && (MathHelpers.AreReallyLessThan(tick, newValue) || newValue == value) || !flag && MathHelpers.AreReallyLessThan(tick, value) && (MathHelpers.AreReallyGreaterThan(tick, newValue) || newValue == value))
+                        if (increasing && MathHelpers.AreReallyGreaterThan(tick, value) && (MathHelpers.AreReallyLessThan(tick, newValue) || newValue == value) || !increasing && MathHelpers.AreReallyLessThan(tick, value) && (MathHelpers.AreReallyGreaterThan(tick, newValue) || newValue == value))
                         {
                             newValue = tick;
                         }
@@ -267,7 +267,7 @@ namespace Calretec.Controls
                     // The jump is one tick from the nearest grid point. For example, with Minimum
                     // 0, frequency 0.25 and value 0.5, left is 2 and the new max value is 0.75.
                     double left = Math.Round((value - Minimum) / TickFrequency);
-                    newValue = Minimum + (flag ? left + 1.0 : left - 1.0) * TickFrequency;
+                    newValue = Minimum + (increasing ? left + 1.0 : left - 1.0) * TickFrequency;
                 }
             }
             // Values are written only when they actually change, so change callbacks do not fire
@@ -276,7 +276,7 @@ namespace Calretec.Controls
             {
                 return;
             }
-            if (flag)
+            if (increasing)
             {
                 if (isInnerThumb)
                 {
@@ -379,28 +379,28 @@ namespace Calretec.Controls
         {
             // The comparison uses the snapped value before clamping, so a drag that snaps back to
             // the current value causes no write.
-            double num = Round(value);
-            if (num == GetDragValue(thumbIndex))
+            double rounded = Round(value);
+            if (rounded == GetDragValue(thumbIndex))
             {
                 return;
             }
-            double num2 = Math.Max(Minimum, Math.Min(Maximum, num));
+            double clamped = Math.Max(Minimum, Math.Min(Maximum, rounded));
             switch (thumbIndex)
             {
                 case 0:
-                    OuterMinValue = num2;
+                    OuterMinValue = clamped;
                     return;
 
                 case 2:
-                    InnerMinValue = num2;
+                    InnerMinValue = clamped;
                     return;
 
                 case 4:
-                    InnerMaxValue = num2;
+                    InnerMaxValue = clamped;
                     return;
 
                 case 6:
-                    OuterMaxValue = num2;
+                    OuterMaxValue = clamped;
                     return;
 
                 default:
@@ -424,10 +424,10 @@ namespace Calretec.Controls
             }
             // ValueFromDistance converts the pixel movement into a value change. A result of
             // infinity is skipped rather than stored.
-            double num = GetDragValue(thumbIndex) + track.ValueFromDistance(e.HorizontalChange, e.VerticalChange);
-            if (!double.IsInfinity(num))
+            double newValue = GetDragValue(thumbIndex) + track.ValueFromDistance(e.HorizontalChange, e.VerticalChange);
+            if (!double.IsInfinity(newValue))
             {
-                SetDragValue(thumbIndex, num);
+                SetDragValue(thumbIndex, newValue);
             }
 
             if (AutoToolTipPlacement == AutoToolTipPlacement.None)
@@ -539,8 +539,8 @@ namespace Calretec.Controls
             if (IsSnapToTickEnabled)
             {
                 double tick;
-                double num = Minimum;
-                double num2 = Maximum;
+                double previous = Minimum;
+                double next = Maximum;
                 DoubleCollection ticks = Ticks;
                 if (ticks is not null && ticks.Count > 0)
                 {
@@ -553,27 +553,27 @@ namespace Calretec.Controls
                         }
                         // These track the nearest tick below a and the nearest tick above a,
                         // starting from Minimum and Maximum. An exact match returns a unchanged.
-                        if (MathHelpers.AreReallyLessThan(tick, a) && MathHelpers.AreReallyGreaterThan(tick, num))
+                        if (MathHelpers.AreReallyLessThan(tick, a) && MathHelpers.AreReallyGreaterThan(tick, previous))
                         {
-                            num = tick;
+                            previous = tick;
                         }
-                        else if (MathHelpers.AreReallyGreaterThan(tick, a) && MathHelpers.AreReallyLessThan(tick, num2))
+                        else if (MathHelpers.AreReallyGreaterThan(tick, a) && MathHelpers.AreReallyLessThan(tick, next))
                         {
-                            num2 = tick;
+                            next = tick;
                         }
                     }
                 }
                 else if (MathHelpers.AreReallyGreaterThan(TickFrequency, 0.0))
                 {
-                    // num is the nearest grid point to a, and num2 is one frequency above it,
+                    // previous is the nearest grid point to a, and next is one frequency above it,
                     // capped at Maximum. For example, Minimum 0, frequency 0.1 and a of 0.34 give
                     // 0.3 and 0.4.
-                    num = Minimum + Math.Round((a - Minimum) / TickFrequency) * TickFrequency;
-                    num2 = Math.Min(Maximum, num + TickFrequency);
+                    previous = Minimum + Math.Round((a - Minimum) / TickFrequency) * TickFrequency;
+                    next = Math.Min(Maximum, previous + TickFrequency);
                 }
-                // The result is num2 when a sits at or above the midpoint between the two
-                // neighbours; otherwise it is num.
-                a = MathHelpers.AreReallyGreaterThan(a, (num + num2) * 0.5) || MathHelpers.AreRoughlyEqual(a, (num + num2) * 0.5) ? num2 : num;
+                // The result is next when a sits at or above the midpoint between the two
+                // neighbours; otherwise it is previous.
+                a = MathHelpers.AreReallyGreaterThan(a, (previous + next) * 0.5) || MathHelpers.AreRoughlyEqual(a, (previous + next) * 0.5) ? next : previous;
             }
             return a;
         }
@@ -657,42 +657,42 @@ namespace Calretec.Controls
         {
             // The value is snapped first and then clamped. Equality is checked before clamping, so
             // a snapped value equal to the current one writes nothing.
-            double num = Round(val);
-            if (num == InnerMinValue)
+            double rounded = Round(val);
+            if (rounded == InnerMinValue)
             {
                 return;
             }
-            InnerMinValue = Math.Max(Minimum, Math.Min(Maximum, num));
+            InnerMinValue = Math.Max(Minimum, Math.Min(Maximum, rounded));
         }
 
         private void SetInnerHighValue(double val)
         {
-            double num = Round(val);
-            if (num == InnerMaxValue)
+            double rounded = Round(val);
+            if (rounded == InnerMaxValue)
             {
                 return;
             }
-            InnerMaxValue = Math.Max(Minimum, Math.Min(Maximum, num));
+            InnerMaxValue = Math.Max(Minimum, Math.Min(Maximum, rounded));
         }
 
         private void SetOuterLowValue(double val)
         {
-            double num = Round(val);
-            if (num == OuterMinValue)
+            double rounded = Round(val);
+            if (rounded == OuterMinValue)
             {
                 return;
             }
-            OuterMinValue = Math.Max(Minimum, Math.Min(Maximum, num));
+            OuterMinValue = Math.Max(Minimum, Math.Min(Maximum, rounded));
         }
 
         private void SetOuterHighValue(double val)
         {
-            double num = Round(val);
-            if (num == OuterMaxValue)
+            double rounded = Round(val);
+            if (rounded == OuterMaxValue)
             {
                 return;
             }
-            OuterMaxValue = Math.Max(Minimum, Math.Min(Maximum, num));
+            OuterMaxValue = Math.Max(Minimum, Math.Min(Maximum, rounded));
         }
 
         [Bindable(true), Category("Behavior")]
