@@ -257,7 +257,7 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
     
     protected override Size ArrangeOverride(Size arrangeSize)
     {
-        int num = this.VisualChildrenCount;
+        int childCount = this.VisualChildrenCount;
         
         if (IsScrolling)
         {
@@ -288,7 +288,7 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
             this.SetViewportAndExtent(arrangeSize, this.state!.extentSize);
         }
     
-        if (num > 0)
+        if (childCount > 0)
         {
             UIElement? child = this.GetVisualChild(0) as UIElement;
             if (child != null)
@@ -592,11 +592,11 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
         {
             double d1 = this.ViewportWidth - this.ViewportMargin.Left - this.ViewportMargin.Right;
             double d2 = this.ExtentWidth;
-            double num1 = d1 / d2;
+            double zoomX = d1 / d2;
             double d3 = this.ViewportHeight - this.ViewportMargin.Top - this.ViewportMargin.Bottom;
             double d4 = this.ExtentHeight;
-            double num2 = d3 / d4;
-            factor = Math.Min(num1, num2);
+            double zoomY = d3 / d4;
+            factor = Math.Min(zoomX, zoomY);
             if (limited)
                 factor = Math.Max(ZoomFactors[0], Math.Min(ZoomFactors[ZoomFactors.Length - 1], factor));
             // A zero extent gets a zoom of 1.0.
@@ -620,7 +620,7 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
     
     public void ZoomToFill(Point center, RelativeCoordinates relativeTo)
     {
-        bool flag = false;
+        bool changed = false;
         double a = 1;
         if (ViewportWidth > 0 && ViewportHeight > 0)
         {
@@ -632,60 +632,60 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
             if (ExtentWidth == 0 || ExtentHeight == 0)
                 a = 1;
             center = new Point(ExtentWidth * 0.5, ExtentHeight * 0.5);
-            flag = ZoomToCenter(center, a, RelativeCoordinates.Content, flag);
+            changed = ZoomToCenter(center, a, RelativeCoordinates.Content, changed);
         }
 
         this.fillness = true;
         this.fitness = false;
         this.centerness = false;
-        if (!flag)
+        if (!changed)
             return;
         this.InvalidateArrange();
     }
     
     public void ZoomToCenter()
     {
-        bool flag = false;
+        bool changed = false;
         if (this.ViewportWidth > 0 && this.ViewportHeight > 0)
-            flag = ZoomToCenter(new Point(this.ExtentWidth * 0.5, this.ExtentHeight * 0.5), ZoomFactor, RelativeCoordinates.Content, flag);
+            changed = ZoomToCenter(new Point(this.ExtentWidth * 0.5, this.ExtentHeight * 0.5), ZoomFactor, RelativeCoordinates.Content, changed);
         this.fillness = false;
         this.centerness = true;
         this.fitness = false;
-        if (!flag)
+        if (!changed)
             return;
         this.InvalidateArrange();
     }
 
     public void ZoomToCenter(Size maxSize)
     {
-        bool flag = false;
+        bool changed = false;
         if (ViewportWidth > 0 && ViewportHeight > 0)
         {
-            double num1 = (ViewportWidth - ViewportMargin.Left - ViewportMargin.Right) / maxSize.Width;
-            double num2 = (ViewportHeight - ViewportMargin.Top - ViewportMargin.Bottom) / maxSize.Height;
-            double zoom = Math.Min(num1, num2);
+            double zoomX = (ViewportWidth - ViewportMargin.Left - ViewportMargin.Right) / maxSize.Width;
+            double zoomY = (ViewportHeight - ViewportMargin.Top - ViewportMargin.Bottom) / maxSize.Height;
+            double zoom = Math.Min(zoomX, zoomY);
             // The zoom makes maxSize fit the viewport minus the margin, limited to the table
             // range, and centres on the middle of the extent.
-            flag = ZoomToCenter(new Point(ExtentWidth * 0.5, ExtentHeight * 0.5), Math.Max(ZoomFactors[0], Math.Min(ZoomFactors[ZoomFactors.Length - 1], zoom)), RelativeCoordinates.Content, flag);
+            changed = ZoomToCenter(new Point(ExtentWidth * 0.5, ExtentHeight * 0.5), Math.Max(ZoomFactors[0], Math.Min(ZoomFactors[ZoomFactors.Length - 1], zoom)), RelativeCoordinates.Content, changed);
         }
 
         this.fillness = false;
         this.centerness = true;
         this.fitness = false;
-        if (!flag)
+        if (!changed)
             return;
         this.InvalidateArrange();
     }
 
     public void ZoomToCenter(double zoom, RelativeCoordinates relativeTo)
     {
-        bool flag = false;
+        bool changed = false;
         if (ViewportWidth > 0 && ViewportHeight > 0)
-            flag = ZoomToCenter(new Point(ExtentWidth * 0.5, ExtentHeight * 0.5), zoom, RelativeCoordinates.Content, flag);
+            changed = ZoomToCenter(new Point(ExtentWidth * 0.5, ExtentHeight * 0.5), zoom, RelativeCoordinates.Content, changed);
         this.fillness = false;
         this.centerness = true;
         this.fitness = false;
-        if (!flag)
+        if (!changed)
             return;
         this.InvalidateArrange();
     }
@@ -734,34 +734,34 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
     {
         if (PanAndZoomContentPresenter.ZoomFactors.Length == 1 || this.ZoomFactor >= PanAndZoomContentPresenter.ZoomFactors[PanAndZoomContentPresenter.ZoomFactors.Length - 1])
             return;
-        int num = 0;
+        int index = 0;
         // Finds the highest entry at or below the current zoom and moves to the next one. Example:
         // 1.2 goes to 1.5.
-        while (num + 1 < PanAndZoomContentPresenter.ZoomFactors.Length && this.ZoomFactor >= PanAndZoomContentPresenter.ZoomFactors[num + 1])
-            ++num;
-        this.ZoomToCenter(center, PanAndZoomContentPresenter.ZoomFactors[num + 1], relativeTo);
+        while (index + 1 < PanAndZoomContentPresenter.ZoomFactors.Length && this.ZoomFactor >= PanAndZoomContentPresenter.ZoomFactors[index + 1])
+            ++index;
+        this.ZoomToCenter(center, PanAndZoomContentPresenter.ZoomFactors[index + 1], relativeTo);
     }
 
     public void ZoomOut(Point center, RelativeCoordinates relativeTo)
     {
         if (PanAndZoomContentPresenter.ZoomFactors.Length == 1 || this.ZoomFactor <= PanAndZoomContentPresenter.ZoomFactors[0])
             return;
-        int num = 0;
+        int index = 0;
         // Stops below an exact match, so 1.5 steps to 1.0 and 1.2 also steps to 1.0.
-        while (num + 1 < PanAndZoomContentPresenter.ZoomFactors.Length && this.ZoomFactor > PanAndZoomContentPresenter.ZoomFactors[num + 1])
-            ++num;
-        this.ZoomToCenter(center, PanAndZoomContentPresenter.ZoomFactors[num], relativeTo);
+        while (index + 1 < PanAndZoomContentPresenter.ZoomFactors.Length && this.ZoomFactor > PanAndZoomContentPresenter.ZoomFactors[index + 1])
+            ++index;
+        this.ZoomToCenter(center, PanAndZoomContentPresenter.ZoomFactors[index], relativeTo);
     }
     
     public void ZoomToRect(Rect rect, bool enlargeToFit)
     {
-        double num1 = ViewportWidth / rect.Width;
-        double num2 = ViewportHeight / rect.Height;
+        double zoomX = ViewportWidth / rect.Width;
+        double zoomY = ViewportHeight / rect.Height;
         // enlargeToFit fills the viewport and may cut off part of rect. Otherwise the whole rect
         // stays visible.
-        double num3 = enlargeToFit ? Math.Max(num1, num2) : Math.Min(num1, num2);
-        double num4 = Math.Max(PanAndZoomContentPresenter.ZoomFactors[0], Math.Min(PanAndZoomContentPresenter.ZoomFactors[PanAndZoomContentPresenter.ZoomFactors.Length - 1], num3));
-        this.ZoomToCenter(new Point(rect.X + rect.Width * 0.5, rect.Y + rect.Height * 0.5), num4, RelativeCoordinates.Content);
+        double zoom = enlargeToFit ? Math.Max(zoomX, zoomY) : Math.Min(zoomX, zoomY);
+        double clampedZoom = Math.Max(PanAndZoomContentPresenter.ZoomFactors[0], Math.Min(PanAndZoomContentPresenter.ZoomFactors[PanAndZoomContentPresenter.ZoomFactors.Length - 1], zoom));
+        this.ZoomToCenter(new Point(rect.X + rect.Width * 0.5, rect.Y + rect.Height * 0.5), clampedZoom, RelativeCoordinates.Content);
     }
 
     public void SetView(double offsetX, double offsetY, double zoom) =>
@@ -775,29 +775,29 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
     {
         if (IsScrolling)
         {
-            bool flag = false;
-            double num1 = PanAndZoomContentPresenter.ValidateOffset(offset.X, StringDecoder.mb(411684654));
-            if (!DoubleUtil.AreClose(this.GetState().scrollOffset.X, num1))
+            bool changed = false;
+            double newOffsetX = PanAndZoomContentPresenter.ValidateOffset(offset.X, StringDecoder.mb(411684654));
+            if (!DoubleUtil.AreClose(this.GetState().scrollOffset.X, newOffsetX))
             {
-                this.state!.scrollOffset.X = num1;
-                flag = true;
+                this.state!.scrollOffset.X = newOffsetX;
+                changed = true;
             }
 
-            double num2 = PanAndZoomContentPresenter.ValidateOffset(offset.Y, StringDecoder.mb(411684693));
-            if (!DoubleUtil.AreClose(this.GetState().scrollOffset.Y, num2))
+            double newOffsetY = PanAndZoomContentPresenter.ValidateOffset(offset.Y, StringDecoder.mb(411684693));
+            if (!DoubleUtil.AreClose(this.GetState().scrollOffset.Y, newOffsetY))
             {
-                this.state!.scrollOffset.Y = num2;
-                flag = true;
+                this.state!.scrollOffset.Y = newOffsetY;
+                changed = true;
             }
 
-            double num3 = PanAndZoomContentPresenter.ValidateZoom(zoom, StringDecoder.mb(411684669));
-            if (!DoubleUtil.AreClose(this.GetState().zoomTarget, num3))
+            double newZoom = PanAndZoomContentPresenter.ValidateZoom(zoom, StringDecoder.mb(411684669));
+            if (!DoubleUtil.AreClose(this.GetState().zoomTarget, newZoom))
             {
-                this.state!.zoomTarget = num3;
-                flag = true;
+                this.state!.zoomTarget = newZoom;
+                changed = true;
             }
 
-            if (flag)
+            if (changed)
             {
                 this.fitness = false;
                 this.fillness = false;
