@@ -273,10 +273,10 @@ public class MultiSlider : ListBox
         // Linear map from X to the range, clamped; for example, X=150 on a 300-wide control with
         // range 0..10 gives 5.0. It is then rounded to 3 decimals so small moves do not raise
         // ValueChanged.
-        double num1 = Math.Min(maximum, Math.Max(minimum, minimum + a * (maximum - minimum)));
-        double num2 = Math.Round(num1, 3);
+        double clampedValue = Math.Min(maximum, Math.Max(minimum, minimum + a * (maximum - minimum)));
+        double roundedValue = Math.Round(clampedValue, 3);
         if (raiseClick)
-            this.OnClickEvent(num2);
+            this.OnClickEvent(roundedValue);
         else if (this.dragOffEventRaised)
         {
             this.OnDragOnEvent();
@@ -284,9 +284,9 @@ public class MultiSlider : ListBox
         }
         // Only a drag moves the selected thumb, and ValueChanged fires only when the rounded value
         // actually changes.
-        if (!raiseClick && this.ItemContainerGenerator.ContainerFromItem(this.SelectedItem) is MultiSliderThumb multiSliderThumb && multiSliderThumb.Value != num2)
+        if (!raiseClick && this.ItemContainerGenerator.ContainerFromItem(this.SelectedItem) is MultiSliderThumb multiSliderThumb && multiSliderThumb.Value != roundedValue)
         {
-            multiSliderThumb.Value = num2;
+            multiSliderThumb.Value = roundedValue;
             if (this.valueChangedHandler != null)
                 this.valueChangedHandler(this, EventArgs.Empty);
         }

@@ -42,23 +42,23 @@ namespace Calretec.Controls
             UpdateComputedValues();
 
             var childConstraint = new Size(constraint.Width / columns, constraint.Height / rows);
-            double num = 0.0;
-            double num2 = 0.0;
+            double maxChildDesiredWidth = 0.0;
+            double maxChildDesiredHeight = 0.0;
             for (int i = 0, count = Children.Count; i < count; i++)
             {
                 var uiElement = Children[i];
                 uiElement.Measure(childConstraint);
                 var desiredSize = uiElement.DesiredSize;
-                if (num < desiredSize.Width)
+                if (maxChildDesiredWidth < desiredSize.Width)
                 {
-                    num = desiredSize.Width;
+                    maxChildDesiredWidth = desiredSize.Width;
                 }
-                if (num2 < desiredSize.Height)
+                if (maxChildDesiredHeight < desiredSize.Height)
                 {
-                    num2 = desiredSize.Height;
+                    maxChildDesiredHeight = desiredSize.Height;
                 }
             }
-            return new Size(num * columns, num2 * rows);
+            return new Size(maxChildDesiredWidth * columns, maxChildDesiredHeight * rows);
         }
         protected override Size ArrangeOverride(Size arrangeSize)
         {
@@ -100,7 +100,7 @@ namespace Calretec.Controls
             {
                 return;
             }
-            int num = 0;
+            int visibleCount = 0;
             int count = Children.Count;
             for (int i = 0; i < count; i++)
             {
@@ -114,18 +114,18 @@ namespace Calretec.Controls
                 if (uiElement.DesiredSize.Height <= 0.001)
                     continue;
 
-                num++;
+                visibleCount++;
             }
-            if (num == 0)
+            if (visibleCount == 0)
             {
-                num = 1;
+                visibleCount = 1;
             }
             if (rows == 0)
             {
                 if (columns <= 0)
                 {
-                    rows = (int)System.Math.Sqrt(num);
-                    if (rows * rows < num)
+                    rows = (int)System.Math.Sqrt(visibleCount);
+                    if (rows * rows < visibleCount)
                     {
                         rows++;
                     }
@@ -133,13 +133,13 @@ namespace Calretec.Controls
                 }
                 else
                 {
-                    rows = (num + FirstColumn + (columns - 1)) / columns;
+                    rows = (visibleCount + FirstColumn + (columns - 1)) / columns;
                 }
                 return;
             }
             if (columns == 0)
             {
-                columns = (num + (rows - 1)) / rows;
+                columns = (visibleCount + (rows - 1)) / rows;
             }
         }
     }
