@@ -146,8 +146,7 @@ namespace Calretec.DesignSurface.ViewModels
 
             Boolean IEnumerator.MoveNext()
             {
-                var num = this._state;
-                switch (num) {
+                switch (this._state) {
                 case 0:
                     this._state = -1;
                     // Each new enumeration gets a fresh queue, so a restarted walk begins again
