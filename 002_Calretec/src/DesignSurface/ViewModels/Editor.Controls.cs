@@ -214,9 +214,9 @@ namespace Calretec
             get {
                 if (key == null)
                     throw new ArgumentNullException("key");
-                string str = null;
-                this._dictionary.TryGetValue(key, out str);
-                return str;
+                string storedValue = null;
+                this._dictionary.TryGetValue(key, out storedValue);
+                return storedValue;
             }
             set {
                 if (key == null)
@@ -225,11 +225,11 @@ namespace Calretec
                 // that the key is absent.
                 if (value == null)
                     throw new ArgumentNullException("value");
-                string str = null;
-                this._dictionary.TryGetValue(key, out str);
+                string storedValue = null;
+                this._dictionary.TryGetValue(key, out storedValue);
                 // Writing a value equal to the stored one raises no event, so bindings are not
                 // refreshed for no-op sets.
-                if (str != null && !(str != value))
+                if (storedValue != null && !(storedValue != value))
                     return;
                 this._dictionary[key] = value;
                 this.OnPropertyChanged();
@@ -289,11 +289,11 @@ namespace Calretec
 
         public bool Remove(string key)
         {
-            bool flag = this._dictionary.Remove(key);
-            if (flag)
+            bool removed = this._dictionary.Remove(key);
+            if (removed)
                 this.OnPropertyChanged();
 
-            return flag;
+            return removed;
         }
 
         IEnumerator IEnumerable.GetEnumerator()
