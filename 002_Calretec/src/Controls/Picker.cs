@@ -110,29 +110,29 @@ namespace Calretec.Controls
         /// </summary>
         internal static bool IsDescendant(DependencyObject ancestor, DependencyObject descendant)
         {
-            DependencyObject obj2 = descendant;
-            while (obj2 != null)
+            DependencyObject current = descendant;
+            while (current != null)
             {
-                if (obj2 == ancestor)
+                if (current == ancestor)
                 {
                     return true;
                 }
-                if (obj2.ToString() == "ClearXaml.Native.Controls.ClickableThumb")
+                if (current.ToString() == "ClearXaml.Native.Controls.ClickableThumb")
                 {
-                    FrameworkElement element = obj2 as FrameworkElement;
+                    FrameworkElement element = current as FrameworkElement;
                     if (element != null)
                     {
                         Popup parent = element.Parent as Popup;
-                        obj2 = parent;
+                        current = parent;
                         if (parent != null)
                         {
-                            obj2 = parent.Parent ?? parent.PlacementTarget;
+                            current = parent.Parent ?? parent.PlacementTarget;
                         }
                     }
                 }
                 else
                 {
-                    obj2 = GetParentElement(obj2);
+                    current = GetParentElement(current);
                 }
             }
             return false;
@@ -217,13 +217,13 @@ namespace Calretec.Controls
                 // Tracks whether the pointer is over the toggle and whether it has entered it
                 // since opening. A later button release away from the toggle then closes the
                 // drop-down.
-                bool flag = (combo._toggle != null) && combo._toggle.IsMouseDirectlyOver;
-                if (flag && !combo._hasMouseEnteredToggle)
+                bool isMouseOverToggle = (combo._toggle != null) && combo._toggle.IsMouseDirectlyOver;
+                if (isMouseOverToggle && !combo._hasMouseEnteredToggle)
                 {
                     combo.SaveMousePosition();
                 }
-                combo._isMouseOverToggle = flag;
-                combo._hasMouseEnteredToggle |= flag;
+                combo._isMouseOverToggle = isMouseOverToggle;
+                combo._hasMouseEnteredToggle |= isMouseOverToggle;
             }
             if (((Mouse.LeftButton != MouseButtonState.Pressed) || !combo._hasMouseEnteredToggle) || (Mouse.Captured != combo))
             {
