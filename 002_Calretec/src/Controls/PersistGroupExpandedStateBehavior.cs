@@ -14,7 +14,7 @@ namespace Calretec.Controls
         /// Reentrancy guard. It is set while this behavior changes state, so the resulting
         /// Expanded, Collapsed or change events do not echo back.
         /// </summary>
-        private bool flag = false;
+        private bool isUpdating = false;
 
         public PersistGroupExpandedStateBehavior() { }
 
@@ -93,16 +93,16 @@ namespace Calretec.Controls
 
         private void OnCollapsedGroupsChanged(object sender, RoutedPropertyChangedEventArgs<string> e)
         {
-            bool? flag = GetIsExpanded();
+            bool? isExpanded = GetIsExpanded();
             // Skips changes caused by this behavior's own UpdateGroupState, which would otherwise
             // set IsExpanded back while it is being changed.
-            if (!flag.HasValue || this.flag)
+            if (!isExpanded.HasValue || this.isUpdating)
             {
                 return;
             }
-            this.flag = true;
-            this.AssociatedObject.IsExpanded = flag.Value;
-            this.flag = false;
+            this.isUpdating = true;
+            this.AssociatedObject.IsExpanded = isExpanded.Value;
+            this.isUpdating = false;
         }
 
         private void Collapsed(object sender, RoutedEventArgs e) { UpdateGroupState(false); }
@@ -111,13 +111,13 @@ namespace Calretec.Controls
         /// <summary>
         /// The parameter is true for expand and false for collapse.
         /// </summary>
-        private void UpdateGroupState(bool click)
+        private void UpdateGroupState(bool expand)
         {
-            if (flag)return;
-            flag = true;
-            if (click) glvControl.ExpandGroup(GroupName as string);
+            if (isUpdating)return;
+            isUpdating = true;
+            if (expand) glvControl.ExpandGroup(GroupName as string);
             else       glvControl.CollapseGroup(GroupName as string);
-            flag = false;
+            isUpdating = false;
         }
     }
 
