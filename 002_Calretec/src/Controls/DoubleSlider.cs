@@ -55,17 +55,17 @@ namespace Calretec.Controls
         /// </summary>
         internal static int GetDefaultDelay()
         {
-            int num = SystemParameters.KeyboardDelay;
-            switch (num)
+            int delay = SystemParameters.KeyboardDelay;
+            switch (delay)
             {
                 case 0:
                 case 1:
                 case 2:
                 case 3:
-                    return (num + 1) * 250;
+                    return (delay + 1) * 250;
                 default:
-                    num = 0;
-                    return (num + 1) * 250;
+                    delay = 0;
+                    return (delay + 1) * 250;
             }
         }
 
@@ -76,12 +76,12 @@ namespace Calretec.Controls
         /// </summary>
         internal static int GetDefaultInterval()
         {
-            int num = SystemParameters.KeyboardSpeed;
-            if (num < 0 || num > 31)
+            int speed = SystemParameters.KeyboardSpeed;
+            if (speed < 0 || speed > 31)
             {
-                num = 31;
+                speed = 31;
             }
-            return (31 - num) * 367 / 31 + 33;
+            return (31 - speed) * 367 / 31 + 33;
         }
 
 

@@ -75,11 +75,11 @@ public class GradientStopCollectionViewModel : ObservableCollection<GradientStop
 			{
 				return gradientStop.Color;
 			}
-			double num = (offset - gradientStop.Offset) / (gradientStop2.Offset - gradientStop.Offset);
+			double fraction = (offset - gradientStop.Offset) / (gradientStop2.Offset - gradientStop.Offset);
 			Color color = gradientStop.Color;
 			Color color2 = gradientStop2.Color;
 			// Channels are truncated, not rounded.
-			return Color.FromArgb((byte)((1.0 - num) * color.A + num * color2.A), (byte)((1.0 - num) * color.R + num * color2.R), (byte)((1.0 - num) * color.G + num * color2.G), (byte)((1.0 - num) * color.B + num * color2.B));
+			return Color.FromArgb((byte)((1.0 - fraction) * color.A + fraction * color2.A), (byte)((1.0 - fraction) * color.R + fraction * color2.R), (byte)((1.0 - fraction) * color.G + fraction * color2.G), (byte)((1.0 - fraction) * color.B + fraction * color2.B));
 		}
 		if (gradientStop2 != null)
 		{

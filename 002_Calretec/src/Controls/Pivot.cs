@@ -150,12 +150,12 @@ public class Pivot : ListBox
 	/// </summary>
 	private void UpdateItemPositions(SelectionChangedEventArgs a)
 	{
-		int num = base.SelectedIndex;
-		PivotItem pivotItem = (num >= 0) ? (ItemsControlExtensions.SafeContainerFromIndex(this, num) as PivotItem) : null;
+		int selectedIndex = base.SelectedIndex;
+		PivotItem pivotItem = (selectedIndex >= 0) ? (ItemsControlExtensions.SafeContainerFromIndex(this, selectedIndex) as PivotItem) : null;
 		pivotItem?.SetPosition(PivotItemPosition.Center, isTemplateApplied && a != null && a.RemovedItems.Count > 0);
-		// When nothing is selected, num is -1, the first loop does nothing and every
+		// When nothing is selected, selectedIndex is -1, the first loop does nothing and every
 		// container goes to the right.
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < selectedIndex; i++)
 		{
 			// Indexes whose container is not a PivotItem are skipped.
 			if (ItemsControlExtensions.SafeContainerFromIndex(this, i) is PivotItem pivotItem2)
@@ -163,7 +163,7 @@ public class Pivot : ListBox
 				pivotItem2.SetPosition(PivotItemPosition.Left, isTemplateApplied && a != null && a.RemovedItems.Contains(pivotItem2));
 			}
 		}
-		for (int j = num + 1; j < base.Items.Count; j++)
+		for (int j = selectedIndex + 1; j < base.Items.Count; j++)
 		{
 			if (ItemsControlExtensions.SafeContainerFromIndex(this, j) is PivotItem pivotItem3)
 			{

@@ -59,8 +59,8 @@ namespace Calretec.Helpers
         {
             for (int i = 0; i < path.Length; i++)
             {
-                int num = path[i];
-                if (num == '"' || num == '<' || (num == '>' || num == '|') || (num < 32 || checkAdditional && (num == '?' || num == '*')))
+                int ch = path[i];
+                if (ch == '"' || ch == '<' || (ch == '>' || ch == '|') || (ch < 32 || checkAdditional && (ch == '?' || ch == '*')))
                     return true;
             }
             return false;

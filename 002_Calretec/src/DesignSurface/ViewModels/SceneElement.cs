@@ -280,12 +280,12 @@ namespace Calretec.DesignSurface.ViewModels
                 ISceneElementChildrenCollection siblings = this.Siblings;
                 if (siblings != null)
                 {
-                    // An element missing from its siblings (IndexOf -1, so num2 0) gets none back.
-                    int num2 = siblings.IndexOf(this) + 1;
-                    while (num2 > 0 && num2 < siblings.Count)
+                    // An element missing from its siblings (IndexOf -1, so index 0) gets none back.
+                    int index = siblings.IndexOf(this) + 1;
+                    while (index > 0 && index < siblings.Count)
                     {
-                        list.Add(siblings[num2]);
-                        num2++;
+                        list.Add(siblings[index]);
+                        index++;
                     }
                 }
                 return new ReadOnlyCollection<SceneElement>(list);
