@@ -282,9 +282,7 @@ public class FontSizeComboBox : HoverComboBox
 		if (fontSizeComboBox.suppressWarningsLevel == 0)
 		{
 			double? value = fontSizeComboBox.Value;
-			double? num = fontSizeComboBox.previousValue;
-			double? num2 = value;
-			if (num != num2)
+			if (fontSizeComboBox.previousValue != value)
 			{
 				fontSizeComboBox.OnValueChanged(fontSizeComboBox.previousValue, value);
 			}
