@@ -23,12 +23,12 @@ public class FontSizeConverter : IValueConverter
 		}
 		if (value is double?)
 		{
-			double? num = (double?)value;
-			if (!num.HasValue)
+			double? fontSize = (double?)value;
+			if (!fontSize.HasValue)
 			{
 				return StringTable.Mixed;
 			}
-			return $"{num.Value}";
+			return $"{fontSize.Value}";
 		}
 		if (value is double)
 		{

@@ -338,10 +338,10 @@ public class GradientBrushEditor : Control
 
 	private double calculateAngle(Point startPoint, Point endPoint)
 	{
-		Point point = new Point(endPoint.X - startPoint.X, endPoint.Y - startPoint.Y);
-		Point point2 = new Point(1.0, 0.0);
+		Point direction = new Point(endPoint.X - startPoint.X, endPoint.Y - startPoint.Y);
+		Point xAxis = new Point(1.0, 0.0);
 		// Signed angle from the +X axis to end minus start, e.g. (0,0) to (0,1) gives 90.
-		return (0.0 - Math.Atan2(point.X * point2.Y - point2.X * point.Y, point.X * point2.X + point.Y * point2.Y)) * 180.0 / Math.PI;
+		return (0.0 - Math.Atan2(direction.X * xAxis.Y - xAxis.X * direction.Y, direction.X * xAxis.X + direction.Y * xAxis.Y)) * 180.0 / Math.PI;
 	}
 
 	private void UpdateGradientType()

@@ -170,18 +170,18 @@ public class MultiSlider : ListBox
     protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
     {
         base.PrepareContainerForItemOverride(element, item);
-        if (!(element is MultiSliderThumb element1))
+        if (!(element is MultiSliderThumb thumb))
             return;
         if (string.IsNullOrEmpty(nameof (ValueMemberPath)))
             throw new InvalidOperationException("MultiSliderは初期化時にValueMemberPathが必ず設定されていなければなりません。");
         // The binding is two-way so a value set during a drag flows back to the bound item's
         // ValueMemberPath property.
-        element1.SetBinding(MultiSliderThumb.ValueProperty, new Binding(this.ValueMemberPath)
+        thumb.SetBinding(MultiSliderThumb.ValueProperty, new Binding(this.ValueMemberPath)
         {
             Source = item,
             Mode = BindingMode.TwoWay
         });
-        element1.MouseLeftButtonDown += new MouseButtonEventHandler(this.OnThumbMouseLeftButtonDown);
+        thumb.MouseLeftButtonDown += new MouseButtonEventHandler(this.OnThumbMouseLeftButtonDown);
     }
 
     /// <summary>

@@ -46,12 +46,12 @@ public static class LocalizedNameHelper
 
     public static string? GetDisplayName(SpecialFolder specialFolder)
     {
-        var num = (int)specialFolder;
+        var csidl = (int)specialFolder;
         var ppidl = IntPtr.Zero;
         try
         {
             // On failure ppidl stays zero, so the finally block skips freeing it.
-            if (SHGetFolderLocation(IntPtr.Zero, num, IntPtr.Zero, 0, out ppidl).IsFailure)
+            if (SHGetFolderLocation(IntPtr.Zero, csidl, IntPtr.Zero, 0, out ppidl).IsFailure)
             {
                 return null;
             }

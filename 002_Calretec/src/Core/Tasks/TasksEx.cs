@@ -12,17 +12,17 @@ public static class TasksEx
     public static Task<Task<T>>[] Interleaved<T>(Task<T>[] tasks)
     {
         TaskCompletionSource<Task<T>>[] completionSourceArray = new TaskCompletionSource<Task<T>>[tasks.Length];
-        int index1;
+        int index;
         Task<Task<T>>[] taskArray = new Task<Task<T>>[tasks.Length];
-        for (index1 = 0; index1 < completionSourceArray.Length; ++index1)
+        for (index = 0; index < completionSourceArray.Length; ++index)
         {
-            completionSourceArray[index1] = new TaskCompletionSource<Task<T>>();
-            taskArray[index1] = completionSourceArray[index1].Task;
+            completionSourceArray[index] = new TaskCompletionSource<Task<T>>();
+            taskArray[index] = completionSourceArray[index].Task;
         }
-        index1 = -1;
+        index = -1;
         // Starting at -1, Increment hands the first finisher slot 0.
         Action<Task<T>> inProgress = r =>
-            completionSourceArray[System.Threading.Interlocked.Increment(ref index1)].TrySetResult(r);
+            completionSourceArray[System.Threading.Interlocked.Increment(ref index)].TrySetResult(r);
         foreach (Task<T> task in tasks)
             task.ContinueWith(inProgress,
                 System.Threading.CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously,
