@@ -27,7 +27,7 @@ internal sealed partial class TileCollection : IList, ICollection, IEnumerable
     private bool isCancelled;
     private EventHandler tilesChanged;
     private readonly Dictionary<string, BitmapSource> cache = new Dictionary<string, BitmapSource>();
-    private readonly Queue<string> cacheOrder = new Queue<string>(300);
+    private readonly Queue<string> cacheOrder = new Queue<string>(CacheSize);
     private CancellationTokenSource cancellation = new CancellationTokenSource();
     internal List<VisualTile> VisualTiles = new List<VisualTile>();
 
