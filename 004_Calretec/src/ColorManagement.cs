@@ -19,7 +19,7 @@ internal static class ColorManagement
         /// nIntents must match their lengths.
         /// </summary>
         [DllImport("mscms.dll", EntryPoint = "CreateMultiProfileTransform")]
-        internal static extern F CreateMultiProfileTransform(nint[] profiles, uint nProfiles, uint[] intents, uint nIntents, uint dwFlags, uint indexPreferredCmm);
+        internal static extern ColorTransformHandle CreateMultiProfileTransform(nint[] profiles, uint nProfiles, uint[] intents, uint nIntents, uint dwFlags, uint indexPreferredCmm);
 
         /// <summary>
         /// Takes a raw handle so it can be called when releasing a transform; on false, read the
@@ -33,10 +33,10 @@ internal static class ColorManagement
         /// the returned value alone.
         /// </summary>
         [DllImport("mscms.dll", EntryPoint = "TranslateColors")]
-        internal static extern int TranslateColors(F transform, nint inputColors, uint colorCount, uint inputType, nint outputColors, uint outputType);
+        internal static extern int TranslateColors(ColorTransformHandle transform, nint inputColors, uint colorCount, uint inputType, nint outputColors, uint outputType);
 
         [DllImport("mscms.dll", EntryPoint = "OpenColorProfile")]
-        internal static extern K OpenColorProfile(ref Profile profile, uint desiredAccess, uint shareMode, uint creationMode);
+        internal static extern SafeProfileHandle OpenColorProfile(ref Profile profile, uint desiredAccess, uint shareMode, uint creationMode);
 
         /// <summary>
         /// Raw-handle close, for use when releasing a profile handle.
@@ -45,36 +45,36 @@ internal static class ColorManagement
         internal static extern bool CloseColorProfile(nint hProfile);
 
         [DllImport("mscms.dll", EntryPoint = "GetColorProfileHeader", SetLastError = true)]
-        internal static extern bool GetColorProfileHeader(K profile, out ProfileHeader pHeader);
+        internal static extern bool GetColorProfileHeader(SafeProfileHandle profile, out ProfileHeader pHeader);
 
         [DllImport("mscms.dll", EntryPoint = "GetCountColorProfileElements", SetLastError = true)]
-        internal static extern bool GetCountColorProfileElements(K profile, out uint pTotalTags);
+        internal static extern bool GetCountColorProfileElements(SafeProfileHandle profile, out uint pTotalTags);
 
         /// <summary>
         /// Same native entry point as GetCountColorProfileElements, declared with ref instead of
         /// out so the caller's initial value is marshalled in as well.
         /// </summary>
         [DllImport("mscms.dll", EntryPoint = "GetCountColorProfileElements", SetLastError = true)]
-        internal static extern bool GetCountColorProfileElementsByRef(K profile, ref uint data);
+        internal static extern bool GetCountColorProfileElementsByRef(SafeProfileHandle profile, ref uint data);
 
         [DllImport("mscms.dll", EntryPoint = "GetColorProfileElementTag", SetLastError = true)]
-        internal static extern bool GetColorProfileElementTag(K profile, uint index, out uint tag);
+        internal static extern bool GetColorProfileElementTag(SafeProfileHandle profile, uint index, out uint tag);
 
         [DllImport("mscms.dll", EntryPoint = "GetColorProfileElementTag", SetLastError = true)]
-        internal static extern bool GetColorProfileElementTagByRef(K profile, uint index, ref uint tag);
+        internal static extern bool GetColorProfileElementTagByRef(SafeProfileHandle profile, uint index, ref uint tag);
 
         /// <summary>
         /// Three overloads bind the same export. Passing a null buffer with size set is the usual
         /// way to learn the required size first, then call again with a buffer of that size.
         /// </summary>
         [DllImport("mscms.dll", EntryPoint = "GetColorProfileElement", SetLastError = true)]
-        internal static extern bool GetColorProfileElement(K profile, uint tag, uint offset, ref uint size, byte[] buffer, out bool reference);
+        internal static extern bool GetColorProfileElement(SafeProfileHandle profile, uint tag, uint offset, ref uint size, byte[] buffer, out bool reference);
 
         [DllImport("mscms.dll", EntryPoint = "GetColorProfileElement", SetLastError = true)]
-        internal static extern bool GetColorProfileElement(K profile, uint tag, uint offset, ref uint size, nint buffer, ref bool reference);
+        internal static extern bool GetColorProfileElement(SafeProfileHandle profile, uint tag, uint offset, ref uint size, nint buffer, ref bool reference);
 
         [DllImport("mscms.dll", EntryPoint = "GetColorProfileElement", SetLastError = true)]
-        internal static extern bool GetColorProfileElementByRef(K profile, uint tag, uint offset, ref uint size, byte[] buffer, ref bool reference);
+        internal static extern bool GetColorProfileElementByRef(SafeProfileHandle profile, uint tag, uint offset, ref uint size, byte[] buffer, ref bool reference);
 
         /// <summary>
         /// CharSet.Auto picks the Unicode export on Windows; BestFitMapping is off so unmappable
@@ -91,7 +91,7 @@ internal static class ColorManagement
         /// written.
         /// </summary>
         [DllImport("mscms.dll", EntryPoint = "GetColorProfileFromHandle", SetLastError = true)]
-        internal static extern bool GetColorProfileFromHandle(K profile, byte[] buffer, ref uint size);
+        internal static extern bool GetColorProfileFromHandle(SafeProfileHandle profile, byte[] buffer, ref uint size);
     }
 
     /// <summary>
@@ -108,7 +108,7 @@ internal static class ColorManagement
 
         public uint ProfileClass;
 
-        public ColorStructs.go DataColorSpace;
+        public ColorStructs.ProfileColorSpace DataColorSpace;
 
         public uint ConnectionSpace;
 
@@ -162,7 +162,7 @@ internal static class ColorManagement
     /// </summary>
     public struct Profile
     {
-        public ColorStructs.F ProfileType;
+        public ColorStructs.ProfileDataType ProfileType;
 
         public unsafe void* ProfileData;
 

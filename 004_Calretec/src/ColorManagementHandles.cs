@@ -5,9 +5,9 @@ using Microsoft.Win32.SafeHandles;
 /// <summary>
 /// A colour transform of the Windows colour system, deleted with DeleteColorTransform.
 /// </summary>
-internal sealed class F : SafeHandleZeroOrMinusOneIsInvalid
+internal sealed class ColorTransformHandle : SafeHandleZeroOrMinusOneIsInvalid
 {
-    private F() : base(true)
+    private ColorTransformHandle() : base(true)
     {
     }
 
@@ -17,9 +17,9 @@ internal sealed class F : SafeHandleZeroOrMinusOneIsInvalid
 /// <summary>
 /// An open colour profile of the Windows colour system, closed with CloseColorProfile.
 /// </summary>
-internal sealed class K : SafeHandleZeroOrMinusOneIsInvalid
+internal sealed class SafeProfileHandle : SafeHandleZeroOrMinusOneIsInvalid
 {
-    private K() : base(true)
+    private SafeProfileHandle() : base(true)
     {
     }
 
@@ -31,7 +31,7 @@ internal static partial class ColorStructs
     /// <summary>
     /// How a PROFILE structure gives its data (PROFILE_FILENAME, PROFILE_MEMBUFFER).
     /// </summary>
-    public enum F : uint
+    public enum ProfileDataType : uint
     {
         FileName = 1,
         MemoryBuffer = 2,
@@ -40,7 +40,7 @@ internal static partial class ColorStructs
     /// <summary>
     /// ICC colour space signature of a profile header.
     /// </summary>
-    public enum go : uint
+    public enum ProfileColorSpace : uint
     {
         XYZ = 0x58595A20,
         Lab = 0x4C616220,
