@@ -33,8 +33,8 @@ public class dng_1d_table : SafeHandleZeroOrMinusOneIsInvalid
 
         // 4 bytes per float. A count of 4096 gives 4098 floats, which is 16392 bytes.
         int tableSize = (fCount + 2) * 4;
-        IntPtr handle = C.R (tableSize, 64);
-        C.R (handle, (nuint)tableSize);
+        IntPtr handle = AlignedNative.Alloc (tableSize, 64);
+        AlignedNative.Clear (handle, (nuint)tableSize);
         
         SetHandle (handle);
     }
@@ -56,8 +56,8 @@ public class dng_1d_table : SafeHandleZeroOrMinusOneIsInvalid
             throw new ArgumentException (nameof (fCount), nameof (fCount));
 
         int tableSize = (fCount + 2) * 4;
-        IntPtr handle = C.R (tableSize, 64);
-        C.R (handle, (nuint)tableSize);
+        IntPtr handle = AlignedNative.Alloc (tableSize, 64);
+        AlignedNative.Clear (handle, (nuint)tableSize);
         
         SetHandle (handle);
 
@@ -72,7 +72,7 @@ public class dng_1d_table : SafeHandleZeroOrMinusOneIsInvalid
 
     protected override bool ReleaseHandle()
     {
-        C.esw (handle);
+        AlignedNative.Free (handle);
         return true;
     }
 

@@ -20,8 +20,8 @@ public class dng_4d_table : SafeHandleZeroOrMinusOneIsInvalid {
 		}
 
 		var size = (fCount + 2) * 4 * 4;
-		var memory = C.R((nint)size, 64);
-		C.R(memory, (nuint)size);
+		var memory = AlignedNative.Alloc((nint)size, 64);
+		AlignedNative.Clear(memory, (nuint)size);
 		this.SetHandle(memory);
 	}
 	public dng_4d_table(dng_1d_table t1, dng_1d_table t2, dng_1d_table t3, dng_1d_table t4) : base(ownsHandle: true) {
@@ -36,7 +36,7 @@ public class dng_4d_table : SafeHandleZeroOrMinusOneIsInvalid {
 			throw new ArgumentException(bb.mr(1699755878), bb.mr(1699755881));
 		}
 
-		var memory = C.R((nint)((fCount + 2) * 4 * 4), 64);
+		var memory = AlignedNative.Alloc((nint)((fCount + 2) * 4 * 4), 64);
 		this.SetHandle(memory);
 		for (var index = 0; index <= fCount; index++) {
 			this[index] = new(t1[index], t2[index], t3[index], t4[index]);
@@ -46,7 +46,7 @@ public class dng_4d_table : SafeHandleZeroOrMinusOneIsInvalid {
 		this[fCount + 1] = this[fCount];
 	}
 	protected override bool ReleaseHandle() {
-		C.esw(this.handle);
+		AlignedNative.Free(this.handle);
 		return true;
 	}
 	public int Count => fCount;

@@ -5,7 +5,7 @@ public partial class AlignedMemory
 	/// <summary>
 	/// Allocates size bytes aligned to alignment, not zeroed; release with Free.
 	/// </summary>
-	public static nint Malloc(nint size, nint alignment) => C.R(size, alignment);
+	public static nint Malloc(nint size, nint alignment) => AlignedNative.Alloc(size, alignment);
 
-	public static void Free(nint memory) => C.esw(memory);
+	public static void Free(nint memory) => AlignedNative.Free(memory);
 }
