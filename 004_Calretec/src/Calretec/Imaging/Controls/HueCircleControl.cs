@@ -713,7 +713,7 @@ public class HueCircleControl : Control
 
     private Point getPoint(double degree)
     {
-        return center + radius * etk(degree);
+        return center + radius * getDirection(degree);
     }
 
     /// <summary>
@@ -860,7 +860,7 @@ public class HueCircleControl : Control
     /// <summary>
     /// Unit vector for an angle in degrees. With screen Y down, 90 points straight down.
     /// </summary>
-    private Vector etk(double degree)
+    private Vector getDirection(double degree)
     {
         degree *= 0.017453292519943295;
         return new Vector(Math.Cos(degree), Math.Sin(degree));
@@ -877,8 +877,8 @@ public class HueCircleControl : Control
         try
         {
             streamGeometryContext.BeginFigure(center, isFilled: true, isClosed: false);
-            Point point = center + radius * etk(startDegree);
-            Point point2 = center + radius * etk(endDegree);
+            Point point = center + radius * getDirection(startDegree);
+            Point point2 = center + radius * getDirection(endDegree);
             streamGeometryContext.LineTo(point, isStroked: true, isSmoothJoin: true);
             streamGeometryContext.ArcTo(point2, new Size(radius, radius), Math.Abs(endDegree - startDegree), isLargeArc: false, SweepDirection.Clockwise, isStroked: true, isSmoothJoin: true);
         }
@@ -889,7 +889,7 @@ public class HueCircleControl : Control
 
         PathGeometry pathGeometry = new PathGeometry();
         pathGeometry.AddGeometry(streamGeometry);
-        pathGeometry.AddGeometry(new EllipseGeometry(center + radius * etk(startDegree), 5.0, 5.0));
+        pathGeometry.AddGeometry(new EllipseGeometry(center + radius * getDirection(startDegree), 5.0, 5.0));
         return pathGeometry;
     }
 
@@ -899,7 +899,7 @@ public class HueCircleControl : Control
     /// </summary>
     private Geometry createHandle(double angle)
     {
-        Vector vector = etk(angle);
+        Vector vector = getDirection(angle);
         PathGeometry pathGeometry = new PathGeometry();
         pathGeometry.AddGeometry(new LineGeometry(center, center + vector * (radius - 5.0)));
         pathGeometry.AddGeometry(new EllipseGeometry(center + vector * radius, 5.0, 5.0));
@@ -1028,10 +1028,10 @@ public class HueCircleControl : Control
             List<Point> list3 = new List<Point>();
             // A value of -1 maps to the centre, 0 to half the radius, and 1 to the rim. Only
             // degrees 0..359 are used, and the closed figure joins 359 back to 0.
-            list3.Add(center + radius * (list2[0] * 0.5 + 0.5) * etk(0.0));
+            list3.Add(center + radius * (list2[0] * 0.5 + 0.5) * getDirection(0.0));
             for (int i = 1; i < 360; i++)
             {
-                list3.Add(center + radius * (list2[i] * 0.5 + 0.5) * etk(i));
+                list3.Add(center + radius * (list2[i] * 0.5 + 0.5) * getDirection(i));
             }
 
             streamGeometryContext.BeginFigure(list3[0], isFilled: false, isClosed: true);
