@@ -20,14 +20,14 @@ public sealed class GaussianResizeFilter : ResizeFilterBase
             return 0.0;
 
         // A bell curve scaled by a constant and tapered by a window stretched over 1.25. At x=0
-        // the weight is caz.
+        // the weight is SqrtOneOverPi.
         return ResizeFilterBase.Clean(
             Math.Exp( -2d * x * x )
-            * GaussianResizeFilter.caz
+            * GaussianResizeFilter.SqrtOneOverPi
             * ResizeFilterBase.BlackmanExactWindow( x / DefaultRadius ) );
     }
 
-    private static readonly double caz = Math.Sqrt( 0.3183098861837907 );
+    private static readonly double SqrtOneOverPi = Math.Sqrt( 0.3183098861837907 );
 
     public override double DefaultRadius => 1.25;
 }
