@@ -767,8 +767,7 @@ public partial struct float3x3 : IFormattable
                       (float)(2.0 * exppa_h / (exppa_h + 1.0)), (float)(-0.5 * ((exppa_h - 1.0) * sizeY) / (exppa_h + 1.0)),
                       (exppa_h - 1) / sizeX, 0, 1, MatrixTypes.Unknown);
 
-            float3x3 perspective = Transpose(temp);
-            return perspective;
+            return Transpose(temp);
         }
 
         /// <summary>

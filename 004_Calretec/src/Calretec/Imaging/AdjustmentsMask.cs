@@ -406,8 +406,7 @@ namespace Calretec.Imaging
         /// <returns></returns>
         public AdjustmentsMask Clone()
         {
-            var clone = new AdjustmentsMask(this);
-            return clone;
+            return new AdjustmentsMask(this);
         }
 
 

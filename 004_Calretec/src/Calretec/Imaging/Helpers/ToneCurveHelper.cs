@@ -124,8 +124,7 @@ public class ToneCurveHelper
 		{
 		case TableType.Byte:
 		{
-			byte[] array3 = new byte[num];
-			return array3;
+			return new byte[num];
 		}
 		case TableType.UShort:
 		{
@@ -143,8 +142,7 @@ public class ToneCurveHelper
 		}
 		default:
 		{
-			float[] array2 = new float[num];
-			return array2;
+			return new float[num];
 		}
 		}
 	}
