@@ -149,7 +149,7 @@ namespace System
         {
             // Integer parts are converted before dividing, so 0/0 gives NaN and no exception is
             // raised.
-            return (double)Numerator / (double)Denominator;
+            return Numerator / (double)Denominator;
         }
 
         /// <summary>

@@ -549,7 +549,7 @@ namespace System
         {
             // Math.Sign throws ArithmeticException for a NaN component. Otherwise each component
             // becomes -1, 0 or 1, and -0 gives 0.
-            return new float2((float)Math.Sign(x), (float)Math.Sign(y));
+            return new float2(Math.Sign(x), Math.Sign(y));
         }
 
         /// <summary>

@@ -2270,7 +2270,7 @@ namespace System
             // Each component is widened to double, raised to the power and narrowed back to float.
             // A negative base with a non-integer exponent gives NaN, and results beyond float
             // range become infinity.
-            return new float4((float)Math.Pow(this.x, (double)y.x), (float)Math.Pow(this.y, (double)y.y), (float)Math.Pow(this.z, (double)y.z), (float)Math.Pow(this.w, (double)y.w));
+            return new float4((float)Math.Pow(this.x, y.x), (float)Math.Pow(this.y, y.y), (float)Math.Pow(this.z, y.z), (float)Math.Pow(this.w, y.w));
         }
 
         /// <summary>Computes this instance raised to the power corresponding to the vector components.</summary>

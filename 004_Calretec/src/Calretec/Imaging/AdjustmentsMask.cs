@@ -1035,8 +1035,8 @@ namespace Calretec.Imaging
                 Lock();
                 foreach (var p in points)
                 {
-                    int x = (int)System.Math.Round((double)p.X - (double)brushSize * 0.5);
-                    int y = (int)System.Math.Round((double)p.Y - (double)brushSize * 0.5);
+                    int x = (int)System.Math.Round((double)p.X - brushSize * 0.5);
+                    int y = (int)System.Math.Round((double)p.Y - brushSize * 0.5);
                     var brushRect = new Int32Rect(0, 0, brushSize, brushSize);
                     if (Validate(ref brushRect, ref x, ref y, PixelWidth, PixelHeight))
                     {

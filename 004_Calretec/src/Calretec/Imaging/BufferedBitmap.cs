@@ -191,7 +191,7 @@ public class BufferedBitmap : CustomBitmap
         if (!IsInside(destinationRect))
             throw new ArgumentOutOfRangeException(nameof(sourceRect));
         int rowBytes = sourceRect.Width * _bytesPerPixel;
-        long lastByte = (long)(sourceRect.Y + sourceRect.Height - 1) * sourceBufferStride + (long)(sourceRect.X * _bytesPerPixel) + rowBytes;
+        long lastByte = (long)(sourceRect.Y + sourceRect.Height - 1) * sourceBufferStride + sourceRect.X * _bytesPerPixel + rowBytes;
         if (sourceRect.Height > 0 && lastByte > sourceBufferSize)
             throw new ArgumentException(nameof(sourceBufferSize));
         Lock();

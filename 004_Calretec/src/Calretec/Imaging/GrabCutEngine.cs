@@ -148,7 +148,7 @@ namespace Calretec.Imaging
 			if (counts.Sum() != maskPixelCount)
 			{
 				// The mask holds no sure strokes, so the whole region becomes foreground.
-				if (counts[(int)GC_BGD] == 0 && counts[(int)GC_FGD] == 0)
+				if (counts[GC_BGD] == 0 && counts[GC_FGD] == 0)
 				{
 					IPP.Set_8u_C1R(0xFF, mask, mask.Stride, roiRect);
 					return GrabCutStatus.Optimal;
@@ -158,7 +158,7 @@ namespace Calretec.Imaging
 					// Values that are not labels become probable foreground when background
 					// strokes outnumber foreground strokes, and probable background otherwise. The
 					// histogram is then taken again.
-					if (counts[(int)GC_BGD] > counts[(int)GC_FGD]) MapMaskValues(mask, FOREGROUND_ERASE_MASK, roiRect);
+					if (counts[GC_BGD] > counts[GC_FGD]) MapMaskValues(mask, FOREGROUND_ERASE_MASK, roiRect);
 					else MapMaskValues(mask, BACKGROUND_ERASE_MASK, roiRect);
 					counts = new int[4];
 					GCHandle h = GCHandle.Alloc(counts, GCHandleType.Pinned);
@@ -169,18 +169,18 @@ namespace Calretec.Imaging
 
 			// Five pixels of slack: a region that is almost all background is treated as all
 			// background and skips the model.
-			if (counts[(int)GC_BGD] + counts[(int)GC_PR_BGD] >= maskPixelCount - 5)
+			if (counts[GC_BGD] + counts[GC_PR_BGD] >= maskPixelCount - 5)
 			{
-				if (counts[(int)GC_PR_BGD] != 0 || counts[(int)GC_PR_FGD] != 0)
+				if (counts[GC_PR_BGD] != 0 || counts[GC_PR_FGD] != 0)
 					IPP.Set_8u_C1R(0x00, mask, mask.Stride, roiRect);
 				return GrabCutStatus.Optimal;
 			}
-			else if (counts[(int)GC_FGD] + counts[(int)GC_PR_FGD] >= maskPixelCount - 5)
+			else if (counts[GC_FGD] + counts[GC_PR_FGD] >= maskPixelCount - 5)
 			{
 				IPP.Set_8u_C1R(0xFF, mask, mask.Stride, roiRect);
 				return GrabCutStatus.Optimal;
 			}
-			else if (counts[(int)GC_BGD] + counts[(int)GC_FGD] == maskPixelCount)
+			else if (counts[GC_BGD] + counts[GC_FGD] == maskPixelCount)
 			{
 				MapMaskValues(mask, EVERY_OTHER_PIXEL, roiRect);
 				return GrabCutStatus.Optimal;
@@ -291,8 +291,8 @@ namespace Calretec.Imaging
 						// Tiles cover only the box around non-zero alpha, which saves work on
 						// empty margins.
 						Int32Rect bounds = GetTightAlphaBounds(alpha);
-						int tileCountX = (int)Math.Max(1.0, Math.Round((double)alpha.Width / (double)TileSize));
-						int tileCountY = (int)Math.Max(1.0, Math.Round((double)alpha.Height / (double)TileSize));
+						int tileCountX = (int)Math.Max(1.0, Math.Round(alpha.Width / (double)TileSize));
+						int tileCountY = (int)Math.Max(1.0, Math.Round(alpha.Height / (double)TileSize));
 						// At least two tiles are always used, split along the longer side.
 						if (tileCountX == 1 && tileCountY == 1)
 						{
@@ -406,8 +406,8 @@ namespace Calretec.Imaging
 			int processed = 0;
 			int total;
 			int tileSize = 512;
-			tileCountX = (int)Math.Max(1.0, Math.Round((double)alpha.Width / (double)tileSize));
-			tileCountY = (int)Math.Max(1.0, Math.Round((double)alpha.Height / (double)tileSize));
+			tileCountX = (int)Math.Max(1.0, Math.Round(alpha.Width / (double)tileSize));
+			tileCountY = (int)Math.Max(1.0, Math.Round(alpha.Height / (double)tileSize));
 			int tileWidth = (imageRect.Width + tileCountX - 1) / tileCountX;
 			int tileHeight = (imageRect.Height + tileCountY - 1) / tileCountY;
 			total = tileCountX * tileCountY;

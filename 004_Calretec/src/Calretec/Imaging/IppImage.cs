@@ -181,7 +181,7 @@ namespace Calretec.Imaging
             // Reads the source rect grown by the validated border, so the border holds real
             // neighbouring pixels.
             var boundsInMem = sourceRect.Inflate(BorderInMem);
-            source.CopyPixels(boundsInMem, DangerousGetHandle(), (int)BufferSize, (int)Stride);
+            source.CopyPixels(boundsInMem, DangerousGetHandle(), BufferSize, Stride);
         }
 
         [SecurityCritical]
@@ -190,9 +190,9 @@ namespace Calretec.Imaging
         {
             var boundsInMem = sourceRect.Inflate(BorderInMem);
             if (source.Format.GetIppFormat() == desiredFormat && source.Format.IsRGB() == isRGB)
-                source.CopyPixels(boundsInMem, DangerousGetHandle(), (int)BufferSize, (int)Stride);
+                source.CopyPixels(boundsInMem, DangerousGetHandle(), BufferSize, Stride);
             else
-                source.ConvertPixels(boundsInMem, DangerousGetHandle(), (int)BufferSize, (int)Stride, Format, IsRGB);
+                source.ConvertPixels(boundsInMem, DangerousGetHandle(), BufferSize, Stride, Format, IsRGB);
         }
         #endregion
 
@@ -251,7 +251,7 @@ namespace Calretec.Imaging
         {
             // Exposes only the visible area, but passes the full BufferSize, which counts from the
             // allocation start.
-            return BitmapSource.Create(Width, Height, 96, 96, Format.GetPixelFormat(), null, Buffer, (int)BufferSize, (int)Stride);
+            return BitmapSource.Create(Width, Height, 96, 96, Format.GetPixelFormat(), null, Buffer, BufferSize, Stride);
         }
 
         /// <summary>
@@ -268,7 +268,7 @@ namespace Calretec.Imaging
             {
                 float4* pixelLeftTop = (float4*)(pixel);
                 float4* pixelRightTop = pixelLeftTop + 1;
-                float4* pixelLeftBottom = (float4*)(pixel + (int)Stride);
+                float4* pixelLeftBottom = (float4*)(pixel + Stride);
                 float4* pixelRightBottom = pixelLeftBottom + 1;
                 
                 return (*pixelLeftTop).Lerp(*pixelRightTop, fractionX).Lerp((*pixelLeftBottom).Lerp(*pixelRightBottom, fractionX), uv.Y - iy);
@@ -295,10 +295,10 @@ namespace Calretec.Imaging
 
             unsafe
             {
-                float4* pixelLeftUp = (float4*)(Buffer + (int)x0 * BytesPerPixel + y0 * (int)Stride);
-                float4* pixelRightUp = (float4*)(Buffer + (int)x1 * BytesPerPixel + y0 * (int)Stride);
-                float4* pixelLeftDown = (float4*)(Buffer + (int)x0 * BytesPerPixel + y1 * (int)Stride);
-                float4* pixelRightDown = (float4*)(Buffer + (int)x1 * BytesPerPixel + y1 * (int)Stride);
+                float4* pixelLeftUp = (float4*)(Buffer + x0 * BytesPerPixel + y0 * Stride);
+                float4* pixelRightUp = (float4*)(Buffer + x1 * BytesPerPixel + y0 * Stride);
+                float4* pixelLeftDown = (float4*)(Buffer + x0 * BytesPerPixel + y1 * Stride);
+                float4* pixelRightDown = (float4*)(Buffer + x1 * BytesPerPixel + y1 * Stride);
 
                 return (*pixelLeftUp).Lerp(*pixelRightUp, tempfx).Lerp((*pixelLeftDown).Lerp(*pixelRightDown, tempfx), uv.Y - y0);
             }
@@ -309,11 +309,11 @@ namespace Calretec.Imaging
         /// </summary>
         public float4 SafeTex2D(int x, int y)
         {
-            int x0 = (int)IntHelper.Clamp((int)x, -BorderInMem.Left, Width - 1 + BorderInMem.Right);
-            int y0 = (int)IntHelper.Clamp((int)y, -BorderInMem.Top, Height - 1 + BorderInMem.Bottom);
+            int x0 = IntHelper.Clamp(x, -BorderInMem.Left, Width - 1 + BorderInMem.Right);
+            int y0 = IntHelper.Clamp(y, -BorderInMem.Top, Height - 1 + BorderInMem.Bottom);
             unsafe
             {
-                float4* pixel = (float4*)(Buffer + (int)x0 * BytesPerPixel + y0 * (int)Stride);
+                float4* pixel = (float4*)(Buffer + x0 * BytesPerPixel + y0 * Stride);
                 return *pixel;
             }
         }
@@ -426,7 +426,7 @@ namespace Calretec.Imaging
         /// </summary>
         public int GetByteOffset(int x, int y)
         {
-            return y * (int)Stride + x * (int)this.BytesPerPixel;
+            return y * Stride + x * this.BytesPerPixel;
         }
 
         /// <summary>
@@ -443,9 +443,9 @@ namespace Calretec.Imaging
         /// </summary>
         public IntPtr GetBuffer(int x, int y)
         {
-            if (x < -(int)BorderInMem.Left)
+            if (x < -BorderInMem.Left)
                 throw new ArgumentOutOfRangeException("x");
-            if (y < -(int)BorderInMem.Top)
+            if (y < -BorderInMem.Top)
                 throw new ArgumentOutOfRangeException("y");
             if (x >= Width + BorderInMem.Right)
                 throw new ArgumentOutOfRangeException("x");
@@ -541,7 +541,7 @@ namespace Calretec.Imaging
         public int BufferSizeAtOrigin
         {
             // Bytes left from the visible origin to the end of the allocation.
-            get { return (int)BufferSize - _bufferOriginOffset; }
+            get { return BufferSize - _bufferOriginOffset; }
         }
 
         public Int32Thickness BorderInMem
@@ -599,7 +599,7 @@ namespace Calretec.Imaging
                 return false;
 
             // Channel swapping is requested only when the source and target RGB order differ.
-            return IPP.Convert(GetBuffer(sourceRect.X, sourceRect.Y), (int)Stride, Format, buffer, stride, dstFormat, new Int32Rect(0, 0, sourceRect.Width, sourceRect.Height), IsRGB != dstIsRGB) == IppStatus.ippStsNoErr;
+            return IPP.Convert(GetBuffer(sourceRect.X, sourceRect.Y), Stride, Format, buffer, stride, dstFormat, new Int32Rect(0, 0, sourceRect.Width, sourceRect.Height), IsRGB != dstIsRGB) == IppStatus.ippStsNoErr;
         }
 
         private void Check(Int32Rect sourceRect, IntPtr buffer, int bufferSize, int stride, IppFormat format)
@@ -634,7 +634,7 @@ namespace Calretec.Imaging
 
                     // The last row needs only its pixel bytes, not a whole stride, so the size is
                     // Stride × (Height - 1) + row bytes.
-                    int requiredSize = checked((int)Stride * (sourceRect.Height - 1) + requiredWidth);
+                    int requiredSize = checked(Stride * (sourceRect.Height - 1) + requiredWidth);
                     if (BufferSize < requiredSize)
                         throw new ArgumentOutOfRangeException("sourceRect.Height", string.Format(ErrorMessages.OnlyUpToAreAllowed, requiredSize));
 

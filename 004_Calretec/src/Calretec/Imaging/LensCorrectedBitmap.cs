@@ -155,7 +155,7 @@ namespace Calretec.Imaging
                         // width.
                         var inflatedStride = inflated.Width * 16;
                         var inflatedBufferSize = inflatedStride * inflated.Height;
-                        using var inflatedMemory = new AlignedMemory((int)inflatedBufferSize, 16, false);
+                        using var inflatedMemory = new AlignedMemory(inflatedBufferSize, 16, false);
                         var inflatedBufferHandle = inflatedMemory.DangerousGetHandle();
 
                         // The inflated rect can extend past the image. Only the overlap is copied,

@@ -134,7 +134,7 @@ public class dng_1d_table : SafeHandleZeroOrMinusOneIsInvalid
         
         int lo = (int) hi;
         
-        float t = (float)hi - (float)lo;
+        float t = (float)hi - lo;
         // Note that because we padded the table with a duplicate entry, we don't
         // need to explicitly the index point index == fCount.
 
@@ -172,7 +172,7 @@ public class dng_1d_table : SafeHandleZeroOrMinusOneIsInvalid
     {
         // Each output step moves fCount / 65535 of a table interval, about 0.0625 for 4096, so
         // roughly 16 outputs share one linear segment.
-        double delta = ((double)fCount) / 65535.0;
+        double delta = fCount / 65535.0;
 
         float *table = (float*)handle;
         ushort *t16 = (ushort*)table16;

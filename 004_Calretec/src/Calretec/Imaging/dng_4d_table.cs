@@ -20,7 +20,7 @@ public class dng_4d_table : SafeHandleZeroOrMinusOneIsInvalid {
 		}
 
 		var size = (fCount + 2) * 4 * 4;
-		var memory = AlignedNative.Alloc((nint)size, 64);
+		var memory = AlignedNative.Alloc(size, 64);
 		AlignedNative.Clear(memory, (nuint)size);
 		this.SetHandle(memory);
 	}
@@ -36,7 +36,7 @@ public class dng_4d_table : SafeHandleZeroOrMinusOneIsInvalid {
 			throw new ArgumentException(bb.mr(1699755878), bb.mr(1699755881));
 		}
 
-		var memory = AlignedNative.Alloc((nint)((fCount + 2) * 4 * 4), 64);
+		var memory = AlignedNative.Alloc((fCount + 2) * 4 * 4, 64);
 		this.SetHandle(memory);
 		for (var index = 0; index <= fCount; index++) {
 			this[index] = new(t1[index], t2[index], t3[index], t4[index]);
@@ -63,7 +63,7 @@ public class dng_4d_table : SafeHandleZeroOrMinusOneIsInvalid {
 			Refine(f1, f2, f3, f4, 0, fCount, tolerance.X);
 		} else {
 			for (var index = 0; index <= fCount; index++) {
-				var t = (double)index / (double)fCount;
+				var t = index / (double)fCount;
 				var v1 = (float)f1.Evaluate(t);
 				var v2 = (float)f2.Evaluate(t);
 				var v3 = (float)f3.Evaluate(t);
@@ -79,7 +79,7 @@ public class dng_4d_table : SafeHandleZeroOrMinusOneIsInvalid {
 	/// </summary>
 	public unsafe float4 Interpolate(float x) {
 		var table = (float4 *)this.handle;
-		var position = (double)x * (double)fCount;
+		var position = (double)x * fCount;
 		var index = (int)position;
 		var fraction = (float)(position - index);
 		return table[index].Lerp(table[index + 1], fraction);
@@ -94,7 +94,7 @@ public class dng_4d_table : SafeHandleZeroOrMinusOneIsInvalid {
 		var scaledX = x * fCount;
 		var scaledY = y * fCount;
 		var scaledZ = z * fCount;
-		var scaledW = (double)w * (double)fCount;
+		var scaledW = (double)w * fCount;
 		ix = (int)scaledX;
 		iy = (int)scaledY;
 		iz = (int)scaledZ;
@@ -133,7 +133,7 @@ public class dng_4d_table : SafeHandleZeroOrMinusOneIsInvalid {
 
 		if (split) {
 			var im = i0 + i >> 1;
-			var t = (double)im / (double)fCount;
+			var t = im / (double)fCount;
 			table [im] = new((float)f1.Evaluate(t), (float)f2.Evaluate(t), (float)f3.Evaluate(t), (float)f4.Evaluate(t));
 			// With a span of 2 or less, the midpoint is the only interior entry, so every entry in
 			// the interval is now exact.
@@ -145,7 +145,7 @@ public class dng_4d_table : SafeHandleZeroOrMinusOneIsInvalid {
 			Refine(f1, f2, f3, f4, im, i, tolerance);
 		} else {
 			var value = table [i0];
-			var slope = (table [i] - value) / (float)span;
+			var slope = (table [i] - value) / span;
 			for (var j = i0 + 1; j < i; j++) {
 				value += slope;
 				table [j] = value;

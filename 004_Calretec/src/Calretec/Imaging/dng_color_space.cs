@@ -26,9 +26,9 @@ public abstract class dng_color_space {
 	/// the inverse for the reverse direction.
 	/// </summary>
 	protected void SetMatrixToPCS(dng_matrix_3by3 M) {
-		var t1 = new dng_vector_3((dng_matrix)M * (dng_vector)new dng_vector_3(1d, 1d, 1d));
+		var t1 = new dng_vector_3(M * new dng_vector_3(1d, 1d, 1d));
 		dng_vector_3 t2 = dng_xy_coord.PCStoXYZ;
-		fMatrixToPCS = (dng_matrix)new dng_matrix_3by3(t2 [0] / t1 [0], 0d, 0d, 0d, t2 [1] / t1 [1], 0d, 0d, 0d, t2 [2] / t1 [2]) * (dng_matrix)M;
+		fMatrixToPCS = new dng_matrix_3by3(t2 [0] / t1 [0], 0d, 0d, 0d, t2 [1] / t1 [1], 0d, 0d, 0d, t2 [2] / t1 [2]) * M;
 		fMatrixFromPCS = dng_matrix.Invert(fMatrixToPCS);
 	}
 	public virtual dng_1d_function GammaFunction => dng_1d_identity.Instance;

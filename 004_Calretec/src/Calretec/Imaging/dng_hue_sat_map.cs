@@ -226,7 +226,7 @@ namespace Calretec.Imaging
             uint numSatDivs = fSatDivisions;
             uint numValDivs = fValDivisions;
             // Hue in [0,6) scales to [0,hueDivisions); with 6 divisions hScale is 1.
-            float hScale = (numHueDivs < 2) ? 0.0f : (float)numHueDivs * (1.0f / 6.0f);
+            float hScale = (numHueDivs < 2) ? 0.0f : numHueDivs * (1.0f / 6.0f);
             float sScale = (int)(numSatDivs - 1);
             float vScale = (int)(numValDivs - 1);
             int lastHueDiv = (int)numHueDivs - 1;
@@ -273,7 +273,7 @@ namespace Calretec.Imaging
 
                         // One value page: bilinear over hue (dm to dn) and then over saturation
                         // (+1).
-                        HSBModify* dm = (HSBModify*)((IntPtr)fDeltas + Convert.ToInt32(hIndex0 * stepCol * sizeof(HSBModify))) + sIndex0;
+                        HSBModify* dm = (HSBModify*)(fDeltas + Convert.ToInt32(hIndex0 * stepCol * sizeof(HSBModify))) + sIndex0;
                         HSBModify* dn = (HSBModify*)((IntPtr)dm + Convert.ToInt32((hIndex1 - hIndex0) * stepCol * sizeof(HSBModify)));
 
                         float hueShift0 = (float)(oneMinusHd * ((*dm).fHueShift) + hd * ((*dn).fHueShift));
@@ -315,7 +315,7 @@ namespace Calretec.Imaging
                         sd = (float)satDiv - sIndex0;  // Sat distance 
                         vd = (float)valDiv - vIndex0;  // Val distance
 
-                        HSBModify* dm = (HSBModify*)((IntPtr)fDeltas + Convert.ToInt32((vIndex0 * stepPage + hIndex0 * stepCol + sIndex0) * sizeof(HSBModify)));
+                        HSBModify* dm = (HSBModify*)(fDeltas + Convert.ToInt32((vIndex0 * stepPage + hIndex0 * stepCol + sIndex0) * sizeof(HSBModify)));
                         HSBModify* dn = (HSBModify*)((IntPtr)dm + Convert.ToInt32((hIndex1 - hIndex0) * stepCol * sizeof(HSBModify)));
                         HSBModify* dp = (HSBModify*)((IntPtr)dm + Convert.ToInt32(stepPage * sizeof(HSBModify)));
                         HSBModify* dq = (HSBModify*)((IntPtr)dn + Convert.ToInt32(stepPage * sizeof(HSBModify)));

@@ -22,7 +22,7 @@ namespace System.Windows
         /// <summary>
         /// Every int is exactly representable as a double, so this conversion never rounds.
         /// </summary>
-        public Point AsPoint() => new((double)X, (double)Y);
+        public Point AsPoint() => new(X, Y);
 
         internal int _x;
         internal int _y;

@@ -59,7 +59,7 @@ namespace Calretec.Imaging.Extensions
             var w = bitmapSource.PixelWidth;
             var h = bitmapSource.PixelHeight;
             byte[] v = new byte[w * h];
-            ((BitmapSource)bitmapSource.Source).CopyPixels(v, w, 0);
+            bitmapSource.Source.CopyPixels(v, w, 0);
 
             var array = new bool[w, h];
 

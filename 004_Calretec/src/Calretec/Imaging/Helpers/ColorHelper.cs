@@ -72,7 +72,7 @@ namespace Calretec.Imaging.Helpers
 			else if (val < 1)
 				return (byte)(255 * (1.05499994754791 * Math.Pow((double)val, 0.4166666666666667) - 0.0549999997019768) + 0.5);
 			else // if (val >= 1)
-				return (byte)255;
+				return 255;
 		}
 
 		public static Color HSVtoRGB(float h, float s, float v) // h from [0,360] , s and v from [0,1]

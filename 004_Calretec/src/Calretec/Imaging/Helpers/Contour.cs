@@ -28,7 +28,7 @@ namespace Calretec.Imaging.Helpers
 		public Contour(Int32Point startPoint, int direction)
 		{
 			this.m_startPoint = startPoint;
-			this.m_contourStartPoint = new System.Windows.Point((double)startPoint.X, (double)startPoint.Y);
+			this.m_contourStartPoint = new System.Windows.Point(startPoint.X, startPoint.Y);
 			this.m_initDirection = direction;
 		}
 
@@ -38,10 +38,10 @@ namespace Calretec.Imaging.Helpers
 			// along the same run.
 			if (this.Temp_.Count == 0 || direction != this.m_initDirection)
 			{
-				this.Temp_.Add(new System.Windows.Point((double)point.X, (double)point.Y));
+				this.Temp_.Add(new System.Windows.Point(point.X, point.Y));
 				this.m_initDirection = direction;
 			}
-			else this.Temp_[this.Temp_.Count - 1] = (new System.Windows.Point((double)point.X, (double)point.Y));
+			else this.Temp_[this.Temp_.Count - 1] = (new System.Windows.Point(point.X, point.Y));
 		}
 
 		public System.Windows.Point StartPoint

@@ -20,9 +20,9 @@ namespace Calretec.Imaging.Helpers
             for (int i = 0; i < nbPixels; i++)
             {
                 byte gray = input[i];
-                *output++ = (byte)gray;
-                *output++ = (byte)gray;
-                *output++ = (byte)gray;
+                *output++ = gray;
+                *output++ = gray;
+                *output++ = gray;
                 *output++ = byte.MaxValue;
             }
         }

@@ -162,7 +162,7 @@ public class OldBrushBuilder : DisposableObject
 			leftOver -= num;
 			// Dab n lies at arc length n * step, found by evaluating the X and Y envelopes at that
 			// time.
-			list.Add(new Point(envelopeX.Evaluate((double)countPushed * num), envelopeY.Evaluate((double)countPushed * num)));
+			list.Add(new Point(envelopeX.Evaluate(countPushed * num), envelopeY.Evaluate(countPushed * num)));
 		}
 		prev = point;
 		return list;
@@ -188,7 +188,7 @@ public class OldBrushBuilder : DisposableObject
 	/// <summary>
 	/// Leaves room for the feathered edge: size 30 with feather 1 gives ceil(30*2+1) = 61 px.
 	/// </summary>
-	public int ActualBrushSize => (int)Math.Ceiling((double)BrushSize * (1.0 + Feather) + 1.0);
+	public int ActualBrushSize => (int)Math.Ceiling(BrushSize * (1.0 + Feather) + 1.0);
 
 	public unsafe void EnsureBrushImage()
 	{
@@ -198,7 +198,7 @@ public class OldBrushBuilder : DisposableObject
 		}
 		bitmap = new IppMemoryBitmap(ActualBrushSize, ActualBrushSize, PixelFormats.Gray8);
 		Point point = new Point(bitmap.PixelWidth * 0.5, bitmap.PixelHeight * 0.5);
-		double num = (double)BrushSize * 0.5;
+		double num = BrushSize * 0.5;
 		// The fade runs from radius r - (r*feather + 0.5) to r + (r*feather + 0.5); for r = 15 and
 		// feather 1 that is -0.5 to 30.5.
 		double num2 = num - (num * Feather + 0.5);

@@ -77,7 +77,7 @@ public class ToneCurveHelper
 		int num = GetSampleCount(sourceType, sampleCountForFloat);
 		// Step that maps index 0 to 0.0 and the last index to 1.0; a count of 256 gives a step of
 		// 1/255.
-		double num2 = 1.0 / (double)(num - 1);
+		double num2 = 1.0 / (num - 1);
 		switch (destinationType)
 		{
 		case TableType.Byte:
@@ -119,7 +119,7 @@ public class ToneCurveHelper
 	public static Array GetContrastTable(TableType sourceType, TableType destinationType, double contrast, double midPoint, int sampleCountForFloat = 65536)
 	{
 		int num = GetSampleCount(sourceType, sampleCountForFloat);
-		float num2 = 1f / (float)(num - 1);
+		float num2 = 1f / (num - 1);
 		switch (destinationType)
 		{
 		case TableType.Byte:
@@ -131,7 +131,7 @@ public class ToneCurveHelper
 			ushort[] array = new ushort[num];
 			for (int i = 0; i < num; i++)
 			{
-				float t = (float)i * num2;
+				float t = i * num2;
 				// Blends each input between itself and its smoothstep around midPoint, with
 				// contrast as the blend weight.
 				float a = t.Smoothstep((float)midPoint);
@@ -174,7 +174,7 @@ public class ToneCurveHelper
 				{
 					// The loop runs to i = 256, so the last t is 256/255 and samples just past the
 					// curve end before (1,1) is appended.
-					Point item = CubicBezier((double)i / 255.0, point, point2, h, h);
+					Point item = CubicBezier(i / 255.0, point, point2, h, h);
 					list.Add(item);
 				}
 				list.Add(new Point(1.0, 1.0));
@@ -187,7 +187,7 @@ public class ToneCurveHelper
 				Point h2 = new Point(newValue2, dy);
 				for (int j = 0; j <= 256; j++)
 				{
-					Point item2 = CubicBezier((double)j / 255.0, point, point2, h2, h2);
+					Point item2 = CubicBezier(j / 255.0, point, point2, h2, h2);
 					list.Add(item2);
 				}
 				list.Add(new Point(1.0, 1.0));
@@ -208,7 +208,7 @@ public class ToneCurveHelper
 		Point point3 = new Point(newValue, 1.0);
 		for (int i = 0; i < 255; i++)
 		{
-			Point item = CubicBezier((double)i / 255.0, point, point2, point + (point3 - point) * 0.5, point);
+			Point item = CubicBezier(i / 255.0, point, point2, point + (point3 - point) * 0.5, point);
 			list.Add(item);
 		}
 		list.Add(new Point(1.0, 1.0));
@@ -223,7 +223,7 @@ public class ToneCurveHelper
 		double num2 = Math.Pow(0.5, gamma);
 		for (int i = 0; i < 255; i++)
 		{
-			double num3 = (double)i / 255.0;
+			double num3 = i / 255.0;
 			double num4 = num3 * num;
 			Point item = new Point(num3, num4);
 			item.X = item.X.Lerp(num3, num3.Smoothstep(0.0, num2));
@@ -242,7 +242,7 @@ public class ToneCurveHelper
 		double num2 = 1.0 - Math.Pow(0.5, gamma);
 		for (int i = 0; i < 255; i++)
 		{
-			double num3 = (double)i / 255.0;
+			double num3 = i / 255.0;
 			double num4 = num3 * num;
 			Point item = new Point(num3, num4);
 			item.X = 1.0 - item.X.Lerp(num3, num3.Smoothstep(0.0, num2));
@@ -267,7 +267,7 @@ public class ToneCurveHelper
 		Point b = ((!(intensity < 0.0)) ? (h + new Vector(0.0, 0.25) * intensity) : (h + new Vector(0.25, 0.0) * (0.0 - intensity)));
 		for (int i = 0; i < 255; i++)
 		{
-			double num = (double)i / 255.0;
+			double num = i / 255.0;
 			Point point2 = QuadraticBezier(num, a, point, b);
 			double t = num.Smoothstep(0.0, 0.2);
 			point2.X = point2.X.Lerp(num, t);
@@ -289,7 +289,7 @@ public class ToneCurveHelper
 		list.Add(new Point(0.0, 0.0));
 		for (int i = 0; i < 256; i++)
 		{
-			Point item = QuadraticBezier((double)i / 255.0, p, point, h);
+			Point item = QuadraticBezier(i / 255.0, p, point, h);
 			list.Add(item);
 		}
 		return GetTable(list, count);
@@ -303,7 +303,7 @@ public class ToneCurveHelper
 		Point h = new Point(0.25, 0.25) + new Vector(-0.25, 0.25) * intensity;
 		for (int i = 0; i < 256; i++)
 		{
-			Point item = QuadraticBezier((double)i / 255.0, p, p2, h);
+			Point item = QuadraticBezier(i / 255.0, p, p2, h);
 			list.Add(item);
 		}
 		list.Add(new Point(1.0, 1.0));
@@ -319,7 +319,7 @@ public class ToneCurveHelper
 		list.Add(new Point(0.0, 0.0));
 		for (int i = 0; i < 256; i++)
 		{
-			Point item = QuadraticBezier((double)i / 255.0, p, point, h);
+			Point item = QuadraticBezier(i / 255.0, p, point, h);
 			list.Add(item);
 		}
 		return GetTable(list, count);
@@ -342,7 +342,7 @@ public class ToneCurveHelper
 			float[] array2 = new float[count];
 			for (int i = 0; i < count; i++)
 			{
-				double num2 = (double)i / (double)(count - 1);
+				double num2 = i / (double)(count - 1);
 				// Steps to the next segment until x lies within it; an x beyond the last point
 				// runs past the list.
 				while (num2 < points[num].X || num2 > points[num + 1].X)
@@ -365,7 +365,7 @@ public class ToneCurveHelper
 			ushort[] array = new ushort[count];
 			for (int j = 0; j < count; j++)
 			{
-				double num3 = (double)j / (double)(count - 1);
+				double num3 = j / (double)(count - 1);
 				while (num3 < points[num].X || num3 > points[num + 1].X)
 				{
 					num++;
@@ -383,7 +383,7 @@ public class ToneCurveHelper
 			byte[] array3 = new byte[count];
 			for (int k = 0; k < count; k++)
 			{
-				double num4 = (double)k / (double)(count - 1);
+				double num4 = k / (double)(count - 1);
 				while (num4 < points[num].X || num4 > points[num + 1].X)
 				{
 					num++;

@@ -15,7 +15,7 @@ namespace Calretec.Imaging.SpacialFiltering
 
 		public override unsafe void FilterInPlace(SourceData sourceData, Int32Rect? regionOfInterest, AdjustmentsMask binaryMask)
 		{
-			int stride = ((BitmapSource)sourceData).BufferStride();
+			int stride = sourceData.BufferStride();
 			Int32Rect region = regionOfInterest.HasValue ? regionOfInterest.Value : new Int32Rect(0, 0, sourceData.PixelWidth, sourceData.PixelHeight);
 			// The table index is alpha + (factor << 8); for example, factor 0 gives 0 and factor
 			// 255 keeps alpha.
@@ -44,7 +44,7 @@ namespace Calretec.Imaging.SpacialFiltering
 
 		public override unsafe void FilterInPlace(SourceData sourceData, Int32Rect? regionOfInterest, LocalAdjustmentsMask binaryMask)
 		{
-			int stride = ((BitmapSource)sourceData).BufferStride();
+			int stride = sourceData.BufferStride();
 			Int32Rect region = regionOfInterest.HasValue ? regionOfInterest.Value : new Int32Rect(0, 0, sourceData.PixelWidth, sourceData.PixelHeight);
 			byte[] lut = Helpers.BlendHelper.GetLut(Helpers.BlendMode.Multiply);
 			if (binaryMask == null)
@@ -54,7 +54,7 @@ namespace Calretec.Imaging.SpacialFiltering
 			for (int i = 0; i < region.Height; i++)
 			{
 				PixelBgra32* pixel = (PixelBgra32*)(sourceData.Buffer + (i + region.Y) * stride) + region.X;
-				byte* maskPixel = (byte*)(binaryMask.Buffer + i * ((BitmapSource)binaryMask).BufferStride());
+				byte* maskPixel = (byte*)(binaryMask.Buffer + i * binaryMask.BufferStride());
 				for (int j = 0; j < region.Width; j++)
 				{
 					pixel->A = lut[pixel->A + (255 - *maskPixel << 8)];

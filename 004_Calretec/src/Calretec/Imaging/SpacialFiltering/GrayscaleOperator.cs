@@ -16,7 +16,7 @@ namespace Calretec.Imaging.SpacialFiltering
 
 		public override unsafe void FilterInPlace(SourceData sourceData, Int32Rect? regionOfInterest, AdjustmentsMask binaryMask)
 		{
-			int stride = ((BitmapSource)sourceData).BufferStride();
+			int stride = sourceData.BufferStride();
 			Int32Rect region = regionOfInterest.HasValue ? regionOfInterest.Value : new Int32Rect(0, 0, sourceData.PixelWidth, sourceData.PixelHeight);
 			if (binaryMask != null)
 			{
@@ -33,7 +33,7 @@ namespace Calretec.Imaging.SpacialFiltering
 							// The blend is done in floating point: mask 128 gives about 50% of the
 							// way to gray.
 							PixelBgra128F color = (PixelBgra128F)(*pixel);
-							*pixel = (PixelBgra32)PixelBgra128F.Lerp(color, color.L, (float)(int)maskValue / 255f);
+							*pixel = (PixelBgra32)PixelBgra128F.Lerp(color, color.L, maskValue / 255f);
 						}
 						pixel++;
 					}
@@ -54,21 +54,21 @@ namespace Calretec.Imaging.SpacialFiltering
 
 		public override unsafe void FilterInPlace(SourceData sourceData, Int32Rect? regionOfInterest, LocalAdjustmentsMask binaryMask)
 		{
-			int stride = ((BitmapSource)sourceData).BufferStride();
+			int stride = sourceData.BufferStride();
 			Int32Rect region = regionOfInterest.HasValue ? regionOfInterest.Value : new Int32Rect(0, 0, sourceData.PixelWidth, sourceData.PixelHeight);
 			if (binaryMask != null)
 			{
 				for (int i = 0; i < region.Height; i++)
 				{
 					PixelBgra32* pixel = (PixelBgra32*)(sourceData.Buffer + (i + region.Y) * stride) + region.X;
-					byte* maskPixel = (byte*)(binaryMask.Buffer + i * ((BitmapSource)binaryMask).BufferStride());
+					byte* maskPixel = (byte*)(binaryMask.Buffer + i * binaryMask.BufferStride());
 					for (int j = 0; j < region.Width; j++)
 					{
 						byte maskValue = *maskPixel++;
 						if (maskValue != 0)
 						{
 							PixelBgra128F color = (PixelBgra128F)(*pixel);
-							*pixel = (PixelBgra32)PixelBgra128F.Lerp(color, color.L, (float)(int)maskValue / 255f);
+							*pixel = (PixelBgra32)PixelBgra128F.Lerp(color, color.L, maskValue / 255f);
 						}
 						pixel++;
 					}

@@ -15,7 +15,7 @@ namespace Calretec.Imaging.SpacialFiltering
 		public override unsafe void FilterInPlace(SourceData sourceData, Int32Rect? regionOfInterest, LocalAdjustmentsMask binaryMask)
 		{
 			byte* buffer = (byte*)(void*)sourceData.Buffer;
-			int stride = ((BitmapSource)sourceData).BufferStride();
+			int stride = sourceData.BufferStride();
 			int bytesPerPixel = sourceData.Format.BytesPerPixel();
 			Int32Rect region = regionOfInterest.HasValue ? regionOfInterest.Value : new Int32Rect(0, 0, sourceData.PixelWidth, sourceData.PixelHeight);
 			// Walks the buffer with one pointer and steps over the rest of each row using
@@ -30,7 +30,7 @@ namespace Calretec.Imaging.SpacialFiltering
 			{
 				for (int i = 0; i < region.Height; i++)
 				{
-					byte* maskPixel = (byte*)(binaryMask.Buffer + i * ((BitmapSource)binaryMask).BufferStride());
+					byte* maskPixel = (byte*)(binaryMask.Buffer + i * binaryMask.BufferStride());
 					for (int j = 0; j < region.Width; j++)
 					{
 						// The mask weights the blend: 255 gives a full invert and 128 lands about
@@ -64,7 +64,7 @@ namespace Calretec.Imaging.SpacialFiltering
 		public override unsafe void FilterInPlace(SourceData sourceData, Int32Rect? regionOfInterest, AdjustmentsMask binaryMask)
 		{
 			byte* buffer = (byte*)(void*)sourceData.Buffer;
-			int stride = ((BitmapSource)sourceData).BufferStride();
+			int stride = sourceData.BufferStride();
 			int bytesPerPixel = sourceData.Format.BytesPerPixel();
 			Int32Rect region = regionOfInterest.HasValue ? regionOfInterest.Value : new Int32Rect(0, 0, sourceData.PixelWidth, sourceData.PixelHeight);
 			byte* pixel = buffer + region.X * bytesPerPixel + region.Y * stride;

@@ -20,7 +20,7 @@ namespace Calretec.Imaging.SpacialFiltering
 			{
 				for (int j = 0; j < 256; j++)
 				{
-					Blend[j + (i << 8)] = (byte)Math.Round((double)(j * i) / 255.0);
+					Blend[j + (i << 8)] = (byte)Math.Round(j * i / 255.0);
 				}
 			}
 		}
@@ -30,7 +30,7 @@ namespace Calretec.Imaging.SpacialFiltering
 		/// </summary>
 		public byte DoBlend(byte a, byte b, byte mask)
 		{
-			return (byte)Math.Round((double)(int)a + (double)(b - a) * ((double)mask / 255.0));
+			return (byte)Math.Round(a + (b - a) * (mask / 255.0));
 		}
 
 		protected void RaiseProgressChanged(int percentComplete)

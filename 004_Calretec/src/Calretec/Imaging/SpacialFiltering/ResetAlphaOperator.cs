@@ -15,7 +15,7 @@ namespace Calretec.Imaging.SpacialFiltering
 
 		public override unsafe void FilterInPlace(SourceData sourceData, Int32Rect? regionOfInterest, AdjustmentsMask binaryMask)
 		{
-			int stride = ((BitmapSource)sourceData).BufferStride();
+			int stride = sourceData.BufferStride();
 			Int32Rect region = regionOfInterest.HasValue ? regionOfInterest.Value : new Int32Rect(0, 0, sourceData.PixelWidth, sourceData.PixelHeight);
 			// A mask is needed to enable the reset, but its values are never read.
 			if (binaryMask == null)
@@ -35,7 +35,7 @@ namespace Calretec.Imaging.SpacialFiltering
 
 		public override unsafe void FilterInPlace(SourceData sourceData, Int32Rect? regionOfInterest, LocalAdjustmentsMask binaryMask)
 		{
-			int stride = ((BitmapSource)sourceData).BufferStride();
+			int stride = sourceData.BufferStride();
 			Int32Rect region = regionOfInterest.HasValue ? regionOfInterest.Value : new Int32Rect(0, 0, sourceData.PixelWidth, sourceData.PixelHeight);
 			if (binaryMask == null)
 			{

@@ -32,7 +32,7 @@ namespace Calretec.Imaging.SpacialFiltering
 		public override unsafe void FilterInPlace(SourceData sourceData, Int32Rect? regionOfInterest, LocalAdjustmentsMask binaryMask)
 		{
 			byte* buffer = (byte*)(void*)sourceData.Buffer;
-			int stride = ((BitmapSource)sourceData).BufferStride();
+			int stride = sourceData.BufferStride();
 			int bytesPerPixel = sourceData.Format.BytesPerPixel();
 			Int32Rect region = regionOfInterest.HasValue ? regionOfInterest.Value : new Int32Rect(0, 0, sourceData.PixelWidth, sourceData.PixelHeight);
 			byte* pixel = buffer + region.X * bytesPerPixel + region.Y * stride;
@@ -42,7 +42,7 @@ namespace Calretec.Imaging.SpacialFiltering
 			{
 				for (int i = 0; i < region.Height; i++)
 				{
-					byte* maskPixel = (byte*)(binaryMask.Buffer + i * ((BitmapSource)binaryMask).BufferStride());
+					byte* maskPixel = (byte*)(binaryMask.Buffer + i * binaryMask.BufferStride());
 					for (int j = 0; j < region.Width; j++)
 					{
 						byte maskValue = *maskPixel++;
@@ -50,14 +50,14 @@ namespace Calretec.Imaging.SpacialFiltering
 						{
 							// Gray uses weights of 0.11, 0.59 and 0.3 on bytes 0, 1 and 2,
 							// truncated to a byte.
-							byte gray = (byte)((double)(int)(*pixel) * 0.11 + (double)pixel[1] * 0.59 + (double)pixel[2] * 0.3);
+							byte gray = (byte)(*pixel * 0.11 + pixel[1] * 0.59 + pixel[2] * 0.3);
 							// For example, gray 100 and channel 200 with Intensity 0.25 give 225;
 							// values outside the range are clamped to 0..255.
-							float scaled0 = (float)(int)gray + ((float)(int)(*pixel) - (float)(int)gray) * (1f + Intensity);
+							float scaled0 = gray + ((float)*pixel - gray) * (1f + Intensity);
 							float channel0 = (float)Math.Min(255f, Math.Max(0f, scaled0));
-							float scaled1 = (float)(int)gray + ((float)(int)pixel[1] - (float)(int)gray) * (1f + Intensity);
+							float scaled1 = gray + ((float)pixel[1] - gray) * (1f + Intensity);
 							float channel1 = (float)Math.Min(255f, Math.Max(0f, scaled1));
-							float scaled2 = (float)(int)gray + ((float)(int)pixel[2] - (float)(int)gray) * (1f + Intensity);
+							float scaled2 = gray + ((float)pixel[2] - gray) * (1f + Intensity);
 							float channel2 = (float)Math.Min(255f, Math.Max(0f, scaled2));
 							*pixel = DoBlend(*pixel, (byte)channel0, maskValue);
 							pixel[1] = DoBlend(pixel[1], (byte)channel1, maskValue);
@@ -73,12 +73,12 @@ namespace Calretec.Imaging.SpacialFiltering
 			{
 				for (int l = 0; l < region.Width; l++)
 				{
-					byte gray = (byte)((double)(int)(*pixel) * 0.11 + (double)pixel[1] * 0.59 + (double)pixel[2] * 0.3);
-					float scaled0 = (float)(int)gray + ((float)(int)(*pixel) - (float)(int)gray) * (1f + Intensity);
+					byte gray = (byte)(*pixel * 0.11 + pixel[1] * 0.59 + pixel[2] * 0.3);
+					float scaled0 = gray + ((float)*pixel - gray) * (1f + Intensity);
 					float channel0 = (float)Math.Min(255f, Math.Max(0f, scaled0));
-					float scaled1 = (float)(int)gray + ((float)(int)pixel[1] - (float)(int)gray) * (1f + Intensity);
+					float scaled1 = gray + ((float)pixel[1] - gray) * (1f + Intensity);
 					float channel1 = (float)Math.Min(255f, Math.Max(0f, scaled1));
-					float scaled2 = (float)(int)gray + ((float)(int)pixel[2] - (float)(int)gray) * (1f + Intensity);
+					float scaled2 = gray + ((float)pixel[2] - gray) * (1f + Intensity);
 					float channel2 = (float)Math.Min(255f, Math.Max(0f, scaled2));
 					*pixel = (byte)channel0;
 					pixel[1] = (byte)channel1;
@@ -92,7 +92,7 @@ namespace Calretec.Imaging.SpacialFiltering
 		public override unsafe void FilterInPlace(SourceData sourceData, Int32Rect? regionOfInterest, AdjustmentsMask binaryMask)
 		{
 			byte* buffer = (byte*)(void*)sourceData.Buffer;
-			int stride = ((BitmapSource)sourceData).BufferStride();
+			int stride = sourceData.BufferStride();
 			int bytesPerPixel = sourceData.Format.BytesPerPixel();
 			Int32Rect region = regionOfInterest.HasValue ? regionOfInterest.Value : new Int32Rect(0, 0, sourceData.PixelWidth, sourceData.PixelHeight);
 			byte* pixel = buffer + region.X * bytesPerPixel + region.Y * stride;
@@ -108,12 +108,12 @@ namespace Calretec.Imaging.SpacialFiltering
 						byte maskValue = *maskPixel++;
 						if (maskValue != 0)
 						{
-							byte gray = (byte)((double)(int)(*pixel) * 0.11 + (double)pixel[1] * 0.59 + (double)pixel[2] * 0.3);
-							float scaled0 = (float)(int)gray + ((float)(int)(*pixel) - (float)(int)gray) * (1f + Intensity);
+							byte gray = (byte)(*pixel * 0.11 + pixel[1] * 0.59 + pixel[2] * 0.3);
+							float scaled0 = gray + ((float)*pixel - gray) * (1f + Intensity);
 							float channel0 = (float)Math.Min(255f, Math.Max(0f, scaled0));
-							float scaled1 = (float)(int)gray + ((float)(int)pixel[1] - (float)(int)gray) * (1f + Intensity);
+							float scaled1 = gray + ((float)pixel[1] - gray) * (1f + Intensity);
 							float channel1 = (float)Math.Min(255f, Math.Max(0f, scaled1));
-							float scaled2 = (float)(int)gray + ((float)(int)pixel[2] - (float)(int)gray) * (1f + Intensity);
+							float scaled2 = gray + ((float)pixel[2] - gray) * (1f + Intensity);
 							float channel2 = (float)Math.Min(255f, Math.Max(0f, scaled2));
 							*pixel = DoBlend(*pixel, (byte)channel0, maskValue);
 							pixel[1] = DoBlend(pixel[1], (byte)channel1, maskValue);
@@ -129,12 +129,12 @@ namespace Calretec.Imaging.SpacialFiltering
 			{
 				for (int l = 0; l < region.Width; l++)
 				{
-					byte gray = (byte)((double)(int)(*pixel) * 0.11 + (double)pixel[1] * 0.59 + (double)pixel[2] * 0.3);
-					float scaled0 = (float)(int)gray + ((float)(int)(*pixel) - (float)(int)gray) * (1f + Intensity);
+					byte gray = (byte)(*pixel * 0.11 + pixel[1] * 0.59 + pixel[2] * 0.3);
+					float scaled0 = gray + ((float)*pixel - gray) * (1f + Intensity);
 					float channel0 = (float)Math.Min(255f, Math.Max(0f, scaled0));
-					float scaled1 = (float)(int)gray + ((float)(int)pixel[1] - (float)(int)gray) * (1f + Intensity);
+					float scaled1 = gray + ((float)pixel[1] - gray) * (1f + Intensity);
 					float channel1 = (float)Math.Min(255f, Math.Max(0f, scaled1));
-					float scaled2 = (float)(int)gray + ((float)(int)pixel[2] - (float)(int)gray) * (1f + Intensity);
+					float scaled2 = gray + ((float)pixel[2] - gray) * (1f + Intensity);
 					float channel2 = (float)Math.Min(255f, Math.Max(0f, scaled2));
 					*pixel = (byte)channel0;
 					pixel[1] = (byte)channel1;

@@ -78,7 +78,7 @@ public class SplitToningFilter : OperatorBase
         {
             // The blend factor only runs from 0 to 0.5, so index 255 gives an even mix of the
             // shadow and highlight colours, never the pure highlight colour.
-            lookupTable[i] = (PixelBgra32)PixelBgra128F.Lerp(shadow, highlight, (float)((double)i / 255d * 0.5));
+            lookupTable[i] = (PixelBgra32)PixelBgra128F.Lerp(shadow, highlight, (float)(i / 255d * 0.5));
         }
 
         if (binaryMask is not null)
@@ -144,7 +144,7 @@ public class SplitToningFilter : OperatorBase
         var highlight = (PixelBgra128F)new PixelBgra32((byte)hr, (byte)hg, (byte)hb, 255);
         for (int i = 0; i < 256; i++)
         {
-            lookupTable[i] = (PixelBgra32)PixelBgra128F.Lerp(shadow, highlight, (float)((double)i / 255d * 0.5));
+            lookupTable[i] = (PixelBgra32)PixelBgra128F.Lerp(shadow, highlight, (float)(i / 255d * 0.5));
         }
 
         if (binaryMask is not null)

@@ -98,7 +98,7 @@ namespace Calretec.Imaging.WIC
         {
             // The first call passes a zero count and null buffer only to learn how many patterns
             // exist; the array is then sized from that count.
-            int hr = (int)_wicBitmapDecoderInfo.GetPatterns(0, IntPtr.Zero, out uint byteCountActual, out uint countActual);
+            int hr = _wicBitmapDecoderInfo.GetPatterns(0, IntPtr.Zero, out uint byteCountActual, out uint countActual);
             Marshal.ThrowExceptionForHR(hr);
             WICBitmapPattern[] wicBitmapPatterns = new WICBitmapPattern[countActual];
             // The array is pinned so its address stays fixed while native code writes pattern
@@ -106,7 +106,7 @@ namespace Calretec.Imaging.WIC
             GCHandle pinnedArray = GCHandle.Alloc(wicBitmapPatterns, GCHandleType.Pinned);
             try
             {
-                hr = (int)_wicBitmapDecoderInfo.GetPatterns(countActual, pinnedArray.AddrOfPinnedObject(), out byteCountActual,
+                hr = _wicBitmapDecoderInfo.GetPatterns(countActual, pinnedArray.AddrOfPinnedObject(), out byteCountActual,
                     out countActual);
             }
             finally
@@ -152,11 +152,11 @@ namespace Calretec.Imaging.WIC
             {
                 List<ColorContext> list = new List<ColorContext>();
                 // Asking with a zero count returns only how many color contexts the frame holds.
-                Marshal.ThrowExceptionForHR((int)_wicBitmapFrameDecode.GetColorContexts(0, null, out uint iActualCount));
+                Marshal.ThrowExceptionForHR(_wicBitmapFrameDecode.GetColorContexts(0, null, out uint iActualCount));
                 if (iActualCount > 0)
                 {
                     IWICColorContext[] ppIColorContexts = new IWICColorContext[iActualCount];
-                    Marshal.ThrowExceptionForHR((int)_wicBitmapFrameDecode.GetColorContexts(iActualCount, ppIColorContexts,
+                    Marshal.ThrowExceptionForHR(_wicBitmapFrameDecode.GetColorContexts(iActualCount, ppIColorContexts,
                         out iActualCount));
                     foreach (IWICColorContext pIColorContext in ppIColorContexts)
                     {
@@ -315,9 +315,9 @@ namespace Calretec.Imaging.WIC
         /// </summary>
         public byte[] GetProfileBytes()
         {
-            Marshal.ThrowExceptionForHR((int)_wicColorContext.GetProfileBytes(0, null, out uint cbActual));
+            Marshal.ThrowExceptionForHR(_wicColorContext.GetProfileBytes(0, null, out uint cbActual));
             byte[] pbBuffer = new byte[cbActual];
-            Marshal.ThrowExceptionForHR((int)_wicColorContext.GetProfileBytes(cbActual, pbBuffer, out cbActual));
+            Marshal.ThrowExceptionForHR(_wicColorContext.GetProfileBytes(cbActual, pbBuffer, out cbActual));
             return pbBuffer;
         }
 

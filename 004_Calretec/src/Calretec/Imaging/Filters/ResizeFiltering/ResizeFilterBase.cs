@@ -42,8 +42,8 @@ public abstract partial class ResizeFilterBase
 		state.ResultPixels = new Pixel[state.TargetHeight * state.TargetWidth];
 		// Per-axis scales come from the rounded sizes, so they can differ slightly from
 		// scaleFactor.
-		state.HorizontalScale = (double)state.TargetWidth / (double)state.SourceWidth;
-		state.VerticalScale = (double)state.TargetHeight / (double)state.SourceHeight;
+		state.HorizontalScale = state.TargetWidth / (double)state.SourceWidth;
+		state.VerticalScale = state.TargetHeight / (double)state.SourceHeight;
 		state.Contributors = new ContributorList[state.TargetWidth];
 		// When shrinking, the kernel is stretched by 1/scale; e.g. radius 3 at scale 0.5 gives
 		// FilterScale 6 and FilterWidth 13.

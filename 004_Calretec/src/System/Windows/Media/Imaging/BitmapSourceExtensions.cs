@@ -1181,7 +1181,7 @@ namespace System.Windows.Media.Imaging
                 // and scaled chain.
                 bmp = bitmapSource.Format.CanCastTo(destinationFormat)
                     ? new CastedBitmap(bmp, destinationFormat, destinationPalette)
-                    : (BitmapSource)new FormatConvertedBitmap(bmp, destinationFormat, destinationPalette, 0);
+                    : new FormatConvertedBitmap(bmp, destinationFormat, destinationPalette, 0);
             }
 
             // The buffer is allocated from the final bitmap's size and format, so the copy below
@@ -1697,7 +1697,7 @@ namespace System.Windows.Media.Imaging
             }
 
             bool isConverted = destinationFormat != bufferedBitmap.Format;
-            BitmapSource bitmapSource = isConverted ? new FormatConvertedBitmap(bufferedBitmap, destinationFormat, null, 0.5) : (BitmapSource)bufferedBitmap;
+            BitmapSource bitmapSource = isConverted ? new FormatConvertedBitmap(bufferedBitmap, destinationFormat, null, 0.5) : bufferedBitmap;
             Int32Rect rect = new Int32Rect(0, 0, bufferedBitmap.PixelWidth, 1);
 
             // The scanline is pinned so that ptr stays valid while raw copies run from it. It is
