@@ -74,40 +74,40 @@ public class ToneCurveHelper
 
 	public static Array GetGammaTable(TableType sourceType, TableType destinationType, double gamma, int sampleCountForFloat = 65536)
 	{
-		int num = GetSampleCount(sourceType, sampleCountForFloat);
+		int sampleCount = GetSampleCount(sourceType, sampleCountForFloat);
 		// Step that maps index 0 to 0.0 and the last index to 1.0; a count of 256 gives a step of
 		// 1/255.
-		double num2 = 1.0 / (num - 1);
+		double step = 1.0 / (sampleCount - 1);
 		switch (destinationType)
 		{
 		case TableType.Byte:
 		{
-			byte[] array2 = new byte[num];
-			for (int i = 0; i < num; i++)
+			byte[] table = new byte[sampleCount];
+			for (int i = 0; i < sampleCount; i++)
 			{
 				// Adding 0.5 before the cast rounds to nearest, so gamma 2.2 at index 128 gives
 				// 0.502^2.2 * 255 = 56.2, stored as 56.
-				array2[i] = (byte)(Math.Pow(i * num2, gamma) * 255.0 + 0.5);
+				table[i] = (byte)(Math.Pow(i * step, gamma) * 255.0 + 0.5);
 			}
-			return array2;
+			return table;
 		}
 		case TableType.UShort:
 		{
-			ushort[] array = new ushort[num];
-			for (int j = 0; j < num; j++)
+			ushort[] table = new ushort[sampleCount];
+			for (int j = 0; j < sampleCount; j++)
 			{
-				array[j] = (ushort)(Math.Pow(j * num2, gamma) * 65535.0 + 0.5);
+				table[j] = (ushort)(Math.Pow(j * step, gamma) * 65535.0 + 0.5);
 			}
-			return array;
+			return table;
 		}
 		default:
 		{
-			float[] array3 = new float[num];
-			for (int k = 0; k < num; k++)
+			float[] table = new float[sampleCount];
+			for (int k = 0; k < sampleCount; k++)
 			{
-				array3[k] = (float)Math.Pow(k * num2, gamma);
+				table[k] = (float)Math.Pow(k * step, gamma);
 			}
-			return array3;
+			return table;
 		}
 		}
 	}
@@ -118,31 +118,31 @@ public class ToneCurveHelper
 	/// </summary>
 	public static Array GetContrastTable(TableType sourceType, TableType destinationType, double contrast, double midPoint, int sampleCountForFloat = 65536)
 	{
-		int num = GetSampleCount(sourceType, sampleCountForFloat);
-		float num2 = 1f / (num - 1);
+		int sampleCount = GetSampleCount(sourceType, sampleCountForFloat);
+		float step = 1f / (sampleCount - 1);
 		switch (destinationType)
 		{
 		case TableType.Byte:
 		{
-			return new byte[num];
+			return new byte[sampleCount];
 		}
 		case TableType.UShort:
 		{
-			ushort[] array = new ushort[num];
-			for (int i = 0; i < num; i++)
+			ushort[] table = new ushort[sampleCount];
+			for (int i = 0; i < sampleCount; i++)
 			{
-				float t = i * num2;
+				float t = i * step;
 				// Blends each input between itself and its smoothstep around midPoint, with
 				// contrast as the blend weight.
 				float a = t.Smoothstep((float)midPoint);
 				float f = t.Lerp(a, (float)contrast);
-				array[i] = (ushort)((double)f * 65535.0 + 0.5);
+				table[i] = (ushort)((double)f * 65535.0 + 0.5);
 			}
-			return array;
+			return table;
 		}
 		default:
 		{
-			return new float[num];
+			return new float[sampleCount];
 		}
 		}
 	}
@@ -162,13 +162,13 @@ public class ToneCurveHelper
 		{
 			// Exposure is in stops: +1 doubles the slope of the line from the origin and -1 halves
 			// it.
-			double num = Math.Pow(2.0, exposure);
+			double slope = Math.Pow(2.0, exposure);
 			double dy = 0.95;
 			if (exposure < 0.0)
 			{
 				// For darkening, the single control point sits on x = 0.95 at the height where the
 				// slope line crosses it. With exposure -1 the point is (0.95, 0.475).
-				IntersectLines(point, new Point(1.0, num), new Point(dy, 0.0), new Point(dy, 1.0), out var _, out var newValue);
+				IntersectLines(point, new Point(1.0, slope), new Point(dy, 0.0), new Point(dy, 1.0), out var _, out var newValue);
 				Point h = new Point(dy, newValue);
 				for (int i = 0; i <= 256; i++)
 				{
@@ -183,7 +183,7 @@ public class ToneCurveHelper
 			{
 				// For brightening, the control point sits on y = 0.95 where the slope line crosses
 				// it. With exposure +1 the point is (0.475, 0.95).
-				IntersectLines(point, new Point(1.0, num), new Point(0.0, dy), new Point(1.0, dy), out var _, out var newValue2);
+				IntersectLines(point, new Point(1.0, slope), new Point(0.0, dy), new Point(1.0, dy), out var _, out var newValue2);
 				Point h2 = new Point(newValue2, dy);
 				for (int j = 0; j <= 256; j++)
 				{
@@ -200,11 +200,11 @@ public class ToneCurveHelper
 	{
 		List<Point> list = new List<Point>();
 		// Shadow is doubled before the power, so shadow 0.5 gives a slope of 2.
-		float num = (float)Math.Pow(2.0, shadow * 2.0);
+		float slope = (float)Math.Pow(2.0, shadow * 2.0);
 		Point point = new Point(0.0, 0.0);
 		Point point2 = new Point(1.0, 1.0);
 		// No crossing is found when the slope is 1 or below, and newValue then stays 0.
-		IntersectLines(point, new Point(1.0, num), new Point(0.0, 1.0), new Point(1.0, 1.0), out var _, out var newValue);
+		IntersectLines(point, new Point(1.0, slope), new Point(0.0, 1.0), new Point(1.0, 1.0), out var _, out var newValue);
 		Point point3 = new Point(newValue, 1.0);
 		for (int i = 0; i < 255; i++)
 		{
@@ -218,16 +218,16 @@ public class ToneCurveHelper
 	public Array GetShadowTable(double intensity, int count, Type destinationType, double gamma = 2.4)
 	{
 		List<Point> list = new List<Point>();
-		double num = Math.Pow(2.0, intensity);
+		double slope = Math.Pow(2.0, intensity);
 		// Width of the blend region near black; with gamma 2.4 it is 0.5^2.4, about 0.19.
-		double num2 = Math.Pow(0.5, gamma);
+		double blendWidth = Math.Pow(0.5, gamma);
 		for (int i = 0; i < 255; i++)
 		{
-			double num3 = i / 255.0;
-			double num4 = num3 * num;
-			Point item = new Point(num3, num4);
-			item.X = item.X.Lerp(num3, num3.Smoothstep(0.0, num2));
-			item.Y = item.Y.Lerp(num3, num3.Smoothstep(0.0, num2));
+			double x = i / 255.0;
+			double y = x * slope;
+			Point item = new Point(x, y);
+			item.X = item.X.Lerp(x, x.Smoothstep(0.0, blendWidth));
+			item.Y = item.Y.Lerp(x, x.Smoothstep(0.0, blendWidth));
 			list.Add(item);
 		}
 		list.Add(new Point(1.0, 1.0));
@@ -238,15 +238,15 @@ public class ToneCurveHelper
 	{
 		List<Point> list = new List<Point>();
 		// Negated intensity, so positive values lower the slope applied toward the bright end.
-		double num = Math.Pow(2.0, 0.0 - intensity);
-		double num2 = 1.0 - Math.Pow(0.5, gamma);
+		double slope = Math.Pow(2.0, 0.0 - intensity);
+		double blendWidth = 1.0 - Math.Pow(0.5, gamma);
 		for (int i = 0; i < 255; i++)
 		{
-			double num3 = i / 255.0;
-			double num4 = num3 * num;
-			Point item = new Point(num3, num4);
-			item.X = 1.0 - item.X.Lerp(num3, num3.Smoothstep(0.0, num2));
-			item.Y = 1.0 - item.Y.Lerp(num3, num3.Smoothstep(0.0, num2));
+			double x = i / 255.0;
+			double y = x * slope;
+			Point item = new Point(x, y);
+			item.X = 1.0 - item.X.Lerp(x, x.Smoothstep(0.0, blendWidth));
+			item.Y = 1.0 - item.Y.Lerp(x, x.Smoothstep(0.0, blendWidth));
 			list.Add(item);
 		}
 		list.Add(new Point(0.0, 0.0));
@@ -267,11 +267,11 @@ public class ToneCurveHelper
 		Point b = ((!(intensity < 0.0)) ? (h + new Vector(0.0, 0.25) * intensity) : (h + new Vector(0.25, 0.0) * (0.0 - intensity)));
 		for (int i = 0; i < 255; i++)
 		{
-			double num = i / 255.0;
-			Point point2 = QuadraticBezier(num, a, point, b);
-			double t = num.Smoothstep(0.0, 0.2);
-			point2.X = point2.X.Lerp(num, t);
-			point2.Y = point2.Y.Lerp(num, t);
+			double x = i / 255.0;
+			Point point2 = QuadraticBezier(x, a, point, b);
+			double t = x.Smoothstep(0.0, 0.2);
+			point2.X = point2.X.Lerp(x, t);
+			point2.Y = point2.Y.Lerp(x, t);
 			list.Add(point2);
 		}
 		list.Add(new Point(1.0, 1.0));
@@ -332,86 +332,86 @@ public class ToneCurveHelper
 	/// </summary>
 	public static Array GetTable(IList<Point> points, int count, Type destinationType = null)
 	{
-		int num = 0;
+		int segment = 0;
 		if (destinationType == null)
 		{
 			destinationType = typeof(float);
 		}
 		if (destinationType == typeof(float))
 		{
-			float[] array2 = new float[count];
+			float[] table = new float[count];
 			for (int i = 0; i < count; i++)
 			{
-				double num2 = i / (double)(count - 1);
+				double x = i / (double)(count - 1);
 				// Steps to the next segment until x lies within it; an x beyond the last point
 				// runs past the list.
-				while (num2 < points[num].X || num2 > points[num + 1].X)
+				while (x < points[segment].X || x > points[segment + 1].X)
 				{
-					num++;
+					segment++;
 				}
 				// A vertical line at x is crossed with the current segment, and beta gives the
 				// fraction along it. Vertical or zero-length segments make no crossing and leave
 				// the entry 0.
-				if (IntersectLines(new Point(num2, 0.0), new Point(num2, 1.0), points[num], points[num + 1], out var _, out var newValue))
+				if (IntersectLines(new Point(x, 0.0), new Point(x, 1.0), points[segment], points[segment + 1], out var _, out var newValue))
 				{
-					Point point3 = points[num] + (points[num + 1] - points[num]) * newValue;
-					array2[i] = (float)point3.Y;
+					Point point3 = points[segment] + (points[segment + 1] - points[segment]) * newValue;
+					table[i] = (float)point3.Y;
 				}
 			}
-			return array2;
+			return table;
 		}
 		if (destinationType == typeof(ushort))
 		{
-			ushort[] array = new ushort[count];
+			ushort[] table = new ushort[count];
 			for (int j = 0; j < count; j++)
 			{
-				double num3 = j / (double)(count - 1);
-				while (num3 < points[num].X || num3 > points[num + 1].X)
+				double x = j / (double)(count - 1);
+				while (x < points[segment].X || x > points[segment + 1].X)
 				{
-					num++;
+					segment++;
 				}
-				if (IntersectLines(new Point(num3, 0.0), new Point(num3, 1.0), points[num], points[num + 1], out var _, out var newValue2))
+				if (IntersectLines(new Point(x, 0.0), new Point(x, 1.0), points[segment], points[segment + 1], out var _, out var newValue2))
 				{
-					Point point = points[num] + (points[num + 1] - points[num]) * newValue2;
-					array[j] = (ushort)(point.Y * 65535.0 + 0.5);
+					Point point = points[segment] + (points[segment + 1] - points[segment]) * newValue2;
+					table[j] = (ushort)(point.Y * 65535.0 + 0.5);
 				}
 			}
-			return array;
+			return table;
 		}
 		if (destinationType == typeof(byte))
 		{
-			byte[] array3 = new byte[count];
+			byte[] table = new byte[count];
 			for (int k = 0; k < count; k++)
 			{
-				double num4 = k / (double)(count - 1);
-				while (num4 < points[num].X || num4 > points[num + 1].X)
+				double x = k / (double)(count - 1);
+				while (x < points[segment].X || x > points[segment + 1].X)
 				{
-					num++;
+					segment++;
 				}
-				if (IntersectLines(new Point(num4, 0.0), new Point(num4, 1.0), points[num], points[num + 1], out var _, out var newValue3))
+				if (IntersectLines(new Point(x, 0.0), new Point(x, 1.0), points[segment], points[segment + 1], out var _, out var newValue3))
 				{
-					Point point2 = points[num] + (points[num + 1] - points[num]) * newValue3;
-					array3[k] = (byte)(point2.Y * 255.0 + 0.5);
+					Point point2 = points[segment] + (points[segment + 1] - points[segment]) * newValue3;
+					table[k] = (byte)(point2.Y * 255.0 + 0.5);
 				}
 			}
-			return array3;
+			return table;
 		}
 		throw new NotSupportedException();
 	}
 
 	private Point QuadraticBezier(double t, Point start, Point end, Point control)
 	{
-		double num = 1.0 - t;
-		double num2 = num * num;
-		return new Point(num2 * start.X + 2.0 * t * num * control.X + Math.Pow(t, 2.0) * end.X, num2 * start.Y + 2.0 * t * num * control.Y + Math.Pow(t, 2.0) * end.Y);
+		double u = 1.0 - t;
+		double uSquared = u * u;
+		return new Point(uSquared * start.X + 2.0 * t * u * control.X + Math.Pow(t, 2.0) * end.X, uSquared * start.Y + 2.0 * t * u * control.Y + Math.Pow(t, 2.0) * end.Y);
 	}
 
 	private Point CubicBezier(double t, Point start, Point end, Point control1, Point control2)
 	{
-		double num = 1.0 - t;
-		double num2 = num * num;
-		double num3 = num2 * num;
-		return new Point(start.X * num3 + control1.X * 3.0 * t * num2 + control2.X * 3.0 * Math.Pow(t, 2.0) * num + end.X * Math.Pow(t, 3.0), start.Y * num3 + control1.Y * 3.0 * t * num2 + control2.Y * 3.0 * Math.Pow(t, 2.0) * num + end.Y * Math.Pow(t, 3.0));
+		double u = 1.0 - t;
+		double uSquared = u * u;
+		double uCubed = uSquared * u;
+		return new Point(start.X * uCubed + control1.X * 3.0 * t * uSquared + control2.X * 3.0 * Math.Pow(t, 2.0) * u + end.X * Math.Pow(t, 3.0), start.Y * uCubed + control1.Y * 3.0 * t * uSquared + control2.Y * 3.0 * Math.Pow(t, 2.0) * u + end.Y * Math.Pow(t, 3.0));
 	}
 
 	/// <summary>
@@ -421,47 +421,47 @@ public class ToneCurveHelper
 	/// </summary>
 	private static bool IntersectLines(Point s1p0, Point s1p1, Point s2p0, Point s2p1, out double alpha, out double beta)
 	{
-		double num = s1p1.Y - s1p0.Y;
-		double num2 = s2p1.Y - s2p0.Y;
-		double num3 = s1p0.X - s1p1.X;
-		double num4 = s2p0.X - s2p1.X;
-		double num5 = num * num4 - num2 * num3;
+		double a1 = s1p1.Y - s1p0.Y;
+		double a2 = s2p1.Y - s2p0.Y;
+		double b1 = s1p0.X - s1p1.X;
+		double b2 = s2p0.X - s2p1.X;
+		double determinant = a1 * b2 - a2 * b1;
 		alpha = 0.0;
 		beta = 0.0;
-		if (Math.Abs(num5) < 1E-06)
+		if (Math.Abs(determinant) < 1E-06)
 		{
 			return false;
 		}
-		Vector vector = s2p1 - s2p0;
-		Vector vector2 = s1p1 - s1p0;
-		Vector vector3 = s1p0 - s2p0;
-		double num6 = vector3.PerpDot(vector);
-		double num7 = vector.PerpDot(vector2);
-		if (num7 > 0.0)
+		Vector direction2 = s2p1 - s2p0;
+		Vector direction1 = s1p1 - s1p0;
+		Vector offset = s1p0 - s2p0;
+		double alphaNumerator = offset.PerpDot(direction2);
+		double denominator = direction2.PerpDot(direction1);
+		if (denominator > 0.0)
 		{
-			if (num6 < 0.0 || num6 > num7)
+			if (alphaNumerator < 0.0 || alphaNumerator > denominator)
 			{
 				return false;
 			}
 		}
-		else if (num6 > 0.0 || num6 < num7)
+		else if (alphaNumerator > 0.0 || alphaNumerator < denominator)
 		{
 			return false;
 		}
-		double num8 = vector3.PerpDot(vector2);
-		if (num7 > 0.0)
+		double betaNumerator = offset.PerpDot(direction1);
+		if (denominator > 0.0)
 		{
-			if (num8 < 0.0 || num8 > num7)
+			if (betaNumerator < 0.0 || betaNumerator > denominator)
 			{
 				return false;
 			}
 		}
-		else if (num8 > 0.0 || num8 < num7)
+		else if (betaNumerator > 0.0 || betaNumerator < denominator)
 		{
 			return false;
 		}
-		alpha = num6 / num7;
-		beta = num8 / num7;
+		alpha = alphaNumerator / denominator;
+		beta = betaNumerator / denominator;
 		return true;
 	}
 }
