@@ -594,17 +594,17 @@ public class HueCircleControl : Control
             angle2 += 360.0;
         }
 
-        double num = angle1 - angle2;
-        if (num <= -180.0)
+        double difference = angle1 - angle2;
+        if (difference <= -180.0)
         {
-            num += 360.0;
+            difference += 360.0;
         }
-        else if (num > 180.0)
+        else if (difference > 180.0)
         {
-            num -= 360.0;
+            difference -= 360.0;
         }
 
-        return num;
+        return difference;
     }
 
     /// <summary>
@@ -614,17 +614,17 @@ public class HueCircleControl : Control
     /// </summary>
     private double blend(double angle, double blendAngle, double blendFactor)
     {
-        double num = angle + angleDifference(blendAngle, angle) * blendFactor;
-        if (num < 0.0)
+        double blended = angle + angleDifference(blendAngle, angle) * blendFactor;
+        if (blended < 0.0)
         {
-            num += 360.0;
+            blended += 360.0;
         }
-        else if (num > 360.0)
+        else if (blended > 360.0)
         {
-            num -= 360.0;
+            blended -= 360.0;
         }
 
-        return num;
+        return blended;
     }
 
     public override void OnApplyTemplate()
@@ -676,17 +676,17 @@ public class HueCircleControl : Control
                 Vector v = new Point(j + 0.5, i + 0.5) - center;
                 // Atan2 over 2*pi gives a hue in (-0.5, 0.5]. Negative values are wrapped to make
                 // the hue run 0..1 clockwise, matching the handle angles.
-                double num = Math.Atan2(v.Y, v.X) / (Math.PI * 2.0);
-                if (num < 0.0)
+                double hue = Math.Atan2(v.Y, v.X) / (Math.PI * 2.0);
+                if (hue < 0.0)
                 {
-                    num += 1.0;
+                    hue += 1.0;
                 }
 
-                HSL hsl = new HSL((float)num, 0.5f, 0.5f);
-                float num2 = (float)v.Length;
+                HSL hsl = new HSL((float)hue, 0.5f, 0.5f);
+                float distance = (float)v.Length;
                 // Saturation rises linearly from grey at the centre to full at the rim, and is
                 // clamped to 1 in the corners outside the circle.
-                hsl.Saturation = ((num2 > radius) ? 1f : (num2 / (float)radius));
+                hsl.Saturation = ((distance > radius) ? 1f : (distance / (float)radius));
                 RGB rGB = new RGB(1f, 1f, 1f);
                 ColorUtility.HlsToRgb(hsl, ref rGB);
                 Color color = Color.FromScRgb(1f, rGB.Red, rGB.Green, rGB.Blue);
@@ -723,28 +723,28 @@ public class HueCircleControl : Control
     private int mouseCheck(Point point)
     {
         int result = -1;
-        int num = 9;
-        if ((point - getPoint(PositionMagentaRed)).Length < num)
+        int hitRadius = 9;
+        if ((point - getPoint(PositionMagentaRed)).Length < hitRadius)
         {
             result = 0;
         }
-        else if ((point - getPoint(PositionRedYellow)).Length < num)
+        else if ((point - getPoint(PositionRedYellow)).Length < hitRadius)
         {
             result = 1;
         }
-        else if ((point - getPoint(PositionYellowGreen)).Length < num)
+        else if ((point - getPoint(PositionYellowGreen)).Length < hitRadius)
         {
             result = 2;
         }
-        else if ((point - getPoint(PositionGreenCyan)).Length < num)
+        else if ((point - getPoint(PositionGreenCyan)).Length < hitRadius)
         {
             result = 3;
         }
-        else if ((point - getPoint(PositionCyanBlue)).Length < num)
+        else if ((point - getPoint(PositionCyanBlue)).Length < hitRadius)
         {
             result = 4;
         }
-        else if ((point - getPoint(PositionBlueMagenta)).Length < num)
+        else if ((point - getPoint(PositionBlueMagenta)).Length < hitRadius)
         {
             result = 5;
         }
@@ -799,43 +799,43 @@ public class HueCircleControl : Control
             // centre since the press. This measures rotation rather than absolute pointer angle,
             // so a grab slightly off the dot does not snap.
             double angle = GetAngle(startPoint, center);
-            double num = startPositions[mouseHandle] + angleDifference(GetAngle(point, center), angle);
+            double newPosition = startPositions[mouseHandle] + angleDifference(GetAngle(point, center), angle);
             // Each boundary may move at most 25 degrees either way from its default. For example,
             // RedYellow stays within 5..55.
-            double num2 = 25.0;
-            double num3 = (mouseHandle * 60.0 + 330.0) % 360.0;
-            if (num < num3 - 180.0)
+            double maxTravel = 25.0;
+            double defaultPosition = (mouseHandle * 60.0 + 330.0) % 360.0;
+            if (newPosition < defaultPosition - 180.0)
             {
-                num += 360.0;
+                newPosition += 360.0;
             }
-            else if (num > num3 + 180.0)
+            else if (newPosition > defaultPosition + 180.0)
             {
-                num -= 360.0;
+                newPosition -= 360.0;
             }
 
             if (mouseHandle == 0)
             {
-                PositionMagentaRed = Math.Max(330.0 - num2, Math.Min(330.0 + num2, num));
+                PositionMagentaRed = Math.Max(330.0 - maxTravel, Math.Min(330.0 + maxTravel, newPosition));
             }
             else if (mouseHandle == 1)
             {
-                PositionRedYellow = Math.Max(30.0 - num2, Math.Min(30.0 + num2, num));
+                PositionRedYellow = Math.Max(30.0 - maxTravel, Math.Min(30.0 + maxTravel, newPosition));
             }
             else if (mouseHandle == 2)
             {
-                PositionYellowGreen = Math.Max(90.0 - num2, Math.Min(90.0 + num2, num));
+                PositionYellowGreen = Math.Max(90.0 - maxTravel, Math.Min(90.0 + maxTravel, newPosition));
             }
             else if (mouseHandle == 3)
             {
-                PositionGreenCyan = Math.Max(150.0 - num2, Math.Min(150.0 + num2, num));
+                PositionGreenCyan = Math.Max(150.0 - maxTravel, Math.Min(150.0 + maxTravel, newPosition));
             }
             else if (mouseHandle == 4)
             {
-                PositionCyanBlue = Math.Max(210.0 - num2, Math.Min(210.0 + num2, num));
+                PositionCyanBlue = Math.Max(210.0 - maxTravel, Math.Min(210.0 + maxTravel, newPosition));
             }
             else if (mouseHandle == 5)
             {
-                PositionBlueMagenta = Math.Max(270.0 - num2, Math.Min(270.0 + num2, num));
+                PositionBlueMagenta = Math.Max(270.0 - maxTravel, Math.Min(270.0 + maxTravel, newPosition));
             }
         }
         else
@@ -922,8 +922,8 @@ public class HueCircleControl : Control
             return 1.0;
         }
 
-        double num = x * x;
-        return -2.0 * (x * num) + 3.0 * num;
+        double xSquared = x * x;
+        return -2.0 * (x * xSquared) + 3.0 * xSquared;
     }
 
     /// <summary>
@@ -951,7 +951,7 @@ public class HueCircleControl : Control
         pathGeometry.AddGeometry(new EllipseGeometry(center, radius * 0.2, radius * 0.2));
         StreamGeometry streamGeometry = new StreamGeometry();
         new StreamGeometry();
-        List<Stop> list = new List<Stop>
+        List<Stop> stops = new List<Stop>
         {
             new Stop
             {
@@ -990,53 +990,53 @@ public class HueCircleControl : Control
         // shifted by +360, so every degree from 0 to 360 falls between two stops, and the curve
         // meets itself smoothly at 0/360. With the defaults, the padding adds red at 0 and yellow
         // at 420.
-        list.Insert(0, new Stop
+        stops.Insert(0, new Stop
         {
-            Angle = list.Last().Angle - 360.0,
-            Value = list.Last().Value
+            Angle = stops.Last().Angle - 360.0,
+            Value = stops.Last().Value
         });
-        list.Add(new Stop
+        stops.Add(new Stop
         {
-            Angle = list[1].Angle + 360.0,
-            Value = list[1].Value
+            Angle = stops[1].Angle + 360.0,
+            Value = stops[1].Value
         });
-        List<double> list2 = new List<double>();
+        List<double> values = new List<double>();
         for (int i = 0; i <= 360; i++)
         {
-            double num = i;
+            double degree = i;
             int j = 0;
             // Advances to the first segment whose right stop is at or beyond the current degree.
             // The padding guarantees that stop exists before the list ends.
-            for (; j < list.Count && !(num <= list[j + 1].Angle); j++)
+            for (; j < stops.Count && !(degree <= stops[j + 1].Angle); j++)
             {
             }
 
             int index = j + 1;
             // Fraction of the way through the segment. For example, degree 75 between stops at 60
             // and 120 gives 0.25.
-            double num2 = (num - list[j].Angle) / (list[index].Angle - list[j].Angle);
-            double num3 = Smoothstep(num2);
+            double fraction = (degree - stops[j].Angle) / (stops[index].Angle - stops[j].Angle);
+            double smoothFraction = Smoothstep(fraction);
             // Smoothness 0 keeps the linear fraction and 1 uses the smoothstep fraction. Values in
             // between mix the two, so at 0.25 the fraction runs from 0.25 down to 0.15625.
-            double num4 = num2 + (num3 - num2) * Smoothness;
-            list2.Add(list[j].Value + (list[index].Value - list[j].Value) * num4);
+            double weight = fraction + (smoothFraction - fraction) * Smoothness;
+            values.Add(stops[j].Value + (stops[index].Value - stops[j].Value) * weight);
         }
 
         StreamGeometryContext streamGeometryContext = streamGeometry.Open();
         try
         {
-            List<Point> list3 = new List<Point>();
+            List<Point> points = new List<Point>();
             // A value of -1 maps to the centre, 0 to half the radius, and 1 to the rim. Only
             // degrees 0..359 are used, and the closed figure joins 359 back to 0.
-            list3.Add(center + radius * (list2[0] * 0.5 + 0.5) * getDirection(0.0));
+            points.Add(center + radius * (values[0] * 0.5 + 0.5) * getDirection(0.0));
             for (int i = 1; i < 360; i++)
             {
-                list3.Add(center + radius * (list2[i] * 0.5 + 0.5) * getDirection(i));
+                points.Add(center + radius * (values[i] * 0.5 + 0.5) * getDirection(i));
             }
 
-            streamGeometryContext.BeginFigure(list3[0], isFilled: false, isClosed: true);
-            list3.RemoveAt(0);
-            streamGeometryContext.PolyLineTo(list3, isStroked: true, isSmoothJoin: true);
+            streamGeometryContext.BeginFigure(points[0], isFilled: false, isClosed: true);
+            points.RemoveAt(0);
+            streamGeometryContext.PolyLineTo(points, isStroked: true, isSmoothJoin: true);
         }
         finally
         {
