@@ -84,7 +84,7 @@ namespace System.Windows
 
             for (int i = 0; i < axisCount; ++i)
             {
-                double d = 6.2831853071795862 * i / axisCount;
+                double d = Math.Tau * i / axisCount;
                 Vector vector1 = new Vector(Math.Cos(d), Math.Sin(d));
                 double num2 = vector * vector1;
                 

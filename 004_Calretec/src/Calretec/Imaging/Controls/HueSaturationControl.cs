@@ -97,7 +97,7 @@ public class HueSaturationControl : Control
 		{
 			// Axes are spaced 360/axisCount degrees apart starting at +X; with 36 axes each step
 			// is 10 degrees.
-			double angle = 6.283185307179586 * i / axisCount;
+			double angle = Math.Tau * i / axisCount;
 			Vector axis = new Vector(Math.Cos(angle), Math.Sin(angle));
 			double projection = vector * axis;
 			// Only a positive projection wins, so a zero vector, or an axisCount of zero or less,
@@ -180,7 +180,7 @@ public class HueSaturationControl : Control
 				Vector offset = new Point(x + 0.5, y + 0.5) - bitmapCenter;
 				// Hue here is a 0..1 fraction of a full turn, unlike the Hue property, which is in
 				// degrees.
-				double hue = Math.Atan2(offset.Y, offset.X) / 6.283185307179586;
+				double hue = Math.Atan2(offset.Y, offset.X) / Math.Tau;
 				if (hue < 0.0)
 				{
 					hue++;
