@@ -42,12 +42,12 @@ namespace System.Windows
         public static Vector Normalized(this Vector vector)
         {
             Vector normalVector = new Vector(vector.X, vector.Y);
-            double num = normalVector.Length;
+            double length = normalVector.Length;
 
-            if (num <= Tolerances.DistanceTolerance)
+            if (length <= Tolerances.DistanceTolerance)
                 return new Vector (0.0, 1.0);
 
-            return normalVector / num;
+            return normalVector / length;
         }
 
         public static Vector Rotated(this Vector vector, double angle)
@@ -79,19 +79,19 @@ namespace System.Windows
         /// </summary>
         public static Vector Snap (this Vector vector, int axisCount)
         {
-            double num1 = 0.0;
+            double bestDot = 0.0;
             var result = vector;
 
             for (int i = 0; i < axisCount; ++i)
             {
                 double d = Math.Tau * i / axisCount;
-                Vector vector1 = new Vector(Math.Cos(d), Math.Sin(d));
-                double num2 = vector * vector1;
+                Vector axis = new Vector(Math.Cos(d), Math.Sin(d));
+                double dot = vector * axis;
                 
-                if (num2 > num1)
+                if (dot > bestDot)
                 {
-                    num1 = num2;
-                    result = vector1 * num2;
+                    bestDot = dot;
+                    result = axis * dot;
                 }
             }
 
@@ -103,20 +103,20 @@ namespace System.Windows
         /// </summary>
         public static Vector Snap(this Vector vector, int axisCount, out int axisIndex)
         {
-            double num1 = 0.0;
+            double bestDot = 0.0;
             var result = vector;
             axisIndex = -1;
 
             for (int i = 0; i < axisCount; ++i)
             {
                 double d = Math.PI * 2 * i / axisCount;
-                Vector vector1 = new Vector(Math.Cos(d), Math.Sin(d));
-                double num2 = vector * vector1;
+                Vector axis = new Vector(Math.Cos(d), Math.Sin(d));
+                double dot = vector * axis;
                 
-                if (num2 > num1)
+                if (dot > bestDot)
                 {
-                    num1 = num2;
-                    result = vector1 * num2;
+                    bestDot = dot;
+                    result = axis * dot;
                     axisIndex = i;
                 }
             }

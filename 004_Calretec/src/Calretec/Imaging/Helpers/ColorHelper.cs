@@ -13,27 +13,27 @@ namespace Calretec.Imaging.Helpers
 		/// <summary>
 		/// sRGB gamma decode with inputs clamped to 0..1; for instance, 0.5 gives about 0.214.
 		/// </summary>
-		public static float sRgbToScRgb(float num)
+		public static float sRgbToScRgb(float srgb)
 		{
-			if (num <= 0)
+			if (srgb <= 0)
 				return 0;
-			else if (num <= 0.04045)
-				return (num / 12.92f);
-			else if (num < 1)
-				return ((float)Math.Pow((num + 0.055) / 1.055, 2.4));
-			else // if (num >= 1)
+			else if (srgb <= 0.04045)
+				return (srgb / 12.92f);
+			else if (srgb < 1)
+				return ((float)Math.Pow((srgb + 0.055) / 1.055, 2.4));
+			else // if (srgb >= 1)
 				return 1;
 		}
 
-		public static void sRgbToScRgb(float num, ref float scRGB)
+		public static void sRgbToScRgb(float srgb, ref float scRGB)
 		{
-			if (num <= 0)
+			if (srgb <= 0)
 				scRGB = 0;
-			else if (num <= 0.0404499992728233)
-				scRGB = (num / 12.92f);
-			else if (num < 1)
-				scRGB = ((float)Math.Pow((num + 0.055) / 1.055, 2.4));
-			else // if (num >= 1)
+			else if (srgb <= 0.0404499992728233)
+				scRGB = (srgb / 12.92f);
+			else if (srgb < 1)
+				scRGB = ((float)Math.Pow((srgb + 0.055) / 1.055, 2.4));
+			else // if (srgb >= 1)
 				scRGB = 1;
 		}
 
@@ -51,15 +51,15 @@ namespace Calretec.Imaging.Helpers
 
 		public static float sRgbToScRgb(byte bval)
 		{
-			float num = bval / 255f;
+			float srgb = bval / 255f;
 
-			if (num <= 0)
+			if (srgb <= 0)
 				return 0;
-			else if (num <= 0.04045)
-				return (num / 12.92f);
-			else if (num < 1)
-				return ((float)Math.Pow((num + 0.055) / 1.055, 2.4));
-			else // if (num >= 1)
+			else if (srgb <= 0.04045)
+				return (srgb / 12.92f);
+			else if (srgb < 1)
+				return ((float)Math.Pow((srgb + 0.055) / 1.055, 2.4));
+			else // if (srgb >= 1)
 				return 1;
 		}
 

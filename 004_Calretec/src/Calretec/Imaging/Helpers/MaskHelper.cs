@@ -34,28 +34,28 @@ public static class MaskHelper
 			{
 				// Row start offsets use bytesPerPixel, but the inner loop moves one byte per
 				// pixel, so the rows line up only with one-byte-per-pixel formats.
-				byte* point = (byte*)IntPtr.Add(bitmap.Buffer, destinationX * bytesPerPixel + (destinationY + num) * bufferStride);
-				byte* point2 = (byte*)IntPtr.Add(sourceBuffer, sourceRect.X * bytesPerPixel + (sourceRect.Y + num) * sourceBufferStride);
+				byte* destination = (byte*)IntPtr.Add(bitmap.Buffer, destinationX * bytesPerPixel + (destinationY + num) * bufferStride);
+				byte* source = (byte*)IntPtr.Add(sourceBuffer, sourceRect.X * bytesPerPixel + (sourceRect.Y + num) * sourceBufferStride);
 				for (y = 0; y < sourceRect.Width; y++)
 				{
-					*point = lut[*point + (*point2 << 8)];
-					point++;
-					point2++;
+					*destination = lut[*destination + (*source << 8)];
+					destination++;
+					source++;
 				}
 			}
 		}
 		else
 		{
-			byte[] lut2 = BlendHelper.GetLut(BlendMode.Screen);
+			byte[] lut = BlendHelper.GetLut(BlendMode.Screen);
 			for (y = 0; y < sourceRect.Height; y++)
 			{
-				byte* point3 = (byte*)IntPtr.Add(bitmap.Buffer, destinationX * bytesPerPixel + (destinationY + y) * bufferStride);
-				byte* point4 = (byte*)IntPtr.Add(sourceBuffer, sourceRect.X * bytesPerPixel + (sourceRect.Y + y) * sourceBufferStride);
+				byte* destination = (byte*)IntPtr.Add(bitmap.Buffer, destinationX * bytesPerPixel + (destinationY + y) * bufferStride);
+				byte* source = (byte*)IntPtr.Add(sourceBuffer, sourceRect.X * bytesPerPixel + (sourceRect.Y + y) * sourceBufferStride);
 				for (num = 0; num < sourceRect.Width; num++)
 				{
-					*point3 = lut2[*point3 + (*point4 << 8)];
-					point3++;
-					point4++;
+					*destination = lut[*destination + (*source << 8)];
+					destination++;
+					source++;
 				}
 			}
 		}
@@ -95,11 +95,11 @@ public static class MaskHelper
 		byte r = color.R;
 		int bytesPerPixel = bitmap.Format.BytesPerPixel();
 		int bufferStride = bitmap.BufferStride();
-		int num = 0;
+		int changedCount = 0;
 		for (int i = 0; i < sourceRect.Height; i++)
 		{
-			byte* point = (byte*)IntPtr.Add(bitmap.BackBuffer, destinationX * bytesPerPixel + (destinationY + i) * bufferStride);
-			byte* point2 = (byte*)IntPtr.Add(sourceBuffer, sourceRect.X * bytesPerPixel + (sourceRect.Y + i) * sourceBufferStride);
+			byte* destination = (byte*)IntPtr.Add(bitmap.BackBuffer, destinationX * bytesPerPixel + (destinationY + i) * bufferStride);
+			byte* source = (byte*)IntPtr.Add(sourceBuffer, sourceRect.X * bytesPerPixel + (sourceRect.Y + i) * sourceBufferStride);
 			// Two copies of the row loop: while unlocked, each hit must check whether to lock;
 			// once locked, the cheaper loop runs for the remaining rows.
 			if (!isLocked)
@@ -108,35 +108,35 @@ public static class MaskHelper
 				{
 					// The mask counts as set from 128 upward; pixels already equal to the red
 					// value are skipped so they do not count as changes or force a lock.
-					if (*point2 >= 128 && *point != r)
+					if (*source >= 128 && *destination != r)
 					{
 						if (!isLocked)
 						{
 							bitmap.Lock();
 							isLocked = true;
 						}
-						*point = r;
-						num++;
+						*destination = r;
+						changedCount++;
 					}
-					point++;
-					point2++;
+					destination++;
+					source++;
 				}
 				continue;
 			}
 			for (int k = 0; k < sourceRect.Width; k++)
 			{
-				if (*point2 >= 128 && *point != r)
+				if (*source >= 128 && *destination != r)
 				{
-					*point = r;
-					num++;
+					*destination = r;
+					changedCount++;
 				}
-				point++;
-				point2++;
+				destination++;
+				source++;
 			}
 		}
 		// The dirty rect is added only after a real change, so a stroke that alters nothing causes
 		// no redraw.
-		if (num != 0)
+		if (changedCount != 0)
 		{
 			bitmap.AddDirtyRect(new Int32Rect(destinationX, destinationY, sourceRect.Width, sourceRect.Height));
 		}
@@ -146,7 +146,7 @@ public static class MaskHelper
 		{
 			bitmap.Unlock();
 		}
-		return num;
+		return changedCount;
 	}
 
 	/// <summary>
@@ -172,20 +172,20 @@ public static class MaskHelper
 					int bufferStride = bitmap.BufferStride();
 					for (int j = 0; j < sourceRect.Height; j++)
 					{
-						byte* point = (byte*)IntPtr.Add(bitmap.BackBuffer, destinationX * bytesPerPixel + (destinationY + j) * bufferStride);
-						byte* point2 = (byte*)IntPtr.Add(sourceBuffer, sourceRect.X * bytesPerPixel + (sourceRect.Y + j) * sourceBufferStride);
+						byte* destination = (byte*)IntPtr.Add(bitmap.BackBuffer, destinationX * bytesPerPixel + (destinationY + j) * bufferStride);
+						byte* source = (byte*)IntPtr.Add(sourceBuffer, sourceRect.X * bytesPerPixel + (sourceRect.Y + j) * sourceBufferStride);
 						for (int k = 0; k < sourceRect.Width; k++)
 						{
 							// The threshold is tested per byte, so channels of one pixel can be
 							// copied or kept independently.
 							for (int i = 0; i < bytesPerPixel; i++)
 							{
-								if (*point2 >= 128)
+								if (*source >= 128)
 								{
-									*point = *point2;
+									*destination = *source;
 								}
-								point++;
-								point2++;
+								destination++;
+								source++;
 							}
 						}
 					}
