@@ -148,24 +148,24 @@ public class OldBrushBuilder : DisposableObject
 	/// </summary>
 	public List<Point> Append(Point point)
 	{
-		List<Point> list = new List<Point>();
-		double num = BrushSize * Spacing;
-		double num2 = point.Distance(prev);
-		envelopeX.AddKeyFrame(new EnvelopeKey(point.X, envelopeX.EndTime + num2, shape));
-		envelopeY.AddKeyFrame(new EnvelopeKey(point.Y, envelopeY.EndTime + num2, shape));
-		leftOver += num2;
+		List<Point> dabs = new List<Point>();
+		double step = BrushSize * Spacing;
+		double distance = point.Distance(prev);
+		envelopeX.AddKeyFrame(new EnvelopeKey(point.X, envelopeX.EndTime + distance, shape));
+		envelopeY.AddKeyFrame(new EnvelopeKey(point.Y, envelopeY.EndTime + distance, shape));
+		leftOver += distance;
 		// A step of zero or less never drops below leftOver, so this loop needs a positive
 		// BrushSize and Spacing.
-		while (leftOver >= num)
+		while (leftOver >= step)
 		{
 			countPushed++;
-			leftOver -= num;
+			leftOver -= step;
 			// Dab n lies at arc length n * step, found by evaluating the X and Y envelopes at that
 			// time.
-			list.Add(new Point(envelopeX.Evaluate(countPushed * num), envelopeY.Evaluate(countPushed * num)));
+			dabs.Add(new Point(envelopeX.Evaluate(countPushed * step), envelopeY.Evaluate(countPushed * step)));
 		}
 		prev = point;
-		return list;
+		return dabs;
 	}
 
 	public IppMemoryBitmap BrushImage
@@ -197,22 +197,22 @@ public class OldBrushBuilder : DisposableObject
 			return;
 		}
 		bitmap = new IppMemoryBitmap(ActualBrushSize, ActualBrushSize, PixelFormats.Gray8);
-		Point point = new Point(bitmap.PixelWidth * 0.5, bitmap.PixelHeight * 0.5);
-		double num = BrushSize * 0.5;
+		Point center = new Point(bitmap.PixelWidth * 0.5, bitmap.PixelHeight * 0.5);
+		double radius = BrushSize * 0.5;
 		// The fade runs from radius r - (r*feather + 0.5) to r + (r*feather + 0.5); for r = 15 and
 		// feather 1 that is -0.5 to 30.5.
-		double num2 = num - (num * Feather + 0.5);
-		double num3 = num + (num * Feather + 0.5);
+		double innerRadius = radius - (radius * Feather + 0.5);
+		double outerRadius = radius + (radius * Feather + 0.5);
 		int stride = bitmap.Stride;
 		for (int i = 0; i < bitmap.PixelHeight; i++)
 		{
-			byte* point2 = (byte*)IntPtr.Add(bitmap.Buffer, i * stride);
+			byte* pixel = (byte*)IntPtr.Add(bitmap.Buffer, i * stride);
 			for (int j = 0; j < bitmap.PixelWidth; j++)
 			{
 				// One minus Smoothstep gives full coverage at the centre and none at the outer
 				// radius; opacity scales it, and the value is rounded to a byte and capped at 255.
-				double num4 = (1.0 - MathHelper.Smoothstep(point.Distance(new Point(j, i)), num2, num3)) * Opacity;
-				*point2++ = (byte)Math.Min(255.0, num4 * 255.0 + 0.5);
+				double coverage = (1.0 - MathHelper.Smoothstep(center.Distance(new Point(j, i)), innerRadius, outerRadius)) * Opacity;
+				*pixel++ = (byte)Math.Min(255.0, coverage * 255.0 + 0.5);
 			}
 		}
 	}
