@@ -392,13 +392,13 @@ public class dng_vector : IFormattable
     /// </summary>
     public override int GetHashCode()
     {
-        int num = 0;
+        int hash = 0;
         for (int i = 0; i < Count; i++)
         {
-            num ^= fData[i].GetHashCode();
+            hash ^= fData[i].GetHashCode();
         }
 
-        return num;
+        return hash;
     }
 
     /// <summary>

@@ -1211,9 +1211,9 @@ namespace System
 			// This has the same shape as the double IsClose but uses a full Expsilon factor. Near
 			// zero the band is about 1.19e-6 on each side. The sum is formed in double and
 			// narrowed to float before multiplying.
-			float num = (float)(global::System.Math.Abs(a) + global::System.Math.Abs(b) + 10.0) * Expsilon;
-			float num2 = a - b;
-			return (0f - num) < num2 && num > num2;
+			float tolerance = (float)(global::System.Math.Abs(a) + global::System.Math.Abs(b) + 10.0) * Expsilon;
+			float difference = a - b;
+			return (0f - tolerance) < difference && tolerance > difference;
 		}
 		public static bool IsOne(this float a)
 		{
@@ -1446,8 +1446,8 @@ namespace System
 			double res = an[0].Y + an[an.Length - 1].Y;
 			for (int i = 1; i < an.Length - 1; i++)
 			{
-				double num = (i % 2 == 0) ? 2.0 : 4.0;
-				res += num * an[i].Y;
+				double weight = (i % 2 == 0) ? 2.0 : 4.0;
+				res += weight * an[i].Y;
 			}
 			double stepX = (an[an.Length - 1].X - an[0].X) / (an.Length - 1.0);
 			return (res * stepX / 3.0);

@@ -590,12 +590,12 @@ namespace System.Windows.Media.Imaging
         {
             // The reflected method's result is unboxed as an int. Zero means WIC reported no
             // colour contexts, so the count falls back to the channel count of the pixel format.
-            int num = (int)colorContextsMethod.Invoke(bitmapSource, null);
-            if (num == 0)
+            int count = (int)colorContextsMethod.Invoke(bitmapSource, null);
+            if (count == 0)
             {
                 return bitmapSource.Format.ChannelCount();
             }
-            return num;
+            return count;
         }
 
         /// <summary>
@@ -2039,16 +2039,16 @@ namespace System.Windows.Media.Imaging
 
         public static List<BitmapSource> GetAncestors(this BitmapSource bitmapSource, bool includeSelf)
         {
-            List<BitmapSource> list = new List<BitmapSource>();
+            List<BitmapSource> ancestors = new List<BitmapSource>();
 
-            if (includeSelf) { list.Add(bitmapSource); }
+            if (includeSelf) { ancestors.Add(bitmapSource); }
 
             for (BitmapSource bmp = bitmapSource.GetParent(); bmp != null; bmp = bmp.GetParent())
             {
-                list.Add(bmp);
+                ancestors.Add(bmp);
             }
 
-            return list;
+            return ancestors;
         }
 
         /// <summary>
