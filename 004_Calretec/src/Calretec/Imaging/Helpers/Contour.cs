@@ -9,7 +9,7 @@ namespace Calretec.Imaging.Helpers
     /// </summary>
     public class Contour
     {
-    	private System.Collections.Generic.List<System.Windows.Point> Temp_ = new System.Collections.Generic.List<System.Windows.Point>();
+    	private System.Collections.Generic.List<System.Windows.Point> m_points = new System.Collections.Generic.List<System.Windows.Point>();
 		private System.Windows.Point m_contourStartPoint;
 		
 		private System.Windows.Int32Point[] directions_ = new System.Windows.Int32Point[]{
@@ -23,25 +23,25 @@ namespace Calretec.Imaging.Helpers
 			new System.Windows.Int32Point(1, -1)
 		};
     	private Int32Point m_startPoint;
-    	private int m_initDirection;
+    	private int m_lastDirection;
 
 		public Contour(Int32Point startPoint, int direction)
 		{
 			this.m_startPoint = startPoint;
 			this.m_contourStartPoint = new System.Windows.Point(startPoint.X, startPoint.Y);
-			this.m_initDirection = direction;
+			this.m_lastDirection = direction;
 		}
 
 		public void Add(Int32Point point, int direction)
 		{
 			// On a direction change a new point is added; otherwise the last point moves forward
 			// along the same run.
-			if (this.Temp_.Count == 0 || direction != this.m_initDirection)
+			if (this.m_points.Count == 0 || direction != this.m_lastDirection)
 			{
-				this.Temp_.Add(new System.Windows.Point(point.X, point.Y));
-				this.m_initDirection = direction;
+				this.m_points.Add(new System.Windows.Point(point.X, point.Y));
+				this.m_lastDirection = direction;
 			}
-			else this.Temp_[this.Temp_.Count - 1] = (new System.Windows.Point(point.X, point.Y));
+			else this.m_points[this.m_points.Count - 1] = (new System.Windows.Point(point.X, point.Y));
 		}
 
 		public System.Windows.Point StartPoint
@@ -51,7 +51,7 @@ namespace Calretec.Imaging.Helpers
 
 		public System.Collections.Generic.IList<System.Windows.Point> Points
 		{
-			get { return this.Temp_; }
+			get { return this.m_points; }
 		}
 	}
 }
