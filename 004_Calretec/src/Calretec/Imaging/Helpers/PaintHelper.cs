@@ -36,15 +36,15 @@ public static class PaintHelper
 		}
 		// The right and bottom limits are measured from the destination position alone, so only
 		// the destination overflow is trimmed.
-		int num = destinationX + result.Width;
-		int num2 = destinationY + result.Height;
-		if (num > destinationPixelWidth)
+		int right = destinationX + result.Width;
+		int bottom = destinationY + result.Height;
+		if (right > destinationPixelWidth)
 		{
-			result.Width -= num - destinationPixelWidth;
+			result.Width -= right - destinationPixelWidth;
 		}
-		if (num2 > destinationPixelHeight)
+		if (bottom > destinationPixelHeight)
 		{
-			result.Height -= num2 - destinationPixelHeight;
+			result.Height -= bottom - destinationPixelHeight;
 		}
 		sourceRect = result;
 		if (sourceRect.Width > 0)
@@ -60,42 +60,42 @@ public static class PaintHelper
 	/// </summary>
 	public static unsafe Int32Rect CloneStamp(TiledBitmap<WriteableBitmapTile, WriteableBitmapTileFactory> srcBitmap, TiledBitmap<WriteableBitmapTile, WriteableBitmapTileFactory> flowBitmap, WriteableBitmap dstBitmap, IppImage brushBitmap, Int32Point sourcePosition, Int32Point destinationPosition, double opacity, double flow, byte[] blendLut, ref bool isLocked, bool unlock)
 	{
-		int num = brushBitmap.Width;
-		int num2 = brushBitmap.Height;
-		Int32Rect int32Rect = new Int32Rect(sourcePosition.X, sourcePosition.Y, num, num2);
-		Int32Rect int32Rect2 = new Int32Rect(destinationPosition.X, destinationPosition.Y, num, num2);
-		Int32Rect rect = new Int32Rect(0, 0, num, num2);
+		int brushWidth = brushBitmap.Width;
+		int brushHeight = brushBitmap.Height;
+		Int32Rect sourceRect = new Int32Rect(sourcePosition.X, sourcePosition.Y, brushWidth, brushHeight);
+		Int32Rect destinationRect = new Int32Rect(destinationPosition.X, destinationPosition.Y, brushWidth, brushHeight);
+		Int32Rect brushRect = new Int32Rect(0, 0, brushWidth, brushHeight);
 		// Cuts from each side the larger overhang of the source and destination rectangles, so
 		// both keep the same size and stay aligned with the brush.
-		int num3 = Math.Max(Math.Max(0 - int32Rect.X, 0 - int32Rect2.X), 0);
-		int num4 = Math.Max(Math.Max(0 - int32Rect.Y, 0 - int32Rect2.Y), 0);
+		int trimLeft = Math.Max(Math.Max(0 - sourceRect.X, 0 - destinationRect.X), 0);
+		int trimTop = Math.Max(Math.Max(0 - sourceRect.Y, 0 - destinationRect.Y), 0);
 		// The far-side limits use the source bitmap's size for the destination as well, so both
 		// images must share its dimensions.
-		int num5 = Math.Max(Math.Max(int32Rect.X, int32Rect2.X) + num - srcBitmap.PixelWidth, 0);
-		int num6 = Math.Max(Math.Max(int32Rect.Y, int32Rect2.Y) + num2 - srcBitmap.PixelHeight, 0);
+		int trimRight = Math.Max(Math.Max(sourceRect.X, destinationRect.X) + brushWidth - srcBitmap.PixelWidth, 0);
+		int trimBottom = Math.Max(Math.Max(sourceRect.Y, destinationRect.Y) + brushHeight - srcBitmap.PixelHeight, 0);
 		// Returns Int32Rect.Empty when the trimming removes the whole width or height.
-		if (num3 + num5 >= num || num4 + num6 >= num2)
+		if (trimLeft + trimRight >= brushWidth || trimTop + trimBottom >= brushHeight)
 		{
 			return Int32Rect.Empty;
 		}
-		Int32Rect rect2 = int32Rect.Inflate(-num3, -num4, -num5, -num6);
-		Int32Rect int32Rect3 = int32Rect2.Inflate(-num3, -num4, -num5, -num6);
-		Int32Rect inflatedRect = rect.Inflate(-num3, -num4, -num5, -num6);
+		Int32Rect trimmedSourceRect = sourceRect.Inflate(-trimLeft, -trimTop, -trimRight, -trimBottom);
+		Int32Rect trimmedDestinationRect = destinationRect.Inflate(-trimLeft, -trimTop, -trimRight, -trimBottom);
+		Int32Rect inflatedRect = brushRect.Inflate(-trimLeft, -trimTop, -trimRight, -trimBottom);
 		int bytesPerPixel = dstBitmap.Format.BytesPerPixel();
 		int channelCount = dstBitmap.Format.ChannelCount();
-		int num7 = inflatedRect.X * brushBitmap.BytesPerPixel + inflatedRect.Y * brushBitmap.Stride;
-		int num8 = int32Rect3.X * bytesPerPixel + int32Rect3.Y * dstBitmap.BackBufferStride;
+		int brushOffset = inflatedRect.X * brushBitmap.BytesPerPixel + inflatedRect.Y * brushBitmap.Stride;
+		int destinationOffset = trimmedDestinationRect.X * bytesPerPixel + trimmedDestinationRect.Y * dstBitmap.BackBufferStride;
 		if (!isLocked)
 		{
 			dstBitmap.Lock();
 			isLocked = true;
 		}
-		IppImage srcImage = new IppImage(srcBitmap, rect2);
-		IppImage srcImage2 = new IppImage(inflatedRect.Width, inflatedRect.Height, brushBitmap.Format, IntPtr.Add(brushBitmap.Buffer, num7), brushBitmap.Stride, new Int32Thickness());
-		IppImage dstImage = new IppImage(int32Rect3.Width, int32Rect3.Height, IppFormat.ippFormat_8u_C1, IntPtr.Add(dstBitmap.BackBuffer, num8), dstBitmap.BackBufferStride, new Int32Thickness());
-		float val = (float)opacity;
-		float num9 = 1f - val;
-		float num10 = (float)flow;
+		IppImage srcImage = new IppImage(srcBitmap, trimmedSourceRect);
+		IppImage brushImage = new IppImage(inflatedRect.Width, inflatedRect.Height, brushBitmap.Format, IntPtr.Add(brushBitmap.Buffer, brushOffset), brushBitmap.Stride, new Int32Thickness());
+		IppImage dstImage = new IppImage(trimmedDestinationRect.Width, trimmedDestinationRect.Height, IppFormat.ippFormat_8u_C1, IntPtr.Add(dstBitmap.BackBuffer, destinationOffset), dstBitmap.BackBufferStride, new Int32Thickness());
+		float opacityValue = (float)opacity;
+		float oneMinusOpacity = 1f - opacityValue;
+		float flowValue = (float)flow;
 		// Three paths: full flow and opacity blend through the table, weighted by coverage; full
 		// flow with partial opacity mixes source and base, then blends by coverage; partial flow
 		// builds up per-pixel strength in flowBitmap.
@@ -105,22 +105,22 @@ public static class PaintHelper
 			{
 				for (int i = 0; i < inflatedRect.Height; i++)
 				{
-					byte* buffer = (byte*)srcImage.GetBuffer(0, i);
-					float* buffer2 = (float*)srcImage2.GetBuffer(0, i);
-					byte* buffer3 = (byte*)dstImage.GetBuffer(0, i);
+					byte* sourcePixel = (byte*)srcImage.GetBuffer(0, i);
+					float* coveragePixel = (float*)brushImage.GetBuffer(0, i);
+					byte* destinationPixel = (byte*)dstImage.GetBuffer(0, i);
 					for (int j = 0; j < inflatedRect.Width; j++)
 					{
-						float val2 = *buffer2;
+						float coverage = *coveragePixel;
 						for (int k = 0; k < channelCount; k++)
 						{
 							// Coverage runs from 0 to 1: 0 keeps the destination, 1 takes the
 							// table blend of destination and source.
-							float num11 = MathHelper.Lerp(*buffer3, blendLut[*buffer3 + (*buffer << 8)], val2);
-							*buffer3 = (byte)(num11 + 0.5);
-							buffer++;
-							buffer3++;
+							float blended = MathHelper.Lerp(*destinationPixel, blendLut[*destinationPixel + (*sourcePixel << 8)], coverage);
+							*destinationPixel = (byte)(blended + 0.5);
+							sourcePixel++;
+							destinationPixel++;
 						}
-						buffer2++;
+						coveragePixel++;
 					}
 				}
 			}
@@ -128,75 +128,75 @@ public static class PaintHelper
 			{
 				// The base image is read at destination coordinates, so each stroke is blended
 				// against the unpainted base and not against paint already laid down.
-				IppImage ippImage = new IppImage(srcBitmap, int32Rect3);
+				IppImage baseImage = new IppImage(srcBitmap, trimmedDestinationRect);
 				for (int l = 0; l < inflatedRect.Height; l++)
 				{
-					byte* buffer4 = (byte*)ippImage.GetBuffer(0, l);
-					byte* buffer5 = (byte*)srcImage.GetBuffer(0, l);
-					float* buffer6 = (float*)srcImage2.GetBuffer(0, l);
-					byte* buffer7 = (byte*)dstImage.GetBuffer(0, l);
+					byte* basePixel = (byte*)baseImage.GetBuffer(0, l);
+					byte* sourcePixel = (byte*)srcImage.GetBuffer(0, l);
+					float* coveragePixel = (float*)brushImage.GetBuffer(0, l);
+					byte* destinationPixel = (byte*)dstImage.GetBuffer(0, l);
 					for (int m = 0; m < inflatedRect.Width; m++)
 					{
-						float num12 = *buffer6;
-						float num13 = 1f - num12;
+						float coverage = *coveragePixel;
+						float oneMinusCoverage = 1f - coverage;
 						for (int n = 0; n < channelCount; n++)
 						{
-							*buffer7 = (byte)(((double)*buffer5 * val + (double)*buffer4 * num9) * num12 + (double)*buffer7 * num13 + 0.5);
-							buffer7++;
-							buffer4++;
-							buffer5++;
+							*destinationPixel = (byte)(((double)*sourcePixel * opacityValue + (double)*basePixel * oneMinusOpacity) * coverage + (double)*destinationPixel * oneMinusCoverage + 0.5);
+							destinationPixel++;
+							basePixel++;
+							sourcePixel++;
 						}
-						buffer6++;
+						coveragePixel++;
 					}
 				}
-				ippImage.Dispose();
+				baseImage.Dispose();
 			}
 		}
 		else
 		{
-			IppImage ippImage2 = new IppImage(srcBitmap, int32Rect3);
-			IppImage ippImage3 = new IppImage(flowBitmap, int32Rect3);
-			for (int num14 = 0; num14 < inflatedRect.Height; num14++)
+			IppImage baseImage = new IppImage(srcBitmap, trimmedDestinationRect);
+			IppImage strengthImage = new IppImage(flowBitmap, trimmedDestinationRect);
+			for (int i = 0; i < inflatedRect.Height; i++)
 			{
-				byte* buffer8 = (byte*)ippImage2.GetBuffer(0, num14);
-				byte* buffer9 = (byte*)srcImage.GetBuffer(0, num14);
-				byte* buffer10 = (byte*)dstImage.GetBuffer(0, num14);
-				float* buffer11 = (float*)srcImage2.GetBuffer(0, num14);
-				float* buffer12 = (float*)ippImage3.GetBuffer(0, num14);
-				for (int num15 = 0; num15 < inflatedRect.Width; num15++)
+				byte* basePixel = (byte*)baseImage.GetBuffer(0, i);
+				byte* sourcePixel = (byte*)srcImage.GetBuffer(0, i);
+				byte* destinationPixel = (byte*)dstImage.GetBuffer(0, i);
+				float* coveragePixel = (float*)brushImage.GetBuffer(0, i);
+				float* strengthPixel = (float*)strengthImage.GetBuffer(0, i);
+				for (int j = 0; j < inflatedRect.Width; j++)
 				{
-					float num16 = *buffer12;
-					float num17 = *buffer11;
+					float oldStrength = *strengthPixel;
+					float coverage = *coveragePixel;
 					// Each dab moves the stored strength toward (old*(1-flow) + opacity*flow) by
 					// the coverage. With flow 0.5, opacity 1 and full coverage, 0 becomes 0.5,
 					// then 0.75.
-					float val3 = MathHelper.Lerp(num16, (float)(num16 * (1.0 - num10) + (double)val * num10), num17);
-					*buffer12 = val3;
-					for (int num18 = 0; num18 < channelCount; num18++)
+					float strength = MathHelper.Lerp(oldStrength, (float)(oldStrength * (1.0 - flowValue) + (double)opacityValue * flowValue), coverage);
+					*strengthPixel = strength;
+					for (int k = 0; k < channelCount; k++)
 					{
-						float num19 = (float)(*buffer8 * (1.0 - val3) + (double)*buffer9 * val3);
-						*buffer10 = (byte)(num19 + 0.5);
-						buffer9++;
-						buffer8++;
-						buffer10++;
+						float blended = (float)(*basePixel * (1.0 - strength) + (double)*sourcePixel * strength);
+						*destinationPixel = (byte)(blended + 0.5);
+						sourcePixel++;
+						basePixel++;
+						destinationPixel++;
 					}
-					buffer11++;
-					buffer12++;
+					coveragePixel++;
+					strengthPixel++;
 				}
 			}
-			ippImage2.Dispose();
-			flowBitmap.WritePixels(ippImage3.Bounds, ippImage3.Buffer, ippImage3.BufferSize, ippImage3.Stride, int32Rect3.X, int32Rect3.Y);
-			ippImage3.Dispose();
+			baseImage.Dispose();
+			flowBitmap.WritePixels(strengthImage.Bounds, strengthImage.Buffer, strengthImage.BufferSize, strengthImage.Stride, trimmedDestinationRect.X, trimmedDestinationRect.Y);
+			strengthImage.Dispose();
 		}
 		dstImage.Dispose();
-		srcImage2.Dispose();
+		brushImage.Dispose();
 		srcImage.Dispose();
-		dstBitmap.AddDirtyRect(int32Rect3);
+		dstBitmap.AddDirtyRect(trimmedDestinationRect);
 		if (unlock)
 		{
 			dstBitmap.Unlock();
 		}
-		return int32Rect3;
+		return trimmedDestinationRect;
 	}
 
 	/// <summary>
