@@ -208,104 +208,104 @@ public static class PaintHelper
 		WriteableBitmap dstBitmap = current;
 		// One negative start shifts all three origins by the same amount so their pixels remain
 		// aligned.
-		int num = Math.Min(sourcePosition.X, Math.Min(destinationPosition.X, brushPosition.X));
-		if (num < 0)
+		int minX = Math.Min(sourcePosition.X, Math.Min(destinationPosition.X, brushPosition.X));
+		if (minX < 0)
 		{
-			sourcePosition.X += -num;
-			destinationPosition.X += -num;
-			brushPosition.X += -num;
-			width -= -num;
+			sourcePosition.X += -minX;
+			destinationPosition.X += -minX;
+			brushPosition.X += -minX;
+			width -= -minX;
 		}
-		int num2 = Math.Min(sourcePosition.Y, Math.Min(destinationPosition.Y, brushPosition.Y));
-		if (num2 < 0)
+		int minY = Math.Min(sourcePosition.Y, Math.Min(destinationPosition.Y, brushPosition.Y));
+		if (minY < 0)
 		{
-			sourcePosition.Y += -num2;
-			destinationPosition.Y += -num2;
-			brushPosition.Y += -num2;
-			height -= -num2;
+			sourcePosition.Y += -minY;
+			destinationPosition.Y += -minY;
+			brushPosition.Y += -minY;
+			height -= -minY;
 		}
 		// Source and destination are measured against the destination bitmap's size, and the brush
 		// against its own.
-		int num3 = Math.Max(Math.Max(0, sourcePosition.X + width - current.PixelWidth), Math.Max(Math.Max(0, destinationPosition.X + width - current.PixelWidth), Math.Max(0, brushPosition.X + width - brush.PixelWidth)));
-		if (num3 > 0)
+		int overflowX = Math.Max(Math.Max(0, sourcePosition.X + width - current.PixelWidth), Math.Max(Math.Max(0, destinationPosition.X + width - current.PixelWidth), Math.Max(0, brushPosition.X + width - brush.PixelWidth)));
+		if (overflowX > 0)
 		{
-			width -= num3;
+			width -= overflowX;
 		}
-		int num4 = Math.Max(Math.Max(0, sourcePosition.Y + height - current.PixelHeight), Math.Max(Math.Max(0, destinationPosition.Y + height - dstBitmap.PixelHeight), Math.Max(0, brushPosition.Y + height - brush.PixelHeight)));
-		if (num4 > 0)
+		int overflowY = Math.Max(Math.Max(0, sourcePosition.Y + height - current.PixelHeight), Math.Max(Math.Max(0, destinationPosition.Y + height - dstBitmap.PixelHeight), Math.Max(0, brushPosition.Y + height - brush.PixelHeight)));
+		if (overflowY > 0)
 		{
-			height -= num4;
+			height -= overflowY;
 		}
 		if (width <= 0 || height <= 0)
 		{
 			return Int32Rect.Empty;
 		}
 		int bytesPerPixel = source.Format.BytesPerPixel();
-		int num5 = dstBitmap.Format.BytesPerPixel();
-		Lut lut = new Lut(BlendHelper.GetLut(BlendMode.Add));
-		Lut lut2 = new Lut(BlendHelper.GetLut(BlendMode.Multiply));
-		Lut lut3 = new Lut(BlendHelper.GetLut(BlendMode.Lighten));
+		int dstBytesPerPixel = dstBitmap.Format.BytesPerPixel();
+		Lut addLut = new Lut(BlendHelper.GetLut(BlendMode.Add));
+		Lut multiplyLut = new Lut(BlendHelper.GetLut(BlendMode.Multiply));
+		Lut lightenLut = new Lut(BlendHelper.GetLut(BlendMode.Lighten));
 		if (!isLocked)
 		{
 			current.Lock();
 			isLocked = true;
 		}
-		IntPtr intPtr = dstBitmap.BackBuffer;
-		IntPtr intPtr2 = brush.Buffer;
+		IntPtr dstBuffer = dstBitmap.BackBuffer;
+		IntPtr brushBuffer = brush.Buffer;
 		int backBufferStride = dstBitmap.BackBufferStride;
-		int stride = brush.Stride;
-		IntPtr ptr = IntPtr.Add(intPtr, destinationPosition.X * num5 + destinationPosition.Y * backBufferStride);
+		int brushStride = brush.Stride;
+		IntPtr dstOrigin = IntPtr.Add(dstBuffer, destinationPosition.X * dstBytesPerPixel + destinationPosition.Y * backBufferStride);
 		// The brush offset has no bytes-per-pixel factor; the brush has one byte per pixel and is
 		// read once per pixel for every channel.
-		IntPtr ptr2 = IntPtr.Add(intPtr2, brushPosition.X + brushPosition.Y * stride);
-		Int32Rect int32Rect = new Int32Rect(sourcePosition.X, sourcePosition.Y, width, height);
-		int num6 = int32Rect.X / source.TileWidth;
-		int num7 = (int32Rect.Right() - 1) / source.TileWidth;
-		int num8 = int32Rect.Y / source.TileHeight;
-		int num9 = (int32Rect.Bottom() - 1) / source.TileHeight;
-		for (int i = num8; i <= num9; i++)
+		IntPtr brushOrigin = IntPtr.Add(brushBuffer, brushPosition.X + brushPosition.Y * brushStride);
+		Int32Rect sourceRect = new Int32Rect(sourcePosition.X, sourcePosition.Y, width, height);
+		int firstTileX = sourceRect.X / source.TileWidth;
+		int lastTileX = (sourceRect.Right() - 1) / source.TileWidth;
+		int firstTileY = sourceRect.Y / source.TileHeight;
+		int lastTileY = (sourceRect.Bottom() - 1) / source.TileHeight;
+		for (int i = firstTileY; i <= lastTileY; i++)
 		{
-			for (int j = num6; j <= num7; j++)
+			for (int j = firstTileX; j <= lastTileX; j++)
 			{
-				WriteableBitmapTile writeableBitmapTile = source.GetTile(j, i);
-				Int32Rect int32Rect3 = int32Rect.Intersect(writeableBitmapTile.SourceRect);
-				int num10 = int32Rect3.X - int32Rect.X;
-				int num11 = int32Rect3.Y - int32Rect.Y;
-				int32Rect3.X -= writeableBitmapTile.SourceRect.X;
-				int32Rect3.Y -= writeableBitmapTile.SourceRect.Y;
-				int num12 = num10 * num5 + num11 * backBufferStride;
-				int num13 = num10 + num11 * stride;
-				IntPtr intPtr3 = IntPtr.Add(ptr, num12);
-				IntPtr intPtr4 = IntPtr.Add(ptr2, num13);
-				if (!writeableBitmapTile.IsLoaded)
+				WriteableBitmapTile tile = source.GetTile(j, i);
+				Int32Rect tileRect = sourceRect.Intersect(tile.SourceRect);
+				int offsetX = tileRect.X - sourceRect.X;
+				int offsetY = tileRect.Y - sourceRect.Y;
+				tileRect.X -= tile.SourceRect.X;
+				tileRect.Y -= tile.SourceRect.Y;
+				int dstOffset = offsetX * dstBytesPerPixel + offsetY * backBufferStride;
+				int brushOffset = offsetX + offsetY * brushStride;
+				IntPtr dstStart = IntPtr.Add(dstOrigin, dstOffset);
+				IntPtr brushStart = IntPtr.Add(brushOrigin, brushOffset);
+				if (!tile.IsLoaded)
 				{
 					continue;
 				}
-				WriteableBitmap source2 = writeableBitmapTile.Source;
-				for (int k = 0; k < int32Rect3.Height; k++)
+				WriteableBitmap tileBitmap = tile.Source;
+				for (int k = 0; k < tileRect.Height; k++)
 				{
-					byte* ptr3 = (byte*)IntPtr.Add(source2.BackBuffer, int32Rect3.X * bytesPerPixel + (int32Rect3.Y + k) * source2.BackBufferStride);
-					byte* ptr4 = (byte*)IntPtr.Add(intPtr3, k * backBufferStride);
-					byte* ptr5 = (byte*)IntPtr.Add(intPtr4, k * stride);
-					for (int l = 0; l < int32Rect3.Width; l++)
+					byte* sourcePixel = (byte*)IntPtr.Add(tileBitmap.BackBuffer, tileRect.X * bytesPerPixel + (tileRect.Y + k) * tileBitmap.BackBufferStride);
+					byte* destinationPixel = (byte*)IntPtr.Add(dstStart, k * backBufferStride);
+					byte* brushPixel = (byte*)IntPtr.Add(brushStart, k * brushStride);
+					for (int l = 0; l < tileRect.Width; l++)
 					{
-						for (int m = 0; m < num5; m++)
+						for (int m = 0; m < dstBytesPerPixel; m++)
 						{
-							*ptr4 = lut.Get(lut2.Get(*ptr3, *ptr5), lut3.Get(*ptr4, *ptr5));
-							ptr4++;
-							ptr3++;
+							*destinationPixel = addLut.Get(multiplyLut.Get(*sourcePixel, *brushPixel), lightenLut.Get(*destinationPixel, *brushPixel));
+							destinationPixel++;
+							sourcePixel++;
 						}
-						ptr5++;
+						brushPixel++;
 					}
 				}
 			}
 		}
-		Int32Rect int32Rect4 = new Int32Rect(destinationPosition.X, destinationPosition.Y, width, height);
-		current.AddDirtyRect(int32Rect4);
+		Int32Rect dirtyRect = new Int32Rect(destinationPosition.X, destinationPosition.Y, width, height);
+		current.AddDirtyRect(dirtyRect);
 		if (!dontUnlock)
 		{
 			current.Unlock();
 		}
-		return int32Rect4;
+		return dirtyRect;
 	}
 }
