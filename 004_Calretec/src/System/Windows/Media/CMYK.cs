@@ -1,7 +1,7 @@
 namespace System.Windows.Media
 {
 	/// <summary>
-	/// Each channel is a float, and the shown code does not enforce any range.
+	/// Each channel is a float, and no range is enforced.
 	/// </summary>
 	public struct CMYK(float cyan, float magenta, float yellow, float black)
 	{
