@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Storage.Tests
 {
-    /// <summary>Faults found by running the library's jobs (issue 14), each through the commands the program uses.</summary>
+    /// <summary>Faults found by running the library's jobs, each through the commands the program uses.</summary>
     [Collection("library")]
     public class LibraryFaultTests
     {
