@@ -38,12 +38,6 @@ namespace uStorage
 
 namespace uStorage.Data
 {
-    public partial class PictureFile
-    {
-        /// <summary>The date the picture is shown under (the date it was taken).</summary>
-        public DateTime Dateram() => CreationTime;
-    }
-
     public partial class Face
     {
         /// <summary>Where the face comes from (found by the program, tagged by the user …).</summary>

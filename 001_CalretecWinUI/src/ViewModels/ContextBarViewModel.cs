@@ -480,8 +480,8 @@ namespace Calretec.WinUI.ViewModels
                 return;
             }
 
-            DateTime min = files.Min(f => f.Dateram());
-            DateTime max = files.Max(f => f.Dateram());
+            DateTime min = files.Min(f => f.CreationTime);
+            DateTime max = files.Max(f => f.CreationTime);
 
             // Within one month only the earliest date is shown, so 03.05. to 03.28. in 2024 reads
             // "03.05.2024". Within one year the year appears once, at the end: "03.05. -
