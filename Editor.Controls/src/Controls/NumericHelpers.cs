@@ -16,8 +16,6 @@ namespace Calretec.Controls
         public static bool LessThan(double value1, double value2) => value1.LessThan(value2);
 
         public static bool GreaterThan(double value1, double value2) => value1.GreaterThan(value2);
-
-        public static bool IsNaN(double value) => double.IsNaN(value);
     }
 
     internal static class DoubleHelper

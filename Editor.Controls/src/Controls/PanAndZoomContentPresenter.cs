@@ -403,14 +403,14 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
     /// </summary>
     internal static double ValidateOffset(double value, string parameterName)
     {
-        if (DoubleUtil.IsNaN(value))
+        if (double.IsNaN(value))
             throw new ArgumentOutOfRangeException(parameterName, string.Format(StringDecoder.mb(411683432), parameterName));
         return value;
     }
 
     internal static double ValidateZoom(double value, string parameterName)
     {
-        if (DoubleUtil.IsNaN(value))
+        if (double.IsNaN(value))
             throw new ArgumentOutOfRangeException(parameterName, string.Format(StringDecoder.mb(411683432), parameterName));
         return value;
     }
