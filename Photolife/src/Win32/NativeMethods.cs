@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 // The Win32 declarations XamlIslandHost and the handle classes use, written by hand in the form of the
-// generated set that NativeBool/NativeHandle/FreeLibrarySafeHandle/DeleteObjectSafeHandle come from (the generator
+// generated set that NativeBool/NativeHandle/SafeNullHandle/SafeInvalidHandle come from (the generator
 // package is not served). The names are the ones the code uses: WindowHandle = HWND, DeviceContextHandle = HDC,
 // NativeRect = RECT, PaintStruct = PAINTSTRUCT, ColorRef = COLORREF, BrushHandle = HBRUSH, GdiObjectHandle = HGDIOBJ,
 // LibraryHandle = HMODULE, NativeWindowStyle/NativeWindowExStyle = WINDOW_STYLE/WINDOW_EX_STYLE.
@@ -21,9 +21,9 @@ internal static class NativeMethods
 	private static extern nint GetModuleHandleNative(string lpModuleName);
 
 	// The module handle is not owned: it is never freed.
-	internal static FreeLibrarySafeHandle GetModuleHandle(string lpModuleName)
+	internal static SafeNullHandle GetModuleHandle(string lpModuleName)
 	{
-		return new FreeLibrarySafeHandle(GetModuleHandleNative(lpModuleName), ownsHandle: false);
+		return new SafeNullHandle(GetModuleHandleNative(lpModuleName), ownsHandle: false);
 	}
 
 	[DllImport("kernel32.dll", SetLastError = true)]

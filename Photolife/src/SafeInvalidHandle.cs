@@ -11,18 +11,28 @@ using System.Windows.Media.Media3D;
 using System.Windows.Media.TextFormatting;
 using System.Windows.Shell;
 [GeneratedCode("Microsoft.Windows.CsWin32", "0.3.250+ed8d12c13e.RR")]
-internal sealed class FreeLibrarySafeHandle : SafeHandle
+internal sealed class SafeInvalidHandle : SafeHandle
 {
-	private static readonly nint InvalidHandleValue = new nint(0L);
+	private static readonly nint InvalidHandleValue = new nint(-1L);
 
-	public override bool IsInvalid => handle.ToInt64() == 0;
+	public override bool IsInvalid
+	{
+		get
+		{
+			if (handle.ToInt64() != -1)
+			{
+				return handle.ToInt64() == 0;
+			}
+			return true;
+		}
+	}
 
-	internal FreeLibrarySafeHandle()
+	internal SafeInvalidHandle()
 		: base(InvalidHandleValue, ownsHandle: true)
 	{
 	}
 
-	internal FreeLibrarySafeHandle(nint preexistingHandle, bool ownsHandle = true)
+	internal SafeInvalidHandle(nint preexistingHandle, bool ownsHandle = true)
 		: base(InvalidHandleValue, ownsHandle)
 	{
 		SetHandle(preexistingHandle);
@@ -30,6 +40,6 @@ internal sealed class FreeLibrarySafeHandle : SafeHandle
 
 	protected override bool ReleaseHandle()
 	{
-		return NativeMethods.FreeLibrary((LibraryHandle)handle);
+		return NativeMethods.DeleteObject((GdiObjectHandle)handle);
 	}
 }

@@ -11,28 +11,18 @@ using System.Windows.Media.Media3D;
 using System.Windows.Media.TextFormatting;
 using System.Windows.Shell;
 [GeneratedCode("Microsoft.Windows.CsWin32", "0.3.250+ed8d12c13e.RR")]
-internal sealed class DeleteObjectSafeHandle : SafeHandle
+internal sealed class SafeNullHandle : SafeHandle
 {
-	private static readonly nint InvalidHandleValue = new nint(-1L);
+	private static readonly nint InvalidHandleValue = new nint(0L);
 
-	public override bool IsInvalid
-	{
-		get
-		{
-			if (handle.ToInt64() != -1)
-			{
-				return handle.ToInt64() == 0;
-			}
-			return true;
-		}
-	}
+	public override bool IsInvalid => handle.ToInt64() == 0;
 
-	internal DeleteObjectSafeHandle()
+	internal SafeNullHandle()
 		: base(InvalidHandleValue, ownsHandle: true)
 	{
 	}
 
-	internal DeleteObjectSafeHandle(nint preexistingHandle, bool ownsHandle = true)
+	internal SafeNullHandle(nint preexistingHandle, bool ownsHandle = true)
 		: base(InvalidHandleValue, ownsHandle)
 	{
 		SetHandle(preexistingHandle);
@@ -40,6 +30,6 @@ internal sealed class DeleteObjectSafeHandle : SafeHandle
 
 	protected override bool ReleaseHandle()
 	{
-		return NativeMethods.DeleteObject((GdiObjectHandle)handle);
+		return NativeMethods.FreeLibrary((LibraryHandle)handle);
 	}
 }
