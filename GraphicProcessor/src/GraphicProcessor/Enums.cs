@@ -15,7 +15,7 @@ public enum Rotation
 }
 
 /// <summary>
-/// Encoding quality of a produced thumbnail: the index into ImageFileWriter.QualityLevels.
+/// Encoding quality of a produced thumbnail: the index into ImageLoadSettings.QualityLevels.
 /// </summary>
 public enum QualityLevel
 {

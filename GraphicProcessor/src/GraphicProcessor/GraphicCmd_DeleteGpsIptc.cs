@@ -34,7 +34,7 @@ public class GraphicCmd_DeleteGpsIptc : CommandBase
 		// XMP sidecar for the others.
 		try
 		{
-			global::ImageFileWriter.RemoveIptcAndGps(FilePath, Iptc, Gps);
+			global::ImageLoadSettings.RemoveIptcAndGps(FilePath, Iptc, Gps);
 		}
 		catch (Exception exception)
 		{

@@ -41,7 +41,7 @@ namespace GraphicProcessor {
         }
         
         internal override void ExecuteCore() {
-            this.Result = PictureDecoder.Decode(this);
+            this.Result = ExcludedNames.Decode(this);
         }
         
         /// <summary>
@@ -162,7 +162,7 @@ namespace GraphicProcessor {
                     FilePath = fileInfoExt,
                     FileStream = stream
                 };
-                MetadataReads.Read(readCommand);
+                PredicateCache.Read(readCommand);
                 // A nonzero result from the inner read marks the command as failed. The outputs
                 // below are still copied, so they may hold partial data.
                 if ((readCommand.Result != ResultCode.Succesfull)) {
@@ -237,7 +237,7 @@ namespace GraphicProcessor {
             // failure.
             this.Result = ResultCode.FailedToRead;
             this.Output.Metadata = new MetaData_GeneralItem();
-            MetaData_GeneralItem tmpItem = MetadataReads.ReadSidecar(new FileInfoExt(this.Input.FilePath));
+            MetaData_GeneralItem tmpItem = PredicateCache.ReadSidecar(new FileInfoExt(this.Input.FilePath));
             if ((tmpItem != null)) {
                 // Only rating, keywords, description and caption are copied. Every other field of
                 // the returned item is dropped.
@@ -291,7 +291,7 @@ namespace GraphicProcessor {
         public IEnumerable<MetadataExtractor.Directory> MakerNotes;
         
         public void Execute() {
-            FileMetadata handler = new FileMetadata();
+            FaceFilterCache handler = new FaceFilterCache();
             handler.Read(this);
         }
     }
@@ -355,7 +355,7 @@ namespace GraphicProcessor {
                 c.Result = ResultCode.FailedToRead;
                 return;
             }
-            FileMetadata handler = new FileMetadata();
+            FaceFilterCache handler = new FaceFilterCache();
             handler.RotateFile(c);
         }
         
@@ -525,7 +525,7 @@ namespace GraphicProcessor {
             // Metadata are written, not only the caption.
             if (isJpegOrTiff) {
                 try {
-                    ImageFileWriter.WriteDescriptionAndCaption(this.FilePath, this.Metadata.Description, this.Metadata.Caption);
+                    ImageLoadSettings.WriteDescriptionAndCaption(this.FilePath, this.Metadata.Description, this.Metadata.Caption);
                 }
                 catch (Exception ex) {
                     this.Exception = ex;
@@ -534,7 +534,7 @@ namespace GraphicProcessor {
             }
             else {
                 try {
-                    XmpMetadata.WriteSidecar(new FileInfoExt(this.FilePath), this.Metadata, null, Size.Empty);
+                    XmlNodeCache.WriteSidecar(new FileInfoExt(this.FilePath), this.Metadata, null, Size.Empty);
                 }
                 catch (Exception ex) {
                     this.Exception = ex;
@@ -580,7 +580,7 @@ namespace GraphicProcessor {
                 c.Result = GraphicProcessor.Commands.ResultCode.FailedToRead;
                 return;
             }
-            FileMetadata handler = new FileMetadata();
+            FaceFilterCache handler = new FaceFilterCache();
             handler.WriteDate(c);
         }
         
@@ -628,7 +628,7 @@ namespace GraphicProcessor {
                 try {
                     // Description and caption are passed together on the image path, so both
                     // values in Metadata are written, not only the description.
-                    ImageFileWriter.WriteDescriptionAndCaption(this.FilePath, this.Metadata.Description, this.Metadata.Caption);
+                    ImageLoadSettings.WriteDescriptionAndCaption(this.FilePath, this.Metadata.Description, this.Metadata.Caption);
                 }
                 catch (Exception ex) {
                     this.Exception = ex;
@@ -637,7 +637,7 @@ namespace GraphicProcessor {
             }
             else {
                 try {
-                    XmpMetadata.WriteSidecar(new FileInfoExt(this.FilePath), this.Metadata, null, Size.Empty);
+                    XmlNodeCache.WriteSidecar(new FileInfoExt(this.FilePath), this.Metadata, null, Size.Empty);
                 }
                 catch (Exception ex) {
                     this.Exception = ex;
@@ -681,7 +681,7 @@ namespace GraphicProcessor {
             // other supported formats leave Result unset here.
             if ((fileFormat == uCoreServices.Enumerations.BinaryFormat.JPG)) {
                 try {
-                    XmpMetadata.WritePeopleTags(this.FilePath, this.Faces);
+                    XmlNodeCache.WritePeopleTags(this.FilePath, this.Faces);
                 }
                 catch (Exception ex) {
                     this.Exception = ex;
@@ -692,7 +692,7 @@ namespace GraphicProcessor {
                 try {
                     // For video, Size is passed along with the faces. The general metadata
                     // argument is null on this path.
-                    XmpMetadata.WriteSidecar(fileInfoExt, null, this.Faces, this.Size);
+                    XmlNodeCache.WriteSidecar(fileInfoExt, null, this.Faces, this.Size);
                 }
                 catch (Exception ex) {
                     this.Exception = ex;
@@ -733,7 +733,7 @@ namespace GraphicProcessor {
             // GPS and IPTC go into the file for JPEG and TIFF, into the XMP sidecar for the other
             // supported formats.
             try {
-                ImageFileWriter.WriteIptcAndGps(this.FilePath, this.Metadata, this.GPS);
+                ImageLoadSettings.WriteIptcAndGps(this.FilePath, this.Metadata, this.GPS);
             }
             catch (Exception ex) {
                 this.Exception = ex;
@@ -782,7 +782,7 @@ namespace GraphicProcessor {
                 c.Result = GraphicProcessor.Commands.ResultCode.FailedToRead;
                 return;
             }
-            FileMetadata handler = new FileMetadata();
+            FaceFilterCache handler = new FaceFilterCache();
             handler.WriteKeywords(c);
         }
         
@@ -834,7 +834,7 @@ namespace GraphicProcessor {
             }
             if (isJpegOrTiff) {
                 try {
-                    ImageFileWriter.WriteRating(this.FilePath, this.Metadata.Rating);
+                    ImageLoadSettings.WriteRating(this.FilePath, this.Metadata.Rating);
                 }
                 catch (Exception ex) {
                     this.Exception = ex;
@@ -843,7 +843,7 @@ namespace GraphicProcessor {
             }
             else {
                 try {
-                    XmpMetadata.WriteSidecar(new FileInfoExt(this.FilePath), this.Metadata, null, Size.Empty);
+                    XmlNodeCache.WriteSidecar(new FileInfoExt(this.FilePath), this.Metadata, null, Size.Empty);
                 }
                 catch (Exception ex) {
                     this.Exception = ex;

@@ -30,7 +30,7 @@ internal static class FaceChips
 			int y = Math.Clamp((int)(top * height), 0, height - 1);
 			int w = Math.Clamp((int)(face.W * width), 1, width - x);
 			int h = Math.Clamp((int)(face.H * height), 1, height - y);
-			chip = PictureDecoder.Orient(new CroppedBitmap(frame, new Int32Rect(x, y, w, h)), input.Orientation);
+			chip = ExcludedNames.Orient(new CroppedBitmap(frame, new Int32Rect(x, y, w, h)), input.Orientation);
 		}
 
 		JpegBitmapEncoder encoder = new JpegBitmapEncoder { QualityLevel = 90 };

@@ -1,6 +1,6 @@
 using GraphicProcessor.Exif;
 
-internal sealed partial class FileMetadata
+internal sealed partial class FaceFilterCache
 {
 	private static readonly ExifTagTable Labels = new ExifTagTable();
 

@@ -1,4 +1,4 @@
-internal sealed partial class ImageFileWriter
+internal sealed partial class ImageLoadSettings
 {
 	/// <summary>
 	/// Quality percentages offered, ordered from lowest to highest, with 1 as the minimum instead

@@ -11,7 +11,7 @@ using uCoreServices.FAL;
 /// <summary>
 /// Decodes a picture for a thumbnail or for viewing, through the Windows imaging codecs (WPF).
 /// </summary>
-internal static class PictureDecoder
+internal static class ExcludedNames
 {
 	/// <summary>
 	/// Decodes the first frame (for RAW files the embedded preview unless a full decode is asked),
@@ -85,7 +85,7 @@ internal static class PictureDecoder
 
 			if (input.OutputToStream)
 			{
-				JpegBitmapEncoder encoder = new JpegBitmapEncoder { QualityLevel = ImageFileWriter.QualityLevels[(int)input.Quality] };
+				JpegBitmapEncoder encoder = new JpegBitmapEncoder { QualityLevel = ImageLoadSettings.QualityLevels[(int)input.Quality] };
 				encoder.Frames.Add(BitmapFrame.Create(source));
 				MemoryStream output = Manager.Instance.GetStream();
 				try

@@ -7,7 +7,7 @@ using XmpCore;
 /// Writes metadata fields into JPEG and TIFF files (TagLib#: EXIF and XMP, in place); other formats
 /// keep them in their XMP sidecar.
 /// </summary>
-internal sealed partial class ImageFileWriter
+internal sealed partial class ImageLoadSettings
 {
 	/// <summary>Writes the star rating (0..5).</summary>
 	internal static void WriteRating(string path, int rating) => Edit(path, (tag, xmp) => tag.Rating = (uint)Math.Clamp(rating, 0, 5));
@@ -28,9 +28,9 @@ internal sealed partial class ImageFileWriter
 	{
 		bool hasPosition = gps != null && gps.Latitude != null && gps.Longitude != null;
 		FileInfoExt fi = new FileInfoExt(path);
-		if (!FileMetadata.IsJpegOrTiff(fi))
+		if (!FaceFilterCache.IsJpegOrTiff(fi))
 		{
-			XmpMetadata.UpdateSidecar(fi, xmp =>
+			XmlNodeCache.UpdateSidecar(fi, xmp =>
 			{
 				if (iptc != null)
 					SetPlace(xmp, iptc);
@@ -87,7 +87,7 @@ internal sealed partial class ImageFileWriter
 	internal static void RemoveIptcAndGps(string path, bool iptc, bool gps)
 	{
 		FileInfoExt fi = new FileInfoExt(path);
-		if (FileMetadata.IsJpegOrTiff(fi))
+		if (FaceFilterCache.IsJpegOrTiff(fi))
 		{
 			Edit(path, (tag, xmp) =>
 			{
@@ -102,7 +102,7 @@ internal sealed partial class ImageFileWriter
 			});
 			return;
 		}
-		XmpMetadata.UpdateSidecar(fi, xmp =>
+		XmlNodeCache.UpdateSidecar(fi, xmp =>
 		{
 			if (iptc)
 			{

@@ -22,7 +22,7 @@ using Directory = MetadataExtractor.Directory;
 /// Reads the metadata of a file (MetadataExtractor) and does the file-level metadata edits
 /// (rotation, date, keywords and faces).
 /// </summary>
-internal sealed partial class FileMetadata
+internal sealed partial class FaceFilterCache
 {
 	/// <summary>
 	/// Reads FileStream (or else the file at FilePath): the general item, the EXIF tags, the maker
@@ -108,14 +108,14 @@ internal sealed partial class FileMetadata
 			},
 			xmp =>
 			{
-				XmpMetadata.WriteGeneral(xmp, meta);
+				XmlNodeCache.WriteGeneral(xmp, meta);
 				if (c.Input.WriteFaces)
-					XmpMetadata.WriteRegions(xmp, meta.Faces ?? new List<MetaData_Face>(), new Size(meta.Width, meta.Height));
+					XmlNodeCache.WriteRegions(xmp, meta.Faces ?? new List<MetaData_Face>(), new Size(meta.Width, meta.Height));
 			},
 			fi =>
 			{
 				if (c.Input.WriteFaces && FAL.GetFileFormat(fi) == BinaryFormat.JPEG)
-					XmpMetadata.WritePeopleTags(fi.FullName, meta.Faces);
+					XmlNodeCache.WritePeopleTags(fi.FullName, meta.Faces);
 			});
 	}
 
@@ -139,7 +139,7 @@ internal sealed partial class FileMetadata
 				afterFile?.Invoke(fi);
 			}
 			else
-				XmpMetadata.UpdateSidecar(fi, inSidecar);
+				XmlNodeCache.UpdateSidecar(fi, inSidecar);
 			c.Result = ResultCode.Succesfull;
 		}
 		catch (Exception ex)
@@ -227,7 +227,7 @@ internal sealed partial class FileMetadata
 
 		if (xmp != null)
 		{
-			XmpMetadata.ReadGeneral(xmp, item);
+			XmlNodeCache.ReadGeneral(xmp, item);
 			item.EXIF.SoftwareUsed = xmp.GetPropertyString(XmpConstants.NsXmp, "CreatorTool") ?? string.Empty;
 			MetaData_IPTC place = new MetaData_IPTC
 			{
@@ -239,8 +239,8 @@ internal sealed partial class FileMetadata
 			};
 			if (!place.IsEmpty())
 				item.IPTC = place;
-			item.Faces = XmpMetadata.ReadRegions(xmp);
-			item.Panorama = xmp.DoesPropertyExist(XmpMetadata.NsGPano, "ProjectionType");
+			item.Faces = XmlNodeCache.ReadRegions(xmp);
+			item.Panorama = xmp.DoesPropertyExist(XmlNodeCache.NsGPano, "ProjectionType");
 		}
 		if (item.IPTC != null && item.IPTC.IsEmpty())
 			item.IPTC = null;

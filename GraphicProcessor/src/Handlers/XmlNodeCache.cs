@@ -13,7 +13,7 @@ using XmpCore.Options;
 /// general fields and face regions inside an XMP tree, and the People Tags of a JPEG (written
 /// through the Windows codecs).
 /// </summary>
-internal static class XmpMetadata
+internal static class XmlNodeCache
 {
 	internal const string NsMwgRs = "http://www.metadataworkinggroup.com/schemas/regions/";
 	internal const string NsStArea = "http://ns.adobe.com/xmp/sType/Area#";
@@ -23,7 +23,7 @@ internal static class XmpMetadata
 	internal const string NsMPReg = "http://ns.microsoft.com/photo/1.2/t/Region#";
 	internal const string NsGPano = "http://ns.google.com/photos/1.0/panorama/";
 
-	static XmpMetadata()
+	static XmlNodeCache()
 	{
 		IXmpSchemaRegistry registry = XmpMetaFactory.SchemaRegistry;
 		registry.RegisterNamespace(NsMwgRs, "mwg-rs");
