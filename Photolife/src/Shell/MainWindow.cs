@@ -227,7 +227,7 @@ public sealed class XamlIslandHost : System.Windows.Interop.HwndHost
     private Microsoft.UI.Xaml.Hosting.DesktopWindowXamlSource xamlSource;
 
     [DllImport("user32.dll", EntryPoint = "FillRect")]
-    private static extern int FillRect(nint deviceContext, ref NativeRect rect, nint brush);
+    private static extern int FillRect(nint deviceContext, ref Point rect, nint brush);
 
     [DllImport("gdi32.dll", EntryPoint = "DeleteObject")]
     private static extern bool DeleteObject(nint gdiObject);
@@ -275,17 +275,17 @@ public sealed class XamlIslandHost : System.Windows.Interop.HwndHost
 
         if (msg == WM_ERASEBKGND)
         {
-            PaintBackground(hwnd, new DeviceContextHandle(wParam));
+            PaintBackground(hwnd, new Region(wParam));
             handled = true;
             return new System.IntPtr(1);
         }
 
         if (msg == WM_PAINT)
         {
-            DeviceContextHandle hdc = NativeMethods.BeginPaint(new WindowHandle(hwnd), out PaintStruct ps);
-            if (hdc != DeviceContextHandle.Empty())
+            Region hdc = NativeMethods.BeginPaint(new WindowHandle(hwnd), out Layout ps);
+            if (hdc != Region.Empty())
             {
-                NativeRect rect = ps.rcPaint;
+                Point rect = ps.rcPaint;
                 var brush = NativeMethods.CreateSolidBrush(new ColorRef(BackgroundColor));
                 FillRect((nint)hdc, ref rect, brush);
                 NativeMethods.DeleteObject((GdiObjectHandle)brush);
@@ -299,12 +299,12 @@ public sealed class XamlIslandHost : System.Windows.Interop.HwndHost
     /// <summary>
     /// 设置窗口背景色并绘制：COLORREF 格式 0x00BBGGRR，与 HTML #RRGGBB 对应 BBGGRR．
     /// </summary>
-    private static unsafe void PaintBackground(nint hwnd, DeviceContextHandle? deviceContext)
+    private static unsafe void PaintBackground(nint hwnd, Region? deviceContext)
     {
-        DeviceContextHandle hdc = deviceContext ?? NativeMethods.GetDC(new WindowHandle(hwnd));
+        Region hdc = deviceContext ?? NativeMethods.GetDC(new WindowHandle(hwnd));
 
         // The DC is the window's own, so the rectangle to fill is in client coordinates (not screen ones).
-        NativeMethods.GetClientRect(new WindowHandle(hwnd), out NativeRect rcPos);
+        NativeMethods.GetClientRect(new WindowHandle(hwnd), out Point rcPos);
 
         var brush = NativeMethods.CreateSolidBrush(new ColorRef(BackgroundColor));
         FillRect(hdc.Value, ref rcPos, brush.Value);

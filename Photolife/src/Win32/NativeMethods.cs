@@ -3,8 +3,8 @@ using System.Runtime.InteropServices;
 
 // The Win32 declarations XamlIslandHost and the handle classes use, written by hand in the form of the
 // generated set that NativeBool/NativeHandle/SafeNullHandle/SafeInvalidHandle come from (the generator
-// package is not served). The names are the ones the code uses: WindowHandle = HWND, DeviceContextHandle = HDC,
-// NativeRect = RECT, PaintStruct = PAINTSTRUCT, ColorRef = COLORREF, BrushHandle = HBRUSH, GdiObjectHandle = HGDIOBJ,
+// package is not served). The names are the ones the code uses: WindowHandle = HWND, Region = HDC,
+// Point = RECT, Layout = PAINTSTRUCT, ColorRef = COLORREF, BrushHandle = HBRUSH, GdiObjectHandle = HGDIOBJ,
 // LibraryHandle = HMODULE, NativeWindowStyle/NativeWindowExStyle = WINDOW_STYLE/WINDOW_EX_STYLE.
 internal static class NativeMethods
 {
@@ -33,10 +33,10 @@ internal static class NativeMethods
 	internal static extern NativeBool DestroyWindow(WindowHandle hWnd);
 
 	[DllImport("user32.dll")]
-	internal static extern DeviceContextHandle BeginPaint(WindowHandle hWnd, out PaintStruct lpPaint);
+	internal static extern Region BeginPaint(WindowHandle hWnd, out Layout lpPaint);
 
 	[DllImport("user32.dll")]
-	internal static extern NativeBool EndPaint(WindowHandle hWnd, in PaintStruct lpPaint);
+	internal static extern NativeBool EndPaint(WindowHandle hWnd, in Layout lpPaint);
 
 	[DllImport("gdi32.dll")]
 	internal static extern BrushHandle CreateSolidBrush(ColorRef color);
@@ -45,16 +45,16 @@ internal static class NativeMethods
 	internal static extern NativeBool DeleteObject(GdiObjectHandle ho);
 
 	[DllImport("user32.dll")]
-	internal static extern DeviceContextHandle GetDC(WindowHandle hWnd);
+	internal static extern Region GetDC(WindowHandle hWnd);
 
 	[DllImport("user32.dll")]
-	internal static extern int ReleaseDC(WindowHandle hWnd, DeviceContextHandle hDC);
+	internal static extern int ReleaseDC(WindowHandle hWnd, Region hDC);
 
 	[DllImport("user32.dll", SetLastError = true)]
-	internal static extern NativeBool GetWindowRect(WindowHandle hWnd, out NativeRect lpRect);
+	internal static extern NativeBool GetWindowRect(WindowHandle hWnd, out Point lpRect);
 
 	[DllImport("user32.dll", SetLastError = true)]
-	internal static extern NativeBool GetClientRect(WindowHandle hWnd, out NativeRect lpRect);
+	internal static extern NativeBool GetClientRect(WindowHandle hWnd, out Point lpRect);
 }
 
 [Flags]
@@ -81,32 +81,32 @@ internal readonly struct WindowHandle
 	public static explicit operator nint(WindowHandle value) => value.Value;
 }
 
-internal readonly struct DeviceContextHandle : IEquatable<DeviceContextHandle>
+internal readonly struct Region : IEquatable<Region>
 {
 	internal readonly nint Value;
 
-	internal DeviceContextHandle(nint value)
+	internal Region(nint value)
 	{
 		Value = value;
 	}
 
-	internal static DeviceContextHandle Empty() => default;
+	internal static Region Empty() => default;
 
-	public static explicit operator nint(DeviceContextHandle value) => value.Value;
+	public static explicit operator nint(Region value) => value.Value;
 
-	public static bool operator ==(DeviceContextHandle left, DeviceContextHandle right) => left.Value == right.Value;
+	public static bool operator ==(Region left, Region right) => left.Value == right.Value;
 
-	public static bool operator !=(DeviceContextHandle left, DeviceContextHandle right) => !(left == right);
+	public static bool operator !=(Region left, Region right) => !(left == right);
 
-	public bool Equals(DeviceContextHandle other) => Value == other.Value;
+	public bool Equals(Region other) => Value == other.Value;
 
-	public override bool Equals(object obj) => obj is DeviceContextHandle other && Equals(other);
+	public override bool Equals(object obj) => obj is Region other && Equals(other);
 
 	public override int GetHashCode() => Value.GetHashCode();
 }
 
 [StructLayout(LayoutKind.Sequential)]
-internal struct NativeRect
+internal struct Point
 {
 	internal int left;
 	internal int top;
@@ -115,11 +115,11 @@ internal struct NativeRect
 }
 
 [StructLayout(LayoutKind.Sequential)]
-internal unsafe struct PaintStruct
+internal unsafe struct Layout
 {
-	internal DeviceContextHandle hdc;
+	internal Region hdc;
 	internal NativeBool fErase;
-	internal NativeRect rcPaint;
+	internal Point rcPaint;
 	internal NativeBool fRestore;
 	internal NativeBool fIncUpdate;
 	internal fixed byte rgbReserved[32];
