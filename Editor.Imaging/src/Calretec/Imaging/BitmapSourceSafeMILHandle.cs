@@ -97,7 +97,7 @@ namespace Calretec.Imaging
                     // pixel gives 0. Rows of 1 GiB or more leave the size at 0. Otherwise, for
                     // example, width 6000 at 64 bits gives 48000 bytes, and a height of 4000 gives
                     // 192,000,000.
-                    long Test = (long)uiWidth * format.BitsPerPixel / 8;
+                    long Test = uiWidth * format.BitsPerPixel / 8;
                     if (Test < 0x40000000L)
                     {
                         size = uiHeight * Test;

@@ -29,7 +29,7 @@ public partial class AlignedMemory : Microsoft.Win32.SafeHandles.SafeHandleZeroO
 			throw new ArgumentOutOfRangeException($"Cannot allocate an aligned block with size {cb}. Size must be > 0.");
 		}
 
-		nint buffer = AlignedNative.Alloc((IntPtr)cb, (IntPtr)alignment);
+		nint buffer = AlignedNative.Alloc(cb, alignment);
 		if (buffer == IntPtr.Zero)
 		{
 			throw new OutOfMemoryException($"Cannot allocate {cb} bytes of memory with alignment {alignment} bytes.");

@@ -79,22 +79,22 @@ public class HueCircleControl : Control
     /// geometries (RedGeometry and so on) instead.
     /// </summary>
     public static readonly DependencyProperty HandleMagentaRedProperty =
-        DependencyProperty.Register(nameof(HandleMagentaRed), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata((PropertyChangedCallback)null));
+        DependencyProperty.Register(nameof(HandleMagentaRed), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata(null));
 
     public static readonly DependencyProperty HandleRedYellowProperty =
-        DependencyProperty.Register(nameof(HandleRedYellow), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata((PropertyChangedCallback)null));
+        DependencyProperty.Register(nameof(HandleRedYellow), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata(null));
 
     public static readonly DependencyProperty HandleYellowGreenProperty =
-        DependencyProperty.Register(nameof(HandleYellowGreen), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata((PropertyChangedCallback)null));
+        DependencyProperty.Register(nameof(HandleYellowGreen), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata(null));
 
     public static readonly DependencyProperty HandleGreenCyanProperty =
-        DependencyProperty.Register(nameof(HandleGreenCyan), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata((PropertyChangedCallback)null));
+        DependencyProperty.Register(nameof(HandleGreenCyan), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata(null));
 
     public static readonly DependencyProperty HandleCyanBlueProperty =
-        DependencyProperty.Register(nameof(HandleCyanBlue), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata((PropertyChangedCallback)null));
+        DependencyProperty.Register(nameof(HandleCyanBlue), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata(null));
 
     public static readonly DependencyProperty HandleBlueMagentaProperty =
-        DependencyProperty.Register(nameof(HandleBlueMagenta), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata((PropertyChangedCallback)null));
+        DependencyProperty.Register(nameof(HandleBlueMagenta), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata(null));
 
     /// <summary>
     /// Values bind two-way by default, and any change regenerates the background bitmap and all
@@ -119,22 +119,22 @@ public class HueCircleControl : Control
         DependencyProperty.Register(nameof(ValueMagenta), typeof(double), typeof(HueCircleControl), new FrameworkPropertyMetadata(0d, FrameworkPropertyMetadataOptions.AffectsRender | FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnValueChanged));
 
     public static readonly DependencyProperty GeometryMagentaRedProperty =
-        DependencyProperty.Register(nameof(GeometryMagentaRed), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata((PropertyChangedCallback)null));
+        DependencyProperty.Register(nameof(GeometryMagentaRed), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata(null));
 
     public static readonly DependencyProperty GeometryRedYellowProperty =
-        DependencyProperty.Register(nameof(GeometryRedYellow), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata((PropertyChangedCallback)null));
+        DependencyProperty.Register(nameof(GeometryRedYellow), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata(null));
 
     public static readonly DependencyProperty GeometryYellowGreenProperty =
-        DependencyProperty.Register(nameof(GeometryYellowGreen), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata((PropertyChangedCallback)null));
+        DependencyProperty.Register(nameof(GeometryYellowGreen), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata(null));
 
     public static readonly DependencyProperty GeometryGreenCyanProperty =
-        DependencyProperty.Register(nameof(GeometryGreenCyan), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata((PropertyChangedCallback)null));
+        DependencyProperty.Register(nameof(GeometryGreenCyan), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata(null));
 
     public static readonly DependencyProperty GeometryCyanBlueProperty =
-        DependencyProperty.Register(nameof(GeometryCyanBlue), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata((PropertyChangedCallback)null));
+        DependencyProperty.Register(nameof(GeometryCyanBlue), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata(null));
 
     public static readonly DependencyProperty GeometryBlueMagentaProperty =
-        DependencyProperty.Register(nameof(GeometryBlueMagenta), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata((PropertyChangedCallback)null));
+        DependencyProperty.Register(nameof(GeometryBlueMagenta), typeof(Geometry), typeof(HueCircleControl), new PropertyMetadata(null));
 
     /// <summary>
     /// Blend between linear (0) and full smoothstep (1) interpolation of the curve between stops.

@@ -8,12 +8,12 @@ using Calretec.Core.Imaging.Helpers.Optimizer;
 namespace Calretec.Imaging.Controls;
 public class HueSaturationControl : Control
 {
-	public static readonly DependencyProperty IsDraggingProperty = DependencyProperty.Register(StringTable.Get(1699771157), typeof(bool), typeof(HueSaturationControl), new PropertyMetadata((object)false, IsDraggingChangedCallback));
+	public static readonly DependencyProperty IsDraggingProperty = DependencyProperty.Register(StringTable.Get(1699771157), typeof(bool), typeof(HueSaturationControl), new PropertyMetadata(false, IsDraggingChangedCallback));
 	public static readonly DependencyProperty BackgroundGeometryProperty = DependencyProperty.Register(StringTable.Get(1699771947), typeof(Geometry), typeof(HueSaturationControl), new PropertyMetadata((object)null));
-	public static readonly DependencyProperty SelectorTransformProperty = DependencyProperty.Register(StringTable.Get(1699771140), typeof(Transform), typeof(HueSaturationControl), new PropertyMetadata((object)null, SelectorTransformChangedCallback));
-	public static readonly DependencyProperty HueProperty = DependencyProperty.Register(StringTable.Get(1699771196), typeof(double), typeof(HueSaturationControl), new FrameworkPropertyMetadata((object)0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, HueChangedCallback));
-	public static readonly DependencyProperty SaturationProperty = DependencyProperty.Register(StringTable.Get(1699771170), typeof(double), typeof(HueSaturationControl), new FrameworkPropertyMetadata((object)0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, SaturationChangedCallback));
-	public static readonly DependencyProperty MaxSaturationProperty = DependencyProperty.Register(StringTable.Get(1699771089), typeof(double), typeof(HueSaturationControl), new PropertyMetadata((object)1.0, MaxSaturationChangedCallback));
+	public static readonly DependencyProperty SelectorTransformProperty = DependencyProperty.Register(StringTable.Get(1699771140), typeof(Transform), typeof(HueSaturationControl), new PropertyMetadata(null, SelectorTransformChangedCallback));
+	public static readonly DependencyProperty HueProperty = DependencyProperty.Register(StringTable.Get(1699771196), typeof(double), typeof(HueSaturationControl), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, HueChangedCallback));
+	public static readonly DependencyProperty SaturationProperty = DependencyProperty.Register(StringTable.Get(1699771170), typeof(double), typeof(HueSaturationControl), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, SaturationChangedCallback));
+	public static readonly DependencyProperty MaxSaturationProperty = DependencyProperty.Register(StringTable.Get(1699771089), typeof(double), typeof(HueSaturationControl), new PropertyMetadata(1.0, MaxSaturationChangedCallback));
 	private Grid _grid;
 	private WriteableBitmap _bitmap;
 	private Point _center;

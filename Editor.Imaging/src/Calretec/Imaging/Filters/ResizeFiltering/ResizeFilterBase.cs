@@ -31,7 +31,7 @@ public abstract partial class ResizeFilterBase
 		if (state.TargetWidth < 1 || state.TargetHeight < 1)
 		{
 			// Too small a target yields an empty bitmap with null pixels instead of throwing.
-			return new BitmapData((Float3[])null, 0, 0);
+			return new BitmapData(null, 0, 0);
 		}
 		state.SourcePixels = new Pixel[source.Pixels.Length];
 		for (int i = source.Pixels.Length - 1; i > -1; i--)
