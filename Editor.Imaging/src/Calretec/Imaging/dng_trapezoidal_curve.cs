@@ -27,8 +27,7 @@ public class dng_trapezoidal_curve : dng_1d_function
 
     public override double Evaluate(double x)
     {
-        double num = ((x < fA) ? 0d : ((x < fB) ? ((x - fA) * fSlopeAB) : ((x < fC) ? 1d : ((!(x < fD)) ? 0d : ((fD - x) * fSlopeCD)))));
-        double val = num;
+        double val = ((x < fA) ? 0d : ((x < fB) ? ((x - fA) * fSlopeAB) : ((x < fC) ? 1d : ((!(x < fD)) ? 0d : ((fD - x) * fSlopeCD)))));
         // The clamp keeps rounding in the ramps inside [0, 1].
         double result = ((val < 0) ? 0.0 : ((val > 1) ? 1.0 : val));
         if (!_invert)

@@ -290,7 +290,6 @@ namespace Calretec.Imaging.BitmapSources
             var writeableSource = this.Source as WriteableBitmap;
             var source = writeableSource != null ? writeableSource.BackBuffer : ((BufferedBitmap)this.Source).Buffer;
             var backBufferStride = writeableSource != null ? writeableSource.BackBufferStride : ((BufferedBitmap)this.Source).Stride;
-            var source2PixelHeight = this.Source.PixelHeight;
 
             tanHalfAngle = Math.Tan(_angleRadians / 2);
             sinAngle = Math.Sin(_angleRadians);
@@ -301,7 +300,7 @@ namespace Calretec.Imaging.BitmapSources
 
             var rowShearBuffer = new Calretec.Imaging.Memory.BitmapBuffer(shearedWidth, sourcePixelHeight, 4, 8);
 
-            for (row = 0; row < source2PixelHeight; row++)
+            for (row = 0; row < sourcePixelHeight; row++)
             {
                 // For negative angles, counting rows from the bottom keeps every shift
                 // non-negative.
