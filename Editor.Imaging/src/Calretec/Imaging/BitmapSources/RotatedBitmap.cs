@@ -36,10 +36,10 @@ namespace Calretec.Imaging.BitmapSources
                 // moves them to the origin. For example, rotating 100x50 by 90° about its centre
                 // gives bounds (25,-25,50,100).
                 var bounds = rotation.TransformBounds(new Rect(0, 0, source.PixelWidth, source.PixelHeight));
-                var int32 = bounds.AsInt32RectRoundOut();
+                var pixelBounds = bounds.AsInt32RectRoundOut();
 
-                _transformPixelWidth = int32.Width;
-                _transformPixelHeight = int32.Height;
+                _transformPixelWidth = pixelBounds.Width;
+                _transformPixelHeight = pixelBounds.Height;
 
                 minX = bounds.X;
                 minY = bounds.Y;
@@ -166,11 +166,11 @@ namespace Calretec.Imaging.BitmapSources
         /// <summary>
         /// The column form of the same shear, stepping by stride through a vertical line of pixels.
         /// </summary>
-        unsafe private void Shear(IntPtr source, int sourceStride, IntPtr source2, int source2Stride, int y1, int dy, double offset)
+        unsafe private void Shear(IntPtr source, int sourceStride, IntPtr destination, int destinationStride, int y1, int dy, double offset)
         {
             for (int y = 0; y < dy; y++)
             {
-                *(Pixel*)(source2 + y * source2Stride) = Pixel.Zero;
+                *(Pixel*)(destination + y * destinationStride) = Pixel.Zero;
             }
 
             var r = Pixel.Zero;
@@ -183,7 +183,7 @@ namespace Calretec.Imaging.BitmapSources
 
                 if (y + dy >= 0 && y + dy < this.PixelHeight)
                 {
-                    *(Pixel*)(source2 + (y + dy) * source2Stride) = qq;
+                    *(Pixel*)(destination + (y + dy) * destinationStride) = qq;
                 }
                 r = f1;
             }
@@ -204,9 +204,9 @@ namespace Calretec.Imaging.BitmapSources
             var sourceRight = sourceRect.X + sourceRect.Width;
             var sourceBottom = sourceRect.Y + sourceRect.Height;
 
-            var source2 = Source;
-            var width = source2.PixelWidth;
-            var height = source2.PixelHeight;
+            var sourceBitmap = Source;
+            var width = sourceBitmap.PixelWidth;
+            var height = sourceBitmap.PixelHeight;
 
             for (int y = sourceRect.Y, iy = 0; y < sourceBottom; y++, iy++)
             {
@@ -229,13 +229,13 @@ namespace Calretec.Imaging.BitmapSources
                     {
                         // Each pixel is taken as 4 bytes, so the source must be a 32-bit format;
                         // the stride handles row padding.
-                        var pointer = (Pixel*) (source + (int) Math.Floor(srcX)*4 + (int) Math.Floor(srcY)*sourceStride);
+                        var topLeft = (Pixel*) (source + (int) Math.Floor(srcX)*4 + (int) Math.Floor(srcY)*sourceStride);
                         // Ceiling is clamped to the last column and row, so on the right and
                         // bottom edges the four taps fold onto the edge pixels instead of reading
                         // past the buffer.
-                        var pointer2 = (Pixel*) (source + Math.Min((int) Math.Ceiling(srcX), width - 1)*4 + (int) Math.Floor(srcY)*sourceStride);
-                        var pointer3 = (Pixel*) (source + (int) Math.Floor(srcX)*4 + Math.Min((int) Math.Ceiling(srcY), height - 1)*sourceStride);
-                        var pointer4 = (Pixel*) (source + Math.Min((int) Math.Ceiling(srcX), width - 1)*4 + Math.Min((int) Math.Ceiling(srcY), height - 1)*sourceStride);
+                        var topRight = (Pixel*) (source + Math.Min((int) Math.Ceiling(srcX), width - 1)*4 + (int) Math.Floor(srcY)*sourceStride);
+                        var bottomLeft = (Pixel*) (source + (int) Math.Floor(srcX)*4 + Math.Min((int) Math.Ceiling(srcY), height - 1)*sourceStride);
+                        var bottomRight = (Pixel*) (source + Math.Min((int) Math.Ceiling(srcX), width - 1)*4 + Math.Min((int) Math.Ceiling(srcY), height - 1)*sourceStride);
 
                         // Truncation equals floor here because srcX and srcY are already known
                         // to be non-negative. For example, 3.25 gives a weight of 0.25 toward the
@@ -245,23 +245,23 @@ namespace Calretec.Imaging.BitmapSources
 
                         // Each channel is blended along x on the top and bottom rows, then along
                         // y; adding 0.5 before the byte cast rounds to the nearest value.
-                        var topR = (*pointer).R*(1d - fracX) + (*pointer2).R*fracX;
-                        var bottomR = (float) ((*pointer3).R*(1d - fracX) + (*pointer4).R*fracX);
+                        var topR = (*topLeft).R*(1d - fracX) + (*topRight).R*fracX;
+                        var bottomR = (float) ((*bottomLeft).R*(1d - fracX) + (*bottomRight).R*fracX);
                         var weightTopR = 1d - fracY;
                         var red = (float) (topR*weightTopR + bottomR*fracY);
 
-                        var topG = (*pointer).G*(1d - fracX) + (*pointer2).G*fracX;
-                        var bottomG = (float) ((*pointer3).G*(1d - fracX) + (*pointer4).G*fracX);
+                        var topG = (*topLeft).G*(1d - fracX) + (*topRight).G*fracX;
+                        var bottomG = (float) ((*bottomLeft).G*(1d - fracX) + (*bottomRight).G*fracX);
                         var weightTopG = 1d - fracY;
                         var green = (float) (topG*weightTopG + bottomG*fracY);
 
-                        var topB = (*pointer).B*(1d - fracX) + (*pointer2).B*fracX;
-                        var bottomB = (float) ((*pointer3).B*(1d - fracX) + (*pointer4).B*fracX);
+                        var topB = (*topLeft).B*(1d - fracX) + (*topRight).B*fracX;
+                        var bottomB = (float) ((*bottomLeft).B*(1d - fracX) + (*bottomRight).B*fracX);
                         var weightTopB = 1d - fracY;
                         var blue = (float) (topB*weightTopB + bottomB*fracY);
 
-                        var topA = (*pointer).A*(1d - fracX) + (*pointer2).A*fracX;
-                        var bottomA = (float) ((*pointer3).A*(1d - fracX) + (*pointer4).A*fracX);
+                        var topA = (*topLeft).A*(1d - fracX) + (*topRight).A*fracX;
+                        var bottomA = (float) ((*bottomLeft).A*(1d - fracX) + (*bottomRight).A*fracX);
                         var weightTopA = 1d - fracY;
                         var alpha = (float) (topA*weightTopA + bottomA*fracY);
 
