@@ -101,17 +101,17 @@ public class TiltShiftedBitmap2 : MaskedBitmapEx
         }
         var ippImage = new IppImage(Source, sourceRect, (int)Math.Ceiling(sigma));
         Int32Rect rect = new Int32Rect(0, 0, sourceRect.Width, sourceRect.Height);
-        Int32Rect rect2 = rect.Inflate(ippImage.BorderInMem);
+        Int32Rect borderedRect = rect.Inflate(ippImage.BorderInMem);
         // The exponent is applied to the Y channel only after the RGB to YUV conversion. The
         // pointer steps four floats so only channel 0 of each pixel is touched.
         if(!brightness.IsOne())
         {
-            SSE.RGBToYUV_Rgb128F((nint)ippImage, ippImage.Stride, rect2);
-            for(int i = 0; i < rect2.Height; i++)
+            SSE.RGBToYUV_Rgb128F((nint)ippImage, ippImage.Stride, borderedRect);
+            for(int i = 0; i < borderedRect.Height; i++)
             {
                 int x;
-                var ptr = (float*)ippImage.GetBuffer(rect2.X, rect2.Y + i);
-                for(x = 0; x < rect2.Width; x++)
+                var ptr = (float*)ippImage.GetBuffer(borderedRect.X, borderedRect.Y + i);
+                for(x = 0; x < borderedRect.Width; x++)
                 {
                     *ptr = (float)Math.Pow(*ptr, brightness);
                     ptr += 4;
@@ -130,11 +130,11 @@ public class TiltShiftedBitmap2 : MaskedBitmapEx
         for(int j = 0; j < rect.Height; j++)
         {
             int x;
-            var ptr2 = (float*)(buffer + j * stride);
+            var ptr = (float*)(buffer + j * stride);
             for(x = 0; x < rect.Width; x++)
             {
-                *ptr2 = (float)Math.Pow(((float)(*ptr2)).Saturate(), inverseBrightness);
-                ptr2 += 4;
+                *ptr = (float)Math.Pow(((float)(*ptr)).Saturate(), inverseBrightness);
+                ptr += 4;
             }
         }
         SSE.YUVToRGB_Rgb128F(buffer, stride, rect);

@@ -67,7 +67,7 @@ public class TiltShiftedBitmap3 : MaskedBitmapEx
         var ippImage = new IppImage(Source, sourceRect, border);
         var inMem = ippImage.BorderInMem;
         var rect = new Int32Rect(0, 0, sourceRect.Width, sourceRect.Height);
-        var rect2 = rect.Inflate(inMem);
+        var borderedRect = rect.Inflate(inMem);
         Int32Rect source = sourceRect.Inflate(inMem);
         nint maskBuffer = System.IntPtr.Zero;
         int maskStride = 0;
@@ -80,33 +80,33 @@ public class TiltShiftedBitmap3 : MaskedBitmapEx
             var maskOffset = inMem2.Left * 4 + inMem2.Top * maskStride;
             // Second image of the same shape. It first holds the lifted pixels and later receives
             // the blur output.
-            var ippImage2 = new IppImage(ippImage.Width, ippImage.Height, ippImage.Format, ippImage.BorderInMem);
+            var blurredImage = new IppImage(ippImage.Width, ippImage.Height, ippImage.Format, ippImage.BorderInMem);
             if(!bokehBrightness.IsOne())
             {
                 // The inflated rectangle is lifted, border included. All four
                 // channels, alpha included, are saturated and raised to bokehBrightness.
-                for(int i = rect2.Y; i < rect2.Y + rect2.Height; i++)
+                for(int i = borderedRect.Y; i < borderedRect.Y + borderedRect.Height; i++)
                 {
-                    var ptr = (float*)ippImage.GetBuffer(rect2.X, i);
-                    var ptr2 = (float*)ippImage2.GetBuffer(rect2.X, i);
-                    for(int j = 0; j < rect2.Width; j++)
+                    var ptr = (float*)ippImage.GetBuffer(borderedRect.X, i);
+                    var liftedPtr = (float*)blurredImage.GetBuffer(borderedRect.X, i);
+                    for(int j = 0; j < borderedRect.Width; j++)
                     {
-                        *ptr2++ = (float)Math.Pow(((float)(*ptr)).Saturate(), bokehBrightness);
+                        *liftedPtr++ = (float)Math.Pow(((float)(*ptr)).Saturate(), bokehBrightness);
                         ptr++;
-                        *ptr2++ = (float)Math.Pow(((float)(*ptr)).Saturate(), bokehBrightness);
+                        *liftedPtr++ = (float)Math.Pow(((float)(*ptr)).Saturate(), bokehBrightness);
                         ptr++;
-                        *ptr2++ = (float)Math.Pow(((float)(*ptr)).Saturate(), bokehBrightness);
+                        *liftedPtr++ = (float)Math.Pow(((float)(*ptr)).Saturate(), bokehBrightness);
                         ptr++;
-                        *ptr2++ = (float)Math.Pow(((float)(*ptr)).Saturate(), bokehBrightness);
+                        *liftedPtr++ = (float)Math.Pow(((float)(*ptr)).Saturate(), bokehBrightness);
                         ptr++;
                     }
                 }
                 // The lifted pixels are copied back into the first image, because the blur reads
                 // from that image and writes into the second.
-                IPP.Copy_32f_C4R((nint)ippImage2, ippImage2.Stride, (nint)ippImage, ippImage.Stride, rect2);
+                IPP.Copy_32f_C4R((nint)blurredImage, blurredImage.Stride, (nint)ippImage, ippImage.Stride, borderedRect);
             }
             // Blur radius passed here is ceil(sigma) + 1, which matches DesiredBorder.
-            IPP.LensBlur_32f_AC4MR(ippImage.Buffer, ippImage.Stride, (nint)ippImage2, ippImage2.Stride, maskBuffer + maskOffset, maskStride, rect2, radius + 1);
+            IPP.LensBlur_32f_AC4MR(ippImage.Buffer, ippImage.Stride, (nint)blurredImage, blurredImage.Stride, maskBuffer + maskOffset, maskStride, borderedRect, radius + 1);
             ippImage.Dispose();
             if(!bokehBrightness.IsOne())
             {
@@ -115,26 +115,26 @@ public class TiltShiftedBitmap3 : MaskedBitmapEx
                 var inverseBrightness = 1f / bokehBrightness;
                 for(int k = 0; k < rect.Height; k++)
                 {
-                    var ptr3 = (float*)ippImage2.GetBuffer(0, k);
-                    var ptr4 = (float*)(buffer + k * stride);
+                    var blurredPtr = (float*)blurredImage.GetBuffer(0, k);
+                    var destinationPtr = (float*)(buffer + k * stride);
                     for(int l = 0; l < rect.Width; l++)
                     {
-                        *ptr4++ = (float)Math.Pow(((float)(*ptr3)).Saturate(), inverseBrightness);
-                        ptr3++;
-                        *ptr4++ = (float)Math.Pow(((float)(*ptr3)).Saturate(), inverseBrightness);
-                        ptr3++;
-                        *ptr4++ = (float)Math.Pow(((float)(*ptr3)).Saturate(), inverseBrightness);
-                        ptr3++;
-                        *ptr4++ = (float)Math.Pow(((float)(*ptr3)).Saturate(), inverseBrightness);
-                        ptr3++;
+                        *destinationPtr++ = (float)Math.Pow(((float)(*blurredPtr)).Saturate(), inverseBrightness);
+                        blurredPtr++;
+                        *destinationPtr++ = (float)Math.Pow(((float)(*blurredPtr)).Saturate(), inverseBrightness);
+                        blurredPtr++;
+                        *destinationPtr++ = (float)Math.Pow(((float)(*blurredPtr)).Saturate(), inverseBrightness);
+                        blurredPtr++;
+                        *destinationPtr++ = (float)Math.Pow(((float)(*blurredPtr)).Saturate(), inverseBrightness);
+                        blurredPtr++;
                     }
                 }
             }
             else
             {
-                IPP.Copy_32f_C4R((nint)ippImage2, ippImage2.Stride, buffer, stride, rect);
+                IPP.Copy_32f_C4R((nint)blurredImage, blurredImage.Stride, buffer, stride, rect);
             }
-            ippImage2.Dispose();
+            blurredImage.Dispose();
             return;
         }
         // Without a mask the bordered source is copied out unblurred.
