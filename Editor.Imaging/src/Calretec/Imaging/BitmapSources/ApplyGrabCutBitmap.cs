@@ -140,79 +140,79 @@ public class ApplyGrabCutBitmap : ChainedBitmap
             // The border keeps the filter window inside valid data at the tile edge; twice the
             // radius is used.
             int borderSize = Math.Max(_radius * 2, _minBorderSize);
-            IppImage image0 = new IppImage(Source, sourceRect, borderSize);
-            IPP.Convert(image0, image0.Stride, image0.Format, buffer, stride, IPP.GetIppFormat(Format), roi, image0.IsRGB != Format.IsRGB());
+            IppImage sourceImage = new IppImage(Source, sourceRect, borderSize);
+            IPP.Convert(sourceImage, sourceImage.Stride, sourceImage.Format, buffer, stride, IPP.GetIppFormat(Format), roi, sourceImage.IsRGB != Format.IsRGB());
 
-            Int32Rect roi2 = roi.Inflate(image0.BorderInMem);
-            IppImage image2 = new IppImage(image0.Width, image0.Height, IppFormat.ippFormat_8u_C1, image0.BorderInMem, true);
+            Int32Rect borderedRoi = roi.Inflate(sourceImage.BorderInMem);
+            IppImage maskImage = new IppImage(sourceImage.Width, sourceImage.Height, IppFormat.ippFormat_8u_C1, sourceImage.BorderInMem, true);
             // The mask is copied with the same border, so it lines up with the inflated guide
             // image.
-            _cache.Copy(new Int32Size(PixelWidth, PixelHeight), sourceRect.Inflate(image0.BorderInMem), image2.GetBuffer(-image0.BorderInMem.Left, -image0.BorderInMem.Top), image2.Stride, borderWidth);
+            _cache.Copy(new Int32Size(PixelWidth, PixelHeight), sourceRect.Inflate(sourceImage.BorderInMem), maskImage.GetBuffer(-sourceImage.BorderInMem.Left, -sourceImage.BorderInMem.Top), maskImage.Stride, borderWidth);
             if (_is16bit)
             {
-                IppImage image3 = new IppImage(image0.Width, image0.Height, IppFormat.ippFormat_32f_C3, image0.BorderInMem, true);
-                IPP.Convert(image0, image0.Stride, image0.Format, image3, image3.Stride, image3.Format, roi2, !image0.IsRGB);
-                image0.Dispose();
-                IppImage image4 = new IppImage(image0.Width, image0.Height, IppFormat.ippFormat_32f_C1, image0.BorderInMem, true);
-                IPP.Scale_8u32f_C1R(image2, image2.Stride, image4, image4.Stride, roi2, 0f, 1f);
-                image2.Dispose();
+                IppImage guideImage = new IppImage(sourceImage.Width, sourceImage.Height, IppFormat.ippFormat_32f_C3, sourceImage.BorderInMem, true);
+                IPP.Convert(sourceImage, sourceImage.Stride, sourceImage.Format, guideImage, guideImage.Stride, guideImage.Format, borderedRoi, !sourceImage.IsRGB);
+                sourceImage.Dispose();
+                IppImage floatMask = new IppImage(sourceImage.Width, sourceImage.Height, IppFormat.ippFormat_32f_C1, sourceImage.BorderInMem, true);
+                IPP.Scale_8u32f_C1R(maskImage, maskImage.Stride, floatMask, floatMask.Stride, borderedRoi, 0f, 1f);
+                maskImage.Dispose();
                 // The epsilon passed to the filter is squared, so 0.01 becomes a regularisation of
                 // 0.0001.
-                CV.GuidedFilter_32f_C3C1R(image3, image3.Stride, image4, image4.Stride, image4, image4.Stride, roi2, _radius, (double)_epsilon * (double)_epsilon);
-                image3.Dispose();
+                CV.GuidedFilter_32f_C3C1R(guideImage, guideImage.Stride, floatMask, floatMask.Stride, floatMask, floatMask.Stride, borderedRoi, _radius, (double)_epsilon * (double)_epsilon);
+                guideImage.Dispose();
 
                 if (edgeContrastCache != null)
                 {
                     // The curve runs only over the inner region, not the border.
-                    SSE.Curve_32f_C1IR(image4, image4.Stride, roi, edgeContrastCache.Table, edgeContrastCache.Count);
+                    SSE.Curve_32f_C1IR(floatMask, floatMask.Stride, roi, edgeContrastCache.Table, edgeContrastCache.Count);
                 }
 
                 if (Format == PixelFormats.Bgra32)
                 {
                     // The byte offsets 3, 6 and 12 select the alpha channel of 8-bit, 16-bit and
                     // float RGBA pixels.
-                    IPP.Scale_32f8u_C1C4R(image4, image4.Stride, (nint)((byte*)buffer + 3), stride, roi);
+                    IPP.Scale_32f8u_C1C4R(floatMask, floatMask.Stride, (nint)((byte*)buffer + 3), stride, roi);
                 }
                 else if (Format == PixelFormats.Rgba64)
                 {
-                    IPP.Scale_32f16u_C1C4R(image4, image4.Stride, (nint)((byte*)buffer + 6), stride, roi);
+                    IPP.Scale_32f16u_C1C4R(floatMask, floatMask.Stride, (nint)((byte*)buffer + 6), stride, roi);
                 }
                 else
                 {
-                    IPP.Copy_32f_C1C4R(image4, image4.Stride, (nint)((byte*)buffer + 12), stride, roi);
+                    IPP.Copy_32f_C1C4R(floatMask, floatMask.Stride, (nint)((byte*)buffer + 12), stride, roi);
                 }
-                image4.Dispose();
+                floatMask.Dispose();
             }
             else
             {
-                IppImage image3;
+                IppImage guideImage;
                 // An 8-bit three-channel guide is reused in place, with channels swapped to RGB
                 // order if needed; other formats are converted into a new image.
-                if (image0.Format == IppFormat.ippFormat_8u_C3)
+                if (sourceImage.Format == IppFormat.ippFormat_8u_C3)
                 {
-                    image3 = image0;
-                    if (!image0.IsRGB)
+                    guideImage = sourceImage;
+                    if (!sourceImage.IsRGB)
                     {
-                        IPP.SwapChannels_8u_C3IR(image3, image3.Stride, roi2, [ 2, 1, 0 ]);
+                        IPP.SwapChannels_8u_C3IR(guideImage, guideImage.Stride, borderedRoi, [ 2, 1, 0 ]);
                     }
                 }
                 else
                 {
-                    image3 = new IppImage(image0.Width, image0.Height, IppFormat.ippFormat_8u_C3, image0.BorderInMem, true);
-                    IPP.Convert(image0, image0.Stride, image0.Format, image3, image3.Stride, image3.Format, roi2, !image0.IsRGB);
-                    image0.Dispose();
+                    guideImage = new IppImage(sourceImage.Width, sourceImage.Height, IppFormat.ippFormat_8u_C3, sourceImage.BorderInMem, true);
+                    IPP.Convert(sourceImage, sourceImage.Stride, sourceImage.Format, guideImage, guideImage.Stride, guideImage.Format, borderedRoi, !sourceImage.IsRGB);
+                    sourceImage.Dispose();
                 }
 
-                CV.GuidedFilter_8u_C3C1R(image3, image3.Stride, image2, image2.Stride, image2, image2.Stride, roi2, _radius, (double)_epsilon * (double)_epsilon);
-                image3.Dispose();
+                CV.GuidedFilter_8u_C3C1R(guideImage, guideImage.Stride, maskImage, maskImage.Stride, maskImage, maskImage.Stride, borderedRoi, _radius, (double)_epsilon * (double)_epsilon);
+                guideImage.Dispose();
 
                 if (_edgeContrast != null)
                 {
                     // The table remaps every mask byte, border included, in place.
-                    for (int j = 0; j < image2.Height; j++)
+                    for (int j = 0; j < maskImage.Height; j++)
                     {
-                        byte* small = (byte*)image2.GetBuffer(0, j);
-                        for (int i = 0; i < image2.Width; i++)
+                        byte* small = (byte*)maskImage.GetBuffer(0, j);
+                        for (int i = 0; i < maskImage.Width; i++)
                         {
                             *small = _edgeContrast[*small];
                             small++;
@@ -222,18 +222,18 @@ public class ApplyGrabCutBitmap : ChainedBitmap
 
                 if (Format == PixelFormats.Bgra32)
                 {
-                    IPP.Copy_8u_C1C4R(image2, image2.Stride, (nint)((byte*)buffer + 3), stride, roi);
+                    IPP.Copy_8u_C1C4R(maskImage, maskImage.Stride, (nint)((byte*)buffer + 3), stride, roi);
                 }
                 else if (Format == PixelFormats.Rgba64)
                 {
-                    IPP.Scale_8u16u_C1C4R(image2, image2.Stride, (nint)((byte*)buffer + 6), stride, roi);
+                    IPP.Scale_8u16u_C1C4R(maskImage, maskImage.Stride, (nint)((byte*)buffer + 6), stride, roi);
                 }
                 else
                 {
-                    IPP.Scale_8u32f_C1C4R(image2, image2.Stride, (nint)((byte*)buffer + 12), stride, roi);
+                    IPP.Scale_8u32f_C1C4R(maskImage, maskImage.Stride, (nint)((byte*)buffer + 12), stride, roi);
                 }
 
-                image2.Dispose();
+                maskImage.Dispose();
             }
             return;
         }

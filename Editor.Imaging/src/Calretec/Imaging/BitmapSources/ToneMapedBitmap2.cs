@@ -42,36 +42,36 @@ public class ToneMapedBitmap2 : ChainedBitmap
         // null, alpha is left unchanged even if its table is set.
         if(redTable != null || greenTable != null || blueTable != null)
         {
-            var ippImage = new IppImage(sourceRect.Width, sourceRect.Height, IppFormat.ippFormat_32f_C1);
-            var ippImage2 = new IppImage(sourceRect.Width, sourceRect.Height, IppFormat.ippFormat_32f_C1);
-            var ippImage3 = new IppImage(sourceRect.Width, sourceRect.Height, IppFormat.ippFormat_32f_C1);
-            var ippImage4 = new IppImage(sourceRect.Width, sourceRect.Height, IppFormat.ippFormat_32f_C1);
+            var redPlane = new IppImage(sourceRect.Width, sourceRect.Height, IppFormat.ippFormat_32f_C1);
+            var greenPlane = new IppImage(sourceRect.Width, sourceRect.Height, IppFormat.ippFormat_32f_C1);
+            var bluePlane = new IppImage(sourceRect.Width, sourceRect.Height, IppFormat.ippFormat_32f_C1);
+            var alphaPlane = new IppImage(sourceRect.Width, sourceRect.Height, IppFormat.ippFormat_32f_C1);
             // The interleaved pixels are split into four single-channel planes so each curve can
             // run on one plane.
-            IPP.Copy_32f_C4P4R(buffer, stride, [(nint)ippImage, (nint)ippImage2, (nint)ippImage3, (nint)ippImage4], ippImage.Stride, rect);
+            IPP.Copy_32f_C4P4R(buffer, stride, [(nint)redPlane, (nint)greenPlane, (nint)bluePlane, (nint)alphaPlane], redPlane.Stride, rect);
             if(redTable != null)
             {
-                SSE.Curve_32f_C1IR((nint)ippImage, ippImage.Stride, rect, redTable.Table, redTable.Count);
+                SSE.Curve_32f_C1IR((nint)redPlane, redPlane.Stride, rect, redTable.Table, redTable.Count);
             }
             if(greenTable != null)
             {
-                SSE.Curve_32f_C1IR((nint)ippImage2, ippImage2.Stride, rect, greenTable.Table, greenTable.Count);
+                SSE.Curve_32f_C1IR((nint)greenPlane, greenPlane.Stride, rect, greenTable.Table, greenTable.Count);
             }
             if(blueTable != null)
             {
-                SSE.Curve_32f_C1IR((nint)ippImage3, ippImage3.Stride, rect, blueTable.Table, blueTable.Count);
+                SSE.Curve_32f_C1IR((nint)bluePlane, bluePlane.Stride, rect, blueTable.Table, blueTable.Count);
             }
             if(alphaTable != null)
             {
-                SSE.Curve_32f_C1IR((nint)ippImage4, ippImage4.Stride, rect, alphaTable.Table, alphaTable.Count);
+                SSE.Curve_32f_C1IR((nint)alphaPlane, alphaPlane.Stride, rect, alphaTable.Table, alphaTable.Count);
             }
             // The planes are interleaved back into the caller's buffer before the temporary images
             // are freed.
-            IPP.Copy_32f_P4C4R([(nint)ippImage, (nint)ippImage2, (nint)ippImage3, (nint)ippImage4], ippImage.Stride, buffer, stride, rect);
-            ippImage.Dispose();
-            ippImage2.Dispose();
-            ippImage3.Dispose();
-            ippImage4.Dispose();
+            IPP.Copy_32f_P4C4R([(nint)redPlane, (nint)greenPlane, (nint)bluePlane, (nint)alphaPlane], redPlane.Stride, buffer, stride, rect);
+            redPlane.Dispose();
+            greenPlane.Dispose();
+            bluePlane.Dispose();
+            alphaPlane.Dispose();
         }
     }
 
