@@ -52,9 +52,9 @@ namespace Calretec.Imaging.BitmapSources
                                 keys.Add(de.Key);
                             }
                         }
-                        foreach (object obj2 in keys)
+                        foreach (object key in keys)
                         {
-                            _cache.Remove(obj2);
+                            _cache.Remove(key);
                         }
                     }
                     if (_cache.Count == MAX_CACHE_SIZE)

@@ -93,7 +93,7 @@ namespace Calretec.Imaging.BitmapSources
 
             base.CopyPixelsCore(intersectRect, tempMemory1.DangerousGetHandle() + 0 * 4, inSize, inSizeX);
 
-            var ptr1 = new MemoryBitmap(intersectRect.Width, intersectRect.Height, 96, 96, PixelFormats.Gray32Float, null, 4);
+            var grayPlane = new MemoryBitmap(intersectRect.Width, intersectRect.Height, 96, 96, PixelFormats.Gray32Float, null, 4);
 
             var luma = new float4(0.28804f, 0.711874f, 0.000086f, 0);
 
@@ -103,7 +103,7 @@ namespace Calretec.Imaging.BitmapSources
             {
                 for (int j = 0; j < intersectRect.Height; j++)
                 {
-                    float* dp = (float*)(ptr1.Buffer + (j * ptr1.Stride));
+                    float* dp = (float*)(grayPlane.Buffer + (j * grayPlane.Stride));
                     float* rp = (float*)(tempMemory1.DangerousGetHandle() + (j * inSizeX));
                     for (int i = 0; i < intersectRect.Width; i ++)
                     {
@@ -112,11 +112,11 @@ namespace Calretec.Imaging.BitmapSources
                     }
                 }
 
-                Deconv32f(ptr1, 0.001f);
+                Deconv32f(grayPlane, 0.001f);
 
                 for (int j = 0; j < intersectRect.Height; j++)
                 {
-                    float* dp = (float*)(ptr1.Buffer + (j * ptr1.Stride));
+                    float* dp = (float*)(grayPlane.Buffer + (j * grayPlane.Stride));
                     float* rp = (float*)(tempMemory1.DangerousGetHandle() + (j * inSizeX));
                     for (int i = 0; i < intersectRect.Width; i ++)
                     {

@@ -98,14 +98,14 @@ public class FramedBitmap3 : ChainedBitmap
         }
         else
         {
-            var rect2 = sourceRect;
+            var clippedRect = sourceRect;
 
-            rect2 = rect2.Intersect(new Int32Rect(0, 0, Source.PixelWidth, Source.PixelHeight), out var x1, out var y1, out var w2, out var h2);
+            clippedRect = clippedRect.Intersect(new Int32Rect(0, 0, Source.PixelWidth, Source.PixelHeight), out var x1, out var y1, out var w2, out var h2);
             var offset = y1 * stride + x1 * 16;
 
-            if (rect2.Area() > 0)
+            if (clippedRect.Area() > 0)
             {
-                base.CopyPixelsCore(rect2, buffer + offset, bufferSize, stride);
+                base.CopyPixelsCore(clippedRect, buffer + offset, bufferSize, stride);
             }
         }
 

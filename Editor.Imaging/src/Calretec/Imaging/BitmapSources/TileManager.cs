@@ -215,11 +215,11 @@ public partial class TileManager
     /// </summary>
     public Int32Rect GetTileRect(int tileLevel, int tx, int ty, bool withOverlap, bool clipToBounds = true)
     {
-        Int32Size val = ImageSizeAtLevel(tileLevel);
+        Int32Size levelSize = ImageSizeAtLevel(tileLevel);
         _ = 1.0 / ScaleAtLevel(tileLevel);
         Int32Rect result = new(tx * TileWidth, ty * TileHeight, TileWidth, TileHeight);
-        result.Width = Math.Min(result.Width, val.Width - result.X);
-        result.Height = Math.Min(result.Height, val.Height - result.Y);
+        result.Width = Math.Min(result.Width, levelSize.Width - result.X);
+        result.Height = Math.Min(result.Height, levelSize.Height - result.Y);
         if (withOverlap)
         {
             result = result.Inflate(TileOverlapX, TileOverlapY, TileOverlapX, TileOverlapY);
@@ -232,8 +232,8 @@ public partial class TileManager
                 result.Height -= clippedY - result.Y;
                 result.X = clippedX;
                 result.Y = clippedY;
-                result.Width = Math.Min(result.Width, val.Width - result.X);
-                result.Height = Math.Min(result.Height, val.Height - result.Y);
+                result.Width = Math.Min(result.Width, levelSize.Width - result.X);
+                result.Height = Math.Min(result.Height, levelSize.Height - result.Y);
             }
         }
         return result;
@@ -245,22 +245,22 @@ public partial class TileManager
     /// </summary>
     public Int32Rect GetTileRect(int tileLevel, int tx, int ty, Int32Thickness desiredBorderSize, out Int32Thickness actualBorderSize, bool clipToBounds = true)
     {
-        Int32Size val = ImageSizeAtLevel(tileLevel);
+        Int32Size levelSize = ImageSizeAtLevel(tileLevel);
         _ = 1.0 / ScaleAtLevel(tileLevel);
-        Int32Rect result = new(tx * TileWidth, ty * TileHeight, TileWidth, TileHeight);
-        result.Width = Math.Min(result.Width, val.Width - result.X);
-        result.Height = Math.Min(result.Height, val.Height - result.Y);
-        Int32Rect result2;
+        Int32Rect tileRect = new(tx * TileWidth, ty * TileHeight, TileWidth, TileHeight);
+        tileRect.Width = Math.Min(tileRect.Width, levelSize.Width - tileRect.X);
+        tileRect.Height = Math.Min(tileRect.Height, levelSize.Height - tileRect.Y);
+        Int32Rect result;
         if (clipToBounds)
         {
-            result2 = result.SafeInflate(desiredBorderSize, val.AsRect(), out actualBorderSize);
+            result = tileRect.SafeInflate(desiredBorderSize, levelSize.AsRect(), out actualBorderSize);
         }
         else
         {
-            result2 = result.Inflate(desiredBorderSize);
+            result = tileRect.Inflate(desiredBorderSize);
             actualBorderSize = desiredBorderSize;
         }
-        return result2;
+        return result;
     }
 
     /// <summary>
