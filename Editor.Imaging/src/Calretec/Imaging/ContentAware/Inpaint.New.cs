@@ -27,27 +27,27 @@ namespace Calretec.Imaging.ContentAware
 			{
 				EventHandler eventHandler = this.progressHandler;
 
-				EventHandler eventHandler2;
+				EventHandler comparand;
 				do
 				{
-					eventHandler2 = eventHandler;
-					EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<EventHandler>(ref this.progressHandler, value2, eventHandler2);
+					comparand = eventHandler;
+					EventHandler updated = (EventHandler)Delegate.Combine(comparand, value);
+					eventHandler = Interlocked.CompareExchange<EventHandler>(ref this.progressHandler, updated, comparand);
 				}
-				while ((object)eventHandler != eventHandler2);
+				while ((object)eventHandler != comparand);
 			}
 			remove
 			{
 				EventHandler eventHandler = this.progressHandler;
 
-				EventHandler eventHandler2;
+				EventHandler comparand;
 				do
 				{
-					eventHandler2 = eventHandler;
-					EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<EventHandler>(ref this.progressHandler, value2, eventHandler2);
+					comparand = eventHandler;
+					EventHandler updated = (EventHandler)Delegate.Remove(comparand, value);
+					eventHandler = Interlocked.CompareExchange<EventHandler>(ref this.progressHandler, updated, comparand);
 				}
-				while ((object)eventHandler != eventHandler2);
+				while ((object)eventHandler != comparand);
 			}
 		}
 

@@ -92,10 +92,10 @@ namespace Calretec.Imaging.ContentAware
 			for (int i = 0; i < base.PixelHeight; i++)
 			{
 				uint* ptr = (uint*)(this.Buffer + i * this.Stride);
-				byte* ptr2 = (byte*)(mask.BackBuffer + i * mask.BackBufferStride);
+				byte* maskPtr = (byte*)(mask.BackBuffer + i * mask.BackBufferStride);
 				for (int j = 0; j < base.PixelWidth; j++)
 				{
-					if (*(ptr2++) > 127)
+					if (*(maskPtr++) > 127)
 					{
 						*(ptr++) = 4278255360u;
 						continue;
@@ -237,8 +237,8 @@ namespace Calretec.Imaging.ContentAware
 		{
 			MaskedImageNew result = new MaskedImageNew(base.PixelWidth / 2, base.PixelHeight / 2, this.padding, this.borderColor);
 			Int32Size size = this.Size;
-			Int32Size size2 = result.Size;
-			SSE.ImageDownscaleMasked4x4_Bgra32(this.Buffer, this.Stride, ref size, result.Buffer, result.Stride, ref size2);
+			Int32Size resultSize = result.Size;
+			SSE.ImageDownscaleMasked4x4_Bgra32(this.Buffer, this.Stride, ref size, result.Buffer, result.Stride, ref resultSize);
 			return result;
 		}
 
@@ -246,8 +246,8 @@ namespace Calretec.Imaging.ContentAware
 		{
 			MaskedImageNew result = new MaskedImageNew(destWidth, destHeight, this.padding, this.borderColor);
 			Int32Size size = this.Size;
-			Int32Size size2 = result.Size;
-			SSE.ImageResize_Bgra32(this.Buffer, this.Stride, ref size, result.Buffer, result.Stride, ref size2);
+			Int32Size resultSize = result.Size;
+			SSE.ImageResize_Bgra32(this.Buffer, this.Stride, ref size, result.Buffer, result.Stride, ref resultSize);
 			return result;
 		}
 	}
