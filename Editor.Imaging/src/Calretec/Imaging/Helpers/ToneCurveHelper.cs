@@ -18,9 +18,9 @@ public class ToneCurveHelper
 	{
 		lock (cacheLock)
 		{
-			if (cache.TryGetValue(cacheID, out var value2))
+			if (cache.TryGetValue(cacheID, out var table))
 			{
-				return value2;
+				return table;
 			}
 			return null;
 		}
@@ -150,13 +150,13 @@ public class ToneCurveHelper
 	public Array GetExposureTable(double exposure, int count, Type destinationType)
 	{
 		List<Point> list = new List<Point>();
-		Point point = new Point(0.0, 0.0);
-		Point point2 = new Point(1.0, 1.0);
+		Point start = new Point(0.0, 0.0);
+		Point end = new Point(1.0, 1.0);
 		// Zero exposure leaves a two-point identity line, so the table maps every input to itself.
 		if (exposure == 0.0)
 		{
-			list.Add(point);
-			list.Add(point2);
+			list.Add(start);
+			list.Add(end);
 		}
 		else
 		{
@@ -168,13 +168,13 @@ public class ToneCurveHelper
 			{
 				// For darkening, the single control point sits on x = 0.95 at the height where the
 				// slope line crosses it. With exposure -1 the point is (0.95, 0.475).
-				IntersectLines(point, new Point(1.0, slope), new Point(dy, 0.0), new Point(dy, 1.0), out var _, out var newValue);
-				Point h = new Point(dy, newValue);
+				IntersectLines(start, new Point(1.0, slope), new Point(dy, 0.0), new Point(dy, 1.0), out var _, out var beta);
+				Point h = new Point(dy, beta);
 				for (int i = 0; i <= 256; i++)
 				{
 					// The loop runs to i = 256, so the last t is 256/255 and samples just past the
 					// curve end before (1,1) is appended.
-					Point item = CubicBezier(i / 255.0, point, point2, h, h);
+					Point item = CubicBezier(i / 255.0, start, end, h, h);
 					list.Add(item);
 				}
 				list.Add(new Point(1.0, 1.0));
@@ -183,12 +183,12 @@ public class ToneCurveHelper
 			{
 				// For brightening, the control point sits on y = 0.95 where the slope line crosses
 				// it. With exposure +1 the point is (0.475, 0.95).
-				IntersectLines(point, new Point(1.0, slope), new Point(0.0, dy), new Point(1.0, dy), out var _, out var newValue2);
-				Point h2 = new Point(newValue2, dy);
+				IntersectLines(start, new Point(1.0, slope), new Point(0.0, dy), new Point(1.0, dy), out var _, out var beta);
+				Point h2 = new Point(beta, dy);
 				for (int j = 0; j <= 256; j++)
 				{
-					Point item2 = CubicBezier(j / 255.0, point, point2, h2, h2);
-					list.Add(item2);
+					Point item = CubicBezier(j / 255.0, start, end, h2, h2);
+					list.Add(item);
 				}
 				list.Add(new Point(1.0, 1.0));
 			}
@@ -201,14 +201,14 @@ public class ToneCurveHelper
 		List<Point> list = new List<Point>();
 		// Shadow is doubled before the power, so shadow 0.5 gives a slope of 2.
 		float slope = (float)Math.Pow(2.0, shadow * 2.0);
-		Point point = new Point(0.0, 0.0);
-		Point point2 = new Point(1.0, 1.0);
-		// No crossing is found when the slope is 1 or below, and newValue then stays 0.
-		IntersectLines(point, new Point(1.0, slope), new Point(0.0, 1.0), new Point(1.0, 1.0), out var _, out var newValue);
-		Point point3 = new Point(newValue, 1.0);
+		Point start = new Point(0.0, 0.0);
+		Point end = new Point(1.0, 1.0);
+		// No crossing is found when the slope is 1 or below, and beta then stays 0.
+		IntersectLines(start, new Point(1.0, slope), new Point(0.0, 1.0), new Point(1.0, 1.0), out var _, out var beta);
+		Point control = new Point(beta, 1.0);
 		for (int i = 0; i < 255; i++)
 		{
-			Point item = CubicBezier(i / 255.0, point, point2, point + (point3 - point) * 0.5, point);
+			Point item = CubicBezier(i / 255.0, start, end, start + (control - start) * 0.5, start);
 			list.Add(item);
 		}
 		list.Add(new Point(1.0, 1.0));
@@ -260,7 +260,7 @@ public class ToneCurveHelper
 	{
 		List<Point> list = new List<Point>();
 		Point a = new Point(0.0, 0.0);
-		Point point = new Point(1.0, 1.0);
+		Point end = new Point(1.0, 1.0);
 		Point h = new Point(0.0, 0.0);
 		// Positive intensity lifts the control point up the Y axis and negative intensity moves it
 		// along X, by a quarter per unit.
@@ -268,11 +268,11 @@ public class ToneCurveHelper
 		for (int i = 0; i < 255; i++)
 		{
 			double x = i / 255.0;
-			Point point2 = QuadraticBezier(x, a, point, b);
+			Point curvePoint = QuadraticBezier(x, a, end, b);
 			double t = x.Smoothstep(0.0, 0.2);
-			point2.X = point2.X.Lerp(x, t);
-			point2.Y = point2.Y.Lerp(x, t);
-			list.Add(point2);
+			curvePoint.X = curvePoint.X.Lerp(x, t);
+			curvePoint.Y = curvePoint.Y.Lerp(x, t);
+			list.Add(curvePoint);
 		}
 		list.Add(new Point(1.0, 1.0));
 		return GetTable(list, count);
@@ -352,10 +352,10 @@ public class ToneCurveHelper
 				// A vertical line at x is crossed with the current segment, and beta gives the
 				// fraction along it. Vertical or zero-length segments make no crossing and leave
 				// the entry 0.
-				if (IntersectLines(new Point(x, 0.0), new Point(x, 1.0), points[segment], points[segment + 1], out var _, out var newValue))
+				if (IntersectLines(new Point(x, 0.0), new Point(x, 1.0), points[segment], points[segment + 1], out var _, out var beta))
 				{
-					Point point3 = points[segment] + (points[segment + 1] - points[segment]) * newValue;
-					table[i] = (float)point3.Y;
+					Point crossing = points[segment] + (points[segment + 1] - points[segment]) * beta;
+					table[i] = (float)crossing.Y;
 				}
 			}
 			return table;
@@ -370,10 +370,10 @@ public class ToneCurveHelper
 				{
 					segment++;
 				}
-				if (IntersectLines(new Point(x, 0.0), new Point(x, 1.0), points[segment], points[segment + 1], out var _, out var newValue2))
+				if (IntersectLines(new Point(x, 0.0), new Point(x, 1.0), points[segment], points[segment + 1], out var _, out var beta))
 				{
-					Point point = points[segment] + (points[segment + 1] - points[segment]) * newValue2;
-					table[j] = (ushort)(point.Y * 65535.0 + 0.5);
+					Point crossing = points[segment] + (points[segment + 1] - points[segment]) * beta;
+					table[j] = (ushort)(crossing.Y * 65535.0 + 0.5);
 				}
 			}
 			return table;
@@ -388,10 +388,10 @@ public class ToneCurveHelper
 				{
 					segment++;
 				}
-				if (IntersectLines(new Point(x, 0.0), new Point(x, 1.0), points[segment], points[segment + 1], out var _, out var newValue3))
+				if (IntersectLines(new Point(x, 0.0), new Point(x, 1.0), points[segment], points[segment + 1], out var _, out var beta))
 				{
-					Point point2 = points[segment] + (points[segment + 1] - points[segment]) * newValue3;
-					table[k] = (byte)(point2.Y * 255.0 + 0.5);
+					Point crossing = points[segment] + (points[segment + 1] - points[segment]) * beta;
+					table[k] = (byte)(crossing.Y * 255.0 + 0.5);
 				}
 			}
 			return table;
