@@ -602,7 +602,7 @@ namespace Calretec.Imaging
         /// <param name="rect"></param>
         /// <param name="value"></param>
         /// <param name="combineMode"></param>
-        public Int32Rect FillRectangle(Rect rect2, int value, AdjustmentsMaskCombineMode combineMode)
+        public Int32Rect FillRectangle(Rect rect, int value, AdjustmentsMaskCombineMode combineMode)
         {
             // The shape is rendered white on a black canvas the size of the mask, so inside pixels
             // read as 255 and outside pixels as 0.
@@ -613,12 +613,12 @@ namespace Calretec.Imaging
                 Height = PixelHeight,
             };
             var path = new Rectangle() {
-                Width = rect2.Width,
-                Height = rect2.Height,
+                Width = rect.Width,
+                Height = rect.Height,
                 Fill = Brushes.White,
             };
-            Canvas.SetLeft(path, rect2.X);
-            Canvas.SetTop(path, rect2.Y);
+            Canvas.SetLeft(path, rect.X);
+            Canvas.SetTop(path, rect.Y);
             canvas.Children.Add(path);
             canvas.Measure(new Size(PixelWidth, PixelHeight));
             canvas.Arrange(new Rect(0, 0, PixelWidth, PixelHeight));
@@ -626,7 +626,7 @@ namespace Calretec.Imaging
 
             // New rewrites the whole mask so that the area outside the shape becomes black (0);
             // the other modes only touch the shape's bounding box.
-            var dirtyRect = combineMode == AdjustmentsMaskCombineMode.New ? new Int32Rect(0, 0, PixelWidth, PixelHeight) : rect2.AsInt32Rect();
+            var dirtyRect = combineMode == AdjustmentsMaskCombineMode.New ? new Int32Rect(0, 0, PixelWidth, PixelHeight) : rect.AsInt32Rect();
             SelectInternal(rtb, dirtyRect, combineMode);
             return dirtyRect;
         }

@@ -257,9 +257,9 @@ public class dng_xy_coord : IFormattable
         // and scales by 0.8333 to about (0.5833, 0.4167).
         if (dng_xy_coord.X + dng_xy_coord.Y > 0.999999)
         {
-            double num = 0.999999 / (dng_xy_coord.X + dng_xy_coord.Y);
-            dng_xy_coord.X *= num;
-            dng_xy_coord.Y *= num;
+            double scale = 0.999999 / (dng_xy_coord.X + dng_xy_coord.Y);
+            dng_xy_coord.X *= scale;
+            dng_xy_coord.Y *= scale;
         }
 
         return new dng_vector_3(dng_xy_coord.X / dng_xy_coord.Y, 1.0,

@@ -39,17 +39,17 @@ namespace Calretec.Imaging.ColorProfiles
           // Only equal lengths are compared, so the index stays in range for both arrays.
           if (candidate.Length == profile.Length)
           {
-            bool flag = true;
+            bool isMatch = true;
             for (i = 0; i < candidate.Length; i++)
             {
               if (candidate[i] != profile[i])
               {
-                flag = false;
+                isMatch = false;
                 break;
               }
             }
 
-            if (flag)
+            if (isMatch)
             {
               return path;
             }

@@ -877,10 +877,10 @@ public class HueCircleControl : Control
         try
         {
             streamGeometryContext.BeginFigure(center, isFilled: true, isClosed: false);
-            Point point = center + radius * getDirection(startDegree);
-            Point point2 = center + radius * getDirection(endDegree);
-            streamGeometryContext.LineTo(point, isStroked: true, isSmoothJoin: true);
-            streamGeometryContext.ArcTo(point2, new Size(radius, radius), Math.Abs(endDegree - startDegree), isLargeArc: false, SweepDirection.Clockwise, isStroked: true, isSmoothJoin: true);
+            Point startPoint = center + radius * getDirection(startDegree);
+            Point endPoint = center + radius * getDirection(endDegree);
+            streamGeometryContext.LineTo(startPoint, isStroked: true, isSmoothJoin: true);
+            streamGeometryContext.ArcTo(endPoint, new Size(radius, radius), Math.Abs(endDegree - startDegree), isLargeArc: false, SweepDirection.Clockwise, isStroked: true, isSmoothJoin: true);
         }
         finally
         {

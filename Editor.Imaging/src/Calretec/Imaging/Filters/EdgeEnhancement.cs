@@ -346,25 +346,25 @@ namespace Calretec.Imaging.Filters
             for (int i2 = x; i2 < d1; i2++)
                 for (int j2 = y; j2 < y1; j2 += _source.Width)
                 {
-                    float num2 = 0;
+                    float sum = 0;
                     var l = i2 + j2;
                     for (int j = 1; j < i; j++)
-                        num2 += gaussianKernel[j] * (_hx[l - j] - _hx[l + j]);
-                    _gy[l] = num2;
+                        sum += gaussianKernel[j] * (_hx[l - j] - _hx[l + j]);
+                    _gy[l] = sum;
                 }
 
             for (int i2 = i; i2 < _source.Width - i; i2++)
                 for (int j2 = y; j2 < y1; j2 += _source.Width)
                 {
-                    float num2 = 0;
+                    float sum = 0;
                     var l = i2 + j2;
                     var p = _source.Width;
                     for (int j = 1; j < i; j++)
                     {
-                        num2 += gaussianKernel[j] * (_gx[l - p] - _gx[l + p]);
+                        sum += gaussianKernel[j] * (_gx[l - p] - _gx[l + p]);
                         p += _source.Width;
                     }
-                    _hy[l] = num2;
+                    _hy[l] = sum;
                 }
 
             var right = _source.Width - i;

@@ -25,17 +25,17 @@ public static class MaskHelper
 		}
 		int bytesPerPixel = bitmap.Format.BytesPerPixel();
 		int bufferStride = bitmap.BufferStride();
-		int num;
+		int i;
 		int y;
 		if (subtract)
 		{
 			byte[] lut = BlendHelper.GetLut(BlendMode.Multiply);
-			for (num = 0; num < sourceRect.Height; num++)
+			for (i = 0; i < sourceRect.Height; i++)
 			{
 				// Row start offsets use bytesPerPixel, but the inner loop moves one byte per
 				// pixel, so the rows line up only with one-byte-per-pixel formats.
-				byte* destination = (byte*)IntPtr.Add(bitmap.Buffer, destinationX * bytesPerPixel + (destinationY + num) * bufferStride);
-				byte* source = (byte*)IntPtr.Add(sourceBuffer, sourceRect.X * bytesPerPixel + (sourceRect.Y + num) * sourceBufferStride);
+				byte* destination = (byte*)IntPtr.Add(bitmap.Buffer, destinationX * bytesPerPixel + (destinationY + i) * bufferStride);
+				byte* source = (byte*)IntPtr.Add(sourceBuffer, sourceRect.X * bytesPerPixel + (sourceRect.Y + i) * sourceBufferStride);
 				for (y = 0; y < sourceRect.Width; y++)
 				{
 					*destination = lut[*destination + (*source << 8)];
@@ -51,7 +51,7 @@ public static class MaskHelper
 			{
 				byte* destination = (byte*)IntPtr.Add(bitmap.Buffer, destinationX * bytesPerPixel + (destinationY + y) * bufferStride);
 				byte* source = (byte*)IntPtr.Add(sourceBuffer, sourceRect.X * bytesPerPixel + (sourceRect.Y + y) * sourceBufferStride);
-				for (num = 0; num < sourceRect.Width; num++)
+				for (i = 0; i < sourceRect.Width; i++)
 				{
 					*destination = lut[*destination + (*source << 8)];
 					destination++;
