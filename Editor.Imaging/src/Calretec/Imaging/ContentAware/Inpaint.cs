@@ -117,7 +117,7 @@ namespace Calretec.Imaging.ContentAware
       {
          MaskedImage img;
          int i;
-         MaskedImage img1;
+         MaskedImage output;
          MaskedImage nextTarget;
          bool voting;
 
@@ -128,13 +128,13 @@ namespace Calretec.Imaging.ContentAware
 
          img = calculator.Source;
 
-         img1 = null;
+         output = null;
          for (i = 1; i <= nnf_iters; ++i)
          {
-            if (img1 != null)
+            if (output != null)
             {
                // After the first iteration, the previous output becomes the calculator's target.
-               calculator.Source = img = img1;
+               calculator.Source = img = output;
             }
 
             calculator.Converge(nnf_patch_dist_weight);
@@ -144,20 +144,20 @@ namespace Calretec.Imaging.ContentAware
             if (level >= 1 && i == nnf_iters)
             {
                nextTarget = _srcPyramid[level - 1];
-               img1 = img.Resize(nextTarget.Width, nextTarget.Height);
+               output = img.Resize(nextTarget.Width, nextTarget.Height);
                voting = true;
             }
             else
             {
                nextTarget = _srcPyramid[level];
-               img1 = img.Clone();
+               output = img.Clone();
                voting = false;
             }
 
-            calculator.Vote(nextTarget, img1, voting);
+            calculator.Vote(nextTarget, output, voting);
          }
 
-         return img1;
+         return output;
       }
    }
 }
