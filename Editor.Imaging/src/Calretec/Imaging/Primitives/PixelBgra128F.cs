@@ -56,27 +56,27 @@ public partial struct PixelBgra128F : IFormattable
         );
     }
 
-    public static PixelBgra128F operator +(PixelBgra128F point1, PixelBgra128F point2)
+    public static PixelBgra128F operator +(PixelBgra128F pixel1, PixelBgra128F pixel2)
     {
-        return new PixelBgra128F(point1.R + point2.R, point1.G + point2.G, point1.B + point2.B, point1.A + point2.A);
+        return new PixelBgra128F(pixel1.R + pixel2.R, pixel1.G + pixel2.G, pixel1.B + pixel2.B, pixel1.A + pixel2.A);
     }
 
-    public static PixelBgra128F operator -(PixelBgra128F point1, PixelBgra128F point2)
+    public static PixelBgra128F operator -(PixelBgra128F pixel1, PixelBgra128F pixel2)
     {
-        return new PixelBgra128F(point1.R - point2.R, point1.G - point2.G, point1.B - point2.B, point1.A - point2.A);
+        return new PixelBgra128F(pixel1.R - pixel2.R, pixel1.G - pixel2.G, pixel1.B - pixel2.B, pixel1.A - pixel2.A);
     }
 
-    public static PixelBgra128F operator *(PixelBgra128F point1, PixelBgra128F point2)
+    public static PixelBgra128F operator *(PixelBgra128F pixel1, PixelBgra128F pixel2)
     {
-        return new PixelBgra128F(point1.R * point2.R, point1.G * point2.G, point1.B * point2.B, point1.A * point2.A);
+        return new PixelBgra128F(pixel1.R * pixel2.R, pixel1.G * pixel2.G, pixel1.B * pixel2.B, pixel1.A * pixel2.A);
     }
 
     /// <summary>
     /// Division by zero follows float rules and gives infinity or NaN instead of throwing.
     /// </summary>
-    public static PixelBgra128F operator /(PixelBgra128F point1, PixelBgra128F point2)
+    public static PixelBgra128F operator /(PixelBgra128F pixel1, PixelBgra128F pixel2)
     {
-        return new PixelBgra128F(point1.R / point2.R, point1.G / point2.G, point1.B / point2.B, point1.A / point2.A);
+        return new PixelBgra128F(pixel1.R / pixel2.R, pixel1.G / pixel2.G, pixel1.B / pixel2.B, pixel1.A / pixel2.A);
     }
 
     public static PixelBgra128F operator *(PixelBgra128F point, float coefficient) =>
@@ -95,39 +95,39 @@ public partial struct PixelBgra128F : IFormattable
             point.A / coefficient
         );
 
-    public static PixelBgra128F Lerp(PixelBgra128F point1, PixelBgra128F point2, float alpha) =>
+    public static PixelBgra128F Lerp(PixelBgra128F pixel1, PixelBgra128F pixel2, float alpha) =>
         new PixelBgra128F(
-            point1.R + (point2.R - point1.R) * alpha,
-            point1.G + (point2.G - point1.G) * alpha,
-            point1.B + (point2.B - point1.B) * alpha,
-            point1.A + (point2.A - point1.A) * alpha
+            pixel1.R + (pixel2.R - pixel1.R) * alpha,
+            pixel1.G + (pixel2.G - pixel1.G) * alpha,
+            pixel1.B + (pixel2.B - pixel1.B) * alpha,
+            pixel1.A + (pixel2.A - pixel1.A) * alpha
         );
 
     /// <summary>
     /// Moves the color channels toward a single gray level by alpha (0 keeps the pixel, 1 gives the
     /// gray), and leaves alpha unchanged.
     /// </summary>
-    public static PixelBgra128F Lerp(PixelBgra128F point1, float gray, float alpha) =>
+    public static PixelBgra128F Lerp(PixelBgra128F pixel1, float gray, float alpha) =>
         new PixelBgra128F(
-            point1.R + (gray - point1.R) * alpha,
-            point1.G + (gray - point1.G) * alpha,
-            point1.B + (gray - point1.B) * alpha,
-            point1.A
+            pixel1.R + (gray - pixel1.R) * alpha,
+            pixel1.G + (gray - pixel1.G) * alpha,
+            pixel1.B + (gray - pixel1.B) * alpha,
+            pixel1.A
         );
 
     /// <summary>
     /// Uses IEEE comparison, so NaN channels are never ==, while Equals treats NaN as equal to NaN.
     /// </summary>
-    public static bool operator ==(PixelBgra128F point1, PixelBgra128F point2) =>
-        point1.R == point2.R && point1.G == point2.G && point1.B == point2.B && point1.A == point2.A;
+    public static bool operator ==(PixelBgra128F pixel1, PixelBgra128F pixel2) =>
+        pixel1.R == pixel2.R && pixel1.G == pixel2.G && pixel1.B == pixel2.B && pixel1.A == pixel2.A;
 
-    public static bool operator !=(PixelBgra128F point1, PixelBgra128F point2) => !(point1 == point2);
+    public static bool operator !=(PixelBgra128F pixel1, PixelBgra128F pixel2) => !(pixel1 == pixel2);
 
-    public static bool Equals(PixelBgra128F point1, PixelBgra128F point2) =>
-        point1.R.Equals(point2.R) &&
-        point1.G.Equals(point2.G) &&
-        point1.B.Equals(point2.B) &&
-        point1.A.Equals(point2.A);
+    public static bool Equals(PixelBgra128F pixel1, PixelBgra128F pixel2) =>
+        pixel1.R.Equals(pixel2.R) &&
+        pixel1.G.Equals(pixel2.G) &&
+        pixel1.B.Equals(pixel2.B) &&
+        pixel1.A.Equals(pixel2.A);
 
     public override bool Equals(object? o)
     {

@@ -24,41 +24,41 @@ public partial struct PixelBgra128s : IFormattable
     /// <summary>
     /// Integer arithmetic is unchecked by default, so sums and products wrap on overflow.
     /// </summary>
-    public static PixelBgra128s operator +(PixelBgra128s point1, PixelBgra128s point2)
+    public static PixelBgra128s operator +(PixelBgra128s pixel1, PixelBgra128s pixel2)
     {
-        return new PixelBgra128s(point1.R + point2.R, point1.G + point2.G, point1.B + point2.B, point1.A + point2.A);
+        return new PixelBgra128s(pixel1.R + pixel2.R, pixel1.G + pixel2.G, pixel1.B + pixel2.B, pixel1.A + pixel2.A);
     }
 
-    public static PixelBgra128s operator -(PixelBgra128s point1, PixelBgra128s point2)
+    public static PixelBgra128s operator -(PixelBgra128s pixel1, PixelBgra128s pixel2)
     {
-        return new PixelBgra128s(point1.R - point2.R, point1.G - point2.G, point1.B - point2.B, point1.A - point2.A);
+        return new PixelBgra128s(pixel1.R - pixel2.R, pixel1.G - pixel2.G, pixel1.B - pixel2.B, pixel1.A - pixel2.A);
     }
 
-    public static PixelBgra128s operator *(PixelBgra128s point1, PixelBgra128s point2)
+    public static PixelBgra128s operator *(PixelBgra128s pixel1, PixelBgra128s pixel2)
     {
-        return new PixelBgra128s(point1.R * point2.R, point1.G * point2.G, point1.B * point2.B, point1.A * point2.A);
+        return new PixelBgra128s(pixel1.R * pixel2.R, pixel1.G * pixel2.G, pixel1.B * pixel2.B, pixel1.A * pixel2.A);
     }
 
     /// <summary>
     /// Integer division truncates toward zero, and a zero divisor channel throws
     /// DivideByZeroException.
     /// </summary>
-    public static PixelBgra128s operator /(PixelBgra128s point1, PixelBgra128s point2)
+    public static PixelBgra128s operator /(PixelBgra128s pixel1, PixelBgra128s pixel2)
     {
-        return new PixelBgra128s(point1.R / point2.R, point1.G / point2.G, point1.B / point2.B, point1.A / point2.A);
+        return new PixelBgra128s(pixel1.R / pixel2.R, pixel1.G / pixel2.G, pixel1.B / pixel2.B, pixel1.A / pixel2.A);
     }
 
-    public static bool operator ==(PixelBgra128s point1, PixelBgra128s point2) =>
-        point1.R == point2.R && point1.G == point2.G && point1.B == point2.B && point1.A == point2.A;
+    public static bool operator ==(PixelBgra128s pixel1, PixelBgra128s pixel2) =>
+        pixel1.R == pixel2.R && pixel1.G == pixel2.G && pixel1.B == pixel2.B && pixel1.A == pixel2.A;
 
-    public static bool operator !=(PixelBgra128s point1, PixelBgra128s point2) => !(point1 == point2);
+    public static bool operator !=(PixelBgra128s pixel1, PixelBgra128s pixel2) => !(pixel1 == pixel2);
 
     /// <summary>
     /// For ints this gives the same result as ==; both forms are kept for the usual equality API.
     /// </summary>
-    public static bool Equals(PixelBgra128s point1, PixelBgra128s point2) =>
-        point1.R.Equals(point2.R) && point1.G.Equals(point2.G) && point1.B.Equals(point2.B) &&
-        point1.A.Equals(point2.A);
+    public static bool Equals(PixelBgra128s pixel1, PixelBgra128s pixel2) =>
+        pixel1.R.Equals(pixel2.R) && pixel1.G.Equals(pixel2.G) && pixel1.B.Equals(pixel2.B) &&
+        pixel1.A.Equals(pixel2.A);
 
     public override bool Equals(object? o)
     {

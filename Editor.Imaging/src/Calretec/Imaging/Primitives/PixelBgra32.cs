@@ -53,16 +53,16 @@ public partial struct PixelBgra32 : IFormattable
         );
     }
 
-    public static bool operator ==(PixelBgra32 point1, PixelBgra32 point2) =>
-        point1.R == point2.R && point1.G == point2.G && point1.B == point2.B && point1.A == point2.A;
+    public static bool operator ==(PixelBgra32 pixel1, PixelBgra32 pixel2) =>
+        pixel1.R == pixel2.R && pixel1.G == pixel2.G && pixel1.B == pixel2.B && pixel1.A == pixel2.A;
 
-    public static bool operator !=(PixelBgra32 point1, PixelBgra32 point2) => !(point1 == point2);
+    public static bool operator !=(PixelBgra32 pixel1, PixelBgra32 pixel2) => !(pixel1 == pixel2);
 
-    public static bool Equals(PixelBgra32 point1, PixelBgra32 point2) =>
-        point1.R.Equals(point2.R) &&
-        point1.G.Equals(point2.G) &&
-        point1.B.Equals(point2.B) &&
-        point1.A.Equals(point2.A);
+    public static bool Equals(PixelBgra32 pixel1, PixelBgra32 pixel2) =>
+        pixel1.R.Equals(pixel2.R) &&
+        pixel1.G.Equals(pixel2.G) &&
+        pixel1.B.Equals(pixel2.B) &&
+        pixel1.A.Equals(pixel2.A);
 
     public override bool Equals(object? o)
     {

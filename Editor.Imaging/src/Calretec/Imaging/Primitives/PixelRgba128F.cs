@@ -122,99 +122,99 @@ public partial struct PixelRgba128F : IFormattable
     }
 
     #region 
-    public static PixelRgba128F operator +(PixelRgba128F point1, PixelRgba128F point2)
+    public static PixelRgba128F operator +(PixelRgba128F pixel1, PixelRgba128F pixel2)
     {
-        return new PixelRgba128F(point1.R + point2.R, point1.G + point2.G, point1.B + point2.B, point1.A + point2.A);
+        return new PixelRgba128F(pixel1.R + pixel2.R, pixel1.G + pixel2.G, pixel1.B + pixel2.B, pixel1.A + pixel2.A);
     }
 
-    public static PixelRgba128F operator +(PixelRgba128F point1, float s)
+    public static PixelRgba128F operator +(PixelRgba128F pixel1, float s)
     {
         // Scalar operators change alpha as well as colour; for example, adding 0.1 to an opaque
         // pixel gives A = 1.1.
-        return new PixelRgba128F(point1.R + s, point1.G + s, point1.B + s, point1.A + s);
+        return new PixelRgba128F(pixel1.R + s, pixel1.G + s, pixel1.B + s, pixel1.A + s);
     }
 
     /// <summary>
     /// Adds two pixels.
     /// </summary>
-    public static PixelRgba128F Add(PixelRgba128F point1, PixelRgba128F point2)
+    public static PixelRgba128F Add(PixelRgba128F pixel1, PixelRgba128F pixel2)
     {
-        return point1 + point2;
+        return pixel1 + pixel2;
     }
     #endregion
 
     #region 
-    public static PixelRgba128F operator -(PixelRgba128F point1, PixelRgba128F point2)
+    public static PixelRgba128F operator -(PixelRgba128F pixel1, PixelRgba128F pixel2)
     {
-        return new PixelRgba128F(point1.R - point2.R, point1.G - point2.G, point1.B - point2.B, point1.A - point2.A);
+        return new PixelRgba128F(pixel1.R - pixel2.R, pixel1.G - pixel2.G, pixel1.B - pixel2.B, pixel1.A - pixel2.A);
     }
 
-    public static PixelRgba128F operator -(PixelRgba128F point1, float s)
+    public static PixelRgba128F operator -(PixelRgba128F pixel1, float s)
     {
-        return new PixelRgba128F(point1.R - s, point1.G - s, point1.B - s, point1.A - s);
+        return new PixelRgba128F(pixel1.R - s, pixel1.G - s, pixel1.B - s, pixel1.A - s);
     }
 
     /// <summary>
     /// Subtractes two pixels.
     /// </summary>
-    public static PixelRgba128F Subtract(PixelRgba128F point1, PixelRgba128F point2)
+    public static PixelRgba128F Subtract(PixelRgba128F pixel1, PixelRgba128F pixel2)
     {
-        return point1 - point2;
+        return pixel1 - pixel2;
     }
     #endregion
 
     #region 
-    public static PixelRgba128F operator *(PixelRgba128F point1, PixelRgba128F point2)
+    public static PixelRgba128F operator *(PixelRgba128F pixel1, PixelRgba128F pixel2)
     {
         // Alpha takes part in every arithmetic operator just like the colour channels; none of
         // them clamp the result.
-        return new PixelRgba128F(point1.R * point2.R, point1.G * point2.G, point1.B * point2.B, point1.A * point2.A);
+        return new PixelRgba128F(pixel1.R * pixel2.R, pixel1.G * pixel2.G, pixel1.B * pixel2.B, pixel1.A * pixel2.A);
     }
 
-    public static PixelRgba128F operator *(PixelRgba128F point1, float s)
+    public static PixelRgba128F operator *(PixelRgba128F pixel1, float s)
     {
-        return new PixelRgba128F(point1.R * s, point1.G * s, point1.B * s, point1.A * s);
+        return new PixelRgba128F(pixel1.R * s, pixel1.G * s, pixel1.B * s, pixel1.A * s);
     }
 
     /// <summary>
     /// Multiplies two pixels.
     /// </summary>
-    public static PixelRgba128F Multiply(PixelRgba128F point1, PixelRgba128F point2)
+    public static PixelRgba128F Multiply(PixelRgba128F pixel1, PixelRgba128F pixel2)
     {
-        return point1 * point2;
+        return pixel1 * pixel2;
     }
     #endregion
 
     #region 
-    public static PixelRgba128F operator /(PixelRgba128F point1, PixelRgba128F point2)
+    public static PixelRgba128F operator /(PixelRgba128F pixel1, PixelRgba128F pixel2)
     {
-        return new PixelRgba128F(point1.R / point2.R, point1.G / point2.G, point1.B / point2.B, point1.A / point2.A);
+        return new PixelRgba128F(pixel1.R / pixel2.R, pixel1.G / pixel2.G, pixel1.B / pixel2.B, pixel1.A / pixel2.A);
     }
 
-    public static PixelRgba128F operator /(PixelRgba128F point1, float s)
+    public static PixelRgba128F operator /(PixelRgba128F pixel1, float s)
     {
-        return new PixelRgba128F(point1.R / s, point1.G / s, point1.B / s, point1.A / s);
+        return new PixelRgba128F(pixel1.R / s, pixel1.G / s, pixel1.B / s, pixel1.A / s);
     }
 
     /// <summary>
     /// Divides one pixel by another.
     /// </summary>
-    public static PixelRgba128F Divide(PixelRgba128F point1, PixelRgba128F point2)
+    public static PixelRgba128F Divide(PixelRgba128F pixel1, PixelRgba128F pixel2)
     {
-        return point1 / point2;
+        return pixel1 / pixel2;
     }
     #endregion
 
-    public static bool operator ==(PixelRgba128F point1, PixelRgba128F point2)
+    public static bool operator ==(PixelRgba128F pixel1, PixelRgba128F pixel2)
     {
         // == uses float comparison, so NaN is never equal and 0 equals -0; Equals uses
         // float.Equals and treats these cases the other way.
-        return point1.R == (double)point2.R && point1.G == (double)point2.G && point1.B == (double)point2.B && point1.A == (double)point2.A;
+        return pixel1.R == (double)pixel2.R && pixel1.G == (double)pixel2.G && pixel1.B == (double)pixel2.B && pixel1.A == (double)pixel2.A;
     }
 
-    public static bool operator !=(PixelRgba128F point1, PixelRgba128F point2)
+    public static bool operator !=(PixelRgba128F pixel1, PixelRgba128F pixel2)
     {
-        return !(point1 == point2);
+        return !(pixel1 == pixel2);
     }
 
     /// <summary>
@@ -222,9 +222,9 @@ public partial struct PixelRgba128F : IFormattable
     /// of the PixelRgba128F.R, PixelRgba128F.G, PixelRgba128F.B and PixelRgba128F.A properties of the two
     /// PixelRgba128F objects are equal.
     /// </summary>
-    public static bool Equals(PixelRgba128F point1, PixelRgba128F point2)
+    public static bool Equals(PixelRgba128F pixel1, PixelRgba128F pixel2)
     {
-        return point1.R.Equals(point2.R) && point1.G.Equals(point2.G) && point1.B.Equals(point2.B) && point1.A.Equals(point2.A);
+        return pixel1.R.Equals(pixel2.R) && pixel1.G.Equals(pixel2.G) && pixel1.B.Equals(pixel2.B) && pixel1.A.Equals(pixel2.A);
     }
 
     /// <summary>
