@@ -162,18 +162,18 @@ public class TiledBitmap<Tile, TileFactory> : ChainedBitmap where Tile : IBitmap
             for (int j = firstColumn; j <= lastColumn; j++)
             {
                 Tile tile = GetTile(j, i);
-                Int32Rect sourceRect2 = Int32RectExtensions.Intersect(destinationRect, tile.SourceRect);
-                Int32Rect rect = sourceRect2;
+                Int32Rect bufferRect = Int32RectExtensions.Intersect(destinationRect, tile.SourceRect);
+                Int32Rect rect = bufferRect;
                 // Offset of this piece within the source rectangle.
-                sourceRect2.X = rect.X - destinationRect.X;
-                sourceRect2.Y = rect.Y - destinationRect.Y;
+                bufferRect.X = rect.X - destinationRect.X;
+                bufferRect.Y = rect.Y - destinationRect.Y;
                 rect.X -= tile.SourceRect.X;
                 rect.Y -= tile.SourceRect.Y;
                 if (!tile.IsLoaded)
                 {
                     tile.Load(init: true);
                 }
-                tile.WritePixels(new Int32Rect(sourceRect2.X, sourceRect2.Y, sourceRect2.Width, sourceRect2.Height), sourceBuffer, sourceBufferSize, sourceBufferStride, rect.X, rect.Y);
+                tile.WritePixels(new Int32Rect(bufferRect.X, bufferRect.Y, bufferRect.Width, bufferRect.Height), sourceBuffer, sourceBufferSize, sourceBufferStride, rect.X, rect.Y);
             }
         }
     }
