@@ -408,14 +408,14 @@ public class dng_vector : IFormattable
     public static dng_vector Parse(string source)
     {
         TokenizerHelper tokenizerHelper = new TokenizerHelper(source, CultureInfo.InvariantCulture);
-        dng_vector dng_vector = new dng_vector();
+        dng_vector result = new dng_vector();
         while (tokenizerHelper.NextToken())
         {
-            dng_vector.fData[dng_vector.fCount++] =
+            result.fData[result.fCount++] =
                 Convert.ToDouble(tokenizerHelper.GetCurrentToken(), CultureInfo.InvariantCulture);
         }
 
-        return dng_vector;
+        return result;
     }
 
     public override string ToString()

@@ -249,21 +249,21 @@ public class dng_xy_coord : IFormattable
     public static dng_vector_3 XYtoXYZ(dng_xy_coord coord)
     {
         // Works on a copy so the caller's coordinate, possibly a shared static, is not altered.
-        dng_xy_coord dng_xy_coord = new dng_xy_coord(coord.X, coord.Y);
-        dng_xy_coord.X = dng_xy_coord.X.Clamp(1.0E-06, 0.999999);
-        dng_xy_coord.Y = dng_xy_coord.Y.Clamp(1.0E-06, 0.999999);
+        dng_xy_coord clamped = new dng_xy_coord(coord.X, coord.Y);
+        clamped.X = clamped.X.Clamp(1.0E-06, 0.999999);
+        clamped.Y = clamped.Y.Clamp(1.0E-06, 0.999999);
 
         // Keeps x + y below 1 so that Z stays positive. For example (0.7, 0.5) has a sum of 1.2
         // and scales by 0.8333 to about (0.5833, 0.4167).
-        if (dng_xy_coord.X + dng_xy_coord.Y > 0.999999)
+        if (clamped.X + clamped.Y > 0.999999)
         {
-            double scale = 0.999999 / (dng_xy_coord.X + dng_xy_coord.Y);
-            dng_xy_coord.X *= scale;
-            dng_xy_coord.Y *= scale;
+            double scale = 0.999999 / (clamped.X + clamped.Y);
+            clamped.X *= scale;
+            clamped.Y *= scale;
         }
 
-        return new dng_vector_3(dng_xy_coord.X / dng_xy_coord.Y, 1.0,
-            (1.0 - dng_xy_coord.X - dng_xy_coord.Y) / dng_xy_coord.Y);
+        return new dng_vector_3(clamped.X / clamped.Y, 1.0,
+            (1.0 - clamped.X - clamped.Y) / clamped.Y);
     }
 
     public static dng_xy_coord PCStoXY => D50;

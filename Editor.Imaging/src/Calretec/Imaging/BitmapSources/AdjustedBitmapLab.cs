@@ -65,20 +65,20 @@ namespace Calretec.Imaging.BitmapSources
 			// The reference white is shifted in Lab and adapted back, so temperature moves the b
 			// axis and tint the a axis by 50 Lab units per unit of input.
 			XYZ whitePoint = cs.Illuminant.GetRefWhite();
-			XYZ XYZ = whitePoint;
+			XYZ shiftedWhite = whitePoint;
 
-			Lab Lab = default;
-			ColorUtility.XYZ2Lab(XYZ, ref Lab, whitePoint);
+			Lab lab = default;
+			ColorUtility.XYZ2Lab(shiftedWhite, ref lab, whitePoint);
 
-			Lab.b -= _temperature * 50f;
-			Lab.a -= _tint * 50f;
+			lab.b -= _temperature * 50f;
+			lab.a -= _tint * 50f;
 
-			ColorUtility.Lab2XYZ(Lab, ref XYZ, whitePoint);
+			ColorUtility.Lab2XYZ(lab, ref shiftedWhite, whitePoint);
 
 			// The matrix maps RGB to XYZ, adapts from the shifted white to the reference white
 			// with Bradford, then returns to RGB; the order of Append matters.
 			_colorMatrix = cs.RGB2XYZ;
-			_colorMatrix.Adaptation(XYZ, whitePoint, AdaptationMethod.Bradford);
+			_colorMatrix.Adaptation(shiftedWhite, whitePoint, AdaptationMethod.Bradford);
 			_colorMatrix.Append(cs.XYZ2RGB);
 		}
 

@@ -45,64 +45,64 @@ namespace Calretec.Imaging.BitmapSources
 		{
 			get
 			{
-				MaskSemantic MaskSemantic = MaskSemantic.None;
+				MaskSemantic semantics = MaskSemantic.None;
 				if (!Exposure.IsZero())
 				{
-					MaskSemantic |= MaskSemantic.Exposure;
+					semantics |= MaskSemantic.Exposure;
 				}
 				if (!Brightness.IsZero())
 				{
-					MaskSemantic |= MaskSemantic.Brightness;
+					semantics |= MaskSemantic.Brightness;
 				}
 				if (!Contrast.IsZero())
 				{
-					MaskSemantic |= MaskSemantic.Contrast;
+					semantics |= MaskSemantic.Contrast;
 				}
 				if (!Blur.IsZero())
 				{
-					MaskSemantic |= MaskSemantic.Blur;
+					semantics |= MaskSemantic.Blur;
 				}
 				if (!Temperature.IsZero())
 				{
-					MaskSemantic |= MaskSemantic.Temperature;
+					semantics |= MaskSemantic.Temperature;
 				}
 				if (!Tint.IsZero())
 				{
-					MaskSemantic |= MaskSemantic.Tint;
+					semantics |= MaskSemantic.Tint;
 				}
 				if (!Shadows.IsZero())
 				{
-					MaskSemantic |= MaskSemantic.Shadows;
+					semantics |= MaskSemantic.Shadows;
 				}
 				if (!Blacks.IsZero())
 				{
-					MaskSemantic |= MaskSemantic.Blacks;
+					semantics |= MaskSemantic.Blacks;
 				}
 				if (!Whites.IsZero())
 				{
-					MaskSemantic |= MaskSemantic.Whites;
+					semantics |= MaskSemantic.Whites;
 				}
 				if (!Highlights.IsZero())
 				{
-					MaskSemantic |= MaskSemantic.Highlights;
+					semantics |= MaskSemantic.Highlights;
 				}
 				if (!Saturation.IsZero())
 				{
-					MaskSemantic |= MaskSemantic.Saturation;
+					semantics |= MaskSemantic.Saturation;
 				}
 				if (!Vibrance.IsZero())
 				{
-					MaskSemantic |= MaskSemantic.Vibrance;
+					semantics |= MaskSemantic.Vibrance;
 				}
 				if (!Clarity.IsZero())
 				{
-					MaskSemantic |= MaskSemantic.Clarity;
+					semantics |= MaskSemantic.Clarity;
 				}
 				if (!Sharpness.IsZero())
 				{
-					MaskSemantic |= MaskSemantic.Sharpness;
+					semantics |= MaskSemantic.Sharpness;
 				}
-				return MaskSemantic;
+				return semantics;
 			}
 		}
 

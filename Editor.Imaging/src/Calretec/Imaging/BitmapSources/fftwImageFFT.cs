@@ -75,10 +75,10 @@ public class fftwImageFFT : fftwBuffer
     /// </summary>
     public fftwImage FFTI(object syncObject)
     {
-        fftwImage fftwImage = new fftwImage(spatialWidth, Height);
+        fftwImage result = new fftwImage(spatialWidth, Height);
         lock (syncObject)
-            FFTI(fftwImage);
-        return fftwImage;
+            FFTI(result);
+        return result;
     }
 
     /// <summary>
