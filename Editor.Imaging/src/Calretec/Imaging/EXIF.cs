@@ -54,8 +54,8 @@ namespace Calretec.Imaging
             // is cast to uint so its sign bit does not spread into the high word.
             if (temp is System.Runtime.InteropServices.ComTypes.FILETIME)
             {
-                var data1 = (System.Runtime.InteropServices.ComTypes.FILETIME)temp;
-                temp = DateTime.FromFileTimeUtc(((long)data1.dwHighDateTime << 32) + (uint)data1.dwLowDateTime);
+                var fileTime = (System.Runtime.InteropServices.ComTypes.FILETIME)temp;
+                temp = DateTime.FromFileTimeUtc(((long)fileTime.dwHighDateTime << 32) + (uint)fileTime.dwLowDateTime);
             }
             try
             {
