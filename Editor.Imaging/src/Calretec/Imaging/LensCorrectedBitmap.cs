@@ -386,27 +386,27 @@ namespace Calretec.Imaging
                                     var src = (ushort*)(source + iy * sourceStride + ix * bytesPerPixel);
                                     // Four ushort channels make up one pixel, so +4 is the
                                     // right-hand neighbour.
-                                    var src1 = src + 4;
-                                    var src2 = (ushort*)(source + (iy + 1) * sourceStride + ix * bytesPerPixel);
-                                    var src3 = src2 + 4;
+                                    var srcRight = src + 4;
+                                    var srcBelow = (ushort*)(source + (iy + 1) * sourceStride + ix * bytesPerPixel);
+                                    var srcBelowRight = srcBelow + 4;
 
                                     // Each channel is interpolated horizontally on both rows and
                                     // then vertically by fy.
-                                    var dst0 = MathHelper.Lerp((*src++), (*src1++), fx);
-                                    var dst2 = MathHelper.Lerp((*src2++), (*src3++), fx);
-                                    *ptr++ = MathHelper.Lerp(dst0, dst2, fy);
+                                    var top0 = MathHelper.Lerp((*src++), (*srcRight++), fx);
+                                    var bottom0 = MathHelper.Lerp((*srcBelow++), (*srcBelowRight++), fx);
+                                    *ptr++ = MathHelper.Lerp(top0, bottom0, fy);
 
-                                    var dst00 = MathHelper.Lerp((*src++), (*src1++), fx);
-                                    var dst22 = MathHelper.Lerp((*src2++), (*src3++), fx);
-                                    *ptr++ = MathHelper.Lerp(dst00, dst22, fy);
+                                    var top1 = MathHelper.Lerp((*src++), (*srcRight++), fx);
+                                    var bottom1 = MathHelper.Lerp((*srcBelow++), (*srcBelowRight++), fx);
+                                    *ptr++ = MathHelper.Lerp(top1, bottom1, fy);
 
-                                    var dst000 = MathHelper.Lerp((*src++), (*src1++), fx);
-                                    var dst222 = MathHelper.Lerp((*src2++), (*src3++), fx);
-                                    *ptr++ = MathHelper.Lerp(dst000, dst222, fy);
+                                    var top2 = MathHelper.Lerp((*src++), (*srcRight++), fx);
+                                    var bottom2 = MathHelper.Lerp((*srcBelow++), (*srcBelowRight++), fx);
+                                    *ptr++ = MathHelper.Lerp(top2, bottom2, fy);
 
-                                    var dst0000 = MathHelper.Lerp((*src), (*src1), fx);
-                                    var dst2222 = MathHelper.Lerp((*src2), (*src3), fx);
-                                    *ptr++ = MathHelper.Lerp(dst0000, dst2222, fy);
+                                    var top3 = MathHelper.Lerp((*src), (*srcRight), fx);
+                                    var bottom3 = MathHelper.Lerp((*srcBelow), (*srcBelowRight), fx);
+                                    *ptr++ = MathHelper.Lerp(top3, bottom3, fy);
                                 }
                                 else
                                 {
