@@ -825,48 +825,50 @@ namespace System.Windows.Media
         internal bool InvertAffineCore()
         {
             // m14, m24, m34, m44 are ignored...
-            float det = (float)((double)_m12 * (double)_m23 - (double)_m22 * (double)_m13);
-            float num2 = (float)((double)_m32 * (double)_m13 - (double)_m12 * (double)_m33);
-            float num3 = (float)((double)_m22 * (double)_m33 - (double)_m32 * (double)_m23);
-            float d = (float)((double)_m31 * (double)det + (double)_m21 * (double)num2 + (double)_m11 * (double)num3);
+            float adj13 = (float)((double)_m12 * (double)_m23 - (double)_m22 * (double)_m13);
+            float adj12 = (float)((double)_m32 * (double)_m13 - (double)_m12 * (double)_m33);
+            float adj11 = (float)((double)_m22 * (double)_m33 - (double)_m32 * (double)_m23);
+            float d = (float)((double)_m31 * (double)adj13 + (double)_m21 * (double)adj12 + (double)_m11 * (double)adj11);
             if (System.FloatExtensions.IsZero(d))
             {
                 return false;
             }
 
-            float num5 = (float)((double)_m21 * (double)_m13 - (double)_m11 * (double)_m23);
-            float num6 = (float)((double)_m11 * (double)_m33 - (double)_m31 * (double)_m13);
-            float num7 = (float)((double)_m31 * (double)_m23 - (double)_m21 * (double)_m33);
-            float num8 = (float)((double)_m11 * (double)_m22 - (double)_m21 * (double)_m12);
-            float num9 = (float)((double)_m11 * (double)_m32 - (double)_m31 * (double)_m12);
-            float num10 = (float)((double)_m11 * (double)_offsetY - (double)_offsetX * (double)_m12);
-            float num11 = (float)((double)_m21 * (double)_m32 - (double)_m31 * (double)_m22);
-            float num12 = (float)((double)_m21 * (double)_offsetY - (double)_offsetX * (double)_m22);
-            float num13 = (float)((double)_m31 * (double)_offsetY - (double)_offsetX * (double)_m32);
+            float adj23 = (float)((double)_m21 * (double)_m13 - (double)_m11 * (double)_m23);
+            float adj22 = (float)((double)_m11 * (double)_m33 - (double)_m31 * (double)_m13);
+            float adj21 = (float)((double)_m31 * (double)_m23 - (double)_m21 * (double)_m33);
+            // minorRC: the 2x2 minor of rows R and C of the first two columns (row 4 is the offset
+            // row); adjRC: the adjugate entry that, divided by d, becomes the inverse's mRC.
+            float minor12 = (float)((double)_m11 * (double)_m22 - (double)_m21 * (double)_m12);
+            float minor13 = (float)((double)_m11 * (double)_m32 - (double)_m31 * (double)_m12);
+            float minor14 = (float)((double)_m11 * (double)_offsetY - (double)_offsetX * (double)_m12);
+            float minor23 = (float)((double)_m21 * (double)_m32 - (double)_m31 * (double)_m22);
+            float minor24 = (float)((double)_m21 * (double)_offsetY - (double)_offsetX * (double)_m22);
+            float minor34 = (float)((double)_m31 * (double)_offsetY - (double)_offsetX * (double)_m32);
 
-            float num14 = (float)((double)_m23 * (double)num10 - (double)_offsetZ * (double)num8 - (double)_m13 * (double)num12);
-            float num15 = (float)((double)_m13 * (double)num13 - (double)_m33 * (double)num10 + (double)_offsetZ * (double)num9);
-            float num16 = (float)((double)_m33 * (double)num12 - (double)_offsetZ * (double)num11 - (double)_m23 * (double)num13);
+            float adjOffsetZ = (float)((double)_m23 * (double)minor14 - (double)_offsetZ * (double)minor12 - (double)_m13 * (double)minor24);
+            float adjOffsetY = (float)((double)_m13 * (double)minor34 - (double)_m33 * (double)minor14 + (double)_offsetZ * (double)minor13);
+            float adjOffsetX = (float)((double)_m33 * (double)minor24 - (double)_offsetZ * (double)minor23 - (double)_m23 * (double)minor34);
 
-            float num17 = num8;
-            float num18 = -num9;
-            float num19 = num11;
+            float adj33 = minor12;
+            float adj32 = -minor13;
+            float adj31 = minor23;
 
-            float num;
-            num = 1.0f / d;
+            float inverseDeterminant;
+            inverseDeterminant = 1.0f / d;
 
-            _m11 = num3 * num;
-            _m12 = num2 * num;
-            _m13 = det * num;
-            _m21 = num7 * num;
-            _m22 = num6 * num;
-            _m23 = num5 * num;
-            _m31 = num19 * num;
-            _m32 = num18 * num;
-            _m33 = num17 * num;
-            _offsetX = num16 * num;
-            _offsetY = num15 * num;
-            _offsetZ = num14 * num;
+            _m11 = adj11 * inverseDeterminant;
+            _m12 = adj12 * inverseDeterminant;
+            _m13 = adj13 * inverseDeterminant;
+            _m21 = adj21 * inverseDeterminant;
+            _m22 = adj22 * inverseDeterminant;
+            _m23 = adj23 * inverseDeterminant;
+            _m31 = adj31 * inverseDeterminant;
+            _m32 = adj32 * inverseDeterminant;
+            _m33 = adj33 * inverseDeterminant;
+            _offsetX = adjOffsetX * inverseDeterminant;
+            _offsetY = adjOffsetY * inverseDeterminant;
+            _offsetZ = adjOffsetZ * inverseDeterminant;
             return true;
         }
 
@@ -894,57 +896,59 @@ namespace System.Windows.Media
             float cofactor22 = (float)((double)_m23 * (double)_m44 - (double)_offsetZ * (double)_m24);
             float cofactor32 = (float)((double)_m33 * (double)_m44 - (double)_offsetZ * (double)_m34);
 
-            float num0 = (float)((double)_m22 * (double)cofactor21 - (double)_m32 * (double)cofactor11 - (double)_m12 * (double)cofactor12);
-            float num1 = (float)((double)_m12 * (double)cofactor22 - (double)_m22 * (double)cofactor31 + (double)_offsetY * (double)cofactor11);
-            float num2 = (float)((double)_m32 * (double)cofactor31 - (double)_offsetY * (double)cofactor21 - (double)_m12 * (double)cofactor32);
-            float num3 = (float)((double)_m22 * (double)cofactor32 - (double)_m32 * (double)cofactor22 + (double)_offsetY * (double)cofactor12);
+            float adj14 = (float)((double)_m22 * (double)cofactor21 - (double)_m32 * (double)cofactor11 - (double)_m12 * (double)cofactor12);
+            float adj13 = (float)((double)_m12 * (double)cofactor22 - (double)_m22 * (double)cofactor31 + (double)_offsetY * (double)cofactor11);
+            float adj12 = (float)((double)_m32 * (double)cofactor31 - (double)_offsetY * (double)cofactor21 - (double)_m12 * (double)cofactor32);
+            float adj11 = (float)((double)_m22 * (double)cofactor32 - (double)_m32 * (double)cofactor22 + (double)_offsetY * (double)cofactor12);
 
-            float d = (float)((double)_offsetX * (double)num0 + (double)_m31 * (double)num1 + (double)_m21 * (double)num2 + (double)_m11 * (double)num3);
+            float d = (float)((double)_offsetX * (double)adj14 + (double)_m31 * (double)adj13 + (double)_m21 * (double)adj12 + (double)_m11 * (double)adj11);
             if (System.FloatExtensions.IsZero(d))
             {
                 return false;
             }
 
-            float num4 = (float)((double)_m11 * (double)cofactor12 - (double)_m21 * (double)cofactor21 + (double)_m31 * (double)cofactor11);
-            float num5 = (float)((double)_m21 * (double)cofactor31 - (double)_offsetX * (double)cofactor11 - (double)_m11 * (double)cofactor22);
-            float num6 = (float)((double)_m11 * (double)cofactor32 - (double)_m31 * (double)cofactor31 + (double)_offsetX * (double)cofactor21);
-            float num7 = (float)((double)_m31 * (double)cofactor22 - (double)_offsetX * (double)cofactor12 - (double)_m21 * (double)cofactor32);
+            float adj24 = (float)((double)_m11 * (double)cofactor12 - (double)_m21 * (double)cofactor21 + (double)_m31 * (double)cofactor11);
+            float adj23 = (float)((double)_m21 * (double)cofactor31 - (double)_offsetX * (double)cofactor11 - (double)_m11 * (double)cofactor22);
+            float adj22 = (float)((double)_m11 * (double)cofactor32 - (double)_m31 * (double)cofactor31 + (double)_offsetX * (double)cofactor21);
+            float adj21 = (float)((double)_m31 * (double)cofactor22 - (double)_offsetX * (double)cofactor12 - (double)_m21 * (double)cofactor32);
 
-            float num8 = (float)((double)_m11 * (double)_m22 - (double)_m21 * (double)_m12);
-            float num9 = (float)((double)_m11 * (double)_m32 - (double)_m31 * (double)_m12);
-            float num10 = (float)((double)_m11 * (double)_offsetY - (double)_offsetX * (double)_m12);
-            float num11 = (float)((double)_m21 * (double)_m32 - (double)_m31 * (double)_m22);
-            float num12 = (float)((double)_m21 * (double)_offsetY - (double)_offsetX * (double)_m22);
-            float num13 = (float)((double)_m31 * (double)_offsetY - (double)_offsetX * (double)_m32);
+            // minorRC: the 2x2 minor of rows R and C of the first two columns (row 4 is the offset
+            // row); adjRC: the adjugate entry that, divided by d, becomes the inverse's mRC.
+            float minor12 = (float)((double)_m11 * (double)_m22 - (double)_m21 * (double)_m12);
+            float minor13 = (float)((double)_m11 * (double)_m32 - (double)_m31 * (double)_m12);
+            float minor14 = (float)((double)_m11 * (double)_offsetY - (double)_offsetX * (double)_m12);
+            float minor23 = (float)((double)_m21 * (double)_m32 - (double)_m31 * (double)_m22);
+            float minor24 = (float)((double)_m21 * (double)_offsetY - (double)_offsetX * (double)_m22);
+            float minor34 = (float)((double)_m31 * (double)_offsetY - (double)_offsetX * (double)_m32);
 
-            float num14 = (float)((double)_m13 * (double)num11 - (double)_m23 * (double)num9 + (double)_m33 * (double)num8);
-            float num15 = (float)((double)_m23 * (double)num10 - (double)_offsetZ * (double)num8 - (double)_m13 * (double)num12);
-            float num16 = (float)((double)_m13 * (double)num13 - (double)_m33 * (double)num10 + (double)_offsetZ * (double)num9);
-            float num17 = (float)((double)_m33 * (double)num12 - (double)_offsetZ * (double)num11 - (double)_m23 * (double)num13);
-            float num18 = (float)((double)_m24 * (double)num9 - (double)_m34 * (double)num8 - (double)_m14 * (double)num11);
-            float num19 = (float)((double)_m14 * (double)num12 - (double)_m24 * (double)num10 + (double)_m44 * (double)num8);
-            float num20 = (float)((double)_m34 * (double)num10 - (double)_m44 * (double)num9 - (double)_m14 * (double)num13);
-            float num21 = (float)((double)_m24 * (double)num13 - (double)_m34 * (double)num12 + (double)_m44 * (double)num11);
+            float adj44 = (float)((double)_m13 * (double)minor23 - (double)_m23 * (double)minor13 + (double)_m33 * (double)minor12);
+            float adjOffsetZ = (float)((double)_m23 * (double)minor14 - (double)_offsetZ * (double)minor12 - (double)_m13 * (double)minor24);
+            float adjOffsetY = (float)((double)_m13 * (double)minor34 - (double)_m33 * (double)minor14 + (double)_offsetZ * (double)minor13);
+            float adjOffsetX = (float)((double)_m33 * (double)minor24 - (double)_offsetZ * (double)minor23 - (double)_m23 * (double)minor34);
+            float adj34 = (float)((double)_m24 * (double)minor13 - (double)_m34 * (double)minor12 - (double)_m14 * (double)minor23);
+            float adj33 = (float)((double)_m14 * (double)minor24 - (double)_m24 * (double)minor14 + (double)_m44 * (double)minor12);
+            float adj32 = (float)((double)_m34 * (double)minor14 - (double)_m44 * (double)minor13 - (double)_m14 * (double)minor34);
+            float adj31 = (float)((double)_m24 * (double)minor34 - (double)_m34 * (double)minor24 + (double)_m44 * (double)minor23);
 
-            float num;
-            num = 1.0f / d;
+            float inverseDeterminant;
+            inverseDeterminant = 1.0f / d;
 
-            _m11 = num3 * num;
-            _m12 = num2 * num;
-            _m13 = num1 * num;
-            _m14 = num0 * num;
-            _m21 = num7 * num;
-            _m22 = num6 * num;
-            _m23 = num5 * num;
-            _m24 = num4 * num;
-            _m31 = num21 * num;
-            _m32 = num20 * num;
-            _m33 = num19 * num;
-            _m34 = num18 * num;
-            _offsetX = num17 * num;
-            _offsetY = num16 * num;
-            _offsetZ = num15 * num;
-            _m44 = num14 * num;
+            _m11 = adj11 * inverseDeterminant;
+            _m12 = adj12 * inverseDeterminant;
+            _m13 = adj13 * inverseDeterminant;
+            _m14 = adj14 * inverseDeterminant;
+            _m21 = adj21 * inverseDeterminant;
+            _m22 = adj22 * inverseDeterminant;
+            _m23 = adj23 * inverseDeterminant;
+            _m24 = adj24 * inverseDeterminant;
+            _m31 = adj31 * inverseDeterminant;
+            _m32 = adj32 * inverseDeterminant;
+            _m33 = adj33 * inverseDeterminant;
+            _m34 = adj34 * inverseDeterminant;
+            _offsetX = adjOffsetX * inverseDeterminant;
+            _offsetY = adjOffsetY * inverseDeterminant;
+            _offsetZ = adjOffsetZ * inverseDeterminant;
+            _m44 = adj44 * inverseDeterminant;
             return true;
         }
 
