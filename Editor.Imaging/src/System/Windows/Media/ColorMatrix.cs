@@ -1624,30 +1624,30 @@ namespace System.Windows.Media
             }
             // Each column moves about centre*w, where w is that row's last-column value. This is
             // the appended form of x' = c + s(x - c) applied to the current output.
-            float num0 = _m14 * centerX;
-            _m11 = num0 + scaleX * (_m11 - num0);
-            float num1 = _m14 * centerY;
-            _m12 = num1 + scaleY * (_m12 - num1);
-            float num2 = _m14 * centerZ;
-            _m13 = num2 + scaleZ * (_m13 - num2);
-            float num3 = _m24 * centerX;
-            _m21 = num3 + scaleX * (_m21 - num3);
-            float num4 = _m24 * centerY;
-            _m22 = num4 + scaleY * (_m22 - num4);
-            float num5 = _m24 * centerZ;
-            _m23 = num5 + scaleZ * (_m23 - num5);
-            float num6 = _m34 * centerX;
-            _m31 = num6 + scaleX * (_m31 - num6);
-            float num7 = _m34 * centerY;
-            _m32 = num7 + scaleY * (_m32 - num7);
-            float num8 = _m34 * centerZ;
-            _m33 = num8 + scaleZ * (_m33 - num8);
-            float num9 = _m44 * centerX;
-            _offsetX = num9 + scaleX * (_offsetX - num9);
-            float num10 = _m44 * centerY;
-            _offsetY = num10 + scaleY * (_offsetY - num10);
-            float num11 = _m44 * centerZ;
-            _offsetZ = num11 + scaleZ * (_offsetZ - num11);
+            float row1CenterX = _m14 * centerX;
+            _m11 = row1CenterX + scaleX * (_m11 - row1CenterX);
+            float row1CenterY = _m14 * centerY;
+            _m12 = row1CenterY + scaleY * (_m12 - row1CenterY);
+            float row1CenterZ = _m14 * centerZ;
+            _m13 = row1CenterZ + scaleZ * (_m13 - row1CenterZ);
+            float row2CenterX = _m24 * centerX;
+            _m21 = row2CenterX + scaleX * (_m21 - row2CenterX);
+            float row2CenterY = _m24 * centerY;
+            _m22 = row2CenterY + scaleY * (_m22 - row2CenterY);
+            float row2CenterZ = _m24 * centerZ;
+            _m23 = row2CenterZ + scaleZ * (_m23 - row2CenterZ);
+            float row3CenterX = _m34 * centerX;
+            _m31 = row3CenterX + scaleX * (_m31 - row3CenterX);
+            float row3CenterY = _m34 * centerY;
+            _m32 = row3CenterY + scaleY * (_m32 - row3CenterY);
+            float row3CenterZ = _m34 * centerZ;
+            _m33 = row3CenterZ + scaleZ * (_m33 - row3CenterZ);
+            float row4CenterX = _m44 * centerX;
+            _offsetX = row4CenterX + scaleX * (_offsetX - row4CenterX);
+            float row4CenterY = _m44 * centerY;
+            _offsetY = row4CenterY + scaleY * (_offsetY - row4CenterY);
+            float row4CenterZ = _m44 * centerZ;
+            _offsetZ = row4CenterZ + scaleZ * (_offsetZ - row4CenterZ);
         }
 
         public void ScaleAtPrepend(float scaleX, float scaleY, float scaleZ, float centerX, float centerY, float centerZ)
@@ -1660,13 +1660,13 @@ namespace System.Windows.Media
             // The translation part c - c*s is folded into the offsets through the current rows
             // before the rows are scaled. Reversing these two blocks would scale the translation a
             // second time.
-            float num0 = centerX - centerX * scaleX;
-            float num1 = centerY - centerY * scaleY;
-            float num2 = centerZ - centerZ * scaleZ;
-            _offsetX += (float)((double)_m11 * num0 + (double)_m21 * num1 + (double)_m31 * num2);
-            _offsetY += (float)((double)_m12 * num0 + (double)_m22 * num1 + (double)_m32 * num2);
-            _offsetZ += (float)((double)_m13 * num0 + (double)_m23 * num1 + (double)_m33 * num2);
-            _m44 += (float)((double)_m14 * num0 + (double)_m24 * num1 + (double)_m34 * num2);
+            float translateX = centerX - centerX * scaleX;
+            float translateY = centerY - centerY * scaleY;
+            float translateZ = centerZ - centerZ * scaleZ;
+            _offsetX += (float)((double)_m11 * translateX + (double)_m21 * translateY + (double)_m31 * translateZ);
+            _offsetY += (float)((double)_m12 * translateX + (double)_m22 * translateY + (double)_m32 * translateZ);
+            _offsetZ += (float)((double)_m13 * translateX + (double)_m23 * translateY + (double)_m33 * translateZ);
+            _m44 += (float)((double)_m14 * translateX + (double)_m24 * translateY + (double)_m34 * translateZ);
 
             _m11 *= scaleX;
             _m12 *= scaleX;
@@ -1955,24 +1955,24 @@ namespace System.Windows.Media
         public void SimpleHueRotation(float angle)
         {
             double sqrt2 = Math.Sqrt(2.0);
-            float c4 = (float)sqrt2;
-            float c3 = 1.0f / c4;
-            float c2 = 1.0f / c4;
-            ColorMatrix m2 = Identity;
-            m2.SetRotateRAboutX(c2, c3);
+            float sqrt2Float = (float)sqrt2;
+            float sinX = 1.0f / sqrt2Float;
+            float cosX = 1.0f / sqrt2Float;
+            ColorMatrix rotation = Identity;
+            rotation.SetRotateRAboutX(cosX, sinX);
 
-            float c1 = (float)Math.Sqrt(3.0);
-            float c0;
-            float s0;
-            s0 = -1.0f / c1;
-            c0 = (float)(sqrt2 / c1);
-            m2.SetRotateRAboutY(c0, s0);
+            float sqrt3 = (float)Math.Sqrt(3.0);
+            float cosY;
+            float sinY;
+            sinY = -1.0f / sqrt3;
+            cosY = (float)(sqrt2 / sqrt3);
+            rotation.SetRotateRAboutY(cosY, sinY);
             // RotateZ expects degrees. The undo steps that follow reuse the same cos and sin with
             // the sine negated, which gives the inverse rotations in reverse order.
-            m2.RotateZ(angle);
-            m2.SetRotateRAboutY(c0, -s0);
-            m2.SetRotateRAboutX(c2, -c3);
-            Append(m2);
+            rotation.RotateZ(angle);
+            rotation.SetRotateRAboutY(cosY, -sinY);
+            rotation.SetRotateRAboutX(cosX, -sinX);
+            Append(rotation);
         }
 
         public void SimpleHueRotationPrepend(float angle)
@@ -1991,18 +1991,18 @@ namespace System.Windows.Media
         public void HueRotation(float angle)
         {
             double sqrt2 = Math.Sqrt(2.0);
-            float c4 = (float)sqrt2;
-            float c3 = 1.0f / c4;
-            float c2 = 1.0f / c4;
-            ColorMatrix m2 = Identity;
-            m2.SetRotateRAboutX(c2, c3);
+            float sqrt2Float = (float)sqrt2;
+            float sinX = 1.0f / sqrt2Float;
+            float cosX = 1.0f / sqrt2Float;
+            ColorMatrix rotation = Identity;
+            rotation.SetRotateRAboutX(cosX, sinX);
 
-            float c1 = (float)Math.Sqrt(3.0);
-            float c0;
-            float s0;
-            s0 = -1.0f / c1;
-            c0 = (float)(sqrt2 / c1);
-            m2.SetRotateRAboutY(c0, s0);
+            float sqrt3 = (float)Math.Sqrt(3.0);
+            float cosY;
+            float sinY;
+            sinY = -1.0f / sqrt3;
+            cosY = (float)(sqrt2 / sqrt3);
+            rotation.SetRotateRAboutY(cosY, sinY);
 
             float r = ColorMatrix.c_RLum;
             float g = ColorMatrix.c_GLum;
@@ -2011,18 +2011,18 @@ namespace System.Windows.Media
             // depend on the rotated X and Y by their ratios to Z, which keeps the luminance
             // weighting unchanged by the Z rotation. A rotated b of 0 would make both shear
             // factors infinite.
-            m2.TransformPoint(ref r, ref g, ref b);
+            rotation.TransformPoint(ref r, ref g, ref b);
             float shearX = r / b;
             float shearY = g / b;
-            m2.ShearZ(shearX, shearY);
+            rotation.ShearZ(shearX, shearY);
 
-            m2.RotateZ(angle);
+            rotation.RotateZ(angle);
             // Reverses the shear with negated factors before the axis rotations are undone, so the
             // steps unwind in reverse order.
-            m2.ShearZ(-shearX, -shearY);
-            m2.SetRotateRAboutY(c0, -s0);
-            m2.SetRotateRAboutX(c2, -c3);
-            Append(m2);
+            rotation.ShearZ(-shearX, -shearY);
+            rotation.SetRotateRAboutY(cosY, -sinY);
+            rotation.SetRotateRAboutX(cosX, -sinX);
+            Append(rotation);
         }
 
         public void HueRotationPrepend(float angle)
@@ -2051,10 +2051,10 @@ namespace System.Windows.Media
             if (IsAffine)
                 return;
 
-            float num = (float)((double)x * (double)_m14 + (double)y * (double)_m24 + (double)z * (double)_m34) + _m44;
-            r /= num;
-            g /= num;
-            b /= num;
+            float w = (float)((double)x * (double)_m14 + (double)y * (double)_m24 + (double)z * (double)_m34) + _m44;
+            r /= w;
+            g /= w;
+            b /= w;
         }
 
         /// <summary>
