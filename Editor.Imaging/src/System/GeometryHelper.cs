@@ -136,11 +136,9 @@ public static class GeometryHelper
     {
         // The pen width is twice the thickness because widening puts half the width on each side
         // of the edge. Example: thickness 3 gives a 6-wide pen and 3 units either side.
-        var sneaky = new Pen(Brushes.Black, Math.Abs(thickness * 2));
+        var pen = new Pen(Brushes.Black, Math.Abs(thickness * 2));
 
-        var outline = g.GetWidenedPathGeometry(sneaky).GetOutlinedPathGeometry();
-
-        return outline;
+        return g.GetWidenedPathGeometry(pen).GetOutlinedPathGeometry();
     }
 
     /// <summary>

@@ -794,17 +794,15 @@ namespace System
         public static double Remap(this double value, double minIn, double maxIn, double minOut, double maxOut)
         {
             var t = (value - minIn) / (maxIn - minIn);
-            var x = minOut + t * (maxOut - minOut);
 
-            return x;
+            return minOut + t * (maxOut - minOut);
         }
 
         public static float Remap(this float value, float minIn, float maxIn, float minOut, float maxOut)
         {
             var t = (value - minIn) / (maxIn - minIn);
-            var x = minOut + t * (maxOut - minOut);
 
-            return x;
+            return minOut + t * (maxOut - minOut);
         }
 
         /// <summary>

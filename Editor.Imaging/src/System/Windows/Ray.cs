@@ -92,9 +92,8 @@ namespace System.Windows
 
             double detinv2 = 1.0 / c11;
             double ct2 = ray.Direction.Y * ray.Origin.X - ray.Direction.X * ray.Origin.Y;
-            double det2 = ct2;
-            double x2 = (_direction.X * det2 - ray.Direction.X * c2) * detinv2;
-            double y2 = (_direction.Y * det2 - ray.Direction.Y * c2) * detinv2;
+            double x2 = (_direction.X * ct2 - ray.Direction.X * c2) * detinv2;
+            double y2 = (_direction.Y * ct2 - ray.Direction.Y * c2) * detinv2;
             return new Point(x2, y2);
         }
     }

@@ -64,12 +64,11 @@ namespace System.Windows
         /// </summary>
         public static Vector GetCorrespondingVector(this Vector vector, Matrix transform, int axisConstraint)
         {
-            Vector vector1 = axisConstraint != 0 ? vector.Snap(axisConstraint) : vector;
-            var matrix = transform;
-            matrix.Invert();
-            var matrix1 = matrix;
+            Vector snapped = axisConstraint != 0 ? vector.Snap(axisConstraint) : vector;
+            var inverse = transform;
+            inverse.Invert();
             
-            return vector1 * matrix1;
+            return snapped * inverse;
         }
 
         /// <summary>
