@@ -63,12 +63,12 @@ namespace System.Windows
 
         #region Public Methods
 
-        public static bool operator ==(Int32Point Int32Point1, Int32Point Int32Point2) => Int32Point1.X == Int32Point2.X && Int32Point1.Y == Int32Point2.Y;
+        public static bool operator ==(Int32Point point1, Int32Point point2) => point1.X == point2.X && point1.Y == point2.Y;
 
         /// <summary>
         /// Comparison uses X and Y only; there is no empty point.
         /// </summary>
-        public static bool operator !=(Int32Point Int32Point1, Int32Point Int32Point2) => !(Int32Point1 == Int32Point2);
+        public static bool operator !=(Int32Point point1, Int32Point point2) => !(point1 == point2);
 
         /// <summary>
         ///     Equals - compares two Int32Point instances for exact equality.
@@ -76,11 +76,11 @@ namespace System.Windows
         /// <returns>
         ///     bool - true if both points have the same X and Y
         /// </returns>
-        public static bool Equals(Int32Point Int32Point1, Int32Point Int32Point2)
+        public static bool Equals(Int32Point point1, Int32Point point2)
         {
-            if (Int32Point1.X.Equals(Int32Point2.X))
+            if (point1.X.Equals(point2.X))
             {
-                return Int32Point1.Y.Equals(Int32Point2.Y);
+                return point1.Y.Equals(point2.Y);
             }
             return false;
         }
