@@ -821,10 +821,9 @@ namespace System.Windows.Media.Imaging
             bool srcIsRGB = bitmapSource.Format.IsRGB();
             int dstChannelCount = IPP.GetChannelCount(dstFormat);
             int dstBytesPerChannel = IPP.GetBytesPerChannel(dstFormat);
-            bool dstIsRGB2 = dstIsRGB;
             // Same channel count, channel width and channel order mean no conversion is needed, so
             // this is a direct copy.
-            if (srcChannelCount == dstChannelCount && srcBytesPerChannel == dstBytesPerChannel && srcIsRGB == dstIsRGB2)
+            if (srcChannelCount == dstChannelCount && srcBytesPerChannel == dstBytesPerChannel && srcIsRGB == dstIsRGB)
             {
                 bitmapSource.CopyPixels(sourceRect, buffer, bufferSize, stride);
                 return true;
@@ -857,7 +856,7 @@ namespace System.Windows.Media.Imaging
                 Int32Rect cropRect = new Int32Rect(0, 0, sourceRect.Width, sourceRect.Height);
                 // The last argument asks IPP to swap channel order when one side is RGB and the
                 // other BGR.
-                return IPP.Convert(srcBuffer, srcStride, srcFormat, buffer, stride, dstFormat, cropRect, srcIsRGB != dstIsRGB2) == IppStatus.ippStsNoErr;
+                return IPP.Convert(srcBuffer, srcStride, srcFormat, buffer, stride, dstFormat, cropRect, srcIsRGB != dstIsRGB) == IppStatus.ippStsNoErr;
             }
             catch (AccessViolationException) { return false; }
             catch (Exception) { return false; }
@@ -884,10 +883,9 @@ namespace System.Windows.Media.Imaging
             bool srcIsRGB = bitmapSource.Format.IsRGB();
             int dstChannelCount = IPP.GetChannelCount(dstFormat);
             int dstBytesPerChannel = IPP.GetBytesPerChannel(dstFormat);
-            bool dstIsRGB2 = dstIsRGB;
             // A direct copy is made only for matching single-channel formats. Every other case
             // goes through IPP to pick out one channel.
-            if (srcChannelCount == dstChannelCount && srcBytesPerChannel == dstBytesPerChannel && srcIsRGB == dstIsRGB2 && srcChannelCount == 1)
+            if (srcChannelCount == dstChannelCount && srcBytesPerChannel == dstBytesPerChannel && srcIsRGB == dstIsRGB && srcChannelCount == 1)
             {
                 bitmapSource.CopyPixels(sourceRect, buffer, bufferSize, stride);
                 return true;
@@ -938,18 +936,18 @@ namespace System.Windows.Media.Imaging
 
             int rowStride = bitmapSource.BufferStride();
             // Unmanaged scratch space for one row. It is freed after the loop.
-            IntPtr tmp = Marshal.AllocHGlobal(rowStride);
+            IntPtr rowBuffer = Marshal.AllocHGlobal(rowStride);
             byte* srcRow;
             byte* dstRow;
 
             Int32Rect rect = new Int32Rect(0, 0, bitmapSource.PixelWidth, 1);
             for (int y = 0; y < bitmapSource.PixelHeight; y++)
             {
-                bitmapSource.CopyPixels(rect, tmp, rowStride, rowStride);
+                bitmapSource.CopyPixels(rect, rowBuffer, rowStride, rowStride);
 
                 // Starts at the channel's byte in the first pixel, then steps one pixel at a time.
                 // Exactly one byte per pixel goes to the output.
-                srcRow = (byte*)(tmp + channelIdx);
+                srcRow = (byte*)(rowBuffer + channelIdx);
                 // stride is the destination's row pitch in bytes. Output rows are PixelWidth bytes
                 // long.
                 dstRow = (byte*)(buffer + y * stride);
@@ -960,7 +958,7 @@ namespace System.Windows.Media.Imaging
                 }
                 rect.Y++;
             }
-            Marshal.FreeHGlobal(tmp);
+            Marshal.FreeHGlobal(rowBuffer);
         }
 
         /// <summary>
@@ -1330,20 +1328,20 @@ namespace System.Windows.Media.Imaging
             if (bitmapSource.Format.IsGray() || bitmapSource.Format == PixelFormats.Indexed8)
             {
                 Int32Rect rect = new Int32Rect(0, 0, bitmapSource.PixelWidth, 1);
-                int chs = bitmapSource.Format.ChannelCount();
+                int channelCount = bitmapSource.Format.ChannelCount();
 
                 if (bitmapSource.Format.BitDepth() == GrayBitDepth.SixteenBit)
                 {
                     // Compares the high byte of the 16-bit sample with color.R, so each 16-bit
                     // value stands for 256 possible matches.
                     byte h = color.R;
-                    ushort[] buffer = new ushort[bitmapSource.PixelWidth * chs];
+                    ushort[] buffer = new ushort[bitmapSource.PixelWidth * channelCount];
                     while (rect.Y < bitmapSource.PixelHeight)
                     {
                         bitmapSource.CopyPixels(rect, buffer, buffer.Length * 2, 0);
 
                         // Only the first channel of each pixel is tested.
-                        for (int x = 0; x < buffer.Length; x += chs)
+                        for (int x = 0; x < buffer.Length; x += channelCount)
                         {
                             if ((buffer[x] >> 8) == h)
                             {
@@ -1357,12 +1355,12 @@ namespace System.Windows.Media.Imaging
                 else
                 {
                     byte h = color.R;
-                    byte[] buffer = new byte[bitmapSource.PixelWidth * chs];
+                    byte[] buffer = new byte[bitmapSource.PixelWidth * channelCount];
                     while (rect.Y < bitmapSource.PixelHeight)
                     {
                         bitmapSource.CopyPixels(rect, buffer, buffer.Length, 0);
 
-                        for (int x = 0; x < buffer.Length; x += chs)
+                        for (int x = 0; x < buffer.Length; x += channelCount)
                         {
                             if (buffer[x] == h)
                             {
@@ -1386,14 +1384,14 @@ namespace System.Windows.Media.Imaging
 
         public static void GetMinMaxColors(this BitmapSource bitmapSource, out Color minColor, out Color maxColor)
         {
-            int x, y, chs = bitmapSource.Format.ChannelCount();
+            int x, y, channelCount = bitmapSource.Format.ChannelCount();
             Int32Rect rect = new Int32Rect(0, 0, bitmapSource.PixelWidth, 1);
 
             // Min and max are kept per channel, up to 4 channels.
             if (bitmapSource.Format.BitDepth() == GrayBitDepth.SixteenBit)
             {
                 ushort[] lt = new ushort[4], gt = new ushort[4];
-                ushort[] buffer = new ushort[bitmapSource.PixelWidth * chs];
+                ushort[] buffer = new ushort[bitmapSource.PixelWidth * channelCount];
 
                 while (rect.Y < bitmapSource.PixelHeight)
                 {
@@ -1403,12 +1401,12 @@ namespace System.Windows.Media.Imaging
                     // value cannot be both below the minimum and above the maximum.
                     if (rect.Y == 0) 
                     { 
-                        for (y = 0; y < chs; ++y) { lt[y] = gt[y] = buffer[y]; }
+                        for (y = 0; y < channelCount; ++y) { lt[y] = gt[y] = buffer[y]; }
                     }
                     
-                    for (x = 0; x < buffer.Length; x += chs)
+                    for (x = 0; x < buffer.Length; x += channelCount)
                     {
-                        for (y = 0; y < chs; ++y)
+                        for (y = 0; y < channelCount; ++y)
                         {
                             if (buffer[x + y] < lt[y]) { lt[y] = buffer[x + y]; } 
                             else if (buffer[x + y] > gt[y]) { gt[y] = buffer[x + y]; }
@@ -1425,7 +1423,7 @@ namespace System.Windows.Media.Imaging
             else
             {
                 byte[] lt = new byte[4], gt = new byte[4];
-                byte[] buffer = new byte[bitmapSource.PixelWidth * chs];
+                byte[] buffer = new byte[bitmapSource.PixelWidth * channelCount];
 
                 while (rect.Y < bitmapSource.PixelHeight)
                 {
@@ -1433,12 +1431,12 @@ namespace System.Windows.Media.Imaging
 
                     if (rect.Y == 0) 
                     { 
-                        for (y = 0; y < chs; ++y) { lt[y] = gt[y] = buffer[y]; }
+                        for (y = 0; y < channelCount; ++y) { lt[y] = gt[y] = buffer[y]; }
                     }
                     
-                    for (x = 0; x < buffer.Length; x += chs)
+                    for (x = 0; x < buffer.Length; x += channelCount)
                     {
-                        for (y = 0; y < chs; ++y)
+                        for (y = 0; y < channelCount; ++y)
                         {
                             if (buffer[x + y] < lt[y]) { lt[y] = buffer[x + y]; } 
                             else if (buffer[x + y] > gt[y]) { gt[y] = buffer[x + y]; }
@@ -1634,8 +1632,8 @@ namespace System.Windows.Media.Imaging
             for (int i = 0; i < bitmapSource.PixelWidth; ++i) { column[i] = true; }
             for (int i = 0; i < bitmapSource.PixelHeight; ++i) { row[i] = true; }
 
-            int ch = bitmapSource.Format.ChannelCount();
-            int ai = bitmapSource.Format.GetChannelIndex(Channel.Alpha);
+            int channelCount = bitmapSource.Format.ChannelCount();
+            int alphaIndex = bitmapSource.Format.GetChannelIndex(Channel.Alpha);
 
             bitmapSource.ForEachRow(r =>
             {
@@ -1643,7 +1641,7 @@ namespace System.Windows.Media.Imaging
                 {
                     // Any alpha above zero counts as content. This assumes one-byte channels,
                     // since the row is indexed by channel.
-                    if (r[x * ch + ai] > 0)
+                    if (r[x * channelCount + alphaIndex] > 0)
                     {
                         column[x] = false;
                         row[r.Index] = false;
@@ -1700,15 +1698,15 @@ namespace System.Windows.Media.Imaging
             BitmapSource bitmapSource = isConverted ? new FormatConvertedBitmap(bufferedBitmap, destinationFormat, null, 0.5) : bufferedBitmap;
             Int32Rect rect = new Int32Rect(0, 0, bufferedBitmap.PixelWidth, 1);
 
-            // The scanline is pinned so that ptr stays valid while raw copies run from it. It is
+            // The scanline is pinned so that scanlinePtr stays valid while raw copies run from it. It is
             // freed at the end.
             GCHandle handle = GCHandle.Alloc(scanline, GCHandleType.Pinned);
-            IntPtr ptr = handle.AddrOfPinnedObject();
-            // An unmanaged staging row, with 64 spare bytes, in the destination format. bmp2 reads
+            IntPtr scanlinePtr = handle.AddrOfPinnedObject();
+            // An unmanaged staging row, with 64 spare bytes, in the destination format. convertedBack reads
             // it back in the bitmap's own format to write converted rows home.
-            IntPtr src2Buffer = Marshal.AllocHGlobal(stride + 64);
-            FormatConvertedBitmap bmp2 = new FormatConvertedBitmap(
-                BitmapSource.Create(bufferedBitmap.PixelWidth, 1, 96, 96, destinationFormat, null, src2Buffer, stride + 64, stride + 64),
+            IntPtr stagingRow = Marshal.AllocHGlobal(stride + 64);
+            FormatConvertedBitmap convertedBack = new FormatConvertedBitmap(
+                BitmapSource.Create(bufferedBitmap.PixelWidth, 1, 96, 96, destinationFormat, null, stagingRow, stride + 64, stride + 64),
                 bufferedBitmap.Format, null, 0.5);
 
             // Read-write: load a row, let the action change it, then store it back. When the
@@ -1717,24 +1715,24 @@ namespace System.Windows.Media.Imaging
             {
                 while (rect.Y < bitmapSource.PixelHeight)
                 {
-                    IntPtr src = IntPtr.Add(bufferedBitmap.Buffer, rect.Y * bufferedBitmap.Stride);
+                    IntPtr bufferRow = IntPtr.Add(bufferedBitmap.Buffer, rect.Y * bufferedBitmap.Stride);
                     bitmapSource.CopyPixels(rect, scanline, stride, 0);
 
                     action(new BitmapRowData(rect.Y, scanline));
 
                     if (isConverted)
                     {
-                        Calretec.Imaging.Memory.MemoryUtil.CopyUnmanagedMemory(ptr, src2Buffer, stride);
-                        bmp2 = new FormatConvertedBitmap(
-                            BitmapSource.Create(bufferedBitmap.PixelWidth, 1, 96, 96, destinationFormat, null, src2Buffer, stride + 64, stride + 64),
+                        Calretec.Imaging.Memory.MemoryUtil.CopyUnmanagedMemory(scanlinePtr, stagingRow, stride);
+                        convertedBack = new FormatConvertedBitmap(
+                            BitmapSource.Create(bufferedBitmap.PixelWidth, 1, 96, 96, destinationFormat, null, stagingRow, stride + 64, stride + 64),
                             bufferedBitmap.Format, null, 0.5);
-                        bmp2.CopyPixels(new Int32Rect(0, 0, rect.Width, 1), src, bufferedBitmap.Stride, bufferedBitmap.Stride);
+                        convertedBack.CopyPixels(new Int32Rect(0, 0, rect.Width, 1), bufferRow, bufferedBitmap.Stride, bufferedBitmap.Stride);
                     }
                     else
                     {
                         // With no conversion, the scanline bytes go straight into the buffer. This
                         // needs the 32-padded stride to fit within the buffer's row pitch.
-                        Calretec.Imaging.Memory.MemoryUtil.CopyUnmanagedMemory(ptr, src, stride);
+                        Calretec.Imaging.Memory.MemoryUtil.CopyUnmanagedMemory(scanlinePtr, bufferRow, stride);
                     }
 
                     ++rect.Y;
@@ -1744,21 +1742,21 @@ namespace System.Windows.Media.Imaging
             {
                 while (rect.Y < bitmapSource.PixelHeight)
                 {
-                    IntPtr src = IntPtr.Add(bufferedBitmap.Buffer, rect.Y * bufferedBitmap.Stride);
+                    IntPtr bufferRow = IntPtr.Add(bufferedBitmap.Buffer, rect.Y * bufferedBitmap.Stride);
 
                     action(new BitmapRowData(rect.Y, scanline));
 
                     if (isConverted)
                     {
-                        Calretec.Imaging.Memory.MemoryUtil.CopyUnmanagedMemory(ptr, src2Buffer, stride);
-                        bmp2 = new FormatConvertedBitmap(
-                            BitmapSource.Create(bufferedBitmap.PixelWidth, 1, 96, 96, destinationFormat, null, src2Buffer, stride + 64, stride + 64),
+                        Calretec.Imaging.Memory.MemoryUtil.CopyUnmanagedMemory(scanlinePtr, stagingRow, stride);
+                        convertedBack = new FormatConvertedBitmap(
+                            BitmapSource.Create(bufferedBitmap.PixelWidth, 1, 96, 96, destinationFormat, null, stagingRow, stride + 64, stride + 64),
                             bufferedBitmap.Format, null, 0.5);
-                        bmp2.CopyPixels(new Int32Rect(0, 0, rect.Width, 1), src, bufferedBitmap.Stride, bufferedBitmap.Stride);
+                        convertedBack.CopyPixels(new Int32Rect(0, 0, rect.Width, 1), bufferRow, bufferedBitmap.Stride, bufferedBitmap.Stride);
                     }
                     else
                     {
-                        Calretec.Imaging.Memory.MemoryUtil.CopyUnmanagedMemory(ptr, src, stride);
+                        Calretec.Imaging.Memory.MemoryUtil.CopyUnmanagedMemory(scanlinePtr, bufferRow, stride);
                     }
 
                     ++rect.Y;
@@ -1776,7 +1774,7 @@ namespace System.Windows.Media.Imaging
             }
 
             handle.Free();
-            Marshal.FreeHGlobal(src2Buffer);
+            Marshal.FreeHGlobal(stagingRow);
         }
 
         public static void ForEachRow(this BitmapSource bitmapSource, Action<BitmapRowData> action, BitmapRowAccess access = BitmapRowAccess.Read)
