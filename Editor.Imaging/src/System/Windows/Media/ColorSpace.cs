@@ -342,28 +342,28 @@ namespace System.Windows.Media
             // Each row is one primary's XYZ with Y set to 1: (x/y, 1, (1-x-y)/y). For AdobeRGB red
             // that is (0.64/0.33, 1, 0.03/0.33), about (1.939, 1, 0.091). A y of zero would make
             // the entries infinite. ProPhoto blue's 0.0001 is the smallest y used.
-            ColorMatrix mc = new ColorMatrix((float)(xr / yr), 1.0f, (float)((1.0f - xr - yr) / yr),
+            ColorMatrix primaries = new ColorMatrix((float)(xr / yr), 1.0f, (float)((1.0f - xr - yr) / yr),
                             (float)(xg / yg), 1.0f, (float)((1.0f - xg - yg) / yg),
                             (float)(xb / yb), 1.0f, (float)((1.0f - xb - yb) / yb));
-            ColorMatrix mc1 = mc;
+            ColorMatrix inversePrimaries = primaries;
             // The inverse maps the reference white back onto the primaries. That gives how much of
             // each primary is needed to reach the white.
-            mc1.Invert();
-            float tmp_1, tmp_2, tmp_3;
-            tmp_1 = RefWhiteRGB_X; tmp_2 = RefWhiteRGB_Y; tmp_3 = RefWhiteRGB_Z;
-            // After this call, tmp_1 to tmp_3 hold the scale factors for red, green and blue.
-            mc1.TransformVector(ref tmp_1, ref tmp_2, ref tmp_3);
-            ColorMatrix mr;
+            inversePrimaries.Invert();
+            float scaleRed, scaleGreen, scaleBlue;
+            scaleRed = RefWhiteRGB_X; scaleGreen = RefWhiteRGB_Y; scaleBlue = RefWhiteRGB_Z;
+            // After this call, scaleRed to scaleBlue hold the factors for the three primaries.
+            inversePrimaries.TransformVector(ref scaleRed, ref scaleGreen, ref scaleBlue);
+            ColorMatrix rgbToXyz;
 
-            mr = mc;
+            rgbToXyz = primaries;
             // Scaling each primary by its factor makes full-strength RGB land on the reference
             // white.
-            mr.ScalePrepend(tmp_1, tmp_2, tmp_3);
+            rgbToXyz.ScalePrepend(scaleRed, scaleGreen, scaleBlue);
 
-            RGB2XYZ = mr;
+            RGB2XYZ = rgbToXyz;
             // XYZ2RGB is taken from the final RGB2XYZ, so the two are inverses up to float
             // rounding.
-            XYZ2RGB = mr.Inverse();
+            XYZ2RGB = rgbToXyz.Inverse();
         }
 
         /// <summary>
