@@ -245,7 +245,7 @@ namespace System
 
         public static Int32Size PyramidLevelSize(Int32Size sourceSize, int level)
         {
-            Int32Size rv = sourceSize;
+            Int32Size levelSize = sourceSize;
             int size = Math.Min(sourceSize.Width, sourceSize.Height);
             int i = 1;
 
@@ -257,10 +257,10 @@ namespace System
                 size = (size + 1) / 2;
                 // Both sides are halved with rounding up, the same as the shorter side, so a 10x4
                 // source gives 5x2, then 3x1.
-                rv = new Int32Size((rv.Width + 1) / 2, (rv.Height + 1) / 2);
+                levelSize = new Int32Size((levelSize.Width + 1) / 2, (levelSize.Height + 1) / 2);
             }
 
-            return rv;
+            return levelSize;
         }
 
         /// <summary>

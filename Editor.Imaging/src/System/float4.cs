@@ -2518,11 +2518,11 @@ namespace System
         public static float4 Parse(string source)
         {
             System.Globalization.CultureInfo cultureInfo = System.Globalization.CultureInfo.InvariantCulture;
-            TokenizerHelper source1 = new TokenizerHelper(source, cultureInfo);
+            TokenizerHelper helper = new TokenizerHelper(source, cultureInfo);
             // Arguments are evaluated left to right, which fixes the token order as x, y, z, w.
-            float4 float4 = new float4(Convert.ToSingle(source1.NextTokenRequired(), cultureInfo), Convert.ToSingle(source1.NextTokenRequired(), cultureInfo), Convert.ToSingle(source1.NextTokenRequired(), cultureInfo), Convert.ToSingle(source1.NextTokenRequired(), cultureInfo));
-            source1.LastTokenRequired();
-            return float4;
+            float4 value = new float4(Convert.ToSingle(helper.NextTokenRequired(), cultureInfo), Convert.ToSingle(helper.NextTokenRequired(), cultureInfo), Convert.ToSingle(helper.NextTokenRequired(), cultureInfo), Convert.ToSingle(helper.NextTokenRequired(), cultureInfo));
+            helper.LastTokenRequired();
+            return value;
         }
 
         /// <summary>Returns the string representation for the vector in the default numeric format.</summary>

@@ -196,9 +196,9 @@ namespace System.Windows
         /// </returns>
         public static Int32Size Parse(string source)
         {
-            IFormatProvider ip = CultureInfo.InvariantCulture;
+            IFormatProvider formatProvider = CultureInfo.InvariantCulture;
 
-            TokenizerHelper helper = new(source, ip);
+            TokenizerHelper helper = new(source, formatProvider);
             Int32Size value;
 
             string firstToken = helper.NextTokenRequired();
@@ -215,8 +215,8 @@ namespace System.Windows
                 // Width comes first, then height, both read with the invariant culture. Negative
                 // numbers reach the constructor and throw ArgumentException.
                 value = new Int32Size(
-                    Convert.ToInt32(firstToken, ip),
-                    Convert.ToInt32(helper.NextTokenRequired(), ip));
+                    Convert.ToInt32(firstToken, formatProvider),
+                    Convert.ToInt32(helper.NextTokenRequired(), formatProvider));
             }
 
             // There should be no more tokens in this string at this point.

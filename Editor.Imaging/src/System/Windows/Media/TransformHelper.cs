@@ -395,7 +395,7 @@ public static class TransformHelper
         // origin). For example, s = 2 and fixed - origin = 10 gives -10. That offset is then
         // mapped through the current transform.
         Vector translate = new Vector(((1 - scale.X) * (fixedPoint.X - origin.X)), ((1 - scale.Y) * (fixedPoint.Y - origin.Y)));
-        Vector translate2 = transform.Value.Transform(translate);
+        Vector mappedTranslate = transform.Value.Transform(translate);
 
         // A zero scale is bumped to 0.001 so later scale edits can multiply it back out. Otherwise
         // the axis would stay collapsed forever.
@@ -404,8 +404,8 @@ public static class TransformHelper
 
         transform.ScaleX = oldX * scale.X;
         transform.ScaleY = oldY * scale.Y;
-        transform.TranslateX += translate2.X;
-        transform.TranslateY += translate2.Y;
+        transform.TranslateX += mappedTranslate.X;
+        transform.TranslateY += mappedTranslate.Y;
     }
 
     /// <summary>
