@@ -103,44 +103,44 @@ public static class TransformHelper
             return null;
         }
 
-        TranslateTransform tfrm = transform as TranslateTransform;
-        if (tfrm != null)
+        TranslateTransform translateTransform = transform as TranslateTransform;
+        if (translateTransform != null)
         {
-            return new CompositeTransform { TranslateX = tfrm.X, TranslateY = tfrm.Y };
+            return new CompositeTransform { TranslateX = translateTransform.X, TranslateY = translateTransform.Y };
         }
 
-        RotateTransform rtrm = transform as RotateTransform;
-        if (rtrm != null)
+        RotateTransform rotateTransform = transform as RotateTransform;
+        if (rotateTransform != null)
         {
             return new CompositeTransform
             {
-                CenterX = rtrm.CenterX,
-                CenterY = rtrm.CenterY,
-                Rotation = rtrm.Angle
+                CenterX = rotateTransform.CenterX,
+                CenterY = rotateTransform.CenterY,
+                Rotation = rotateTransform.Angle
             };
         }
 
-        ScaleTransform strm = transform as ScaleTransform;
-        if (strm != null)
+        ScaleTransform scaleTransform = transform as ScaleTransform;
+        if (scaleTransform != null)
         {
             return new CompositeTransform
             {
-                CenterX = strm.CenterX,
-                CenterY = strm.CenterY,
-                ScaleX = strm.ScaleX,
-                ScaleY = strm.ScaleY
+                CenterX = scaleTransform.CenterX,
+                CenterY = scaleTransform.CenterY,
+                ScaleX = scaleTransform.ScaleX,
+                ScaleY = scaleTransform.ScaleY
             };
         }
 
-        SkewTransform ktrm = transform as SkewTransform;
-        if (ktrm != null)
+        SkewTransform skewTransform = transform as SkewTransform;
+        if (skewTransform != null)
         {
             return new CompositeTransform
             {
-                CenterX = ktrm.CenterX,
-                CenterY = ktrm.CenterY,
-                SkewX = ktrm.AngleX,
-                SkewY = ktrm.AngleY,
+                CenterX = skewTransform.CenterX,
+                CenterY = skewTransform.CenterY,
+                SkewX = skewTransform.AngleX,
+                SkewY = skewTransform.AngleY,
             };
         }
 
