@@ -148,12 +148,12 @@ public static class TransformHelper
         // The fast path only applies when the group has exactly this canonical layout with every
         // center at zero. Otherwise the values would need center correction, so the group falls
         // through to matrix decomposition.
-        if (group != null && group.Children.Count == 4)
+        if (group != null && group.Children.Count == TransformGroupExtensions.TransformCount)
         {
-            ScaleTransform scale = group.Children[0] as ScaleTransform;
-            SkewTransform skew = group.Children[1] as SkewTransform;
-            RotateTransform rot = group.Children[2] as RotateTransform;
-            TranslateTransform trans = group.Children[3] as TranslateTransform;
+            ScaleTransform scale = group.Children[TransformGroupExtensions.ScaleIndex] as ScaleTransform;
+            SkewTransform skew = group.Children[TransformGroupExtensions.SkewIndex] as SkewTransform;
+            RotateTransform rot = group.Children[TransformGroupExtensions.RotateIndex] as RotateTransform;
+            TranslateTransform trans = group.Children[TransformGroupExtensions.TranslateIndex] as TranslateTransform;
 
             if (scale != null && skew != null && rot != null && trans != null
                  && scale.CenterX == 0.0 && scale.CenterY == 0.0
