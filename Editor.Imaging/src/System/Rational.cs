@@ -155,19 +155,19 @@ namespace System
         /// <summary>
         /// Provided Structural Equality as Recommended by Microsoft.
         /// </summary>
-        /// <param name="Rational1">Rational Instance</param>
-        /// <param name="Rational2">Rational Instance</param>
+        /// <param name="rational1">Rational Instance</param>
+        /// <param name="rational2">Rational Instance</param>
         /// <returns>
         /// <see langword="true"/> if the rational values are equal;
         /// <see langword="false"/> otherwise.
         /// </returns>
-        public static bool Equals(Rational Rational1, Rational Rational2)
+        public static bool Equals(Rational rational1, Rational rational2)
         {
             // Compares numerator and denominator as stored, so 1/2 and 2/4 are not Equal even
             // though == holds for them.
-            if (Rational1.Numerator.Equals(Rational2.Numerator))
+            if (rational1.Numerator.Equals(rational2.Numerator))
             {
-                return Rational1.Denominator.Equals(Rational2.Denominator);
+                return rational1.Denominator.Equals(rational2.Denominator);
             }
 
             return false;
