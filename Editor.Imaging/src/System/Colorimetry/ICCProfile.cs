@@ -123,7 +123,7 @@ namespace System.Colorimetry
                         // 1.0. The Bradford matrix maps that measured white onto D50 (0.96422, 1,
                         // 0.82521), the reference white of the ICC connection space. The
                         // primaries, white point and black point getters all reuse this matrix.
-                        adaptationMatrix.ChromaticAdaptation(whiteIlluminant, new XYZ(0.96422f, 1, 0.82521f), AdaptationMethod.Bradford);
+                        adaptationMatrix.ChromaticAdaptation(whiteIlluminant, XYZ.D50, AdaptationMethod.Bradford);
                         // The illuminant is the measured white after adaptation, so it lands at or
                         // very near D50. KnownIlluminant and ConvertTo rely on this.
                         ParseIlluminant(adaptationMatrix.Transform(whiteIlluminant));
@@ -580,7 +580,7 @@ namespace System.Colorimetry
                 BluePrimary.X, BluePrimary.Y, BluePrimary.Z);
                 // Moves the D50-relative matrix back to the media white point, giving the
                 // primaries as the device itself measured them.
-                rgb2xyz.Adaptation(new XYZ(0.96422f, 1, 0.82521f), WhitePoint, AdaptationMethod.Bradford);
+                rgb2xyz.Adaptation(XYZ.D50, WhitePoint, AdaptationMethod.Bradford);
                 return rgb2xyz;
             }
         }
@@ -1182,17 +1182,17 @@ namespace System.Colorimetry
                 // Only X and Z are compared, since the illuminant is normalised so that Y is 1.
                 // Matching uses IsClose against the tabulated white of each illuminant, and the
                 // first match wins.
-                if (x.IsClose(1.098500f) && z.IsClose(0.355850f)) return System.Illuminant.A;
-                if (x.IsClose(0.990720f) && z.IsClose(0.852230f)) return System.Illuminant.B;
-                if (x.IsClose(0.980740f) && z.IsClose(1.182320f)) return System.Illuminant.C;
-                if (x.IsClose(0.964220f) && z.IsClose(0.825210f)) return System.Illuminant.D50;
-                if (x.IsClose(0.956820f) && z.IsClose(0.921490f)) return System.Illuminant.D55;
-                if (x.IsClose(0.950470f) && z.IsClose(1.088830f)) return System.Illuminant.D65;
-                if (x.IsClose(0.949720f) && z.IsClose(1.226380f)) return System.Illuminant.D75;
-                if (x.IsClose(1.000000f) && z.IsClose(1.000000f)) return System.Illuminant.E;
-                if (x.IsClose(0.991860f) && z.IsClose(0.673930f)) return System.Illuminant.F2;
-                if (x.IsClose(0.950410f) && z.IsClose(1.087470f)) return System.Illuminant.F7;
-                if (x.IsClose(1.009620f) && z.IsClose(0.643500f)) return System.Illuminant.F11;
+                if (x.IsClose(XYZ.A.X) && z.IsClose(XYZ.A.Z)) return System.Illuminant.A;
+                if (x.IsClose(XYZ.B.X) && z.IsClose(XYZ.B.Z)) return System.Illuminant.B;
+                if (x.IsClose(XYZ.C.X) && z.IsClose(XYZ.C.Z)) return System.Illuminant.C;
+                if (x.IsClose(XYZ.D50.X) && z.IsClose(XYZ.D50.Z)) return System.Illuminant.D50;
+                if (x.IsClose(XYZ.D55.X) && z.IsClose(XYZ.D55.Z)) return System.Illuminant.D55;
+                if (x.IsClose(XYZ.D65.X) && z.IsClose(XYZ.D65.Z)) return System.Illuminant.D65;
+                if (x.IsClose(XYZ.D75.X) && z.IsClose(XYZ.D75.Z)) return System.Illuminant.D75;
+                if (x.IsClose(XYZ.E.X) && z.IsClose(XYZ.E.Z)) return System.Illuminant.E;
+                if (x.IsClose(XYZ.F2.X) && z.IsClose(XYZ.F2.Z)) return System.Illuminant.F2;
+                if (x.IsClose(XYZ.F7.X) && z.IsClose(XYZ.F7.Z)) return System.Illuminant.F7;
+                if (x.IsClose(XYZ.F11.X) && z.IsClose(XYZ.F11.Z)) return System.Illuminant.F11;
                 return System.Illuminant.Unknown;
             }
         }
