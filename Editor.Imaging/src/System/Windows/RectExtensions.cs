@@ -4,11 +4,11 @@ namespace System.Windows
 {
     public static class RectExtensions
     {
-        public static bool IsClose (this Rect size1, Rect size2) => 
-            size1.X.IsClose (size2.X) &&
-            size1.Y.IsClose (size2.Y) &&
-            size1.Width.IsClose (size2.Width) &&
-            size1.Height.IsClose (size2.Height);
+        public static bool IsClose (this Rect rect1, Rect rect2) => 
+            rect1.X.IsClose (rect2.X) &&
+            rect1.Y.IsClose (rect2.Y) &&
+            rect1.Width.IsClose (rect2.Width) &&
+            rect1.Height.IsClose (rect2.Height);
 
         /// <summary>
         /// Rounds outward: the top-left is truncated and the bottom-right takes the ceiling. For
