@@ -32,28 +32,28 @@ namespace Calretec.Controls
                 // Lock-free subscribe: the combined delegate is published only if no other thread
                 // replaced the field since it was read. Otherwise the loop retries with the newer
                 // list, so concurrent subscriptions are not lost.
-                RoutedPropertyChangedEventHandler<double> routedPropertyChangedEventHandler = this.minValueChanged;
-                RoutedPropertyChangedEventHandler<double> routedPropertyChangedEventHandler2;
+                RoutedPropertyChangedEventHandler<double> prior = this.minValueChanged;
+                RoutedPropertyChangedEventHandler<double> curr;
                 do
                 {
-                    routedPropertyChangedEventHandler2 = routedPropertyChangedEventHandler;
-                    RoutedPropertyChangedEventHandler<double> value2 = (RoutedPropertyChangedEventHandler<double>)Delegate.Combine(routedPropertyChangedEventHandler2, value);
-                    routedPropertyChangedEventHandler = System.Threading.Interlocked.CompareExchange(ref this.minValueChanged, value2, routedPropertyChangedEventHandler2);
+                    curr = prior;
+                    RoutedPropertyChangedEventHandler<double> updated = (RoutedPropertyChangedEventHandler<double>)Delegate.Combine(curr, value);
+                    prior = System.Threading.Interlocked.CompareExchange(ref this.minValueChanged, updated, curr);
                 }
-                while (routedPropertyChangedEventHandler != routedPropertyChangedEventHandler2);
+                while (prior != curr);
             }
             remove
             {
                 // Same retry loop as add, so a concurrent add or remove is not overwritten.
-                RoutedPropertyChangedEventHandler<double> routedPropertyChangedEventHandler = this.minValueChanged;
-                RoutedPropertyChangedEventHandler<double> routedPropertyChangedEventHandler2;
+                RoutedPropertyChangedEventHandler<double> prior = this.minValueChanged;
+                RoutedPropertyChangedEventHandler<double> curr;
                 do
                 {
-                    routedPropertyChangedEventHandler2 = routedPropertyChangedEventHandler;
-                    RoutedPropertyChangedEventHandler<double> value2 = (RoutedPropertyChangedEventHandler<double>)Delegate.Remove(routedPropertyChangedEventHandler2, value);
-                    routedPropertyChangedEventHandler = System.Threading.Interlocked.CompareExchange(ref this.minValueChanged, value2, routedPropertyChangedEventHandler2);
+                    curr = prior;
+                    RoutedPropertyChangedEventHandler<double> updated = (RoutedPropertyChangedEventHandler<double>)Delegate.Remove(curr, value);
+                    prior = System.Threading.Interlocked.CompareExchange(ref this.minValueChanged, updated, curr);
                 }
-                while (routedPropertyChangedEventHandler != routedPropertyChangedEventHandler2);
+                while (prior != curr);
             }
         }
 
@@ -61,27 +61,27 @@ namespace Calretec.Controls
         {
             add
             {
-                RoutedPropertyChangedEventHandler<double> routedPropertyChangedEventHandler = this.maxValueChanged;
-                RoutedPropertyChangedEventHandler<double> routedPropertyChangedEventHandler2;
+                RoutedPropertyChangedEventHandler<double> prior = this.maxValueChanged;
+                RoutedPropertyChangedEventHandler<double> curr;
                 do
                 {
-                    routedPropertyChangedEventHandler2 = routedPropertyChangedEventHandler;
-                    RoutedPropertyChangedEventHandler<double> value2 = (RoutedPropertyChangedEventHandler<double>)Delegate.Combine(routedPropertyChangedEventHandler2, value);
-                    routedPropertyChangedEventHandler = System.Threading.Interlocked.CompareExchange(ref this.maxValueChanged, value2, routedPropertyChangedEventHandler2);
+                    curr = prior;
+                    RoutedPropertyChangedEventHandler<double> updated = (RoutedPropertyChangedEventHandler<double>)Delegate.Combine(curr, value);
+                    prior = System.Threading.Interlocked.CompareExchange(ref this.maxValueChanged, updated, curr);
                 }
-                while (routedPropertyChangedEventHandler != routedPropertyChangedEventHandler2);
+                while (prior != curr);
             }
             remove
             {
-                RoutedPropertyChangedEventHandler<double> routedPropertyChangedEventHandler = this.maxValueChanged;
-                RoutedPropertyChangedEventHandler<double> routedPropertyChangedEventHandler2;
+                RoutedPropertyChangedEventHandler<double> prior = this.maxValueChanged;
+                RoutedPropertyChangedEventHandler<double> curr;
                 do
                 {
-                    routedPropertyChangedEventHandler2 = routedPropertyChangedEventHandler;
-                    RoutedPropertyChangedEventHandler<double> value2 = (RoutedPropertyChangedEventHandler<double>)Delegate.Remove(routedPropertyChangedEventHandler2, value);
-                    routedPropertyChangedEventHandler = System.Threading.Interlocked.CompareExchange(ref this.maxValueChanged, value2, routedPropertyChangedEventHandler2);
+                    curr = prior;
+                    RoutedPropertyChangedEventHandler<double> updated = (RoutedPropertyChangedEventHandler<double>)Delegate.Remove(curr, value);
+                    prior = System.Threading.Interlocked.CompareExchange(ref this.maxValueChanged, updated, curr);
                 }
-                while (routedPropertyChangedEventHandler != routedPropertyChangedEventHandler2);
+                while (prior != curr);
             }
         }
 

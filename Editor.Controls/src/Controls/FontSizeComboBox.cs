@@ -75,27 +75,27 @@ public class FontSizeComboBox : HoverComboBox
 	{
 		add
 		{
-			RoutedPropertyChangedEventHandler<double?> routedPropertyChangedEventHandler = valueChanged;
-			RoutedPropertyChangedEventHandler<double?> routedPropertyChangedEventHandler2;
+			RoutedPropertyChangedEventHandler<double?> prior = valueChanged;
+			RoutedPropertyChangedEventHandler<double?> curr;
 			do
 			{
-				routedPropertyChangedEventHandler2 = routedPropertyChangedEventHandler;
-				RoutedPropertyChangedEventHandler<double?> value2 = (RoutedPropertyChangedEventHandler<double?>)Delegate.Combine(routedPropertyChangedEventHandler2, value);
-				routedPropertyChangedEventHandler = Interlocked.CompareExchange(ref valueChanged, value2, routedPropertyChangedEventHandler2);
+				curr = prior;
+				RoutedPropertyChangedEventHandler<double?> updated = (RoutedPropertyChangedEventHandler<double?>)Delegate.Combine(curr, value);
+				prior = Interlocked.CompareExchange(ref valueChanged, updated, curr);
 			}
-			while ((object)routedPropertyChangedEventHandler != routedPropertyChangedEventHandler2);
+			while ((object)prior != curr);
 		}
 		remove
 		{
-			RoutedPropertyChangedEventHandler<double?> routedPropertyChangedEventHandler = valueChanged;
-			RoutedPropertyChangedEventHandler<double?> routedPropertyChangedEventHandler2;
+			RoutedPropertyChangedEventHandler<double?> prior = valueChanged;
+			RoutedPropertyChangedEventHandler<double?> curr;
 			do
 			{
-				routedPropertyChangedEventHandler2 = routedPropertyChangedEventHandler;
-				RoutedPropertyChangedEventHandler<double?> value2 = (RoutedPropertyChangedEventHandler<double?>)Delegate.Remove(routedPropertyChangedEventHandler2, value);
-				routedPropertyChangedEventHandler = Interlocked.CompareExchange(ref valueChanged, value2, routedPropertyChangedEventHandler2);
+				curr = prior;
+				RoutedPropertyChangedEventHandler<double?> updated = (RoutedPropertyChangedEventHandler<double?>)Delegate.Remove(curr, value);
+				prior = Interlocked.CompareExchange(ref valueChanged, updated, curr);
 			}
-			while ((object)routedPropertyChangedEventHandler != routedPropertyChangedEventHandler2);
+			while ((object)prior != curr);
 		}
 	}
 

@@ -44,27 +44,27 @@ public class GradientBrushEditor : Control
 	{
 		add
 		{
-			RoutedPropertyChangedEventHandler<GradientBrush> routedPropertyChangedEventHandler = valueChanged;
-			RoutedPropertyChangedEventHandler<GradientBrush> routedPropertyChangedEventHandler2;
+			RoutedPropertyChangedEventHandler<GradientBrush> prior = valueChanged;
+			RoutedPropertyChangedEventHandler<GradientBrush> curr;
 			do
 			{
-				routedPropertyChangedEventHandler2 = routedPropertyChangedEventHandler;
-				RoutedPropertyChangedEventHandler<GradientBrush> value2 = (RoutedPropertyChangedEventHandler<GradientBrush>)Delegate.Combine(routedPropertyChangedEventHandler2, value);
-				routedPropertyChangedEventHandler = Interlocked.CompareExchange(ref valueChanged, value2, routedPropertyChangedEventHandler2);
+				curr = prior;
+				RoutedPropertyChangedEventHandler<GradientBrush> updated = (RoutedPropertyChangedEventHandler<GradientBrush>)Delegate.Combine(curr, value);
+				prior = Interlocked.CompareExchange(ref valueChanged, updated, curr);
 			}
-			while ((object)routedPropertyChangedEventHandler != routedPropertyChangedEventHandler2);
+			while ((object)prior != curr);
 		}
 		remove
 		{
-			RoutedPropertyChangedEventHandler<GradientBrush> routedPropertyChangedEventHandler = valueChanged;
-			RoutedPropertyChangedEventHandler<GradientBrush> routedPropertyChangedEventHandler2;
+			RoutedPropertyChangedEventHandler<GradientBrush> prior = valueChanged;
+			RoutedPropertyChangedEventHandler<GradientBrush> curr;
 			do
 			{
-				routedPropertyChangedEventHandler2 = routedPropertyChangedEventHandler;
-				RoutedPropertyChangedEventHandler<GradientBrush> value2 = (RoutedPropertyChangedEventHandler<GradientBrush>)Delegate.Remove(routedPropertyChangedEventHandler2, value);
-				routedPropertyChangedEventHandler = Interlocked.CompareExchange(ref valueChanged, value2, routedPropertyChangedEventHandler2);
+				curr = prior;
+				RoutedPropertyChangedEventHandler<GradientBrush> updated = (RoutedPropertyChangedEventHandler<GradientBrush>)Delegate.Remove(curr, value);
+				prior = Interlocked.CompareExchange(ref valueChanged, updated, curr);
 			}
-			while ((object)routedPropertyChangedEventHandler != routedPropertyChangedEventHandler2);
+			while ((object)prior != curr);
 		}
 	}
 

@@ -53,27 +53,27 @@ public class GradientStopViewModel : INotifyPropertyChanged
 	{
 		add
 		{
-			PropertyChangedEventHandler propertyChangedEventHandler = propertyChanged;
-			PropertyChangedEventHandler propertyChangedEventHandler2;
+			PropertyChangedEventHandler prior = propertyChanged;
+			PropertyChangedEventHandler curr;
 			do
 			{
-				propertyChangedEventHandler2 = propertyChangedEventHandler;
-				PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Combine(propertyChangedEventHandler2, value);
-				propertyChangedEventHandler = Interlocked.CompareExchange(ref propertyChanged, value2, propertyChangedEventHandler2);
+				curr = prior;
+				PropertyChangedEventHandler updated = (PropertyChangedEventHandler)Delegate.Combine(curr, value);
+				prior = Interlocked.CompareExchange(ref propertyChanged, updated, curr);
 			}
-			while ((object)propertyChangedEventHandler != propertyChangedEventHandler2);
+			while ((object)prior != curr);
 		}
 		remove
 		{
-			PropertyChangedEventHandler propertyChangedEventHandler = propertyChanged;
-			PropertyChangedEventHandler propertyChangedEventHandler2;
+			PropertyChangedEventHandler prior = propertyChanged;
+			PropertyChangedEventHandler curr;
 			do
 			{
-				propertyChangedEventHandler2 = propertyChangedEventHandler;
-				PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Remove(propertyChangedEventHandler2, value);
-				propertyChangedEventHandler = Interlocked.CompareExchange(ref propertyChanged, value2, propertyChangedEventHandler2);
+				curr = prior;
+				PropertyChangedEventHandler updated = (PropertyChangedEventHandler)Delegate.Remove(curr, value);
+				prior = Interlocked.CompareExchange(ref propertyChanged, updated, curr);
 			}
-			while ((object)propertyChangedEventHandler != propertyChangedEventHandler2);
+			while ((object)prior != curr);
 		}
 	}
 

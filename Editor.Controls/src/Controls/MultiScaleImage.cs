@@ -220,27 +220,27 @@ public class MultiScaleImage : Control
     {
         add
         {
-            EventHandler comparand = this.isBusyChangedEventHandler;
-            EventHandler eventHandler;
+            EventHandler prior = this.isBusyChangedEventHandler;
+            EventHandler curr;
             do
             {
-                eventHandler = comparand;
-                EventHandler location1 = (EventHandler) System.Delegate.Combine(eventHandler, value);
-                comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.isBusyChangedEventHandler, location1, eventHandler);
+                curr = prior;
+                EventHandler updated = (EventHandler) System.Delegate.Combine(curr, value);
+                prior = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.isBusyChangedEventHandler, updated, curr);
             }
-            while (comparand != eventHandler);
+            while (prior != curr);
         }
         remove
         {
-            EventHandler comparand = this.isBusyChangedEventHandler;
-            EventHandler eventHandler;
+            EventHandler prior = this.isBusyChangedEventHandler;
+            EventHandler curr;
             do
             {
-                eventHandler = comparand;
-                EventHandler location1 = (EventHandler) System.Delegate.Remove(eventHandler, value);
-                comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.isBusyChangedEventHandler, location1, eventHandler);
+                curr = prior;
+                EventHandler updated = (EventHandler) System.Delegate.Remove(curr, value);
+                prior = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.isBusyChangedEventHandler, updated, curr);
             }
-            while (comparand != eventHandler);
+            while (prior != curr);
         }
     }
 

@@ -44,27 +44,27 @@ public class MultiSlider : ListBox
     {
         add
         {
-            EventHandler comparand = this.dragOffEventHandler;
-            EventHandler eventHandler;
+            EventHandler prior = this.dragOffEventHandler;
+            EventHandler curr;
             do
             {
-                eventHandler = comparand;
-                EventHandler location1 = (EventHandler) System.Delegate.Combine(eventHandler, value);
-                comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.dragOffEventHandler, location1, eventHandler);
+                curr = prior;
+                EventHandler updated = (EventHandler) System.Delegate.Combine(curr, value);
+                prior = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.dragOffEventHandler, updated, curr);
             }
-            while (comparand != eventHandler);
+            while (prior != curr);
         }
         remove
         {
-            EventHandler comparand = this.dragOffEventHandler;
-            EventHandler eventHandler;
+            EventHandler prior = this.dragOffEventHandler;
+            EventHandler curr;
             do
             {
-                eventHandler = comparand;
-                EventHandler location1 = (EventHandler) System.Delegate.Remove(eventHandler, value);
-                comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.dragOffEventHandler, location1, eventHandler);
+                curr = prior;
+                EventHandler updated = (EventHandler) System.Delegate.Remove(curr, value);
+                prior = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.dragOffEventHandler, updated, curr);
             }
-            while (comparand != eventHandler);
+            while (prior != curr);
         }
     }
 
@@ -72,27 +72,27 @@ public class MultiSlider : ListBox
     {
         add
         {
-            EventHandler comparand = this.dragOnEventHandler;
-            EventHandler eventHandler;
+            EventHandler prior = this.dragOnEventHandler;
+            EventHandler curr;
             do
             {
-                eventHandler = comparand;
-                EventHandler location1 = (EventHandler) System.Delegate.Combine(eventHandler, value);
-                comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.dragOnEventHandler, location1, eventHandler);
+                curr = prior;
+                EventHandler updated = (EventHandler) System.Delegate.Combine(curr, value);
+                prior = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.dragOnEventHandler, updated, curr);
             }
-            while (comparand != eventHandler);
+            while (prior != curr);
         }
         remove
         {
-            EventHandler comparand = this.dragOnEventHandler;
-            EventHandler eventHandler;
+            EventHandler prior = this.dragOnEventHandler;
+            EventHandler curr;
             do
             {
-                eventHandler = comparand;
-                EventHandler location1 = (EventHandler) System.Delegate.Remove(eventHandler, value);
-                comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.dragOnEventHandler, location1, eventHandler);
+                curr = prior;
+                EventHandler updated = (EventHandler) System.Delegate.Remove(curr, value);
+                prior = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.dragOnEventHandler, updated, curr);
             }
-            while (comparand != eventHandler);
+            while (prior != curr);
         }
     }
 
@@ -100,27 +100,27 @@ public class MultiSlider : ListBox
     {
         add
         {
-            ClickEventHandler comparand = this.clickEventHandler;
-            ClickEventHandler clickEventHandler;
+            ClickEventHandler prior = this.clickEventHandler;
+            ClickEventHandler curr;
             do
             {
-                clickEventHandler = comparand;
-                ClickEventHandler location1 = (ClickEventHandler) System.Delegate.Combine(clickEventHandler, value);
-                comparand = System.Threading.Interlocked.CompareExchange<ClickEventHandler>(ref this.clickEventHandler, location1, clickEventHandler);
+                curr = prior;
+                ClickEventHandler updated = (ClickEventHandler) System.Delegate.Combine(curr, value);
+                prior = System.Threading.Interlocked.CompareExchange<ClickEventHandler>(ref this.clickEventHandler, updated, curr);
             }
-            while (comparand != clickEventHandler);
+            while (prior != curr);
         }
         remove
         {
-            ClickEventHandler comparand = this.clickEventHandler;
-            ClickEventHandler clickEventHandler;
+            ClickEventHandler prior = this.clickEventHandler;
+            ClickEventHandler curr;
             do
             {
-                clickEventHandler = comparand;
-                ClickEventHandler location1 = (ClickEventHandler) System.Delegate.Remove(clickEventHandler, value);
-                comparand = System.Threading.Interlocked.CompareExchange<ClickEventHandler>(ref this.clickEventHandler, location1, clickEventHandler);
+                curr = prior;
+                ClickEventHandler updated = (ClickEventHandler) System.Delegate.Remove(curr, value);
+                prior = System.Threading.Interlocked.CompareExchange<ClickEventHandler>(ref this.clickEventHandler, updated, curr);
             }
-            while (comparand != clickEventHandler);
+            while (prior != curr);
         }
     }
 
@@ -128,27 +128,27 @@ public class MultiSlider : ListBox
     {
         add
         {
-            EventHandler comparand = this.valueChangedHandler;
-            EventHandler eventHandler;
+            EventHandler prior = this.valueChangedHandler;
+            EventHandler curr;
             do
             {
-                eventHandler = comparand;
-                EventHandler location1 = (EventHandler) System.Delegate.Combine(eventHandler, value);
-                comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.valueChangedHandler, location1, eventHandler);
+                curr = prior;
+                EventHandler updated = (EventHandler) System.Delegate.Combine(curr, value);
+                prior = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.valueChangedHandler, updated, curr);
             }
-            while (comparand != eventHandler);
+            while (prior != curr);
         }
         remove
         {
-            EventHandler comparand = this.valueChangedHandler;
-            EventHandler eventHandler;
+            EventHandler prior = this.valueChangedHandler;
+            EventHandler curr;
             do
             {
-                eventHandler = comparand;
-                EventHandler location1 = (EventHandler) System.Delegate.Remove(eventHandler, value);
-                comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.valueChangedHandler, location1, eventHandler);
+                curr = prior;
+                EventHandler updated = (EventHandler) System.Delegate.Remove(curr, value);
+                prior = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.valueChangedHandler, updated, curr);
             }
-            while (comparand != eventHandler);
+            while (prior != curr);
         }
     }
 
