@@ -176,22 +176,22 @@ namespace Calretec.Controls
             }
         }
 
-        private static bool IsValidChange(object a)
+        private static bool IsValidChange(object o)
         {
             // Step sizes must be finite and non-negative. Zero is accepted.
-            return DoubleRangeBase.IsValidDoubleValue(a) && (double)a >= 0.0;
+            return DoubleRangeBase.IsValidDoubleValue(o) && (double)o >= 0.0;
         }
 
-        private static bool IsValidDoubleValue(object a)
+        private static bool IsValidDoubleValue(object o)
         {
             // The cast holds because every property validated here is registered with type double.
-            double value = (double)a;
+            double value = (double)o;
             return !double.IsNaN(value) && !double.IsInfinity(value);
         }
 
-        private static void OnLargeChangePropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
+        private static void OnLargeChangePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (!DoubleRangeBase.IsValidChange(b.NewValue))
+            if (!DoubleRangeBase.IsValidChange(e.NewValue))
             {
                 // This check runs in the changed callback, after the property system has already
                 // stored the new value.
@@ -207,13 +207,13 @@ namespace Calretec.Controls
         {
         }
 
-        private static void OnMaximumPropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
+        private static void OnMaximumPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (!DoubleRangeBase.IsValidDoubleValue(b.NewValue))
+            if (!DoubleRangeBase.IsValidDoubleValue(e.NewValue))
             {
                 throw new ArgumentException("", DoubleRangeBase.MaximumProperty.ToString());
             }
-            DoubleRangeBase doubleRangeBase = a as DoubleRangeBase;
+            DoubleRangeBase doubleRangeBase = d as DoubleRangeBase;
             // updateDepth is zero only for the outermost change. Coercion below calls SetValue,
             // which re-enters these callbacks synchronously. The depth check keeps nested calls
             // from overwriting the pending request and the old-value snapshots. It also holds back
@@ -224,8 +224,8 @@ namespace Calretec.Controls
                 // The request and both snapshots are taken only here at depth zero, before
                 // coercion can change Maximum or MinValue. The notifications below compare against
                 // these snapshots.
-                doubleRangeBase.PendingMaximum = (double)b.NewValue;
-                doubleRangeBase.OldMaximum = (double)b.OldValue;
+                doubleRangeBase.PendingMaximum = (double)e.NewValue;
+                doubleRangeBase.OldMaximum = (double)e.OldValue;
                 doubleRangeBase.OldMinValue = doubleRangeBase.MinValue;
             }
             double oldMaxValue = doubleRangeBase.MaxValue;
@@ -263,13 +263,13 @@ namespace Calretec.Controls
         {
         }
 
-        private static void OnMinimumPropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
+        private static void OnMinimumPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (!DoubleRangeBase.IsValidDoubleValue(b.NewValue))
+            if (!DoubleRangeBase.IsValidDoubleValue(e.NewValue))
             {
                 throw new ArgumentException("", DoubleRangeBase.MinimumProperty.ToString());
             }
-            DoubleRangeBase doubleRangeBase = a as DoubleRangeBase;
+            DoubleRangeBase doubleRangeBase = d as DoubleRangeBase;
             if (doubleRangeBase.updateDepth == 0)
             {
                 doubleRangeBase.OldMaximum = doubleRangeBase.Maximum;
@@ -283,7 +283,7 @@ namespace Calretec.Controls
             {
                 // Minimum is never written during coercion, so its old and new values come
                 // straight from the event args and it is always reported.
-                doubleRangeBase.OnMinimumChanged((double)b.OldValue, (double)b.NewValue);
+                doubleRangeBase.OnMinimumChanged((double)e.OldValue, (double)e.NewValue);
                 double maximum = doubleRangeBase.Maximum;
                 if (!DoubleUtil.AreClose(doubleRangeBase.OldMaximum, maximum))
                 {
@@ -297,9 +297,9 @@ namespace Calretec.Controls
             }
         }
 
-        private static void OnSmallChangePropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
+        private static void OnSmallChangePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (!DoubleRangeBase.IsValidChange(b.NewValue))
+            if (!DoubleRangeBase.IsValidChange(e.NewValue))
             {
                 throw new ArgumentException("", DoubleRangeBase.SmallChangeProperty.ToString());
             }
@@ -310,24 +310,24 @@ namespace Calretec.Controls
             // The handler is copied to a local first, so a removal on another thread between the
             // null check and the call cannot leave a null to invoke. Handlers are called directly
             // on this instance rather than routed through the element tree.
-            RoutedPropertyChangedEventHandler<double> routedPropertyChangedEventHandler = this.minValueChanged;
-            if (routedPropertyChangedEventHandler != null)
+            RoutedPropertyChangedEventHandler<double> handler = this.minValueChanged;
+            if (handler != null)
             {
-                routedPropertyChangedEventHandler(this, new RoutedPropertyChangedEventArgs<double>(oldValue, newValue));
+                handler(this, new RoutedPropertyChangedEventArgs<double>(oldValue, newValue));
             }
         }
 
-        private static void OnMinValuePropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
+        private static void OnMinValuePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (!DoubleRangeBase.IsValidDoubleValue(b.NewValue))
+            if (!DoubleRangeBase.IsValidDoubleValue(e.NewValue))
             {
                 throw new ArgumentException("", DoubleRangeBase.MinValueProperty.ToString());
             }
-            DoubleRangeBase doubleRangeBase = a as DoubleRangeBase;
+            DoubleRangeBase doubleRangeBase = d as DoubleRangeBase;
             if (doubleRangeBase.updateDepth == 0)
             {
-                doubleRangeBase.PendingMinValue = (double)b.NewValue;
-                doubleRangeBase.OldMinValue = (double)b.OldValue;
+                doubleRangeBase.PendingMinValue = (double)e.NewValue;
+                doubleRangeBase.OldMinValue = (double)e.OldValue;
             }
             doubleRangeBase.updateDepth++;
             // Only MinValue is coerced here. The bounds and MaxValue are read, never written.
@@ -345,24 +345,24 @@ namespace Calretec.Controls
 
         protected virtual void OnMaxValueChanged(double oldValue, double newValue)
         {
-            RoutedPropertyChangedEventHandler<double> routedPropertyChangedEventHandler = this.maxValueChanged;
-            if (routedPropertyChangedEventHandler != null)
+            RoutedPropertyChangedEventHandler<double> handler = this.maxValueChanged;
+            if (handler != null)
             {
-                routedPropertyChangedEventHandler(this, new RoutedPropertyChangedEventArgs<double>(oldValue, newValue));
+                handler(this, new RoutedPropertyChangedEventArgs<double>(oldValue, newValue));
             }
         }
 
-        private static void OnMaxValuePropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
+        private static void OnMaxValuePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (!DoubleRangeBase.IsValidDoubleValue(b.NewValue))
+            if (!DoubleRangeBase.IsValidDoubleValue(e.NewValue))
             {
                 throw new ArgumentException("", DoubleRangeBase.MaxValueProperty.ToString());
             }
-            DoubleRangeBase doubleRangeBase = a as DoubleRangeBase;
+            DoubleRangeBase doubleRangeBase = d as DoubleRangeBase;
             if (doubleRangeBase.updateDepth == 0)
             {
-                doubleRangeBase.PendingMaxValue = (double)b.NewValue;
-                doubleRangeBase.OldMinValue = (double)b.OldValue;
+                doubleRangeBase.PendingMaxValue = (double)e.NewValue;
+                doubleRangeBase.OldMinValue = (double)e.OldValue;
             }
             doubleRangeBase.updateDepth++;
             doubleRangeBase.CoerceMaxValue();

@@ -83,9 +83,9 @@ namespace Calretec.Controls
             set => this.SetValue(ViewportSizeProperty, value);
         }
 
-    static bool IsValidAllowingNaN(object a)
+    static bool IsValidAllowingNaN(object o)
         {
-            double value = (double)a;
+            double value = (double)o;
             return (value >= 0) || double.IsNaN(value);
         }
     FrameworkElement _header;
@@ -219,26 +219,26 @@ namespace Calretec.Controls
             }
         }
     /// <summary>
-    /// This replaces child a with b. The entries after a are shifted left, then b goes in the first
-    /// free slot. If b is null it still gets written, which leaves the slot empty. The array is
-    /// fixed at 9 slots, so a tenth distinct child would overflow it.
+    /// This replaces oldChild with newChild. The entries after oldChild are shifted left, then
+    /// newChild goes in the first free slot. If newChild is null it still gets written, which leaves
+    /// the slot empty. The array is fixed at 9 slots, so a tenth distinct child would overflow it.
     /// </summary>
-    void SetVisualChildren(FrameworkElement a, FrameworkElement b)
+    void SetVisualChildren(FrameworkElement oldChild, FrameworkElement newChild)
         {
-            if (a == b)
+            if (oldChild == newChild)
                 return;
             if (this._children == null)
             {
                 this._children = new Visual[9];
             }
-            if (a != null)
+            if (oldChild != null)
             {
-                this.RemoveVisualChild(a);
+                this.RemoveVisualChild(oldChild);
             }
             int i = 0;
             while (i < 9 && this._children[i] != null)
             {
-                if (this._children[i] == a)
+                if (this._children[i] == oldChild)
                 {
                     // The shift stops at the last occupied slot and clears it, so the array stays
                     // packed with no gaps.
@@ -253,8 +253,8 @@ namespace Calretec.Controls
                     i++;
                 }
             }
-            this._children[i] = b;
-            this.AddVisualChild(b);
+            this._children[i] = newChild;
+            this.AddVisualChild(newChild);
             this.InvalidateMeasure();
             this.InvalidateArrange();
         }
@@ -281,18 +281,18 @@ namespace Calretec.Controls
         return r;
     }
         /// <summary>
-        /// Clamps a to 0..range. NaN becomes range because every comparison with NaN is false, so
+        /// Clamps value to 0..range. NaN becomes range because every comparison with NaN is false, so
         /// only the IsNaN check catches it.
         /// </summary>
-        static void EnsureRange(ref double a, double range)
+        static void EnsureRange(ref double value, double range)
         {
-            if (a < 0)
+            if (value < 0)
             {
-                a = 0;
+                value = 0;
             }
-            else if ((a > range) || double.IsNaN(a))
+            else if ((value > range) || double.IsNaN(value))
             {
-                a = range;
+                value = range;
             }
         }
     protected override Size ArrangeOverride(Size arrangeSize)
@@ -423,9 +423,9 @@ namespace Calretec.Controls
             footer = remainingSpace;
         }
 
-    private void BindLocalPropertyToParentProperty(DependencyProperty a, DependencyProperty b)
+    private void BindLocalPropertyToParentProperty(DependencyProperty localProperty, DependencyProperty parentProperty)
         {
-            this.SetBinding(a, new Binding() { RelativeSource = RelativeSource.TemplatedParent, Path = new PropertyPath(b) });
+            this.SetBinding(localProperty, new Binding() { RelativeSource = RelativeSource.TemplatedParent, Path = new PropertyPath(parentProperty) });
         }
 
     public override void OnApplyTemplate()
@@ -442,9 +442,9 @@ namespace Calretec.Controls
             }
         }
 
-    private static void OnThumbsEnabled(DependencyObject a, DependencyPropertyChangedEventArgs b)
+    private static void OnThumbsEnabled(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if ((bool)b.NewValue)
+            if ((bool)e.NewValue)
             {
                 // Re-evaluates which element is under the mouse so that thumbs enabled under a
                 // stationary pointer pick up hover state.

@@ -148,26 +148,26 @@ public class Pivot : ListBox
 	/// Example: with four pages, moving from 0 to 2 animates page 2 to centre and page 0 to the
 	/// left, while page 1 (left) and page 3 (right) are placed without animation.
 	/// </summary>
-	private void UpdateItemPositions(SelectionChangedEventArgs a)
+	private void UpdateItemPositions(SelectionChangedEventArgs e)
 	{
 		int selectedIndex = base.SelectedIndex;
 		PivotItem pivotItem = (selectedIndex >= 0) ? (ItemsControlExtensions.SafeContainerFromIndex(this, selectedIndex) as PivotItem) : null;
-		pivotItem?.SetPosition(PivotItemPosition.Center, isTemplateApplied && a != null && a.RemovedItems.Count > 0);
+		pivotItem?.SetPosition(PivotItemPosition.Center, isTemplateApplied && e != null && e.RemovedItems.Count > 0);
 		// When nothing is selected, selectedIndex is -1, the first loop does nothing and every
 		// container goes to the right.
 		for (int i = 0; i < selectedIndex; i++)
 		{
 			// Indexes whose container is not a PivotItem are skipped.
-			if (ItemsControlExtensions.SafeContainerFromIndex(this, i) is PivotItem pivotItem2)
+			if (ItemsControlExtensions.SafeContainerFromIndex(this, i) is PivotItem leftItem)
 			{
-				pivotItem2.SetPosition(PivotItemPosition.Left, isTemplateApplied && a != null && a.RemovedItems.Contains(pivotItem2));
+				leftItem.SetPosition(PivotItemPosition.Left, isTemplateApplied && e != null && e.RemovedItems.Contains(leftItem));
 			}
 		}
 		for (int j = selectedIndex + 1; j < base.Items.Count; j++)
 		{
-			if (ItemsControlExtensions.SafeContainerFromIndex(this, j) is PivotItem pivotItem3)
+			if (ItemsControlExtensions.SafeContainerFromIndex(this, j) is PivotItem rightItem)
 			{
-				pivotItem3.SetPosition(PivotItemPosition.Right, isTemplateApplied && a != null && a.RemovedItems.Contains(pivotItem3));
+				rightItem.SetPosition(PivotItemPosition.Right, isTemplateApplied && e != null && e.RemovedItems.Contains(rightItem));
 			}
 		}
 	}
@@ -262,9 +262,9 @@ public class Pivot : ListBox
 		}
 	}
 
-	private static void OnHeaderPlacementPropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
+	private static void OnHeaderPlacementPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 	{
-		((Pivot)a).OnHeaderPlacementChanged((PivotHeaderPlacement)b.OldValue, (PivotHeaderPlacement)b.NewValue);
+		((Pivot)d).OnHeaderPlacementChanged((PivotHeaderPlacement)e.OldValue, (PivotHeaderPlacement)e.NewValue);
 	}
 
 	/// <summary>
@@ -287,9 +287,9 @@ public class Pivot : ListBox
 		}
 	}
 
-	private static void OnHeaderFocusVisualPlacementPropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
+	private static void OnHeaderFocusVisualPlacementPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 	{
-		((Pivot)a).OnHeaderFocusVisualPlacementChanged((PivotHeaderFocusVisualPlacement)b.OldValue, (PivotHeaderFocusVisualPlacement)b.NewValue);
+		((Pivot)d).OnHeaderFocusVisualPlacementChanged((PivotHeaderFocusVisualPlacement)e.OldValue, (PivotHeaderFocusVisualPlacement)e.NewValue);
 	}
 
 	protected virtual void OnHeaderFocusVisualPlacementChanged(PivotHeaderFocusVisualPlacement oldValue, PivotHeaderFocusVisualPlacement newValue)
@@ -308,9 +308,9 @@ public class Pivot : ListBox
 		}
 	}
 
-	private static void OnIsHeaderItemsCarouselEnabledPropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
+	private static void OnIsHeaderItemsCarouselEnabledPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 	{
-		((Pivot)a).OnIsHeaderItemsCarouselEnabledChanged((bool)b.OldValue, (bool)b.NewValue);
+		((Pivot)d).OnIsHeaderItemsCarouselEnabledChanged((bool)e.OldValue, (bool)e.NewValue);
 	}
 
 	protected virtual void OnIsHeaderItemsCarouselEnabledChanged(bool oldValue, bool newValue)
@@ -329,9 +329,9 @@ public class Pivot : ListBox
 		}
 	}
 
-	private static void OnIsLockedPropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
+	private static void OnIsLockedPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 	{
-		((Pivot)a).OnIsLockedChanged((bool)b.OldValue, (bool)b.NewValue);
+		((Pivot)d).OnIsLockedChanged((bool)e.OldValue, (bool)e.NewValue);
 	}
 
 	protected virtual void OnIsLockedChanged(bool oldValue, bool newValue)
@@ -419,9 +419,9 @@ public class Pivot : ListBox
 		}
 	}
 
-	private static void OnHeaderBorderThicknessPropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
+	private static void OnHeaderBorderThicknessPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 	{
-		((Pivot)a).OnHeaderBorderThicknessChanged((Thickness)b.OldValue, (Thickness)b.NewValue);
+		((Pivot)d).OnHeaderBorderThicknessChanged((Thickness)e.OldValue, (Thickness)e.NewValue);
 	}
 
 	protected virtual void OnHeaderBorderThicknessChanged(Thickness oldValue, Thickness newValue)
@@ -440,9 +440,9 @@ public class Pivot : ListBox
 		}
 	}
 
-	private static void OnSubtitlePropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
+	private static void OnSubtitlePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 	{
-		((Pivot)a).OnSubtitleChanged(b.OldValue, b.NewValue);
+		((Pivot)d).OnSubtitleChanged(e.OldValue, e.NewValue);
 	}
 
 	protected virtual void OnSubtitleChanged(object oldValue, object newValue)

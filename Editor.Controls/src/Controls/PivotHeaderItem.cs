@@ -36,9 +36,9 @@ public class PivotHeaderItem : ListBoxItem
 		return ownerPanel;
 	}
 
-	internal void SetOwnerPanel(PivotHeaderPanel a)
+	internal void SetOwnerPanel(PivotHeaderPanel panel)
 	{
-		ownerPanel = a;
+		ownerPanel = panel;
 	}
 
 	public bool IsPressed
@@ -53,9 +53,9 @@ public class PivotHeaderItem : ListBoxItem
 		}
 	}
 
-	private static void OnIsPressedPropertyChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
+	private static void OnIsPressedPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 	{
-		((PivotHeaderItem)a).OnIsPressedChanged(b);
+		((PivotHeaderItem)d).OnIsPressedChanged(e);
 	}
 
 	protected virtual void OnIsPressedChanged(DependencyPropertyChangedEventArgs e)
@@ -169,13 +169,13 @@ public class PivotHeaderItem : ListBoxItem
 		}
 	}
 
-	private void SetIsPressed(bool a)
+	private void SetIsPressed(bool pressed)
 	{
 		// False clears the local value instead of storing false, so the registered default applies
 		// again.
-		if (a)
+		if (pressed)
 		{
-			SetValue(isPressedPropertyKey, a);
+			SetValue(isPressedPropertyKey, pressed);
 		}
 		else
 		{
@@ -184,60 +184,60 @@ public class PivotHeaderItem : ListBoxItem
 	}
 
 	/// <summary>
-	/// Has no effect on containers that are not PivotHeaderItems. Each binding uses the page item b
-	/// as its source, so the header reflects a property only when b carries it, as a PivotItem can.
+	/// Has no effect on containers that are not PivotHeaderItems. Each binding uses the page item
+	/// as its source, so the header reflects a property only when item carries it, as a PivotItem can.
 	/// </summary>
-	internal static void BindToPanel(DependencyObject a, object b, PivotHeaderPanel c)
+	internal static void BindToPanel(DependencyObject element, object item, PivotHeaderPanel panel)
 	{
-		if (a is not PivotHeaderItem pivotHeaderItem)
+		if (element is not PivotHeaderItem pivotHeaderItem)
 		{
 			return;
 		}
-		pivotHeaderItem.SetOwnerPanel(c);
+		pivotHeaderItem.SetOwnerPanel(panel);
 		pivotHeaderItem.SetBinding(IsEnabledProperty, new Binding
 		{
 			Path = new PropertyPath(IsEnabledProperty),
-			Source = b
+			Source = item
 		});
 		pivotHeaderItem.SetBinding(VisibilityProperty, new Binding
 		{
 			Path = new PropertyPath(VisibilityProperty),
-			Source = b
+			Source = item
 		});
 		pivotHeaderItem.SetBinding(StyleService.LabelPositionProperty, new Binding
 		{
 			Path = new PropertyPath(StyleService.LabelPositionProperty),
-			Source = b
+			Source = item
 		});
 		pivotHeaderItem.SetBinding(StyleService.IsTabProperty, new Binding
 		{
 			Path = new PropertyPath(StyleService.IsTabProperty),
-			Source = b
+			Source = item
 		});
 		pivotHeaderItem.SetBinding(StyleService.IconSizeProperty, new Binding
 		{
 			Path = new PropertyPath(StyleService.IconSizeProperty),
-			Source = b
+			Source = item
 		});
 		pivotHeaderItem.SetBinding(StyleService.IconProperty, new Binding
 		{
 			Path = new PropertyPath(StyleService.IconProperty),
-			Source = b
+			Source = item
 		});
 		pivotHeaderItem.SetBinding(StyleService.ModernIconProperty, new Binding
 		{
 			Path = new PropertyPath(StyleService.ModernIconProperty),
-			Source = b
+			Source = item
 		});
 		pivotHeaderItem.SetBinding(StyleService.HelpProperty, new Binding
 		{
 			Path = new PropertyPath(StyleService.HelpProperty),
-			Source = b
+			Source = item
 		});
 		pivotHeaderItem.SetBinding(StyleService.IsRoundProperty, new Binding
 		{
 			Path = new PropertyPath(StyleService.IsRoundProperty),
-			Source = b
+			Source = item
 		});
 	}
 }
