@@ -177,17 +177,17 @@ namespace Calretec.Controls
             {
                 Value = (FontFamily)SelectedItem;
 
-                var text = GetBindingExpression(TextProperty);
-                if (text != null)
-                    SetBinding(TextProperty, text.ParentBinding);
+                var binding = GetBindingExpression(TextProperty);
+                if (binding != null)
+                    SetBinding(TextProperty, binding.ParentBinding);
             }
             else
             {
                 AutoValue();
 
-                var text = GetBindingExpression(TextProperty);
-                if (text != null)
-                    SetBinding(TextProperty, text.ParentBinding);
+                var binding = GetBindingExpression(TextProperty);
+                if (binding != null)
+                    SetBinding(TextProperty, binding.ParentBinding);
             }
 
             IsTextSearchEnabled = true;
@@ -205,10 +205,10 @@ namespace Calretec.Controls
             if (IsDropDownOpen)
                 return;
 
-            var text = GetBindingExpression(TextProperty);
-            if (text == null)
+            var binding = GetBindingExpression(TextProperty);
+            if (binding == null)
                 return;
-            SetBinding(TextProperty, text.ParentBinding);
+            SetBinding(TextProperty, binding.ParentBinding);
         }
 
         public event RoutedPropertyChangedEventHandler<FontFamily> ValueChanged;
