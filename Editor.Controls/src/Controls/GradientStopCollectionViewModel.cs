@@ -46,44 +46,44 @@ public class GradientStopCollectionViewModel : ObservableCollection<GradientStop
 	/// </summary>
 	public Color CalculateColor(double offset)
 	{
-		GradientStop gradientStop = null;
-		GradientStop gradientStop2 = null;
+		GradientStop below = null;
+		GradientStop above = null;
 		for (int i = 0; i < collection.Count; i++)
 		{
-			GradientStop gradientStop3 = collection[i];
-			if (gradientStop3 == null)
+			GradientStop stop = collection[i];
+			if (stop == null)
 			{
 				continue;
 			}
-			if (gradientStop3.Offset <= offset)
+			if (stop.Offset <= offset)
 			{
-				if (gradientStop == null || gradientStop.Offset <= gradientStop3.Offset)
+				if (below == null || below.Offset <= stop.Offset)
 				{
-					gradientStop = gradientStop3;
+					below = stop;
 				}
 			}
-			else if (gradientStop3.Offset > offset && (gradientStop2 == null || gradientStop2.Offset > gradientStop3.Offset))
+			else if (stop.Offset > offset && (above == null || above.Offset > stop.Offset))
 			{
-				gradientStop2 = gradientStop3;
+				above = stop;
 			}
 		}
-		if (gradientStop != null)
+		if (below != null)
 		{
 			// Past the last stop the last color is used; before the first, the first; with no
 			// stops, white.
-			if (gradientStop2 == null)
+			if (above == null)
 			{
-				return gradientStop.Color;
+				return below.Color;
 			}
-			double fraction = (offset - gradientStop.Offset) / (gradientStop2.Offset - gradientStop.Offset);
-			Color color = gradientStop.Color;
-			Color color2 = gradientStop2.Color;
+			double fraction = (offset - below.Offset) / (above.Offset - below.Offset);
+			Color belowColor = below.Color;
+			Color aboveColor = above.Color;
 			// Channels are truncated, not rounded.
-			return Color.FromArgb((byte)((1.0 - fraction) * color.A + fraction * color2.A), (byte)((1.0 - fraction) * color.R + fraction * color2.R), (byte)((1.0 - fraction) * color.G + fraction * color2.G), (byte)((1.0 - fraction) * color.B + fraction * color2.B));
+			return Color.FromArgb((byte)((1.0 - fraction) * belowColor.A + fraction * aboveColor.A), (byte)((1.0 - fraction) * belowColor.R + fraction * aboveColor.R), (byte)((1.0 - fraction) * belowColor.G + fraction * aboveColor.G), (byte)((1.0 - fraction) * belowColor.B + fraction * aboveColor.B));
 		}
-		if (gradientStop2 != null)
+		if (above != null)
 		{
-			return gradientStop2.Color;
+			return above.Color;
 		}
 		return Colors.White;
 	}

@@ -40,14 +40,14 @@ public class GroupStackPanel : StackPanel
         }
         if (visualRemoved == null || !(visualRemoved is Control))
             return;
-        Control control1 = visualRemoved as Control;
-        control1.Loaded -= HandleNewControlOnOtherControls;
+        Control removedControl = visualRemoved as Control;
+        removedControl.Loaded -= HandleNewControlOnOtherControls;
         // Restores the margin the control had before joining, so a control moved to another
         // container does not keep the -1 overlap.
-        if (savedMargins.TryGetValue(control1, out Thickness margin))
-            control1.Margin = margin;
-        savedMargins.Remove(control1);
-        savedCornerRadii.Remove(control1);
+        if (savedMargins.TryGetValue(removedControl, out Thickness margin))
+            removedControl.Margin = margin;
+        savedMargins.Remove(removedControl);
+        savedCornerRadii.Remove(removedControl);
     }
 
     private CornerRadius GetOldCornerRadius(Control item)

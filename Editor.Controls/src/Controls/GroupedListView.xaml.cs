@@ -334,10 +334,10 @@ public class GroupedListView : ListView
     }
 
     /// <summary>
-    /// Returns null with group2 null when the group is missing or its container is not generated,
+    /// Returns null with foundGroup null when the group is missing or its container is not generated,
     /// for example while virtualized off-screen.
     /// </summary>
-    public Expander GetExpander(string name, out object group2)
+    public Expander GetExpander(string name, out object foundGroup)
     {
         ICollectionView collectionView = this.ItemsSource as ICollectionView;
         if (collectionView != null && collectionView.Groups != null)
@@ -348,11 +348,11 @@ public class GroupedListView : ListView
                     if (container != null)
                     {
                         Expander expander = GetDescendantByType(container, typeof(Expander)) as Expander;
-                        group2 = group;
+                        foundGroup = group;
                         return expander;
                     }
                 }
-        group2 = null;
+        foundGroup = null;
         return null;
     }
 

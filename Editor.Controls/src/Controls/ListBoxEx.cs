@@ -196,32 +196,32 @@ namespace Calretec.Controls
 			{
 				return;
 			}
-			DependencyObject dependencyObject = itemContainer.GetType().GetProperty("ItemValue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(itemContainer, null) as DependencyObject;
-			object obj = itemContainer.GetType().GetField("UnresolvedPath", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+			DependencyObject itemValue = itemContainer.GetType().GetProperty("ItemValue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(itemContainer, null) as DependencyObject;
+			object unresolvedPath = itemContainer.GetType().GetField("UnresolvedPath", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
 			// The marker goes on the resolved value when it is a dependency object. Otherwise it
 			// goes on the item itself, but only when the item is its own container.
-			if (dependencyObject != null && dependencyObject != obj)
+			if (itemValue != null && itemValue != unresolvedPath)
 			{
-				if (ListBoxEx.GetIsMostSelected(dependencyObject) == value)
+				if (ListBoxEx.GetIsMostSelected(itemValue) == value)
 				{
 					return;
 				}
-				ListBoxEx.SetIsMostSelected(dependencyObject, value);
+				ListBoxEx.SetIsMostSelected(itemValue, value);
 				return;
 			}
 			else
 			{
-				object value2 = itemContainer.GetType().GetProperty("Item", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(itemContainer, null);
-				if (!base.IsItemItsOwnContainerOverride(value2))
+				object item = itemContainer.GetType().GetProperty("Item", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(itemContainer, null);
+				if (!base.IsItemItsOwnContainerOverride(item))
 				{
 					return;
 				}
-				DependencyObject dependencyObject2 = value2 as DependencyObject;
-				if (dependencyObject2 == null || ListBoxEx.GetIsMostSelected(dependencyObject2) == value)
+				DependencyObject itemObject = item as DependencyObject;
+				if (itemObject == null || ListBoxEx.GetIsMostSelected(itemObject) == value)
 				{
 					return;
 				}
-				ListBoxEx.SetIsMostSelected(dependencyObject2, value);
+				ListBoxEx.SetIsMostSelected(itemObject, value);
 				return;
 			}
 		}

@@ -173,13 +173,13 @@ namespace Calretec.Controls
                     continue;
                 }
 
-                StackHelper stackHelper2 = new StackHelper(Orientation,
+                StackHelper childStack = new StackHelper(Orientation,
                     layoutFixSize ? layoutWidth : child.DesiredSize.Width,
                     layoutFixHeight ? layoutHeight : child.DesiredSize.Height);
 
                 // If the final size is smaller than the measured one, laying out stops here and
                 // the children that were already counted are placed in one pass.
-                if (DoubleUtil.GreaterThan(stackHelper.StackLength + stackHelper2.StackLength, finalStackSize.StackLength))
+                if (DoubleUtil.GreaterThan(stackHelper.StackLength + childStack.StackLength, finalStackSize.StackLength))
                 {
                     // firstVisibleIndex is still 0 at this point, so the range passed runs from
                     // index 0 and includes the leading overflow children.
@@ -188,8 +188,8 @@ namespace Calretec.Controls
                     break;
                 }
 
-                stackHelper.StackLength += stackHelper2.StackLength;
-                stackHelper.PixedTypeLength = Math.Max(stackHelper2.PixedTypeLength, stackHelper.PixedTypeLength);
+                stackHelper.StackLength += childStack.StackLength;
+                stackHelper.PixedTypeLength = Math.Max(childStack.PixedTypeLength, stackHelper.PixedTypeLength);
             }
 
             // Arrange the overflowItem

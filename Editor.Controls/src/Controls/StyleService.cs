@@ -979,27 +979,27 @@ namespace Calretec.Controls
 
                         if (grid.Children.Count > 0)
                         {
-                            TextBlock textBlock = grid.Children[grid.Children.Count - 1] as TextBlock;
-                            TextBlock textBlock2 = resource as TextBlock;
+                            TextBlock previousGlyph = grid.Children[grid.Children.Count - 1] as TextBlock;
+                            TextBlock newGlyph = resource as TextBlock;
 
                             // When a new glyph contains one of these characters, it is not layered
                             // on top. Instead its outline is cut out of the previous glyph.
-                            if (textBlock != null && textBlock2 != null && textBlock2.Text.IndexOfAny(new[] { '\uebfd', '\uea81', '\uebfe', '\uea82' }) != -1)
+                            if (previousGlyph != null && newGlyph != null && newGlyph.Text.IndexOfAny(new[] { '\uebfd', '\uea81', '\uebfe', '\uea82' }) != -1)
                             {
 
-                                System.Windows.Media.FormattedText formattedText = new System.Windows.Media.FormattedText(textBlock2.Text, CultureInfo.InvariantCulture, System.Windows.FlowDirection.LeftToRight, new Typeface("Segoe MDL2 Assets"), textBlock.FontSize, System.Windows.Media.Brushes.Black);
+                                System.Windows.Media.FormattedText formattedText = new System.Windows.Media.FormattedText(newGlyph.Text, CultureInfo.InvariantCulture, System.Windows.FlowDirection.LeftToRight, new Typeface("Segoe MDL2 Assets"), previousGlyph.FontSize, System.Windows.Media.Brushes.Black);
 
                                 Geometry g = formattedText.BuildGeometry(new Point(0, 0));
 
                                 // A square of FontSize minus the glyph outline. Clipping to it
                                 // hides the earlier glyph wherever the new glyph would draw.
-                                Geometry group = Geometry.Combine(new RectangleGeometry(new Rect(0, 0, textBlock.FontSize, textBlock.FontSize), 0, 0), g, GeometryCombineMode.Exclude, null);
+                                Geometry group = Geometry.Combine(new RectangleGeometry(new Rect(0, 0, previousGlyph.FontSize, previousGlyph.FontSize), 0, 0), g, GeometryCombineMode.Exclude, null);
 
                                 // Frozen because the clip geometry is never changed after this
                                 // point.
                                 group.Freeze();
 
-                                textBlock.Clip = group;
+                                previousGlyph.Clip = group;
 
                                 added = true;
                             }

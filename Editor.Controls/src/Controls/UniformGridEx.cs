@@ -63,8 +63,8 @@ namespace Calretec.Controls
         protected override Size ArrangeOverride(Size arrangeSize)
         {
             var rect = new Rect(0.0, 0.0, arrangeSize.Width / columns, arrangeSize.Height / rows);
-            var width = rect.Width;
-            var width2 = arrangeSize.Width - 1.0;
+            var xStep = rect.Width;
+            var xBound = arrangeSize.Width - 1.0;
             rect.X += rect.Width * FirstColumn;
             foreach (UIElement uiElement in Children)
             {
@@ -78,8 +78,8 @@ namespace Calretec.Controls
                 if (desiredSize.Height <= 0.001)
                     continue;
 
-                rect.X += width;
-                if (rect.X >= width2)
+                rect.X += xStep;
+                if (rect.X >= xBound)
                 {
                     rect.Y += rect.Height;
                     rect.X = 0.0;

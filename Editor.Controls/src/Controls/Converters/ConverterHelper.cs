@@ -98,8 +98,8 @@ namespace Calretec.Controls.Converters
             }
             else if (value is int?)
             {
-                int? value2 = (int?)value;
-                result = value2.HasValue && value2.Value != 0;
+                int? number = (int?)value;
+                result = number.HasValue && number.Value != 0;
             }
 
             return GetConditionalVisibility(result, parameter);

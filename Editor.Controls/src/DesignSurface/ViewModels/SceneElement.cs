@@ -98,10 +98,10 @@ namespace Calretec.DesignSurface.ViewModels
         {
             SceneElement node = this;
             SceneElement target = (SceneElement)obj;
-            SceneElement sceneNode2 = node.ParentNode;
-            if (sceneNode2 == target.ParentNode)
+            SceneElement parent = node.ParentNode;
+            if (parent == target.ParentNode)
             {
-                return sceneNode2.Children.IndexOf(node).CompareTo(sceneNode2.Children.IndexOf(target));
+                return parent.Children.IndexOf(node).CompareTo(parent.Children.IndexOf(target));
             }
             throw new Exception(/*$>*/"c838dfed23a9ecb924402b95bdd0869c"/*<$*/);
         }

@@ -221,7 +221,7 @@ namespace Calretec.DesignSurface.ViewModels
         {
             using (ISceneEditTransaction sceneEditTransaction = this.Document.CreateEditTransaction(propertyKey))
             {
-                foreach (SceneElement current in this.ElementSelectionSet.Selection)
+                foreach (SceneElement element in this.ElementSelectionSet.Selection)
                 {
                     IUndoUnit undoUnitForCollectionChange;
                     // int.MaxValue with no old value means append: the index becomes the current
@@ -231,12 +231,12 @@ namespace Calretec.DesignSurface.ViewModels
                         // Each selected element gets its own clone, so elements do not share one
                         // mutable value.
                         newValue = this.CloneIfNeeded(newValue);
-                        object value = current.DocumentNode.GetType().GetProperty(propertyKey).GetValue(current.DocumentNode, null);
-                        undoUnitForCollectionChange = new CollectionChangeUndoUnit(this, current.DocumentNode, propertyKey, (value as System.Collections.IList).Count, oldValue, newValue);
+                        object collection = element.DocumentNode.GetType().GetProperty(propertyKey).GetValue(element.DocumentNode, null);
+                        undoUnitForCollectionChange = new CollectionChangeUndoUnit(this, element.DocumentNode, propertyKey, (collection as System.Collections.IList).Count, oldValue, newValue);
                     }
                     else
                     {
-                        undoUnitForCollectionChange = new CollectionChangeUndoUnit(this, current.DocumentNode, propertyKey, index, oldValue, newValue);
+                        undoUnitForCollectionChange = new CollectionChangeUndoUnit(this, element.DocumentNode, propertyKey, index, oldValue, newValue);
                     }
                     sceneEditTransaction.AddUndoUnit(undoUnitForCollectionChange);
                 }
@@ -258,26 +258,26 @@ namespace Calretec.DesignSurface.ViewModels
             {
                 if (dictionary != null)
                 {
-                    foreach (KeyValuePair<object, object> current in dictionary)
+                    foreach (KeyValuePair<object, object> entry in dictionary)
                     {
-                        SceneElement element = current.Key as SceneElement;
+                        SceneElement element = entry.Key as SceneElement;
                         // Property keys with this marker are set on the parent element instead.
                         if (propertyKey.Contains("LetterS"))
                         {
                             element = element.ParentNode;
                         }
                         object propertyValue = element.GetPropertyValue(propertyKey);
-                        PropertyDictionaryChangeUndoUnit propertyDictionaryChangeUndoUnit = new PropertyDictionaryChangeUndoUnit(this, element.DocumentNode, propertyKey, propertyValue, current.Value);
+                        PropertyDictionaryChangeUndoUnit propertyDictionaryChangeUndoUnit = new PropertyDictionaryChangeUndoUnit(this, element.DocumentNode, propertyKey, propertyValue, entry.Value);
                         sceneEditTransaction.AddUndoUnit(propertyDictionaryChangeUndoUnit);
                     }
                 }
                 else
                 {
-                    foreach (SceneElement current2 in this.ElementSelectionSet.Selection)
+                    foreach (SceneElement element in this.ElementSelectionSet.Selection)
                     {
                         newValue = this.CloneIfNeeded(newValue);
-                        object propertyValue2 = current2.GetPropertyValue(propertyKey);
-                        IUndoUnit currentPropertyUndoUnit = new PropertyDictionaryChangeUndoUnit(this, current2.DocumentNode, propertyKey, propertyValue2, newValue);
+                        object propertyValue = element.GetPropertyValue(propertyKey);
+                        IUndoUnit currentPropertyUndoUnit = new PropertyDictionaryChangeUndoUnit(this, element.DocumentNode, propertyKey, propertyValue, newValue);
                         sceneEditTransaction.AddUndoUnit(currentPropertyUndoUnit);
                     }
                 }
