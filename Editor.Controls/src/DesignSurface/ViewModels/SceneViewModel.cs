@@ -226,7 +226,7 @@ namespace Calretec.DesignSurface.ViewModels
                     IUndoUnit undoUnitForCollectionChange;
                     // int.MaxValue with no old value means append: the index becomes the current
                     // length of the node's collection property, read by reflection.
-                    if (index == 2147483647 && oldValue == null)
+                    if (index == int.MaxValue && oldValue == null)
                     {
                         // Each selected element gets its own clone, so elements do not share one
                         // mutable value.
