@@ -18,8 +18,8 @@ namespace Calretec.Controls.Converters
 		/// </summary>
 		public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			var flag = ConverterHelper.GetBool(value);
-			var visibility = ConverterHelper.GetConditionalVisibility(flag, parameter, false);
+			var condition = ConverterHelper.GetBool(value);
+			var visibility = ConverterHelper.GetConditionalVisibility(condition, parameter, false);
 
 			return (visibility == Visibility.Visible)
 				? new GridLength(1, GridUnitType.Star)
@@ -34,8 +34,8 @@ namespace Calretec.Controls.Converters
 
 		public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			var flag = ConverterHelper.GetBool(value);
-			var visibility = ConverterHelper.GetConditionalVisibility(flag, parameter, false);
+			var condition = ConverterHelper.GetBool(value);
+			var visibility = ConverterHelper.GetConditionalVisibility(condition, parameter, false);
 
 			return (visibility == Visibility.Visible) ? TrueValue : FalseValue;
 		}
@@ -43,10 +43,10 @@ namespace Calretec.Controls.Converters
 		{
 			// value is compared with TrueValue by object equality. Anything else maps to false
 			// before the optional inversion.
-			var flag = ((value == TrueValue));
+			var result = ((value == TrueValue));
 			if (ConverterHelper.GetInvert(parameter))
-				flag = !flag;
-			return flag;
+				result = !result;
+			return result;
 		}
 
 		public object? TrueValue { get; set; }
@@ -60,8 +60,8 @@ namespace Calretec.Controls.Converters
 
 		public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			var flag = ConverterHelper.GetBool(value);
-			var visibility = ConverterHelper.GetConditionalVisibility(flag, parameter, false);
+			var condition = ConverterHelper.GetBool(value);
+			var visibility = ConverterHelper.GetConditionalVisibility(condition, parameter, false);
 
 			// Hidden turns Collapsed into Hidden, so the element keeps its layout space.
 			if (Hidden && visibility == Visibility.Collapsed)
@@ -72,10 +72,10 @@ namespace Calretec.Controls.Converters
 
 		public override object ConvertBack(object value, Type targetType, object? parameter, CultureInfo culture)
 		{
-			var flag = ConverterHelper.IsVisible(value);
+			var result = ConverterHelper.IsVisible(value);
 			if (ConverterHelper.GetInvert(parameter))
-				flag = !flag;
-			return flag;
+				result = !result;
+			return result;
 		}
 
 		public bool Hidden { get; set; }

@@ -23,7 +23,7 @@ public class IntToVisibilityConverter : ValueConverterBase
                                    CultureInfo culture)
     {
         int i2;
-        var flag = false;
+        var visible = false;
         var i = 0;
         // Any value that is not an int or uint, including null, is compared as 0.
         if (value is int)
@@ -71,39 +71,39 @@ public class IntToVisibilityConverter : ValueConverterBase
         switch (this.CompareMode)
         {
             case CompareMode.Equal:
-                flag = i == i2;
+                visible = i == i2;
                 break;
 
             case CompareMode.NotEqual:
-                flag = i != i2;
+                visible = i != i2;
                 break;
 
             case CompareMode.Greater:
-                flag = i > i2;
+                visible = i > i2;
                 break;
 
             case CompareMode.GreaterOrEqual:
-                flag = i >= i2;
+                visible = i >= i2;
                 break;
 
             case CompareMode.Less:
-                flag = i < i2;
+                visible = i < i2;
                 break;
 
             case CompareMode.LessOrEqual:
-                flag = i <= i2;
+                visible = i <= i2;
                 break;
 
             case CompareMode.AndEqual:
                 // AndEqual needs all bits of the parameter; AndNotZero needs any one of them.
-                flag = (i & i2) == i2;
+                visible = (i & i2) == i2;
                 break;
 
             case CompareMode.AndNotZero:
-                flag = (i & i2) != 0;
+                visible = (i & i2) != 0;
                 break;
         }
-        return flag ? Visibility.Visible : Visibility.Collapsed;
+        return visible ? Visibility.Visible : Visibility.Collapsed;
     }
 
     public CompareMode CompareMode
