@@ -46,9 +46,7 @@ namespace Calretec.Controls.Converters
             gradientStops.Add(new GradientStop(_hslColor(hue, 0.5, 0.5), 0.5));
             gradientStops.Add(new GradientStop(_hslColor(hue, 1.0, 0.5), 1.0));
 
-            var result = new LinearGradientBrush(gradientStops, new Point(0, 0.5), new Point(1, 0.5));
-
-            return result;
+            return new LinearGradientBrush(gradientStops, new Point(0, 0.5), new Point(1, 0.5));
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
