@@ -84,7 +84,7 @@ namespace Calretec.Controls
             private bool IsReversed(QuadSlider slider)
             {
                 bool reversed = slider.IsDirectionReversed;
-                if (this.rvrserect && slider.FlowDirection == FlowDirection.RightToLeft)
+                if (this._isHorizontal && slider.FlowDirection == FlowDirection.RightToLeft)
                     reversed = !reversed;
                 return reversed;
             }

@@ -790,28 +790,28 @@ namespace Calretec.Controls
 
         private sealed partial class KeyGesture : InputGesture
         {
-            private bool rvrserect;
-            private Key rKey;
-            private Key lKey;
+            private bool _isHorizontal;
+            private Key _reverseKey;
+            private Key _key;
 
-            public KeyGesture(Key lkey, Key rkey, bool rvrserect)
+            public KeyGesture(Key key, Key reverseKey, bool isHorizontal)
             {
-                lKey = lkey;
-                rKey = rkey;
-                this.rvrserect = rvrserect;
+                _key = key;
+                _reverseKey = reverseKey;
+                _isHorizontal = isHorizontal;
             }
 
             public override bool Matches(object sender, InputEventArgs e)
             {
-                // The gesture matches only when no modifier key is held. lKey matches when
-                // IsReversed is false, and rKey matches when it is true.
+                // The gesture matches only when no modifier key is held. _key matches when
+                // IsReversed is false, and _reverseKey matches when it is true.
                 if (e is KeyEventArgs keyEventArgs && sender is QuadSlider slider && Keyboard.Modifiers == ModifierKeys.None)
                 {
-                    if (lKey == keyEventArgs.Key)
+                    if (_key == keyEventArgs.Key)
                     {
                         return !IsReversed(slider);
                     }
-                    if (rKey == keyEventArgs.Key)
+                    if (_reverseKey == keyEventArgs.Key)
                     {
                         return IsReversed(slider);
                     }
