@@ -590,12 +590,12 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
         bool changed = false;
         if (this.ViewportWidth > 0 && this.ViewportHeight > 0)
         {
-            double d1 = this.ViewportWidth - this.ViewportMargin.Left - this.ViewportMargin.Right;
-            double d2 = this.ExtentWidth;
-            double zoomX = d1 / d2;
-            double d3 = this.ViewportHeight - this.ViewportMargin.Top - this.ViewportMargin.Bottom;
-            double d4 = this.ExtentHeight;
-            double zoomY = d3 / d4;
+            double availableWidth = this.ViewportWidth - this.ViewportMargin.Left - this.ViewportMargin.Right;
+            double extentWidth = this.ExtentWidth;
+            double zoomX = availableWidth / extentWidth;
+            double availableHeight = this.ViewportHeight - this.ViewportMargin.Top - this.ViewportMargin.Bottom;
+            double extentHeight = this.ExtentHeight;
+            double zoomY = availableHeight / extentHeight;
             factor = Math.Min(zoomX, zoomY);
             if (limited)
                 factor = Math.Max(ZoomFactors[0], Math.Min(ZoomFactors[ZoomFactors.Length - 1], factor));
@@ -621,18 +621,18 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
     public void ZoomToFill(Point center, RelativeCoordinates relativeTo)
     {
         bool changed = false;
-        double a = 1;
+        double zoom = 1;
         if (ViewportWidth > 0 && ViewportHeight > 0)
         {
-            double d1 = ViewportWidth / ExtentWidth;
-            double d2 = ViewportHeight / ExtentHeight;
+            double zoomX = ViewportWidth / ExtentWidth;
+            double zoomY = ViewportHeight / ExtentHeight;
             // The larger ratio makes the content cover the viewport, with one axis overflowing.
             // Fill mode then clamps offsets so no blank edge shows.
-            a = Math.Max(d1, d2);
+            zoom = Math.Max(zoomX, zoomY);
             if (ExtentWidth == 0 || ExtentHeight == 0)
-                a = 1;
+                zoom = 1;
             center = new Point(ExtentWidth * 0.5, ExtentHeight * 0.5);
-            changed = ZoomToCenter(center, a, RelativeCoordinates.Content, changed);
+            changed = ZoomToCenter(center, zoom, RelativeCoordinates.Content, changed);
         }
 
         this.fillness = true;

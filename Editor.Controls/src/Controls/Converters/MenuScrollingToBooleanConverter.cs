@@ -37,12 +37,12 @@ public sealed class MenuScrollingToBooleanConverter : IMultiValueConverter
             return false;
         }
         
-        var d1 = !(parameter is string) ? (double)parameter : double.Parse((string)parameter, NumberFormatInfo.InvariantInfo);
-        var d2 = (double)values[1];
-        var d3 = (double)values[2];
-        var x = (double)values[3];
+        var percent = !(parameter is string) ? (double)parameter : double.Parse((string)parameter, NumberFormatInfo.InvariantInfo);
+        var offset = (double)values[1];
+        var extent = (double)values[2];
+        var viewport = (double)values[3];
         // Example: offset 50 in a range of 100 gives 50%, so a parameter of 50 returns false.
-        return d3 == x || !DoubleHelper.AreClose(Math.Min(100.0, Math.Max(0.0, d2 * 100.0 / (d3 - x))), d1);
+        return extent == viewport || !DoubleHelper.AreClose(Math.Min(100.0, Math.Max(0.0, offset * 100.0 / (extent - viewport))), percent);
     }
 
     public object[] ConvertBack(object value,
