@@ -23,7 +23,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: DayOfWeek.Monday,
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnFirstDayOfWeekChanged((DayOfWeek)b.OldValue, (DayOfWeek)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnFirstDayOfWeekChanged((DayOfWeek)e.OldValue, (DayOfWeek)e.NewValue)
 			)
 		);
 
@@ -37,7 +37,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: 0,
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnMonthChanged((int)b.OldValue, (int)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnMonthChanged((int)e.OldValue, (int)e.NewValue)
 			)
 		);
 
@@ -51,7 +51,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: 0,
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnYearChanged((int)b.OldValue, (int)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnYearChanged((int)e.OldValue, (int)e.NewValue)
 			)
 		);
 
@@ -78,7 +78,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: null,
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnCalendarItemBackgroundChanged((Brush)b.OldValue, (Brush)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnCalendarItemBackgroundChanged((Brush)e.OldValue, (Brush)e.NewValue)
 			)
 		);
 
@@ -92,7 +92,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: null,
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnCalendarItemBorderBrushChanged((Brush)b.OldValue, (Brush)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnCalendarItemBorderBrushChanged((Brush)e.OldValue, (Brush)e.NewValue)
 			)
 		);
 
@@ -106,7 +106,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: null,
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnCalendarItemForegroundChanged((Brush)b.OldValue, (Brush)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnCalendarItemForegroundChanged((Brush)e.OldValue, (Brush)e.NewValue)
 			)
 		);
 
@@ -120,7 +120,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: default(Thickness),
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnCalendarItemBorderThicknessChanged((Thickness)b.OldValue, (Thickness)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnCalendarItemBorderThicknessChanged((Thickness)e.OldValue, (Thickness)e.NewValue)
 			)
 		);
 
@@ -134,7 +134,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: default(Thickness),
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnCalendarItemPaddingChanged((Thickness)b.OldValue, (Thickness)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnCalendarItemPaddingChanged((Thickness)e.OldValue, (Thickness)e.NewValue)
 			)
 		);
 
@@ -148,7 +148,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: null,
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnOutOfScopeBackgroundChanged((Brush)b.OldValue, (Brush)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnOutOfScopeBackgroundChanged((Brush)e.OldValue, (Brush)e.NewValue)
 			)
 		);
 
@@ -162,7 +162,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: null,
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnOutOfScopeForegroundChanged((Brush)b.OldValue, (Brush)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnOutOfScopeForegroundChanged((Brush)e.OldValue, (Brush)e.NewValue)
 			)
 		);
 
@@ -176,7 +176,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: null,
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnDayItemFontFamilyChanged((FontFamily)b.OldValue, (FontFamily)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnDayItemFontFamilyChanged((FontFamily)e.OldValue, (FontFamily)e.NewValue)
 			)
 		);
 
@@ -190,7 +190,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: default(HorizontalAlignment),
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnDayItemHorizontalAlignmentChanged((HorizontalAlignment)b.OldValue, (HorizontalAlignment)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnDayItemHorizontalAlignmentChanged((HorizontalAlignment)e.OldValue, (HorizontalAlignment)e.NewValue)
 			)
 		);
 
@@ -204,7 +204,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: default(VerticalAlignment),
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnDayItemVerticalAlignmentChanged((VerticalAlignment)b.OldValue, (VerticalAlignment)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnDayItemVerticalAlignmentChanged((VerticalAlignment)e.OldValue, (VerticalAlignment)e.NewValue)
 			)
 		);
 
@@ -218,7 +218,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: default(double),
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnDayItemFontSizeChanged((double)b.OldValue, (double)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnDayItemFontSizeChanged((double)e.OldValue, (double)e.NewValue)
 			)
 		);
 
@@ -232,7 +232,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: default(FontWeight),
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnDayItemFontWeightChanged((FontWeight)b.OldValue, (FontWeight)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnDayItemFontWeightChanged((FontWeight)e.OldValue, (FontWeight)e.NewValue)
 			)
 		);
 
@@ -246,7 +246,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: default(FontStyle),
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnDayItemFontStyleChanged((FontStyle)b.OldValue, (FontStyle)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnDayItemFontStyleChanged((FontStyle)e.OldValue, (FontStyle)e.NewValue)
 			)
 		);
 
@@ -260,7 +260,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: null,
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnHeaderBackgroundChanged((Brush)b.OldValue, (Brush)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnHeaderBackgroundChanged((Brush)e.OldValue, (Brush)e.NewValue)
 			)
 		);
 
@@ -274,7 +274,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: null,
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnHeaderForegroundChanged((Brush)b.OldValue, (Brush)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnHeaderForegroundChanged((Brush)e.OldValue, (Brush)e.NewValue)
 			)
 		);
 
@@ -288,7 +288,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: null,
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnHeaderFontFamilyChanged((FontFamily)b.OldValue, (FontFamily)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnHeaderFontFamilyChanged((FontFamily)e.OldValue, (FontFamily)e.NewValue)
 			)
 		);
 
@@ -302,7 +302,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: default(HorizontalAlignment),
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnHeaderHorizontalAlignmentChanged((HorizontalAlignment)b.OldValue, (HorizontalAlignment)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnHeaderHorizontalAlignmentChanged((HorizontalAlignment)e.OldValue, (HorizontalAlignment)e.NewValue)
 			)
 		);
 
@@ -316,7 +316,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: default(double),
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnHeaderFontSizeChanged((double)b.OldValue, (double)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnHeaderFontSizeChanged((double)e.OldValue, (double)e.NewValue)
 			)
 		);
 
@@ -330,7 +330,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: default(FontWeight),
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnHeaderFontWeightChanged((FontWeight)b.OldValue, (FontWeight)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnHeaderFontWeightChanged((FontWeight)e.OldValue, (FontWeight)e.NewValue)
 			)
 		);
 
@@ -344,7 +344,7 @@ public class CalendarView : Control
 			typeof(CalendarView),
 			new PropertyMetadata(
 				defaultValue: default(FontStyle),
-				propertyChangedCallback: (a, b) => ((CalendarView)a).OnHeaderFontStyleChanged((FontStyle)b.OldValue, (FontStyle)b.NewValue)
+				propertyChangedCallback: (d, e) => ((CalendarView)d).OnHeaderFontStyleChanged((FontStyle)e.OldValue, (FontStyle)e.NewValue)
 			)
 		);
 

@@ -161,7 +161,7 @@ namespace Calretec.Controls
             // state after being re-added.
             window.ButtonsOrder = order;
 
-            window.Loaded += (a, b) => WindowExtensions.EnableBlur((Window)a);
+            window.Loaded += (sender, e) => WindowExtensions.EnableBlur((Window)sender);
             window.ShowDialog();
 
             

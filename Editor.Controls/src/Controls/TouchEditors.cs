@@ -10,7 +10,7 @@ namespace Calretec.Controls
 		/// <summary>
 		/// The change callback raises ValueChanged only when the stored value actually changes.
 		/// </summary>
-		public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(nameof(Value), typeof(HorizontalAlignment?), typeof(HorizontalAlignmentControl), new FrameworkPropertyMetadata(null, (a, b) => ((HorizontalAlignmentControl)a).OnValueChanged((HorizontalAlignment?)b.OldValue, (HorizontalAlignment?)b.NewValue)));
+		public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(nameof(Value), typeof(HorizontalAlignment?), typeof(HorizontalAlignmentControl), new FrameworkPropertyMetadata(null, (d, e) => ((HorizontalAlignmentControl)d).OnValueChanged((HorizontalAlignment?)e.OldValue, (HorizontalAlignment?)e.NewValue)));
 
 		static HorizontalAlignmentControl()
 		{
@@ -42,8 +42,8 @@ namespace Calretec.Controls
 	}
 	public sealed class HistogramControl : System.Windows.Controls.Control
 	{
-		public static readonly DependencyProperty HistogramBitmapProperty = DependencyProperty.Register(nameof(HistogramBitmap), typeof(Brush), typeof(HistogramControl), new PropertyMetadata(null, (a, b) => ((HistogramControl)a).OnHistogramBitmapChanged((Brush)b.OldValue, (Brush)b.NewValue)));
-		public static readonly DependencyProperty PowerProperty = DependencyProperty.Register(nameof(Power), typeof(double), typeof(HistogramControl), new PropertyMetadata(1.0, (a, b) => ((HistogramControl)a).OnPowerChanged((double)b.OldValue, (double)b.NewValue)));
+		public static readonly DependencyProperty HistogramBitmapProperty = DependencyProperty.Register(nameof(HistogramBitmap), typeof(Brush), typeof(HistogramControl), new PropertyMetadata(null, (d, e) => ((HistogramControl)d).OnHistogramBitmapChanged((Brush)e.OldValue, (Brush)e.NewValue)));
+		public static readonly DependencyProperty PowerProperty = DependencyProperty.Register(nameof(Power), typeof(double), typeof(HistogramControl), new PropertyMetadata(1.0, (d, e) => ((HistogramControl)d).OnPowerChanged((double)e.OldValue, (double)e.NewValue)));
 
 		public static readonly DependencyProperty RedPointsProperty = DependencyProperty.Register(nameof(RedPoints), typeof(PointCollection), typeof(HistogramControl), new FrameworkPropertyMetadata(null));
 		public static readonly DependencyProperty YellowPointsProperty = DependencyProperty.Register(nameof(YellowPoints), typeof(PointCollection), typeof(HistogramControl), new FrameworkPropertyMetadata(null));
@@ -55,18 +55,18 @@ namespace Calretec.Controls
 		public static readonly DependencyProperty WhitePointsProperty = DependencyProperty.Register(nameof(WhitePoints), typeof(PointCollection), typeof(HistogramControl), new FrameworkPropertyMetadata(null));
 
 		public static readonly DependencyProperty RedGeometryProperty = DependencyProperty.Register(nameof(RedGeometry), typeof(Geometry), typeof(HistogramControl), new PropertyMetadata(null));
-		public static readonly DependencyProperty HistogramProperty = DependencyProperty.Register(nameof(Histogram), typeof(HistogramData), typeof(HistogramControl), new FrameworkPropertyMetadata(null, (a, b) => ((HistogramControl)a).OnHistogramChanged((HistogramData)b.OldValue, (HistogramData)b.NewValue)));
+		public static readonly DependencyProperty HistogramProperty = DependencyProperty.Register(nameof(Histogram), typeof(HistogramData), typeof(HistogramControl), new FrameworkPropertyMetadata(null, (d, e) => ((HistogramControl)d).OnHistogramChanged((HistogramData)e.OldValue, (HistogramData)e.NewValue)));
 		public static readonly DependencyProperty ChannelProperty = DependencyProperty.Register(nameof(Channel), typeof(HistogramChannel), typeof(HistogramControl), new PropertyMetadata(HistogramChannel.RGB));
 		/// <summary>
 		/// Binds two-way by default, so toggling it in the template pushes the value back to the
 		/// bound source.
 		/// </summary>
-		public static readonly DependencyProperty IsShadowClippingProperty = DependencyProperty.Register(nameof(IsShadowClipping), typeof(bool), typeof(HistogramControl), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (a, b) => ((HistogramControl)a).OnIsShadowClippingChanged((bool)b.OldValue, (bool)b.NewValue)));
-		public static readonly DependencyProperty IsHighlightClippingProperty = DependencyProperty.Register(nameof(IsHighlightClipping), typeof(bool), typeof(HistogramControl), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (a, b) => ((HistogramControl)a).OnIsHighlightClippingChanged((bool)b.OldValue, (bool)b.NewValue)));
+		public static readonly DependencyProperty IsShadowClippingProperty = DependencyProperty.Register(nameof(IsShadowClipping), typeof(bool), typeof(HistogramControl), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((HistogramControl)d).OnIsShadowClippingChanged((bool)e.OldValue, (bool)e.NewValue)));
+		public static readonly DependencyProperty IsHighlightClippingProperty = DependencyProperty.Register(nameof(IsHighlightClipping), typeof(bool), typeof(HistogramControl), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((HistogramControl)d).OnIsHighlightClippingChanged((bool)e.OldValue, (bool)e.NewValue)));
 
-		public static readonly DependencyProperty CurrentColorProperty = DependencyProperty.Register(nameof(CurrentColor), typeof(Color?), typeof(HistogramControl), new PropertyMetadata(null, (a, b) => ((HistogramControl)a).OnCurrentColorChanged((Color?)b.OldValue, (Color?)b.NewValue)));
-		public static readonly DependencyProperty CurrentHue2Property = DependencyProperty.Register(nameof(CurrentHue2), typeof(double?), typeof(HistogramControl), new PropertyMetadata(null, (a, b) => ((HistogramControl)a).OnCurrentHue2Changed((double?)b.OldValue, (double?)b.NewValue)));
-		public static readonly DependencyProperty CurrentHueProperty = DependencyProperty.Register(nameof(CurrentHue), typeof(double?), typeof(HistogramControl), new PropertyMetadata(null, (a, b) => ((HistogramControl)a).OnCurrentHueChanged((double?)b.OldValue, (double?)b.NewValue)));
+		public static readonly DependencyProperty CurrentColorProperty = DependencyProperty.Register(nameof(CurrentColor), typeof(Color?), typeof(HistogramControl), new PropertyMetadata(null, (d, e) => ((HistogramControl)d).OnCurrentColorChanged((Color?)e.OldValue, (Color?)e.NewValue)));
+		public static readonly DependencyProperty CurrentHue2Property = DependencyProperty.Register(nameof(CurrentHue2), typeof(double?), typeof(HistogramControl), new PropertyMetadata(null, (d, e) => ((HistogramControl)d).OnCurrentHue2Changed((double?)e.OldValue, (double?)e.NewValue)));
+		public static readonly DependencyProperty CurrentHueProperty = DependencyProperty.Register(nameof(CurrentHue), typeof(double?), typeof(HistogramControl), new PropertyMetadata(null, (d, e) => ((HistogramControl)d).OnCurrentHueChanged((double?)e.OldValue, (double?)e.NewValue)));
 		public static readonly DependencyProperty ISOSpeedProperty = DependencyProperty.Register(nameof(ISOSpeed), typeof(ushort?), typeof(HistogramControl), new PropertyMetadata(null));
 		public static readonly DependencyProperty ShutterSpeedProperty = DependencyProperty.Register(nameof(ShutterSpeed), typeof(double?), typeof(HistogramControl), new PropertyMetadata(null));
 		public static readonly DependencyProperty FocalLengthProperty = DependencyProperty.Register(nameof(FocalLength), typeof(double?), typeof(HistogramControl), new PropertyMetadata(null));
