@@ -534,7 +534,7 @@ namespace Calretec.Controls
             UpdateTrackLayout();
         }
 
-        private double Round(double a)
+        private double Round(double value)
         {
             if (IsSnapToTickEnabled)
             {
@@ -547,17 +547,17 @@ namespace Calretec.Controls
                     for (int i = 0; i < ticks.Count; i++)
                     {
                         tick = ticks[i];
-                        if (MathHelpers.AreReallyEqual(tick, a))
+                        if (MathHelpers.AreReallyEqual(tick, value))
                         {
-                            return a;
+                            return value;
                         }
-                        // These track the nearest tick below a and the nearest tick above a,
-                        // starting from Minimum and Maximum. An exact match returns a unchanged.
-                        if (MathHelpers.AreReallyLessThan(tick, a) && MathHelpers.AreReallyGreaterThan(tick, previous))
+                        // These track the nearest tick below value and the nearest tick above value,
+                        // starting from Minimum and Maximum. An exact match returns value unchanged.
+                        if (MathHelpers.AreReallyLessThan(tick, value) && MathHelpers.AreReallyGreaterThan(tick, previous))
                         {
                             previous = tick;
                         }
-                        else if (MathHelpers.AreReallyGreaterThan(tick, a) && MathHelpers.AreReallyLessThan(tick, next))
+                        else if (MathHelpers.AreReallyGreaterThan(tick, value) && MathHelpers.AreReallyLessThan(tick, next))
                         {
                             next = tick;
                         }
@@ -565,17 +565,17 @@ namespace Calretec.Controls
                 }
                 else if (MathHelpers.AreReallyGreaterThan(TickFrequency, 0.0))
                 {
-                    // previous is the nearest grid point to a, and next is one frequency above it,
-                    // capped at Maximum. For example, Minimum 0, frequency 0.1 and a of 0.34 give
+                    // previous is the nearest grid point to value, and next is one frequency above it,
+                    // capped at Maximum. For example, Minimum 0, frequency 0.1 and value 0.34 give
                     // 0.3 and 0.4.
-                    previous = Minimum + Math.Round((a - Minimum) / TickFrequency) * TickFrequency;
+                    previous = Minimum + Math.Round((value - Minimum) / TickFrequency) * TickFrequency;
                     next = Math.Min(Maximum, previous + TickFrequency);
                 }
-                // The result is next when a sits at or above the midpoint between the two
+                // The result is next when value sits at or above the midpoint between the two
                 // neighbours; otherwise it is previous.
-                a = MathHelpers.AreReallyGreaterThan(a, (previous + next) * 0.5) || MathHelpers.AreRoughlyEqual(a, (previous + next) * 0.5) ? next : previous;
+                value = MathHelpers.AreReallyGreaterThan(value, (previous + next) * 0.5) || MathHelpers.AreRoughlyEqual(value, (previous + next) * 0.5) ? next : previous;
             }
-            return a;
+            return value;
         }
 
         public static double GetThumbCenter(Track s)
