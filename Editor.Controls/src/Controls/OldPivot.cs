@@ -181,11 +181,11 @@ namespace Calretec.Controls
 
 		internal void HeaderClick(OldPivotItem current)
 		{
-			HubSectionHeaderClickEventArgs a = new HubSectionHeaderClickEventArgs(current);
+			HubSectionHeaderClickEventArgs args = new HubSectionHeaderClickEventArgs(current);
             if (this.SectionHeaderClick != null)
-                this.SectionHeaderClick(this, a);
+                this.SectionHeaderClick(this, args);
 			// Any SectionHeaderClick handler can set Cancel to keep the current page selected.
-			if (a.Cancel)
+			if (args.Cancel)
 				return;
 
 			this.SetSelectedItem(current);
