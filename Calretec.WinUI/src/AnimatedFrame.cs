@@ -82,7 +82,7 @@ public sealed class AnimatedFrame : ContentControl, IMainFrame
 		}
 		else
 		{
-			actionQueue.Enqueue((Action)(() => InternalNavigate(element, callback, state, transition, goingBack)));
+			actionQueue.Enqueue(() => InternalNavigate(element, callback, state, transition, goingBack));
 		}
 	}
 

@@ -21,8 +21,8 @@ namespace Calretec.WinUI
       this.InitializeComponent();
       // The model's view fills row 1, the star-sized row between the context bar and the overlay
       // row.
-      Grid.SetRow((FrameworkElement)model.View, 1);
-      RootGrid.Children.Add((UIElement)model.View);
+      Grid.SetRow(model.View, 1);
+      RootGrid.Children.Add(model.View);
       Overlay.ViewModel.State = model.State;
       // Applies the current state once, because the message subscription starts only in
       // NavigatingTo.
