@@ -409,20 +409,20 @@ public partial class InstanceExecutor
             return pf;
         if ((fp = _library.Index.GetFirstPath(id)) != null)
             return fp;
-        if (_library.Index.Locations.TryGetValue(id, out Location gl))
-            return gl;
-        if (_library.Index.Persons.TryGetValue(id, out Person an))
-            return an;
-        if (Library.Index.Faces.TryGetValue(id, out Face an2))
-            return an2;
+        if (_library.Index.Locations.TryGetValue(id, out Location location))
+            return location;
+        if (_library.Index.Persons.TryGetValue(id, out Person person))
+            return person;
+        if (Library.Index.Faces.TryGetValue(id, out Face face))
+            return face;
 
         throw new ArgumentException("");
     }
 
     public DbBase ObjFace(int id)
     {
-        if (Library.Index.Faces.TryGetValue(id, out Face an2))
-            return an2;
+        if (Library.Index.Faces.TryGetValue(id, out Face face))
+            return face;
 
         throw new ArgumentException("");
     }
@@ -436,12 +436,12 @@ public partial class InstanceExecutor
             return pf;
         if ((fp = _library.Index.GetFirstPath(id)) != null)
             return fp;
-        if (_library.Index.Locations.TryGetValue(id, out Location gl))
-            return gl;
-        if (_library.Index.Persons.TryGetValue(id, out Person an))
-            return an;
-        if (Library.Index.Faces.TryGetValue(id, out Face an2))
-            return an2;
+        if (_library.Index.Locations.TryGetValue(id, out Location location))
+            return location;
+        if (_library.Index.Persons.TryGetValue(id, out Person person))
+            return person;
+        if (Library.Index.Faces.TryGetValue(id, out Face face))
+            return face;
 
         return null;
     }
