@@ -101,28 +101,28 @@ namespace uStorage
 
 				if (obj is Event)
 				{
-					Event obj2 = obj as Event;
+					Event ev = obj as Event;
 					LabelsDescriptor result = new LabelsDescriptor();
 
 					// Dates are worked out only when both are unset, and are stored back on the
 					// event, so later calls reuse them. The first out receives the start (earliest)
 					// date and the second the end (latest).
-					if (obj2.DateStart == DateTime.MinValue && obj2.DateEnd == DateTime.MinValue)
-						PictureFile.Calculate_Dates(this.PictureFileParent_FilesWithOutProtected(obj2), out obj2.DateStart, out obj2.DateEnd);
+					if (ev.DateStart == DateTime.MinValue && ev.DateEnd == DateTime.MinValue)
+						PictureFile.Calculate_Dates(this.PictureFileParent_FilesWithOutProtected(ev), out ev.DateStart, out ev.DateEnd);
 
-					if (obj2.DateStart != DateTime.MinValue && obj2.DateEnd != DateTime.MinValue)
+					if (ev.DateStart != DateTime.MinValue && ev.DateEnd != DateTime.MinValue)
 					{
 						// A range is shown only when the two dates fall on different days.
 						// Otherwise a single date is shown.
-						if (obj2.DateStart.Date != obj2.DateEnd.Date)
-							result.Left = string.Format(StringStore.il(-868613172), obj2.DateStart.ToString(StringStore.il(-868613124)), obj2.DateEnd.ToString(StringStore.il(-868613124)));
+						if (ev.DateStart.Date != ev.DateEnd.Date)
+							result.Left = string.Format(StringStore.il(-868613172), ev.DateStart.ToString(StringStore.il(-868613124)), ev.DateEnd.ToString(StringStore.il(-868613124)));
 						else
-							result.Left = obj2.DateStart.ToString(StringStore.il(-868613124));
+							result.Left = ev.DateStart.ToString(StringStore.il(-868613124));
 					}
 					else
 						result.Left = string.Empty;
 
-					result.Right = string.Format(StringStore.il(-868613178), this.PictureFileParent_FilesWithOutProtected(obj2).Count);
+					result.Right = string.Format(StringStore.il(-868613178), this.PictureFileParent_FilesWithOutProtected(ev).Count);
 					return result;
 				};
 

@@ -20,8 +20,8 @@ namespace uStorage.Command
         {
             var parent = args[1] != null ? executor.Obj((int)args[1]) : null;
             // Distinct removes repeated IDs, so a file listed twice is handled once.
-            var obj2 = ToPictureFiles(args[0] as List<int>).Distinct().ToList();
-            executor.MoveFilesToTrash(obj2, (PictureFileParent)parent);
+            var files = ToPictureFiles(args[0] as List<int>).Distinct().ToList();
+            executor.MoveFilesToTrash(files, (PictureFileParent)parent);
         }
     }
 }

@@ -15,8 +15,8 @@ namespace uStorage.Command
 
         internal override void ExecuteCore()
         {
-            var o1 = executor.Obj((int)args[0]) as Event;
-            executor.linkManager.RemoveFromSet(o1, executor.EventsSet);
+            var ev = executor.Obj((int)args[0]) as Event;
+            executor.linkManager.RemoveFromSet(ev, executor.EventsSet);
         }
     }
 }

@@ -12,8 +12,8 @@ namespace uStorage.Command
 
         internal override void ExecuteCore()
         {
-            var event1 = (Event)args[0];
-            executor.linkManager.RemoveFromSet(event1, (EventSet)args[1]);
+            var ev = (Event)args[0];
+            executor.linkManager.RemoveFromSet(ev, (EventSet)args[1]);
         }
     }
 }

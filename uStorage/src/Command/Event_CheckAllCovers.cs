@@ -8,9 +8,9 @@ namespace uStorage.Command
         internal override void ExecuteCore()
         {
             // Recomputes the cover and dates for every event in the default set.
-            foreach (var event1 in executor.EventSet_Events(executor.EventsSet))
+            foreach (var ev in executor.EventSet_Events(executor.EventsSet))
             {
-                executor.Thumbnails_EventCoverAndDates(event1);
+                executor.Thumbnails_EventCoverAndDates(ev);
             }
         }
     }

@@ -12,9 +12,9 @@ namespace uStorage.Command
 
         internal override void ExecuteCore()
         {
-            FaceViewModel model1 = (FaceViewModel)args[0];
+            FaceViewModel model = (FaceViewModel)args[0];
             // Hides the person shown by the view model.
-            executor.Faces_HidePerson(model1);
+            executor.Faces_HidePerson(model);
         }
     }
 }

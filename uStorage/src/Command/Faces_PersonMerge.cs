@@ -13,10 +13,10 @@ namespace uStorage.Command
 
         internal override void ExecuteCore()
         {
-            var person1 = executor.Obj((int)args[0]) as Person;
+            var person = executor.Obj((int)args[0]) as Person;
             // A non-Person ID becomes null in the list instead of throwing.
             var others = (args[1] as List<int>).Select(IDToPerson).ToList();
-            executor.MergePersons(person1, others);
+            executor.MergePersons(person, others);
         }
 
         Person IDToPerson(int id)

@@ -12,11 +12,11 @@ namespace uStorage.Command
 
         internal override void ExecuteCore()
         {
-            var t0 = (Person)executor.Obj((int)args[0]);
-            string t1 = args[1].ToString();
+            var person = (Person)executor.Obj((int)args[0]);
+            string name = args[1].ToString();
             // Returns two flags from the rename; allowMerge lets the rename merge into a person
             // with the same name.
-            returnValue = executor.Faces_RenamePerson(t0, t1, (bool)args[2]);
+            returnValue = executor.Faces_RenamePerson(person, name, (bool)args[2]);
         }
     }
 }

@@ -42,13 +42,13 @@ namespace uStorage.Command
                     }
                 }
             }
-            foreach (LiveAlbum obj1 in executor.Library.Records.Values.OfType<LiveAlbum>())
+            foreach (LiveAlbum liveAlbum in executor.Library.Records.Values.OfType<LiveAlbum>())
             {
                 // The lock on Conditions keeps other users of the list out while paths are
                 // rewritten.
-                lock (obj1.Conditions)
+                lock (liveAlbum.Conditions)
                 {
-                    foreach (LiveAlbumCondition item in obj1.Conditions as List<LiveAlbumCondition>)
+                    foreach (LiveAlbumCondition item in liveAlbum.Conditions as List<LiveAlbumCondition>)
                     {
                         if (item.Path.IsFolderOrBelow(path, StringComparison.OrdinalIgnoreCase))
                         {
