@@ -13,8 +13,6 @@ public class ItemsToTextConverter : IValueConverter
 
 	public object ConvertBack(object value, Type targetType, object parameter, string language)
 	{
-		var result = int.TryParse(value as string, out var val) ? val : 0;
-
-		return result;
+		return int.TryParse(value as string, out var val) ? val : 0;
 	}
 }

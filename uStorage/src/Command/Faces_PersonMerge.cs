@@ -21,8 +21,7 @@ namespace uStorage.Command
 
         Person IDToPerson(int id)
         {
-            var s = executor.Obj(id);
-            return s as Person;
+            return executor.Obj(id) as Person;
         }
     }
 }
