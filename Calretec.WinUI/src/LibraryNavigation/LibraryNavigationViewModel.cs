@@ -644,14 +644,14 @@ namespace Calretec.WinUI.LibraryNavigation
             }
         }
 
-        void ILibraryNavigation.ExpandNode(uCoreServices.TreeView.ITreeNode e)
+        void ILibraryNavigation.ExpandNode(uCoreServices.TreeView.ITreeNode node)
         {
-            setExpanded(e, true);
+            setExpanded(node, true);
         }
 
-        void ILibraryNavigation.CollapseNode(uCoreServices.TreeView.ITreeNode e)
+        void ILibraryNavigation.CollapseNode(uCoreServices.TreeView.ITreeNode node)
         {
-            setExpanded(e, false);
+            setExpanded(node, false);
         }
 
         private void setExpanded(uCoreServices.TreeView.ITreeNode node, bool expanded)
@@ -718,16 +718,16 @@ namespace Calretec.WinUI.LibraryNavigation
             Select(null);
         }
 
-        void ILibraryNavigation.Selection_SetByNode(uCoreServices.TreeView.ITreeNode e)
+        void ILibraryNavigation.Selection_SetByNode(uCoreServices.TreeView.ITreeNode node)
         {
-            Select(NavigationNodeKey.Resolve(e));
+            Select(NavigationNodeKey.Resolve(node));
         }
 
-        void ILibraryNavigation.Selection_SetByTag(object e)
+        void ILibraryNavigation.Selection_SetByTag(object tag)
         {
             // The tag can be a tree node itself or a Node_Base wrapping one. Anything else is
             // ignored.
-            var node = e as uCoreServices.TreeView.ITreeNode ?? (e as uCoreServices.TreeView.Node_Base)?.TreeNode;
+            var node = tag as uCoreServices.TreeView.ITreeNode ?? (tag as uCoreServices.TreeView.Node_Base)?.TreeNode;
 
             if (node != null)
             {
@@ -757,9 +757,9 @@ namespace Calretec.WinUI.LibraryNavigation
             view.IsNew = true;
         }
 
-        void ILibraryNavigation.RenameNode(uCoreServices.TreeView.ITreeNode e)
+        void ILibraryNavigation.RenameNode(uCoreServices.TreeView.ITreeNode node)
         {
-            BeginRename(FindByKey(NavigationNodeKey.Resolve(e)));
+            BeginRename(FindByKey(NavigationNodeKey.Resolve(node)));
         }
 
         void ILibraryNavigation.CompleteRename()
@@ -792,11 +792,11 @@ namespace Calretec.WinUI.LibraryNavigation
             return System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Select(node.Children, FindEditingNode), e => e != null);
         }
 
-        void ILibraryNavigation.SetRotation(object e, bool applyRotation)
+        void ILibraryNavigation.SetRotation(object node, bool applyRotation)
         {
             // Non-tree-node arguments are ignored. applyRotation is shown as the node's busy
             // state.
-            var view = e as uCoreServices.TreeView.ITreeNode != null ? FindByKey(NavigationNodeKey.Resolve(e as uCoreServices.TreeView.ITreeNode)) : null;
+            var view = node as uCoreServices.TreeView.ITreeNode != null ? FindByKey(NavigationNodeKey.Resolve(node as uCoreServices.TreeView.ITreeNode)) : null;
 
             if (view != null)
             {

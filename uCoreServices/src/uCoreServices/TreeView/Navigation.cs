@@ -30,20 +30,20 @@ namespace uCoreServices.TreeView
         bool Show_Numbers { get; set; }
         List<ITreeNode> Nodes_GraphicNumber { get; }
 
-        void ExpandNode(ITreeNode e);
-        void CollapseNode(ITreeNode e);
+        void ExpandNode(ITreeNode node);
+        void CollapseNode(ITreeNode node);
         bool IsNodeVisible(ITreeNode node);
         bool IsNodeExpanded(ITreeNode node);
         List<ITreeNode> GetExpandedNodes();
         void RefreshDataSource();
         void Refresh();
         void Selection_Clear();
-        void Selection_SetByNode(ITreeNode e);
-        void Selection_SetByTag(object e);
+        void Selection_SetByNode(ITreeNode node);
+        void Selection_SetByTag(object tag);
         void Set_NewElement(ITreeNode node);
-        void RenameNode(ITreeNode e);
+        void RenameNode(ITreeNode node);
         void CompleteRename();
-        void SetRotation(object e, bool applyRotation);
+        void SetRotation(object node, bool applyRotation);
         void SetFontMagnification(int value);
 
         event EventHandler OnAddButtonClick;
