@@ -26,16 +26,16 @@ namespace Calretec.WinUI
         /// <summary>
         /// A null job is ignored, so the button does nothing when no import is running.
         /// </summary>
-        private static void StopImport(Job_Import e)
+        private static void StopImport(Job_Import job)
         {
-            if (e != null)
-                JobManager.Instance.Stop(e);
+            if (job != null)
+                JobManager.Instance.Stop(job);
         }
 
-        private static void CancelImport(Job_Import e)
+        private static void CancelImport(Job_Import job)
         {
-            if (e != null)
-                JobManager.Instance.Cancel(e);
+            if (job != null)
+                JobManager.Instance.Cancel(job);
         }
 
         /// <summary>

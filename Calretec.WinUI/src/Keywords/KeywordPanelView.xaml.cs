@@ -26,9 +26,9 @@ namespace Calretec.WinUI.Keywords
 
         public ControlModes ControlMode { get { return _controlMode; } }
 
-        private void SetControlMode(ControlModes e)
+        private void SetControlMode(ControlModes mode)
         {
-            _controlMode = e;
+            _controlMode = mode;
         }
 
         public KeywordsEdit KeywordsControl { get { return EditView; } }

@@ -116,19 +116,19 @@ public partial class ButtonsBarViewModel : ContextViewModel
     /// Only one of the trash, safe and protected bars can be visible, since each tests the type of
     /// the same selected object.
     /// </summary>
-    private void RefreshBars(uState e)
+    private void RefreshBars(uState state)
     {
-        object obj = e.SelectedObject;
+        object obj = state.SelectedObject;
 
         BarVisibility = obj is Node_Trash || obj is Node_Protected || obj is Safe || obj is WebAlbum ? Visibility.Visible : Visibility.Collapsed;
 
-        TrashcanBarVisibility = e.SelectedObject is Node_Trash ? Visibility.Visible : Visibility.Collapsed;
-        SafeboxBarVisibility = e.SelectedObject is Safe ? Visibility.Visible : Visibility.Collapsed;
-        ProtectedBarVisibility = e.SelectedObject is Node_Protected ? Visibility.Visible : Visibility.Collapsed;
+        TrashcanBarVisibility = state.SelectedObject is Node_Trash ? Visibility.Visible : Visibility.Collapsed;
+        SafeboxBarVisibility = state.SelectedObject is Safe ? Visibility.Visible : Visibility.Collapsed;
+        ProtectedBarVisibility = state.SelectedObject is Node_Protected ? Visibility.Visible : Visibility.Collapsed;
 
         // The web album bar is changed only when a web album is selected. Selecting anything else
         // leaves its visibility properties unchanged, and only the outer BarVisibility hides it.
-        if (e.SelectedObject is WebAlbum webAlbum)
+        if (state.SelectedObject is WebAlbum webAlbum)
         {
             this.RefreshWebAlbumBar(webAlbum);
         }
@@ -137,13 +137,13 @@ public partial class ButtonsBarViewModel : ContextViewModel
         this.OnPropertyChanged((string)null);
     }
 
-    private void RefreshProtectedBar(uState e)
+    private void RefreshProtectedBar(uState state)
     {
         // Close is enabled only in the protected node with exactly one selected item, and that
         // item must be a safe. An empty or multiple selection disables it.
-        this.CloseSafeButtonEnabled = e.SelectedObject is Node_Protected &&
-                                        e.Selection.Count == 1 &&
-                                        e.Selection[0].DBObject is Safe;
+        this.CloseSafeButtonEnabled = state.SelectedObject is Node_Protected &&
+                                        state.Selection.Count == 1 &&
+                                        state.Selection[0].DBObject is Safe;
 
         base.OnPropertyChanged((string)null);
     }
@@ -152,11 +152,11 @@ public partial class ButtonsBarViewModel : ContextViewModel
     /// Ignored unless this album is still the selected object, since a refresh can arrive after the
     /// selection moved.
     /// </summary>
-    private void RefreshWebAlbumBar(WebAlbum e)
+    private void RefreshWebAlbumBar(WebAlbum webAlbum)
     {
-        if (e == DataContext.Instance.CurrentState.SelectedObject)
+        if (webAlbum == DataContext.Instance.CurrentState.SelectedObject)
         {
-            if (e.Task != null)
+            if (webAlbum.Task != null)
             {
                 WebRetryPanelVisibility = Visibility.Collapsed;
                 WebUploadPanelVisibility = Visibility.Visible;
@@ -164,13 +164,13 @@ public partial class ButtonsBarViewModel : ContextViewModel
                 this.GetButtonsBar().UploadProgressBar.Minimum = 0.0;
                 // Progress runs from 0 to the album's picture count. Example: 10 pictures with 3
                 // still to upload gives a value of 7.
-                this.GetButtonsBar().UploadProgressBar.Maximum = e.Task.AllPictures.Count;
-                this.WebProgress = e.Task.AllPictures.Count - e.Task.PicturesToUpload.Count;
+                this.GetButtonsBar().UploadProgressBar.Maximum = webAlbum.Task.AllPictures.Count;
+                this.WebProgress = webAlbum.Task.AllPictures.Count - webAlbum.Task.PicturesToUpload.Count;
 
-                WebStatusLabelText = e.Task.Running ? uPhoto.ResourceStrings.SharePhotos.Uploading : uPhoto.ResourceStrings.SharePhotos.Pending;
-                WebProgressbarVisibility = e.Task.Running ? Visibility.Visible : Visibility.Collapsed;
+                WebStatusLabelText = webAlbum.Task.Running ? uPhoto.ResourceStrings.SharePhotos.Uploading : uPhoto.ResourceStrings.SharePhotos.Pending;
+                WebProgressbarVisibility = webAlbum.Task.Running ? Visibility.Visible : Visibility.Collapsed;
                 // Cancel is offered only while the task is pending, not while it runs.
-                this.WebCancelUploadButtonVisibility = !e.Task.Running ? Visibility.Visible : Visibility.Collapsed;
+                this.WebCancelUploadButtonVisibility = !webAlbum.Task.Running ? Visibility.Visible : Visibility.Collapsed;
                 this.WebalbumsBarVisibility = Visibility.Visible;
 
                 return;
@@ -179,7 +179,7 @@ public partial class ButtonsBarViewModel : ContextViewModel
             {
                 // A retry is offered when the album is flagged for retry or has never been
                 // published, shown as PublishedTime at DateTime.MinValue.
-                if (e.HaveToRetry || e.PublishedTime == DateTime.MinValue)
+                if (webAlbum.HaveToRetry || webAlbum.PublishedTime == DateTime.MinValue)
                 {
                     WebRetryPanelVisibility = Visibility.Visible;
                     WebUploadPanelVisibility = Visibility.Collapsed;

@@ -136,12 +136,12 @@ namespace Calretec.WinUI.ViewModels
                 .Subscribe(UploadCompleted));
         }
 
-        private void Update(uState e)
+        private void Update(uState state)
         {
 
             #region BrowserControl
 
-            this.ctx.FilterControl.ViewModel.Set(e.GetFilter());
+            this.ctx.FilterControl.ViewModel.Set(state.GetFilter());
 
             this.ctx.HolidayFilterControl.ViewModel.Set(Settings.ProjectSettings.Family.HolidayFilter);
 
@@ -149,16 +149,16 @@ namespace Calretec.WinUI.ViewModels
 
             #region show subpanels
             //faces
-            SubpanelFacesVisibility = (e?.SelectedObject is uStorage.Data.Person || e?.SelectedObject is uStorage.ViewModel.FaceViewModel) ? Microsoft.UI.Xaml.Visibility.Visible : Microsoft.UI.Xaml.Visibility.Collapsed;
+            SubpanelFacesVisibility = (state?.SelectedObject is uStorage.Data.Person || state?.SelectedObject is uStorage.ViewModel.FaceViewModel) ? Microsoft.UI.Xaml.Visibility.Visible : Microsoft.UI.Xaml.Visibility.Collapsed;
             
             //filters
-            SubpanelFilterVisibility = ((e?.SelectedObject as Node_Photos) != null) ? Microsoft.UI.Xaml.Visibility.Collapsed : Microsoft.UI.Xaml.Visibility.Visible;
+            SubpanelFilterVisibility = ((state?.SelectedObject as Node_Photos) != null) ? Microsoft.UI.Xaml.Visibility.Collapsed : Microsoft.UI.Xaml.Visibility.Visible;
 
-            Node_Photos_ByHolidays allphotosByHolidays = e?.SelectedObject as Node_Photos_ByHolidays;
+            Node_Photos_ByHolidays allphotosByHolidays = state?.SelectedObject as Node_Photos_ByHolidays;
             SubpanelFilterHolidayVisibility = (allphotosByHolidays != null) ? Microsoft.UI.Xaml.Visibility.Visible : Microsoft.UI.Xaml.Visibility.Collapsed;
 
             //folders
-            SubpanelFolderVisibility = (e!.SelectedObject switch
+            SubpanelFolderVisibility = (state!.SelectedObject switch
             {
                 Folder or FirstPath or List<FirstPath> or string or VirtualFolderNode => true,
                 _ => false,
@@ -171,23 +171,23 @@ namespace Calretec.WinUI.ViewModels
             #endregion
 
             //webalbums
-            WebAlbumRefresh(e.SelectedObject);
+            WebAlbumRefresh(state.SelectedObject);
 
             // The photos node gets the light brush and every other selection gets the theme's
             // primary text brush. A selection that is not a Node_Base falls to the default case.
             SelectionBrush = 
-                (e.SelectedObject as Node_Base) switch
+                (state.SelectedObject as Node_Base) switch
                 {
                     Node_Photos => brushLuk,
                     _ => brushBlak,
                 };
 
-            SubTitleText = GetSubTitleText(e.SelectedObject);
-            CountText = FormatThumbCount(e.Thumbs.ToList(), e.SelectedObject);
+            SubTitleText = GetSubTitleText(state.SelectedObject);
+            CountText = FormatThumbCount(state.Thumbs.ToList(), state.SelectedObject);
             DateText = string.Empty;
             LocationText = string.Empty;
 
-            List<IThumbObject> thumbs = e.Thumbs.Select(t => t as IThumbObject).ToList();
+            List<IThumbObject> thumbs = state.Thumbs.Select(t => t as IThumbObject).ToList();
             // Each Update takes a new generation number, and the queued background work checks it
             // first. If a newer Update has started in the meantime, the older work returns at
             // once, so a stale refresh never overwrites a newer one. Two quick updates give ids 1
@@ -266,7 +266,7 @@ namespace Calretec.WinUI.ViewModels
             #endregion
             // The snapshot must be taken here, on the calling thread, before the task starts,
             // because Startup reads the thumbnail view's lists.
-            ViewPortState snapshot = Startup(e);
+            ViewPortState snapshot = Startup(state);
 
             _ = Task.Run(() =>
             {
@@ -313,9 +313,9 @@ namespace Calretec.WinUI.ViewModels
             }
         }
 
-        private static string GetSubTitleText(object e)
+        private static string GetSubTitleText(object selectedObject)
         {
-            switch (e)
+            switch (selectedObject)
             {
                 case FirstPath fp:
                     return fp.Path;
@@ -512,7 +512,7 @@ namespace Calretec.WinUI.ViewModels
         /// Snapshot of the selected object, the group of the first visible
         /// thumbnail, and the selection, visible and thumbnail lists.
         /// </summary>
-        private ViewPortState Startup(uState e)
+        private ViewPortState Startup(uState state)
         {
             IThumbObject? selected = DataContext.Instance.CurrentState.SelectedObject as IThumbObject;
             Node_Base?    nb       = DataContext.Instance.CurrentState.SelectedObject as Node_Base;

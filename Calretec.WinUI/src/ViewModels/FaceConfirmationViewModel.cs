@@ -51,9 +51,9 @@ public partial class FaceConfirmationViewModel : ContextViewModel
         Subscriptions.Add(Messages.Instance.Observe<ContextObjectChanged>().ObserveOnUI().Subscribe(Handle));
     }
 
-    private void Handle(uState e)
+    private void Handle(uState state)
     {
-        contextState = e;
+        contextState = state;
         // A null property name tells bindings that every property may have changed.
         OnPropertyChanged(propertyName: null);
     }

@@ -99,14 +99,14 @@ namespace Calretec.WinUI.ViewModels
             initialBitmap = null;
         }
 
-        private void NavigationProgress(Job_Import e)
+        private void NavigationProgress(Job_Import job)
         {
             // Ignores updates from any job other than the current import job, such as one that has
             // already finished or been replaced.
-            if (e == null || e != DataContext.Instance.ImportJob)
+            if (job == null || job != DataContext.Instance.ImportJob)
                 return;
 
-            if (e.Pending)
+            if (job.Pending)
             {
                 // The files are collected and the job waits for Start or Cancel.
                 View.DispatcherQueue.TryEnqueue(() =>
@@ -114,13 +114,13 @@ namespace Calretec.WinUI.ViewModels
                     ImportProgressCardVisibility = Visibility.Collapsed;
                     ImportCollectingFilesCardVisibility = Visibility.Collapsed;
                     ImportPendingStartCardVisibility = Visibility.Visible;
-                    CaptionWaitingToStart = Import_CollectingFiles_NumFiles.Value(e.JobSize);
+                    CaptionWaitingToStart = Import_CollectingFiles_NumFiles.Value(job.JobSize);
                     View.PendingDetails.Text = CaptionLocalFiles;
                 });
                 return;
             }
 
-            if (e.Phase == ImportPhase.Enumerating)
+            if (job.Phase == ImportPhase.Enumerating)
             {
                 // Messages arrive on a background thread, so bound properties are changed only
                 // through the view's dispatcher queue.
@@ -129,9 +129,9 @@ namespace Calretec.WinUI.ViewModels
                     ImportProgressCardVisibility = Visibility.Collapsed;
                     ImportPendingStartCardVisibility = Visibility.Collapsed;
                     ImportCollectingFilesCardVisibility = Visibility.Visible;
-                    CaptionFilesCount = Import_CollectingFiles_NumFiles.Value(e.JobSize);
+                    CaptionFilesCount = Import_CollectingFiles_NumFiles.Value(job.JobSize);
 
-                    var p = e as Job_PicasaImport;
+                    var p = job as Job_PicasaImport;
 
                     if (p?.Picasa == null)
                         return;
@@ -153,11 +153,11 @@ namespace Calretec.WinUI.ViewModels
                 return;
             }
 
-            if (e.Phase == ImportPhase.PreparingPicasa)
+            if (job.Phase == ImportPhase.PreparingPicasa)
             {
                 // Read before enqueueing, so the lambda uses the database as it was when this
                 // update was handled.
-                var picasaDatabase = (e as Job_PicasaImport)?.Picasa;
+                var picasaDatabase = (job as Job_PicasaImport)?.Picasa;
 
                 View.DispatcherQueue.TryEnqueue(() =>
                 {
@@ -173,24 +173,24 @@ namespace Calretec.WinUI.ViewModels
                 return;
             }
 
-            if (e.Phase == ImportPhase.Importing)
+            if (job.Phase == ImportPhase.Importing)
             {
                 // A JobSize of zero gives 0% instead of a division by zero. Example: 30 of 120
                 // pictures gives 25.
-                var percent = Convert.ToInt32(((e.JobSize > 0 ? (double)e.JobProgress / (double)e.JobSize : 0d) * 100));
+                var percent = Convert.ToInt32(((job.JobSize > 0 ? (double)job.JobProgress / (double)job.JobSize : 0d) * 100));
 
                 // State is either a stored picture, whose thumbnail is read from the database, or
                 // raw image bytes; any other state leaves the stream null.
                 Stream stream = null;
-                if (e.State is PictureFile)
+                if (job.State is PictureFile)
                 {
                     // The thumbnail is fetched here on the calling thread, not in the dispatcher
                     // lambda.
-                    stream = uStorage.DB.DBInstance.Executor.Thumbnails_FileGet((e.State as PictureFile).ObjID);
+                    stream = uStorage.DB.DBInstance.Executor.Thumbnails_FileGet((job.State as PictureFile).ObjID);
                 }
-                else if (e.State is byte[])
+                else if (job.State is byte[])
                 {
-                    stream = new MemoryStream(e.State as byte[]);
+                    stream = new MemoryStream(job.State as byte[]);
                 }
 
                 View.DispatcherQueue.TryEnqueue(async () =>
@@ -201,11 +201,11 @@ namespace Calretec.WinUI.ViewModels
 
                     Caption = percent + "%";
 
-                    CaptionCopyDestination = Import_Details_NumPictures.Value(e.JobProgress, e.JobSize);
+                    CaptionCopyDestination = Import_Details_NumPictures.Value(job.JobProgress, job.JobSize);
                     View.ImportProgressBar.Value = percent;
                     // When every file is done, what the import added (and, from Picasa, the albums and people).
-                    var p = (e as Job_PicasaImport)?.Picasa;
-                    CaptionResult = e.JobProgress < e.JobSize ? string.Empty : Import_Result.Value(e.Added, e.Existing)
+                    var p = (job as Job_PicasaImport)?.Picasa;
+                    CaptionResult = job.JobProgress < job.JobSize ? string.Empty : Import_Result.Value(job.Added, job.Existing)
                         + (p == null ? string.Empty : ", " + Import_CollectingFiles_Albums.Value(p.AlbumsAddedCount) + ", " + Import_CollectingFiles_Persons.Value(p.PersonsAddedCount));
                     // The thumbnail of the file just imported replaces the one shown.
                     View.ImportThumbnail.Source = await WinBitmap.LoadWriteableBitmapFromStreamAsync(stream, WinBitmap.ItemGridWidth);
