@@ -95,11 +95,11 @@ namespace Calretec.WinUI.InfoPanel
         /// Fires for user changes and for programmatic ones, including the reset in SetRating, but
         /// not while Show puts the shown picture's rating in.
         /// </summary>
-        private void OnRatingValueChanged(Microsoft.UI.Xaml.Controls.RatingControl d, object sender)
+        private void OnRatingValueChanged(Microsoft.UI.Xaml.Controls.RatingControl sender, object args)
         {
             if (!_showing)
             {
-                ViewModel.ApplyRating(d.Value);
+                ViewModel.ApplyRating(sender.Value);
             }
         }
 

@@ -182,14 +182,14 @@ public partial class ImageViewModel : BaseViewModel<Calretec.WinUI.ImageView, Im
                      .ToList();
     }
 
-    internal static GLRect ToGLRect(FaceViewModel e, ImageViewModel ortho)
+    internal static GLRect ToGLRect(FaceViewModel face, ImageViewModel ortho)
     {
         // Faces from the UI store a top-left corner, while other origins store a centre, so their
         // rectangle is shifted back by half its width and height.
         RectangleF rectangle =
-            e.Face.Origin == FaceOrigin.UI
-                ? new RectangleF(e.Face.X, e.Face.Y, e.Face.W, e.Face.H)
-                : new RectangleF(e.Face.X - e.Face.W/2f, e.Face.Y - e.Face.H/2f, e.Face.W, e.Face.H);
+            face.Face.Origin == FaceOrigin.UI
+                ? new RectangleF(face.Face.X, face.Face.Y, face.Face.W, face.Face.H)
+                : new RectangleF(face.Face.X - face.Face.W/2f, face.Face.Y - face.Face.H/2f, face.Face.W, face.Face.H);
         var rotation = new Rotation();
         // Face coordinates are normalized to the unit square and are rotated here to match how the
         // photo is shown for its EXIF orientation.
@@ -221,8 +221,8 @@ public partial class ImageViewModel : BaseViewModel<Calretec.WinUI.ImageView, Im
 
         var faceItem = new GLRect
                                    {
-                                       ViewModel = e,
-                                       Text      = e.Person.Name,
+                                       ViewModel = face,
+                                       Text      = face.Person.Name,
                                        Rectangle = rectangle,
                                        Visible   = true
                                    };
