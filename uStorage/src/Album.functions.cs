@@ -25,16 +25,16 @@ namespace uStorage
     /// Formats values of 1 or more as they are and smaller values as a fraction. Example: 0.25
     /// gives "1/4", and 0 gives an empty string.
     /// </summary>
-    private string InstanceExecutor_Stream_GetInvertedLength(decimal a)
+    private string InstanceExecutor_Stream_GetInvertedLength(decimal value)
     {
-      string b = string.Empty;
-      if (a >= 1)
+      string text = string.Empty;
+      if (value >= 1)
       {
-        b = $"{a}";
+        text = $"{value}";
       }
       else
-        if (a != 0) b = "1/" + Convert.ToInt32(1 / a).ToString();
-      return b;
+        if (value != 0) text = "1/" + Convert.ToInt32(1 / value).ToString();
+      return text;
     }
 
     public System.IO.Stream Thumbnails_GetThumbnail(object obj)

@@ -529,9 +529,9 @@ namespace uStorage
         /// [5, 7, 5] becomes [7, 5]. A value listed twice in pointers is handled twice with the
         /// same result.
         /// </summary>
-        private void RemoveRepeatedPointers(IEnumerable<List<int>> v)
+        private void RemoveRepeatedPointers(IEnumerable<List<int>> categories)
         {
-            foreach (var categorie in v)
+            foreach (var categorie in categories)
             {
                 var pointers = new List<int>();
 

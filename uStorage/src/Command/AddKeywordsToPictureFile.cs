@@ -4,6 +4,6 @@ namespace uStorage.Command{
 /// keyword is given.
 /// </summary>
 public class AddKeywordsToPictureFile:CommandWithReturnValue<bool>{internal override void ExecuteCore(){
-bool a;executor.AddKeyword(GetPictureFile(args[0]), (string)args[1],out a, (System.Collections.Generic.List<string>)args[2]);returnValue=a;
+bool doWrite;executor.AddKeyword(GetPictureFile(args[0]), (string)args[1],out doWrite, (System.Collections.Generic.List<string>)args[2]);returnValue=doWrite;
 }public AddKeywordsToPictureFile(Data.PictureFile target, string keyword, System.Collections.Generic.List<string> multiple=null):base(null){args=new System.Collections.Generic.List<object>(){target.ObjID,keyword,multiple};}}
 }
