@@ -88,17 +88,17 @@ public sealed partial class MainWindow : System.Windows.Window, IMainWindow
             new RectInt32(0, 0, (int)Math.Ceiling(width * dpiScale.M11), (int)Math.Ceiling(height * dpiScale.M22)));
     }
 
-    private void TopbarGrid_SizeChanged(object param, SizeChangedEventArgs _)
+    private void TopbarGrid_SizeChanged(object sender, SizeChangedEventArgs _)
     {
         ResizeIsland(this.TopbarHost, this.TopbarGrid);
     }
 
-    private void ToolbarGrid_SizeChanged(object param, SizeChangedEventArgs _)
+    private void ToolbarGrid_SizeChanged(object sender, SizeChangedEventArgs _)
     {
         ResizeIsland(this.ToolbarHost, this.ToolbarGrid);
     }
 
-    private void WinUIAreaGrid_SizeChanged(object param, SizeChangedEventArgs e)
+    private void WinUIAreaGrid_SizeChanged(object sender, SizeChangedEventArgs e)
     {
         ResizeIsland(this.WinUIAreaHost, this.WinUIAreaGrid);
     }
