@@ -5,5 +5,5 @@ global using System.Linq;
 global using System.Threading.Tasks;
 global using System.IO;
 global using System.Threading;
-// ResourceStrings and ObservableCollectionEx (008, namespace uPhoto) are used unqualified in many files.
+// ResourceStrings and ObservableCollectionEx (uCoreServices, namespace uPhoto) are used unqualified in many files.
 global using uPhoto;

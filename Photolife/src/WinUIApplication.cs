@@ -10,7 +10,7 @@ internal sealed class WinUIApplication : Microsoft.UI.Xaml.Application, IXamlMet
 {
 	private static XamlControlsXamlMetaDataProvider metadataProvider;
 
-	// The providers the XAML compiler writes for part 001 (its pages and controls, e.g. AnimatedFrame).
+	// The providers the XAML compiler writes for Calretec.WinUI (its pages and controls, e.g. AnimatedFrame).
 	private static IXamlMetadataProvider[] interfaceProviders = Array.Empty<IXamlMetadataProvider>();
 
 	internal static Mutex singleInstanceMutex;
@@ -37,11 +37,11 @@ internal sealed class WinUIApplication : Microsoft.UI.Xaml.Application, IXamlMet
 		// Merging XamlControlsResources gives island content the standard WinUI control styles and
 		// theme resources.
 		Resources.MergedDictionaries.Add(new XamlControlsResources());
-		// Then 001's own resources (its converters, strings, styles and brushes).
+		// Then Calretec.WinUI's own resources (its converters, strings, styles and brushes).
 		Calretec.WinUI.AppResources.Merge(this);
 	}
 
-	// The controls' provider first, then 001's: a type either knows is found.
+	// The controls' provider first, then Calretec.WinUI's: a type either knows is found.
 	public IXamlType GetXamlType(Type type)
 	{
 		// metadataProvider is assigned in InitializeResources, which runs first (Main, or OnLaunched).

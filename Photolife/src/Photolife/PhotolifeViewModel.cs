@@ -7,7 +7,7 @@ namespace Photolife;
 
 /// <summary>
 /// The view model of the main window: when the window has loaded it creates the views of the WinUI
-/// interface (part 001) and hands each to its area of the window (the library tree to the tree area's
+/// interface (Calretec.WinUI) and hands each to its area of the window (the library tree to the tree area's
 /// island). No Windows Forms control exists for the tree view, keywords and Windows Forms hosts, and no WPF
 /// view for the WPF area: those stay empty.
 /// </summary>

@@ -538,7 +538,7 @@ namespace uPhoto
             public static string Banner { get; set; } = "These photos are duplicates.\nThey have the same content.\nKeep one copy\nand move the others to the trash.";
         }
 
-        /// <summary>Labels of the EXIF tags (ExifTagTable of 005).</summary>
+        /// <summary>Labels of the EXIF tags (ExifTagTable of GraphicProcessor).</summary>
         public static class Tags
         {
             public static string ImageWidth { get; set; } = "Image width";
