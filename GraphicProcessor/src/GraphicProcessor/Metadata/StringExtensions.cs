@@ -10,7 +10,7 @@ namespace GraphicProcessor.Metadata
         /// <summary>
         /// Заменяет управляющие символы (меньше 0x20) на пробел.
         /// </summary>
-        public static string CleanNonAscii(this string str)
+        public static string ReplaceControlChars(this string str)
         {
             StringBuilder result = new StringBuilder(str);
 
