@@ -453,15 +453,15 @@ namespace uStorage
 
         private void Folders_UpdateVirtualSubFolders(VirtualFolderNode root, FirstPath firstPath)
         {
-            string _would = firstPath.Original;
+            string original = firstPath.Original;
             string disk = null;
             bool IsUNC = false;
 
             // An empty path or a bare "\\" adds no nodes.
-            if (string.IsNullOrEmpty(_would)) return;
-            if (_would.StartsWith(@"\\"))
+            if (string.IsNullOrEmpty(original)) return;
+            if (original.StartsWith(@"\\"))
             {
-                if (_would.Length > 2)
+                if (original.Length > 2)
                 {
                     IsUNC = true;
                     // The UNC disk is cut from Path, not Original, up to the second backslash
@@ -474,12 +474,12 @@ namespace uStorage
                     return;
                 }
             }
-            else if (_would.Length > 3)
-                disk = _would.Substring(0, 3);
+            else if (original.Length > 3)
+                disk = original.Substring(0, 3);
             else
-                disk = _would;
+                disk = original;
 
-            string[] folders = _would.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] folders = original.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
             VirtualFolderNode node = null;
 
             string path = IsUNC ? @"\\" : string.Empty;

@@ -123,18 +123,18 @@ public partial class InstanceExecutor
     internal int NewObjectId() => Interlocked.Increment(ref _library.Counter);
 
     /// <summary>
-    /// A null path is stored as an empty string; an unchanged path returns early so the two
-    /// follow-up updates run only on a real change.
+    /// A null description is stored as an empty string; an unchanged description returns early so
+    /// the two follow-up updates run only on a real change.
     /// </summary>
-    internal void DbPhysical_SetDescription(DbPhysical physic, string newPath)
+    internal void DbPhysical_SetDescription(DbPhysical physic, string description)
     {
-        newPath ??= string.Empty;
+        description ??= string.Empty;
 
-        if (newPath.Equals(physic.Description)) return;
+        if (description.Equals(physic.Description)) return;
 
-        physic.Description = newPath;
+        physic.Description = description;
         Del_Ndx_LocationKeyWords(physic);
-        Add_Ndx_StringToLocation(physic, newPath);
+        Add_Ndx_StringToLocation(physic, description);
     }
 
 
