@@ -47,67 +47,56 @@ namespace uStorage.Command
         /// </summary>
         internal DbPhysical GetDbPhysical(object id)
         {
-            var d = executor.Obj((int)id);
-            return d as DbPhysical;
+            return executor.Obj((int)id) as DbPhysical;
         }
 
         internal Event GetEvent(object id)
         {
-            var d = executor.Obj((int)id);
-            return d as Event;
+            return executor.Obj((int)id) as Event;
         }
 
         internal SmartAlbum GetSmartAlbum(object id)
         {
-            var d = executor.Obj((int)id);
-            return d as SmartAlbum;
+            return executor.Obj((int)id) as SmartAlbum;
         }
 
         internal LiveAlbum GetLiveAlbum(object id)
         {
-            var d = executor.Obj((int)id);
-            return d as LiveAlbum;
+            return executor.Obj((int)id) as LiveAlbum;
         }
 
         internal Folder GetFolder(object id)
         {
-            var d = executor.Obj((int)id);
-            return d as Folder;
+            return executor.Obj((int)id) as Folder;
         }
 
         internal Safe GetSafe(object id)
         {
-            var d = executor.Obj((int)id);
-            return d as Safe;
+            return executor.Obj((int)id) as Safe;
         }
 
         internal PictureFile GetPictureFile(object id)
         {
-            var d = executor.Obj((int)id);
-            return d as PictureFile;
+            return executor.Obj((int)id) as PictureFile;
         }
 
         internal Album GetAlbum(object id)
         {
-            var d = executor.Obj((int)id);
-            return d as Album;
+            return executor.Obj((int)id) as Album;
         }
 
         internal Face GetFace(object id)
         {
-            var d = executor.Obj((int)id);
-            return d as Face;
+            return executor.Obj((int)id) as Face;
         }
 
         internal AlbumBase GetAlbumBase(object id)
         {
-            var d = executor.Obj((int)id);
-            return d as AlbumBase;
+            return executor.Obj((int)id) as AlbumBase;
         }
         internal PictureFileParent GetPictureFileParent(object id)
         {
-            var d = executor.Obj((int)id);
-            return d as PictureFileParent;
+            return executor.Obj((int)id) as PictureFileParent;
         }
 
         /// <summary>
@@ -139,8 +128,7 @@ namespace uStorage.Command
         /// </summary>
         DbPhysical IDToDB(int id)
         {
-            var a = executor.Obj(id);
-            return (DbPhysical)a;
+            return (DbPhysical)executor.Obj(id);
         }
 
         /// <summary>
@@ -153,20 +141,17 @@ namespace uStorage.Command
 
         Event IDToEvent(int id)
         {
-            var a = executor.Obj(id);
-            return (Event)a;
+            return (Event)executor.Obj(id);
         }
 
         Album IDToAlbum(int id)
         {
-            var a = executor.Obj(id);
-            return (Album)a;
+            return (Album)executor.Obj(id);
         }
 
         TrashObject IDToTrash(int id)
         {
-            var a = executor.Obj(id);
-            return (TrashObject)a;
+            return (TrashObject)executor.Obj(id);
         }
     }
 }
