@@ -214,15 +214,14 @@ namespace uStorage
 			// An unchanged date returns early, which avoids touching the taken-date index.
 			if (obj.MetaDataArray.EXIF_TimeDigitized == value) return;
 
-			var a = value;
-			var b = obj.MetaDataArray.EXIF_TimeDigitized;
+			var previous = obj.MetaDataArray.EXIF_TimeDigitized;
 
-			obj.MetaDataArray.EXIF_TimeDigitized = a;
+			obj.MetaDataArray.EXIF_TimeDigitized = value;
 
 			// The old date is removed before the new one is added, so the index holds only the
 			// current date.
-			Del_Ndx_PictureFileDate(obj, b);
-			Add_Ndx_PictureFileDate(obj, a);
+			Del_Ndx_PictureFileDate(obj, previous);
+			Add_Ndx_PictureFileDate(obj, value);
 		}
 
 		public void PictureFile_SetRating(PictureFile obj, int rating)

@@ -13,8 +13,8 @@ namespace uStorage.Command
 
         internal override void ExecuteCore()
         {
-            var b = (List<Event>)args[1];
-            executor.linkManager.AddToSet(b, (EventSet)args[0]);
+            var events = (List<Event>)args[1];
+            executor.linkManager.AddToSet(events, (EventSet)args[0]);
         }
     }
 }

@@ -11,9 +11,9 @@ namespace uStorage.Command
 
         internal override void ExecuteCore()
         {
-            var a = args[0] as Person;
+            var person = args[0] as Person;
             // Deletes the person passed by reference.
-            executor.DeletePerson(a);
+            executor.DeletePerson(person);
         }
     }
 }

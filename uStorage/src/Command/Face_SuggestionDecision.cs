@@ -12,11 +12,11 @@ namespace uStorage.Command
 
         internal override void ExecuteCore()
         {
-            var a = ((FaceViewModel)args[0]);
+            var model = ((FaceViewModel)args[0]);
             var confirmed = (bool)args[1];
             // Returns the person produced by the decision, for confirmed or rejected suggestions
             // alike.
-            returnValue = executor.Faces_ConfirmSuggestion(a, confirmed);
+            returnValue = executor.Faces_ConfirmSuggestion(model, confirmed);
         }
     }
 }

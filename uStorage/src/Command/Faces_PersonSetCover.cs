@@ -11,10 +11,10 @@ namespace uStorage.Command
 
         internal override void ExecuteCore()
         {
-            var a = executor.Obj((int)args[0]) as Person;
+            var person = executor.Obj((int)args[0]) as Person;
             var cover = executor.Obj((int)args[1]) as Face;
             // Passes the face's ID as the chosen cover.
-            executor.Faces_PersonEnsureCover(a, cover.ID);
+            executor.Faces_PersonEnsureCover(person, cover.ID);
         }
     }
 }

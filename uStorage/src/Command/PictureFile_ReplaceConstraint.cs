@@ -17,10 +17,10 @@ namespace uStorage.Command
 			var file =GetPictureFile(args[0]);
 			var newSecondName =args[1] as string;
 			// Looks up the first-path key that points to this file; null means nothing is changed.
-			var a = executor.Library.Index.IdsByKey.Where(fpId => fpId.Value == file.ObjID).Select(a=>a.Key).FirstOrDefault();
-			if (a != null)
+			var key = executor.Library.Index.IdsByKey.Where(fpId => fpId.Value == file.ObjID).Select(a=>a.Key).FirstOrDefault();
+			if (key != null)
 			{
-				executor.Library.Index.IdsByKey.Remove(a,out _);
+				executor.Library.Index.IdsByKey.Remove(key,out _);
 				file.StringFileSecondPath = newSecondName;
 				// The key is re-added lower-cased under the new full path, after the rename.
 				executor.Library.Index.IdsByKey.TryAdd(file.FullFilePath.ToLower(), file.ObjID);
