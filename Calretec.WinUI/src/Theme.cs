@@ -35,9 +35,9 @@ public static class Theme
 
   public static bool IsSystemUsingDarkTheme()
   {
-    Windows.UI.Color bg1 = new Windows.UI.ViewManagement.UISettings().GetColorValue(Windows.UI.ViewManagement.UIColorType.Background);
+    Windows.UI.Color background = new Windows.UI.ViewManagement.UISettings().GetColorValue(Windows.UI.ViewManagement.UIColorType.Background);
     // Dark is detected only by a pure black background; any other background counts as light.
-    return bg1.R == 0 && bg1.G == 0 && bg1.B == 0; //note_2020-07-24 = is Dark Theme
+    return background.R == 0 && background.G == 0 && background.B == 0; //note_2020-07-24 = is Dark Theme
   }
 
 }

@@ -308,15 +308,15 @@ namespace Calretec.WinUI.ViewModels
             Location centerLocation = map.Center;
             double zoomLevel = map.ZoomLevel;
             double heading = map.Heading;
-            var map2 = map.MapProjection;
+            var projection = map.MapProjection;
 
             // Web Mercator: размер пикселя в метрах
             double metersPerPixel = 156543.03392804097 / Math.Pow(2, zoomLevel);
 
             // Offsets are taken in the projection's map units, then divided by the map units per
             // pixel at this zoom level.
-            var latLon = (Point)map2.LocationToMap(position);
-            var centLatLon = (Point)map2.LocationToMap(centerLocation);
+            var latLon = (Point)projection.LocationToMap(position);
+            var centLatLon = (Point)projection.LocationToMap(centerLocation);
 
             var dx = latLon.X - centLatLon.X;
             var dy = latLon.Y - centLatLon.Y;
