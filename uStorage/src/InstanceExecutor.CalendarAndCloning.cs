@@ -535,8 +535,8 @@ public partial class InstanceExecutor
         {
             if (album is IDBObjectClonable)
             {
-                var alb2 = (AlbumBase)Clone(album);
-                linkManager.Add(alb2, newFolder);
+                var clone = (AlbumBase)Clone(album);
+                linkManager.Add(clone, newFolder);
             }
 
         }

@@ -247,9 +247,9 @@ public partial class InstanceExecutor
         for (var c = 0; c < str.Length; c++)
             if (char.IsLetterOrDigit(str[c]) || str[c] == ' ')
                 arrout.Append(str[c]);
-        var arrout2 = arrout.ToString();
+        var cleaned = arrout.ToString();
 
-        var arr = arrout2.Split(' ').Where(a=>a.Length > 2).ToList();
+        var arr = cleaned.Split(' ').Where(a=>a.Length > 2).ToList();
         foreach (var s in arr)
         {
             // The key check outside the lock is only a fast path. TryAdd inside the lock means a

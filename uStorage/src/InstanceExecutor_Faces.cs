@@ -193,11 +193,11 @@ public partial class InstanceExecutor
             foreach (var face in person.Faces.Select(id => (Face)Obj(id)).Where(f => f.Deleted == false).ToList())
                 if (Library.Index.Faces.ContainsKey(face.ID))
                 {
-                    var face1 = (Face)Obj(face.ID);
+                    var indexedFace = (Face)Obj(face.ID);
 
-                    if (Library.Index.PictureFiles.ContainsKey(face1.FileId))
+                    if (Library.Index.PictureFiles.ContainsKey(indexedFace.FileId))
                     {
-                        var pict = (PictureFile)Obj(face1.FileId);
+                        var pict = (PictureFile)Obj(indexedFace.FileId);
                         lf.Add(new FaceViewModel(pict, face) { Person = person, ConfirmState = ThumbConfirmation.ConfirmFaceQuestion });
                         // Only the first usable face of each unnamed cluster is added, so the list
                         // holds at most one entry per cluster.

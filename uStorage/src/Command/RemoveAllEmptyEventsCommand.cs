@@ -18,12 +18,12 @@ namespace uStorage.Command
             // Collects candidate events three ways: start month above DateTime.MinValue.Day (1),
             // start year beyond two years ahead, or blank name.
             List<int> keys = executor.Library.Records.Values.Where(a => a is Event && (a as Event).DtStart.Month > DateTime.MinValue.Day).Select(a => a.ObjID).ToList();
-            List<int> keys2 = executor.Library.Records.Values.Where(a => a is Event && (a as Event).DtStart.Year > DateTime.Now.AddYears(2).Year).Select(a => a.ObjID).ToList();
-            List<int> keys3 = executor.Library.Records.Values.Where(a => a is Event && string.IsNullOrWhiteSpace((a as Event).Name)).Select(a => a.ObjID).ToList();
+            List<int> futureKeys = executor.Library.Records.Values.Where(a => a is Event && (a as Event).DtStart.Year > DateTime.Now.AddYears(2).Year).Select(a => a.ObjID).ToList();
+            List<int> unnamedKeys = executor.Library.Records.Values.Where(a => a is Event && string.IsNullOrWhiteSpace((a as Event).Name)).Select(a => a.ObjID).ToList();
 
             // Distinct drops an event matched by more than one query, so each ID is looked up
             // once.
-            Dictionary<int, List<IThumbObject>> eventIDsWithFiles = executor.PictureFileParent_GetFilesInGroups(keys.Concat(keys2).Concat(keys3).Distinct().ToList());
+            Dictionary<int, List<IThumbObject>> eventIDsWithFiles = executor.PictureFileParent_GetFilesInGroups(keys.Concat(futureKeys).Concat(unnamedKeys).Distinct().ToList());
 
             List<int> emptyEventIDs = eventIDsWithFiles.Where(a => a.Value.Count == 0).Select(a => a.Key).ToList();
 
