@@ -69,7 +69,7 @@ namespace uStorage
 		{
 			try
 			{
-				using (var a = new DBSessionRead())
+				using (var session = new DBSessionRead())
 				{
 					return GetLabels(obj, state);
 				}				
@@ -265,12 +265,12 @@ namespace uStorage
 				if (multiple == null || multiple.Count == 0)
 					return;
 
-			var l = word.Split(';').ToList();
+			var words = word.Split(';').ToList();
 
 			if (multiple != null)
-				l.AddRange(multiple);
+				words.AddRange(multiple);
 
-			foreach (var item in l)
+			foreach (var item in words)
 				if (item != null && item != string.Empty)
 				{
 					if (!obj.MetaDataArray.IPTC_Keywords.Contains(item))

@@ -44,10 +44,10 @@ namespace uStorage
         }
         internal void RemoveTrashObjectFromDB(TrashObject trashObject)
         {
-            var o = Obj(trashObject.DeletedObjectID);
+            var deleted = Obj(trashObject.DeletedObjectID);
             // Removing a picture from the trash puts it back into its parent rather than deleting
             // it.
-            if (o is PictureFile)
+            if (deleted is PictureFile)
             {
                 try
                 {
@@ -59,29 +59,29 @@ namespace uStorage
                     throw;
                 }
             }
-            else if (o is Event)
+            else if (deleted is Event)
             {
-                linkManager.AddToSet(o as Event, Obj(trashObject.Parent) as EventSet);
-                RemoveFromStorage_ObjCollection_DbSet((Event)o);
+                linkManager.AddToSet(deleted as Event, Obj(trashObject.Parent) as EventSet);
+                RemoveFromStorage_ObjCollection_DbSet((Event)deleted);
             }
-            else if (o is Folder)
+            else if (deleted is Folder)
             {
                 // If the original parent folder is itself in the trash, the folder is put back
                 // under the root instead.
-                linkManager.MoveToFolder((Folder)o, FindFolderOrParentOrRoot((Folder)Obj(trashObject.Parent)));
-                RemoveFromStorage_ObjCollection_DbSet((Folder)o);
+                linkManager.MoveToFolder((Folder)deleted, FindFolderOrParentOrRoot((Folder)Obj(trashObject.Parent)));
+                RemoveFromStorage_ObjCollection_DbSet((Folder)deleted);
             }
-            else if (o is PictureFileParent)
+            else if (deleted is PictureFileParent)
             {
                 // Web albums are not re-linked to any folder; their storage entry is still
                 // removed.
-                if (!(o is WebAlbum))
-                    linkManager.MoveToFolder((AlbumBase)o, FindFolderOrParentOrRoot(Obj(trashObject.Parent) as Folder));
+                if (!(deleted is WebAlbum))
+                    linkManager.MoveToFolder((AlbumBase)deleted, FindFolderOrParentOrRoot(Obj(trashObject.Parent) as Folder));
 
-                RemoveFromStorage_ObjCollection_DbSet((PictureFileParent)o);
+                RemoveFromStorage_ObjCollection_DbSet((PictureFileParent)deleted);
             }
-            else if (o is SmartAlbum)
-                linkManager.MoveToFolder((AlbumBase)o, FindFolderOrParentOrRoot(Obj(trashObject.Parent) as Folder));
+            else if (deleted is SmartAlbum)
+                linkManager.MoveToFolder((AlbumBase)deleted, FindFolderOrParentOrRoot(Obj(trashObject.Parent) as Folder));
 
 
             // The trash record is removed and the cache reset on every branch, including when the
