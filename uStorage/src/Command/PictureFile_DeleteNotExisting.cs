@@ -26,12 +26,12 @@ namespace uStorage.Command
 			executor.Image_DeleteCacheForFiles(files, false, true);
 			foreach(var file in files)
 			{
-				foreach(var ojebct in file.MetaDataArray.Faces)
+				foreach(var face in file.MetaDataArray.Faces)
 				{
 					// Adds each removed face position to its matching clusters before the refresh.
-					faces.Where(p=>p.testID(file.ObjID,ojebct.FaceObjectId)).ForEach(a=>a.FacePositionsReference.Add(file.ObjID));
-					if(!list.Contains(ojebct.FaceObjectId))//for persons//Cluster id
-						list.Add(ojebct.FaceObjectId);//for persons//Cluster id
+					faces.Where(p=>p.HasFace(file.ObjID,face.FaceObjectId)).ForEach(a=>a.FacePositionsReference.Add(file.ObjID));
+					if(!list.Contains(face.FaceObjectId))//for persons//Cluster id
+						list.Add(face.FaceObjectId);//for persons//Cluster id
 				}
 			}
 			executor.Faces_Refresh();//refresh faces//For persons

@@ -438,7 +438,7 @@ namespace uStorage.Data
         [ProtoIgnore] internal List<int> FacePositionsReference = new List<int>();
 
         /// <summary>Whether the face (on the picture) belongs to the person.</summary>
-        internal bool testID(int fileId, int faceId) => Faces != null && Faces.Contains(faceId);
+        internal bool HasFace(int fileId, int faceId) => Faces != null && Faces.Contains(faceId);
     }
 }
 
