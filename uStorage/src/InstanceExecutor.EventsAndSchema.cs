@@ -169,10 +169,10 @@ namespace uStorage
 
             // Merged events are taken out of both EventsSet and LastImport, so no list keeps
             // pointing at them.
-            foreach (var delEvenet in events)
+            foreach (var mergedEvent in events)
             {
-                linkManager.UnlinkEventFromSet(delEvenet, EventsSet);
-                linkManager.UnlinkEventFromSet(delEvenet, LastImport);
+                linkManager.UnlinkEventFromSet(mergedEvent, EventsSet);
+                linkManager.UnlinkEventFromSet(mergedEvent, LastImport);
             }
 
             // Recalculating after the merge gives newEvent the combined date range and file
