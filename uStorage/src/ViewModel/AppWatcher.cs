@@ -28,12 +28,12 @@ public partial class FaceViewModel : IThumbObject, IConfirmedObject, ICalendarOb
     public FaceViewModel(PictureFile file, Face face)
     {
         this._file = file;
-        this.this_Face = face;
+        this._face = face;
     }
 
     public int ObjID
     {
-        get { return this.this_Face.ObjID; }
+        get { return this._face.ObjID; }
     }
     /// <summary>
     /// Returns false when there is no file, unlike most members here, which dereference File
@@ -77,8 +77,8 @@ public partial class FaceViewModel : IThumbObject, IConfirmedObject, ICalendarOb
     public PictureFile _file = null;
     public PictureFile File { get { return this._file; } }
 
-    private Face this_Face = null;
-    public Face Face { get { return this.this_Face; } }
+    private Face _face = null;
+    public Face Face { get { return this._face; } }
 
     
 
