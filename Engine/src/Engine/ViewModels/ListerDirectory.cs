@@ -244,7 +244,7 @@ public class ListerDirectory : ListerEntry, IListerDirectory
             bitmapSource.Freeze();
             bitmapSourceList.Add(bitmapSource);
         }
-        Application.Current.Dispatcher.BeginInvoke((Action)(() =>
+        Application.Current.Dispatcher.BeginInvoke(() =>
         {
             // Runs on the UI thread, so the DrawingGroup and DrawingImage are created there; the
             // bitmaps can be read here only because they were frozen on the worker.
@@ -255,7 +255,7 @@ public class ListerDirectory : ListerEntry, IListerDirectory
             // Raised once the preview is set, so a listener reading Thumbnail finds it and does
             // not start another background load.
             this.RaisePropertyChanged(nameof(Thumbnail));
-        }), Array.Empty<object>());
+        }, Array.Empty<object>());
     }
 
     public object Thumbnail

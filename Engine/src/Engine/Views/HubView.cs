@@ -68,7 +68,7 @@ public partial class HubView : System.Windows.Controls.UserControl
     {
         // Reference comparison: only the Open header opens a file, and only when the command is
         // currently allowed.
-        if ((object)e.Section != (object)this.openPivotItem || !ApplicationCommandsEx.Open.CanExecute(null, null))
+        if (e.Section != this.openPivotItem || !ApplicationCommandsEx.Open.CanExecute(null, null))
         {
             return;
         }
