@@ -427,7 +427,7 @@ namespace Calretec.Engine.Models
 				var orientation = this.Metadata.GetQuery("/app1/ifd/{ushort=274}");
 				if (orientation != null && orientation is ushort)
 				{
-					this.Orientation = (int)(ushort)orientation;
+					this.Orientation = (ushort)orientation;
 				}
 				_xmp = new XMP();
 				_tiff = new TIFF();

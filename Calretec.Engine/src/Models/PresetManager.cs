@@ -290,11 +290,11 @@ namespace Calretec.Engine.Models
             if (_presetGroupData == null)
                 LoadBuiltInPresets();
 
-            _appPresetGroup = new PresetGroup((PresetGroup)null, _builtInGroups, _presetGroupData);
+            _appPresetGroup = new PresetGroup(null, _builtInGroups, _presetGroupData);
             // The built-in root group has no name; the filter treats presets in an unnamed group
             // as always visible.
             _appPresetGroup.Name = null;
-            _userPresetGroup = new PresetGroup(_userPresetFolder, (PresetGroup)null, true);
+            _userPresetGroup = new PresetGroup(_userPresetFolder, null, true);
             _userPresetGroup.Name = StringTable.UserPresets;
 
             // The user root is added after the built-in groups; CreateFolder uses _userPresetGroup.

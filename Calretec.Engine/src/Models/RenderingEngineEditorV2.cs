@@ -792,7 +792,7 @@ namespace Calretec.Engine.Models
 
                 // The airlight is estimated from cachedBitmap, the unconverted pixels, not from
                 // the colour-converted baseSource.
-                var source = new IppImage((BitmapSource)cachedBitmap, cachedBitmap.Bounds(), 0, IppFormat.ippFormat_8u_C3, cachedBitmap.Format.IsRGB());
+                var source = new IppImage(cachedBitmap, cachedBitmap.Bounds(), 0, IppFormat.ippFormat_8u_C3, cachedBitmap.Format.IsRGB());
                 var w = source.Width;
                 var h = source.Height;
                 var minMatte = new IppImage(w, h, IppFormat.Ipp8u, default, true);

@@ -1009,7 +1009,7 @@ namespace Calretec.Engine.Models
         {
             foreach (PaintFilterInfo item in PaintFilter.PaintFilters)
             {
-                if ((object)item.Strokes == sender)
+                if (item.Strokes == sender)
                 {
                     int index = PaintFilter.PaintFilters.IndexOf(item);
                     if (index == -1)

@@ -456,20 +456,20 @@ namespace Calretec.Engine.Views
                 // changes are ignored.
                 if(!_IsCropAdornerVisible)
                 {
-                    Application.Current.Dispatcher.BeginInvoke((Action)OnUpdateImageSize);
+                    Application.Current.Dispatcher.BeginInvoke(OnUpdateImageSize);
                 }
             }
             else if(args.PropertyName==nameof(EngineViewModel.IsShowing))
             {
-                Application.Current.Dispatcher.BeginInvoke((Action)OnThumbailChanged);
+                Application.Current.Dispatcher.BeginInvoke(OnThumbailChanged);
             }
             else if(args.PropertyName==nameof(EngineViewModel.RenderingEngine.Thumbnail))
             {
-                Application.Current.Dispatcher.BeginInvoke((Action)OnRenderedImageChanged);
+                Application.Current.Dispatcher.BeginInvoke(OnRenderedImageChanged);
             }
             else if (args.PropertyName == nameof(EngineViewModel.RenderingEngine.RenderedImage))
             {
-                Application.Current.Dispatcher.BeginInvoke((Action)OnRenderedImage2Changed);
+                Application.Current.Dispatcher.BeginInvoke(OnRenderedImage2Changed);
             }
 
             return true;

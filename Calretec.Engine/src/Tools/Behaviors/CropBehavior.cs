@@ -364,7 +364,7 @@ namespace Calretec.Engine.Tools.Behaviors
             // setter's own deferred call; assigning the backing field directly skips the setter,
             // which would otherwise re-run the constrain logic or reopen the dialog.
             System.Windows.Application.Current.Dispatcher.BeginInvoke(
-                (Action)delegate()
+                delegate()
                 {
                     this.selectedCropRatio = foundRatio;
                     this.RaisePropertyChanged("SelectedCropRatio");
@@ -395,7 +395,7 @@ namespace Calretec.Engine.Tools.Behaviors
                     // finishes first. On cancel the previous selection is restored through the
                     // backing field, so the setter logic does not run again.
                     System.Windows.Application.Current.Dispatcher.BeginInvoke(
-                        (Action)delegate()
+                        delegate()
                         {
                             bool added = AddMyCrop();
                             if (!added)

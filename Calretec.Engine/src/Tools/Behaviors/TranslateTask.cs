@@ -80,7 +80,7 @@ namespace Calretec.Engine.Tools.Behaviors
             // check if snapping should be engaged
             if (!SnappingEngine.IsStarted)
             {
-                SnappingEngine.Start(WatermarkBehavior, EditingElement, (IList<IAldeTroElement>)null);
+                SnappingEngine.Start(WatermarkBehavior, EditingElement, null);
             }
             Rect EditingElementBoundsInParent = _originalBoundsInParent;
             EditingElementBoundsInParent.Offset(delta);
