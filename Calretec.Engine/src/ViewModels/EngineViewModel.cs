@@ -143,8 +143,8 @@ namespace Calretec.Engine.ViewModels
             double renderScaleToShow = 1.0;
             BitmapSource renderImageToShow = this.RenderingEngine.ImagePyramid.FirstOrDefault<BitmapSource>(source =>
             {
-                double width = (double)source.PixelWidth;
-                double height = (double)source.PixelHeight;
+                double width = source.PixelWidth;
+                double height = source.PixelHeight;
                 // Picks the smallest pyramid level whose diagonal, with 15% slack, reaches the
                 // gallery thumbnail size; if none qualifies the first level is used at scale 1.
                 return Math.Round(Math.Sqrt(width * width + height * height)) * 1.15 >= GallerySettings.GalleryThumbnailPreferedDiagonal;
@@ -1500,24 +1500,24 @@ namespace Calretec.Engine.ViewModels
         /// Normalized coordinates are fractions of the oriented source size. For example 0.5 on a
         /// 4000-pixel-wide turned image is 2000 pixels.
         /// </summary>
-        public double RadiusXRelativeToAbsolute => (double)this.OriginalPixelWidthWithOrientation;
+        public double RadiusXRelativeToAbsolute => this.OriginalPixelWidthWithOrientation;
 
-        public double RadiusMaxRelativeToAbsolute => (double)Math.Max(this.OriginalPixelWidthWithOrientation, this.OriginalPixelHeightWithOrientation);
+        public double RadiusMaxRelativeToAbsolute => Math.Max(this.OriginalPixelWidthWithOrientation, this.OriginalPixelHeightWithOrientation);
 
-        public double RadiusYRelativeToAbsolute => (double)this.OriginalPixelHeightWithOrientation;
+        public double RadiusYRelativeToAbsolute => this.OriginalPixelHeightWithOrientation;
 
-        public double DiagonalRelativeToAbsolute => Math.Sqrt((double)(this.OriginalPixelWidthWithOrientation * this.OriginalPixelWidthWithOrientation + this.OriginalPixelHeightWithOrientation * this.OriginalPixelHeightWithOrientation));
+        public double DiagonalRelativeToAbsolute => Math.Sqrt(this.OriginalPixelWidthWithOrientation * this.OriginalPixelWidthWithOrientation + this.OriginalPixelHeightWithOrientation * this.OriginalPixelHeightWithOrientation);
 
         /// <summary>
         /// A zero-sized source, as before loading, makes these reciprocals infinite.
         /// </summary>
-        public double DiagonalAbsoluteToRelative => 1.0 / Math.Sqrt((double)(this.OriginalPixelWidthWithOrientation * this.OriginalPixelWidthWithOrientation + this.OriginalPixelHeightWithOrientation * this.OriginalPixelHeightWithOrientation));
+        public double DiagonalAbsoluteToRelative => 1.0 / Math.Sqrt(this.OriginalPixelWidthWithOrientation * this.OriginalPixelWidthWithOrientation + this.OriginalPixelHeightWithOrientation * this.OriginalPixelHeightWithOrientation);
 
-        public double RadiusXAbsoluteToRelative => 1.0 / (double)this.OriginalPixelWidthWithOrientation;
+        public double RadiusXAbsoluteToRelative => 1.0 / this.OriginalPixelWidthWithOrientation;
 
-        public double RadiusYAbsoluteToRelative => 1.0 / (double)this.OriginalPixelHeightWithOrientation;
+        public double RadiusYAbsoluteToRelative => 1.0 / this.OriginalPixelHeightWithOrientation;
 
-        public double RadiusMaxAbsoluteToRelative => 1.0 / (double)Math.Max(this.OriginalPixelWidthWithOrientation, this.OriginalPixelHeightWithOrientation);
+        public double RadiusMaxAbsoluteToRelative => 1.0 / Math.Max(this.OriginalPixelWidthWithOrientation, this.OriginalPixelHeightWithOrientation);
 
         /// <summary>
         /// Maps normalized coordinates to pixels of the displayed render: scale to source pixels,
@@ -1527,8 +1527,8 @@ namespace Calretec.Engine.ViewModels
         /// </summary>
         public float3x3 UnnormalizeMatrix()
         {
-            float width = (float)this.OriginalPixelWidthWithOrientation;
-            float height = (float)this.OriginalPixelHeightWithOrientation;
+            float width = this.OriginalPixelWidthWithOrientation;
+            float height = this.OriginalPixelHeightWithOrientation;
             float3x3 m = float3x3.CreateScaling(width, height);
             if (this.Settings.Crop.IsActive && !this.Settings.Crop.IsIdentity)
             {
@@ -1542,8 +1542,8 @@ namespace Calretec.Engine.ViewModels
 
         public float3x3 NormalizeMatrix()
         {
-            float width = (float)this.OriginalPixelWidthWithOrientation;
-            float height = (float)this.OriginalPixelHeightWithOrientation;
+            float width = this.OriginalPixelWidthWithOrientation;
+            float height = this.OriginalPixelHeightWithOrientation;
             float3x3 m = float3x3.Identity;
             if (this.Settings.Frame.IsActive && !this.Settings.Frame.IsIdentity)
                 m.Translate((float)-this.Padding.Left, (float)-this.Padding.Top);
@@ -1622,7 +1622,7 @@ namespace Calretec.Engine.ViewModels
                 return new Color?();
             // Adding 0.5 before the byte cast rounds to the nearest value; for example 0.5 gives
             // 128.
-            return new Color?(Color.FromRgb((byte)((double)color.X * 255.0 + 0.5), (byte)((double)color.Y * 255.0 + 0.5), (byte)((double)color.Z * 255.0 + 0.5)));
+            return new Color?(Color.FromRgb((byte)(color.X * 255.0 + 0.5), (byte)(color.Y * 255.0 + 0.5), (byte)(color.Z * 255.0 + 0.5)));
         }
 
         public bool TryGetPixelAt(Point pt, out float3 color, int radius = 0, bool forceInBounds = false)
@@ -1635,8 +1635,8 @@ namespace Calretec.Engine.ViewModels
             // so it works at any level size.
             BitmapSource bitmapSource = this.RenderingEngine.ImagePyramid.Last<BitmapSource>();
             Point point = this.PointToNormalizedPoint(pt);
-            int x = (int)Math.Round(point.X * (double)bitmapSource.PixelWidth);
-            int y = (int)Math.Round(point.Y * (double)bitmapSource.PixelHeight);
+            int x = (int)Math.Round(point.X * bitmapSource.PixelWidth);
+            int y = (int)Math.Round(point.Y * bitmapSource.PixelHeight);
             if (forceInBounds)
             {
                 // Clamping keeps edge clicks on the nearest border pixel; without it an outside
@@ -1667,9 +1667,9 @@ namespace Calretec.Engine.ViewModels
                         int offset = row * roi.Width * channelCount;
                         for (int column = 0; column < roi.Width; ++column)
                         {
-                            red += (float)pixels[offset + redIndex] * factor;
-                            green += (float)pixels[offset + greenIndex] * factor;
-                            blue += (float)pixels[offset + blueIndex] * factor;
+                            red += pixels[offset + redIndex] * factor;
+                            green += pixels[offset + greenIndex] * factor;
+                            blue += pixels[offset + blueIndex] * factor;
                             ++count;
                             offset += channelCount;
                         }
@@ -1685,9 +1685,9 @@ namespace Calretec.Engine.ViewModels
                         int offset = row * roi.Width * channelCount;
                         for (int column = 0; column < roi.Width; ++column)
                         {
-                            red += (float)pixels[offset + redIndex] * factor;
-                            green += (float)pixels[offset + greenIndex] * factor;
-                            blue += (float)pixels[offset + blueIndex] * factor;
+                            red += pixels[offset + redIndex] * factor;
+                            green += pixels[offset + greenIndex] * factor;
+                            blue += pixels[offset + blueIndex] * factor;
                             offset += channelCount;
                             ++count;
                         }
@@ -1697,9 +1697,9 @@ namespace Calretec.Engine.ViewModels
             // Averages only when pixels were read; otherwise black is returned with false.
             if (count > 0)
             {
-                red /= (float)count;
-                green /= (float)count;
-                blue /= (float)count;
+                red /= count;
+                green /= count;
+                blue /= count;
             }
             color = new float3(red, green, blue);
             return count > 0;
