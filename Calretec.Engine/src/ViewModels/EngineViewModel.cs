@@ -484,20 +484,20 @@ namespace Calretec.Engine.ViewModels
 
             foreach (Preset preset in presets)
             {
-                Settings s1 = null;
+                Settings presetSettings = null;
                 try
                 {
-                    s1 = JsonConvert.DeserializeObject<Settings>(serializedSettings);
+                    presetSettings = JsonConvert.DeserializeObject<Settings>(serializedSettings);
                 }
                 catch (Exception e)
                 {
-                    // Only reports the error; the null s1 then makes the next line throw.
+                    // Only reports the error; the null presetSettings then makes the next line throw.
                     MessageBox.Show(e.Message);
                 }
-                this.OnNewPresetApply(preset, s1);
+                this.OnNewPresetApply(preset, presetSettings);
                 // A preset that changes the crop needs its own source level, because the shared
                 // cropped level would show the wrong region.
-                if (s1.Crop.IsActive != settings.Crop.IsActive || s1.Crop.CropRect != settings.Crop.CropRect || s1.Crop.Angle != settings.Crop.Angle)
+                if (presetSettings.Crop.IsActive != settings.Crop.IsActive || presetSettings.Crop.CropRect != settings.Crop.CropRect || presetSettings.Crop.Angle != settings.Crop.Angle)
                 {
                     if (this.IsDisposed || this.RenderingEngine == null)
                         return;
@@ -508,12 +508,12 @@ namespace Calretec.Engine.ViewModels
                         int width = this.RenderingEngine.ImagePyramid[index].PixelWidth;
                         int height = this.RenderingEngine.ImagePyramid[index].PixelHeight;
                         Int32Rect cropArea = new Int32Rect(0, 0, width, height);
-                        if (s1.Crop.IsActive && !s1.Crop.IsIdentity)
+                        if (presetSettings.Crop.IsActive && !presetSettings.Crop.IsIdentity)
                         {
                             Matrix transform = Matrix.Identity;
                             transform.Scale(RadiusXRelativeToAbsolute * presetScale, RadiusYRelativeToAbsolute * presetScale);
-                            Rect rc = new Rect(transform.Transform(s1.Crop.CropRect.TopLeft), transform.Transform(s1.Crop.CropRect.BottomRight));
-                            CropHelper helper = new CropHelper(width, height, s1.Crop.Angle, rc);
+                            Rect rc = new Rect(transform.Transform(presetSettings.Crop.CropRect.TopLeft), transform.Transform(presetSettings.Crop.CropRect.BottomRight));
+                            CropHelper helper = new CropHelper(width, height, presetSettings.Crop.Angle, rc);
                             cropArea = helper.CropRectInTransformedBoundsCoordinates;
                             int propWidth = cropArea.Width;
                             int propHeight = cropArea.Height;
@@ -524,11 +524,11 @@ namespace Calretec.Engine.ViewModels
                                 {
                                     CodePath = CodePath.IPP
                                 };
-                                if (s1.Crop.IsActive && !s1.Crop.IsIdentity)
+                                if (presetSettings.Crop.IsActive && !presetSettings.Crop.IsIdentity)
                                 {
-                                    if (!s1.Crop.Angle.IsZero())
+                                    if (!presetSettings.Crop.Angle.IsZero())
                                     {
-                                        presetImage = new RotatedBitmap2(presetImage, s1.Crop.Angle, default(Int32Rect))
+                                        presetImage = new RotatedBitmap2(presetImage, presetSettings.Crop.Angle, default(Int32Rect))
                                         {
                                             CodePath = CodePath.IPP
                                         };
@@ -539,9 +539,9 @@ namespace Calretec.Engine.ViewModels
                                 if (this.IsDisposed || this.RenderingEngine == null)
                                     break;
 
-                                var image2 = new MemoryBitmap(this.RenderingEngine.CreateRenderChain(presetImage, s1, presetScale, ColorContextHelper.sRgbColorContext, PixelFormats.Bgr32, true, false), 64, new Int32Size(32, 32));
-                                image2.Freeze();
-                                preset.Icon = image2;
+                                var image = new MemoryBitmap(this.RenderingEngine.CreateRenderChain(presetImage, presetSettings, presetScale, ColorContextHelper.sRgbColorContext, PixelFormats.Bgr32, true, false), 64, new Int32Size(32, 32));
+                                image.Freeze();
+                                preset.Icon = image;
                                 break;
                             }
                         }
@@ -553,7 +553,7 @@ namespace Calretec.Engine.ViewModels
                         return;
 
                     // If no level fell below 300 pixels, cropImage is still null here.
-                    var image = new MemoryBitmap(this.RenderingEngine.CreateRenderChain(cropImage, s1, scale, ColorContextHelper.sRgbColorContext, PixelFormats.Bgr32, true, false), 64, new Int32Size(32, 32));
+                    var image = new MemoryBitmap(this.RenderingEngine.CreateRenderChain(cropImage, presetSettings, scale, ColorContextHelper.sRgbColorContext, PixelFormats.Bgr32, true, false), 64, new Int32Size(32, 32));
                     image.Freeze();
                     preset.Icon = image;
                 }
