@@ -587,9 +587,9 @@ namespace Calretec.Engine.Adorners {
         protected void DrawArrowTail(DrawingContext context, Matrix matrix, Point startPoint, Point endPoint, Brush brush, Pen pen, double size = 8.0, HorizontalAlignment alignment = HorizontalAlignment.Center, double offset = 0.0) {
             startPoint = startPoint * matrix;
             endPoint = endPoint * matrix;
-            Matrix matrix2 = Matrix.Identity;
+            Matrix rotation = Matrix.Identity;
             // The tail is only rotated about the start point; endPoint only gives the direction.
-            matrix2.RotateAt((Math.Atan2(endPoint.Y - startPoint.Y, endPoint.X - startPoint.X) * 180.0 / Math.PI), startPoint.X, startPoint.Y);
+            rotation.RotateAt((Math.Atan2(endPoint.Y - startPoint.Y, endPoint.X - startPoint.X) * 180.0 / Math.PI), startPoint.X, startPoint.Y);
             
             switch (alignment) {
                 case HorizontalAlignment.Center:
@@ -600,12 +600,12 @@ namespace Calretec.Engine.Adorners {
                     break;
             }
 
-            var p1 = new Point(startPoint.X - size + offset, startPoint.Y) * matrix2;
-            var p2 = new Point(startPoint.X - size * 1.5 + offset, startPoint.Y - size * 0.5) * matrix2;
-            var p3 = new Point(startPoint.X - size * 0.5 + offset, startPoint.Y - size * 0.5) * matrix2;
-            var p4 = new Point(startPoint.X + offset, startPoint.Y) * matrix2;
-            var p5 = new Point(startPoint.X - size * 0.5 + offset, startPoint.Y + size * 0.5) * matrix2;
-            var p6 = new Point(startPoint.X - size * 1.5 + offset, startPoint.Y + size * 0.5) * matrix2;
+            var p1 = new Point(startPoint.X - size + offset, startPoint.Y) * rotation;
+            var p2 = new Point(startPoint.X - size * 1.5 + offset, startPoint.Y - size * 0.5) * rotation;
+            var p3 = new Point(startPoint.X - size * 0.5 + offset, startPoint.Y - size * 0.5) * rotation;
+            var p4 = new Point(startPoint.X + offset, startPoint.Y) * rotation;
+            var p5 = new Point(startPoint.X - size * 0.5 + offset, startPoint.Y + size * 0.5) * rotation;
+            var p6 = new Point(startPoint.X - size * 1.5 + offset, startPoint.Y + size * 0.5) * rotation;
 
             var geometry = new StreamGeometry();
             using (var c = geometry.Open()) {

@@ -231,9 +231,9 @@ namespace Calretec.Engine.Adorners
                     }
                     break;
                 case NotifyCollectionChangedAction.Remove:
-                    foreach (object item2 in e.OldItems)
+                    foreach (object item in e.OldItems)
                     {
-                        ((INotifyPropertyChanged)item2).PropertyChanged -= InvalidateVisual;
+                        ((INotifyPropertyChanged)item).PropertyChanged -= InvalidateVisual;
                     }
                     break;
             }
@@ -757,9 +757,9 @@ namespace Calretec.Engine.Adorners
                                 if (isEndAnchorSelected)
                                 {
                                     int indexInFigure = pathFigure.Segments.IndexOf(segment);
-                                    if (indexInFigure + 1 < pathFigure.Segments.Count && pathFigure.Segments[indexInFigure + 1] is BezierSegment bezierSegment2)
+                                    if (indexInFigure + 1 < pathFigure.Segments.Count && pathFigure.Segments[indexInFigure + 1] is BezierSegment nextBezier)
                                     {
-                                        Point nextControl1 = bezierSegment2.Point1;
+                                        Point nextControl1 = nextBezier.Point1;
                                         dc.DrawLine(WhitePenShadow, bezierEnd, nextControl1);
                                         dc.DrawEllipse(null, WhitePenShadow, nextControl1, controlPointRadius, controlPointRadius);
                                         dc.DrawLine(WhitePen, bezierEnd, nextControl1);
