@@ -226,13 +226,13 @@ public sealed class RenderingEngineCutter8 : RenderingEngine
                         pMask++;
                     }
                 }
-                var target2 = new IppImage(preview.PixelWidth, preview.PixelHeight, IppFormat.Gray, default(Int32Thickness), true);
+                var eroded = new IppImage(preview.PixelWidth, preview.PixelHeight, IppFormat.Gray, default(Int32Thickness), true);
                 // A 3x3 erosion with replicated borders shrinks the marked region by one pixel
                 // before the contour is traced.
-                IPP.MorphErode_8u_C1R((nint)mask, mask.Stride, (nint)target2, target2.Stride, mask.Bounds, new Int32Size(3, 3), IppiBorderType.ippBorderRepl, 0);
+                IPP.MorphErode_8u_C1R((nint)mask, mask.Stride, (nint)eroded, eroded.Stride, mask.Bounds, new Int32Size(3, 3), IppiBorderType.ippBorderRepl, 0);
                 mask.Dispose();
-                var geometry = new ContourDetector(target2.Size, target2.Buffer, target2.Stride).GetGeometry(true);
-                target2.Dispose();
+                var geometry = new ContourDetector(eroded.Size, eroded.Buffer, eroded.Stride).GetGeometry(true);
+                eroded.Dispose();
                 return geometry;
             }
         }
@@ -256,7 +256,7 @@ public sealed class RenderingEngineCutter8 : RenderingEngine
         int originalImageWidthScaled = preOrientedImageWidth;
         int originalImageHeightScaled = preOrientedImageHeight;
         var maskHelper = new Calretec.Imaging.BitmapSources.MaskHelper();
-        BitmapSource source2 = source;
+        BitmapSource luminositySource = source;
         if (settings.GrabCut.AffectsRender && _currentBitmap != null)
         {
             // The feather radius is scaled to the render scale and floored, so small scales may
@@ -305,7 +305,7 @@ public sealed class RenderingEngineCutter8 : RenderingEngine
         }
         if (maskHelper.HasFilters == true)
         {
-            source = new MaskGeneratorBitmap(source, source2)
+            source = new MaskGeneratorBitmap(source, luminositySource)
             {
                 MaskHelper = maskHelper
             };

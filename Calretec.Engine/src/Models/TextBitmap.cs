@@ -64,12 +64,12 @@ namespace Calretec.Engine.Models
 				// touches.
 				var target = m.Transform(bbox).AsInt32RectRoundOut();
 
-				var t2 = target.Intersect(sourceRect);
+				var visiblePart = target.Intersect(sourceRect);
 				// Only the part of the box inside the requested area is rendered and blended.
-				if (!t2.IsEmpty && t2.Height > 0)
+				if (!visiblePart.IsEmpty && visiblePart.Height > 0)
 				{
-					var dstX = t2.X - sourceRect.X;
-					var dstY = t2.Y - sourceRect.Y;
+					var dstX = visiblePart.X - sourceRect.X;
+					var dstY = visiblePart.Y - sourceRect.Y;
 					// Not used below; the blend assumes 16 bytes per destination pixel.
 					var srcBytesPerPixel = Format.BytesPerPixel();
 
@@ -80,7 +80,7 @@ namespace Calretec.Engine.Models
 					var dc = rtb.RenderOpen();
 					// Moves the drawing so the visible part of the box starts at 0,0 in the
 					// smaller render target.
-					dc.PushTransform(new TranslateTransform(-boundingBox.X - (t2.X - target.X), -boundingBox.Y - (t2.Y - target.Y)));
+					dc.PushTransform(new TranslateTransform(-boundingBox.X - (visiblePart.X - target.X), -boundingBox.Y - (visiblePart.Y - target.Y)));
 					dc.PushTransform(rt);
 					var padding = tb.Padding;
 					// Border width is added to padding so text stays inside the border.
@@ -193,7 +193,7 @@ namespace Calretec.Engine.Models
 
 
 					rtb.Opacity = tb.Opacity;
-					var bmapt = new RenderTargetBitmap(t2.Width, t2.Height, 96, 96, PixelFormats.Pbgra32);
+					var bmapt = new RenderTargetBitmap(visiblePart.Width, visiblePart.Height, 96, 96, PixelFormats.Pbgra32);
 					bmapt.Render(rtb);
 					if (_isProPhotoRGB)
 					{
@@ -206,11 +206,11 @@ namespace Calretec.Engine.Models
 						// blend the text over the buffer
 						var pSrcBase = mem.Buffer;
 						var srcStride = mem.Stride;
-						for (var y = 0; y < t2.Height; y++)
+						for (var y = 0; y < visiblePart.Height; y++)
 						{
 							var pSrc = (float4*)(pSrcBase + y * srcStride);
 							var pDst = (float4*)(buffer + (y + dstY) * stride + dstX * 16);
-							for (var x = 0; x < t2.Width; x++)
+							for (var x = 0; x < visiblePart.Width; x++)
 							{
 								var src = *pSrc++;
 								*pDst = src + *pDst * (1 - src.W);
@@ -226,11 +226,11 @@ namespace Calretec.Engine.Models
 						// blend the text over the buffer
 						var pSrcBase = pt.Buffer;
 						var srcStride = pt.Stride;
-						for (var y = 0; y < t2.Height; y++)
+						for (var y = 0; y < visiblePart.Height; y++)
 						{
 							var pSrc = (float4*)(pSrcBase + y * srcStride);
 							var pDst = (float4*)(buffer + (y + dstY) * stride + dstX * 16);
-							for (var x = 0; x < t2.Width; x++)
+							for (var x = 0; x < visiblePart.Width; x++)
 							{
 								var src = *pSrc++;
 								*pDst = src + *pDst * (1 - src.W);
