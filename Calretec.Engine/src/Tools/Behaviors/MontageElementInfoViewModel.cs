@@ -94,9 +94,9 @@ namespace Calretec.Engine.Tools.Behaviors
                 if (!HasVisibleBrush(richTextBox.Background) && HasVisibleBrush(richTextBox.BorderBrush) && richTextBox.BorderThickness != default)
                 {
                     var border = richTextBox.BorderThickness;
-                    var geometry0 = new RectangleGeometry(Bounds);
-                    var geometry1 = new RectangleGeometry(Bounds.Inflate(-border.Left, -border.Top, -border.Right, -border.Bottom));
-                    var combined = Geometry.Combine(geometry0, geometry1, GeometryCombineMode.Exclude, null);
+                    var outerBounds = new RectangleGeometry(Bounds);
+                    var innerBounds = new RectangleGeometry(Bounds.Inflate(-border.Left, -border.Top, -border.Right, -border.Bottom));
+                    var combined = Geometry.Combine(outerBounds, innerBounds, GeometryCombineMode.Exclude, null);
                     combined.FillContains(localPointerPosition);
                 }
                 return 1;

@@ -276,8 +276,8 @@ namespace Calretec.Engine.Tools.Behaviors
                     Thickness pad = RichTextBox.BorderThickness;
                     try
                     {
-                        var geo0 = Geometry.Combine(new System.Windows.Media.RectangleGeometry(Bounds), new System.Windows.Media.RectangleGeometry(Bounds.Inflate(-pad.Left, -pad.Top, -pad.Right, -pad.Bottom)), System.Windows.Media.GeometryCombineMode.Exclude, null);
-                        if (geo0.FillContains(relativePosition))
+                        var borderGeometry = Geometry.Combine(new System.Windows.Media.RectangleGeometry(Bounds), new System.Windows.Media.RectangleGeometry(Bounds.Inflate(-pad.Left, -pad.Top, -pad.Right, -pad.Bottom)), System.Windows.Media.GeometryCombineMode.Exclude, null);
+                        if (borderGeometry.FillContains(relativePosition))
                             return (int)PointState.InBackground;
                     }
                     catch
