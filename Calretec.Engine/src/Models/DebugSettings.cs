@@ -51,11 +51,11 @@ namespace Calretec.Engine.Models
             set => SetAndRaisePropertyChanged(ref hdrintensity, value, nameof(HdrIntensity));
         }
 
-        double radius2;
+        double hdrradius;
         public double HdrRadius
         {
-            get => radius2;
-            set => SetAndRaisePropertyChanged(ref radius2, value, nameof(HdrRadius));
+            get => hdrradius;
+            set => SetAndRaisePropertyChanged(ref hdrradius, value, nameof(HdrRadius));
         }
 
         double hdropacity = 0.25;
