@@ -334,23 +334,23 @@ namespace Calretec.Engine.Adorners
 						}
 
 						// Apply individal styles.
-						int pos2 = 0;
+						int runStart = 0;
 						foreach (var run in runs)
 						{
 							int len = run.Text.Length;
 							if (run.FontFamily != paragraph.FontFamily)
-								formattedText.SetFontFamily(run.FontFamily, pos2, len);
+								formattedText.SetFontFamily(run.FontFamily, runStart, len);
 							if (run.Foreground != paragraph.Foreground)
-								formattedText.SetForegroundBrush(run.Foreground, pos2, len);
+								formattedText.SetForegroundBrush(run.Foreground, runStart, len);
 							if (run.FontSize != paragraph.FontSize * zoom)
-								formattedText.SetFontSize(run.FontSize * zoom, pos2, len);
+								formattedText.SetFontSize(run.FontSize * zoom, runStart, len);
 							if (run.FontStyle != paragraph.FontStyle)
-								formattedText.SetFontStyle(run.FontStyle, pos2, len);
+								formattedText.SetFontStyle(run.FontStyle, runStart, len);
 							if (run.FontWeight != paragraph.FontWeight)
-								formattedText.SetFontWeight(run.FontWeight, pos2, len);
+								formattedText.SetFontWeight(run.FontWeight, runStart, len);
 							if (run.TextDecorations != paragraph.TextDecorations)
-								formattedText.SetTextDecorations(run.TextDecorations, pos2, len);
-							pos2 += len;
+								formattedText.SetTextDecorations(run.TextDecorations, runStart, len);
+							runStart += len;
 						}
 
 						formattedText.TextAlignment = paragraph.TextAlignment;

@@ -252,15 +252,15 @@ public class GrabCutAdorner : AdornerBase {
             // The bounds are XORed with every stroke whose value is 255, so areas under an odd
             // number of them fall outside the clip. Strokes drawn before the first such stroke are
             // masked by all of them.
-            Geometry clip1 = new RectangleGeometry(bounds);
+            Geometry clip = new RectangleGeometry(bounds);
             for (var i = 0; i < Strokes.Count; i++) {
                 if (Strokes[i].Value == 255) {
-                    clip1 = Geometry.Combine(clip1, Strokes[i].GetGeometry(), GeometryCombineMode.Xor, null);
+                    clip = Geometry.Combine(clip, Strokes[i].GetGeometry(), GeometryCombineMode.Xor, null);
                 }
             }
-            clip1.Freeze();
+            clip.Freeze();
 
-            dc.PushClip(clip1);
+            dc.PushClip(clip);
             for (var i = 0; i < Strokes.Count; i++) {
                 if (Strokes[i].Value == 255) {
                     // Reaching a 255 stroke at index i rebuilds the clip from only the 255 strokes

@@ -211,14 +211,14 @@ public class PhotoMontageAdorner : AdornerBase {
 
 					// Fit the glyph uniformly into 16x16, move its centre to the origin, then
 					// scale it for the zoom.
-					var stretchedRectangle2 = rotKnobGeometry.Bounds.GetStretchedRectAndMatrix(new Rect(0, 0, 16, 16), Stretch.Uniform, out var matrix);
-					matrix.Translate(-stretchedRectangle2.Width * 0.5, -stretchedRectangle2.Height * 0.5);
+					var glyphBounds = rotKnobGeometry.Bounds.GetStretchedRectAndMatrix(new Rect(0, 0, 16, 16), Stretch.Uniform, out var matrix);
+					matrix.Translate(-glyphBounds.Width * 0.5, -glyphBounds.Height * 0.5);
 					matrix.Scale(InvZoomFactor, InvZoomFactor);
 
-					var geometryOffset2 = Matrix.Identity;
-					// Position the glyph at the knob centre. With matrix * geometryOffset2, the
+					var knobOffset = Matrix.Identity;
+					// Position the glyph at the knob centre. With matrix * knobOffset, the
 					// sizing is applied before this translation.
-					geometryOffset2.Translate(b.Right + shear.X, b.MiddleRight().Y + shear.Y);
+					knobOffset.Translate(b.Right + shear.X, b.MiddleRight().Y + shear.Y);
 
 					// While rotating, the knob is filled white and the glyph is drawn black, so
 					// the colours invert.
@@ -228,7 +228,7 @@ public class PhotoMontageAdorner : AdornerBase {
 						b.MiddleRight() + shear, knobSize, knobSize);
 					dc.DrawGeometry(
 						actionType == Calretec.Engine.Tools.Behaviors.PhotoMontageBehavior.Action.Rotate ? Brushes.Black : Brushes.White, null,		
-						rotKnobGeometry.TransformGeometry(new MatrixTransform(matrix * geometryOffset2)));
+						rotKnobGeometry.TransformGeometry(new MatrixTransform(matrix * knobOffset)));
 				}
 				else if(hoverItem == item){
 					// The dashed shadow is drawn first so the white dashes on top stay visible on
