@@ -113,7 +113,7 @@ namespace Calretec.Engine.Controls
             // so on until no preset file has that name. If the untitled name and the version
             // numbered 2 both exist, the result uses 3. On update the condition is false at once,
             // so the plain name is kept.
-            for (int num = 2; !isUpdate && System.IO.File.Exists(System.IO.Path.Combine(SelectedFolder.FileName, name + Preset.Extension)); name = string.Format(StringTable.CreatePresetDialog_UntitledPreset_WithNumbering, StringTable.CreatePresetDialog_UntitledPreset, num++)) { }
+            for (int number = 2; !isUpdate && System.IO.File.Exists(System.IO.Path.Combine(SelectedFolder.FileName, name + Preset.Extension)); name = string.Format(StringTable.CreatePresetDialog_UntitledPreset_WithNumbering, StringTable.CreatePresetDialog_UntitledPreset, number++)) { }
 
             PresetName = name;
             // DataContext is set after PresetName, so the bindings read the final suggested name
@@ -290,7 +290,7 @@ namespace Calretec.Engine.Controls
             string name = StringTable.FolderNameDialog_UntitledFolder;
             // New folders always go under the user preset group, so the free-name search looks
             // there. It uses the same numbered format as preset names.
-            for (int num = 2; System.IO.Directory.Exists(System.IO.Path.Combine(presetManager.UserPresetGroup.FileName, name)); name = string.Format(StringTable.CreatePresetDialog_UntitledPreset_WithNumbering, StringTable.FolderNameDialog_UntitledFolder, num++))
+            for (int number = 2; System.IO.Directory.Exists(System.IO.Path.Combine(presetManager.UserPresetGroup.FileName, name)); name = string.Format(StringTable.CreatePresetDialog_UntitledPreset_WithNumbering, StringTable.FolderNameDialog_UntitledFolder, number++))
             {
             }
 

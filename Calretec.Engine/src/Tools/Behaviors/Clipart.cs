@@ -73,8 +73,8 @@ namespace Calretec.Engine.Tools.Behaviors
 
         private static double ParseLength(string s)
         {
-            var num = System.Text.RegularExpressions.Regex.Match(s, @"^\s*[-+]?(\d*\.)?\d+([eE][-+]?\d+)?").Value;
-            return double.Parse(num, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
+            var number = System.Text.RegularExpressions.Regex.Match(s, @"^\s*[-+]?(\d*\.)?\d+([eE][-+]?\d+)?").Value;
+            return double.Parse(number, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
         }
         [JsonIgnore]
         public BitmapSource Thumbnail

@@ -87,16 +87,16 @@ public class PanBehavior : ToolBehavior
         }
         else if (ActiveView.Artboard.IsDesiredZoom)
         {
-            double maximum = ActiveView.Artboard.ExtentWidth / 1.0;
-            double maximum2 = ActiveView.Artboard.ExtentHeight / 1.0;
+            double maxX = ActiveView.Artboard.ExtentWidth / 1.0;
+            double maxY = ActiveView.Artboard.ExtentHeight / 1.0;
 
             // The pointer is clamped to the extent so the fixed point of the zoom lies inside the
             // content.
             ActiveView.Artboard.ZoomAroundFixedPoint(
                 ActiveView.Artboard.DesiredZoomFactor,
                 new Point(
-                    pointerPosition.X.Clamp(0, maximum),
-                    pointerPosition.Y.Clamp(0, maximum2)),
+                    pointerPosition.X.Clamp(0, maxX),
+                    pointerPosition.Y.Clamp(0, maxY)),
                 true);
         }
         else
