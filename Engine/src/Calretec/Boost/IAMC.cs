@@ -196,7 +196,7 @@ namespace Calretec.Boost
 			{
 				case MSG_WEBSERVICE_URL_RETURN:
 					{
-						IAMMsg msg1 = (IAMMsg)Marshal.PtrToStructure(lParam, typeof(IAMMsg));
+						IAMMsg message = (IAMMsg)Marshal.PtrToStructure(lParam, typeof(IAMMsg));
 						// The window is created only when wParam is zero, and it always gets zone
 						// 0. The message counts as handled either way.
 						if ((int)wParam == 0)

@@ -714,9 +714,9 @@ namespace Calretec.Boost.ViewModels
             {
                 success = ActiveDocument.Save();
             }
-            catch (UnauthorizedAccessException e1)
+            catch (UnauthorizedAccessException e)
             {
-                ShowMessageDialog(e1.Message, string.Empty, StringTable.OK, null, null);
+                ShowMessageDialog(e.Message, string.Empty, StringTable.OK, null, null);
             }
             catch (Exception e)
             {
