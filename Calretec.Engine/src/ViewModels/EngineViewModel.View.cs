@@ -108,9 +108,9 @@ namespace Calretec.Engine.ViewModels
             if (!this.TryGetPixelAt(pt, out float3 color, 2, true))
                 return (float)WhiteBalanceSettings.DefaultTemperature;
 
-            double r = Math.Pow(Math.Max(color.X, 0f), 1.8);
-            double g = Math.Pow(Math.Max(color.Y, 0f), 1.8);
-            double b = Math.Pow(Math.Max(color.Z, 0f), 1.8);
+            double r = Math.Pow(Math.Max(color.X, 0f), RenderingEngine.WorkingInvGamma);
+            double g = Math.Pow(Math.Max(color.Y, 0f), RenderingEngine.WorkingInvGamma);
+            double b = Math.Pow(Math.Max(color.Z, 0f), RenderingEngine.WorkingInvGamma);
             double x = 0.7976749 * r + 0.1351917 * g + 0.0313534 * b;
             double y = 0.2880402 * r + 0.7118741 * g + 0.0000857 * b;
             double z = 0.8252100 * b;
