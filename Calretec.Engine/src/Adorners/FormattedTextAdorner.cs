@@ -208,10 +208,8 @@ namespace Calretec.Engine.Adorners
 		/// </summary>
 		private void DrawVisualText(DrawingContext context, TextBoxInfo textInfo)
 		{
-			var ctx = context;
-
 			var clipThickness = this.ViewModel.Padding;
-			ctx.PushClip(new RectangleGeometry(new Rect(clipThickness.Left, clipThickness.Top, ViewModel.PixelWidthWithoutFrame, ViewModel.PixelHeightWithoutFrame)));
+			context.PushClip(new RectangleGeometry(new Rect(clipThickness.Left, clipThickness.Top, ViewModel.PixelWidthWithoutFrame, ViewModel.PixelHeightWithoutFrame)));
 
 			double zoom = 1;
 

@@ -1228,12 +1228,11 @@ namespace Calretec.Engine.ViewModels
                 {
                     if (stringBuilder.Length > 0)
                         stringBuilder.Append(" - ");
-                    StringBuilder exposure = stringBuilder;
                     focalLength = this.RenderingEngine.ExposureTime;
                     // Exposures below one second print as a fraction; for example 0.004 becomes
                     // "1/250".
                     string str = focalLength.Value < 1.0 ? $"1/{(int)Math.Round(1.0 / focalLength.Value)}" : focalLength.Value.ToString();
-                    exposure.Append(str);
+                    stringBuilder.Append(str);
                     stringBuilder.Append(" s");
                     hasExposure = true;
                 }
