@@ -1209,42 +1209,42 @@ namespace Calretec.Engine.ViewModels
                     stringBuilder.Append(this.RenderingEngine.Lens);
                     hasLens = true;
                 }
-                double? focalLength = this.RenderingEngine.FocalLength;
-                if (focalLength.HasValue)
+                double? exifValue = this.RenderingEngine.FocalLength;
+                if (exifValue.HasValue)
                 {
                     if (hasLens)
                         stringBuilder.Append(", ");
                     else if (stringBuilder.Length > 0)
                         stringBuilder.Append(" - ");
-                    focalLength = this.RenderingEngine.FocalLength;
-                    double focalLengthValue = focalLength.Value;
+                    exifValue = this.RenderingEngine.FocalLength;
+                    double focalLengthValue = exifValue.Value;
                     stringBuilder.Append(focalLengthValue);
                     stringBuilder.Append(" mm");
                 }
 
                 bool hasExposure = false;
-                focalLength = this.RenderingEngine.ExposureTime;
-                if (focalLength.HasValue)
+                exifValue = this.RenderingEngine.ExposureTime;
+                if (exifValue.HasValue)
                 {
                     if (stringBuilder.Length > 0)
                         stringBuilder.Append(" - ");
-                    focalLength = this.RenderingEngine.ExposureTime;
+                    exifValue = this.RenderingEngine.ExposureTime;
                     // Exposures below one second print as a fraction; for example 0.004 becomes
                     // "1/250".
-                    string str = focalLength.Value < 1.0 ? $"1/{(int)Math.Round(1.0 / focalLength.Value)}" : focalLength.Value.ToString();
+                    string str = exifValue.Value < 1.0 ? $"1/{(int)Math.Round(1.0 / exifValue.Value)}" : exifValue.Value.ToString();
                     stringBuilder.Append(str);
                     stringBuilder.Append(" s");
                     hasExposure = true;
                 }
-                focalLength = this.RenderingEngine.FNumber;
-                if (focalLength.HasValue)
+                exifValue = this.RenderingEngine.FNumber;
+                if (exifValue.HasValue)
                 {
                     if (hasExposure)
                         stringBuilder.Append(", ");
                     else if (stringBuilder.Length > 0)
                         stringBuilder.Append(" - ");
-                    focalLength = this.RenderingEngine.FNumber;
-                    string fNumber = "F" + focalLength.Value;                    
+                    exifValue = this.RenderingEngine.FNumber;
+                    string fNumber = "F" + exifValue.Value;                    
                     stringBuilder.Append(fNumber);
                 }
                 ushort? isoSpeed = this.RenderingEngine.ISOSpeed;
