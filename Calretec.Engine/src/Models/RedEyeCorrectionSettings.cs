@@ -47,11 +47,11 @@ namespace Calretec.Engine.Models
 			// Plain notifications from an item are dropped.
 			if (!(e is Calretec.Core.MVVM.DetailedPropertyChangedEventArgs))
 				return;
-			var e2 = (Calretec.Core.MVVM.DetailedPropertyChangedEventArgs)e;
+			var detailedArgs = (Calretec.Core.MVVM.DetailedPropertyChangedEventArgs)e;
 			// The reported name holds the item's current index, e.g.
 			// "RedEyeCorrections[2].IsActive". An item not found gives index -1.
 			string propertyName = string.Format("RedEyeCorrections[{0}].{1}", RedEyeCorrections.IndexOf(sender as RedEyeCorrectionInfo), e.PropertyName);
-			this.RaisePropertyChanged(e2.OldValue, e2.NewValue, propertyName);
+			this.RaisePropertyChanged(detailedArgs.OldValue, detailedArgs.NewValue, propertyName);
 		}
 
 		protected override void OnResetCore()

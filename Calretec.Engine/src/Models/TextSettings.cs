@@ -56,11 +56,11 @@ namespace Calretec.Engine.Models
             // Only detailed changes carry old and new values, so plain notifications are not
             // forwarded.
             if(!(e is DetailedPropertyChangedEventArgs)) return;
-            var e2 = (DetailedPropertyChangedEventArgs)e;
+            var detailedArgs = (DetailedPropertyChangedEventArgs)e;
             // The path names the box by its current index, e.g. "TextBoxes[2].Opacity"; an item no
             // longer in the list would give -1.
             var s = $"TextBoxes[{this.TextBoxes.IndexOf(sender as TextBoxInfo)}].{e.PropertyName}";
-            base.RaisePropertyChanged(e2.OldValue, e2.NewValue, s);
+            base.RaisePropertyChanged(detailedArgs.OldValue, detailedArgs.NewValue, s);
         }
 		/// <summary>
 		/// Holds a list of all textboxes that are imposed on the image.

@@ -64,10 +64,10 @@ namespace Calretec.Engine.Models {
 			// The cast throws if a non-StrokeInfo object is hooked to this handler.
 			var stroke = (StrokeInfo)sender;
 			if(!(e is DetailedPropertyChangedEventArgs)) return;
-			var e2 = (DetailedPropertyChangedEventArgs)e;
+			var detailedArgs = (DetailedPropertyChangedEventArgs)e;
 			// The path uses the stroke's current index, e.g. "Strokes[0].Width".
 			var s = $"{nameof(this.Strokes)}[{this.Strokes.IndexOf(stroke)}].{e.PropertyName}";
-			base.RaisePropertyChanged(e2.OldValue, e2.NewValue, s);
+			base.RaisePropertyChanged(detailedArgs.OldValue, detailedArgs.NewValue, s);
 		}
 		/// <summary>
 		/// Determines whether the settings have no effect to the image. Basically if <see cref="TiltShiftSettings.Style"/> is not <see cref="TiltShiftStyle.None"/> and <see cref="TiltShiftSettings.BlurRadius"/> is not zero will it return false.
