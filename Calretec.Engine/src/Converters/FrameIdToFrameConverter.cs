@@ -230,7 +230,7 @@ namespace Calretec.Engine.Converters
 					// unknown level.
 					frame.IsPro = true;
 
-					BitmapMetadata metadata = (BitmapDecoder.Create(new Uri(previewPath, UriKind.Absolute), BitmapCreateOptions.DelayCreation, BitmapCacheOption.None).Frames[0].Metadata as BitmapMetadata);
+					BitmapMetadata metadata = (((ImageSource)BitmapDecoder.Create(new Uri(previewPath, UriKind.Absolute), BitmapCreateOptions.DelayCreation, BitmapCacheOption.None).Frames[0]).Metadata as BitmapMetadata);
 						
 					if (metadata != null)
 					{

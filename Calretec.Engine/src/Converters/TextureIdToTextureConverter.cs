@@ -115,7 +115,7 @@ namespace Calretec.Engine.Converters
 					texture.IsPro = true;
 					
 					// An unreadable image throws out of Refresh, which has no outer catch here.
-					BitmapMetadata metadata = (BitmapDecoder.Create(new Uri(file, UriKind.Absolute), BitmapCreateOptions.DelayCreation, BitmapCacheOption.None).Frames[0].Metadata as BitmapMetadata);
+					BitmapMetadata metadata = (((ImageSource)BitmapDecoder.Create(new Uri(file, UriKind.Absolute), BitmapCreateOptions.DelayCreation, BitmapCacheOption.None).Frames[0]).Metadata as BitmapMetadata);
 					
 					if (metadata != null)
 					{
