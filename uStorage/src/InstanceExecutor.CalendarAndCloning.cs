@@ -201,7 +201,6 @@ public partial class InstanceExecutor
         // only visible, untrashed files.
         var dbWithoutTrash = Filter_RemovedTrashedFiles(Library.Index.PictureFiles.Values.Where(x => !closedPictures.Contains(x)));
         {
-            // The cast throws if an element is not a PictureFile.
             var onlyPictures = dbWithoutTrash.Where(x => !x.IsVideo).ToList();
             MediaTypesCache[CollectionType.OwnPictures] = dbWithoutTrash.Count(x => !closedPictures.Contains(x));
             MediaTypesCache[CollectionType.Movies] = dbWithoutTrash.Count(x => closedPictures.Contains(x));

@@ -15,7 +15,7 @@ namespace uStorage.Command
             if ((bool)args[2])
             {
                 // Picture files take a dedicated description path; other physical objects go
-                // through the generic DbPhysical_SetDescription.
+                // through the generic InstanceExecutor.DbPhysical_SetDescription.
                 executor.PictureFile_SetDescription(GetPictureFile(args[0]), args[1] as string);
             }
             else
