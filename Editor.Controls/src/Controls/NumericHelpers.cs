@@ -9,12 +9,6 @@ namespace Calretec.Controls
     {
         public static bool AreClose(double value1, double value2) => value1.IsClose(value2);
 
-        public static bool AreClose(Size size1, Size size2) => size1.Width.IsClose(size2.Width) && size1.Height.IsClose(size2.Height);
-
-        public static bool AreClose(Vector vector1, Vector vector2) => vector1.X.IsClose(vector2.X) && vector1.Y.IsClose(vector2.Y);
-
-        public static bool LessThan(double value1, double value2) => value1.LessThan(value2);
-
         public static bool GreaterThan(double value1, double value2) => value1.GreaterThan(value2);
     }
 
@@ -37,6 +31,8 @@ namespace Calretec.Controls
     internal static class MathHelper
     {
         public static bool AreClose(double value1, double value2) => value1.IsClose(value2);
+
+        public static bool AreClose(Size size1, Size size2) => size1.Width.IsClose(size2.Width) && size1.Height.IsClose(size2.Height);
 
         public static bool AreClose(Vector vector1, Vector vector2) => vector1.X.IsClose(vector2.X) && vector1.Y.IsClose(vector2.Y);
 

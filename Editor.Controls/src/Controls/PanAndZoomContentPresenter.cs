@@ -187,7 +187,7 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
     {
         if (!IsScrolling) return;
         offset = ValidateOffset(offset, StringDecoder.mb(411684654));
-        if (DoubleUtil.AreClose(GetState().scrollOffset.X, offset)) return;
+        if (MathHelper.AreClose(GetState().scrollOffset.X, offset)) return;
         this.state!.scrollOffset.X = offset;
         // An explicit offset drops fit, fill and centre modes, so the next arrange keeps this
         // offset instead of recomputing it.
@@ -201,7 +201,7 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
     {
         if (!IsScrolling) return;
         offset = ValidateOffset(offset, StringDecoder.mb(411684693));
-        if (DoubleUtil.AreClose(GetState().scrollOffset.Y, offset)) return;
+        if (MathHelper.AreClose(GetState().scrollOffset.Y, offset)) return;
         this.state!.scrollOffset.Y = offset;
         this.fitness = false;
         this.fillness = false;
@@ -213,7 +213,7 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
     {
         if (!IsScrolling) return;
         factor = ValidateZoom(factor, StringDecoder.mb(411684669));
-        if (DoubleUtil.AreClose(GetState().zoomTarget, factor)) return;
+        if (MathHelper.AreClose(GetState().zoomTarget, factor)) return;
         this.state!.zoomTarget = factor;
         this.fitness = false;
         this.fillness = false;
@@ -383,8 +383,8 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
         ref bool alignedToStart,
         ref bool alignedToEnd)
     {
-        bool beforeView = DoubleUtil.LessThan(targetStart, viewStart) && DoubleUtil.LessThan(targetEnd, viewEnd);
-        bool afterView = DoubleUtil.GreaterThan(targetEnd, viewEnd) && DoubleUtil.GreaterThan(targetStart, viewStart);
+        bool beforeView = MathHelper.LessThan(targetStart, viewStart) && MathHelper.LessThan(targetEnd, viewEnd);
+        bool afterView = MathHelper.GreaterThan(targetEnd, viewEnd) && MathHelper.GreaterThan(targetStart, viewStart);
         bool targetLarger = targetEnd - targetStart > viewEnd - viewStart;
         if ((beforeView && !targetLarger) || (afterView && targetLarger) || alignedToStart)
         {
@@ -505,7 +505,7 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
             viewport.Width = extent.Width;
         if (double.IsInfinity(viewport.Height))
             viewport.Height = extent.Height;
-        bool sizesUnchanged = DoubleUtil.AreClose(viewport, this.state!.viewportSize) && DoubleUtil.AreClose(extent, this.state.extentSize);
+        bool sizesUnchanged = MathHelper.AreClose(viewport, this.state!.viewportSize) && MathHelper.AreClose(extent, this.state.extentSize);
         this.state.viewportSize = viewport;
         this.state.extentSize = extent;
         bool offsetUnchanged = this.CoerceOffset();
@@ -540,7 +540,7 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
             ClampOffset(this.state!.scrollOffset.X, this.state.extentSize.Width, this.state.viewportSize.Width, this.fillness),
             ClampOffset(this.state.scrollOffset.Y, this.state.extentSize.Height, this.state.viewportSize.Height, this.fillness));
 
-        bool unchanged = DoubleUtil.AreClose(this.state.reportedOffset, vector);
+        bool unchanged = MathHelper.AreClose(this.state.reportedOffset, vector);
         this.state.reportedOffset = vector;
         return unchanged;
     }
@@ -549,7 +549,7 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
     private bool CoerceZoom()
     {
         double zoom = ClampZoom(this.state!.zoomTarget);
-        bool unchanged = DoubleUtil.AreClose(this.state.appliedZoom, zoom);
+        bool unchanged = MathHelper.AreClose(this.state.appliedZoom, zoom);
         this.state.appliedZoom = zoom;
         return unchanged;
     }
@@ -777,21 +777,21 @@ public sealed partial class PanAndZoomContentPresenter : ContentPresenter, IPanA
         {
             bool changed = false;
             double newOffsetX = PanAndZoomContentPresenter.ValidateOffset(offset.X, StringDecoder.mb(411684654));
-            if (!DoubleUtil.AreClose(this.GetState().scrollOffset.X, newOffsetX))
+            if (!MathHelper.AreClose(this.GetState().scrollOffset.X, newOffsetX))
             {
                 this.state!.scrollOffset.X = newOffsetX;
                 changed = true;
             }
 
             double newOffsetY = PanAndZoomContentPresenter.ValidateOffset(offset.Y, StringDecoder.mb(411684693));
-            if (!DoubleUtil.AreClose(this.GetState().scrollOffset.Y, newOffsetY))
+            if (!MathHelper.AreClose(this.GetState().scrollOffset.Y, newOffsetY))
             {
                 this.state!.scrollOffset.Y = newOffsetY;
                 changed = true;
             }
 
             double newZoom = PanAndZoomContentPresenter.ValidateZoom(zoom, StringDecoder.mb(411684669));
-            if (!DoubleUtil.AreClose(this.GetState().zoomTarget, newZoom))
+            if (!MathHelper.AreClose(this.GetState().zoomTarget, newZoom))
             {
                 this.state!.zoomTarget = newZoom;
                 changed = true;
