@@ -87,7 +87,7 @@ public partial class SegoeFluentIcons
 
 	public FontIcon Up => new()
 	{
-		Glyph = "\uE898" // Up
+		Glyph = "\uE74A" // Up
 	};
 
 	public FontIcon UpArrowShiftKey => new()
