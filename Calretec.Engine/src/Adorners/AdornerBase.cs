@@ -19,6 +19,7 @@ namespace Calretec.Engine.Adorners {
         Geometry _geometry;
 
         protected ObservableCollection<Visual> _children;
+        private List<Visual> _attachedChildren = new List<Visual>();
 
         private bool _invalidateVisualOnZoomFactorChanged;
         private PropertyChangedEventHandler _propertyChanged;
@@ -104,9 +105,15 @@ namespace Calretec.Engine.Adorners {
 
         /// <summary>
         /// Children are attached to the visual tree as they enter the collection and detached as
-        /// they leave; a Reset from Clear carries no OldItems, so nothing is detached on clear.
+        /// they leave; a Reset from Clear carries no OldItems, so the children attached before it
+        /// are detached from the copy kept of them.
         /// </summary>
         private void OnChildrenCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) {
+            if (e.Action == NotifyCollectionChangedAction.Reset) {
+                foreach (Visual item in _attachedChildren) {
+                    RemoveVisualChild(item);
+                }
+            }
             if (e.NewItems != null) {
                 foreach (Visual item in e.NewItems) {
                     AddVisualChild(item);
@@ -117,6 +124,7 @@ namespace Calretec.Engine.Adorners {
                     RemoveVisualChild(item);
                 }
             }
+            _attachedChildren = new List<Visual>(_children);
 
             InvalidateMeasure();
         }
