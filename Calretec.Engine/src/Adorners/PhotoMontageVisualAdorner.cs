@@ -24,6 +24,7 @@ namespace Calretec.Engine.Adorners
 		private PhotoMontageBehavior _photoMontageBehavior;
 		private Canvas _visual;
 		private ObservableCollection<MontageElementInfoViewModel> _elements;
+		private List<MontageElementInfoViewModel> _attachedElements = new();
 
 		private PathGeometry _geometryRotateArrows = new();
 		private PathGeometry _geometryMoveArrows = new();
@@ -117,6 +118,7 @@ namespace Calretec.Engine.Adorners
 					}
 				}
 				_elements = value;
+				_attachedElements = value is null ? new() : new(value);
 				RaisePropertyChanged(nameof(Elements));
 
 				if (_elements == null)
@@ -160,9 +162,20 @@ namespace Calretec.Engine.Adorners
 					}
 					break;
 
+				case NotifyCollectionChangedAction.Reset:
+					// A Reset from Clear carries no OldItems, so the elements attached before it
+					// are taken from the copy kept of them.
+					foreach (var item in _attachedElements)
+					{
+						_visual.Children.Remove(item.Visual);
+						item.PropertyChanged -= ElementPropertyChanged;
+					}
+					break;
+
+				case NotifyCollectionChangedAction.Replace:
 				case NotifyCollectionChangedAction.Move:
-					// A move is handled as a removal followed by an insertion at the new index,
-					// and the handlers are detached and attached again along the way.
+					// A replace or a move is handled as a removal followed by an insertion at the
+					// new index, and the handlers are detached and attached again along the way.
 					foreach (MontageElementInfoViewModel item in e.OldItems)
 					{
 						_visual.Children.Remove(item.Visual);
@@ -176,6 +189,7 @@ namespace Calretec.Engine.Adorners
 					}
 					break;
 			}
+			_attachedElements = new(_elements);
 
 			InvalidateVisual();
 		}
