@@ -124,6 +124,14 @@ namespace Calretec.Engine.Models
             _Keywords = xmp.dc.Subject != null ? string.Join(" ", xmp.dc.Subject) : null;
             _Headline = xmp.photoshop.Headline?.Value;
             _Description = xmp.dc.Description?[AlternativeLocalizedText.x_default];
+            _CreatorJobTitle = xmp.photoshop.AuthorsPosition?.Value;
+            _Title = xmp.dc.Title?.GetValueOrDefault(AlternativeLocalizedText.x_default);
+            _JobIdentifier = xmp.photoshop.TransmissionReference?.Value;
+            _Instructions = xmp.photoshop.Instructions?.Value;
+            _Credit = xmp.photoshop.Credit?.Value;
+            _Source = xmp.photoshop.Source?.Value;
+            _CopyrightNotice = xmp.dc.Rights?.GetValueOrDefault(AlternativeLocalizedText.x_default);
+            _RightsUsageTerms = xmp.xmpRights.UsageTerms?.GetValueOrDefault(AlternativeLocalizedText.x_default);
             // The extended location-created entry is preferred; only its first entry is used, and
             // the older core and photoshop fields are read only when it is absent. The fallback
             // branch leaves WorldRegion unset.
