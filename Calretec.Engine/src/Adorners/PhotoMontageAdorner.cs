@@ -52,6 +52,7 @@ public class PhotoMontageAdorner : AdornerBase {
 				foreach(MontageElementInfoViewModel viewModel in elements)viewModel.PropertyChanged -= Attach;
 			}
 			elements = value;
+			attachedElements = value is null ? new() : new(value);
 			RaisePropertyChanged(nameof(Elements));
 			if(elements is null)return;
 			foreach(MontageElementInfoViewModel viewModel in elements)viewModel.PropertyChanged += Attach;
@@ -62,8 +63,7 @@ public class PhotoMontageAdorner : AdornerBase {
 	void Attach(object? sender, NotifyCollectionChangedEventArgs e) {
 			switch (e.Action) {
 			case NotifyCollectionChangedAction.Add:
-				// Only Add and Remove change per-item subscriptions. Replace, Move and Reset only
-				// redraw.
+				// Every action but Move changes per-item subscriptions; Move only redraws.
 				foreach(NotificationObject item in e.NewItems!){
 					item.PropertyChanged += Attach;
 				}
@@ -76,9 +76,19 @@ public class PhotoMontageAdorner : AdornerBase {
 					viewModel.PropertyChanged -= Attach;
 				}
 				break;
+			case NotifyCollectionChangedAction.Replace:
+				foreach(MontageElementInfoViewModel viewModel in e.OldItems!)viewModel.PropertyChanged -= Attach;
+				foreach(MontageElementInfoViewModel viewModel in e.NewItems!)viewModel.PropertyChanged += Attach;
+				break;
+			case NotifyCollectionChangedAction.Reset:
+				// A Reset from Clear carries no OldItems, so the elements subscribed before it are
+				// taken from the copy kept of them.
+				foreach(MontageElementInfoViewModel viewModel in attachedElements)viewModel.PropertyChanged -= Attach;
+				break;
 			default:
 				break;
 			}
+			attachedElements = new(elements!);
 			InvalidateVisual();
 		}
 
@@ -243,6 +253,7 @@ public class PhotoMontageAdorner : AdornerBase {
 
 	PhotoMontageBehavior? photoMontageBehavior;
 	ObservableCollection<MontageElementInfoViewModel>? elements;
+	List<MontageElementInfoViewModel> attachedElements = new();
 	bool identity;
 	MontageElementInfoViewModel? selectedItem;
 	MontageElementInfoViewModel? hoverItem;
