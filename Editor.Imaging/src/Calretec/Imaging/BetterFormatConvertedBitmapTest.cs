@@ -350,23 +350,9 @@ namespace Calretec.Imaging
             }
             else
             {
-                // Any pair not matched above ends here. It reads four floats and writes four bytes
-                // per pixel, whatever the two formats are.
-                for (var y = 0; y < sourceRect.Height; y++)
-                {
-                    var src = (float*)(temp.Buffer + y * temp.Stride);
-                    var dst = (byte*)(buffer + y * stride);
-
-                    for (var x = 0; x < sourceRect.Width; x++)
-                    {
-                        dst[0] = (byte)(src[0] * byte.MaxValue + 0.5);
-                        dst[1] = (byte)(src[1] * byte.MaxValue + 0.5);
-                        dst[2] = (byte)(src[2] * byte.MaxValue + 0.5);
-                        dst[3] = byte.MaxValue; // opaque
-                        src += 4;
-                        dst += 4;
-                    }
-                }
+                // Any pair not matched above ends here and is converted by WPF's
+                // FormatConvertedBitmap from the copied source pixels.
+                new FormatConvertedBitmap(temp, Format, null, 0).CopyPixels(new Int32Rect(0, 0, sourceRect.Width, sourceRect.Height), buffer, bufferSize, stride);
             }
             }
             finally
