@@ -122,7 +122,7 @@ namespace Calretec.Imaging
             using (var temporary = new IppImage(source.Width, source.Height, source.Format, new Int32Thickness(), true))
             {
                IPP.RGBToYCbCr_8u_C3R(source, source.Stride, temporary, temporary.Stride, rect);
-               IPP.Copy_8u_C3C1R(temporary.Buffer + 1, source.Stride, buffer, stride, rect);
+               IPP.Copy_8u_C3C1R(temporary.Buffer + 2, source.Stride, buffer, stride, rect);
             }
             break;
          case BitmapChannel.Cb:
@@ -130,7 +130,7 @@ namespace Calretec.Imaging
             using (var temporary = new IppImage(source.Width, source.Height, source.Format, new Int32Thickness(), true))
             {
                IPP.RGBToYCbCr_8u_C3R(source, source.Stride, temporary, temporary.Stride, rect);
-               IPP.Copy_8u_C3C1R(temporary.Buffer + 2, source.Stride, buffer, stride, rect);
+               IPP.Copy_8u_C3C1R(temporary.Buffer + 1, source.Stride, buffer, stride, rect);
             }
             break;
 
