@@ -445,9 +445,13 @@ public partial class MultiScaleBitmap : ChainedBitmap, IMultiScaleTileSource
         else
         {
             // Level 0 up to the starting level, coarse first, so lower levels fill gaps before
-            // finer tiles arrive.
+            // finer tiles arrive. Each level gets the rectangle scaled to its own size.
             var levels = Enumerable.Range(0, startingLevel + 1);
-            return levels.SelectMany( level => VisibleTiles(rect, level));
+            return levels.SelectMany( level =>
+            {
+                double scale = ScaleAtLevel(level);
+                return VisibleTiles(new Rect(rect.X * scale, rect.Y * scale, rect.Width * scale, rect.Height * scale), level);
+            });
         }
     }
 
