@@ -600,8 +600,8 @@ namespace Calretec.Imaging
             else
                 converted = false;
 
-            // These pairs have no dedicated branch above. The last branch here treats any
-            // remaining pair as four floats in and four bytes out.
+            // These pairs have no dedicated branch above. The last branch here hands any
+            // remaining pair to WPF's converter.
             if (!converted)
             {
                 if (((base.Format == PixelFormats.Bgr32) || (base.Format == PixelFormats.Bgra32)) &&
@@ -658,27 +658,11 @@ namespace Calretec.Imaging
                 }
                 else
                 {
-                    for (h = 0; h < sourceRect.Height; h++)
-                    {
-                        float *u = (float *)(ipp.Buffer + h * ipp.Stride);
-                        byte *v = (byte *)(buffer + h * stride);
-
-                        for (w = 0; w < sourceRect.Width; w++)
-                        {
-                            // No rounding or swap is specialised here. Floats are scaled by 255,
-                            // rounded, and written in source order with an opaque fourth byte.
-                            byte r = (byte)(*u * 255.0 + 0.5),
-                                g = (byte)(*(u + 1) * 255.0 + 0.5),
-                                b = (byte)(*(u + 2) * 255.0 + 0.5);
-
-                            *v = r;
-                            *(v + 1) = g;
-                            *(v + 2) = b;
-                            *(v + 3) = 255;
-                            u += 4;
-                            v += 4;
-                        }
-                    }
+                    // Any other pair is converted by WPF's FormatConvertedBitmap from the copied
+                    // source pixels.
+                    new WMI.FormatConvertedBitmap(WMI.BitmapSource.Create(sourceRect.Width, sourceRect.Height, 96, 96,
+                        base.Format, null, ipp.Buffer, ipp.BufferSize, ipp.Stride), _format, null, 0).CopyPixels(
+                        new Int32Rect(0, 0, sourceRect.Width, sourceRect.Height), buffer, bufferSize, stride);
                 }
             }
 
