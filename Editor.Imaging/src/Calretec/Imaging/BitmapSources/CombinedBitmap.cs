@@ -23,6 +23,10 @@ namespace Calretec.Imaging.BitmapSources
             this.ExpressionType = expressionType;
         }
 
+        protected CombinedBitmap()
+        {
+        }
+
         public BitmapSource Source1 { get => _source1; set => _source1 = value; }
         public BitmapSource Source2 { get => _source2; set => _source2 = value; }
 
@@ -41,6 +45,15 @@ namespace Calretec.Imaging.BitmapSources
         public new CombinedBitmap CloneCurrentValue()
         {
             return (CombinedBitmap)base.CloneCurrentValue();
+        }
+
+        protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
+        {
+            base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
+            var source = (CombinedBitmap)sourceBitmap;
+            _source1 = source._source1;
+            _source2 = source._source2;
+            _expressionType = source._expressionType;
         }
 
         protected unsafe override void CopyPixelsCore(System.Windows.Int32Rect sourceRect, IntPtr buffer, int bufferSize, int stride)
