@@ -28,6 +28,10 @@ public class MergedBitmap : CustomBitmap
         }
     }
 
+    protected MergedBitmap()
+    {
+    }
+
     public BitmapSource Source1
     {
         get { return _source1; }
@@ -155,5 +159,14 @@ public class MergedBitmap : CustomBitmap
     public new MergedBitmap CloneCurrentValue()
     {
         return (MergedBitmap)base.CloneCurrentValue();
+    }
+
+    protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
+    {
+        base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
+        var source = (MergedBitmap)sourceBitmap;
+        _source1 = source._source1;
+        _source2 = source._source2;
+        _pixelFormat = source._pixelFormat;
     }
 }
