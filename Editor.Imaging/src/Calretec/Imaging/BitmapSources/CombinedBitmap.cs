@@ -87,11 +87,11 @@ namespace Calretec.Imaging.BitmapSources
                 source2Buffer = memorySource2.Buffer + sourceRect.X * memorySource2.BytesPerPixel + sourceRect.Y * memorySource2.Stride;
             }
 
-            // With equal formats each 32-bit float is combined on its own, but the inner loop runs
-            // Width times, so only Width floats per row are processed, which for 128-bit pixels is
-            // a quarter of the row.
+            // With equal formats each 32-bit float is combined on its own, so a row holds Width
+            // times the floats per pixel, e.g. four times Width for 128-bit pixels.
             if (memorySource1.Format.BitsPerPixel == memorySource2.Format.BitsPerPixel)
             {
+                int count = sourceRect.Width * memorySource1.Format.BitsPerPixel / 32;
                 if (ExpressionType == ExpressionType.Add)
                 {
                     for (int j = 0; j < sourceRect.Height; j++)
@@ -99,7 +99,7 @@ namespace Calretec.Imaging.BitmapSources
                         float* p1 = (float*)(source1Buffer + j * memorySource1.Stride);
                         float* p2 = (float*)(source2Buffer + j * memorySource2.Stride);
                         float* resT = (float*)(buffer + j * stride);
-                        for (int i = 0; i < sourceRect.Width; i ++)
+                        for (int i = 0; i < count; i ++)
                         {
                             var a = *p1++ + *p2++;
                             *resT++ = a;
@@ -113,7 +113,7 @@ namespace Calretec.Imaging.BitmapSources
                         float* p1 = (float*)(source1Buffer + j * memorySource1.Stride);
                         float* p2 = (float*)(source2Buffer + j * memorySource2.Stride);
                         float* resT = (float*)(buffer + j * stride);
-                        for (int i = 0; i < sourceRect.Width; i ++)
+                        for (int i = 0; i < count; i ++)
                         {
                             var a = *p1++ - *p2++;
                             *resT++ = a;
@@ -127,7 +127,7 @@ namespace Calretec.Imaging.BitmapSources
                         float* p1 = (float*)(source1Buffer + j * memorySource1.Stride);
                         float* p2 = (float*)(source2Buffer + j * memorySource2.Stride);
                         float* resT = (float*)(buffer + j * stride);
-                        for (int i = 0; i < sourceRect.Width; i ++)
+                        for (int i = 0; i < count; i ++)
                         {
                             var a = *p1++ * *p2++;
                             *resT++ = a;
@@ -144,7 +144,7 @@ namespace Calretec.Imaging.BitmapSources
                         float* p1 = (float*)(source1Buffer + j * memorySource1.Stride);
                         float* p2 = (float*)(source2Buffer + j * memorySource2.Stride);
                         float* resT = (float*)(buffer + j * stride);
-                        for (int i = 0; i < sourceRect.Width; i ++)
+                        for (int i = 0; i < count; i ++)
                         {
                             var a = (*p1++ + e) / (*p2++ + e);
                             *resT++ = (float)a;
