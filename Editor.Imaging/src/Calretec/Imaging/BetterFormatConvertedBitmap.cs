@@ -10,6 +10,10 @@ namespace Calretec.Imaging
     {
         private PixelFormat _format;
 
+        protected BetterFormatConvertedBitmap()
+        {
+        }
+
         public BetterFormatConvertedBitmap(WMI.BitmapSource source, WM.PixelFormat format)
             : base(source)
         {

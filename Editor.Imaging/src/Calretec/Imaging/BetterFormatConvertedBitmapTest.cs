@@ -21,6 +21,10 @@ namespace Calretec.Imaging
         /// </summary>
         private CodePath _codePath;
 
+        protected BetterFormatConvertedBitmapTest()
+        {
+        }
+
         public BetterFormatConvertedBitmapTest(BitmapSource source, PixelFormat format) : base(source)
         {
             _destinationFormat = format;
