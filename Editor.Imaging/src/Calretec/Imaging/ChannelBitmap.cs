@@ -223,6 +223,10 @@ namespace Calretec.Imaging
       protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
       {
          base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
+         var source = (ChannelBitmap)sourceBitmap;
+         _channel = source._channel;
+         _radius = source._radius;
+         _factor = source._factor;
       }
    }
 }
