@@ -320,6 +320,16 @@ public partial class MultiScaleBitmap : ChainedBitmap, IMultiScaleTileSource
     protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
     {
         base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
+        var source = (MultiScaleBitmap)sourceBitmap;
+        _tileWidth = source._tileWidth;
+        _tileHeight = source._tileHeight;
+        _tileOverlapX = source._tileOverlapX;
+        _tileOverlapY = source._tileOverlapY;
+        _dpiX = source._dpiX;
+        _dpiY = source._dpiY;
+        _imageFiles = source._imageFiles;
+        _currentLevelOnly = source._currentLevelOnly;
+        Initialize();
     }
 
     public int GetTileIndex(Tile tile)
