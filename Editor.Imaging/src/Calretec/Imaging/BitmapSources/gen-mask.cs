@@ -101,6 +101,9 @@ namespace Calretec.Imaging.BitmapSources
             )
         {
             base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
+            MaskGeneratorBitmap source = (MaskGeneratorBitmap)sourceBitmap;
+            this._luminositySource = source._luminositySource;
+            this._maskHelper = source._maskHelper;
         }
 
 
