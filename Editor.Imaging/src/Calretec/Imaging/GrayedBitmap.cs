@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Calretec.Imaging.BitmapSources;
+using Calretec.Imaging.Primitives;
 
 namespace Calretec.Imaging
 {
@@ -36,7 +37,35 @@ namespace Calretec.Imaging
 
 			AlignedBuffer2D sourceBuffer = new AlignedBuffer2D(sourceRect.Width, sourceRect.Height, base.Format.BytesPerPixel(), 16, 1, 1);
 			base.CopyPixelsCore(sourceRect, sourceBuffer.DangerousGetHandle(), sourceBuffer.ByteLength, sourceBuffer.Stride);
-			// Only 128-bit float sources are weighted here.
+			if (base.Format.BitsPerPixel == 32)
+			{
+				// B, G, R, A bytes weighted into Gray8.
+				for (y = 0; y < sourceRect.Height; ++y)
+				{
+					PixelBgra32* sourceRow = (PixelBgra32*)(sourceBuffer.DangerousGetHandle() + y * sourceBuffer.Stride);
+					byte* scan = (byte*)(buffer + y * stride);
+					for (x = 0; x < sourceRect.Width; ++x, ++sourceRow)
+					{
+						*scan++ = (byte)Math.Clamp(sourceRow->R * this._rw + sourceRow->G * this._gw + sourceRow->B * this._bw + 0.5f, 0f, 255f);
+					}
+				}
+				return;
+			}
+			if (base.Format.BitsPerPixel == 64)
+			{
+				// R, G, B, A 16-bit channels weighted into Gray16.
+				for (y = 0; y < sourceRect.Height; ++y)
+				{
+					PixelRgba64* sourceRow = (PixelRgba64*)(sourceBuffer.DangerousGetHandle() + y * sourceBuffer.Stride);
+					ushort* scan = (ushort*)(buffer + y * stride);
+					for (x = 0; x < sourceRect.Width; ++x, ++sourceRow)
+					{
+						*scan++ = (ushort)Math.Clamp(sourceRow->R * this._rw + sourceRow->G * this._gw + sourceRow->B * this._bw + 0.5f, 0f, 65535f);
+					}
+				}
+				return;
+			}
+			// Beyond these, only 128-bit float sources are weighted here.
 			if (base.Format.BitsPerPixel != 128) return;
 
 			// The fourth weight is zero, so the fourth channel does not add to the grey value.
