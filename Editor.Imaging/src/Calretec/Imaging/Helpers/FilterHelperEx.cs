@@ -52,9 +52,10 @@ namespace Calretec.Imaging.Helpers
 
         public static bool IsRawFileType(string ext)
         {
-            // ext is given without its dot and matched case-insensitively by lower-casing it. This
-            // reads only flattenedDecoderDictRAW, which nothing in the static constructor fills.
-            return flattenedDecoderDictRAW.Any(v => v.Value.Contains("." + ext.ToLowerInvariant()));
+            // ext is given without its dot and matched case-insensitively by lower-casing it, in
+            // the "*.ext" form the sets hold. This reads only flattenedDecoderDictRAW, which nothing
+            // in the static constructor fills.
+            return flattenedDecoderDictRAW.Any(v => v.Value.Contains("*." + ext.ToLowerInvariant()));
         }
 
         static void FlattenAndMergeGeneric(Dictionary<string, HashSet<string>> typeMap, string extension)
