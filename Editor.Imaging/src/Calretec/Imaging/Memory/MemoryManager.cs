@@ -7,13 +7,14 @@ public class MemoryManager
 
     }
     /// <summary>
-    /// The new buffer is tracked here but not returned to the caller.
+    /// The new buffer is tracked here and returned to the caller, who hands it back to Free.
     /// </summary>
-    public void Alloc(int pixelWidth, int pixelHeight, int bytesPerPixel, int alignment)
+    public BitmapBufferBase Alloc(int pixelWidth, int pixelHeight, int bytesPerPixel, int alignment)
     {
         var buffer = new BitmapBuffer(pixelWidth, pixelHeight, bytesPerPixel, alignment);
         buffer.MemoryManager = this;
         _allocatedBitmapBuffers.Add(buffer);
+        return buffer;
     }
     /// <summary>
     /// Disposes the buffer first, then stops tracking it.
