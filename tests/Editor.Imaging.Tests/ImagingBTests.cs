@@ -21,4 +21,18 @@ public class ImagingBTests
         Assert.Equal(0, manager.TotalAllocated);
         Assert.True(buffer.IsDisposed);
     }
+
+    [Fact]
+    public void MultiplyingBrightRgba64PixelsDoesNotWrapNegative()
+    {
+        PixelRgba64 white = PixelRgba64.White;
+        var bright = new PixelRgba64(50000, 47000, 65535);
+
+        PixelRgba128i product = white * bright;
+
+        Assert.True(product.R > 0 && product.G > 0 && product.B > 0);
+        Assert.Equal(white, (PixelRgba64)(white * white));
+        Assert.Equal(white, (PixelRgba64)PixelRgba64.Multiply(white, white));
+        Assert.Equal(60000, (new PixelRgba64(300) * new PixelRgba64(200)).R);
+    }
 }

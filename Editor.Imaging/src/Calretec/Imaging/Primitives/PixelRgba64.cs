@@ -198,12 +198,13 @@ namespace Calretec.Imaging.Primitives
         }
 
         /// <summary>
-        /// The product of two 16-bit channels can reach 4294836225, which is beyond Int32. In an
-        /// unchecked context the channel wraps to a negative value.
+        /// The product of two 16-bit channels can reach 4294836225, which is beyond Int32, so it is
+        /// taken as UInt32 and held at Int32.MaxValue; Saturate or the explicit conversion then
+        /// gives 65535, as for any product above that.
         /// </summary>
         public static PixelRgba128i operator *(PixelRgba64 pixel1, PixelRgba64 pixel2)
         {
-            return new PixelRgba128i(pixel1._r * pixel2._r, pixel1._g * pixel2._g, pixel1._b * pixel2._b);
+            return new PixelRgba128i((Int32)Math.Min((UInt32)pixel1._r * pixel2._r, Int32.MaxValue), (Int32)Math.Min((UInt32)pixel1._g * pixel2._g, Int32.MaxValue), (Int32)Math.Min((UInt32)pixel1._b * pixel2._b, Int32.MaxValue));
         }
 
         /// <summary>
@@ -217,7 +218,7 @@ namespace Calretec.Imaging.Primitives
 
         public static PixelRgba128i Multiply(PixelRgba64 pixel1, PixelRgba64 pixel2)
         {
-            return new PixelRgba128i(pixel1._r * pixel2._r, pixel1._g * pixel2._g, pixel1._b * pixel2._b);
+            return new PixelRgba128i((Int32)Math.Min((UInt32)pixel1._r * pixel2._r, Int32.MaxValue), (Int32)Math.Min((UInt32)pixel1._g * pixel2._g, Int32.MaxValue), (Int32)Math.Min((UInt32)pixel1._b * pixel2._b, Int32.MaxValue));
         }
 
         /// <summary>
