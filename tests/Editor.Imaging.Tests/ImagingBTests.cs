@@ -35,4 +35,16 @@ public class ImagingBTests
         Assert.Equal(white, (PixelRgba64)PixelRgba64.Multiply(white, white));
         Assert.Equal(60000, (new PixelRgba64(300) * new PixelRgba64(200)).R);
     }
+
+    [Fact]
+    public void ScalingBrightPixelsKeepsTheirValue()
+    {
+        PixelRgba64 white = PixelRgba64.White;
+
+        Assert.Equal(white, (PixelRgba64)PixelRgba64.MulDiv(white, 65535, 65535));
+        Assert.Equal(40000, PixelRgba64.MulDiv(new PixelRgba64(60000), 40000, 60000).R);
+        Assert.Equal(white, (PixelRgba64)PixelRgba64.Multiply(white, (ushort)65535));
+        Assert.Equal(white, (PixelRgba64)(PixelRgba128i.White * PixelRgba128i.White));
+        Assert.True(PixelRgba128i.Multiply(PixelRgba128i.White, PixelRgba128i.White).R > 0);
+    }
 }

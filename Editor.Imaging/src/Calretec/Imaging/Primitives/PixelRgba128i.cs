@@ -139,12 +139,12 @@ namespace Calretec.Imaging.Primitives
         }
 
         /// <summary>
-        /// Channels multiply as Int32 in an unchecked context. Two full 16-bit channels give 65535
-        /// * 65535 = 4294836225, which is above Int32.MaxValue and does not fit.
+        /// Channels multiply as Int64. Two full 16-bit channels give 65535 * 65535 = 4294836225,
+        /// which is above Int32.MaxValue, so a product is held within the Int32 range.
         /// </summary>
         public static PixelRgba128i operator *(PixelRgba128i pixel1, PixelRgba128i pixel2)
         {
-            return new PixelRgba128i(pixel1._r * pixel2._r, pixel1._g * pixel2._g, pixel1._b * pixel2._b);
+            return new PixelRgba128i((Int32)Math.Clamp((Int64)pixel1._r * pixel2._r, Int32.MinValue, Int32.MaxValue), (Int32)Math.Clamp((Int64)pixel1._g * pixel2._g, Int32.MinValue, Int32.MaxValue), (Int32)Math.Clamp((Int64)pixel1._b * pixel2._b, Int32.MinValue, Int32.MaxValue));
         }
 
         /// <summary>
@@ -158,7 +158,7 @@ namespace Calretec.Imaging.Primitives
 
         public static PixelRgba128i Multiply(PixelRgba128i pixel1, PixelRgba128i pixel2)
         {
-            return new PixelRgba128i(pixel1._r * pixel2._r, pixel1._g * pixel2._g, pixel1._b * pixel2._b);
+            return new PixelRgba128i((Int32)Math.Clamp((Int64)pixel1._r * pixel2._r, Int32.MinValue, Int32.MaxValue), (Int32)Math.Clamp((Int64)pixel1._g * pixel2._g, Int32.MinValue, Int32.MaxValue), (Int32)Math.Clamp((Int64)pixel1._b * pixel2._b, Int32.MinValue, Int32.MaxValue));
         }
 
         public static PixelRgba128i Multiply(PixelRgba128i pixel1, Int32 pixel2)

@@ -222,23 +222,23 @@ namespace Calretec.Imaging.Primitives
         }
 
         /// <summary>
-        /// The result fits in Int32 only while channel * factor stays at or below Int32.MaxValue.
-        /// For example, 65535 * 32769 = 2147516415 is already too large.
+        /// Channel * factor can pass Int32.MaxValue, e.g. 65535 * 32769 = 2147516415, so it is taken
+        /// as UInt32 and held at Int32.MaxValue, as in the product of two pixels.
         /// </summary>
         public static PixelRgba128i Multiply(PixelRgba64 pixel1, UInt16 pixel2)
         {
-            return new PixelRgba128i(pixel1._r * pixel2, pixel1._g * pixel2, pixel1._b * pixel2);
+            return new PixelRgba128i((Int32)Math.Min((UInt32)pixel1._r * pixel2, Int32.MaxValue), (Int32)Math.Min((UInt32)pixel1._g * pixel2, Int32.MaxValue), (Int32)Math.Min((UInt32)pixel1._b * pixel2, Int32.MaxValue));
         }
 
         /// <summary>
         /// Multiplying before dividing keeps precision. For example, 1000 * 3 / 4 gives 750, while
-        /// dividing first would give 1000 * (3 / 4) = 0. The intermediate product is Int32 and
-        /// follows the same overflow limit as Multiply. A zero denominator throws
-        /// DivideByZeroException.
+        /// dividing first would give 1000 * (3 / 4) = 0. The intermediate product is UInt32, so it
+        /// cannot overflow; a quotient above Int32.MaxValue is held there. A zero denominator
+        /// throws DivideByZeroException.
         /// </summary>
         public static PixelRgba128i MulDiv(PixelRgba64 pixel1, UInt16 numerator, UInt16 denominator)
         {
-            return new PixelRgba128i(pixel1._r * numerator / denominator, pixel1._g * numerator / denominator, pixel1._b * numerator / denominator);
+            return new PixelRgba128i((Int32)Math.Min((UInt32)pixel1._r * numerator / denominator, Int32.MaxValue), (Int32)Math.Min((UInt32)pixel1._g * numerator / denominator, Int32.MaxValue), (Int32)Math.Min((UInt32)pixel1._b * numerator / denominator, Int32.MaxValue));
         }
 
         /// <summary>
