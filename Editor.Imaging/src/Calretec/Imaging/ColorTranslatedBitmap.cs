@@ -18,6 +18,10 @@ namespace Calretec.Imaging
       private ColorContext _destinationColorContext;
       private ColorConvertTransform _transform;
 
+      protected ColorTranslatedBitmap()
+      {
+      }
+
       /// <summary>
       /// 作成済みの_transformをキャッシュすることで高速になる
       /// </summary>
