@@ -13,6 +13,10 @@ namespace Calretec.Imaging
 		private PixelFormat _pixelFormat;
 		private CodePath _codePath;
 
+		protected GrayedBitmap()
+		{
+		}
+
 		public GrayedBitmap(BitmapSource source, double r, double g, double b) : base(source)
 		{
 			this._rw = (float)r;
@@ -92,13 +96,14 @@ namespace Calretec.Imaging
 		}
 
 		/// <summary>
-		/// Copies the weights and code path so clones keep the same conversion.
+		/// Copies the weights, output format and code path so clones keep the same conversion.
 		/// </summary>
 		protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
 		{
 			base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
 
 			GrayedBitmap b = (GrayedBitmap)sourceBitmap;
+			this._pixelFormat = b._pixelFormat;
 			this._codePath = b._codePath;
 			this._rw = b._rw;
 			this._gw = b._gw;
