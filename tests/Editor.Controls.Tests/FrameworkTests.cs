@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Calretec;
+using Calretec.Common.Helpers;
 using Calretec.Core;
 using Calretec.Core.Undo;
 using Calretec.DesignSurface.ViewModels;
@@ -213,6 +215,17 @@ namespace Editor.Controls.Tests
         public void SizesAreShownInTheLargestWholeUnit(ulong size, string expected)
         {
             Assert.Equal(expected, FileHelper.FormatSize(size));
+        }
+    }
+
+    public class CurrencyHelperTests
+    {
+        [Fact]
+        public void AKnownCurrencyIsFormattedWithTheCultureOfItsFirstCountry()
+        {
+            Assert.Equal("ca-AD", CurrencyHelper.GetAnyCultureInfoForCurrency("EUR").Name);
+            Assert.Equal(string.Format(new CultureInfo("ca-AD"), "{0:C}", 12.5),
+                CurrencyHelper.GetFormattedAmount(12.5, "EUR", CurrencyHelper.AppendISOCurrencySymbolStrategy.Never));
         }
     }
 }

@@ -291,6 +291,13 @@ namespace Calretec.Common.Helpers
             currencyRegions.Add("SSP", new List<string> { "ar-SO", "ar-SS"} );
             //SR			SLL		Sierra Leone
             currencyRegions.Add("SLL", new List<string> { "en-SL" });
+
+            // The culture lookup keys on the first name of a code's list and then tries that
+            // list's names in order, so each list is filed under its first name.
+            foreach (var currency in currencyRegions)
+            {
+                regionCultures[currency.Value.First()] = currency.Value;
+            }
         }
 
         /// <summary>
