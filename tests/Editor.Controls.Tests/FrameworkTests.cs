@@ -226,6 +226,10 @@ namespace Editor.Controls.Tests
             Assert.Equal("ca-AD", CurrencyHelper.GetAnyCultureInfoForCurrency("EUR").Name);
             Assert.Equal(string.Format(new CultureInfo("ca-AD"), "{0:C}", 12.5),
                 CurrencyHelper.GetFormattedAmount(12.5, "EUR", CurrencyHelper.AppendISOCurrencySymbolStrategy.Never));
+            // Many countries use the euro, one uses the yen: only the shared code is added by Auto.
+            Assert.EndsWith(" EUR", CurrencyHelper.GetFormattedAmount(12.5, "EUR"));
+            Assert.StartsWith("EUR ", CurrencyHelper.GetFormattedAmount(12.5, "EUR", CurrencyHelper.AppendISOCurrencySymbolStrategy.PrependAuto));
+            Assert.DoesNotContain("JPY", CurrencyHelper.GetFormattedAmount(12, "JPY"));
         }
     }
 }

@@ -293,10 +293,12 @@ namespace Calretec.Common.Helpers
             currencyRegions.Add("SLL", new List<string> { "en-SL" });
 
             // The culture lookup keys on the first name of a code's list and then tries that
-            // list's names in order, so each list is filed under its first name.
+            // list's names in order, so each list is filed under its first name. The same list
+            // gives the cultures sharing the code, which the Auto strategies count.
             foreach (var currency in currencyRegions)
             {
                 regionCultures[currency.Value.First()] = currency.Value;
+                currencyShares[currency.Key] = currency.Value;
             }
         }
 
