@@ -275,8 +275,10 @@ namespace Calretec.Controls
                 doubleRangeBase.OldMaximum = doubleRangeBase.Maximum;
                 doubleRangeBase.OldMinValue = doubleRangeBase.MinValue;
             }
+            double oldMaxValue = doubleRangeBase.MaxValue;
             doubleRangeBase.updateDepth++;
             doubleRangeBase.CoerceMaximum();
+            doubleRangeBase.CoerceMaxValue();
             doubleRangeBase.CoerceMinValue();
             doubleRangeBase.updateDepth--;
             if (doubleRangeBase.updateDepth == 0)
@@ -288,6 +290,11 @@ namespace Calretec.Controls
                 if (!DoubleUtil.AreClose(doubleRangeBase.OldMaximum, maximum))
                 {
                     doubleRangeBase.OnMaximumChanged(doubleRangeBase.OldMaximum, maximum);
+                }
+                double maxValue = doubleRangeBase.MaxValue;
+                if (!DoubleUtil.AreClose(oldMaxValue, maxValue))
+                {
+                    doubleRangeBase.OnMaxValueChanged(oldMaxValue, maxValue);
                 }
                 double minValue = doubleRangeBase.MinValue;
                 if (!DoubleUtil.AreClose(doubleRangeBase.OldMinValue, minValue))
