@@ -126,6 +126,7 @@ namespace Calretec.Controls
         {
             m_PendingInnerMin = InnerMinValue;
             m_PendingInnerMax = InnerMaxValue;
+            m_PendingOuterMin = OuterMinValue;
             m_PendingOuterMax = OuterMaxValue;
         }
         /// <summary>
@@ -136,6 +137,7 @@ namespace Calretec.Controls
 	double m_PendingInner;
 	double m_PendingInnerMin;
 	double m_PendingInnerMax;
+	double m_PendingOuterMin;
 	double m_PendingOuterMax;
 	double m_PendingMinimum;
 
@@ -277,10 +279,10 @@ namespace Calretec.Controls
 
             // The outer edges are checked only against the overall range and the opposite outer
             // edge. Inner values do not constrain them here.
-            if (!DoubleUtil.AreClose(m_PendingInner, outerMin) && m_PendingInner >= minimum && m_PendingInner <= maximum
-                && m_PendingInner <= outerMax)
+            if (!DoubleUtil.AreClose(m_PendingOuterMin, outerMin) && m_PendingOuterMin >= minimum && m_PendingOuterMin <= maximum
+                && m_PendingOuterMin <= outerMax)
             {
-                double value = m_PendingInner;
+                double value = m_PendingOuterMin;
                 // A FrameRate of zero turns snapping off. Otherwise the value is rounded to the
                 // nearest whole multiple of FrameRate. Example: FrameRate 0.04 and value 1.05
                 // gives 26.25, which rounds to 26 and yields 1.04.
@@ -425,6 +427,7 @@ namespace Calretec.Controls
                 rangeBase.m_CurrentInner = rangeBase.InnerMinValue;
             }
             double oldInnerMaxValue = rangeBase.InnerMaxValue;
+            double oldOuterMinValue = rangeBase.OuterMinValue;
             double oldOuterMaxValue = rangeBase.OuterMaxValue;
 
             // The counter is raised while coercion writes properties. Nested change callbacks then
@@ -433,6 +436,7 @@ namespace Calretec.Controls
 
             rangeBase.CoerceMaximum();
             rangeBase.CoerceOuterMaxValue();
+            rangeBase.CoerceOuterMinValue();
             rangeBase.CoerceInnerMaxValue();
             rangeBase.CoerceInnerMinValue();
 
@@ -458,6 +462,12 @@ namespace Calretec.Controls
             if (!DoubleUtil.AreClose(oldOuterMaxValue, newOuterMaxValue))
             {
                 rangeBase.OnOuterMaxValueChanged(oldOuterMaxValue, newOuterMaxValue);
+            }
+
+            double newOuterMinValue = rangeBase.OuterMinValue;
+            if (!DoubleUtil.AreClose(oldOuterMinValue, newOuterMinValue))
+            {
+                rangeBase.OnOuterMinValueChanged(oldOuterMinValue, newOuterMinValue);
             }
 
             double newInnerMaxValue = rangeBase.InnerMaxValue;
@@ -497,17 +507,23 @@ namespace Calretec.Controls
                     "値を設定できません Minimum", MinimumProperty.ToString());
             }
 
-            // Maximum and InnerMinValue may be pushed by the new Minimum, so their values before
+            // Maximum and the four values may be pushed by the new Minimum, so their values before
             // coercion are recorded to report them afterwards.
             if (rangeBase.m_PendingValuesNestedCallCount == 0)
             {
                 rangeBase.m_CurrentMaximum = rangeBase.Maximum;
                 rangeBase.m_CurrentInner = rangeBase.InnerMinValue;
             }
+            double oldInnerMaxValue = rangeBase.InnerMaxValue;
+            double oldOuterMinValue = rangeBase.OuterMinValue;
+            double oldOuterMaxValue = rangeBase.OuterMaxValue;
 
             rangeBase.m_PendingValuesNestedCallCount++;
 
             rangeBase.CoerceMaximum();
+            rangeBase.CoerceOuterMaxValue();
+            rangeBase.CoerceOuterMinValue();
+            rangeBase.CoerceInnerMaxValue();
             rangeBase.CoerceInnerMinValue();
 
             rangeBase.m_PendingValuesNestedCallCount--;
@@ -525,6 +541,24 @@ namespace Calretec.Controls
             if (!DoubleUtil.AreClose(rangeBase.m_CurrentMaximum, newMaximum))
             {
                 rangeBase.OnMaximumChanged(rangeBase.m_CurrentMaximum, newMaximum);
+            }
+
+            double newOuterMaxValue = rangeBase.OuterMaxValue;
+            if (!DoubleUtil.AreClose(oldOuterMaxValue, newOuterMaxValue))
+            {
+                rangeBase.OnOuterMaxValueChanged(oldOuterMaxValue, newOuterMaxValue);
+            }
+
+            double newOuterMinValue = rangeBase.OuterMinValue;
+            if (!DoubleUtil.AreClose(oldOuterMinValue, newOuterMinValue))
+            {
+                rangeBase.OnOuterMinValueChanged(oldOuterMinValue, newOuterMinValue);
+            }
+
+            double newInnerMaxValue = rangeBase.InnerMaxValue;
+            if (!DoubleUtil.AreClose(oldInnerMaxValue, newInnerMaxValue))
+            {
+                rangeBase.OnInnerMaxValueChanged(oldInnerMaxValue, newInnerMaxValue);
             }
 
             double newInnerMinValue = rangeBase.InnerMinValue;
@@ -700,6 +734,7 @@ namespace Calretec.Controls
             {
                 rangeBase.m_PendingInner = (double)e.NewValue;
                 rangeBase.m_CurrentInner = (double)e.OldValue;
+                rangeBase.m_PendingOuterMin = (double)e.NewValue;
             }
 
             rangeBase.m_PendingValuesNestedCallCount++;
