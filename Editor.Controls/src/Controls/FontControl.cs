@@ -189,8 +189,8 @@ namespace Calretec.Controls
             _fontComboBox = GetTemplateChild("ComboFontFamily") as FontComboBox;
             _sizeComboBox = GetTemplateChild("ComboFontSize") as FontSizeComboBox;
             _foregroundPicker = GetTemplateChild("PickerForeground") as FontColorPicker;
-            _backgroundPicker = GetTemplateChild("PickerForeground") as BrushPicker;
-            _borderColorPicker = GetTemplateChild("PickerForeground") as BrushPicker;
+            _backgroundPicker = GetTemplateChild("PickerBackground") as BrushPicker;
+            _borderColorPicker = GetTemplateChild("PickerBorderColor") as BrushPicker;
 
             if (_fontComboBox != null)
             {
