@@ -331,8 +331,11 @@ namespace Calretec.Controls.MVVM {
                 var isListenItems = this.IsListenItems(source);
                 if(name != null) {
                     // Note the lookup key is the registered source name, matched against
-                    // ValueDependsOnCollection.SourceName.
-                    InternalRaisePropertyChanged(_inverseCollectionProxyDic, name);
+                    // ValueDependsOnCollection.SourceName. The map is null when the type declares
+                    // no such attribute, e.g. only item-property ones.
+                    if(_inverseCollectionProxyDic != null) {
+                        InternalRaisePropertyChanged(_inverseCollectionProxyDic, name);
+                    }
                     if(isListenItems) {
                         // Items are attached before old ones are detached. For a Replace of an
                         // item with itself, that order makes Add hit the duplicate key. A Reset
