@@ -329,19 +329,20 @@ public class RelativePanel : Panel
 
     /// <summary>
     /// Repeats the same row and column grouping as measure, but the groups are not used afterwards.
-    /// Each element is arranged at the origin with its desired size.
+    /// Each element is arranged with its desired size, placed by its links and panel flags; an
+    /// element with neither stays at the origin.
     /// </summary>
     protected override Size ArrangeOverride(Size finalSize) {
         var treeWalkedElements = new List<UIElement>();
         var treeWalkedRows     = new List<List<UIElement>>();
         var treeWalkedCols     = new List<List<UIElement>>();
+        var arranged           = new Dictionary<UIElement, Rect>();
 
         foreach (UIElement element in Children)
             TreeWalk(element, treeWalkedElements);
 
         foreach (UIElement element in treeWalkedElements) {
-            // The Rect starts at (0,0), so the position is the panel's top-left corner regardless
-            // of links.
+            // The Rect starts at (0,0), the panel's top-left corner, and is moved below.
             var rect = new Rect(element.DesiredSize);
 
             var    rowNode = new List<UIElement>();
@@ -384,6 +385,27 @@ public class RelativePanel : Panel
 
             treeWalkedRows.Add(rowNode);
             treeWalkedCols.Add(colNode);
+
+            // Link targets come earlier in the walk, so their places are known. Later lines win a
+            // conflict: centring, then the sides (left over right, top over bottom), then sibling
+            // alignment, then panel alignment.
+            if (GetAlignHorizontalCenterWithPanel(element)) rect.X = (finalSize.Width - rect.Width) / 2;
+            if (GetAlignVerticalCenterWithPanel(element)) rect.Y = (finalSize.Height - rect.Height) / 2;
+            if (GetAlignHorizontalCenterWith(element) is UIElement centerWith) rect.X = arranged[centerWith].Left + (arranged[centerWith].Width - rect.Width) / 2;
+            if (GetAlignVerticalCenterWith(element) is UIElement middleWith) rect.Y = arranged[middleWith].Top + (arranged[middleWith].Height - rect.Height) / 2;
+            if (rightOf is not null) rect.X = arranged[rightOf].Right;
+            if (leftOf is not null) rect.X = arranged[leftOf].Left - rect.Width;
+            if (below is not null) rect.Y = arranged[below].Bottom;
+            if (above is not null) rect.Y = arranged[above].Top - rect.Height;
+            if (GetAlignRightWith(element) is UIElement rightWith) rect.X = arranged[rightWith].Right - rect.Width;
+            if (GetAlignLeftWith(element) is UIElement leftWith) rect.X = arranged[leftWith].Left;
+            if (GetAlignBottomWith(element) is UIElement bottomWith) rect.Y = arranged[bottomWith].Bottom - rect.Height;
+            if (GetAlignTopWith(element) is UIElement topWith) rect.Y = arranged[topWith].Top;
+            if (GetAlignRightWithPanel(element)) rect.X = finalSize.Width - rect.Width;
+            if (GetAlignLeftWithPanel(element)) rect.X = 0;
+            if (GetAlignBottomWithPanel(element)) rect.Y = finalSize.Height - rect.Height;
+            if (GetAlignTopWithPanel(element)) rect.Y = 0;
+            arranged[element] = rect;
 
             // Elements reached only through links, and not in Children, are arranged here too.
             element.Arrange(rect);
