@@ -796,11 +796,12 @@ namespace Calretec.Controls
                     {
                         stretchNone = true;
                     }
-                    else if (parse[i] == "RotateLeft1" || parse[i] == "RotateRight1" || parse[i] == "RotateCustom")
+                    // A rotation token is an angle in degrees followed by '°', for example "90°".
+                    else if (parse[i].EndsWith('°'))
                     {
                         resource.RenderTransformOrigin = new Point(.5, .5);
 
-                        resource.RenderTransform = new RotateTransform(double.Parse(parse[i].TrimEnd('°')));
+                        resource.RenderTransform = new RotateTransform(double.Parse(parse[i].TrimEnd('°'), CultureInfo.InvariantCulture));
                     }
                     else if (parse[i] == "FlipHorizontal1")
                     {
