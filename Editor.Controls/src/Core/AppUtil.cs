@@ -36,10 +36,15 @@ namespace Calretec.Core
             if (Directory.Exists(rootPath))
             {
                 // Every version folder is removed, including the current one, which is why every
-                // settings object is saved again afterwards to recreate it.
+                // settings object is saved again afterwards to recreate it. Only folders named as
+                // a version (1.0.0.0) go; the user folders beside them (presets, caches,
+                // downloads, reports) stay.
                 foreach (string versionDirs in System.IO.Directory.GetDirectories(rootPath))
                 {
-                    System.IO.Directory.Delete(versionDirs, recursive: true);
+                    if (Version.TryParse(Path.GetFileName(versionDirs), out _))
+                    {
+                        System.IO.Directory.Delete(versionDirs, recursive: true);
+                    }
                 }
             }
 
