@@ -30,18 +30,19 @@ namespace Calretec.Core
             // subfolder per version of the program; upgrades must run before those folders are
             // deleted below.
             string rootPath = GetParentDirectory(AppUtil.ConfigDirectory);
+            Version.TryParse(Path.GetFileName(AppUtil.ConfigDirectory), out Version currentVersion);
 
             #region Delete Old Config
 
             if (Directory.Exists(rootPath))
             {
-                // Every version folder is removed, including the current one, which is why every
-                // settings object is saved again afterwards to recreate it. Only folders named as
-                // a version (1.0.0.0) go; the user folders beside them (presets, caches,
-                // downloads, reports) stay.
+                // Only folders of older versions (named as a version, 1.0.0.0) are removed. The
+                // current one keeps the user.config that Upgrade has just written, as Save below
+                // writes only the values changed since they were loaded. The user folders beside
+                // them (presets, caches, downloads, reports) stay.
                 foreach (string versionDirs in System.IO.Directory.GetDirectories(rootPath))
                 {
-                    if (Version.TryParse(Path.GetFileName(versionDirs), out _))
+                    if (Version.TryParse(Path.GetFileName(versionDirs), out Version version) && version < currentVersion)
                     {
                         System.IO.Directory.Delete(versionDirs, recursive: true);
                     }
@@ -50,7 +51,7 @@ namespace Calretec.Core
 
             #endregion
 
-            // Saving writes the current values, including the cleared Upgrade flag, so the next
+            // Saving writes the changed values, including the cleared Upgrade flag, so the next
             // start does not upgrade again.
             foreach (ApplicationSettingsBase settings in settingsCollection)
             {
