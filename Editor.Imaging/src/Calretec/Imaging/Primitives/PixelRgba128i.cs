@@ -158,7 +158,7 @@ namespace Calretec.Imaging.Primitives
 
         public static PixelRgba128i Multiply(PixelRgba128i pixel1, PixelRgba128i pixel2)
         {
-            return new PixelRgba128i((Int32)Math.Clamp((Int64)pixel1._r * pixel2._r, Int32.MinValue, Int32.MaxValue), (Int32)Math.Clamp((Int64)pixel1._g * pixel2._g, Int32.MinValue, Int32.MaxValue), (Int32)Math.Clamp((Int64)pixel1._b * pixel2._b, Int32.MinValue, Int32.MaxValue));
+            return pixel1 * pixel2;
         }
 
         public static PixelRgba128i Multiply(PixelRgba128i pixel1, Int32 pixel2)

@@ -218,7 +218,7 @@ namespace Calretec.Imaging.Primitives
 
         public static PixelRgba128i Multiply(PixelRgba64 pixel1, PixelRgba64 pixel2)
         {
-            return new PixelRgba128i((Int32)Math.Min((UInt32)pixel1._r * pixel2._r, Int32.MaxValue), (Int32)Math.Min((UInt32)pixel1._g * pixel2._g, Int32.MaxValue), (Int32)Math.Min((UInt32)pixel1._b * pixel2._b, Int32.MaxValue));
+            return pixel1 * pixel2;
         }
 
         /// <summary>
