@@ -117,7 +117,7 @@ public partial class SegoeFluentIcons
 
 	public FontIcon UserAPN => new()
 	{
-		Glyph = "\uE909" // UserAPN
+		Glyph = "\uF081" // UserAPN
 	};
 
 	public FontIcon VPN => new()
