@@ -55,18 +55,18 @@ public static class BitmapSourceExifOrientationHelper
 			flags = ExifOrientationFlags.HorizontalFlip | ExifOrientationFlags.Rotate180;
 			break;
 		case 5:
-			flags = ExifOrientationFlags.HorizontalFlip | ExifOrientationFlags.Rotate270;
-			break;
-		case 6:
-			// Orientation 6 is undone by turning the other way, 270 degrees, instead of 90.
-			// Orientation 8 is the mirror case.
-			flags = ExifOrientationFlags.Rotate270;
-			break;
-		case 7:
 			flags = ExifOrientationFlags.HorizontalFlip | ExifOrientationFlags.Rotate90;
 			break;
-		case 8:
+		case 6:
+			// Orientation 6 is undone by a quarter turn clockwise, 90 degrees. Orientation 8 is the
+			// mirror case, 270 degrees.
 			flags = ExifOrientationFlags.Rotate90;
+			break;
+		case 7:
+			flags = ExifOrientationFlags.HorizontalFlip | ExifOrientationFlags.Rotate270;
+			break;
+		case 8:
+			flags = ExifOrientationFlags.Rotate270;
 			break;
 		}
 		if (flags == ExifOrientationFlags.Normal)
