@@ -264,7 +264,7 @@ namespace Calretec.Engine.Adorners
 				return;
 
 			//	Obtiene tamaño de la imagen de fondo seleccionada:
-			var backgroundSize = PhotoMontageBehavior.ToolSettings.GetBackgroundSize(PhotoMontageBehavior.SelectedBackdrop.FullName);
+			var backgroundSize = PhotoMontageBehavior.ToolSettings.GetBackgroundSize(PhotoMontageBehavior.SelectedBackdrop?.FullName);
 
 			// The background is drawn at its pixel size from the origin, under the element canvas.
 			var rect = new Rect(0, 0, background.PixelWidth, background.PixelHeight);
