@@ -56,7 +56,7 @@ namespace Calretec.Controls.Converters
         /// <param name="culture">The culture to use in the converter.</param>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // ConvertBack also divides rather than multiplying, so it does not undo Convert.
+            // ConvertBack multiplies by the divisor, so it undoes Convert: with 2, 5 goes back to 10.
             double val = 0;
             if (value is double)
                 val = (double)value;
@@ -71,8 +71,8 @@ namespace Calretec.Controls.Converters
             else if (parameter is string)
                 div = double.Parse((string)parameter, CultureInfo.InvariantCulture);
 
-            // A zero divisor returns the value unchanged instead of dividing.
-            return div != 0 ? val / div : val;
+            // A zero divisor returns the value unchanged instead of multiplying.
+            return div != 0 ? val * div : val;
         }
 
         #endregion Implementation of IValueConverter
