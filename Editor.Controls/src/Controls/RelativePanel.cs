@@ -264,9 +264,9 @@ public class RelativePanel : Panel
 
             UIElement? rightOf = GetRightOf(element);
 
-            if (rightOf is not null) {
-                // If LeftOf and RightOf point into the same row, the first merge has already
-                // removed that row, and this lookup can throw.
+            // If LeftOf and RightOf point into the same row, the first merge has already taken
+            // that row into rowNode, so it is not looked up again (Above and Below likewise).
+            if (rightOf is not null && !rowNode.Contains(rightOf)) {
                 List<UIElement> existingRow = treeWalkedRows.First(row => row.Contains(rightOf));
                 treeWalkedRows.Remove(existingRow);
                 rowNode.AddRange(existingRow);
@@ -283,7 +283,7 @@ public class RelativePanel : Panel
 
             UIElement? below = GetBelow(element);
 
-            if (below is not null) {
+            if (below is not null && !colNode.Contains(below)) {
                 List<UIElement> existingCol = treeWalkedCols.First(col => col.Contains(below));
                 treeWalkedCols.Remove(existingCol);
                 colNode.AddRange(existingCol);
@@ -358,7 +358,7 @@ public class RelativePanel : Panel
 
             UIElement? rightOf = GetRightOf(element);
 
-            if (rightOf is not null) {
+            if (rightOf is not null && !rowNode.Contains(rightOf)) {
                 List<UIElement> existingRow = treeWalkedRows.First(row => row.Contains(rightOf));
                 treeWalkedRows.Remove(existingRow);
                 rowNode.AddRange(existingRow);
@@ -377,7 +377,7 @@ public class RelativePanel : Panel
 
             UIElement? below = GetBelow(element);
 
-            if (below is not null) {
+            if (below is not null && !colNode.Contains(below)) {
                 List<UIElement> existingCol = treeWalkedCols.First(col => col.Contains(below));
                 treeWalkedCols.Remove(existingCol);
                 colNode.AddRange(existingCol);
