@@ -42,6 +42,11 @@ namespace Calretec.Controls.MVVM {
         private readonly Lazy<Dictionary<INotifyPropertyChanged, string>> _collectionItemProxyDic = new Lazy<Dictionary<INotifyPropertyChanged, string>>();
 
         private PropertyChangedEventHandler _propertyChanged;
+        /// <summary>
+        /// Set while the dependents declared with no property name are being raised, so the
+        /// changes they raise do not raise them again.
+        /// </summary>
+        private bool _isRaisingAnyChangeDependents;
         #endregion 関するフィールド
 
         #region 構築関係
@@ -126,9 +131,17 @@ namespace Calretec.Controls.MVVM {
             if(inter && _inverseInterProxyDic != null && !string.IsNullOrEmpty(propertyName)) {
                 InternalRaisePropertyChanged(_inverseInterProxyDic, propertyName);
                 // Dependents declared with no property name are raised for every change, except
-                // when they are the property that just changed. Skipping that one stops a property
-                // from re-raising itself forever.
-                InternalRaisePropertyChanged(_inverseInterProxyDic, string.Empty, new[] { propertyName });
+                // when they are the property that just changed, and not again for the changes
+                // raised while they are raised: otherwise two of them (or one and a property that
+                // depends on it) would raise each other forever.
+                if(!_isRaisingAnyChangeDependents) {
+                    _isRaisingAnyChangeDependents = true;
+                    try {
+                        InternalRaisePropertyChanged(_inverseInterProxyDic, string.Empty, new[] { propertyName });
+                    } finally {
+                        _isRaisingAnyChangeDependents = false;
+                    }
+                }
             }
             Debug.WriteLine("<RaisePropertyChanged");
         }
