@@ -350,17 +350,29 @@ namespace Calretec.Controls.MVVM {
                         InternalRaisePropertyChanged(_inverseCollectionProxyDic, name);
                     }
                     if(isListenItems) {
-                        // Items are attached before old ones are detached. For a Replace of an
-                        // item with itself, that order makes Add hit the duplicate key. A Reset
-                        // carries no OldItems, so items of a cleared collection stay listened to.
+                        // Old items are detached before new ones are attached, so a Move, or a
+                        // Replace of an item with itself, which name the same item in both, does
+                        // not make Add hit the duplicate key.
+                        if(args.OldItems != null) {
+                            foreach(var item in args.OldItems.OfType<INotifyPropertyChanged>()) {
+                                this.RemoveCollectionItem(name, item);
+                            }
+                        }
                         if(args.NewItems != null) {
                             foreach(var item in args.NewItems.OfType<INotifyPropertyChanged>()) {
                                 this.AddCollectionItem(name, item);
                             }
                         }
-                        if(args.OldItems != null) {
-                            foreach(var item in args.OldItems.OfType<INotifyPropertyChanged>()) {
+                        // A Reset (e.g. Clear) carries no OldItems: the items listened to from this
+                        // source are detached and those it holds now attached, so an item of a
+                        // cleared collection is not listened to still, nor re-added on the
+                        // duplicate key.
+                        if(args.Action == NotifyCollectionChangedAction.Reset) {
+                            foreach(var item in _collectionItemProxyDic.Value.Where(pair => pair.Value == name).Select(pair => pair.Key).ToList()) {
                                 this.RemoveCollectionItem(name, item);
+                            }
+                            foreach(var item in (source as IEnumerable)?.OfType<INotifyPropertyChanged>() ?? Enumerable.Empty<INotifyPropertyChanged>()) {
+                                this.AddCollectionItem(name, item);
                             }
                         }
                     }
