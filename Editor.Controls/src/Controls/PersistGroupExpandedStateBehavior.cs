@@ -53,6 +53,8 @@ namespace Calretec.Controls
             AssociatedObject.Click     -= AssociatedObject_Click;
             if (glvControl != null)
                 glvControl.CollapsedGroupsChanged -= new RoutedPropertyChangedEventHandler<string>(this.OnCollapsedGroupsChanged);
+            // A later attach finds its own list view and subscribes to it again.
+            glvControl = null;
             base.OnDetaching();
         }
 
@@ -71,8 +73,8 @@ namespace Calretec.Controls
             return ucp as GroupedListView;
         }
         /// <summary>
-        /// Finds and caches the list view on the first call and subscribes to its changes once.
-        /// Null means no stored state for this group.
+        /// Finds and caches the list view on the first call after attaching and subscribes to its
+        /// changes once. Null means no stored state for this group.
         /// </summary>
         private bool? GetIsExpanded()
         {
