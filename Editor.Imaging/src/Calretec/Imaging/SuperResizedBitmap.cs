@@ -1,3 +1,4 @@
+using Calretec.Imaging.BitmapSources;
 using Calretec.Imaging.Primitives;
 using System;
 using System.Windows;
@@ -34,19 +35,24 @@ public class SuperResizedBitmap : ChainedBitmap
 
     protected override void CopyPixelsCore(Int32Rect sourceRect, IntPtr buffer, int bufferSize, int stride)
     {
-        // The fast path resizes the whole source into the destination and ignores sourceRect. When
-        // no buffer is available, the base copy is used instead.
+        // The fast path resizes the whole source, so it writes into a temporary bitmap of the
+        // resized size and only sourceRect is copied out of it. When no buffer is available, the
+        // base copy is used instead.
         if (Source.TryGetBuffer(Source.Bounds(), out var sourceBuffer, out int sourceStride))
         {
-            if (Format == PixelFormats.Rgba64)
+            using (var resized = new MemoryBitmap(_pixelWidth, _pixelHeight, 96, 96, Format, null, 16))
             {
-                IPP.ResizeSuper_16u_C4R(sourceBuffer, sourceSize: Source.Bounds().Size(), sourceStride,
-                destBuffer: buffer, new Int32Size(_pixelWidth, _pixelHeight), stride);
-            }
-            else
-            {
-                IPP.ResizeSuper_8u_C4R(sourceBuffer, sourceSize: Source.Bounds().Size(), sourceStride,
-                destBuffer: buffer, new Int32Size(_pixelWidth, _pixelHeight), stride);
+                if (Format == PixelFormats.Rgba64)
+                {
+                    IPP.ResizeSuper_16u_C4R(sourceBuffer, sourceSize: Source.Bounds().Size(), sourceStride,
+                    destBuffer: resized.Buffer, new Int32Size(_pixelWidth, _pixelHeight), resized.Stride);
+                }
+                else
+                {
+                    IPP.ResizeSuper_8u_C4R(sourceBuffer, sourceSize: Source.Bounds().Size(), sourceStride,
+                    destBuffer: resized.Buffer, new Int32Size(_pixelWidth, _pixelHeight), resized.Stride);
+                }
+                resized.CopyPixels(sourceRect, buffer, bufferSize, stride);
             }
             return;
         }
