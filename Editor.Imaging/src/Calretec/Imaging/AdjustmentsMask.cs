@@ -1239,18 +1239,22 @@ namespace Calretec.Imaging
                     bi = BitmapDecoder.Create(fs, BitmapCreateOptions.PreservePixelFormat | BitmapCreateOptions.IgnoreColorProfile, BitmapCacheOption.None).Frames[0];
 
                     Lock();
+                    try
+                    {
+                        var rect = new Int32Rect(0, 0, bi.PixelWidth, bi.PixelHeight);
 
-                    var rect = new Int32Rect(0, 0, bi.PixelWidth, bi.PixelHeight);
+                        // Byte offset of the destination corner; the space passed is only what
+                        // remains after it, so an image that does not fit makes CopyPixels throw,
+                        // the finally still unlocks, and the catch turns that into false.
+                        int d = destinationY * BufferStride + destinationX;
+                        bi.CopyPixels(rect, IntPtr.Add(Buffer, d), BufferStride * PixelHeight - d, BufferStride);
 
-                    // Byte offset of the destination corner; the space passed is only what remains
-                    // after it, so an image that does not fit makes CopyPixels throw, and the
-                    // catch turns that into false.
-                    int d = destinationY * BufferStride + destinationX;
-                    bi.CopyPixels(rect, IntPtr.Add(Buffer, d), BufferStride * PixelHeight - d, BufferStride);
-
-                    AddDirtyRect(new Int32Rect(destinationX, destinationY, bi.PixelWidth, bi.PixelHeight));
-
-                    Unlock();
+                        AddDirtyRect(new Int32Rect(destinationX, destinationY, bi.PixelWidth, bi.PixelHeight));
+                    }
+                    finally
+                    {
+                        Unlock();
+                    }
                     return true;
                 }
             }
@@ -1295,15 +1299,20 @@ namespace Calretec.Imaging
                     var bi = BitmapDecoder.Create(fs, BitmapCreateOptions.PreservePixelFormat | BitmapCreateOptions.IgnoreColorProfile, BitmapCacheOption.None).Frames[0];
 
                     Lock();
+                    try
+                    {
+                        var rect = new Int32Rect(0, 0, PixelWidth, PixelHeight);
+                        // The file must be at least as large as the mask and store one byte per
+                        // pixel, because its format is kept as it is; otherwise CopyPixels throws,
+                        // the finally still unlocks, and the catch returns false.
+                        bi.CopyPixels(rect, Buffer, BufferStride * PixelHeight, BufferStride);
 
-                    var rect = new Int32Rect(0, 0, PixelWidth, PixelHeight);
-                    // The file must be at least as large as the mask and store one byte per pixel,
-                    // because its format is kept as it is.
-                    bi.CopyPixels(rect, Buffer, BufferStride * PixelHeight, BufferStride);
-
-                    AddDirtyRect(rect);
-
-                    Unlock();
+                        AddDirtyRect(rect);
+                    }
+                    finally
+                    {
+                        Unlock();
+                    }
                     return true;
                 }
             }
