@@ -191,9 +191,10 @@ namespace Calretec.Imaging.BitmapSources
                 {
                     var inflated = sourceArea.Inflate(srcF.BorderInMem);
                     // This path smooths all four channels, alpha included. Alpha is then
-                    // overwritten with the source alpha below.
+                    // overwritten with the source alpha below. sigma is multiplied by 255 because
+                    // the guide is 8-bit while sigma is given in 0..1 units.
                     CV.FastGlobalSmootherFilter((IntPtr)srcC, srcC.Stride, CV.CV_8UC3, (IntPtr)srcF, srcF.Stride, CV.CV_32FC4, (IntPtr)work, work.Stride, CV.CV_32FC4,
-                                inflated, this.lambda, this.sigmaColor, this.lambdaAttenuation, this.iterations);
+                                inflated, this.lambda, this.sigmaColor * 255, this.lambdaAttenuation, this.iterations);
                                 
                     work.ConvertPixels(sourceArea, buffer, bufferSize, stride, IPP.GetIppFormat(this.Format), this.Format.IsRGB());
                     this.Source.ConvertChannelPixels(sourceRect, Channel.Alpha, buffer, bufferSize, stride, IPP.GetIppFormat(this.Format), Channel.Alpha, this.Format.IsRGB());
