@@ -106,17 +106,16 @@ public class MemoryBitmap : BufferedBitmap
         // the buffer keeps whatever the allocation left in it.
         var clipRect = borderRect.Intersect(rect, out sourceClippedX, out sourceClippedY, out sourceClippedWidth, out sourceClippedHeight);
 
-        // Where the clipped area starts inside the bordered buffer, nonzero when the border ran
-        // past the source's top or left edge.
-        int destinationXoffset = clipRect.X - borderRect.X;
-        int destinationYoffset = clipRect.Y - borderRect.Y;
+        // Where the clipped area starts relative to the first image pixel, negative inside the
+        // border; the left border is rounded up to the alignment, so Buffer, not the raw buffer
+        // pointer plus the border width, marks where tiledRect's origin goes.
+        int destinationXoffset = clipRect.X - tiledRect.X;
+        int destinationYoffset = clipRect.Y - tiledRect.Y;
         int bytesPerPixel = Format.BytesPerPixel();
         int bufferStride = Stride;
         int destinationOffset = destinationXoffset * bytesPerPixel + destinationYoffset * bufferStride;
 
-        // Offset is added to the raw buffer pointer, not Buffer, because destination coordinates
-        // here include the border.
-        source.CopyPixels(clipRect, _buffer.Buffer + destinationOffset, BufferSize, Stride);
+        source.CopyPixels(clipRect, Buffer + destinationOffset, BufferSize, Stride);
     }
 
     public MemoryBitmap(int pixelWidth, int pixelHeight, double dpiX, double dpiY, PixelFormat pixelFormat, BitmapPalette palette, int alignment, Int32Size tileSize) :
