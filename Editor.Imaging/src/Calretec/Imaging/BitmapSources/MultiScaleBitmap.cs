@@ -399,9 +399,10 @@ public partial class MultiScaleBitmap : ChainedBitmap, IMultiScaleTileSource
 
         if (columns > rows)
         {
-            var c0 = (int)(rect.X / TileWidth);
-            // Upper column and row are rounded up and clamped, so a partly covered edge tile is
-            // included.
+            var c0 = (int)MathHelper.Clamp(Math.Floor(rect.X / TileWidth), 0, columns - 1);
+            // Columns and rows are clamped to the level, so a view starting left of or above the
+            // image starts at tile 0; the upper ones are rounded up, so a partly covered edge tile
+            // is included.
             var c1 = (int)MathHelper.Clamp(Math.Ceiling(rect.Right / TileWidth), 0, columns - 1);
 
             var r0 = (int)MathHelper.Clamp(Math.Floor(rect.Top / TileHeight), 0, rows - 1);
@@ -420,7 +421,7 @@ public partial class MultiScaleBitmap : ChainedBitmap, IMultiScaleTileSource
             var r0 = (int)MathHelper.Clamp(Math.Floor(rect.Top / TileHeight), 0, rows - 1);
             var r1 = (int)MathHelper.Clamp(Math.Ceiling(rect.Bottom / TileHeight), 0, rows - 1);
 
-            var c0 = (int)(rect.X / TileWidth);
+            var c0 = (int)MathHelper.Clamp(Math.Floor(rect.X / TileWidth), 0, columns - 1);
             var c1 = (int)MathHelper.Clamp(Math.Ceiling(rect.Right / TileWidth), 0, columns - 1);
 
             for (int row = r0; row <= r1; row++)
