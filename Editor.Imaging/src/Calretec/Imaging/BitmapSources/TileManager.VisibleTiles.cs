@@ -4,7 +4,10 @@ namespace Calretec.Imaging.BitmapSources;
 
 public partial class TileManager {
     public IEnumerable<Tile> VisibleTilesAtLevel(int level, Int32Rect bounds) {
-        ImageSizeAtLevel(level);
+        Int32Size size = ImageSizeAtLevel(level);
+        // Clip the view to the image at this level, as MultiScaleBitmap does, so a view starting
+        // left of or above the image gives no negative columns or rows.
+        bounds = bounds.Intersect(new Int32Rect(0, 0, size.Width, size.Height));
         int row = bounds.Y / TileHeight;
         int col = bounds.X / TileWidth;
         double width = Math.Ceiling((double)bounds.Right() / TileWidth);
