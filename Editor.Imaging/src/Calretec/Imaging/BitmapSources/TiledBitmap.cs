@@ -89,13 +89,12 @@ public class TiledBitmap<Tile, TileFactory> : ChainedBitmap where Tile : IBitmap
                 Tile tile = GetTile(j, i);
                 if (!tile.IsLoaded)
                 {
-                    // A tile is filled from the source only when one exists; the source is then
-                    // expected to be a WriteableBitmap.
+                    // A tile is filled from the source only when one exists; any BitmapSource
+                    // serves, a WriteableBitmap is read from its back buffer.
                     tile.Load(Source == null);
                     if (Source != null)
                     {
-                        WriteableBitmap writeableBitmap = Source as WriteableBitmap;
-                        tile.WritePixels(tile.SourceRect, writeableBitmap.BackBuffer, writeableBitmap.BufferSize(2), writeableBitmap.BackBufferStride, 0, 0);
+                        tile.WritePixels(tile.SourceRect, Source, 0, 0);
                     }
                 }
             }
