@@ -215,6 +215,19 @@ namespace Calretec.Imaging.BitmapSources
         protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
         {
             base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
+            var source = (DenoisedBitmap)sourceBitmap;
+            this.lambda = source.lambda;
+            this.lambdaColor = source.lambdaColor;
+            this.sigma = source.sigma;
+            this.sigmaColor = source.sigmaColor;
+            this.lambdaAttenuation = source.lambdaAttenuation;
+            this.iterations = source.iterations;
+            this.blend = source.blend;
+            this.blendColor = source.blendColor;
+            this.isPhotoDenoise = source.isPhotoDenoise;
+            this.isPhotoEditor = source.isPhotoEditor;
+            this.isYUV = source.isYUV;
+            this.addNoise = source.addNoise;
         }
     }
 }
