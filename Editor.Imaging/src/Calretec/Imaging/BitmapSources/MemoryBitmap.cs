@@ -190,6 +190,19 @@ public class MemoryBitmap : BufferedBitmap
         return (MemoryBitmap)base.CloneCurrentValue();
     }
 
+    /// <summary>
+    /// The base copies the whole buffer, border included, so the copy needs the same border
+    /// offset for Buffer to point at its first image pixel.
+    /// </summary>
+    protected override void CopyCore(CustomBitmap source, bool useCurrentValue, bool willBeFrozen)
+    {
+        base.CopyCore(source, useCurrentValue, willBeFrozen);
+        var bitmap = (MemoryBitmap)source;
+        _BorderOffsetBytes = bitmap._BorderOffsetBytes;
+        _tile = bitmap._tile;
+        _border = bitmap._border;
+    }
+
     public void WritePixels(Int32Rect sourceRect, BitmapSource source, int destinationX, int destinationY, int tileWidth, int tileHeight, bool parallel = false)
     {
         // Destination origin in bytes, relative to Buffer, not to the raw allocation.
