@@ -35,5 +35,17 @@ namespace Storage.Tests
             Assert.Equal(new[] { seaGood, seaPoor, hillGood }.OrderBy(p => p.ObjID), ex.SmartAlbum_GetPictures(smart).OrderBy(p => p.ObjID));
             Assert.Contains(smart, ex.Folder_AlbumsAll(ex.RootFolder));
         }
+
+        [Fact]
+        public void RangeAndDistanceValues_AreEqualOnlyWithTheSameFields()
+        {
+            var march = new DateRangeValue { date_from = new DateTime(2020, 3, 1), date_to = new DateTime(2020, 3, 31) };
+            var near = new DistanceMeasureValue { Value = 5, Measure = DistanceMeasure.Kilometers };
+
+            Assert.True(march.IsEqual(new DateRangeValue { date_from = new DateTime(2020, 3, 1), date_to = new DateTime(2020, 3, 31) }));
+            Assert.False(march.IsEqual(new DateRangeValue { date_from = new DateTime(2021, 3, 1), date_to = new DateTime(2021, 3, 31) }));
+            Assert.False(march.IsEqual(new BaseValue()));
+            Assert.False(near.IsEqual(new DistanceMeasureValue { Value = 50, Measure = DistanceMeasure.Miles }));
+        }
     }
 }

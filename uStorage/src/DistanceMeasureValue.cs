@@ -8,8 +8,7 @@ using uPhoto;namespace uStorage.Data.SmartAlbumValues
     public class DistanceMeasureValue : BaseValue
     {
         /// <summary>
-        /// This field hides BaseValue.Value, so the inherited equality compares the base string and
-        /// not this number.
+        /// This field hides BaseValue.Value; IsEqual compares it, not the base string.
         /// </summary>
         [ProtoBuf.ProtoMember(1)] public decimal Value;
         [ProtoBuf.ProtoMember(2)] public DistanceMeasure Measure;
@@ -17,6 +16,14 @@ using uPhoto;namespace uStorage.Data.SmartAlbumValues
 
         public DistanceMeasureValue()
         {
+        }
+
+        /// <summary>
+        /// Equal only when both are DistanceMeasureValue with the same radius, unit and point.
+        /// </summary>
+        public override bool IsEqual(BaseValue x)
+        {
+            return x is DistanceMeasureValue && (x as DistanceMeasureValue).Value == Value && (x as DistanceMeasureValue).Measure == Measure && (x as DistanceMeasureValue).Point == Point;
         }
 
         private static Dictionary<DistanceMeasure, string> dict = DictEXCEPTION();

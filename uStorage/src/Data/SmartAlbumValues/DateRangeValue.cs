@@ -2,9 +2,6 @@ using System;
 
 namespace uStorage.Data.SmartAlbumValues
 {
-    /// <summary>
-    /// Equality is inherited and compares only Value, not the two dates.
-    /// </summary>
     [System.Serializable]
     [ProtoBuf.ProtoContract(SkipConstructor = true)]
     public class DateRangeValue : BaseValue
@@ -14,6 +11,14 @@ namespace uStorage.Data.SmartAlbumValues
 
         public DateRangeValue()
         {
+        }
+
+        /// <summary>
+        /// Equal only when both are DateRangeValue with the same two dates.
+        /// </summary>
+        public override bool IsEqual(BaseValue x)
+        {
+            return x is DateRangeValue && (x as DateRangeValue).date_from == date_from && (x as DateRangeValue).date_to == date_to;
         }
     }
 }
