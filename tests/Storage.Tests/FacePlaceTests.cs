@@ -63,5 +63,21 @@ namespace Storage.Tests
             db.ExecCommand(new Location_Remove(new List<PictureFile> { there }));
             Assert.Empty(ex.Geo_Get(there));
         }
+
+        [Fact]
+        public void RenamingAFace_ToAnExistingPersonsName_MovesItToThatPerson()
+        {
+            var db = TestLibrary.CreateNew();
+            var ex = db.Executor;
+            TestPictures.Add(db, "anna.jpg", new DateTime(2020, 1, 1), faces: new[] { Face("Anna") });
+            TestPictures.Add(db, "bob.jpg", new DateTime(2020, 1, 2), faces: new[] { Face("Bob") });
+            var anna = ex.Faces_GetPersons().Single(p => p.Name == "Anna");
+            var face = (Face)ex.Obj(ex.Faces_GetPersons().Single(p => p.Name == "Bob").Faces.Single());
+
+            Assert.True(db.ExecCommand(new PictureFile_RenameFaceToNew(face, "Anna")));
+
+            Assert.Contains(face.ObjID, anna.Faces);
+            Assert.Equal(anna.ID, face.PersonId);
+        }
     }
 }

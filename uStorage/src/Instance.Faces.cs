@@ -32,7 +32,7 @@ namespace uStorage
 
             //ищем кому будем прицеплять
 
-            var person = _library.Index.Persons.Values.FirstOrDefault(p => p.Faces.Contains(face.ObjID));
+            var person = _library.Index.Persons.Values.FirstOrDefault(p => p.Name == newName);
 
             if (person == null)
             {
