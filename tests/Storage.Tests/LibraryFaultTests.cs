@@ -157,5 +157,17 @@ namespace Storage.Tests
 
             Assert.True(db.Executor.IsPictureFileExists(imported.ObjID));
         }
+
+        [Fact]
+        public void GpsTaggedAlbum_HoldsPicturesOfTheSouthernAndWesternHemispheres()
+        {
+            var db = TestLibrary.CreateNew();
+            var south = Gps(33, 70);
+            south.LatitudeRef = "S";
+            south.LongitudeRef = "W";
+            var santiago = TestPictures.Add(db, "santiago.jpg", new DateTime(2020, 1, 1), gps: south);
+
+            Assert.Equal(new[] { santiago }, db.Executor.GetContentOfGPSTaggedAlbum());
+        }
     }
 }

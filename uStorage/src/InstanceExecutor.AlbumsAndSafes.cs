@@ -59,9 +59,8 @@ namespace uStorage {
         }
 
         public List<PictureFile> GetContentOfGPSTaggedAlbum() {
-            // Both coordinates must be strictly greater than 0. A picture at latitude 0 or
-            // longitude 0, or with negative values, is excluded.
-            return getList_WithoutClosedFocused(getList_Filtered(_library.Index.PictureFiles.Values.Where(x => x.Latitude > 0 && x.Longitude > 0 && !x.IsRemoved)))
+            // A picture with both GPS coordinates in its metadata counts, in any hemisphere.
+            return getList_WithoutClosedFocused(getList_Filtered(_library.Index.PictureFiles.Values.Where(x => x.HasGPSMetaData && !x.IsRemoved)))
                 .ToList();
         }
 
