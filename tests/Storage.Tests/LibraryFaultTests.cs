@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GraphicProcessor;
 using uStorage.Command;
+using uCoreServices.TreeView;
 using uStorage.Data;
 using Xunit;
 
@@ -168,6 +169,22 @@ namespace Storage.Tests
             var santiago = TestPictures.Add(db, "santiago.jpg", new DateTime(2020, 1, 1), gps: south);
 
             Assert.Equal(new[] { santiago }, db.Executor.GetContentOfGPSTaggedAlbum());
+        }
+
+        [Fact]
+        public void RecountedPictureInfo_CountsEachKindOfFile()
+        {
+            var db = TestLibrary.CreateNew();
+            var ex = db.Executor;
+            TestPictures.Add(db, "a.jpg", new DateTime(2020, 1, 1));
+            TestPictures.Add(db, "b.png", new DateTime(2020, 1, 2), content: new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
+            TestPictures.Add(db, "c.mp4", new DateTime(2020, 1, 3), content: new byte[] { 0, 0, 0, 0x18, (byte)'f', (byte)'t', (byte)'y', (byte)'p', (byte)'m', (byte)'p', (byte)'4', (byte)'2' });
+
+            ex.RecountPictures();
+
+            var cache = ex.MediaTypesCache;
+            Assert.Equal(new[] { 3, 2, 1, 1, 1, 1 }, new[] { cache[CollectionType.OwnPictures], cache[CollectionType.Pictures], cache[CollectionType.Videos],
+                cache[CollectionType.Movies], cache[CollectionType.Jpegs], cache[CollectionType.Pngs] });
         }
     }
 }

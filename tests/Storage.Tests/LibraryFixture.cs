@@ -51,16 +51,17 @@ namespace Storage.Tests
 
         /// <summary>
         /// Writes a picture file next to the library (in its folder) and adds it with the given
-        /// metadata, as the import does after reading the file.
+        /// metadata, as the import does after reading the file. The file holds content, or else a
+        /// JPEG header.
         /// </summary>
         public static PictureFile Add(DB db, string name, DateTime taken, IEnumerable<string> keywords = null,
             string camera = "", int rating = 0, string description = "", byte[] thumbnail = null,
-            IEnumerable<MetaData_Face> faces = null, MetaData_GPS gps = null, MetaData_IPTC iptc = null, string folder = "photos")
+            IEnumerable<MetaData_Face> faces = null, MetaData_GPS gps = null, MetaData_IPTC iptc = null, string folder = "photos", byte[] content = null)
         {
             string dir = Path.Combine(AppSetting.RootPath, folder);
             Directory.CreateDirectory(dir);
             string path = Path.Combine(dir, name);
-            File.WriteAllBytes(path, Jpeg);
+            File.WriteAllBytes(path, content ?? Jpeg);
             var meta = new MetaData_GeneralItem
             {
                 EXIF_TimeDigitized = taken,

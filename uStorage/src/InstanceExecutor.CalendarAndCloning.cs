@@ -203,14 +203,14 @@ public partial class InstanceExecutor
         {
             var onlyPictures = dbWithoutTrash.Where(x => !x.IsVideo).ToList();
             MediaTypesCache[CollectionType.OwnPictures] = dbWithoutTrash.Count(x => !closedPictures.Contains(x));
-            MediaTypesCache[CollectionType.Movies] = dbWithoutTrash.Count(x => closedPictures.Contains(x));
+            MediaTypesCache[CollectionType.Movies] = dbWithoutTrash.Count(x => x.IsVideo);
             MediaTypesCache[CollectionType.OwnPicturesFlash] = dbWithoutTrash.Count(x => !closedPictures.Contains(x));
-            MediaTypesCache[CollectionType.Pictures] = dbWithoutTrash.Count(x => !closedPictures.Contains(x));
-            MediaTypesCache[CollectionType.Videos] = dbWithoutTrash.Count(x => !closedPictures.Contains(x));
-            MediaTypesCache[CollectionType.Audio] = dbWithoutTrash.Count(x => !closedPictures.Contains(x));
+            MediaTypesCache[CollectionType.Pictures] = onlyPictures.Count;
+            MediaTypesCache[CollectionType.Videos] = dbWithoutTrash.Count(x => x.IsVideo);
+            MediaTypesCache[CollectionType.Audio] = dbWithoutTrash.Count(x => x.FileFormat == uCoreServices.Enumerations.BinaryFormat.Mp3);
             MediaTypesCache[CollectionType.VectorImages] = dbWithoutTrash.Count(x => !closedPictures.Contains(x));
-            MediaTypesCache[CollectionType.Jpegs] = onlyPictures.Count(x => !closedPictures.Contains(x));
-            MediaTypesCache[CollectionType.Pngs] = onlyPictures.Count(x => !closedPictures.Contains(x));
+            MediaTypesCache[CollectionType.Jpegs] = onlyPictures.Count(x => x.FileFormat == uCoreServices.Enumerations.BinaryFormat.Jpeg);
+            MediaTypesCache[CollectionType.Pngs] = onlyPictures.Count(x => x.FileFormat == uCoreServices.Enumerations.BinaryFormat.Png);
         }
 
     }
