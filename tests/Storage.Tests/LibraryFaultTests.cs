@@ -186,5 +186,18 @@ namespace Storage.Tests
             Assert.Equal(new[] { 3, 2, 1, 1, 1, 1 }, new[] { cache[CollectionType.OwnPictures], cache[CollectionType.Pictures], cache[CollectionType.Videos],
                 cache[CollectionType.Movies], cache[CollectionType.Jpegs], cache[CollectionType.Pngs] });
         }
+
+        [Fact]
+        public void UpgradingALibraryOlderThanSchema33_KeepsItsRootFolder()
+        {
+            var db = TestLibrary.CreateNew();
+            var album = db.ExecCommand(new Album_CreateNewInFolder(db.Executor.RootFolder, "Kept"));
+            uStorage.DB.Instance.SchemaAge = 32;
+            db.sSaveDB();
+
+            var ex = TestLibrary.Reopen().Executor;
+
+            Assert.Contains(ex.Folder_AlbumsAll(ex.RootFolder), a => a.ObjID == album.ObjID);
+        }
     }
 }

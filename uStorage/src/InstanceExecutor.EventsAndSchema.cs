@@ -410,8 +410,8 @@ namespace uStorage
                 _library.Records.RemoveAll(p => p is DBProjectSettingsTreeView);
 
                 // Keeps set membership entries only when their target object still exists in
-                // either store.
-                _library.Links.RemoveAll(p => Library.Records.ContainsKey(p.B) == false && _library.Index.PictureFiles.ContainsKey(p.B) == false);
+                // either store. A link with no target (B is 0, as the root folder's) is kept.
+                _library.Links.RemoveAll(p => p.B != 0 && Library.Records.ContainsKey(p.B) == false && _library.Index.PictureFiles.ContainsKey(p.B) == false);
             }
 
             if (i == 34)
