@@ -199,5 +199,19 @@ namespace Storage.Tests
 
             Assert.Contains(ex.Folder_AlbumsAll(ex.RootFolder), a => a.ObjID == album.ObjID);
         }
+
+        [Fact]
+        public void UpgradingALibraryOlderThanSchema18_KeepsThePathsOfItsPictures()
+        {
+            var db = TestLibrary.CreateNew();
+            var trashed = TestPictures.Add(db, "gone.jpg", new DateTime(2020, 1, 1));
+            db.ExecCommand(new DbPhysical_MoveToTrashMultipleFiles(new List<PictureFile> { trashed }, null));
+            uStorage.DB.Instance.SchemaAge = 17;
+            db.sSaveDB();
+
+            var ex = TestLibrary.Reopen().Executor;
+
+            Assert.Equal(trashed.ObjID, ex.GetPictureFileByPath(trashed.FullFilePath)?.ObjID);
+        }
     }
 }

@@ -330,12 +330,13 @@ namespace uStorage
                 }
 
                 //чистит мертвые ссылки 
+                var oldIdsByKey = _library.Index.IdsByKey;
                 _library.Index.IdsByKey = new ConcurrentDictionary<string, int>();
-                // The map has just been replaced by an empty one, so this loop has no entries to
-                // visit.
-                foreach (var file in _library.Index.IdsByKey.Keys)
-                    _library.Index.IdsByKey.TryAdd(file, _library.Index.IdsByKey[file]);
-                _library.Index.IdsByKey.Clear();
+                // The old map's entries are copied into the new one; step 23 drops those whose
+                // picture is gone.
+                foreach (var file in oldIdsByKey.Keys)
+                    _library.Index.IdsByKey.TryAdd(file, oldIdsByKey[file]);
+                oldIdsByKey.Clear();
 
             }
 
