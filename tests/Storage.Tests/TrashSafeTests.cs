@@ -104,5 +104,22 @@ namespace Storage.Tests
             again.Executor.Safes_ProcessTag("pw2");
             Assert.True(reloaded.IsOpened());
         }
+
+        [Fact]
+        public void ClosedSafe_HidesThePicturesOfAnAlbumItHolds()
+        {
+            var db = TestLibrary.CreateNew();
+            var ex = db.Executor;
+            var secret = TestPictures.Add(db, "secret.jpg", new DateTime(2020, 1, 1));
+            var open = TestPictures.Add(db, "open.jpg", new DateTime(2020, 1, 2));
+            var album = db.ExecCommand(new Album_CreateNewInFolder(ex.RootFolder, "Private"));
+            db.ExecCommand(new PictureFileParent_AddPictureFiles(album, new List<PictureFile> { secret }));
+            var safe = db.ExecCommand(new Safe_Add("Vault", "pw"));
+            db.ExecCommand(new Safe_AddItems(safe, new List<DbPhysical> { album }));
+
+            db.ExecCommand(new Safe_CloseSafeBySafe(safe));
+
+            Assert.Equal(new[] { open }, ex.FilesWithOutProtected());
+        }
     }
 }

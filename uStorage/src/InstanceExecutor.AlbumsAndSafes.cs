@@ -284,13 +284,13 @@ namespace uStorage {
             // Both sets stay empty when no closed vault holds a picture, event or album, so the
             // pass over _library.Index.PictureFileLinks is skipped.
             if (result.Count > 0 || parents.Count > 0) {
-                // The body only reads the parents set and removes from result, so
-                // ConcurrentDictionary is what lets parallel workers remove entries at the same
-                // time. A picture is removed when an entry in _library.Index.PictureFileLinks pairs its id with an id in
-                // parents.
+                // The body only reads the parents set and adds to result, so
+                // ConcurrentDictionary is what lets parallel workers add entries at the same
+                // time. A picture is added when an entry in _library.Index.PictureFileLinks pairs its id with a parent
+                // (B) in parents.
                 Parallel.ForEach(_library.Index.PictureFileLinks, x => {
-                    if (result.ContainsKey(x.Key.A) && parents.ContainsKey(x.Value))
-                        result.TryRemove(x.Key.A, out _);
+                    if (parents.ContainsKey(x.Key.B))
+                        result[x.Key.A] = null;
                 });
 
                 // Each remaining id is resolved through DB.DBInstance.Executor.ObjectNullable, and only PictureFile
