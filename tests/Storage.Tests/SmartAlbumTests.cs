@@ -47,5 +47,21 @@ namespace Storage.Tests
             Assert.False(march.IsEqual(new BaseValue()));
             Assert.False(near.IsEqual(new DistanceMeasureValue { Value = 50, Measure = DistanceMeasure.Miles }));
         }
+
+        [Fact]
+        public void KeywordDoesNotContain_LeavesOutAPictureWithAnyMatchingKeyword()
+        {
+            var db = TestLibrary.CreateNew();
+            TestPictures.Add(db, "1.jpg", new DateTime(2020, 1, 1), new[] { "sea", "sunset" });
+            var hill = TestPictures.Add(db, "2.jpg", new DateTime(2020, 1, 2), new[] { "hill" });
+
+            var smart = db.ExecCommand(new SmartAlbum_CreateDefault("No sea"));
+            db.ExecCommand(new SmartAlbum_SetConditions(smart, new List<SmartAlbumCondition>
+            {
+                new SmartAlbumCondition { attribute = SAAttribute.Keyword, operation = SAOperation.DoesNotContain, argument1 = new BaseValue { Value = "sea" } },
+            }));
+
+            Assert.Equal(new[] { hill }, db.Executor.SmartAlbum_GetPictures(smart));
+        }
     }
 }

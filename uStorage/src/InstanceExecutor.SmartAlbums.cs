@@ -688,10 +688,10 @@ namespace uStorage
                         if (condition.operation == SAOperation.DoesNotContain)
                         {
                             var strVal = condition.argument1.Value.ToString();
-                            // This selects pictures that have some keyword not containing the
-                            // text. A picture that also has a matching keyword is still included,
-                            // and pictures without keywords are not.
-                            targetList = sets.Where(a => a.Key.Contains(strVal) == false).Select(a=>a.Value).SelectMany(a=>a).Select(a=>a.Key).ToList();
+                            // The complement of Contains over all indexed picture ids: a picture
+                            // with any keyword containing the text is left out, and pictures
+                            // without keywords are included.
+                            targetList = DB.Instance.Index.PictureFiles.Keys.Except(sets.Where(a => a.Key.Contains(strVal)).Select(a=>a.Value).SelectMany(a=>a).Select(a=>a.Key)).ToList();
                         }
 
                         if (condition.operation == SAOperation.EndsWith)
