@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using GraphicProcessor;
 using uStorage.Command;
 using uStorage.Data;
 using uStorage.Data.SmartAlbumValues;
@@ -62,6 +63,22 @@ namespace Storage.Tests
             }));
 
             Assert.Equal(new[] { hill }, db.Executor.SmartAlbum_GetPictures(smart));
+        }
+
+        [Fact]
+        public void FaceDoesNotContain_HoldsThePicturesOfTheOtherPersons()
+        {
+            var db = TestLibrary.CreateNew();
+            TestPictures.Add(db, "anna.jpg", new DateTime(2020, 1, 1), faces: new[] { new MetaData_Face { X = 0.5f, Y = 0.5f, W = 0.2f, H = 0.2f, Name = "Anna" } });
+            var bob = TestPictures.Add(db, "bob.jpg", new DateTime(2020, 1, 2), faces: new[] { new MetaData_Face { X = 0.5f, Y = 0.5f, W = 0.2f, H = 0.2f, Name = "Bob" } });
+
+            var smart = db.ExecCommand(new SmartAlbum_CreateDefault("Not Anna"));
+            db.ExecCommand(new SmartAlbum_SetConditions(smart, new List<SmartAlbumCondition>
+            {
+                new SmartAlbumCondition { attribute = SAAttribute.Face, operation = SAOperation.DoesNotContain, argument1 = new BaseValue { Value = "ann" } },
+            }));
+
+            Assert.Equal(new[] { bob }, db.Executor.SmartAlbum_GetPictures(smart));
         }
     }
 }

@@ -752,10 +752,9 @@ namespace uStorage
                         if (condition.operation == SAOperation.DoesNotContain)
                         {
                             var strVal = condition.argument1.Value.ToLower();
-                            // This starts with no persons, so the face loop adds nothing. The
-                            // later RemoveAll then works on an empty list and the result is always
-                            // empty.
-                            picFilesId = new List<Person>();
+                            // Starts with every person's pictures; the later RemoveAll drops those
+                            // with a person whose name contains the text.
+                            picFilesId = PersonTags;
                         }
 
                         if (condition.operation == SAOperation.EndsWith)
