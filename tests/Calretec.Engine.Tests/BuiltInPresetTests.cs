@@ -50,6 +50,23 @@ public class BuiltInPresetTests
         }
     }
 
+    [Fact]
+    public void AGroupName_TakesOffANumberedPrefixOnly()
+    {
+        // PresetManager groups the gallery by GroupName; a user folder may hold an underscore.
+        Assert.Equal("Portrait", GroupName("3_Portrait"));
+        Assert.Equal("My_Presets", GroupName("My_Presets"));
+    }
+
+    static string GroupName(string folder)
+    {
+        var group = (PresetGroup)RuntimeHelpers.GetUninitializedObject(typeof(PresetGroup));
+        group.Name = folder;
+        var preset = (Preset)RuntimeHelpers.GetUninitializedObject(typeof(Preset));
+        typeof(Preset).GetField("_Group", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(preset, group);
+        return preset.GroupName;
+    }
+
     static object? Invoke(object target, string method, params object[] args) =>
         target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(target, args);
 

@@ -361,9 +361,12 @@ namespace Calretec.Engine.Models
                 {
                     string[] parts = _groupName.Split('_');
                     // A group named like "3_Portrait" yields the name "Portrait" with priority 3;
-                    // a prefix that is not a number makes int.Parse throw.
-                    _groupName = parts[1];
-                    Priority = int.Parse(parts[0]);
+                    // a prefix that is not a number leaves the name whole.
+                    if (int.TryParse(parts[0], out int priority))
+                    {
+                        _groupName = parts[1];
+                        Priority = priority;
+                    }
                 }
 
                 // Looks up a localised "Category." string, with spaces turned into underscores and
