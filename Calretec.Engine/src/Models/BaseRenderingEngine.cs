@@ -254,10 +254,14 @@ namespace Calretec.Engine.Models
 			try
 			{
 				// The wait uses the current render token, so a render that has been superseded or
-				// cancelled ends the wait with OperationCanceledException instead of blocking.
+				// cancelled ends the wait with OperationCanceledException instead of blocking; a
+				// render that threw ends it with AggregateException.
 				_renderTask?.Wait(_currentCancellationTokenSource.Token);
 			}
 			catch (OperationCanceledException)
+			{
+			}
+			catch (AggregateException)
 			{
 			}
 			if (!String.IsNullOrEmpty(TempPath) && File.Exists(TempPath))
