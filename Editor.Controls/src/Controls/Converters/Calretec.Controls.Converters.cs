@@ -41,9 +41,9 @@ namespace Calretec.Controls.Converters
 		}
 		public override object ConvertBack(object value, Type targetType, object? parameter, CultureInfo culture)
 		{
-			// value is compared with TrueValue by object equality. Anything else maps to false
-			// before the optional inversion.
-			var result = ((value == TrueValue));
+			// value is compared with TrueValue by Equals, so an equal boxed value or string
+			// matches. Anything else maps to false before the optional inversion.
+			var result = Equals(value, TrueValue);
 			if (ConverterHelper.GetInvert(parameter))
 				result = !result;
 			return result;
