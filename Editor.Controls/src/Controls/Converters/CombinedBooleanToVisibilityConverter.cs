@@ -23,9 +23,10 @@ namespace Calretec.Controls.Converters
 
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            // Indexes 0 and 1 are read directly, so fewer than two bound values throws.
+            // An empty values array throws here, and a single value is passed through unchanged
+            // apart from the invert.
             var result = ConverterHelper.GetBool(values[0]);
-            var r = ConverterHelper.GetBool(values[1]);
+            var r = values.Length > 1 && ConverterHelper.GetBool(values[1]);
             if(r == true)
                 Console.WriteLine("AGIT");
             for (var i = 1; i < values.Length; i++)
