@@ -116,16 +116,16 @@ namespace Calretec.Controls.Converters
 		public double LogicalDpi { get; set; }
 
 		/// <summary>
-		/// The factor is scaled by LogicalDpi/96, so it applies unchanged at the default 96 DPI.
-		/// reverse selects the other direction.
+		/// A centimetre is LogicalDpi / 2.54 pixels, at the default 96 DPI about 37.8. reverse
+		/// turns pixels back into centimetres, dividing by the same factor.
 		/// </summary>
 		public override double Convert(double x, bool reverse)
 		{
 			if (reverse)
-				return x * 29.921259842519685 * LogicalDpi / 96;
+				return x * 2.54 / LogicalDpi;
 
 			else
-				return x * 0.0334210526315789 * LogicalDpi / 96;
+				return x * LogicalDpi / 2.54;
 		}
 	}
 }
