@@ -31,6 +31,14 @@ namespace Calretec.Controls
         {
             base.OnAttached();
 
+            // Attached during template loading, the expander is not in the visual tree yet, so
+            // the list view is looked for, and the stored state restored, once it is loaded.
+            if (!AssociatedObject.IsLoaded && FindGroupedListView() == null)
+            {
+                AssociatedObject.Loaded += AssociatedObject_Loaded;
+                return;
+            }
+
             // The stored state is restored before the handlers are attached, so the restore itself
             // is not written back to the list view.
             bool? isExpanded = GetIsExpanded();
@@ -48,6 +56,7 @@ namespace Calretec.Controls
         protected override void OnDetaching()
         {
 
+            AssociatedObject.Loaded    -= AssociatedObject_Loaded;
             AssociatedObject.Expanded  -= Expanded;
             AssociatedObject.Collapsed -= Collapsed;
             AssociatedObject.Click     -= AssociatedObject_Click;
@@ -59,8 +68,8 @@ namespace Calretec.Controls
         }
 
         /// <summary>
-        /// Walks the visual tree upward from the expander, so the expander must already be inside a
-        /// GroupedListView when attached.
+        /// Walks the visual tree upward from the expander, so the expander must be inside a
+        /// GroupedListView when attached or, if not yet in the visual tree then, when loaded.
         /// </summary>
         private GroupedListView FindGroupedListView()
         {
@@ -107,6 +116,7 @@ namespace Calretec.Controls
             this.isUpdating = false;
         }
 
+        private void AssociatedObject_Loaded(object sender, RoutedEventArgs e) { AssociatedObject.Loaded -= AssociatedObject_Loaded; OnAttached(); }
         private void Collapsed(object sender, RoutedEventArgs e) { UpdateGroupState(false); }
         private void Expanded(object sender, RoutedEventArgs e) {  UpdateGroupState(true);}
         private void AssociatedObject_Click(object sender, System.EventArgs e) { glvControl.ClickGroup(GroupName as string); }
