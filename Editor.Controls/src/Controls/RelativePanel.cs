@@ -252,8 +252,8 @@ public class RelativePanel : Panel
 
             if (leftOf is not null) {
                 // First throws if the target is not in any row. That happens when the target is
-                // not a child of this panel, because the walk still adds it, or when the links
-                // form a cycle.
+                // not a child of this panel, because the walk still adds it. A cycle of links has
+                // already thrown in TreeWalk.
                 List<UIElement> existingRow = treeWalkedRows.First(row => row.Contains(leftOf));
                 // Merging removes the old group, so each element belongs to exactly one row and
                 // one column at a time.
@@ -317,11 +317,17 @@ public class RelativePanel : Panel
 
     /// <summary>
     /// Depth-first post-order walk: an element's targets are added before the element itself. The
-    /// Contains check keeps duplicates out, but a cycle of links recurses without end.
+    /// Contains check keeps duplicates out. path holds the elements being walked, so a cycle of
+    /// links, which gives its elements no order, throws instead of recursing without end.
     /// </summary>
-    private void TreeWalk(UIElement element, List<UIElement> treeWalkedElements) {
+    private void TreeWalk(UIElement element, List<UIElement> treeWalkedElements, List<UIElement>? path = null) {
+        path ??= new List<UIElement>();
+        if (path.Contains(element))
+            throw new InvalidOperationException("RelativePanel: the links of its children form a cycle.");
+        path.Add(element);
         foreach (UIElement target in GetTargets(element))
-            TreeWalk(target, treeWalkedElements);
+            TreeWalk(target, treeWalkedElements, path);
+        path.Remove(element);
         if (treeWalkedElements.Contains(element))
             return;
         treeWalkedElements.Add(element);
