@@ -136,7 +136,9 @@ namespace Calretec.Imaging
                 // through to the ushort loop.
                 if (this.Format.BitsPerPixel == 128)
                 {
-                    if (this.vignettingCorrector != null && this.originalPolyDistortionCorrector != null)
+                    // Without vignetting data the descriptor below stays zero, a brightness of 1,
+                    // so the kernel corrects distortion alone.
+                    if (this.originalPolyDistortionCorrector != null)
                     {
                         #region
 
@@ -257,8 +259,8 @@ namespace Calretec.Imaging
                     }
                     else
                     {
-                        // With no vignetting data, no SSE distortion-only kernel is used, and the
-                        // pixels pass through unchanged.
+                        // With neither distortion nor vignetting data the pixels pass through
+                        // unchanged. The manual correction has no 128-bit path and is not applied.
                         base.CopyPixelsCore(sourceRect, buffer, bufferSize, stride);
 
                         return;
