@@ -16,21 +16,28 @@ public class WarpPerspectiveBitmap : ChainedBitmap
     public WarpPerspectiveBitmap(BitmapSource source, float3x3 coeffs, bool canResize = false) : base(source)
     {
         matrix = coeffs;
+        invertedMatrix = matrix;
+        // The inverse is computed once here and used to find which source area each request needs.
+        invertedMatrix.Invert();
         if (canResize)
         {
             // Rounding out makes the output cover every partially covered pixel.
             var newBounds = matrix.Transform(source.Bounds().AsRect()).AsInt32RectRoundOut();
             pixelWidth = newBounds.Width;
             pixelHeight = newBounds.Height;
+            // Output pixel (0, 0) is the top-left of the bounds, which may be negative, as after a
+            // rotation: the inverse first moves there, and the warp takes its inverse. The shift is
+            // prepended to the inverse because appending a translation to a perspective matrix
+            // only adds to its offsets.
+            invertedMatrix.TranslatePrepend(newBounds.X, newBounds.Y);
+            matrix = invertedMatrix;
+            matrix.Invert();
         }
         else
         {
             pixelWidth = source.PixelWidth;
             pixelHeight = source.PixelHeight;
         }
-        invertedMatrix = matrix;
-        // The inverse is computed once here and used to find which source area each request needs.
-        invertedMatrix.Invert();
     }
 
     public override int PixelWidth => pixelWidth;
