@@ -28,7 +28,8 @@ namespace Calretec.Imaging
 		public OverlayBitmap(BitmapSource source, BitmapSource watermark, Int32 destinationX, Int32 destinationY, Color color)
 			: base(source)
 		{
-			this.stamp = watermark;
+			// The blend reads the stamp's buffer, so any other bitmap source is copied into one.
+			this.stamp = watermark as BufferedBitmap ?? new BufferedBitmap(watermark);
 			this.destinationX = destinationX;
 			this.destinationY = destinationY;
 			this.color = color;
@@ -60,8 +61,7 @@ namespace Calretec.Imaging
 			Single divideByAlpha = color.ScA / 255.0f;
 			float4 value = new float4((Single)color.ScR, (Single)color.ScG, (Single)color.ScB, 1);
 
-			// Only Gray8 stamps are applied, and they must be BufferedBitmap instances; other
-			// formats leave the source unchanged.
+			// Only Gray8 stamps are applied; other formats leave the source unchanged.
 			if (stamp.Format == PixelFormats.Gray8)
 			{
 				Byte* stampBuffer = (Byte*)(((BufferedBitmap)(object)stamp).Buffer);
