@@ -340,7 +340,7 @@ namespace System.Windows.Media.Imaging
         /// <summary>
         /// Blends the pixels in the specified array with existing pixels in the source bitmap
         /// </summary>
-        public static void BlendPixels(this WriteableBitmap writeableBitmap, Int32Rect sourceRect, BitmapSource source, int destinationX, int destinationY, BlendMode blendMode)
+        public static unsafe void BlendPixels(this WriteableBitmap writeableBitmap, Int32Rect sourceRect, BitmapSource source, int destinationX, int destinationY, BlendMode blendMode)
         {
             if (blendMode == BlendMode.None)
             {
@@ -365,11 +365,15 @@ namespace System.Windows.Media.Imaging
                 source = converted;
             }
 
-            writeableBitmap.Lock();
-            int offset = writeableBitmap.OffsetTo(destinationX, destinationY);
-            source.CopyPixels(sourceRect, IntPtr.Add(writeableBitmap.BackBuffer, offset), writeableBitmap.BufferSize(2) - offset, writeableBitmap.BackBufferStride);
-            writeableBitmap.AddDirtyRect(new Int32Rect(destinationX, destinationY, sourceRect.Width, sourceRect.Height));
-            writeableBitmap.Unlock();
+            // The rectangle is copied out and blended through the lookup table of the buffer
+            // overload, which takes Gray8 and Indexed8 targets only.
+            int sourceStride = source.Format.ComputeStride(sourceRect.Width, 4);
+            byte[] pixels = new byte[sourceStride * sourceRect.Height];
+            source.CopyPixels(sourceRect, pixels, sourceStride, 0);
+            fixed (byte* pixelsPtr = pixels)
+            {
+                writeableBitmap.WritePixels(new Int32Rect(0, 0, sourceRect.Width, sourceRect.Height), (IntPtr)pixelsPtr, pixels.Length, sourceStride, destinationX, destinationY, blendMode);
+            }
         }
 
         public static unsafe void Draw(this WriteableBitmap writeableBitmap, Int32Rect sourceRect, IntPtr sourceBuffer, int sourceBufferSize, int sourceBufferStride, int destinationX, int destinationY, byte value, int[] histogram)
