@@ -12,10 +12,10 @@ namespace Calretec.Imaging
 	/// </summary>
 	public class OverlayBitmap : ChainedBitmap
 	{
-		private readonly BitmapSource stamp;
-		private readonly Int32 destinationX;
-		private readonly Int32 destinationY;
-		private readonly Color color;
+		private BitmapSource stamp;
+		private Int32 destinationX;
+		private Int32 destinationY;
+		private Color color;
 
 		protected OverlayBitmap()
 		{
@@ -80,6 +80,21 @@ namespace Calretec.Imaging
 					}
 				}
 			}
+		}
+
+		/// <summary>
+		/// Copies the stamp, its offset and colour, so a clone renders the same result as its
+		/// source.
+		/// </summary>
+		protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
+		{
+			base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
+
+			OverlayBitmap value = (OverlayBitmap)sourceBitmap;
+			stamp = value.stamp;
+			destinationX = value.destinationX;
+			destinationY = value.destinationY;
+			color = value.color;
 		}
 	}
 }

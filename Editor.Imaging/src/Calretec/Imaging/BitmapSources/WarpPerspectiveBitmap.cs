@@ -92,4 +92,18 @@ public class WarpPerspectiveBitmap : ChainedBitmap
 
         Console.WriteLine(result);
     }
+
+    /// <summary>
+    /// Copies the matrices and the size, so a clone renders the same result as its source.
+    /// </summary>
+    protected override void CopyCore(CustomBitmap sourceBitmap, bool useCurrentValue, bool willBeFrozen)
+    {
+        base.CopyCore(sourceBitmap, useCurrentValue, willBeFrozen);
+
+        var value = (WarpPerspectiveBitmap)sourceBitmap;
+        matrix = value.matrix;
+        invertedMatrix = value.invertedMatrix;
+        pixelWidth = value.pixelWidth;
+        pixelHeight = value.pixelHeight;
+    }
 }
