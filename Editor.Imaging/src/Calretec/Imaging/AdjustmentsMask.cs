@@ -1156,11 +1156,7 @@ namespace Calretec.Imaging
 
             this.AddDirtyRect(new Int32Rect(destinationX, destinationY, sourceRect.Width, sourceRect.Height));
 
-            // The source's uniform state is taken over without a rescan, which holds only when the
-            // whole mask is copied.
-            this._constant = mask._constant;
-
-            this.Unlock(true);
+            this.Unlock();
             return true;
         }
 
@@ -1282,7 +1278,7 @@ namespace Calretec.Imaging
 
             AddDirtyRect(new Int32Rect(destinationX, destinationY, sourceRect.Width, sourceRect.Height));
 
-            Unlock(true);
+            Unlock();
             return true;
         }
 
