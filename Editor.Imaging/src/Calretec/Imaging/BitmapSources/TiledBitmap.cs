@@ -170,7 +170,12 @@ public class TiledBitmap<Tile, TileFactory> : ChainedBitmap where Tile : IBitmap
                 rect.Y -= tile.SourceRect.Y;
                 if (!tile.IsLoaded)
                 {
-                    tile.Load(init: true);
+                    // Filled from the source as EnsureTiles does; only without one is it zeroed.
+                    tile.Load(Source == null);
+                    if (Source != null)
+                    {
+                        tile.WritePixels(tile.SourceRect, Source, 0, 0);
+                    }
                 }
                 tile.WritePixels(new Int32Rect(bufferRect.X, bufferRect.Y, bufferRect.Width, bufferRect.Height), sourceBuffer, sourceBufferSize, sourceBufferStride, rect.X, rect.Y);
             }
