@@ -274,6 +274,22 @@ public class TiledBitmap<Tile, TileFactory> : ChainedBitmap where Tile : IBitmap
     protected override void CopyCore(CustomBitmap original, bool useCurrentValue, bool willBeFrozen)
     {
         base.CopyCore(original, useCurrentValue, willBeFrozen);
+        var bitmap = (TiledBitmap<Tile, TileFactory>)original;
+        // The copy gets its own tiles from the same factory, and each loaded tile's pixels, so a
+        // write to either bitmap leaves the other as it was.
+        factory = bitmap.factory;
+        recreate(bitmap.pixelWidth, bitmap.pixelHeight, bitmap.dpiX, bitmap.dpiY, bitmap.pixelFormat, bitmap.palette, bitmap.tileWidth, bitmap.tileHeight);
+        copyFromSourceIfMissing = bitmap.copyFromSourceIfMissing;
+        stride = bitmap.stride;
+        for (int i = 0; i < tiles.Length; i++)
+        {
+            Tile tile = bitmap.tiles[i];
+            if (tile.IsLoaded)
+            {
+                tiles[i].Load();
+                tiles[i].WritePixels(new Int32Rect(0, 0, tile.SourceRectWithOverlap.Width, tile.SourceRectWithOverlap.Height), tile, 0, 0);
+            }
+        }
     }
 
     private void recreate(int newPixelWidth, int newPixelHeight, double newDpiX, double newDpiY, PixelFormat newPixelFormat, BitmapPalette newPalette, int newTileWidth, int newTileHeight)
