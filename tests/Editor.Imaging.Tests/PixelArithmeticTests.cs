@@ -1,3 +1,4 @@
+using System;
 using Calretec.Imaging.Primitives;
 using Xunit;
 
@@ -29,5 +30,23 @@ public class PixelArithmeticTests
         Assert.Equal(white, (PixelRgba64)PixelRgba64.Multiply(white, (ushort)65535));
         Assert.Equal(white, (PixelRgba64)(PixelRgba128i.White * PixelRgba128i.White));
         Assert.True(PixelRgba128i.Multiply(PixelRgba128i.White, PixelRgba128i.White).R > 0);
+    }
+
+    [Fact]
+    public unsafe void RedFloat3StaysRedInIntAndInFloatRgbaPixels()
+    {
+        // Float3(r, g, b) is how CreateFromBitmapSource takes a float RGBA pixel.
+        var red = new Float3(1f, 0f, 0f);
+
+        Assert.Equal(unchecked((int)0xFFFF0000), red.ToInt());
+        Assert.Equal(1f, red.R);
+
+        var buffer = new float4[1];
+        fixed (float4* p = buffer)
+        {
+            new BitmapData(new[] { red }, 1, 1).CopyTo((IntPtr)p, sizeof(float4), sizeof(float4));
+        }
+        Assert.Equal(1f, buffer[0].X);
+        Assert.Equal(0f, buffer[0].Z);
     }
 }

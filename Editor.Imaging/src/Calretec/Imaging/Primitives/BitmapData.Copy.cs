@@ -16,7 +16,7 @@ namespace Calretec.Imaging.Primitives
                 for (int x = 0; x < Width; x++)
                 {
                     Float3 v = this[x, y];
-                    p[x] = new float4(v.B, v.G, v.R, 1f);
+                    p[x] = new float4(v.R, v.G, v.B, 1f);
                 }
             }
         }

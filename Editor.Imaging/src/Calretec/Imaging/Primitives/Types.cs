@@ -170,15 +170,11 @@ namespace Calretec.Imaging.Primitives
             R = ((value >> 16) & 0xff) / 255.0f;
         }
 
-        /// <summary>
-        /// The arguments are stored crossed, r in B and b in R; callers that pass float4 X, Y, Z
-        /// depend on this.
-        /// </summary>
         public Float3(float r, float g, float b)
         {
-            B = r;
+            B = b;
             G = g;
-            R = b;
+            R = r;
         }
 
         public static Float3 operator +(Float3 x, Float3 y)

@@ -8,8 +8,7 @@ public abstract partial class ResizeFilterBase
 	{
 		public Float3 ToFloat3()
 		{
-			// Float3(r, g, b) stores its first argument in B, so the fields round-trip unchanged.
-			return new Float3(B / 255f, G / 255f, R / 255f);
+			return new Float3(R / 255f, G / 255f, B / 255f);
 		}
 	}
 
