@@ -230,10 +230,10 @@ public class MemoryBitmap : BufferedBitmap
 
                     Int32Rect tileRect = new Int32Rect(sourceRect.X + xPosition, sourceRect.Y + yPosition, tileWidth, tileHeight);
 
-                    // The last block in each row and column is shortened to stop at the source
-                    // edge.
-                    tileRect.Width = IntHelper.Min(tileWidth, source.PixelWidth - tileRect.X);
-                    tileRect.Height = IntHelper.Min(tileHeight, source.PixelHeight - tileRect.Y);
+                    // The last block in each row and column is shortened to stop at the edge of
+                    // sourceRect, or of the source where that comes first.
+                    tileRect.Width = IntHelper.Min(tileWidth, IntHelper.Min(sourceRect.X + sourceRect.Width, source.PixelWidth) - tileRect.X);
+                    tileRect.Height = IntHelper.Min(tileHeight, IntHelper.Min(sourceRect.Y + sourceRect.Height, source.PixelHeight) - tileRect.Y);
 
                     int tileDestinationOffset = destinationOffset + xPosition * _bytesPerPixel + yPosition * Stride;
                     source.CopyPixels(tileRect, Buffer + tileDestinationOffset, BufferSize - tileDestinationOffset, Stride);
@@ -252,8 +252,8 @@ public class MemoryBitmap : BufferedBitmap
                     int tileDestinationOffset = destinationOffset + xPosition * _bytesPerPixel + yPosition * Stride;
 
                     Int32Rect tileRect = new Int32Rect(sourceRect.X + xPosition, sourceRect.Y + yPosition, tileWidth, tileHeight);
-                    tileRect.Width = IntHelper.Min(tileWidth, source.PixelWidth - tileRect.X);
-                    tileRect.Height = IntHelper.Min(tileHeight, source.PixelHeight - tileRect.Y);
+                    tileRect.Width = IntHelper.Min(tileWidth, IntHelper.Min(sourceRect.X + sourceRect.Width, source.PixelWidth) - tileRect.X);
+                    tileRect.Height = IntHelper.Min(tileHeight, IntHelper.Min(sourceRect.Y + sourceRect.Height, source.PixelHeight) - tileRect.Y);
 
                     source.CopyPixels(tileRect, Buffer + tileDestinationOffset, BufferSize - tileDestinationOffset, Stride);
                     xPosition += tileWidth;
