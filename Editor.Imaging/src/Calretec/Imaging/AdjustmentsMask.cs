@@ -1205,17 +1205,20 @@ namespace Calretec.Imaging
         public bool FillUnion(BitmapSource bs, Channel channel)
         {
             var newbs = bs.GetChannelImage(channel);
-            return this.Fill(newbs);
+            SelectInternal(new FormatConvertedBitmap(newbs, PixelFormats.Bgra32, null, 0), Bounds, AdjustmentsMaskCombineMode.Union);
+            return true;
         }
         public bool FillIntersect(BitmapSource bs, Channel channel)
         {
             var newbs = bs.GetChannelImage(channel);
-            return this.Fill(newbs);
+            SelectInternal(new FormatConvertedBitmap(newbs, PixelFormats.Bgra32, null, 0), Bounds, AdjustmentsMaskCombineMode.Intersect);
+            return true;
         }
         public bool FillExclude(BitmapSource bs, Channel channel)
         {
             var newbs = bs.GetChannelImage(channel);
-            return this.Fill(newbs);
+            SelectInternal(new FormatConvertedBitmap(newbs, PixelFormats.Bgra32, null, 0), Bounds, AdjustmentsMaskCombineMode.Exclude);
+            return true;
         }
 
         /// <summary>
