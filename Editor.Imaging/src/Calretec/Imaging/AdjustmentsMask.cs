@@ -474,10 +474,9 @@ namespace Calretec.Imaging
             }
             public byte Combine(byte a, byte b)
             {
-                // Intersect multiplies the raw bytes without scaling back to 0–255, so any pair of
-                // non-zero inputs whose product exceeds 255 clamps to 255 (e.g. 16 × 16 = 256
-                // gives 255), while 0 with anything gives 0.
-                int result = a * b;
+                // Intersect multiplies the two values scaled back to 0–255, e.g. 255 × 100 gives
+                // 100, while 0 with anything gives 0.
+                int result = a * b / 255;
                 if (result < byte.MinValue)
                 {
                     return byte.MinValue;
