@@ -623,9 +623,9 @@ namespace Calretec.Imaging
             canvas.Arrange(new Rect(0, 0, PixelWidth, PixelHeight));
             rtb.Render(canvas);
 
-            // New rewrites the whole mask so that the area outside the shape becomes black (0);
-            // the other modes only touch the shape's bounding box.
-            var dirtyRect = combineMode == AdjustmentsMaskCombineMode.New ? new Int32Rect(0, 0, PixelWidth, PixelHeight) : rect.AsInt32Rect();
+            // New and Intersect rewrite the whole mask so that the area outside the shape becomes
+            // black (0); Union and Exclude only touch the shape's bounding box.
+            var dirtyRect = combineMode == AdjustmentsMaskCombineMode.New || combineMode == AdjustmentsMaskCombineMode.Intersect ? new Int32Rect(0, 0, PixelWidth, PixelHeight) : rect.AsInt32Rect();
             SelectInternal(rtb, dirtyRect, combineMode);
             return dirtyRect;
         }
@@ -655,7 +655,7 @@ namespace Calretec.Imaging
             canvas.Arrange(new Rect(0, 0, PixelWidth, PixelHeight));
             rtb.Render(canvas);
 
-            var dirtyRect = combineMode == AdjustmentsMaskCombineMode.New ? new Int32Rect(0, 0, PixelWidth, PixelHeight) : rect.AsInt32Rect();
+            var dirtyRect = combineMode == AdjustmentsMaskCombineMode.New || combineMode == AdjustmentsMaskCombineMode.Intersect ? new Int32Rect(0, 0, PixelWidth, PixelHeight) : rect.AsInt32Rect();
             SelectInternal(rtb, dirtyRect, combineMode);
             return dirtyRect;
         }
@@ -741,7 +741,7 @@ namespace Calretec.Imaging
             {
                 return Int32Rect.Empty;
             }
-            if (combineMode == AdjustmentsMaskCombineMode.New)
+            if (combineMode == AdjustmentsMaskCombineMode.New || combineMode == AdjustmentsMaskCombineMode.Intersect)
             {
                 var rtb = new RenderTargetBitmap(PixelWidth, PixelHeight, 96, 96, PixelFormats.Default);
                 var canvas = new Canvas() {
@@ -763,7 +763,7 @@ namespace Calretec.Imaging
                 canvas.Arrange(new Rect(0, 0, PixelWidth, PixelHeight));
                 rtb.Render(canvas);
 
-                var dirtyRect = combineMode == AdjustmentsMaskCombineMode.New ? new Int32Rect(0, 0, PixelWidth, PixelHeight) : geometry.Bounds.AsInt32Rect();
+                var dirtyRect = combineMode == AdjustmentsMaskCombineMode.New || combineMode == AdjustmentsMaskCombineMode.Intersect ? new Int32Rect(0, 0, PixelWidth, PixelHeight) : geometry.Bounds.AsInt32Rect();
                 SelectInternal(rtb, dirtyRect, combineMode);
 
                 return dirtyRect;
