@@ -79,5 +79,23 @@ namespace Storage.Tests
             Assert.Contains(face.ObjID, anna.Faces);
             Assert.Equal(anna.ID, face.PersonId);
         }
+
+        [Fact]
+        public void ConfirmingASuggestedPerson_MovesTheFaceToThatPerson()
+        {
+            var db = TestLibrary.CreateNew();
+            var ex = db.Executor;
+            TestPictures.Add(db, "anna.jpg", new DateTime(2020, 1, 1), faces: new[] { Face("Anna") });
+            var bobs = TestPictures.Add(db, "bob.jpg", new DateTime(2020, 1, 2), faces: new[] { Face("Bob") });
+            var anna = ex.Faces_GetPersons().Single(p => p.Name == "Anna");
+            var bob = ex.Faces_GetPersons().Single(p => p.Name == "Bob");
+            var face = (Face)ex.Obj(bob.Faces.Single());
+
+            var model = new FaceViewModel(bobs, face) { Person = bob, HypothesisPerson = anna, Hypothesis = true };
+            Assert.Same(anna, db.ExecCommand(new Face_SuggestionDecision(model, true)));
+
+            Assert.Contains(face.ObjID, anna.Faces);
+            Assert.Equal(anna.ID, face.PersonId);
+        }
     }
 }

@@ -188,8 +188,7 @@ namespace uStorage
         {
             if (confirmed)
             {
-                if (!string.IsNullOrEmpty(model.HypothesisPerson.Name))
-                    Faces_RenamePerson_MetadataFaces(model.Person, model.HypothesisPerson.Name);
+                Face_MoveFaceToPerson(model.HypothesisPerson, model.Face, model.File);
                 Faces_PersonEnsureCover(model.Person);
                 Faces_PersonEnsureCover(model.HypothesisPerson);
 
