@@ -97,5 +97,21 @@ namespace Storage.Tests
             Assert.Contains(face.ObjID, anna.Faces);
             Assert.Equal(anna.ID, face.PersonId);
         }
+
+        [Fact]
+        public void RenamingAFace_ToANewName_MovesItToANewPerson()
+        {
+            var db = TestLibrary.CreateNew();
+            var ex = db.Executor;
+            TestPictures.Add(db, "bob.jpg", new DateTime(2020, 1, 2), faces: new[] { Face("Bob"), new MetaData_Face { X = 0.1f, Y = 0.1f, W = 0.2f, H = 0.2f, Name = "Bob" } });
+            var bob = ex.Faces_GetPersons().Single(p => p.Name == "Bob");
+            var face = (Face)ex.Obj(bob.Faces.First());
+
+            Assert.True(db.ExecCommand(new PictureFile_RenameFaceToNew(face, "Carl")));
+
+            var carl = ex.Faces_GetPersons().Single(p => p.Name == "Carl");
+            Assert.Equal(new[] { face.ObjID }, carl.Faces);
+            Assert.DoesNotContain(face.ObjID, bob.Faces);
+        }
     }
 }

@@ -219,9 +219,10 @@ namespace uStorage
             // уже есть тут, вычищаем и добавляем
             Person currentPerson = null;
 
-            // SingleOrDefault throws if a face id is listed under two people, so a face must
-            // belong to at most one person.
-            currentPerson = _library.Index.Persons.Values.SingleOrDefault(p => p.Faces.Contains(face.ObjID));
+            // The destination is not looked at: a person just made with this face as its cover
+            // already lists it. SingleOrDefault throws if a face id is listed under two other
+            // people, so a face must belong to at most one person.
+            currentPerson = _library.Index.Persons.Values.SingleOrDefault(p => p != destPerson && p.Faces.Contains(face.ObjID));
             if (currentPerson != null)
             {
                 currentPerson.Faces.Remove(face.ID);
@@ -236,8 +237,7 @@ namespace uStorage
                     Faces_PersonEnsureCover(currentPerson);
                 }
             }
-            // The face is added without a duplicate check, so moving a face to the person that
-            // already holds it removes it and then adds it back.
+            // Faces is a set, so a face the destination already holds is listed once.
             destPerson.Faces.Add(face.ID);
             
             // вычищаем схождения в MetaDataArray
