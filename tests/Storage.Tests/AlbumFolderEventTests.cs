@@ -58,6 +58,25 @@ namespace Storage.Tests
         }
 
         [Fact]
+        public void SplittingOffPicturesOfAnAlbum_MovesOnlyTheirEventLinks()
+        {
+            var db = TestLibrary.CreateNew();
+            var ex = db.Executor;
+            var inAlbum = TestPictures.Add(db, "1.jpg", new DateTime(2020, 3, 1));
+            var inEvent = TestPictures.Add(db, "2.jpg", new DateTime(2020, 3, 5));
+            var album = db.ExecCommand(new Album_CreateNewInFolder(ex.RootFolder, "A"));
+            var march = db.ExecCommand(new Event_CreateNew("March"));
+            db.ExecCommand(new Event_AddToDefaultSet(march));
+            db.ExecCommand(new PictureFileParent_AddPictureFiles(album, new List<PictureFile> { inAlbum }));
+            db.ExecCommand(new PictureFileParent_AddPictureFiles(march, new List<PictureFile> { inEvent }));
+
+            var split = db.ExecCommand(new Event_Split(new List<PictureFile> { inAlbum, inEvent }, "Split off"));
+
+            Assert.Equal(new[] { inEvent }, ex.PictureFileParent_GetPictures(split));
+            Assert.Equal(new[] { inAlbum }, ex.PictureFileParent_GetPictures(album));
+        }
+
+        [Fact]
         public void Albums_Merge_KeepsThePicturesOfBoth()
         {
             var db = TestLibrary.CreateNew();

@@ -114,9 +114,9 @@ namespace uStorage
 
             for (var i = 0; i < files.Count; i++)
             {
-                // Only a link whose file is among the unprotected files is moved. Files without
-                // such a link stay where they are.
-                var pictureFileLink = dict[files[i].ID].Where(p => FilesWithOutProtected().Any(t => t.ObjID == p.A)).FirstOrDefault();
+                // Only a link to an event whose file is among the unprotected files is moved; the
+                // file's album links stay. Files without such a link stay where they are.
+                var pictureFileLink = dict[files[i].ID].Where(p => Obj(p.B) is Event && FilesWithOutProtected().Any(t => t.ObjID == p.A)).FirstOrDefault();
                 if (pictureFileLink != null)
                 {
                     // Each previous event is remembered once, so its dates and size can be
