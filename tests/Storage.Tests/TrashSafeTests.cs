@@ -121,5 +121,21 @@ namespace Storage.Tests
 
             Assert.Equal(new[] { open }, ex.FilesWithOutProtected());
         }
+
+        [Fact]
+        public void BuiltInAlbums_HoldOrdinaryPictures_AndLeaveOutThoseOfAClosedSafe()
+        {
+            var db = TestLibrary.CreateNew();
+            var ex = db.Executor;
+            var secret = TestPictures.Add(db, "secret.jpg", new DateTime(2020, 1, 1));
+            var open = TestPictures.Add(db, "open.jpg", new DateTime(2020, 1, 2));
+            secret.IsScreenshot = open.IsScreenshot = true;
+            var safe = db.ExecCommand(new Safe_Add("Vault", "pw"));
+            db.ExecCommand(new Safe_AddItems(safe, new List<DbPhysical> { secret }));
+
+            db.ExecCommand(new Safe_CloseSafeBySafe(safe));
+
+            Assert.Equal(new[] { open }, ex.Builtin_Screenshots());
+        }
     }
 }

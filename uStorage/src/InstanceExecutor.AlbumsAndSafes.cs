@@ -98,12 +98,12 @@ namespace uStorage {
         }
 
         public List<PictureFile> Builtin_HDR() {
-            // Only pictures returned by Safe_GetAllClosedPictureFiles pass the filter below. The
-            // same pattern is used in every Builtin_ method.
+            // Pictures returned by Safe_GetAllClosedPictureFiles are left out below. The same
+            // pattern is used in every Builtin_ method.
             HashSet<PictureFile> closedSafeFiles = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
             // A picture counts as HDR when its timestamp group has more than 3 members, so a burst
             // of exactly 3 shots is left out.
-            return Filter_RemovedTrashedFiles(_library.Index.PictureFiles.Values.Where(x => x.GetSizeOfTimestampGroup() > 3 && closedSafeFiles.Contains(x) && !x.IsRemoved)).
+            return Filter_RemovedTrashedFiles(_library.Index.PictureFiles.Values.Where(x => x.GetSizeOfTimestampGroup() > 3 && !closedSafeFiles.Contains(x) && !x.IsRemoved)).
                 ToList();
         }
 
@@ -111,7 +111,7 @@ namespace uStorage {
             HashSet<PictureFile> closedSafeFiles = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
             // Both dimensions must be positive so the ratio never divides by zero. The ratio must
             // be at most 0.3, so 3000x900 qualifies and 3000x1000 (0.33) does not.
-            return Filter_RemovedTrashedFiles(_library.Index.PictureFiles.Values.Where(x => x.MetaDataArray.Height > 0 && x.MetaDataArray.Width > 0 && (double)x.MetaDataArray.Height / (double)x.MetaDataArray.Width <= 0.3 && closedSafeFiles.Contains(x) && !x.IsRemoved)).
+            return Filter_RemovedTrashedFiles(_library.Index.PictureFiles.Values.Where(x => x.MetaDataArray.Height > 0 && x.MetaDataArray.Width > 0 && (double)x.MetaDataArray.Height / (double)x.MetaDataArray.Width <= 0.3 && !closedSafeFiles.Contains(x) && !x.IsRemoved)).
                 ToList();
         }
 
@@ -119,7 +119,7 @@ namespace uStorage {
             HashSet<PictureFile> closedSafeFiles = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
             // Both sides must be at most 1080 and positive, so 1080x720 qualifies and 1920x1080
             // does not. Ids listed in is_Videos are excluded afterwards.
-            return Filter_RemovedTrashedFiles(_library.Index.PictureFiles.Values.Where(x => x.MetaDataArray.Height > 0 && x.MetaDataArray.Width > 0 && x.MetaDataArray.Height <= 1080 && x.MetaDataArray.Width <= 1080 && closedSafeFiles.Contains(x) && !x.IsRemoved)).
+            return Filter_RemovedTrashedFiles(_library.Index.PictureFiles.Values.Where(x => x.MetaDataArray.Height > 0 && x.MetaDataArray.Width > 0 && x.MetaDataArray.Height <= 1080 && x.MetaDataArray.Width <= 1080 && !closedSafeFiles.Contains(x) && !x.IsRemoved)).
                 Where(x => !_library.Index.is_Videos.Contains(x.ID)).
                 ToList();
         }
@@ -135,7 +135,7 @@ namespace uStorage {
                     ".m4v", ".mp", ".m?v", ".mpg", ".mpeg", ".m2v", ".svi", ".3gp", ".3g2", ".mxf", ".roq", ".nsv", ".flv", ".f4v",
                     ".f4p", ".f4a", ".f4b"
                 }.Contains(x.ExtensionWithDot.ToLower())
-                && !x.IsRemoved && closedSafeFiles.Contains(x))).
+                && !x.IsRemoved && !closedSafeFiles.Contains(x))).
                 Where(x => !x.IsRemoved && _library.Index.is_Videos.Contains(x.ID)).
                 ToList();
         }
@@ -144,7 +144,7 @@ namespace uStorage {
             HashSet<PictureFile> closedSafeFiles = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
             // SelfieResult is compared as a string. Null or empty values are skipped before the
             // comparison with SelfieResult.Yes.
-            IEnumerable<PictureFile> temp =  _library.Index.PictureFiles.Values.Where(x => !string.IsNullOrEmpty(x.SelfieResult) && closedSafeFiles.Contains(x));
+            IEnumerable<PictureFile> temp =  _library.Index.PictureFiles.Values.Where(x => !string.IsNullOrEmpty(x.SelfieResult) && !closedSafeFiles.Contains(x));
             temp = temp.Where(x => x.SelfieResult == SelfieResult.Yes);
             temp = Filter_RemovedTrashedFiles(temp);
             return temp.ToList();
@@ -152,14 +152,14 @@ namespace uStorage {
 
         public List<PictureFile> Builtin_LongExposure() {
             HashSet<PictureFile> closedSafeFiles = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
-            IEnumerable<PictureFile> temp =  _library.Index.PictureFiles.Values.Where(x => x.IsLongExposure && closedSafeFiles.Contains(x));
+            IEnumerable<PictureFile> temp =  _library.Index.PictureFiles.Values.Where(x => x.IsLongExposure && !closedSafeFiles.Contains(x));
             temp = Filter_RemovedTrashedFiles(temp.Where(x => !x.IsRemoved));
             return temp.ToList();
         }
 
         public List<PictureFile> Builtin_Screenshots() {
             HashSet<PictureFile> closedSafeFiles = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
-            IEnumerable<PictureFile> temp =  _library.Index.PictureFiles.Values.Where(x => x.IsScreenshot && closedSafeFiles.Contains(x));
+            IEnumerable<PictureFile> temp =  _library.Index.PictureFiles.Values.Where(x => x.IsScreenshot && !closedSafeFiles.Contains(x));
             temp = temp.Where(x => !x.IsRemoved);
             temp = Filter_RemovedTrashedFiles(temp);
             return temp.ToList();
@@ -167,7 +167,7 @@ namespace uStorage {
 
         public List<PictureFile> Builtin_Instagram() {
             HashSet<PictureFile> closedSafeFiles = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
-            IEnumerable<PictureFile> temp =  _library.Index.PictureFiles.Values.Where(x => (x.IsInstagramCropped || x.IsInstagramSquared) && closedSafeFiles.Contains(x));
+            IEnumerable<PictureFile> temp =  _library.Index.PictureFiles.Values.Where(x => (x.IsInstagramCropped || x.IsInstagramSquared) && !closedSafeFiles.Contains(x));
             temp = temp.Where(x => !x.IsRemoved);
             temp = Filter_RemovedTrashedFiles(temp);
             return temp.ToList();
@@ -175,7 +175,7 @@ namespace uStorage {
 
         public List<PictureFile> Builtin_RAW() {
             HashSet<PictureFile> closedSafeFiles = new HashSet<PictureFile>(Safe_GetAllClosedPictureFiles());
-            var temp1 = _library.Index.PictureFiles.Values.Where(x => x.IsRaw && closedSafeFiles.Contains(x));
+            var temp1 = _library.Index.PictureFiles.Values.Where(x => x.IsRaw && !closedSafeFiles.Contains(x));
             IEnumerable<PictureFile> temp = temp1.Where(x => !x.IsRemoved);
             temp = Filter_RemovedTrashedFiles(temp);
             return temp.ToList();
