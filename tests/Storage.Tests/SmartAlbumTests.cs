@@ -80,5 +80,28 @@ namespace Storage.Tests
 
             Assert.Equal(new[] { bob }, db.Executor.SmartAlbum_GetPictures(smart));
         }
+
+        [Fact]
+        public void AnyText_PassesOverAPersonWithoutAName()
+        {
+            var db = TestLibrary.CreateNew();
+            var bob = TestPictures.Add(db, "1.jpg", new DateTime(2020, 1, 1), faces: new[] { new MetaData_Face { X = 0.5f, Y = 0.5f, W = 0.2f, H = 0.2f, Name = "Bob" } });
+            var unnamed = TestPictures.Add(db, "2.jpg", new DateTime(2020, 1, 2), faces: new[] { new MetaData_Face { X = 0.5f, Y = 0.5f, W = 0.2f, H = 0.2f, Name = "Anna" } });
+            // A person stored without a name loads with a null one.
+            db.Executor.Faces_GetPersons().Single(p => p.Name == "Anna").Name = null;
+
+            var smart = db.ExecCommand(new SmartAlbum_CreateDefault("Bob"));
+            db.ExecCommand(new SmartAlbum_SetConditions(smart, new List<SmartAlbumCondition>
+            {
+                new SmartAlbumCondition { attribute = SAAttribute.AnyText, operation = SAOperation.Contains, argument1 = new BaseValue { Value = "bob" } },
+            }));
+            Assert.Equal(new[] { bob }, db.Executor.SmartAlbum_GetPictures(smart));
+
+            db.ExecCommand(new SmartAlbum_SetConditions(smart, new List<SmartAlbumCondition>
+            {
+                new SmartAlbumCondition { attribute = SAAttribute.AnyText, operation = SAOperation.DoesNotContain, argument1 = new BaseValue { Value = "bob" } },
+            }));
+            Assert.Equal(new[] { unnamed }, db.Executor.SmartAlbum_GetPictures(smart));
+        }
     }
 }

@@ -111,7 +111,7 @@ namespace uStorage
                                                         b.StringFileSecondPath != null && b.StringFileSecondPath.Contains(value) ||
                                                         (b.FullFilePath?.ToString() != null && b.FullFilePath.ToString().Contains(value))||
                                                         b.MetaDataArray.IPTC_Keywords.Contains(value.ToLower())||
-                                                        b.PersonTags.Any(c=>c!=null && c.Name.ToLower().Contains(value.ToLower()))
+                                                        b.PersonTags.Any(c=>c!=null && c.Name != null && c.Name.ToLower().Contains(value.ToLower()))
                                                         )).ToList();
                         }
 
@@ -124,7 +124,7 @@ namespace uStorage
                                                         (b.StringFileSecondPath is null || b.StringFileSecondPath.Contains(value) == false) &&
                                                         (b.FullFilePath?.ToString() is null || b.FullFilePath.ToString().Contains(value) == false)&&
                                                         ! b.MetaDataArray.IPTC_Keywords.Contains(value.ToLower())&&
-                                                        b.PersonTags.All(c=>c is null || c.Name.ToLower().Contains(value.ToLower()) == false)
+                                                        b.PersonTags.All(c=>c is null || c.Name is null || c.Name.ToLower().Contains(value.ToLower()) == false)
                                                         ).ToList();
                         }
                     }
