@@ -133,7 +133,7 @@ namespace Calretec.Imaging
             if (this.CodePath == CodePath.SSE && SSE.CheckSupportAndAlignments(buffer.ToInt64(), stride) == true)
             {
                 // The SSE kernels handle only 128-bit (4 x float) pixels. Other formats fall
-                // through to the ushort loop.
+                // through to the per-pixel loop.
                 if (this.Format.BitsPerPixel == 128)
                 {
                     // Without vignetting data the descriptor below stays zero, a brightness of 1,
@@ -260,7 +260,7 @@ namespace Calretec.Imaging
                     else
                     {
                         // With neither distortion nor vignetting data the pixels pass through
-                        // unchanged. The manual correction has no 128-bit path and is not applied.
+                        // unchanged. The manual correction is not applied on this path.
                         base.CopyPixelsCore(sourceRect, buffer, bufferSize, stride);
 
                         return;
@@ -315,7 +315,7 @@ namespace Calretec.Imaging
 
                             // Samples that fall outside the source are filled with opaque white.
                             // Inside, nearest-neighbour sampling is used, and the gain is clamped
-                            // to the 16-bit range.
+                            // to the 16-bit range; a 128bpp pixel holds four floats, not clamped.
                             if (nx >= 0 && nx < width && ny >= 0 && ny < height)
                             {
                                 var ix = (int)nx;
@@ -323,10 +323,29 @@ namespace Calretec.Imaging
 
                                 var src = (ushort*)(source + ix * bytesPerPixel + iy * sourceStride);
 
-                                *ptr++ = (ushort)(((*src++) * scale).Clamp(0, ushort.MaxValue));
-                                *ptr++ = (ushort)(((*src++) * scale).Clamp(0, ushort.MaxValue));
-                                *ptr++ = (ushort)(((*src++) * scale).Clamp(0, ushort.MaxValue));
-                                *ptr++ = *src;
+                                if (bytesPerPixel == 16)
+                                {
+                                    var fsrc = (float*)src;
+                                    var fptr = (float*)ptr;
+                                    fptr[0] = fsrc[0] * scale;
+                                    fptr[1] = fsrc[1] * scale;
+                                    fptr[2] = fsrc[2] * scale;
+                                    fptr[3] = fsrc[3];
+                                    ptr += 8;
+                                }
+                                else
+                                {
+                                    *ptr++ = (ushort)(((*src++) * scale).Clamp(0, ushort.MaxValue));
+                                    *ptr++ = (ushort)(((*src++) * scale).Clamp(0, ushort.MaxValue));
+                                    *ptr++ = (ushort)(((*src++) * scale).Clamp(0, ushort.MaxValue));
+                                    *ptr++ = *src;
+                                }
+                            }
+                            else if (bytesPerPixel == 16)
+                            {
+                                var fptr = (float*)ptr;
+                                fptr[0] = fptr[1] = fptr[2] = fptr[3] = 1.0F;
+                                ptr += 8;
                             }
                             else
                             {
@@ -385,6 +404,20 @@ namespace Calretec.Imaging
                                     var fx = nx - ix;
                                     var fy = ny - iy;
 
+                                    if (bytesPerPixel == 16)
+                                    {
+                                        // A 128bpp pixel holds four floats, interpolated the same way.
+                                        var fsrc = (float*)(source + iy * sourceStride + ix * bytesPerPixel);
+                                        var fsrcBelow = (float*)(source + (iy + 1) * sourceStride + ix * bytesPerPixel);
+                                        var fptr = (float*)ptr;
+                                        for (var c = 0; c < 4; c++)
+                                        {
+                                            fptr[c] = MathHelper.Lerp(MathHelper.Lerp(fsrc[c], fsrc[c + 4], fx), MathHelper.Lerp(fsrcBelow[c], fsrcBelow[c + 4], fx), fy);
+                                        }
+                                        ptr += 8;
+                                        continue;
+                                    }
+
                                     var src = (ushort*)(source + iy * sourceStride + ix * bytesPerPixel);
                                     // Four ushort channels make up one pixel, so +4 is the
                                     // right-hand neighbour.
@@ -409,6 +442,12 @@ namespace Calretec.Imaging
                                     var top3 = MathHelper.Lerp((*src), (*srcRight), fx);
                                     var bottom3 = MathHelper.Lerp((*srcBelow), (*srcBelowRight), fx);
                                     *ptr++ = MathHelper.Lerp(top3, bottom3, fy);
+                                }
+                                else if (bytesPerPixel == 16)
+                                {
+                                    var fptr = (float*)ptr;
+                                    fptr[0] = fptr[1] = fptr[2] = fptr[3] = 0.0F;
+                                    ptr += 8;
                                 }
                                 else
                                 {
