@@ -145,14 +145,17 @@ namespace Calretec.Imaging
         /// Lock()の代わりに使用する。
         /// </summary>
         /// <param name="timeout"></param>
-        public void TryLock(Duration timeout)
+        /// <returns>false when the lock timed out; Unlock must then not be called.</returns>
+        public bool TryLock(Duration timeout)
         {
             // The nest count goes up only when the lock was actually taken. A failed TryLock
             // leaves it unchanged, so the caller must not call Unlock in that case.
             if (_source.TryLock(timeout))
             {
                 _lockNest++;
+                return true;
             }
+            return false;
         }
 
         /// <summary>
@@ -793,7 +796,7 @@ namespace Calretec.Imaging
                 canvas.Arrange(new Rect(0, 0, rtb.PixelWidth, rtb.PixelHeight));
                 rtb.Render(canvas);
 
-                // Intersect is not handled on this path and throws below.
+                // New and Intersect take the whole-mask path above; Union and Exclude are handled here.
                 if (combineMode == AdjustmentsMaskCombineMode.Union)
                 {
                     this.Lock();

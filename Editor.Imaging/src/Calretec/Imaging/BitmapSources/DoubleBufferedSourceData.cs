@@ -45,15 +45,16 @@ public class DoubleBufferedSourceData
     }
 
     /// <summary>
-    /// When the lock times out the count is left unchanged, yet the caller is not told, so a later
-    /// Unlock would unbalance the count.
+    /// When the lock times out the count is left unchanged and false is returned; Unlock must
+    /// then not be called.
     /// </summary>
-    public void TryLock(Duration timeout)
+    public bool TryLock(Duration timeout)
     {
         if (!_source.TryLock(timeout))
-            return;
+            return false;
 
         _lockCount++;
+        return true;
     }
 
     public void Unlock(bool skipChanging = false)
